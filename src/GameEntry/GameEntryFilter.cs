@@ -1,0 +1,15 @@
+namespace Sims3.UI.GameEntry
+{
+	/// <summary>
+	/// One bit per filter, so filters can be combined with OR.
+	/// </summary>
+	public enum GameEntryFilter : uint
+	{
+		Households = 0x01,
+		EmptyLots = 0x02,
+		EmptyHouses = 0x04,
+		CommunityLots = 0x08,
+		OwnedLots = 0x10,
+		NotActiveLots = 0x20,
+	}
+}
