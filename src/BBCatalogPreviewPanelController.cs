@@ -7,7 +7,6 @@ using Sims3.SimIFace.BuildBuy;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;
 using Sims3.SimIFace.CustomContent;
-using Sims3.SimIFace.Store;
 using Sims3.UI.Controller;
 using Sims3.UI.Dialogs;
 using Sims3.UI.Hud;

@@ -4,7 +4,6 @@ using Sims3.UI.GameEntry;
 using Sims3.SimIFace;
 using Sims3.UI;
 using Sims3.UI.Hud;
-using Sims3.UI.Windows.ProUI;
 #endregion
 
 namespace Sims3.UI

@@ -6,8 +6,6 @@ using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
 using Sims3.SimIFace.BuildBuy;
-using Sims3.UI.BuildBuy;
-using Sims3.UI.Tutorial;
 
 namespace Sims3.UI
 {

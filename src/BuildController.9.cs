@@ -5,18 +5,11 @@ using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
 using Sims3.SimIFace.BuildBuy;
-using Sims3.SimIFace.Roles;
 using Sims3.Gameplay;
-using Sims3.Gameplay.Controllers;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Interactions;
-using Sims3.Gameplay.Objects.RabbitHoles;
-using Sims3.Gameplay.Abstracts;
 using Sims3.UI.Controller;
 using Sims3.UI.CAS;
 using Sims3.UI.Hud;
 using Sims3.UI.Store;
-using Sims3.Gameplay.Tutorial;
 
 namespace Sims3.UI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sims3.SimIFace;
 using Sims3.SimIFace.BuildBuy;
-using Sims3.SimIFace.Store;
 using Sims3.UI.Hud;
 using Sims3.UI.Store;
 using Rect = Sims3.SimIFace.Rect;

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Services;
-using Sims3.Gameplay.Store;
-using Sims3.Gameplay.Utilities;
 using Sims3.SimIFace;
 using Sims3.UI.Store;
 

@@ -1,4 +1,3 @@
-using Sims3.Gameplay.Core;
 using Sims3.UI.Hud;
 using Sims3.SimIFace;
 

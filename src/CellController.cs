@@ -1,8 +1,6 @@
 using System;
 
-using Sims3.SimIFace.UgcEdu;
 using Sims3.SimIFace;
-using Sims3.SimIFace.Resource;
 
 namespace Sims3.UI
 {

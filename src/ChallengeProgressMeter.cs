@@ -1,10 +1,7 @@
 using System;
 using Sims3.SimIFace;
-using Sims3.Gameplay.ObjectComponents;
 using Sims3.SimIFace.BuildBuy;
-using Sims3.Gameplay.IDE;
 using Sims3.UI;
-using Sims3.Gameplay.Utilities;
 
 namespace Sims3.UI
 {

@@ -1,10 +1,6 @@
 using System;
 using Sims3.UI;
-using Sims3.Gameplay.Utilities;
 using Sims3.UI.Dialogs;
-using Sims3.Gameplay.EventSystem;
-using Sims3.Gameplay.Interfaces;
-using Sims3.SimIFace.OnlineFeaturesSupport;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Sims3.UI.Controller.SocialFeatures;
 using Sims3.UI.Dialogs;
 using Sims3.UI.Hud;
-using Sims3.UI.Screen;
 using Sims3.SimIFace;
 using Sims3.SimIFace.SocialFeatures;
 using Sims3.SimIFace.VideoRecording;

@@ -1,7 +1,6 @@
 using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;
 using Sims3.UI.Controller;
-using Sims3.UI.CustomControls;
 using Sims3.UI.Hud;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Sims3.SimIFace;
 
 using Sims3.Gameplay.UI;
-using Sims3.Gameplay.Interfaces;
 
 using Sims3.UI;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;
-using Sims3.SimIFace.RenderingService;
 using Sims3.SimIFace.VideoRecording;
 using Sims3.UI.Hud;
 

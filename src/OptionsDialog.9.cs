@@ -1,23 +1,9 @@
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Services;
-using Sims3.Gameplay.Utilities;
-using Sims3.Gameplay.ObjectComponents;
-using Sims3.Gameplay.Controllers;
-using Sims3.Gameplay.Academics;
-using Sims3.Gameplay.CAS;
-using Sims3.Gameplay.Objects.Gardening;
-using Sims3.Gameplay.Objects.Decorations;
-using Sims3.Gameplay.Objects.Fishing;
-using Sims3.Gameplay.Objects;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.Hud;
-using Sims3.Gameplay.TuningValues;
 using Sims3.SimIFace.Enums;
 using Sims3.UI;
-using CommonGalaxy;
 
 namespace Sims3.UI
 {

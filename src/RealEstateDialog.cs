@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Sims3.Gameplay;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Destinations;
-using Sims3.Gameplay.Interfaces;
-using Sims3.Gameplay.Utilities;
-using Sims3.Gameplay.Visa;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.UI;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 
 using Sims3.SimIFace;
-using Sims3.Gameplay.Abstracts;
 
 namespace Sims3.UI
 {

@@ -3,9 +3,7 @@ using System;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;
-using Sims3.SimIFace.UI;
 using Sims3.SimIFace.Gameflow;
-using Sims3.SimIFace.Tasks;
 using Audio = Sims3.SimIFace.Audio;
 using Window = Sims3.UI.Window;
 

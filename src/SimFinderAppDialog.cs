@@ -1,9 +1,6 @@
 using Sims3.SimIFace;
 using Sims3.Gameplay;
 using Sims3.UI;
-using Sims3.Gameplay.Controllers;
-using Sims3.Gameplay.Abstracts;
-using Sims3.Gameplay.Interfaces;
 
 namespace Sims3.UI
 {

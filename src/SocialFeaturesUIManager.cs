@@ -1,7 +1,4 @@
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Services;
 using Sims3.UI.GameEntry;
-using Sims3.Gameplay.Tutorial;
 using Responder = Sims3.UI.Responder;
 using System.Runtime.InteropServices;
 using Sims3.SimIFace;

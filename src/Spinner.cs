@@ -1,4 +1,3 @@
-using Common.Native.Endian;
 using Sims3.SimIFace;
 
 namespace Sims3.UI

@@ -3,10 +3,8 @@ using System;
 using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;
 using Sims3.UI.CAS;
-using Sims3.Gameplay.Enums;
 using Sims3.SimIFace.CAS;
 using Sims3.Gameplay;
-using Sims3.Gameplay.Utilities;
 
 namespace Sims3.UI
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Sims3.SimIFace.UgcEdu;
 using Sims3.SimIFace;
-using Sims3.SimIFace.Resource;
 
 namespace Sims3.UI
 {

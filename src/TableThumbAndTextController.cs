@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using Sims3.SimIFace.UgcEdu;
 using Sims3.SimIFace;
-using Sims3.SimIFace.Resource;
 
 namespace Sims3.UI
 {

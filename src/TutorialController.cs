@@ -3,7 +3,6 @@ using Sims3.SimIFace;
 using Sims3.UI;
 using Sims3.UI.Hud;
 using Sims3.UI.Controller;
-using Sims3.UI.Store.Controller;
 using Sims3.UI.Dialogs;
 
 namespace Sims3.UI

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 using Sims3.Gameplay.UI;
-using Sims3.Gameplay.Utilities;
 
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;

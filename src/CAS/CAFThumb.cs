@@ -1,8 +1,6 @@
 using Sims3.SimIFace;
-using Sims3.SimIFace.UI;
 using Sims3.SimIFace.CAS;
 using Sims3.UI;
-using CommDlg;
 using Sims3.SimIFace.Enums;
 
 namespace Sims3.UI.CAS

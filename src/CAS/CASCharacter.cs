@@ -7,7 +7,6 @@ using Sims3.UI;
 using Sims3.UI.CAS;
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;
-using Sims3.SimIFace.RouteDestinations;
 
 namespace Sims3.UI.CAS
 {

@@ -1,8 +1,5 @@
 using Sims3.Gameplay;
-using Sims3.Gameplay.CAS;
-using Sims3.Gameplay.Tutorial;
 using Sims3.Gameplay.UI;
-using Sims3.Gameplay.Utilities;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using SFATypes = Sims3.UI.Hud.OccultTypes;

@@ -4,16 +4,12 @@ namespace Sims3.UI.CAS
     using System.Collections.Generic;
     using System.Globalization;
     using System.Xml.Serialization;
-    using Sims3.Animation;
-    using Sims3.Localization;
     using Sims3.Metadata;
     using Sims3.SimIFace;
     using Sims3.SimIFace.CAS;
     using Sims3.SimIFace.CustomContent;
     using Sims3.UI;
-    using Sims3.UI.CustomContentDisplay;
     using Sims3.UI.Hud;
-    using Sims3.UI.Reputation;
     using Sims3.UI.Store;
 
     public partial class CASCompositorController : Window

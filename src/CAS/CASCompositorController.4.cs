@@ -4,7 +4,6 @@ namespace Sims3.UI.CAS
 	using Sims3.UI;
 	using Sims3.SimIFace;
 	using Sims3.SimIFace.CAS;
-	using Sims3.SimIFace.Controller;
 	using Sims3.SimIFace.CustomContent;
 	using System;
 	using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Sims3.SimIFace.BuildBuy;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
 using Sims3.UI;
-using Sims3.UI.CAP;
 
 namespace Sims3.UI.CAS
 {

@@ -3,7 +3,6 @@ namespace Sims3.UI.CAS
     using Sims3.Metadata;
     using Sims3.SimIFace;
     using Sims3.SimIFace.CAS;
-    using Sims3.SimIFace.CIS;
     using Sims3.SimIFace.CustomContent;
     using System;
     using System.Collections.Generic;

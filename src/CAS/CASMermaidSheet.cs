@@ -1,4 +1,3 @@
-using Sims3.Gameplay.CAS;
 using Sims3.SimIFace;
 
 namespace Sims3.UI.CAS;

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Sims3.Gameplay;
-using Sims3.Gameplay.CAS;
-using Sims3.Gameplay.Utilities;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.Diagnostics;
 using Sims3.Metadata;
 using Sims3.UI.CAS;
 using Sims3.UI.Hud;

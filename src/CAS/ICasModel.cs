@@ -6,7 +6,6 @@ using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
 using Sims3.UI.Hud;
-using Sims3.UI.Principles;
 using Sims3.UI.Controller;
 
 namespace Sims3.UI.CAS

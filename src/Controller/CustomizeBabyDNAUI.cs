@@ -6,7 +6,6 @@ using Sims3.UI.CAS;
 using Sims3.SimIFace.CAS;
 using Sims3.Metadata;
 using Sims3.SimIFace.CustomContent;
-using Sims3.SimIFace.Controllers;
 using Sims3.SimIFace.Enums;
 using Sims3.UI.Hud;
 using ArrayList = System.Collections.ArrayList;

@@ -1,6 +1,5 @@
 using System;
 using Sims3.SimIFace;
-using Sims3.SimIFace.RenderImp;
 using Sims3.SimIFace.CAS;
 using Sims3.UI.Hud;
 

@@ -1,4 +1,3 @@
-using Sims3.Northwood.UI.CAS;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.UI;

@@ -1,15 +1,11 @@
 using System;
 
 using Sims3.Gameplay;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.ActorSystems;
-using Sims3.Gameplay.CAS;
 using Sims3.UI;
 using Sims3.SimIFace;
 using Sims3.SimIFace.Gameflow;
 using Sims3.UI.Store;
 using Sims3.UI.CAS;
-using Sims3.Gameplay.Utilities;
 
 namespace Sims3.UI.Dialogs
 {

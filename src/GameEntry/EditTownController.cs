@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using Sims3.SimIFace;
 using Sims3.SimIFace.BuildBuy;
-using Sims3.SimIFace.WorldArchitecture;
-using Sims3.SimIFace.AppFramework.Shell;
 using Sims3.UI;
 using Sims3.UI.GameEntry;
 using Sims3.UI.Hud;
 using Sims3.SimIFace.Enums;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.Diagnostics.FunctionTrace;
 using Math = System.Math;
 
 namespace Sims3.UI.GameEntry

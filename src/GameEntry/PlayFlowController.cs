@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;
-using Sims3.SimIFace.MapTags;
 using Sims3.UI;
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;

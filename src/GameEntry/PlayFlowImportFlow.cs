@@ -7,7 +7,6 @@ using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;
 using Sims3.SimIFace.CustomContent;
 using Sims3.UI;
-using Sims3.UI.BodyShop;
 using Sims3.UI.CAS;
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;

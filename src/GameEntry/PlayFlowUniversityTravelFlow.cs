@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Sims3Metadata;
 using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;
 using Sims3.UI;

@@ -1,10 +1,8 @@
 using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;
 using Sims3.UI;
-using Sims3.UI.CollectionBook;
 using System;
 using System.Collections.Generic;
-using Sims3.UI.BuildBuy;
 
 namespace Sims3.UI.Hud
 {

@@ -1,7 +1,6 @@
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.UI.CAS;
-using Sims3.UI.CatalogObjects;
 using Sims3.UI.GameEntry;
 using Sims3.UI.Hud;
 

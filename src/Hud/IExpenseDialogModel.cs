@@ -1,8 +1,6 @@
 using Sims3.SimIFace;
 using Sims3.SimIFace.BuildBuy;
 using Sims3.SimIFace.Enums;
-using Sims3.SimIFace.RealEstate;
-using Sims3.UI.BuildBuy;
 using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
 using Sims3.UI.Hud;

@@ -9,7 +9,6 @@ using Sims3.UI.Hud;
 using Sims3.UI.Controller.HUD;
 using Sims3.SimIFace.Enums;
 using Sims3.UI.HUD;
-using AdventureJournalDialog;
 
 namespace Sims3.UI.Hud
 {

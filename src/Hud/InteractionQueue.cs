@@ -5,7 +5,6 @@ namespace Sims3.UI.Hud
     using Sims3.SimIFace;
     using Sims3.SimIFace.CAS;
     using Sims3.UI;
-    using Sims3.SimIFace.EAProfiler;
 
     /// <summary>
     /// Controls the interaction queue on the HUD.  This is mostly virtualized, so corner cases abound; read the code carefully.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using Sims3.SimIFace;
-using Sims3.SimIFace.CoreServices;
 using Sims3.UI.CAS;
 
 using Sims3.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;
-using Sims3.SimIFace.UI;
 using Sims3.UI.CAS;
 
 namespace Sims3.UI.Hud

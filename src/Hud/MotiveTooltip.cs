@@ -1,8 +1,4 @@
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.CelebritySystem;
-using Sims3.Gameplay.GameEffects;
 using Sims3.Gameplay.UI;
-using Sims3.Gameplay.Utilities;
 using Sims3.UI;
 using Sims3.SimIFace;
 using Sims3.SimIFace.Enums;

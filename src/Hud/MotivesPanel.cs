@@ -2,12 +2,8 @@ using System;
 using Sims3.UI.CAS;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
-using Sims3.Gameplay.CAS;
 using Sims3.UI;
 using Sims3.Gameplay;
-using Sims3.Gameplay.Utilities;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Moodlets;
 namespace Sims3.UI.Hud
 {
 	/// <summary>

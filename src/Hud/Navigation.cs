@@ -1,22 +1,12 @@
 using Sims3.Gameplay;
-using Sims3.Gameplay.Abstracts;
-using Sims3.Gameplay.Actors;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Objects.Counters;
-using Sims3.Gameplay.Objects.Decorations;
-using Sims3.Gameplay.Utilities;
-using Sims3.Gameplay.ObjectComponents;
-using Sims3.Gameplay.Socializing;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;
-using Sims3.SimIFace.MyStreet;
 using Sims3.UI;
 using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
 using Sims3.UI.Hud;
 using Sims3.UI.Lot;
-using Sims3.UI.StoryProgression;
 using System.Runtime.CompilerServices;
 
 namespace Sims3.UI.Hud

@@ -1,5 +1,4 @@
 using Sims3.SimIFace;
-using Sims3.SimIFace.Store;
 using Sims3.Gameplay.UI;
 
 

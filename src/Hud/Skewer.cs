@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using Sims3.Gameplay.Abstracts;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.Interactions;
-using Sims3.Gameplay.Socializing;
 using Sims3.Gameplay.UI;
 using Sims3.SimIFace;
 using Sims3.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Sims3.Gameplay;
-using Sims3.Gameplay.Careers;
 using Sims3.SimIFace;
 using Sims3.UI;
 using Sims3.UI.CAS;

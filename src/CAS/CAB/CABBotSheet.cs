@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.Store;
 
 namespace Sims3.UI.CAS.CAB
 {

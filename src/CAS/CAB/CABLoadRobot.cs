@@ -8,7 +8,6 @@ using Sims3.SimIFace.CustomContent;
 using Sims3.UI;
 using Sims3.UI.Hud;
 using Sims3.Gameplay;
-using Sims3.Gameplay.CAS;
 
 namespace Sims3.UI.CAS.CAB
 {

@@ -1,7 +1,3 @@
-using Sims3.Gameplay.Actors;
-using Sims3.Gameplay.Capabilities;
-using Sims3.Gameplay.Core;
-using Sims3.Gameplay.EventSystem;
 using Sims3.Gameplay.UI;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;

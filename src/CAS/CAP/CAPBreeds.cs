@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Sims3.Gameplay.Actors;
-using Sims3.Gameplay.EventSystem;
-using Sims3.Gameplay.ObjectComponents;
 using Sims3.Gameplay.UI;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;

@@ -8,7 +8,6 @@ using Sims3.SimIFace.CustomContent;
 using Sims3.UI;
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;
-using Sims3.UI.Store.Compositor;
 
 namespace Sims3.UI.CAS.CAP
 {

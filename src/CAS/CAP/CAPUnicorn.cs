@@ -5,7 +5,6 @@ using Sims3.Metadata;
 using Sims3.SimIFace.CAS;
 using System;
 using Sims3.SimIFace.CustomContent;
-using Sims3.SimIFace.RenderingEffects;
 using Sims3.UI.GameEntry;
 
 namespace Sims3.UI.CAS.CAP

@@ -3,10 +3,6 @@ using Sims3.SimIFace;
 using Sims3.UI;
 using Sims3.UI.Hud;
 using Sims3.UI.Controller;
-using Sims3.UI.Store.Controller;
-using Sims3.SimIFace.Store;
-using Sims3.UI.BuildBuy;
-using Sims3.UI.BuildBuy.Controller;
 using Sims3.UI.GameEntry;
 using Sims3.UI.Dialogs;
 
