@@ -805,7 +805,7 @@ namespace Sims3.UI
 
                 // The non-left-button path updates the preview for presets and sets the cost from
                 // the preset's product.
-                if (itemClicked.mButton != MouseButton.Left)
+                if (itemClicked.mButton != MouseKeys.kMouseLeft)
                 {
                     mCatalogPreviewController.OnNonObjectCatalogItemSelected(preset, mItemState);
                     mCatalogPreviewController.ObjectCost = (int)preset.Product.Price;
@@ -864,7 +864,7 @@ namespace Sims3.UI
 
                 // Object and Fireplace tools skip this preview update. The cost is still set for
                 // every product.
-                if (itemClicked.mButton != MouseButton.Left && mToolID != ToolMessageID.Object && mToolID != ToolMessageID.Fireplace)
+                if (itemClicked.mButton != MouseKeys.kMouseLeft && mToolID != ToolMessageID.Object && mToolID != ToolMessageID.Fireplace)
                 {
                     mCatalogPreviewController.OnNonObjectCatalogItemSelected(product, mItemState);
                 }

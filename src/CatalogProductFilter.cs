@@ -307,7 +307,7 @@ namespace Sims3.UI
 				}
 				else if (testObject is CASPart)
 				{
-					objectContentType = UIUtils.GetCustomContentType((testObject as CASPart).Key);
+					objectContentType = UIUtils.GetCustomContentType(((CASPart)testObject).Key);
 					objectVersion = UIUtils.ExtractProductVersion(objectContentType);
 					objectContentType = UIUtils.ExtractCustomContentType(objectContentType);
 				}

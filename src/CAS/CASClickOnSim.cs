@@ -187,7 +187,7 @@ namespace Sims3.UI.CAS
     private void InitEyeballPart()
     {
       String preset = null;
-      List<CASPart> wornEyeball = mCasModel.GetWornParts(BodyTypes.EYE);
+      List<CASPart> wornEyeball = mCasModel.GetWornParts(BodyTypes.EyeColor);
 
       if (wornEyeball.Count > 0)
       {
@@ -297,9 +297,9 @@ namespace Sims3.UI.CAS
         case EditType.Parts:
           switch (mCurrentPickData.part.BodyType)
           {
-            case BodyTypes.EYESHADOW:
-            case BodyTypes.LIPSTICK:
-            case BodyTypes.BLUSH:
+            case BodyTypes.EyeShadow:
+            case BodyTypes.Lipstick:
+            case BodyTypes.Blush:
               SelectPreviousPreset();
               break;
             default:
@@ -320,9 +320,9 @@ namespace Sims3.UI.CAS
         case EditType.Parts:
           switch (mCurrentPickData.part.BodyType)
           {
-            case BodyTypes.EYESHADOW:
-            case BodyTypes.LIPSTICK:
-            case BodyTypes.BLUSH:
+            case BodyTypes.EyeShadow:
+            case BodyTypes.Lipstick:
+            case BodyTypes.Blush:
               SelectNextPreset();
               break;
             default:
@@ -440,9 +440,9 @@ namespace Sims3.UI.CAS
     {
       // With no current part, TOP is used so a part is still shown for the new outfit.
       BodyTypes bodyType = mCurrentPickData.part.BodyType;
-      if (bodyType == BodyTypes.NONE)
+      if (bodyType == BodyTypes.None)
       {
-        bodyType = BodyTypes.TOP;
+        bodyType = BodyTypes.UpperBody;
       }
       CASPart currentPart = mCurrentPickData.part = GetPartOfType(bodyType);
 
@@ -461,25 +461,25 @@ namespace Sims3.UI.CAS
           case EditType.Parts:
             switch (mCurrentPickData.part.BodyType)
             {
-              case BodyTypes.LIPSTICK:
-              case BodyTypes.EYESHADOW:
-              case BodyTypes.BLUSH:
+              case BodyTypes.Lipstick:
+              case BodyTypes.EyeShadow:
+              case BodyTypes.Blush:
                 localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeColor";
                 break;
-              case BodyTypes.EYELINER:
-              case BodyTypes.EYEBROWS:
+              case BodyTypes.Eyeline:
+              case BodyTypes.Eyebrows:
                 localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeShape";
                 break;
-              case BodyTypes.TOP:
+              case BodyTypes.UpperBody:
                 localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeUpper";
                 break;
-              case BodyTypes.BOTTOM:
+              case BodyTypes.LowerBody:
                 localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeLower";
                 break;
-              case BodyTypes.SHOES:
+              case BodyTypes.Shoes:
                 localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeShoes";
                 break;
-              case BodyTypes.HAIR:
+              case BodyTypes.Hair:
                 localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeHair";
                 break;
             }
@@ -608,9 +608,9 @@ namespace Sims3.UI.CAS
       {
         switch (casPickData.part.BodyType)
         {
-          case BodyTypes.HAIR:
-          case BodyTypes.FACEHAIR:
-          case BodyTypes.EYEBROWS:
+          case BodyTypes.Hair:
+          case BodyTypes.FacialHair:
+          case BodyTypes.Eyebrows:
             return Mode.Face;
         }
       }
@@ -619,10 +619,10 @@ namespace Sims3.UI.CAS
       {
         switch (casPickData.part.BodyType)
         {
-          case BodyTypes.FULLBODY:
-          case BodyTypes.TOP:
-          case BodyTypes.BOTTOM:
-          case BodyTypes.SHOES:
+          case BodyTypes.FullBody:
+          case BodyTypes.UpperBody:
+          case BodyTypes.LowerBody:
+          case BodyTypes.Shoes:
             return Mode.Body;
         }
       }
@@ -641,8 +641,8 @@ namespace Sims3.UI.CAS
       {
         mClothingControlsWindow.Visible = false;
 
-        mFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.FEMALE);
-        mMaleFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.MALE);
+        mFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.Female);
+        mMaleFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.Male);
 
         if (setCamera)
         {
@@ -681,8 +681,8 @@ namespace Sims3.UI.CAS
       {
         mClothingControlsWindow.Visible = false;
 
-        mFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.FEMALE);
-        mMaleFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.MALE);
+        mFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.Female);
+        mMaleFaceControlsWindow.Visible = (userAgeGender == CASAgeGenderFlags.Male);
 
         if (setCamera)
         {
@@ -705,10 +705,10 @@ namespace Sims3.UI.CAS
     {
       switch (bodyType)
       {
-        case BodyTypes.BLUSH:
-        case BodyTypes.EYESHADOW:
-        case BodyTypes.EYELINER:
-        case BodyTypes.LIPSTICK:
+        case BodyTypes.Blush:
+        case BodyTypes.EyeShadow:
+        case BodyTypes.Eyeline:
+        case BodyTypes.Lipstick:
           return true;
         default:
           break;
@@ -726,20 +726,20 @@ namespace Sims3.UI.CAS
 
       switch (mCurrentPickData.part.BodyType)
       {
-        case BodyTypes.HAIR:
+        case BodyTypes.Hair:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerHairArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 // Child and teen heights are the adult height scaled by a ratio. For example,
                 // child hair gives 0.5 × 1.70 = 0.85 m, and teen hair gives 0.8 × 1.70 = 1.36 m.
                 ArrowsHeight = kChildAdultHeightRatio * kAdultHairArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultHairArrowsHeight;
                 break;
               default:
@@ -749,18 +749,18 @@ namespace Sims3.UI.CAS
             ArrowsWidth = kHairHorizontalOffset;
             break;
           }
-        case BodyTypes.EYE:
+        case BodyTypes.EyeColor:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerEyeColorArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 ArrowsHeight = kChildAdultHeightRatio * kAdultEyeColorArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultEyeColorArrowsHeight;
                 break;
               default:
@@ -770,18 +770,18 @@ namespace Sims3.UI.CAS
             ArrowsWidth = kEyeColorHorizontalOffset;
             break;
           }
-        case BodyTypes.EYEBROWS:
+        case BodyTypes.Eyebrows:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerEyebrowsArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 ArrowsHeight = kChildAdultHeightRatio * kAdultEyebrowsArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultEyebrowsArrowsHeight;
                 break;
               default:
@@ -791,18 +791,18 @@ namespace Sims3.UI.CAS
             ArrowsWidth = kEyebrowsHorizontalOffset;
             break;
           }
-        case BodyTypes.TOP:
+        case BodyTypes.UpperBody:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerTopArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 ArrowsHeight = kChildAdultHeightRatio * kAdultTopArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultTopArrowsHeight;
                 break;
               default:
@@ -812,18 +812,18 @@ namespace Sims3.UI.CAS
             ArrowsWidth = kTopHorizontalOffset;
             break;
           }
-        case BodyTypes.FULLBODY:
+        case BodyTypes.FullBody:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerBodyArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 ArrowsHeight = kChildAdultHeightRatio * kAdultBodyArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultBodyArrowsHeight;
                 break;
               default:
@@ -833,18 +833,18 @@ namespace Sims3.UI.CAS
             ArrowsWidth = kBodyHorizontalOffset;
             break;
           }
-        case BodyTypes.BOTTOM:
+        case BodyTypes.LowerBody:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerBottomArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 ArrowsHeight = kChildAdultHeightRatio * kAdultBottomArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultBottomArrowsHeight;
                 break;
               default:
@@ -854,18 +854,18 @@ namespace Sims3.UI.CAS
             ArrowsWidth = kBottomHorizontalOffset;
             break;
           }
-        case BodyTypes.SHOES:
+        case BodyTypes.Shoes:
           {
             CASAgeGenderFlags age = mCasModel.Age;
             switch (age)
             {
-              case CASAgeGenderFlags.TODDLER:
+              case CASAgeGenderFlags.Toddler:
                 ArrowsHeight = kToddlerShoesArrowsHeight;
                 break;
-              case CASAgeGenderFlags.CHILD:
+              case CASAgeGenderFlags.Child:
                 ArrowsHeight = kChildAdultHeightRatio * kAdultShoesArrowsHeight;
                 break;
-              case CASAgeGenderFlags.TEEN:
+              case CASAgeGenderFlags.Teen:
                 ArrowsHeight = kTeenAdultHeightRatio * kAdultShoesArrowsHeight;
                 break;
               default:
@@ -884,13 +884,13 @@ namespace Sims3.UI.CAS
                 CASAgeGenderFlags age = mCasModel.Age;
                 switch (age)
                 {
-                  case CASAgeGenderFlags.TODDLER:
+                  case CASAgeGenderFlags.Toddler:
                     ArrowsHeight = kToddlerHeadBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.CHILD:
+                  case CASAgeGenderFlags.Child:
                     ArrowsHeight = kChildAdultHeightRatio * kAdultHeadBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.TEEN:
+                  case CASAgeGenderFlags.Teen:
                     ArrowsHeight = kTeenAdultHeightRatio * kAdultHeadBlendsArrowsHeight;
                     break;
                   default:
@@ -905,13 +905,13 @@ namespace Sims3.UI.CAS
                 CASAgeGenderFlags age = mCasModel.Age;
                 switch (age)
                 {
-                  case CASAgeGenderFlags.TODDLER:
+                  case CASAgeGenderFlags.Toddler:
                     ArrowsHeight = kToddlerMouthBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.CHILD:
+                  case CASAgeGenderFlags.Child:
                     ArrowsHeight = kChildAdultHeightRatio * kAdultMouthBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.TEEN:
+                  case CASAgeGenderFlags.Teen:
                     ArrowsHeight = kTeenAdultHeightRatio * kAdultMouthBlendsArrowsHeight;
                     break;
                   default:
@@ -926,13 +926,13 @@ namespace Sims3.UI.CAS
                 CASAgeGenderFlags age = mCasModel.Age;
                 switch (age)
                 {
-                  case CASAgeGenderFlags.TODDLER:
+                  case CASAgeGenderFlags.Toddler:
                     ArrowsHeight = kToddlerNoseBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.CHILD:
+                  case CASAgeGenderFlags.Child:
                     ArrowsHeight = kChildAdultHeightRatio * kAdultNoseBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.TEEN:
+                  case CASAgeGenderFlags.Teen:
                     ArrowsHeight = kTeenAdultHeightRatio * kAdultNoseBlendsArrowsHeight;
                     break;
                   default:
@@ -947,13 +947,13 @@ namespace Sims3.UI.CAS
                 CASAgeGenderFlags age = mCasModel.Age;
                 switch (age)
                 {
-                  case CASAgeGenderFlags.TODDLER:
+                  case CASAgeGenderFlags.Toddler:
                     ArrowsHeight = kToddlerEyeBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.CHILD:
+                  case CASAgeGenderFlags.Child:
                     ArrowsHeight = kChildAdultHeightRatio * kAdultEyeBlendsArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.TEEN:
+                  case CASAgeGenderFlags.Teen:
                     ArrowsHeight = kTeenAdultHeightRatio * kAdultEyeBlendsArrowsHeight;
                     break;
                   default:
@@ -968,13 +968,13 @@ namespace Sims3.UI.CAS
                 CASAgeGenderFlags age = mCasModel.Age;
                 switch (age)
                 {
-                  case CASAgeGenderFlags.TODDLER:
+                  case CASAgeGenderFlags.Toddler:
                     ArrowsHeight = kToddlerEyeColorArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.CHILD:
+                  case CASAgeGenderFlags.Child:
                     ArrowsHeight = kChildAdultHeightRatio * kAdultEyeColorArrowsHeight;
                     break;
-                  case CASAgeGenderFlags.TEEN:
+                  case CASAgeGenderFlags.Teen:
                     ArrowsHeight = kTeenAdultHeightRatio * kAdultEyeColorArrowsHeight;
                     break;
                   default:
@@ -993,10 +993,10 @@ namespace Sims3.UI.CAS
                     // Makeup has no toddler case, so toddlers fall through to the adult height.
                     switch (age)
                     {
-                      case CASAgeGenderFlags.CHILD:
+                      case CASAgeGenderFlags.Child:
                         ArrowsHeight = kChildAdultHeightRatio * kAdultEyeLinerArrowsHeight;
                         break;
-                      case CASAgeGenderFlags.TEEN:
+                      case CASAgeGenderFlags.Teen:
                         ArrowsHeight = kTeenAdultHeightRatio * kAdultEyeLinerArrowsHeight;
                         break;
                       default:
@@ -1011,10 +1011,10 @@ namespace Sims3.UI.CAS
                     CASAgeGenderFlags age = mCasModel.Age;
                     switch (age)
                     {
-                      case CASAgeGenderFlags.CHILD:
+                      case CASAgeGenderFlags.Child:
                         ArrowsHeight = kChildAdultHeightRatio * kAdultEyeShadowArrowsHeight;
                         break;
-                      case CASAgeGenderFlags.TEEN:
+                      case CASAgeGenderFlags.Teen:
                         ArrowsHeight = kTeenAdultHeightRatio * kAdultEyeShadowArrowsHeight;
                         break;
                       default:
@@ -1029,10 +1029,10 @@ namespace Sims3.UI.CAS
                     CASAgeGenderFlags age = mCasModel.Age;
                     switch (age)
                     {
-                      case CASAgeGenderFlags.CHILD:
+                      case CASAgeGenderFlags.Child:
                         ArrowsHeight = kChildAdultHeightRatio * kAdultBlushArrowsHeight;
                         break;
-                      case CASAgeGenderFlags.TEEN:
+                      case CASAgeGenderFlags.Teen:
                         ArrowsHeight = kTeenAdultHeightRatio * kAdultBlushArrowsHeight;
                         break;
                       default:
@@ -1046,10 +1046,10 @@ namespace Sims3.UI.CAS
                   {
                     switch (mCasModel.Age)
                     {
-                      case CASAgeGenderFlags.CHILD:
+                      case CASAgeGenderFlags.Child:
                         ArrowsHeight = kChildAdultHeightRatio * kAdultLipstickArrowsHeight;
                         break;
-                      case CASAgeGenderFlags.TEEN:
+                      case CASAgeGenderFlags.Teen:
                         ArrowsHeight = kTeenAdultHeightRatio * kAdultLipstickArrowsHeight;
                         break;
                       default:
@@ -1115,11 +1115,11 @@ namespace Sims3.UI.CAS
 
       // Glasses and earrings fill their own preset lists. mCurrentPresets, which the arrows cycle,
       // is left alone for them.
-      if (wornPart.BodyType == BodyTypes.SPECIAL)
+      if (wornPart.BodyType == BodyTypes.Glasses)
       {
         presets = mGlassesPresets;
       }
-      else if (wornPart.BodyType == BodyTypes.ACCESSORY)
+      else if (wornPart.BodyType == BodyTypes.Accessory)
       {
         presets = mEarringsPresets;
       }
@@ -1135,7 +1135,7 @@ namespace Sims3.UI.CAS
         return;
       }
 
-      if (wornPart.BodyType == BodyTypes.HAIR)
+      if (wornPart.BodyType == BodyTypes.Hair)
       {
         // create list of hair color presets
         List<object> colorPresets = Responder.Instance.CASModel.GetHairColorPresets();
@@ -1166,13 +1166,13 @@ namespace Sims3.UI.CAS
             presets.Add(preset);
             if (preset == wornPreset)
             {
-              if (wornPart.BodyType == BodyTypes.SPECIAL)
+              if (wornPart.BodyType == BodyTypes.Glasses)
               {
                 // The matching index is stored per list. The glasses and earrings indices never
                 // touch mCurrentPresetIndex.
                 mGlassesPresetIndex = presets.Count - 1;
               }
-              else if (wornPart.BodyType == BodyTypes.ACCESSORY)
+              else if (wornPart.BodyType == BodyTypes.Accessory)
               {
                 mEarringsPresetIndex = presets.Count - 1;
               }
@@ -1207,11 +1207,11 @@ namespace Sims3.UI.CAS
       // Stepping back past the first top or full-body switches to the other of those two types
       // instead of wrapping. It lands on the last part of that type, so the arrows cycle through
       // tops and outfits as one joined list.
-      bool needToSwitchBodyType = (mCurrentPartIndex == 0 && (mCurrentPickData.part.BodyType == BodyTypes.TOP || mCurrentPickData.part.BodyType == BodyTypes.FULLBODY));
+      bool needToSwitchBodyType = (mCurrentPartIndex == 0 && (mCurrentPickData.part.BodyType == BodyTypes.UpperBody || mCurrentPickData.part.BodyType == BodyTypes.FullBody));
 
       if (needToSwitchBodyType)
       {
-        BodyTypes newBodyType = mCurrentPickData.part.BodyType == BodyTypes.TOP ? BodyTypes.FULLBODY : BodyTypes.TOP;
+        BodyTypes newBodyType = mCurrentPickData.part.BodyType == BodyTypes.UpperBody ? BodyTypes.FullBody : BodyTypes.UpperBody;
         ArrayList newParts = mCasModel.GetVisibleCASParts(newBodyType);
 
         if (newParts.Count > 0)
@@ -1255,11 +1255,11 @@ namespace Sims3.UI.CAS
     {
       // This mirrors SelectPreviousPart. Stepping forward past the last top or full-body moves to
       // the first part of the other type.
-      bool needToSwitchBodyType = (mCurrentPartIndex == mCurrentParts.Count - 1 && (mCurrentPickData.part.BodyType == BodyTypes.TOP || mCurrentPickData.part.BodyType == BodyTypes.FULLBODY));
+      bool needToSwitchBodyType = (mCurrentPartIndex == mCurrentParts.Count - 1 && (mCurrentPickData.part.BodyType == BodyTypes.UpperBody || mCurrentPickData.part.BodyType == BodyTypes.FullBody));
 
       if (needToSwitchBodyType)
       {
-        BodyTypes newBodyType = mCurrentPickData.part.BodyType == BodyTypes.TOP ? BodyTypes.FULLBODY : BodyTypes.TOP;
+        BodyTypes newBodyType = mCurrentPickData.part.BodyType == BodyTypes.UpperBody ? BodyTypes.FullBody : BodyTypes.UpperBody;
         ArrayList newParts = mCasModel.GetVisibleCASParts(newBodyType);
 
         if (newParts.Count > 0)
@@ -1345,10 +1345,10 @@ namespace Sims3.UI.CAS
 
         if (mEditType == EditType.Parts)
         {
-          if (mCurrentPickData.part.BodyType == BodyTypes.HAIR)
+          if (mCurrentPickData.part.BodyType == BodyTypes.Hair)
           {
             ResourceKey setHairKey = (ResourceKey)mCurrentPresets[mCurrentPresetIndex];
-            mCasModel.RequestSetHairColorPreset(BodyTypes.HAIR, setHairKey);
+            mCasModel.RequestSetHairColorPreset(BodyTypes.Hair, setHairKey);
           }
           else
           {
@@ -1376,10 +1376,10 @@ namespace Sims3.UI.CAS
       {
         switch (part.BodyType)
         {
-          case BodyTypes.EYESHADOW:
-          case BodyTypes.LIPSTICK:
-          case BodyTypes.BLUSH:
-          case BodyTypes.EYEBROWS:
+          case BodyTypes.EyeShadow:
+          case BodyTypes.Lipstick:
+          case BodyTypes.Blush:
+          case BodyTypes.Eyebrows:
             SelectNextPart();
             break;
           default:
@@ -1467,22 +1467,22 @@ namespace Sims3.UI.CAS
         switch (casPickData.makeupRegion)
         {
           case MakeupPickRegions.EYESHADOW:
-            DoPartSelection(GetPartOfType(BodyTypes.EYESHADOW));
+            DoPartSelection(GetPartOfType(BodyTypes.EyeShadow));
             // The pick arrives with no part body type. It is set here so the arrow handlers and
             // UpdateArrows see the makeup type.
-            casPickData.part.BodyType = BodyTypes.EYESHADOW;
+            casPickData.part.BodyType = BodyTypes.EyeShadow;
             break;
           case MakeupPickRegions.EYELINER:
-            DoPartSelection(GetPartOfType(BodyTypes.EYELINER));
-            casPickData.part.BodyType = BodyTypes.EYELINER;
+            DoPartSelection(GetPartOfType(BodyTypes.Eyeline));
+            casPickData.part.BodyType = BodyTypes.Eyeline;
             break;
           case MakeupPickRegions.LIPSTICK:
-            DoPartSelection(GetPartOfType(BodyTypes.LIPSTICK));
-            casPickData.part.BodyType = BodyTypes.LIPSTICK;
+            DoPartSelection(GetPartOfType(BodyTypes.Lipstick));
+            casPickData.part.BodyType = BodyTypes.Lipstick;
             break;
           case MakeupPickRegions.BLUSH:
-            DoPartSelection(GetPartOfType(BodyTypes.BLUSH));
-            casPickData.part.BodyType = BodyTypes.BLUSH;
+            DoPartSelection(GetPartOfType(BodyTypes.Blush));
+            casPickData.part.BodyType = BodyTypes.Blush;
             break;
         }
 
@@ -1497,14 +1497,14 @@ namespace Sims3.UI.CAS
     {
       switch (casPickData.part.BodyType)
       {
-        case BodyTypes.HAIR:
-        case BodyTypes.FACEHAIR:
-        case BodyTypes.EYEBROWS:
-        case BodyTypes.FULLBODY:
-        case BodyTypes.TOP:
-        case BodyTypes.BOTTOM:
-        case BodyTypes.SHOES:
-        case BodyTypes.SPECIAL:
+        case BodyTypes.Hair:
+        case BodyTypes.FacialHair:
+        case BodyTypes.Eyebrows:
+        case BodyTypes.FullBody:
+        case BodyTypes.UpperBody:
+        case BodyTypes.LowerBody:
+        case BodyTypes.Shoes:
+        case BodyTypes.Glasses:
           return true;
       }
 
@@ -1552,13 +1552,13 @@ namespace Sims3.UI.CAS
         {
           switch (casPickData.part.BodyType)
           {
-            case BodyTypes.TOP:
-            case BodyTypes.BOTTOM:
-            case BodyTypes.FULLBODY:
-            case BodyTypes.SHOES:
+            case BodyTypes.UpperBody:
+            case BodyTypes.LowerBody:
+            case BodyTypes.FullBody:
+            case BodyTypes.Shoes:
               localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeDesign";
               break;
-            case BodyTypes.HAIR:
+            case BodyTypes.Hair:
               localizationCode = "Ui/Caption/CAS/ClickOnSim:ChangeColor";
               break;
           }
@@ -1631,34 +1631,34 @@ namespace Sims3.UI.CAS
 
       switch (bodyType)
       {
-        case BodyTypes.BLUSH:
+        case BodyTypes.Blush:
           localizationCode = "Ui/Caption/CAS/Physical/Makeup:Blush";
           break;
-        case BodyTypes.EYESHADOW:
+        case BodyTypes.EyeShadow:
           localizationCode = "Ui/Caption/CAS/Physical/Makeup:EyeShadow";
           break;
-        case BodyTypes.EYEBROWS:
+        case BodyTypes.Eyebrows:
           localizationCode = "Ui/Caption/CAS/Physical:Eyebrows";
           break;
-        case BodyTypes.EYELINER:
+        case BodyTypes.Eyeline:
           localizationCode = "Ui/Caption/CAS/Physical/Makeup:EyeLiner";
           break;
-        case BodyTypes.LIPSTICK:
+        case BodyTypes.Lipstick:
           localizationCode = "Ui/Caption/CAS/Physical/Makeup:Lipstick";
           break;
-        case BodyTypes.TOP:
+        case BodyTypes.UpperBody:
           localizationCode = "Ui/Caption/CAS/Clothing:Tops";
           break;
-        case BodyTypes.BOTTOM:
+        case BodyTypes.LowerBody:
           localizationCode = "Ui/Caption/CAS/Clothing:Bottoms";
           break;
-        case BodyTypes.FULLBODY:
+        case BodyTypes.FullBody:
           localizationCode = "Ui/Caption/CAS/Clothing:Outfits";
           break;
-        case BodyTypes.SHOES:
+        case BodyTypes.Shoes:
           localizationCode = "Ui/Caption/CAS/Clothing:Shoes";
           break;
-        case BodyTypes.HAIR:
+        case BodyTypes.Hair:
           localizationCode = "Ui/Caption/CAS/Hair:Hair";
           break;
       }
@@ -1674,10 +1674,10 @@ namespace Sims3.UI.CAS
     private void InitSpecialCases()
     {
       // init glasses
-      mGlassesParts = mCasModel.GetVisibleCASParts(BodyTypes.SPECIAL);
+      mGlassesParts = mCasModel.GetVisibleCASParts(BodyTypes.Glasses);
       mGlassesPresets = new ArrayList();
 
-      mGlassesPart = GetPartOfType(BodyTypes.SPECIAL);
+      mGlassesPart = GetPartOfType(BodyTypes.Glasses);
       // Index 0 stands for "no glasses", so the cycle can remove them. If the worn glasses are not
       // listed, mGlassesPartIndex keeps its default of 0.
       mGlassesParts.Insert(0, kInvalidCASPart);
@@ -1693,10 +1693,10 @@ namespace Sims3.UI.CAS
       }
 
       // init earrings
-      mEarringsParts = mCasModel.GetVisibleCASParts(BodyTypes.ACCESSORY);
+      mEarringsParts = mCasModel.GetVisibleCASParts(BodyTypes.Accessory);
       mEarringsPresets = new ArrayList();
 
-      mEarringsPart = GetPartOfType(BodyTypes.ACCESSORY);
+      mEarringsPart = GetPartOfType(BodyTypes.Accessory);
       mEarringsParts.Insert(0, kInvalidCASPart);
 
       for (int i = 0; i < mEarringsParts.Count; i++)
@@ -1785,13 +1785,13 @@ namespace Sims3.UI.CAS
 
     private void OnSpecialCASPartAdded(CASPart addedPart)
     {
-      if (addedPart.BodyType == BodyTypes.SPECIAL)
+      if (addedPart.BodyType == BodyTypes.Glasses)
       {
         // Glasses and earrings are tracked apart from mCurrentPickData, so picking them does not
         // disturb the main arrow selection.
         mGlassesPart = addedPart;
       }
-      else if (addedPart.BodyType == BodyTypes.ACCESSORY)
+      else if (addedPart.BodyType == BodyTypes.Accessory)
       {
         mEarringsPart = addedPart;
       }
@@ -1802,11 +1802,11 @@ namespace Sims3.UI.CAS
 
     private void OnSpecialCASPartRemoved(CASPart removedPart)
     {
-      if (removedPart.BodyType == BodyTypes.SPECIAL)
+      if (removedPart.BodyType == BodyTypes.Glasses)
       {
         mGlassesPart = kInvalidCASPart;
       }
-      else if (removedPart.BodyType == BodyTypes.ACCESSORY)
+      else if (removedPart.BodyType == BodyTypes.Accessory)
       {
         mEarringsPart = kInvalidCASPart;
       }
@@ -1815,7 +1815,7 @@ namespace Sims3.UI.CAS
       mCasModel.OnCASPartRemoved -= new CASPartRemoved(OnSpecialCASPartRemoved);
     }
 
-    private const Sims3.SimIFace.CAS.BodyTypes kStartingBodyType = BodyTypes.TOP;
+    private const Sims3.SimIFace.CAS.BodyTypes kStartingBodyType = BodyTypes.UpperBody;
 
     [Tunable]
     [TunableComment("Arrow height in meters for adult hairs in CAS")]

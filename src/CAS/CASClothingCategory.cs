@@ -20,7 +20,7 @@ namespace Sims3.UI.CAS
       private Text mCategoryText;
       private ItemGrid mClothingTypesGrid;
       private CASPartPreset mCurrentPreset = new CASPartPreset();
-      private Sims3.SimIFace.CAS.BodyTypes mCurrentPart = Sims3.SimIFace.CAS.BodyTypes.TopBody;
+      private Sims3.SimIFace.CAS.BodyTypes mCurrentPart = Sims3.SimIFace.CAS.BodyTypes.UpperBody;
       private Sims3.SimIFace.CAS.OutfitCategories mCurrentStyleCategory;
       private Sims3.SimIFace.CAS.CASPart mInvalidCASPart = new Sims3.SimIFace.CAS.CASPart();
       private System.Collections.ArrayList mPartsList;
@@ -215,14 +215,14 @@ namespace Sims3.UI.CAS
          Category category;
          switch (type)
          {
-            case Sims3.SimIFace.CAS.BodyTypes.TopBody:
+            case Sims3.SimIFace.CAS.BodyTypes.UpperBody:
                category = Category.Tops;
                if (flag)
                {
                   CASController.Singleton.SetTopCam(true);
                }
                break;
-            case Sims3.SimIFace.CAS.BodyTypes.BottomBody:
+            case Sims3.SimIFace.CAS.BodyTypes.LowerBody:
                category = Category.Bottoms;
                if (flag)
                {
@@ -804,10 +804,10 @@ namespace Sims3.UI.CAS
          // something for a sim whose current part has no patterns.
          if (wornPart.Key == mInvalidCASPart.Key || CompositorUtil.GetNumPatternsInPart(CompositorUtil.GetPatternsFromCASPart(wornPart)) == 0)
          {
-            wornPart = GetWornPart(Sims3.SimIFace.CAS.BodyTypes.TopBody);
+            wornPart = GetWornPart(Sims3.SimIFace.CAS.BodyTypes.UpperBody);
             if (wornPart.Key == mInvalidCASPart.Key || CompositorUtil.GetNumPatternsInPart(CompositorUtil.GetPatternsFromCASPart(wornPart)) == 0)
             {
-               wornPart = GetWornPart(Sims3.SimIFace.CAS.BodyTypes.BottomBody);
+               wornPart = GetWornPart(Sims3.SimIFace.CAS.BodyTypes.LowerBody);
                if (wornPart.Key == mInvalidCASPart.Key || CompositorUtil.GetNumPatternsInPart(CompositorUtil.GetPatternsFromCASPart(wornPart)) == 0)
                {
                   wornPart = GetWornPart(Sims3.SimIFace.CAS.BodyTypes.FullBody);
@@ -1088,7 +1088,7 @@ namespace Sims3.UI.CAS
                if (this.mbIsHuman)
                {
                   sCurrentTypeCategory = Category.Tops;
-                  if (GetWornPart(Sims3.SimIFace.CAS.BodyTypes.TopBody).Key == Sims3.SimIFace.ResourceKey.kInvalidResourceKey)
+                  if (GetWornPart(Sims3.SimIFace.CAS.BodyTypes.UpperBody).Key == Sims3.SimIFace.ResourceKey.kInvalidResourceKey)
                   {
                      sCurrentTypeCategory = Category.Outfits;
                   }
@@ -1155,9 +1155,9 @@ namespace Sims3.UI.CAS
          switch (c)
          {
             case Category.Tops:
-               return Sims3.SimIFace.CAS.BodyTypes.TopBody;
+               return Sims3.SimIFace.CAS.BodyTypes.UpperBody;
             case Category.Bottoms:
-               return Sims3.SimIFace.CAS.BodyTypes.BottomBody;
+               return Sims3.SimIFace.CAS.BodyTypes.LowerBody;
             case Category.Shoes:
                return Sims3.SimIFace.CAS.BodyTypes.Shoes;
             case Category.Outfits:
@@ -1169,8 +1169,8 @@ namespace Sims3.UI.CAS
             case Category.Saddles:
                return Sims3.SimIFace.CAS.BodyTypes.Saddle;
             default:
-               // Unknown categories, Count included, fall back to TopBody.
-               return Sims3.SimIFace.CAS.BodyTypes.TopBody;
+               // Unknown categories, Count included, fall back to UpperBody.
+               return Sims3.SimIFace.CAS.BodyTypes.UpperBody;
          }
       }
 
@@ -1680,7 +1680,7 @@ namespace Sims3.UI.CAS
                if (this.mbIsHuman)
                {
                   sCurrentTypeCategory = Category.Tops;
-                  if (GetWornPart(Sims3.SimIFace.CAS.BodyTypes.TopBody).Key == Sims3.SimIFace.ResourceKey.kInvalidResourceKey)
+                  if (GetWornPart(Sims3.SimIFace.CAS.BodyTypes.UpperBody).Key == Sims3.SimIFace.ResourceKey.kInvalidResourceKey)
                   {
                      sCurrentTypeCategory = Category.Outfits;
                   }

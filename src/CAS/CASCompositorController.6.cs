@@ -197,7 +197,7 @@ namespace Sims3.UI.CAS
 						category = CASClothingCategory.Category.Outfits;
 						CASController.Singleton.SetTopCam(true);
 						break;
-					case BodyTypes.CollarBridle:
+					case BodyTypes.Collar:
 						category = CASClothingCategory.Category.CollarBridle;
 						CASController.Singleton.SetAccessoryCam(mCASPart.BodyType, true);
 						break;

@@ -1,4 +1,5 @@
 using Sims3.SimIFace;
+using Sims3.SimIFace.CAS;
 using Sims3.UI;
 
 namespace Sims3.UI.CAS

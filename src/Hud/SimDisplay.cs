@@ -4,6 +4,7 @@ namespace Sims3.UI.Hud
 
    using CAS;
    using Sims3.SimIFace;
+   using Sims3.SimIFace.CAS;
    using System;
    using System.Collections.Generic;
 

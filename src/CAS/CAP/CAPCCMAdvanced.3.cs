@@ -672,22 +672,22 @@ namespace Sims3.UI.CAS.CAP
             Layout layout = UIManager.LoadLayout(layoutKey);
             mCursorDragLayerWindow = layout.GetWindowByExportID(1);
             mCursorDragLayerWindow.Visible = true;
-            UIManager.RegisterWindowCursor((uint)CompCursorIDs.eLayerDragCursor, mCursorDragLayerWindow, new Vector2(20, 22));
+            UIManager.RegisterWindowCursor((uint)CursorId.LayerDrag, mCursorDragLayerWindow, new Vector2(20, 22));
             mCursorNoDragLayerWindow = layout.GetWindowByExportID(2);
             mCursorNoDragLayerWindow.Visible = true;
-            UIManager.RegisterWindowCursor((uint)CompCursorIDs.eLayerNoDragCursor, mCursorNoDragLayerWindow, new Vector2(20, 22));
+            UIManager.RegisterWindowCursor((uint)CursorId.LayerNoDrag, mCursorNoDragLayerWindow, new Vector2(20, 22));
             mCursorDragColorWindow = layout.GetWindowByExportID(3);
             mCursorDragColorWindow.Visible = true;
-            UIManager.RegisterWindowCursor((uint)CompCursorIDs.eColorDragCursor, mCursorDragColorWindow, new Vector2(20, 22));
+            UIManager.RegisterWindowCursor((uint)CursorId.ColorDrag, mCursorDragColorWindow, new Vector2(20, 22));
             mCursorNoDragColorWindow = layout.GetWindowByExportID(4);
             mCursorNoDragColorWindow.Visible = true;
-            UIManager.RegisterWindowCursor((uint)CompCursorIDs.eColorNoDragCursor, mCursorNoDragColorWindow, new Vector2(20, 22));
+            UIManager.RegisterWindowCursor((uint)CursorId.ColorNoDrag, mCursorNoDragColorWindow, new Vector2(20, 22));
             mCursorDragPartWindow = layout.GetWindowByExportID(5);
             mCursorDragPartWindow.Visible = true;
-            UIManager.RegisterWindowCursor((uint)CompCursorIDs.ePartDragCursor, mCursorDragPartWindow, new Vector2(20, 22));
+            UIManager.RegisterWindowCursor((uint)CursorId.PartDrag, mCursorDragPartWindow, new Vector2(20, 22));
             mCursorNoDragPartWindow = layout.GetWindowByExportID(6);
             mCursorNoDragPartWindow.Visible = true;
-            UIManager.RegisterWindowCursor((uint)CompCursorIDs.ePartNoDragCursor, mCursorNoDragPartWindow, new Vector2(20, 22));
+            UIManager.RegisterWindowCursor((uint)CursorId.PartNoDrag, mCursorNoDragPartWindow, new Vector2(20, 22));
         }
 
         /// <summary>

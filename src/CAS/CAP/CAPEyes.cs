@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Sims3.Metadata;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.CAS.FacialBlend;
+using static Sims3.SimIFace.FacialBlend;
 using Sims3.SimIFace.CustomContent;
 using Sims3.UI;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.CAS.FacialBlend;
+using static Sims3.SimIFace.FacialBlend;
 
 namespace Sims3.UI.CAS.CAP
 {

@@ -1,0 +1,19 @@
+// Stand-in for the host: conversion between design preset strings and their parsed templates.
+using System.Collections.Generic;
+using Sims3.Metadata;
+
+namespace Sims3.SimIFace.CAS
+{
+	public static class SimBuilder
+	{
+		public static KeyValuePair<string, Dictionary<string, Complate>> GetPresetEntryFromPresetString(string preset)
+		{
+			return new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, new Dictionary<string, Complate>());
+		}
+
+		public static string GetPresetStringFromPresetEntry(KeyValuePair<string, Dictionary<string, Complate>> entry)
+		{
+			return string.Empty;
+		}
+	}
+}

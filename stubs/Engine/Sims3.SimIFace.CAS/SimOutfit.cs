@@ -1,0 +1,38 @@
+// Stand-in for the host: a saved outfit, named by its resource key; no outfit resources are present, so it holds no parts.
+namespace Sims3.SimIFace.CAS
+{
+	public class SimOutfit
+	{
+		private ResourceKey mKey;
+
+		public SimOutfit(ResourceKey key)
+		{
+			mKey = key;
+		}
+
+		public ResourceKey Key
+		{
+			get { return mKey; }
+		}
+
+		public bool IsValid
+		{
+			get { return false; }
+		}
+
+		public CASPart[] Parts
+		{
+			get { return new CASPart[0]; }
+		}
+
+		public ulong GetComponents()
+		{
+			return 0ul;
+		}
+
+		public string GetPartPreset(ResourceKey partKey)
+		{
+			return null;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host: pet body region under the cursor.
+namespace Sims3.SimIFace
+{
+	public enum FBDBodyPickRegions
+	{
+		None,
+		fbdChestOverlay,
+		fbdHandLFPart,
+		fbdCalfLFPart
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the host: pet head region under the cursor.
+namespace Sims3.SimIFace
+{
+	public enum FBDHeadPickRegions
+	{
+		None,
+		fbdHeadMesh,
+		fbdHeadOverlay,
+		fbdEars,
+		fbdNeckOverlay,
+		fbdHighMuzzleOverlay,
+		fbdLowerMuzzleLeft,
+		fbdLowerLegLF
+	}
+}
