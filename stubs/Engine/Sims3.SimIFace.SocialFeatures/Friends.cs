@@ -1,0 +1,82 @@
+// Stand-in for the host: the online friend list. Offline: no friends, no search results.
+namespace Sims3.SimIFace.SocialFeatures
+{
+	public static class Friends
+	{
+		public static uint GetNumberOfFriends(long nucleusId, CRFRIENDSTATUS status)
+		{
+			return 0;
+		}
+
+		public static string GetCrossroadsName(long nucleusId, uint index, CRFRIENDSTATUS status)
+		{
+			return string.Empty;
+		}
+
+		public static string GetCrossroadsDesc(long nucleusId, uint index, CRFRIENDSTATUS status)
+		{
+			return string.Empty;
+		}
+
+		public static ResourceKey GetFriendImage(long nucleusId, uint index, CRFRIENDSTATUS status)
+		{
+			return default(ResourceKey);
+		}
+
+		public static long GetNucleusID(long nucleusId, uint index, CRFRIENDSTATUS status)
+		{
+			return 0;
+		}
+
+		public static CRFRIENDSTATUS GetFriendStatus(long nucleusId, uint index)
+		{
+			return CRFRIENDSTATUS.kRF_NOTFRIENDS;
+		}
+
+		public static CRFRIENDSTATUS GetFriendStatusID(long nucleusId)
+		{
+			return CRFRIENDSTATUS.kRF_NOTFRIENDS;
+		}
+
+		public static uint GetNumberOfSearchResults()
+		{
+			return 0;
+		}
+
+		public static string GetSearchResultCrossroadsName(uint index)
+		{
+			return string.Empty;
+		}
+
+		public static ResourceKey GetSearchResultImageKey(uint index)
+		{
+			return default(ResourceKey);
+		}
+
+		public static long GetSearchResultNucleusID(uint index)
+		{
+			return 0;
+		}
+
+		public static bool IsSubscribed(long nucleusId)
+		{
+			return false;
+		}
+
+		public static void SetFriendSubscription(long nucleusId, bool subscribe)
+		{
+		}
+
+		public static void AcceptFriendInvite(long nucleusId)
+		{
+		}
+
+		public static void RejectFriendInvite(long nucleusId)
+		{
+		}
+
+		public static void RemoveFriend(long nucleusId)
+		{
+		}
+	}
+}

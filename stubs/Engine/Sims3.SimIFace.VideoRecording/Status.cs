@@ -1,0 +1,13 @@
+// Stand-in for the host: state of the video recorder.
+namespace Sims3.SimIFace.VideoRecording
+{
+	// 0 is not recording.
+	public enum Status
+	{
+		Started = 1,
+		Recording,
+		RECORDING,
+		RecordingVideo,
+		kVideoStatusError
+	}
+}
