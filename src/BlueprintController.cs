@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Sims3.SimIFace;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 using Sims3.SimIFace.BuildBuy;
 using Sims3.SimIFace.CustomContent;
 using Sims3.UI.GameEntry;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml.Schema;
 using Sims3.SimIFace;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
 using Sims3.SimIFace.BuildBuy;

@@ -1,5 +1,6 @@
 using System;
 using Sims3.SimIFace;
+using SocialFeatures = Sims3.SimIFace.SocialFeatures;
 
 namespace Sims3.UI
 {

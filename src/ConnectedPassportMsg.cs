@@ -1,5 +1,6 @@
 using System;
 using Sims3.SimIFace;
+using SocialFeatures = Sims3.SimIFace.SocialFeatures;
 using Sims3.UI;
 
 namespace Sims3.UI

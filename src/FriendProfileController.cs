@@ -1,6 +1,7 @@
 namespace Sims3.UI
 {
     using Sims3.SimIFace;
+    using SocialFeatures = Sims3.SimIFace.SocialFeatures;
     using Sims3.UI.Controller.SocialFeatures;
     using System;
     using System.Collections.Generic;

@@ -246,41 +246,41 @@ namespace Sims3.UI
 		public static void InGameStoreMessageHandler(int messageId, string text)
 		{
 			SocialFeaturesUIManager.MessageHandler(messageId, text);
-			switch ((InGameStoreMessage)messageId)
+			switch ((InGameStoreMessages)messageId)
 			{
-				case InGameStoreMessage.kMessageID_ShowAnimatedFeedback:
+				case InGameStoreMessages.kMessageID_StartLoad:
 					Audio.StartSound("ui_panel_shift");
 					mAnimationEnabled = true;
 					break;
-				case InGameStoreMessage.kMessageID_HideAnimatedFeedback:
+				case InGameStoreMessages.kMessageID_StopLoad:
 					Audio.StartSound("ui_hud_panel_open");
 					mAnimationEnabled = false;
 					break;
-				case InGameStoreMessage.kMessageID_ShowSecureLock:
+				case InGameStoreMessages.kMessageID_ConnectionIsSecure:
 					mSecureConnection = true;
 					break;
-				case InGameStoreMessage.kMessageID_HideSecureLock:
+				case InGameStoreMessages.kMessageID_ConnectionNotSecure:
 					mSecureConnection = false;
 					break;
-				case InGameStoreMessage.kMessageID_UpdateBreadCrumbs:
+				case InGameStoreMessages.kMessageID_BreadCrumbText:
 					// Only the raw string is stored here. It is split on the next tick that sees
 					// the pending flag.
 					mBreadCrumbButtonStringsCSV = new string[] { text };
 					mUpdateBreadCrumbsPending = true;
 					break;
-				case InGameStoreMessage.kMessageID_EnableBackArrow:
+				case InGameStoreMessages.kMessageID_BackArrowEnable:
 					mBackArrowEnable = true;
 					break;
-				case InGameStoreMessage.kMessageID_DisableBackArrow:
+				case InGameStoreMessages.kMessageID_BackArrowDisable:
 					mBackArrowEnable = false;
 					break;
-				case InGameStoreMessage.kMessageID_EnableForwardArrow:
+				case InGameStoreMessages.kMessageID_ForwardArrowEnable:
 					mForwardArrowEnable = true;
 					break;
-				case InGameStoreMessage.kMessageID_DisableForwardArrow:
+				case InGameStoreMessages.kMessageID_ForwardArrowDisable:
 					mForwardArrowEnable = false;
 					break;
-				case InGameStoreMessage.kMessageID_CloseIGS:
+				case InGameStoreMessages.kMessageID_DoClose:
 					{
 						// mInstance is null once a close has already happened, so a second close
 						// request does nothing.

@@ -44,7 +44,7 @@ namespace Sims3.UI
             Window iconWindow = mTooltipWindow.GetChildByID((uint)ControlID.kIconId, true) as Window;
             if (null != iconWindow)
             {
-                IThumbnailSimData simData = Responder.Instance.HudModel.GetThumbnailForGameObject(hostSimGuid);
+                ThumbnailKey simData = Responder.Instance.HudModel.GetThumbnailForGameObject(hostSimGuid);
                 (iconWindow.Drawable as ImageDrawable).Image = UIManager.GetThumbnailImage(simData);
                 iconWindow.Invalidate();
             }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Sims3.SimIFace;
+using SocialFeatures = Sims3.SimIFace.SocialFeatures;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 using Sims3.UI;
 
 namespace Sims3.UI

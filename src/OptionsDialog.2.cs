@@ -1,5 +1,6 @@
 using System;
 using Sims3.SimIFace;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 
 namespace Sims3.UI
 {

@@ -2,6 +2,7 @@ using Sims3.UI.GameEntry;
 using Responder = Sims3.UI.Responder;
 using System.Runtime.InteropServices;
 using Sims3.SimIFace;
+using SocialFeatures = Sims3.SimIFace.SocialFeatures;
 using Sims3.UI.Dialogs;
 using Sims3.Gameplay.UI;
 using Sims3;

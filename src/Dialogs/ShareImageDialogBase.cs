@@ -1,4 +1,5 @@
 using Sims3.SimIFace;
+using SocialFeatures = Sims3.SimIFace.SocialFeatures;
 using Sims3.UI;
 using Sims3.SimIFace.Enums;
 

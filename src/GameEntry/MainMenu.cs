@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using Sims3.SimIFace;
+using SocialFeatures = Sims3.SimIFace.SocialFeatures;
 using Sims3.UI.Dialogs;
 using Sims3.UI;
 using Sims3.UI.Store;

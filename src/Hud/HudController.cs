@@ -2,6 +2,7 @@ using System;
 using Sims3.UI;
 using Sims3.UI.Hud;
 using Sims3.SimIFace;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 using Sims3.SimIFace.Enums;
 using Sims3.SimIFace.CAS;
 using System.IO.Compression;

@@ -645,7 +645,7 @@ namespace Sims3.UI.Controller.SocialFeatures
             this.mChallengeTabModel = Responder.Instance.ChallengesTabModel;
             this.mChallengeTabModel.ValidateCurrentData();
             this.mCurrentTabState = ChallengesController.TabState.InStandardView;
-            TutorialModel tutorialModel = Responder.Instance.TutorialModel;
+            ITutorialModel tutorialModel = Responder.Instance.TutorialModel;
             tutorialModel.TriggerTutorial(TutorialTriggers.DynamicChallenges);
             this.mNucleusID = (this.mLoggedInNucleusID = Accounts.GetID());
             this.mIGWCallbackForAvatarClicked = callbackFunc;
@@ -672,7 +672,7 @@ namespace Sims3.UI.Controller.SocialFeatures
             this.mChallengeTabModel = Responder.Instance.ChallengesTabModel;
             this.mChallengeTabModel.ValidateCurrentData();
             this.mCurrentTabState = ChallengesController.TabState.InStandardView;
-            TutorialModel tutorialModel = Responder.Instance.TutorialModel;
+            ITutorialModel tutorialModel = Responder.Instance.TutorialModel;
             tutorialModel.TriggerTutorial(TutorialTriggers.DynamicChallenges);
             this.mNucleusID = overrideNucleusID;
             this.mLoggedInNucleusID = Accounts.GetID();
