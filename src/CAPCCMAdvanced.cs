@@ -190,6 +190,24 @@ namespace Sims3.UI
 					PeltRegionFullBodyButton = 335544320u
 				}
 
+				// The names the blends and coats panels use for windows of ControlIDs.
+				private enum eCASWindowID : uint
+				{
+					BlendsGrid = (uint)ControlIDs.BlendGrid,
+					AdvancedBlendLengthSlider = (uint)ControlIDs.TotalBlendSlider,
+					FurBlendImage = (uint)ControlIDs.FurBlendThumb,
+					FurBlendSlider = (uint)ControlIDs.FurBlendSlider,
+					SaveCoatOverwriteButton = (uint)ControlIDs.CoatSaveButton,
+					SaveCoatNewButton = (uint)ControlIDs.CoatSaveButtonOnLayers,
+					DeleteCoatButton = (uint)ControlIDs.CoatDeleteButton,
+					ShareCoatButton = (uint)ControlIDs.CoatShareButton,
+					CoatGrid = (uint)ControlIDs.CoatGrid,
+					CoatImage = (uint)ControlIDs.ItemThumbnailWindow,
+					CoatCustomContentIcon = (uint)ControlIDs.ItemCustom,
+					CustomContentHoverWindow = (uint)ControlIDs.ItemThumbnailWindow,
+					CustomContentDefaultWindow = (uint)ControlIDs.ItemUnknownWindow
+				}
+
 				public static eCASPeltLayerRegionFlags sRegion = eCASPeltLayerRegionFlags.kRegionFullBody;
 
 				private static bool sIsMarking = false;

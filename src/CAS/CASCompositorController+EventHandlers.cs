@@ -617,7 +617,7 @@ namespace Sims3.UI.CAS
         mUndoRedoQueue.Clear();
         mCurrentDesignObject=null;
         mDraggedPatternObject=null;
-        if (CloseEvent!=null) CloseEvent();
+        if (ExitFullEditMode!=null) ExitFullEditMode();
         Audio.StartSound("ui_style_close");
       }
   
@@ -702,7 +702,7 @@ namespace Sims3.UI.CAS
           mUndoRedoIndex=0;
           mUndoRedoQueue.Clear();
 
-          if (CloseEvent!=null) CloseEvent();
+          if (ExitFullEditMode!=null) ExitFullEditMode();
           Audio.StartSound("ui_style_close");
         }
         mCloseTask = ObjectGuid.InvalidObjectGuid;

@@ -362,13 +362,13 @@ namespace Sims3.UI.CAS
 
 					DesignModeToolActiveOrStarting = true;
 
-					if (eventSetupMode != null)
+					if (EnterFullEditModeWithParam != null)
 
-						eventSetupMode(toReturnTo) ;
+						EnterFullEditModeWithParam(toReturnTo) ;
 
-					else if (eventNoMode != null)
+					else if (EnterFullEditMode != null)
 
-						eventNoMode() ;
+						EnterFullEditMode() ;
 
 
 
@@ -380,19 +380,19 @@ namespace Sims3.UI.CAS
 
 				{
 
-					if ( !mMaterialsBinWindow.Visible && eventNoMode != null )
+					if ( !mMaterialsBinWindow.Visible && EnterFullEditMode != null )
 
 					{
 
 						DesignModeToolActiveOrStarting = true;
 
-						if (eventSetupMode != null)
+						if (EnterFullEditModeWithParam != null)
 
-							eventSetupMode(toReturnTo) ;
+							EnterFullEditModeWithParam(toReturnTo) ;
 
 						else
 
-							eventNoMode() ;
+							EnterFullEditMode() ;
 
 					}
 
@@ -486,11 +486,11 @@ namespace Sims3.UI.CAS
 
 					DesignModeToolActiveOrStarting = false ;
 
-					if (eventExitMode != null )
+					if (ExitFullEditMode != null )
 
 					{
 
-						eventExitMode() ;
+						ExitFullEditMode() ;
 
 					}
 

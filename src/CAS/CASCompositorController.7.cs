@@ -481,6 +481,8 @@ namespace Sims3.UI.CAS
             MaterialsColorBlue = 73755u,
             MaterialTabHolder = 73776u,
             MaterialsColorButtonStart = 73770u,
+            // First of the four colour buttons, looked up at 0x1202a + index.
+            ColorsPopupButton1 = 73770u,
             MaterialsColorButtonEnd = 73773u,
             MaterialsColorTextureStart = 73786u,
             MaterialsColorTextureEnd = 73789u,

@@ -172,7 +172,7 @@ namespace Sims3.UI.CAS
 
 			// Takes the first FadeEffect only. Its configured duration is saved so Activate and
 			// OnFadeFinished can restore it after a fast transition set it to zero.
-			foreach (BaseUIObject o in EffectList)
+			foreach (EffectBase o in EffectList)
 			{
 				mFadeEffect = o as FadeEffect;
 				if (mFadeEffect != null)

@@ -23,6 +23,8 @@ namespace Sims3.UI.CAS
         CABHead,
         CABBody,
         CABArms,
-        CABLegs
+        CABLegs,
+        FamilyOptions,
+        Artist
 	}
 }

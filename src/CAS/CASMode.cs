@@ -16,6 +16,10 @@ namespace Sims3.UI.CAS
         PlasticSurgeryFace,
         Mermaid,
         CreateABot,
-        EditABot
+        EditABot,
+        Body,
+        Clothing,
+        CreateAPet,
+        EBCAS
 	}
 }

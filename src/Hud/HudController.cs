@@ -191,7 +191,7 @@ namespace Sims3.UI.Hud
             SetInfoState(InfoState.None);
 
             Puck.MapViewMode = true;
-            SceneWindow window = UIManager.GetSceneWindow();
+            SceneMgrWindow window = UIManager.GetSceneWindow();
             window.MapViewModeEnabled = true;
         }
 
@@ -449,7 +449,7 @@ namespace Sims3.UI.Hud
                 }
             }
             Puck.MapViewMode = enabled;
-            SceneWindow window = UIManager.GetSceneWindow();
+            SceneMgrWindow window = UIManager.GetSceneWindow();
             window.MapViewModeEnabled = enabled;
 
             // Runs on both enable and disable, so map tags are refreshed for the new view state

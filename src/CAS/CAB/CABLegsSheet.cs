@@ -71,7 +71,7 @@ namespace Sims3.UI.CAS.CAB
             mHoverButton.Click += new UIEventHandler<UIButtonClickEventArgs>(OnHoverClicked);
 
             // iterate through to find the fade effect
-            foreach (Effect effect in base.EffectList)
+            foreach (EffectBase effect in base.EffectList)
             {
                 mFadeEffect = effect as FadeEffect;
                 if (mFadeEffect != null)

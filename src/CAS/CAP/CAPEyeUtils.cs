@@ -14,6 +14,13 @@ namespace Sims3.UI.CAS.CAP
 {
     public static class CAPEyeUtils
     {
+        // Slots of the eye colour parts handed to the colour pickers.
+        public enum EyeColorPart
+        {
+            Uniform,
+            Iris
+        }
+
         public static CASPart kInvalidCASPart = new CASPart();
 
         public static void GetEyeColorInfo(ref ArrayList eyeColorPartsList,
