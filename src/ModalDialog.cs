@@ -1,5 +1,6 @@
 using System;
 using Sims3.SimIFace;
+using Gameflow = Sims3.SimIFace.Gameflow;
 using Sims3.SimIFace.Enums;
 
 namespace Sims3.UI

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Sims3.Metadata;
 using Sims3.SimIFace;
+using Gameflow = Sims3.SimIFace.Gameflow;
 using Sims3.SimIFace.BuildBuy;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;

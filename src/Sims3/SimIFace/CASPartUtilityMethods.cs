@@ -1,4 +1,5 @@
 using Sims3.SimIFace;
+using Gameflow = Sims3.SimIFace.Gameflow;
 
 namespace Sims3.SimIFace
 {

@@ -1,0 +1,116 @@
+// Stand-in for the host: the device configuration; options and properties are kept in memory, one display mode, and the disc authentication fails.
+using System.Collections.Generic;
+
+namespace Sims3.SimIFace
+{
+	public static class DeviceConfig
+	{
+		private static Dictionary<string, uint> sOptions = new Dictionary<string, uint>();
+		private static Dictionary<string, int> sProperties = new Dictionary<string, int>();
+		private static bool sRegistryTelemetryEnabled;
+
+		public static bool GetOption(string name, out uint value)
+		{
+			return sOptions.TryGetValue(name, out value);
+		}
+
+		public static void SetOption(string name, uint value)
+		{
+			sOptions[name] = value;
+		}
+
+		public static bool GetOptionDefault(string name, out uint value)
+		{
+			value = 0;
+			return false;
+		}
+
+		public static int GetProperty(string name, int defaultValue)
+		{
+			int value;
+			if (sProperties.TryGetValue(name, out value))
+			{
+				return value;
+			}
+			return defaultValue;
+		}
+
+		public static void SetProperty(string name, int value)
+		{
+			sProperties[name] = value;
+		}
+
+		public static void SaveOptions()
+		{
+		}
+
+		public static void ApplyOptions()
+		{
+		}
+
+		public static bool IsRegistryTelemetryEnabled()
+		{
+			return sRegistryTelemetryEnabled;
+		}
+
+		public static void EnableRegistryTelemetry(bool enable)
+		{
+			sRegistryTelemetryEnabled = enable;
+		}
+
+		public static Resolution[] GetResolutionList()
+		{
+			return new Resolution[] { CurrentResolution() };
+		}
+
+		public static Resolution GetCurrentResolution(out bool fullScreen)
+		{
+			fullScreen = false;
+			return CurrentResolution();
+		}
+
+		private static Resolution CurrentResolution()
+		{
+			Resolution resolution = new Resolution();
+			resolution.mWidth = 1024;
+			resolution.mHeight = 768;
+			resolution.mRefresh = 60;
+			return resolution;
+		}
+
+		public static DiscAuthResult AuthenticateDisc()
+		{
+			return DiscAuthResult.AUTHENTICATE_FAILED;
+		}
+
+		public static DeviceConfigError GetErrorCode()
+		{
+			return default(DeviceConfigError);
+		}
+
+		public static string GetErrorLine()
+		{
+			return string.Empty;
+		}
+
+		public static bool IsNewConfiguration()
+		{
+			return false;
+		}
+
+		public static bool IsDriverOld()
+		{
+			return false;
+		}
+
+		public static bool IsMac()
+		{
+			return false;
+		}
+
+		public static bool IsAASupported()
+		{
+			return false;
+		}
+	}
+}
