@@ -354,7 +354,7 @@ namespace Sims3.UI.Hud
         int CurrentAncientCoins { get; set; }
         IAdventureJournalRelicPageInfo AdventureJournalRelicPageInfo { get; }
         IAdventureJournalRelicCollectionPageInfo AdventureJournalRelicCollectionPageInfo { get; }
-        List<AdventureJournalDialog.IAdventureJournalAboutPageInfo> AdventureJournalAboutPages { get; }
+        List<IAdventureJournalAboutPageInfo> AdventureJournalAboutPages { get; }
         IAdventureJournalTombStatsPageInfo AdventureJournalTombStatsPageInfo { get; }
         List<IUIAdventureReward> AllAvailableAdventureRewards { get; }
         /// <summary>
