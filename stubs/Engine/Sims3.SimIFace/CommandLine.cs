@@ -7,7 +7,7 @@ namespace Sims3.SimIFace
 	{
 		public static string FindSwitch(string name)
 		{
-			string[] args = Environment.GetCommandLineArgs();
+			string[] args = System.Environment.GetCommandLineArgs();
 			for (int i = 1; i < args.Length; i++)
 			{
 				string arg = args[i];

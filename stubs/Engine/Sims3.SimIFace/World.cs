@@ -201,7 +201,7 @@ namespace Sims3.SimIFace
 		{
 		}
 
-		public static void OnObjectSoundMaterialUpdated(ObjectGuid objectId, uint materialIndex, string soundMaterial)
+		public static void OnObjectSoundMaterialUpdated(ObjectGuid objectId, uint materialIndex, uint soundMaterial)
 		{
 		}
 
