@@ -1578,7 +1578,7 @@ namespace Sims3.UI
 			while (ObjectDesigner.IsProcessing);
 			World.WaitForLot(mLotId, clearLotOnWait: false, restoreFocus: true);
 			ProgressDialog.Close();
-			ScreenCaptureOverlay.Display(display: false);
+			ScreenCaptureOverlay.Display(false);
 		}
 
 		private void OnBlueprintToggleClick(WindowBase sender, UIButtonClickEventArgs eventArgs)

@@ -133,6 +133,17 @@ namespace Sims3.UI
             SimPointsWindow = 230384576,
         }
 
+        // Buttons looked up by the collection editing and the debug-items command: the
+        // collections catalog button (ControlID.CollectionButton), and the first and the last
+        // category type buttons, the last being the debug category (ControlID.FirstCategoryTypeButton
+        // and ControlID.LastCategoryTypeButton).
+        private enum UI : uint
+        {
+            CatalogButton = 95880913,
+            Category1 = 115926736,
+            ShowDebugItems = 115926755,
+        }
+
         /// <summary>
         /// CustomCursorStart and CustomCursorEnd mark the range of custom cursors. Start equals
         /// DefaultCursor, and End is one past EyeDropperCursor, so End is not itself a cursor.

@@ -17,6 +17,7 @@ namespace Sims3.UI
             kDDStatus_InstallNow_Error,
             kDDStatus_Installed,
             kDDStatus_Idle,
+            kDDStatus_InventoryUpdated,
             kDDStatus_cardinal,
         };
         

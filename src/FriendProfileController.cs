@@ -827,7 +827,7 @@ namespace Sims3.UI
         private void ShowShareDialog(object param)
         {
             ShareToSocialNetwork.SocialNetworkFlags shareSelections = ShareToSocialNetwork.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:SharePrompt", new object[0]));
-            if (shareSelections != ShareToSocialNetwork.SocialNetworkFlags.None)
+            if (shareSelections != ShareToSocialNetwork.SocialNetworkFlags.NoNetworksSelected)
             {
                 SocialFeatures.Profile.RefreshProfile(SocialFeatures.Accounts.GetID(), 10, 10);
                 if ((shareSelections == ShareToSocialNetwork.SocialNetworkFlags.FacebookSelected) || (shareSelections == ShareToSocialNetwork.SocialNetworkFlags.TwitterSelected))

@@ -695,11 +695,11 @@ namespace Sims3.UI
 
 			if (eventArgs.ButtonID == (uint)NavigationControlID.kBackArrowButtonID)
 			{
-				UIManager.SendBrowserCommand((uint)InGameStoreCommands.kCommandID_BackArrow);
+				UIManager.SendBrowserCommand((uint)InGameStoreCommands.kCommandID_PrevPage);
 			}
 			else if (eventArgs.ButtonID == (uint)NavigationControlID.kForwardArrowButtonID)
 			{
-				UIManager.SendBrowserCommand((uint)InGameStoreCommands.kCommandID_ForwardArrow);
+				UIManager.SendBrowserCommand((uint)InGameStoreCommands.kCommandID_NextPage);
 			}
 			else if (eventArgs.ButtonID == (uint)NavigationControlID.kHomeButtonID)
 			{

@@ -120,6 +120,12 @@ namespace Sims3.UI
 
         kCommandID_CompleteAccountPage = 0x02E9001A,
 
+        // Close the store and keep its session, so that it can be resumed
+        kCommandID_SuspendIGS = 0x02E9001B,
+
+        // Close the store and end its session
+        kCommandID_CloseIGS = 0x02E9001C,
+
         /// <summary>
         /// These two values lie outside the 0x02E9 block and must stay exactly as they are.
         /// </summary>

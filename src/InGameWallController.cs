@@ -2524,7 +2524,7 @@ namespace Sims3.UI
 					ShareToSocialNetwork.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:SharePrompt"));
 
 			// Check if we actually want to share
-			if (networks != ShareToSocialNetwork.SocialNetworkFlags.Nothing)
+			if (networks != ShareToSocialNetwork.SocialNetworkFlags.NoNetworksSelected)
 			{
 				// The two numeric arguments are passed through unchanged.
 				Sims3.SimIFace.SocialFeatures.Profile.RefreshProfile(Accounts.GetID(), 10, 10);

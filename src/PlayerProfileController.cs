@@ -2378,7 +2378,7 @@ namespace Sims3.UI
 
             ShareToSocialNetwork.SocialNetworkFlags shareFlags = ShareToSocialNetwork.Show(shareMessage);
 
-            if (shareFlags != ShareToSocialNetwork.SocialNetworkFlags.None)
+            if (shareFlags != ShareToSocialNetwork.SocialNetworkFlags.NoNetworksSelected)
             {
                 Profile.RefreshProfile(Accounts.GetID(), CRREQTYPE.kRequestTypeBasic, CRREQTYPE.kRequestTypeBasic);
 

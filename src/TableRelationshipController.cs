@@ -198,7 +198,7 @@ namespace Sims3.UI
 				ImageDrawable imageDrawable = mThumbnail.Drawable as ImageDrawable;
 				if (imageDrawable != null)
 				{
-					if (ltrType == LongTermRelationshipTypes.None)
+					if (ltrType == LongTermRelationshipTypes.Undefined)
 					{
 						imageDrawable.Image = null;
 					}

@@ -30,7 +30,7 @@ namespace Sims3.UI.CAS
             mBadPresetMask = GetChildByID(0x16001, true);
             mMaterialsWindowGrid = mMaterialsBinWindow.GetChildByID(0x12001, true) as ItemGrid;
             mMaterialsWindowGrid.ItemClicked += new ItemGrid.ItemGridItemClickedEventHandler(MaterialsWindowGridItemClicked);
-            GridData internalGrid = mMaterialsWindowGrid.InternalGrid;
+            Grid internalGrid = mMaterialsWindowGrid.InternalGrid;
             internalGrid.DragDrop += new UIEventHandler<UIDragEventArgs>(OnMaterialsWindowGridDragDrop);
             internalGrid.DragOver += new UIEventHandler<UIDragEventArgs>(OnMaterialsWindowGridDragOver);
             internalGrid.DragEnter += new UIEventHandler<UIDragEventArgs>(OnMaterialsWindowGridDragOver);

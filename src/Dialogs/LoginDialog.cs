@@ -130,7 +130,7 @@ namespace Sims3.UI.Dialogs
             {
                 message = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:Connecting");
             }
-            Sims3.UI.GameEntry.ScreenCaptureOverlay.DisplayWithoutCapture(true);
+            Sims3.UI.ScreenCaptureOverlay.DisplayWithoutCapture(true);
             ProgressDialog.Show(message, false);
         }
 
@@ -139,7 +139,7 @@ namespace Sims3.UI.Dialogs
         public static void CloseProgressDialog()
         {
             ProgressDialog.Close();
-            Sims3.UI.GameEntry.ScreenCaptureOverlay.DisplayWithoutCapture(false);
+            Sims3.UI.ScreenCaptureOverlay.DisplayWithoutCapture(false);
         }
 
         private static bool ShowLoginPrompt(ref string password, ref bool bUserCancelled, ref bool bUserRecoverPwd, ref bool bUserJoin)
@@ -179,7 +179,7 @@ namespace Sims3.UI.Dialogs
                         if (Sims3.SimIFace.World.IsOnMainMenu())
                         {
                             // Main Menu Case. No screenshot (because it's not supposed to work on main menu)
-                            Sims3.UI.GameEntry.ScreenCaptureOverlay.DisplayWithoutCapture(true);
+                            Sims3.UI.ScreenCaptureOverlay.DisplayWithoutCapture(true);
                         }
                         else
                         {

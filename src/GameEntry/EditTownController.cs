@@ -1158,7 +1158,7 @@ namespace Sims3.UI.GameEntry
            {
                // display a popup asking lot or ust lot
                EditTownConfirmExport.Result confirmResult = EditTownConfirmExport.Show(info);
-               if (confirmResult == EditTownConfirmExport.Result.Canceled)
+               if (confirmResult == EditTownConfirmExport.Result.Cancel)
                {
                    return;
                }
@@ -1277,7 +1277,7 @@ namespace Sims3.UI.GameEntry
 
             // display a popup asking lot or ust lot
             EditTownConfirmExport.Result confirmResult = EditTownConfirmExport.Show(info);
-            if (confirmResult == EditTownConfirmExport.Result.Canceled)
+            if (confirmResult == EditTownConfirmExport.Result.Cancel)
             {
                 return;
             }

@@ -258,7 +258,7 @@ namespace Sims3.UI.GameEntry
 					result = EditTownPlaceDialog.Update(ref angle, ref position);
 				}
 
-				if (result == EditTownPlaceDialog.ReturnType.Place)
+				if (result == EditTownPlaceDialog.ReturnType.Accept)
 				{
 					mModel.EndMoveRotateLotContents();
 

@@ -726,7 +726,7 @@ namespace Sims3.UI.GameEntry
                 mMoveRotateButton.Selected = false;
             }
             // The Places tool also lights the default button.
-            if (type == EditTownTool.Type.Default || type == EditTownTool.Type.Places) {
+            if (type == EditTownTool.Type.Default || type == EditTownTool.Type.Place) {
                 mDefaultButton.Selected = true;
             } else {
                 mDefaultButton.Selected = false;

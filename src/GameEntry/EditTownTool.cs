@@ -75,7 +75,7 @@ namespace Sims3.UI.GameEntry
 					if (sHighlightedLot != ulong.MaxValue)
 					{
 						EditTownPlaceTool editTownPlaceTool = sCurrentTool as EditTownPlaceTool;
-						if (editTownPlaceTool == null || editTownPlaceTool.CurrentlyForceLocatingCategory == EditTownPlaceTool.ForceLocatingCategory.None)
+						if (editTownPlaceTool == null || editTownPlaceTool.CurrentlyForceLocatingCategory == 0)
 						{
 							World.LotSetHighlightColor(sHighlightedLot, 1f, 1f, 1f);
 							sHighlightedLot = ulong.MaxValue;
@@ -331,7 +331,7 @@ namespace Sims3.UI.GameEntry
 		protected virtual void HighlightLot(ulong lotId, float red, float green, float blue)
 		{
 			EditTownPlaceTool editTownPlaceTool = sCurrentTool as EditTownPlaceTool;
-			if (editTownPlaceTool == null || editTownPlaceTool.CurrentlyForceLocatingCategory == EditTownPlaceTool.ForceLocatingCategory.None)
+			if (editTownPlaceTool == null || editTownPlaceTool.CurrentlyForceLocatingCategory == 0)
 			{
 				if (sHighlightedLot != lotId)
 				{

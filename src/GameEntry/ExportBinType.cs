@@ -5,6 +5,7 @@ namespace Sims3.UI.GameEntry
 	/// </summary>
 	public enum ExportBinType : uint
 	{
+		Invalid = 0x00,
 		Household = 0x01,
 		HouseholdLot = 0x02,
 		Lot = 0x04,

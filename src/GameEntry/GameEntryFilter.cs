@@ -11,5 +11,12 @@ namespace Sims3.UI.GameEntry
 		CommunityLots = 0x08,
 		OwnedLots = 0x10,
 		NotActiveLots = 0x20,
+		UnlockedLots = 0x40,
+		Premade = 0x80,
+		Legacy = 0x100,
+		Vacation = 0x200,
+
+		HouseholdsOrLots = Households | EmptyLots | EmptyHouses | CommunityLots | OwnedLots,
+		All = HouseholdsOrLots | UnlockedLots,
 	}
 }

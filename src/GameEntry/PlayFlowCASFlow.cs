@@ -302,8 +302,8 @@ namespace Sims3.UI.GameEntry
 				if (cont)
 				{
 					PlaceResult result = Responder.Instance.EditTownModel.PlaceFromExportBin(mergeParams.ChosenHouseholdInfo.BinInfo, mergeParams.LotId, PlaceAction.MoveInActivate, false);
-					// HouseholdPresent is treated as success as well as Ok.
-					if (result == PlaceResult.Ok || result == PlaceResult.HouseholdPresent)
+					// HouseholdPresent is treated as success as well.
+					if (result == PlaceResult.Success || result == PlaceResult.HouseholdPresent)
 					{
 						this.Model.PlayExisting(mergeParams.LotId);
 					}

@@ -205,7 +205,7 @@ namespace Sims3.UI.GameEntry
                 }
 
                 LotAvailability lotAvailability = Model.CheckLotAvailability(binItem);
-                if (lotAvailability == LotAvailability.Available)
+                if (lotAvailability == LotAvailability.LotsAvailable)
                 {
                     mChosenHouseholdInfo = binItem;
 
@@ -330,8 +330,8 @@ namespace Sims3.UI.GameEntry
         private void GotoReadyToPlayState()
         {
             PlayFlowBinPanel.Singleton.Show(false);
-            PlayFlowInstructions.Singleton.ShowNavButtons(PlayFlowInstructions.NavButtons.Cancel |
-                                                          PlayFlowInstructions.NavButtons.Play);
+            PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel |
+                                                          PlayFlowInstructions.NavButtons.Play));
             PlayFlowInstructions.Singleton.ShowInstruction(PlayFlowInstructions.InstructionType.ImportPlay);
 
             if (Responder.Instance.TutorialModel.IsDoTutorial)
@@ -352,8 +352,8 @@ namespace Sims3.UI.GameEntry
         private void GotoReadyToPlaceState()
         {
             PlayFlowBinPanel.Singleton.Show(false);
-            PlayFlowInstructions.Singleton.ShowNavButtons(PlayFlowInstructions.NavButtons.Cancel |
-                                                          PlayFlowInstructions.NavButtons.Play);
+            PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel |
+                                                          PlayFlowInstructions.NavButtons.Play));
             PlayFlowInstructions.Singleton.ShowInstruction(PlayFlowInstructions.InstructionType.ImportPlay);
 
             if (mChosenHouseholdInfo.LotId != UInt32.MaxValue)
@@ -398,8 +398,8 @@ namespace Sims3.UI.GameEntry
                     break;
             }
 
-            PlayFlowInstructions.Singleton.ShowNavButtons(PlayFlowInstructions.NavButtons.Cancel |
-                                                          PlayFlowInstructions.NavButtons.EditTown);
+            PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel |
+                                                          PlayFlowInstructions.NavButtons.EditTown));
 
             PlayFlowInstructions.Singleton.ShowTutorialInstruction(false);
 
@@ -590,7 +590,7 @@ namespace Sims3.UI.GameEntry
                     // Done starts the game. Any other result cancels the placement and restores
                     // the puck, the panel and the nav buttons that were hidden or disabled before
                     // placing.
-                    if (result == EditTownPlaceDialog.ReturnType.Done)
+                    if (result == EditTownPlaceDialog.ReturnType.Accept)
                     {
                         Model.EndPlaceStartGame();
                     }

@@ -80,7 +80,7 @@ namespace Sims3.UI.GameEntry
 			if (mHouseholdInfo != null)
 			{
 				PlayFlowHouseholdPanel.Singleton.SetHouseholdInfo(mHouseholdInfo.HouseholdId, mHouseholdInfo.HouseholdName, mHouseholdInfo.HouseholdFunds, mHouseholdInfo.HouseholdDifficulty);
-				PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel | PlayFlowInstructions.NavButtons.Start));
+				PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel | PlayFlowInstructions.NavButtons.StartTutorial));
 				PlayFlowInstructions.Singleton.ShowInstruction(PlayFlowInstructions.InstructionType.TutorialCASStart);
 				mCurrSubState = Substate.HouseholdCreated;
 				return;

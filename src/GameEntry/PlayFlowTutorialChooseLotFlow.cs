@@ -79,7 +79,7 @@ namespace Sims3.UI.GameEntry
 				PlayFlowHouseholdPanel.Singleton.SetLotInfo(lotInfo.LotId, lotInfo.LotAddress, 0);
 
 				PlayFlowInstructions.Singleton.ShowInstruction(PlayFlowInstructions.InstructionType.TutorialImportStart);
-				PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel | PlayFlowInstructions.NavButtons.Resume));
+				PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel | PlayFlowInstructions.NavButtons.ResumeTutorial));
 
 				MaptagTypes maptags = MaptagTypes.ActiveHousehold | MaptagTypes.AvailableEmptyLot | MaptagTypes.AvailableEmptyHouse;
 				PlayFlowController.Singleton.ShowMaptags(maptags);

@@ -61,7 +61,7 @@ namespace Sims3.UI.GameEntry
 			if (binItem != null)
 			{
 				LotAvailability lotAvailability = Model.CheckLotAvailability(binItem);
-				if (lotAvailability == LotAvailability.OK)
+				if (lotAvailability == LotAvailability.LotsAvailable)
 				{
 					AssertValidPlayable(binItem);
 
@@ -114,7 +114,7 @@ namespace Sims3.UI.GameEntry
 		private void GotoHouseholdChosenState()
 		{
 			PlayFlowBinPanel.Singleton.Show(true);
-			PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel | PlayFlowInstructions.NavButtons.Start));
+			PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Cancel | PlayFlowInstructions.NavButtons.StartTutorial));
 			PlayFlowInstructions.Singleton.ShowInstruction(PlayFlowInstructions.InstructionType.TutorialImportStart);
 			mCurrSubState = Substate.HouseholdChosen;
 		}
@@ -138,7 +138,7 @@ namespace Sims3.UI.GameEntry
 					break;
 			}
 
-			PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.Edit | PlayFlowInstructions.NavButtons.Cancel));
+			PlayFlowInstructions.Singleton.ShowNavButtons((uint)(PlayFlowInstructions.NavButtons.EditTown | PlayFlowInstructions.NavButtons.Cancel));
 			mCurrSubState = Substate.Error;
 		}
 #endregion

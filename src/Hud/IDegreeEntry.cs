@@ -5,7 +5,6 @@ using Sims3.SimIFace.Enums;
 using Sims3.UI;
 using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
-using Sims3.UI.StyledNotification;
 using Sims3.UI.Hud;
 
 namespace Sims3.UI.Hud

@@ -1,6 +1,5 @@
 using Sims3.UI.CAS;
 using Sims3.UI.Hud;
-using Sims3.UI.StyledNotification;
 using Sims3.UI;
 
 namespace Sims3.UI.Hud

@@ -5,7 +5,6 @@ using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
 using Sims3.UI.Hud;
 using Sims3.UI.Resort;
-using Sims3.UI.StyledNotification;
 using Sims3.UI.Store;
 
 namespace Sims3.UI.Hud

@@ -4,7 +4,6 @@ using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.Enums;
-using Sims3.UI.StyledNotification;
 
 namespace Sims3.UI.Hud
 {

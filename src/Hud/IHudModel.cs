@@ -9,6 +9,7 @@ using Sims3.UI.Hud;
 using Sims3.UI.Controller.HUD;
 using Sims3.SimIFace.Enums;
 using Sims3.UI.HUD;
+using static Sims3.UI.Hud.AdventureJournalDialog;
 
 namespace Sims3.UI.Hud
 {

@@ -28,6 +28,26 @@ namespace Sims3.UI.Hud
             ProductVersion	= 0x0DCA1880,
         }
 
+        // Draw states of the slot background (ItemDrawState); 1 and 2 are the dimmed in-use
+        // and the stacking highlight states that InUse and UpdateHighlight set.
+        [Flags]
+        public enum ItemDrawStateFlags : uint
+        {
+            kDrawStateNormal = 0x00,
+            kDrawStateDimmed = 0x01,
+            kDrawStateHighlight = 0x02,
+            kDrawStateSelected = 0x04,
+            kDrawStateDragging = 0x08,
+            kDrawStateAcceptDrop = 0x10,
+        }
+
+        // Draw states of the grab-all handle; InUse sets the dimmed one.
+        [Flags]
+        public enum GrabAllDrawStateFlags : uint
+        {
+            kGrabAllDrawStateDimmed = 0x01,
+        }
+
         /// <summary>
         /// When false, putting the slot in use forces the background draw state to exactly 1
         /// instead of only clearing bit 0.

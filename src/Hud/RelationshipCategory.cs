@@ -15,6 +15,7 @@ namespace Sims3.UI.Hud
         kUnknownVisitor = 0x00000040,
         kHuntedByVampire = 0x00000080,
         kProfessor = 0x00000100,
+        kConcern = 0x00000200,
         kAll = 0x000000FF
     }
 }

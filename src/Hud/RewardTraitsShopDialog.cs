@@ -197,7 +197,7 @@ namespace Sims3.UI.Hud
 			mTraitInventoryTable.Clear();
 			mTraitInventoryTable.Flush();
 
-			// All and Uninitialized show every category; any other tag shows only rewards in
+			// All and FilterBy show every category; any other tag shows only rewards in
 			// exactly that category.
 			LifetimeRewardCategories filterType = (LifetimeRewardCategories)mFiltersDropdown.EntryTags[mFiltersDropdown.CurrentSelection];
 
@@ -208,7 +208,7 @@ namespace Sims3.UI.Hud
 					// Rewards priced at zero are never listed.
 					if (rewardItem.Price != 0)
 					{
-						if ((filterType == LifetimeRewardCategories.All) || (filterType == LifetimeRewardCategories.Uninitialized) || (filterType == rewardItem.LifetimeRewardCategory))
+						if ((filterType == LifetimeRewardCategories.All) || (filterType == LifetimeRewardCategories.FilterBy) || (filterType == rewardItem.LifetimeRewardCategory))
 						{
 							// Hidden rewards get no row. Disabled rewards get a row but are greyed
 							// out.
@@ -376,7 +376,7 @@ namespace Sims3.UI.Hud
 					RewardTraitAdditionResult result = mHudModel.AddRewardTraits(shopItem, sum);
 					// On success the dialog stays open until the next mouse-up, so the icon
 					// animation can start. On failure it closes at once.
-					if (result != RewardTraitAdditionResult.Failed)
+					if (result != RewardTraitAdditionResult.NotAdded)
 					{
                         CompletePurchase(sum, controller, result);
 					}
@@ -483,7 +483,7 @@ namespace Sims3.UI.Hud
 			if( null != chosen)
 			{
 				RewardTraitAdditionResult result = mHudModel.AddRewardTraits(chosen, sum);
-				if (result != RewardTraitAdditionResult.Failed)
+				if (result != RewardTraitAdditionResult.NotAdded)
 				{
                     CompletePurchase(sum, controller, result);
 				}

@@ -771,7 +771,7 @@ namespace Sims3.UI.Hud
             }
             else
             {
-                Sims3.UI.Hud.FamilyTreeDialog.Show(mHudModel.GetSimDescription());
+                Sims3.UI.FamilyTreeDialog.Show(mHudModel.GetSimDescription());
             }
 
             // Resetting the handle marks the task as done so Dispose does not destroy a task that
