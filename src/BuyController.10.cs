@@ -134,9 +134,9 @@ namespace Sims3.UI
         }
 
         // Buttons looked up by the collection editing and the debug-items command: the
-        // collections catalog button (ControlID.CollectionButton), and the first and the last
-        // category type buttons, the last being the debug category (ControlID.FirstCategoryTypeButton
-        // and ControlID.LastCategoryTypeButton).
+        // collections catalog button (ControlID.CollectionButton) and the first and last category
+        // type buttons, the last being the debug category (ControlID.FirstCategoryTypeButton and
+        // ControlID.LastCategoryTypeButton).
         private enum UI : uint
         {
             CatalogButton = 95880913,
