@@ -2,6 +2,7 @@ using System;
 using Sims3.UI;
 using Sims3.UI.Hud;
 using Sims3.SimIFace;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 using Sims3.SimIFace.Enums;
 using Sims3.SimIFace.CAS;
 using System.IO.Compression;
@@ -191,7 +192,7 @@ namespace Sims3.UI.Hud
             SetInfoState(InfoState.None);
 
             Puck.MapViewMode = true;
-            SceneWindow window = UIManager.GetSceneWindow();
+            SceneMgrWindow window = UIManager.GetSceneWindow();
             window.MapViewModeEnabled = true;
         }
 
@@ -449,7 +450,7 @@ namespace Sims3.UI.Hud
                 }
             }
             Puck.MapViewMode = enabled;
-            SceneWindow window = UIManager.GetSceneWindow();
+            SceneMgrWindow window = UIManager.GetSceneWindow();
             window.MapViewModeEnabled = enabled;
 
             // Runs on both enable and disable, so map tags are refreshed for the new view state
