@@ -8,6 +8,7 @@ using Sims3.UI.Store;
 using RelativePanelType = Sims3.UI.RelativePanelType;
 using LocalizeController=Sims3.UI.Controller.LocalizeController;
 using Command = Sims3.SimIFace.Command;
+using eCamOrientation = Sims3.SimIFace.CAS.CAS.eCamOrientation;
 
 
 namespace Sims3.UI.CAS.CAP

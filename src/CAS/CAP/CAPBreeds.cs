@@ -11,6 +11,7 @@ using Mailbox = Sims3.UI.Mailbox;
 using RelativePanelType = Sims3.UI.RelativePanelType;
 using LocalizeController=Sims3.UI.Controller.LocalizeController;
 using Command = Sims3.SimIFace.Command;
+using eCamOrientation = Sims3.SimIFace.CAS.CAS.eCamOrientation;
 
 namespace Sims3.UI.CAS.CAP
 {

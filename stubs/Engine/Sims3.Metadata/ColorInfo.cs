@@ -22,7 +22,6 @@ namespace Sims3.Metadata
 
 		public enum eUsageSubCategory
 		{
-			None,
 			Hair,
 			HairTint,
 			Styling,

@@ -9,9 +9,9 @@ namespace Sims3.Metadata
 {
 	public class Complate : ICloneable
 	{
-		public static string kNameAttribute = "name";
-		public static string kTypeAttribute = "type";
-		public static string kEnabledAttribute = "enabled";
+		public const string kNameAttribute = "name";
+		public const string kTypeAttribute = "type";
+		public const string kEnabledAttribute = "enabled";
 
 		public class Variable
 		{

@@ -1,5 +1,6 @@
 // Stand-in for the host: age and species availability bits.
 using System;
+
 namespace Sims3.SimIFace.CAS
 {
 	[Flags]

@@ -1,5 +1,6 @@
 // Stand-in for the host: age, gender and species bits of a sim or part.
 using System;
+
 namespace Sims3.SimIFace.CAS
 {
 	[Flags]

@@ -3,7 +3,6 @@ namespace Sims3.SimIFace.CAS
 {
 	public enum FacialBlendCategories
 	{
-		None,
 		Head,
 		Nose,
 		Bridge,

@@ -1,5 +1,6 @@
 // Stand-in for the host: outfit category bits.
 using System;
+
 namespace Sims3.SimIFace.CAS
 {
 	[Flags]

@@ -1,15 +1,13 @@
 // Stand-in for the host: one face or body slider as its data resource describes it; the resource is not present here.
 using System;
+using Sims3.SimIFace.CAS;
 
 namespace Sims3.SimIFace
 {
 	public class BlendUnit : IDisposable
 	{
-		private ResourceKey mKey;
-
 		public BlendUnit(ResourceKey key)
 		{
-			mKey = key;
 		}
 
 		public FacialBlendRegions Region
@@ -17,9 +15,9 @@ namespace Sims3.SimIFace
 			get { return FacialBlendRegions.kBlendNone; }
 		}
 
-		public Sims3.SimIFace.CAS.FacialBlendCategories Category
+		public FacialBlendCategories Category
 		{
-			get { return Sims3.SimIFace.CAS.FacialBlendCategories.None; }
+			get { return default(FacialBlendCategories); }
 		}
 
 		public ulong LocalizationKey

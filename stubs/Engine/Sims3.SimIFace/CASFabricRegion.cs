@@ -3,6 +3,5 @@ namespace Sims3.SimIFace
 {
 	public enum CASFabricRegion : ushort
 	{
-
 	}
 }

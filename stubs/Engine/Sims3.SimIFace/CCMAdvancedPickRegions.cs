@@ -3,8 +3,7 @@ namespace Sims3.SimIFace
 {
 	public enum CCMAdvancedPickRegions
 	{
-		None,
-		Head,
+		Head = 1,
 		Chest,
 		Back,
 		UnderBelly,

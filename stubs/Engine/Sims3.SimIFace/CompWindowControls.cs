@@ -1,10 +1,10 @@
-// Stand-in for the host: child window IDs of a design-tool layer or preset item.
+// Stand-in for the host: child window IDs of a design-tool layer or colour preset item (the IDs the CAS panels give these windows).
 namespace Sims3.SimIFace
 {
 	public enum CompWindowControls : uint
 	{
+		PresetColors = 32u,
 		Pack = 35u,
-		PresetColors = 36u,
 		Color1 = 48u,
 		Thumbnail = 256u,
 		Colors = 257u,

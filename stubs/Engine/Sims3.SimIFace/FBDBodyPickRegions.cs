@@ -3,8 +3,7 @@ namespace Sims3.SimIFace
 {
 	public enum FBDBodyPickRegions
 	{
-		None,
-		fbdChestOverlay,
+		fbdChestOverlay = 1,
 		fbdHandLFPart,
 		fbdCalfLFPart
 	}

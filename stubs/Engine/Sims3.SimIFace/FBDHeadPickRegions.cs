@@ -3,8 +3,7 @@ namespace Sims3.SimIFace
 {
 	public enum FBDHeadPickRegions
 	{
-		None,
-		fbdHeadMesh,
+		fbdHeadMesh = 1,
 		fbdHeadOverlay,
 		fbdEars,
 		fbdNeckOverlay,

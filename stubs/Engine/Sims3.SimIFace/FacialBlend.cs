@@ -9,7 +9,6 @@ namespace Sims3.SimIFace
 		[Flags]
 		public enum PresetFacialRegions : uint
 		{
-			None = 0x0,
 			HeadAndEars = 0x1,
 			Jaw = 0x2,
 			Mouth = 0x4,

@@ -1,5 +1,6 @@
 // Stand-in for the host: where outfits come from when sims are checked.
 using System;
+
 namespace Sims3.SimIFace
 {
 	[Flags]
