@@ -1,3 +1,5 @@
+using Sims3.SimIFace;
+
 namespace Sims3.UI
 {
     /// <summary>

@@ -146,7 +146,7 @@ namespace Sims3.UI
 
                 Boolean kIsFutureWorld = GameUtils.IsFutureWorld();
 
-                LocalizationModel loMan = Responder.Instance.LocalizationModel;
+                ILocalizationModel loMan = Responder.Instance.LocalizationModel;
 
                 mModel = model;
 

@@ -1,5 +1,4 @@
 using System;
-using Sims3.SimIFace.EAText;
 using Sims3.SimIFace;
 using StringTable = Sims3.UI.LocalizedStringService;
 

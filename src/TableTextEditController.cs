@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Sims3.SimIFace.EAText;
 using Sims3.SimIFace;
 
 namespace Sims3.UI
@@ -53,7 +52,7 @@ namespace Sims3.UI
         {
             // Only a default-context focus loss commits the text, and accepting the text always
             // commits it.
-            if(eventArgs.InputContext == UIInputContext.Default)
+            if(eventArgs.InputContext == InputContext.kICKeyboard)
             {
                 FireCellChanged(UpdateFlags.kForceUpdate);
             }

@@ -1,7 +1,6 @@
 using System;
 using Sims3.UI;
 using Sims3.SimIFace;
-using Sims3.SimIFace.EAText;
 using StringTable = Sims3.UI.LocalizedStringService;
 
 namespace Sims3.UI

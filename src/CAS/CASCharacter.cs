@@ -467,7 +467,7 @@ namespace Sims3.UI.CAS
 			if (bullet2 == null) return bullet1;
 			bullet2 = bullet2.Insert(0, "* ");
 
-			return bullet1 + Environment.NewLine + bullet2;
+			return bullet1 + System.Environment.NewLine + bullet2;
 		}
 
 		void InitLifetimeWish()

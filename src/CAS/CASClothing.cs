@@ -135,7 +135,7 @@ namespace Sims3.UI.CAS
 		{
 			// Keeps the first FadeEffect found and saves its authored duration. Activate may later
 			// zero it for a fast transition, and OnFadeFinished restores it.
-			foreach (ImageEffect current in EffectList)
+			foreach (EffectBase current in EffectList)
 			{
 				this.mFadeEffect = (current as FadeEffect);
 				if (this.mFadeEffect != null)

@@ -269,7 +269,7 @@ namespace Sims3.UI.CAS
       {
         if ( (mMouseClickPos != kInvalidMousePos) && (mClickedWin != null ))
         {
-          Vector3 mousePos = sender.WindowToScreen(eventArgs.MousePosition);
+          Vector2 mousePos = sender.WindowToScreen(eventArgs.MousePosition);
           // Moving past the platform drag threshold starts the drag before the timer fires.
           // Example: a threshold of 25 means 5 pixels.
           if ((mousePos - mMouseClickPos).LengthSqr() > UIManager.kMouseDragDistanceSquared)
@@ -797,7 +797,7 @@ namespace Sims3.UI.CAS
       {
         if ( (mMouseClickPos != kInvalidMousePos) && (mClickedWin != null ))
         {
-          Vector3 mousePos = sender.WindowToScreen(eventArgs.MousePosition);
+          Vector2 mousePos = sender.WindowToScreen(eventArgs.MousePosition);
           if ((mousePos - mMouseClickPos).LengthSqr() > UIManager.kMouseDragDistanceSquared)
           {
             StartPaletteDrag();

@@ -83,7 +83,7 @@ namespace Sims3.UI.CAS
 
 		public override void Init()
 		{
-			foreach (ImageEffect current in EffectList)
+			foreach (EffectBase current in EffectList)
 			{
 				this.mFadeEffect = (current as FadeEffect);
 				if (this.mFadeEffect != null)

@@ -102,7 +102,7 @@ namespace Sims3.UI.CAS
             // The first FadeEffect on the text panel is used, and its duration is remembered.
             // DoTransition may zero the duration for a fast transition, and the remembered value
             // is put back afterwards.
-            foreach (IUIEffect effect in mTextWindow.EffectList)
+            foreach (EffectBase effect in mTextWindow.EffectList)
             {
                 mFadeEffect = effect as FadeEffect;
                 if (mFadeEffect != null)
@@ -116,7 +116,7 @@ namespace Sims3.UI.CAS
             // event drives the rest of the transition chain.
             Window backPanel = GetChildByID((uint)ControlIDs.BackPanel, true) as Window;
             backPanel.EffectFinished += new UIEventHandler<UIHandledEventArgs>(OnPanelGlideFinished);
-            foreach (IUIEffect effect in backPanel.EffectList)
+            foreach (EffectBase effect in backPanel.EffectList)
             {
                 mGlideEffect = effect as GlideEffect;
                 if (mGlideEffect != null)

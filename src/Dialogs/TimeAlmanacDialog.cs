@@ -136,7 +136,7 @@ namespace Sims3.UI.Dialogs
 				}
 				else
 				{
-					ILocalizeString localizeString = Responder.Instance.LocalizationModel;
+					ILocalizationModel localizeString = Responder.Instance.LocalizationModel;
 
 					TitleDescriptionTooltip toolTip = new TitleDescriptionTooltip(this.mDescendantDesc.FullName, TimeAlmanacDialog.LocalizeString("UnknownDescendant"));
 

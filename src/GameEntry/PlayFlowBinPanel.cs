@@ -5,7 +5,6 @@ using Sims3.UI;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CustomContent;
 using Sims3.SimIFace.CAS;
-using Sims3.SimIFace.EAText;
 
 namespace Sims3.UI.GameEntry
 {

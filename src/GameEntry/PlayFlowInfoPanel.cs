@@ -49,8 +49,8 @@ namespace Sims3.UI.GameEntry
         private UIBinInfo mInfo = null;
 
         private InfoSource mSource = InfoSource.Unknown;
-        private Vector2 mOriginalLotPanelPos = Vector2.zero;
-        private Vector2 mOriginalButtonPanelPos = Vector2.zero;
+        private Vector2 mOriginalLotPanelPos = Vector2.Zero;
+        private Vector2 mOriginalButtonPanelPos = Vector2.Zero;
         private bool mAdjustYPos = true;
         #endregion
 

@@ -1172,7 +1172,7 @@ namespace Sims3.UI.Hud
          {
             mOldHouseholdFundsValue = oldValue;
             mNewHouseholdFundsValue = newValue;
-            ITask task;
+            Task task;
             if (Responder.Instance.InLiveMode)
             {
                task = new OneShotFunctionThreaded(ShowFundsChangeEffect, 0.2f);

@@ -240,7 +240,7 @@ namespace Sims3.UI.Hud
 			// Created only once even if Init runs again on the same instance.
 			if (mDoubleClickTimer == null)
 				mDoubleClickTimer = StopWatch.Create(StopWatch.TickStyles.Seconds);
-			LocalizationModel loc = Responder.Instance.LocalizationModel;
+			ILocalizationModel loc = Responder.Instance.LocalizationModel;
 		}
 
 		public override void Dispose()

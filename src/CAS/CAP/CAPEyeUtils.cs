@@ -7,7 +7,6 @@ using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
 
-using Object=Sims3.SimIFace.Object;
 using Sims3.UI;
 
 namespace Sims3.UI.CAS.CAP
