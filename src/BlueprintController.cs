@@ -1103,7 +1103,7 @@ namespace Sims3.UI
 		{
 			if (mCatalogGrid != null && productToSelect != null && mCatalogGrid.SelectByComparableTag(productToSelect, processChange: true) && bProcessChange)
 			{
-				OnCatalogGridSelect(mCatalogGrid, new ItemGridCellClickEvent(mCatalogGrid, productToSelect, MouseKeys.kMouseLeft, Modifiers.kModifierMaskNone, bDoubleClick: false));
+				OnCatalogGridSelect(mCatalogGrid, new ItemGridCellClickEvent(mCatalogGrid, productToSelect, MouseKeys.kMouseLeft, Modifiers.kModifierMaskNone, doubleClick: false));
 			}
 			return false;
 		}

@@ -621,7 +621,7 @@ namespace Sims3.UI
         /// fields and then runs the autosizer, so the window fits the final text. The child lookups
         /// use an 'as' cast, so a layout without these IDs fails at the first member access.
         /// </summary>
-        public class BuildItemTooltip : Tooltip
+        public partial class BuildItemTooltip : Tooltip
         {
             /// <summary>
             /// Shows the item name and its price in a colour that depends on whether the player can

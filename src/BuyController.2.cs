@@ -785,17 +785,5 @@ namespace Sims3.UI
 			
 
 		}
-		#region important
-		/// <summary>
-		/// The page state only ever alternates between these two values through
-		/// OnTogglePageClicked.
-		/// </summary>
-		private enum CatalogPageState
-        {
-            PageOne = 1, 
-            PageTwo = 2
-        }
-
-        #endregion
 	}
 }

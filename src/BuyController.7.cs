@@ -19,9 +19,6 @@ namespace Sims3.UI
 {
     public partial class BuyController : Window, ITooltippable
     {
-        #region Instance Fields
-        private IHudModel mHudModel;
-        #endregion
 
         /// <summary>
         /// Static event raised from OnEnterFullEditMode only when the compositor goes from inactive

@@ -24,7 +24,7 @@ namespace Sims3.UI
 			}
 		}
 
-		protected CheckWeatherDialog(List<CheckWeatherDialog.CheckWeatherDayInfo> weatherInfos) : base("CheckWeatherDialog", 1U, true, ModalDialog.PauseMode.PauseSimulator, null)
+		protected CheckWeatherDialog(List<CheckWeatherDialog.CheckWeatherDayInfo> weatherInfos) : base("CheckWeatherDialog", 1, true, ModalDialog.PauseMode.PauseSimulator, null)
 		{
 			if (this.mModalDialogWindow != null)
 			{

@@ -96,7 +96,7 @@ namespace Sims3.UI
             Vector2 position = this.mOrigWin.ScreenToWindow(this.mCurrCursorPosition);
             UIManager.PreShutdownDragDrop();
             UIManager.SetOverrideCursor(0U);
-            this.mOrigWin.FireDragEvent(84968196U, position, ref this.mbDragResult, this.mLastMouseButtonEventArgs != null ? this.mLastMouseButtonEventArgs.Modifiers : Modifiers.kModifierNone);
+            this.mOrigWin.FireDragEvent(84968196U, position, ref this.mbDragResult, this.mLastMouseButtonEventArgs != null ? this.mLastMouseButtonEventArgs.Modifiers : Modifiers.kModifierMaskNone);
             UIManager.ShutdownDragDrop();
             Simulator.DestroyObject(this.ObjectId);
         }
@@ -150,7 +150,7 @@ namespace Sims3.UI
                         {
                             Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
                             this.mbDragResult = false;
-                            this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                            this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                             this.EndDrag();
                             this.mLastMouseButtonEventArgs = (UIMouseEventArgs)null;
                             return;
@@ -161,7 +161,7 @@ namespace Sims3.UI
                             // Capture is released around the drop event so the target can handle
                             // its own input, then retaken so EndDrag releases it consistently.
                             UIManager.ReleaseCapture(InputContext.kICMouse, UIManager.GetMainWindow());
-                            this.mCurrWin.FireDragEvent(84968195U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                            this.mCurrWin.FireDragEvent(84968195U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                             UIManager.SetCaptureTarget(InputContext.kICMouse, UIManager.GetMainWindow(), true);
                             this.EndDrag();
                             this.mLastMouseButtonEventArgs = (UIMouseEventArgs)null;
@@ -178,21 +178,21 @@ namespace Sims3.UI
                     if (this.mCurrWin != null)
                     {
                         Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
-                        this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                        this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                         this.mbDragResult = false;
                     }
                     this.mCurrWin = windowUnderCursor;
                     if (this.mCurrWin != null)
                     {
                         Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
-                        this.mCurrWin.FireDragEvent(84968192U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
-                        this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                        this.mCurrWin.FireDragEvent(84968192U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
+                        this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                     }
                 }
                 if (this.mCurrWin != null && cursorMoved)
                 {
                     Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
-                    this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                    this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                 }
                 // The cursor is only reset when acceptance changes, not on every tick.
                 uint cursorId = this.mbDragResult ? this.mValidCursorID : this.mInvalidCursorID;

@@ -24,6 +24,7 @@ namespace Sims3.UI
 		/// <summary>
 		/// kICCount equals 10, the number of contexts, and is not itself a valid context.
 		/// </summary>
-		kICCount
+		kICCount,
+		kClicked
 	}
 }

@@ -31,6 +31,11 @@ namespace Sims3.UI
 			return UIManager.GetWindowByExportID(this, exportID);
 		}
 
+		public WindowBase GetWindowByExportID(uint exportID)
+		{
+			return GetWindowByExportID((int)exportID);
+		}
+
 		public void Shutdown()
 		{
 			UIManager.ShutdownLayout(this);

@@ -96,6 +96,8 @@ namespace Sims3.UI
         SelectedBaseCampFuture,
         DescendantFamily,
         FutureFireworks,
+        Friend,
+        ForSale,
         /// <summary>
         /// Count equals the number of tags before it, so it can size arrays indexed by tag; it is
         /// not a real tag.

@@ -178,7 +178,7 @@ namespace Sims3.UI
 		/// Chains the four-argument-sound overload with the default hard-window open and close
 		/// sounds and modal triggers.
 		/// </summary>
-		public ModalDialog(string layoutName, int modalDialogExportID, bool windowModal, ModalDialog.PauseMode pauseMode, string triggerMapName)
+		public ModalDialog(string layoutName, int modalDialogExportID, bool windowModal = true, ModalDialog.PauseMode pauseMode = ModalDialog.PauseMode.PauseSimulator, string triggerMapName = null)
 		{
 			this.InitDialog(layoutName, modalDialogExportID, windowModal, pauseMode, triggerMapName, true, UICategory.Dialogs);
 		}
@@ -660,6 +660,11 @@ namespace Sims3.UI
 			NoPause,
 			PauseTask,
 			PauseSimulator
+		}
+
+		public enum ControlIDs : uint
+		{
+			ModalDialogScanLines
 		}
 
 		/// <summary>

@@ -207,7 +207,7 @@ namespace Sims3.UI
         /// </returns>
         protected bool IsValidSocialFeaturesNotificationActionState()
         {
-            Responder responder = Responder.Instance;
+            IResponder responder = Responder.Instance;
             // Social actions are allowed only in live mode with no tutorial running.
             return (responder.InLiveMode && !responder.TutorialModel.IsTutorialRunning());
         }

@@ -512,7 +512,7 @@ namespace Sims3.UI {
 					// aspect label.
 					if (width < 1024u)
 					{
-						str += base.Localize("Ui/Caption/Options:ResolutionStretched");
+						str += this.Localize("Ui/Caption/Options:ResolutionStretched");
 					}
 					this.mResolutionStrings[sizeCount] = str;
 					this.mResolutionMenu.ValueList.Add(this.mResolutionStrings[sizeCount], null);

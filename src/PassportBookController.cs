@@ -978,7 +978,7 @@ namespace Sims3.UI
 					// Only invitation posts written by another account are listed; the user's own
 					// posts are skipped.
 					if (invitation && Sims3.SimIFace.SocialFeatures.Wall.GetWallPostNucleusID (accountId, xRoadsId) != accountId) {
-						WindowBase jobAd = (UIManager.LoadLayout (hwaEntryKey).GetWindowByExportID (1) as Window);
+						Window jobAd = (UIManager.LoadLayout (hwaEntryKey).GetWindowByExportID (1) as Window);
 						awaySimsSection.AddChild (jobAd);
 						// This counts the posts actually shown, and that count decides whether the
 						// no-ads text appears.

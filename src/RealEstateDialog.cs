@@ -617,7 +617,7 @@ namespace Sims3.UI
                 {
                     // We shouldn't ever call any dialogs directly from the UI as they can pop up at any time and cause odd behavior
                     // So in this case we create a one shot function task.
-                    Simulator.AddObject(new Sims3.Gameplay.OneShotFunctionTask(DoRename));
+                    Simulator.AddObject(new Sims3.UI.OneShotFunctionTask(DoRename));
 
                     // Hide the dialog for now. This will be re-shown when the rename dialog is removed. If this is not done then 
                     // there may be odd behavior, such as the dialog being closed when double-clicking in the name text box.

@@ -35,7 +35,8 @@ namespace Sims3.UI
         /// <summary>
         /// Last member; types added after it leave existing values unchanged.
         /// </summary>
-        StiltedFoundation
+        StiltedFoundation,
+		Invalid
 	}
 	#endregion
 }

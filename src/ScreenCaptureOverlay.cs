@@ -48,7 +48,7 @@ namespace Sims3.UI
                     if (sbSynchronous)
                         gSingleton.ScreenCapture();
                     else
-                        Sims3.SimIFace.Simulator.AddObject(new Sims3.SimIFace.OneShotFunctionTask(new Sims3.SimIFace.Function(gSingleton.ScreenCaptureAsync)));
+                        Sims3.SimIFace.Simulator.AddObject(new Sims3.UI.OneShotFunctionTask(new Sims3.UI.Function(gSingleton.ScreenCaptureAsync)));
 
                     Show(true);
 
@@ -74,7 +74,7 @@ namespace Sims3.UI
                     ScreenCaptureOverlay.Unload();
                 }
                 else
-                    Sims3.SimIFace.Simulator.AddObject(new Sims3.SimIFace.OneShotFunctionTask(new Sims3.SimIFace.Function(ScreenCaptureOverlay.Unload)));
+                    Sims3.SimIFace.Simulator.AddObject(new Sims3.UI.OneShotFunctionTask(new Sims3.UI.Function(ScreenCaptureOverlay.Unload)));
             }
         }
 

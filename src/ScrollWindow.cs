@@ -217,7 +217,7 @@ namespace Sims3.UI
                 {
                     mVerticalScrollBar.Area = new Rect(area.Width - kScrollWidth, 0f, area.Width, area.Height);
                 }
-                Window.ScrollbarSettings visibleSetting = mScrollBarVisibleAlways ? Window.ScrollbarSettings.Always : Window.ScrollbarSettings.OnDemand;
+                Window.ScrollbarSettings visibleSetting = mScrollBarVisibleAlways ? Window.ScrollbarSettings.Always : Window.ScrollbarSettings.AsNeeded;
                 // Only the axis being scrolled can show a scrollbar; the other is always off.
                 SetupScrollbars(mHorizontal ? visibleSetting : Window.ScrollbarSettings.Never, mHorizontal ? Window.ScrollbarSettings.Never : visibleSetting);
             }

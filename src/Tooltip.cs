@@ -24,7 +24,7 @@ namespace Sims3.UI
             ResourceKey layoutKey = ResourceKey.CreateUILayoutKey( layoutName, 0 );
             
             // Load the tooltip's layout.
-            mLayout = UIManager.LoadLayoutAndAddToWindow(layoutKey, debug ? UICategory.kUITooltipDebug : UICategory.kUITooltip);
+            mLayout = UIManager.LoadLayoutAndAddToWindow(layoutKey, debug ? UICategory.DebugTooltips : UICategory.Tooltips);
 
             if (mLayout != null)
             {

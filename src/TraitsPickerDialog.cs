@@ -650,7 +650,7 @@ namespace Sims3.UI
                     // simulator task rather than shown from inside OnEnd. If the player chooses to
                     // go back, it calls EndDialog(2), which reaches the final branch and closes
                     // the dialog.
-                    Simulator.AddObject(new Sims3.SimIFace.OneShotFunctionTask(traitsNeededFalseAlarm));
+                    Simulator.AddObject(new Sims3.UI.OneShotFunctionTask(traitsNeededFalseAlarm));
 
                     return false;
                 }
@@ -675,7 +675,7 @@ namespace Sims3.UI
                     // while a non-Normal slot has no pick. Inside CAS, OK always closes.
                     if (totalCurrentAndAddedTraits < mMaxTraits || (mTraitSlot != Sims3.UI.CAS.TraitSlot.Normal && mAddedTraits.Count < 1))
                     {
-                        Simulator.AddObject(new Sims3.SimIFace.OneShotFunctionTask(traitsNeededFalseAlarm));
+                        Simulator.AddObject(new Sims3.UI.OneShotFunctionTask(traitsNeededFalseAlarm));
 
                         return false;                            
                     }

@@ -104,7 +104,7 @@ namespace Sims3.UI
         }
 
         public ChangeFavoritesDialog(ISimDescription sim)
-            : base("ChangeFavoritesDialog", 1u, true, ModalDialog.PauseMode.PauseSimulator, null, true, UICategory.Dialogs)
+            : base("ChangeFavoritesDialog", 1, true, ModalDialog.PauseMode.PauseSimulator, null, true, UICategory.Dialogs)
         {
             // If the layout failed to load, every field stays unset and no handlers are attached.
             if (base.mModalDialogWindow == null)
@@ -486,7 +486,7 @@ namespace Sims3.UI.Hud
         private const int kTooltipWinExportID = 1;
 
         public OpportunityTooltip(string title, string description)
-            : base("OpportunityTooltip", 1u)
+            : base("OpportunityTooltip", 1)
         {
             if (!(base.mTooltipWindow == null))
             {

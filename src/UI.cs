@@ -579,7 +579,7 @@ namespace Sims3.UI
         /// <summary>
         /// Auto-sizes the text control to the dimensions of the text.
         /// </summary>
-        public void AutoSize(bool vertical)
+        public void AutoSize(bool vertical = true)
         {
             UIManager.TextAutoSize(this, vertical);
         }

@@ -27,6 +27,8 @@ namespace Sims3.UI
 		Tutorial			= 0x0372D50f,
 		PieMenu				= 0x0372D510,
 		BorderTreatment		= 0x0372D511,
-		ScreenGrabFrame		= 0x0372D512
+		ScreenGrabFrame		= 0x0372D512,
+		GenericHelp			= 0x0372D513,
+		Popup				= 0x0372D514
 	}
 }

@@ -703,6 +703,13 @@ namespace Sims3.UI
 			}
 		}
 
+		// Windows of the UI top window, numbered on from the UICategory layers beside them.
+		public enum ControlIDs : uint
+		{
+			PreviewBar = 0x0372D515,
+			HoverInfo
+		}
+
 		private enum LogicalDataGroup
 		{
 			kLogicalGroupDefault = 1,

@@ -987,9 +987,9 @@ namespace Sims3.UI
             }
         }
 
-        public WindowBase GetChildByID(uint id, bool recursive)
+        public WindowBase GetChildByID(uint id, bool recurse = true)
         {
-            return UIManager.GetChildByID(this, id, recursive);
+            return UIManager.GetChildByID(this, id, recurse);
         }
 
         public WindowBase GetChildByIndex(uint index)

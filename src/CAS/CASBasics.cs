@@ -1985,7 +1985,7 @@ namespace Sims3.UI.CAS
             // The blocker comes down only once the controller says it is ready, and then the
             // thumbnail is refreshed; doing it earlier could show a preview of the old occult
             // type.
-            CASPuck.HideInputBlockerWhenReadyWithCallback(new Sims3.SimIFace.Function(OnDynamicUpdateCurrentSimThumbnail));
+            CASPuck.HideInputBlockerWhenReadyWithCallback(new Sims3.UI.Function(OnDynamicUpdateCurrentSimThumbnail));
         }
 
         /// <summary>

@@ -80,9 +80,9 @@ public class CASMermaid : Window, ICASUINode
         }
 
         FadeTransitionFinished += OnFadeFinished;
-        mDoneButton = GetChildByID(256914496u, includeSubChildren: true) as Button;
-        mScalesButton = GetChildByID(256914512u, includeSubChildren: true) as Button;
-        mTopButton = GetChildByID(256914513u, includeSubChildren: true) as Button;
+        mDoneButton = GetChildByID(256914496u, true) as Button;
+        mScalesButton = GetChildByID(256914512u, true) as Button;
+        mTopButton = GetChildByID(256914513u, true) as Button;
         ISimDescription currentSimDescription = Responder.Instance.CASModel.CurrentSimDescription;
         // Only female Sims older than child get a top; for everyone else the top button is hidden
         // and the scales button moves into its place.
@@ -174,9 +174,9 @@ public class CASMermaid : Window, ICASUINode
     public void SetStateFromChild(CASPhysicalState newPhysicalState)
     {
         sLastMermaidState = newPhysicalState;
-        Button scalesButton = GetChildByID(256914512u, includeSubChildren: true) as Button;
+        Button scalesButton = GetChildByID(256914512u, true) as Button;
         scalesButton.Selected = false;
-        Button topButton = GetChildByID(256914513u, includeSubChildren: true) as Button;
+        Button topButton = GetChildByID(256914513u, true) as Button;
         topButton.Selected = false;
         switch (sLastMermaidState)
         {

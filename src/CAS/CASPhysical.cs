@@ -94,13 +94,13 @@ namespace Sims3.UI.CAS
 				}
 			}
 			base.FadeTransitionFinished += OnFadeFinished;
-			mDoneButton = (GetChildByID((uint)ControlIDs.DoneButton, show_error: true) as Button);
-			mHairButton = (GetChildByID((uint)ControlIDs.HairButton, show_error: true) as Button);
-			mEyebrowButton = (GetChildByID((uint)ControlIDs.EyebrowButton, show_error: true) as Button);
-			mBeardButton = (GetChildByID((uint)ControlIDs.BeardButton, show_error: true) as Button);
-			mBodyHairButton = (GetChildByID((uint)ControlIDs.BodyHairButton, show_error: true) as Button);
-			mLongPanel = (GetChildByID((uint)ControlIDs.LongPanel, show_error: true) as Window);
-			mShortPanel = (GetChildByID((uint)ControlIDs.ShortPanel, show_error: true) as Window);
+			mDoneButton = (GetChildByID((uint)ControlIDs.DoneButton, true) as Button);
+			mHairButton = (GetChildByID((uint)ControlIDs.HairButton, true) as Button);
+			mEyebrowButton = (GetChildByID((uint)ControlIDs.EyebrowButton, true) as Button);
+			mBeardButton = (GetChildByID((uint)ControlIDs.BeardButton, true) as Button);
+			mBodyHairButton = (GetChildByID((uint)ControlIDs.BodyHairButton, true) as Button);
+			mLongPanel = (GetChildByID((uint)ControlIDs.LongPanel, true) as Window);
+			mShortPanel = (GetChildByID((uint)ControlIDs.ShortPanel, true) as Window);
 			mDoneButton.Click += OnDoneButtonClick;
 			mHairButton.Click += OnPhysicalNavigationButtonClick;
 			mEyebrowButton.Click += OnPhysicalNavigationButtonClick;
@@ -273,7 +273,7 @@ namespace Sims3.UI.CAS
 					wantID = ControlIDs.BodyHairButton;
 					break;
 				}
-				Button button = GetChildByID((uint)wantID, show_error: true) as Button;
+				Button button = GetChildByID((uint)wantID, true) as Button;
 				if (button != null)
 				{
 					button.Selected = true;

@@ -74,7 +74,7 @@ namespace Sims3.UI.Controller
          set { mNeedToBePregnant = value; }
      }
 
-     private static Sims3.SimIFace.Function lg;
+     private static Sims3.UI.Function lg;
 
      public CustomizeBabyDNAUI(ulong simGuid)
          : base(

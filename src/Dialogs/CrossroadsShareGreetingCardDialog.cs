@@ -89,7 +89,7 @@ namespace Sims3.UI.Dialogs
         }
 
         public CrossroadsShareGreetingCardDialog(IGreetingCard greetingCard)
-            : base("CrossroadsShareGreetingCardDialog", 2u)
+            : base("CrossroadsShareGreetingCardDialog", 2)
         {
             mGreetingCard = greetingCard;
             Init();

@@ -28,7 +28,7 @@ namespace Sims3.UI.GameEntry {
         private Text mLotAddress;
         private Result mResult;
 
-        private EditTownConfirmExport(string householdName, string lotAddress) : base(kLayoutName, 65536U, true, PauseMode.PauseTask, null) {
+        private EditTownConfirmExport(string householdName, string lotAddress) : base(kLayoutName, 65536, true, PauseMode.PauseTask, null) {
             mExportWithLotButton = (mModalDialogWindow.GetChildByID(0x288d1701, true) as Button);
             mExportHouseholdButton = (mModalDialogWindow.GetChildByID(0x288d1702, true) as Button);
             mCancelButton = (mModalDialogWindow.GetChildByID(0x288d1703, true) as Button);

@@ -40,7 +40,7 @@ namespace Sims3.UI.GameEntry {
         /// Prices are only formatted for display; no funds check is made here, so the caller must
         /// enforce affordability.
         /// </summary>
-        private EditTownConfirmPurchaseLot(ulong lotId, int unfurnishedPrice, int availableFunds) : base(kLayoutName, 696969U, true, PauseMode.PauseTask, null) {
+        private EditTownConfirmPurchaseLot(ulong lotId, int unfurnishedPrice, int availableFunds) : base(kLayoutName, 696969, true, PauseMode.PauseTask, null) {
             mLotThumbnail = (mModalDialogWindow.GetChildByID(0x00BFF001, true) as Window);
             mPurchaseButton = (mModalDialogWindow.GetChildByID(0x00BFF103, true) as Button);
             mCancelButton = (mModalDialogWindow.GetChildByID(0x00BFF104, true) as Button);

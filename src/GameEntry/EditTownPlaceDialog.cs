@@ -45,7 +45,7 @@ namespace Sims3.UI.GameEntry {
         private ReturnType mReturnVal = ReturnType.Rotate;
         private LotPosition mPosition = LotPosition.Center;
 
-        public EditTownPlaceDialog(int rotationsAllowed, bool cancellable, bool isHouseBoat) : base(kLayoutName, 65536u, false, PauseMode.PauseTask, "NoPreviousDialog", false, UICategory.Dialogs) {
+        public EditTownPlaceDialog(int rotationsAllowed, bool cancellable, bool isHouseBoat) : base(kLayoutName, 65536, false, PauseMode.PauseTask, "NoPreviousDialog", false, UICategory.Dialogs) {
             mModel = Responder.Instance.EditTownModel;
             mRotations = rotationsAllowed;
             mEnableBackgroundDarkening = false;

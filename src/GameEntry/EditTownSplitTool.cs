@@ -111,7 +111,7 @@ namespace Sims3.UI.GameEntry
             else {
                 // The warning dialog is queued as a simulator task rather than shown inline from
                 // the pick callback.
-                Simulator.AddObject(new Common.OneShotFunctionWithParams(WarnCantMergeHouseholds, info));
+                Simulator.AddObject(new OneShotFunctionWithParams(WarnCantMergeHouseholds, info));
             }
         }
 

@@ -209,7 +209,7 @@ namespace Sims3.UI.GameEntry
 			sCursorLayout = UIManager.LoadLayout(key);
 			WindowBase windowByExportID = sCursorLayout.GetWindowByExportID(1);
 			windowByExportID.Visible = true;
-			sCursorWindow = (windowByExportID.GetChildByID(88005892u, hideFlags: true) as Window);
+			sCursorWindow = (windowByExportID.GetChildByID(88005892u, true) as Window);
 			sCursorThumbnail = (sCursorWindow.Drawable as ImageDrawable);
 			UIManager.RegisterWindowCursor(4016882181u, windowByExportID, new Vector2(20f, 22f));
 		}
@@ -230,7 +230,7 @@ namespace Sims3.UI.GameEntry
 			{
 				sceneWindow.CursorID = (uint)cursorID;
 			}
-			WindowBase childByID = UIManager.GetUITopWindow().GetChildByID(57857292u, hideFlags: true);
+			WindowBase childByID = UIManager.GetUITopWindow().GetChildByID(57857292u, true);
 			if (childByID != null)
 			{
 				childByID.CursorID = (uint)cursorID;

@@ -4,24 +4,6 @@ using Sims3.SimIFace;
 
 namespace Sims3.UI.Hud
 {
-	public enum KnownInfoType
-	{
-		Trait,
-		Unknown,
-		Partner,
-		Career,
-		School,
-		AlmaMater,
-		AcademicCareer,
-		CelebrityLevel,
-		SocialGroup,
-        Degree,
-		TraitUnknown,
-        TraitChipUnknown,
-        TraitChip,
-        None
-	}
-
 	/// <summary>
 	/// Equality uses only mInfo, so two entries with the same text but different types or icons
 	/// count as equal.

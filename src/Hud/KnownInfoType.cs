@@ -22,6 +22,8 @@ namespace Sims3.UI.Hud
         CelebrityLevel,
         Degree,
         AlmaMater,
-        SocialGroup
+        SocialGroup,
+        Unknown,
+        None
     }
 }

@@ -694,7 +694,7 @@ namespace Sims3.UI.Hud
 
       private void GameStateChanging(Responder.GameSubState previousState, Responder.GameSubState newState)
       {
-         if ((newState == Responder.GameSubState.NormalPlay) && (mBuildButton != null) && (mBuyButton != null) && (mLiveButton != null))
+         if ((newState == Responder.GameSubState.LiveMode) && (mBuildButton != null) && (mBuyButton != null) && (mLiveButton != null))
          {
             mBuildButton.Selected = false;
             mBuyButton.Selected = false;

@@ -140,7 +140,7 @@ namespace Sims3.UI.Hud
 				ScrapbookDialog.sDialog = null;
 			}
 		}
-		private ScrapbookDialog() : base("HUDScrapbook", 1u, true, ModalDialog.PauseMode.PauseSimulator, "ScrapbookModalDialog", "ui_book_open", "ui_book_close")
+		private ScrapbookDialog() : base("HUDScrapbook", 1, true, ModalDialog.PauseMode.PauseSimulator, "ScrapbookModalDialog", "ui_book_open", "ui_book_close")
 		{
 			if (this.mModalDialogWindow != null)
 			{

@@ -88,7 +88,7 @@ namespace Sims3.UI.Hud
             }
         }
 
-        public SkillJournalDialog(string skillName) : base(kLayoutName, 1u, 
+        public SkillJournalDialog(string skillName) : base(kLayoutName, 1, 
             true, PauseMode.PauseSimulator, "SkillJournalModalDialog", true, 
             UICategory.Dialogs)
         {

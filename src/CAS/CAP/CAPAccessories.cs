@@ -5,8 +5,6 @@ using Sims3.SimIFace.Enums;
 using Sims3.UI;
 using Sims3.UI.Controller;
 using Sims3.UI.Store;
-using RelativePanelType = Sims3.UI.RelativePanelType;
-using LocalizeController=Sims3.UI.Controller.LocalizeController;
 using Command = Sims3.SimIFace.Command;
 using eCamOrientation = Sims3.SimIFace.CAS.CAS.eCamOrientation;
 

@@ -7,9 +7,6 @@ using Sims3.UI;
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;
 using Sims3.UI.Store;
-using Mailbox = Sims3.UI.Mailbox;
-using RelativePanelType = Sims3.UI.RelativePanelType;
-using LocalizeController=Sims3.UI.Controller.LocalizeController;
 using Command = Sims3.SimIFace.Command;
 using eCamOrientation = Sims3.SimIFace.CAS.CAS.eCamOrientation;
 

@@ -271,7 +271,7 @@ namespace Sims3.UI.CAS.CAP
 		{
 			// The share dialog blocks, so it runs as a one-shot simulator task and not inside the
 			// click handler.
-			Simulator.AddObject(new OneShotFunctionTask(new OneShotFunctionTask.Function(this.ShareColorInfoDialogTask)));
+			Simulator.AddObject(new OneShotFunctionTask(new Function(this.ShareColorInfoDialogTask)));
 		}
 
 		private void OnTypesGridItemClicked(ItemGrid sender, ItemGridCellClickEvent itemClicked)
@@ -380,7 +380,7 @@ namespace Sims3.UI.CAS.CAP
 		private void OnColorPickerClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
 			// Runs as a task for the same reason: the advanced dialog is modal.
-			Simulator.AddObject(new OneShotFunctionTask(new OneShotFunctionTask.Function(this.ShowColorPickerTask)));
+			Simulator.AddObject(new OneShotFunctionTask(new Function(this.ShowColorPickerTask)));
 		}
 
 		private void OnFadeFinished(WindowBase sender, UIHandledEventArgs args)
@@ -389,7 +389,7 @@ namespace Sims3.UI.CAS.CAP
 			{
 				// Unloading inside the fade callback would dispose the window that is raising the
 				// event, so it is deferred to a task.
-				Simulator.AddObject(new OneShotFunctionTask(new OneShotFunctionTask.Function(CAPColoringTMH.Unload)));
+				Simulator.AddObject(new OneShotFunctionTask(new Function(CAPColoringTMH.Unload)));
 			}
 			else
 			{
