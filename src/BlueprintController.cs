@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Sims3.SimIFace;
+using VideoRecording = Sims3.SimIFace.VideoRecording;
 using Sims3.SimIFace.BuildBuy;
 using Sims3.SimIFace.CustomContent;
 using Sims3.UI.GameEntry;
@@ -1578,7 +1579,7 @@ namespace Sims3.UI
 			while (ObjectDesigner.IsProcessing);
 			World.WaitForLot(mLotId, clearLotOnWait: false, restoreFocus: true);
 			ProgressDialog.Close();
-			ScreenCaptureOverlay.Display(display: false);
+			ScreenCaptureOverlay.Display(false);
 		}
 
 		private void OnBlueprintToggleClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
