@@ -139,14 +139,14 @@ namespace Sims3.UI
                     // true) turns it into a drop, otherwise the drag finishes; the origin window
                     // may still change the action.
                     if (this.mbDragRelease && this.mLastMouseButtonEventArgs.Type == 7U || !this.mbDragRelease && this.mLastMouseButtonEventArgs.Type == 6U)
-                        action = this.DragResult ? DragAction.Drop : DragAction.Finish;
+                        action = this.DragResult ? DragAction.Drop : DragAction.Cancel;
                     if (this.mOrigWin != null)
                         this.mOrigWin.FireDragQueryContinueEvent(ref action, this.mCurrWin, this.mLastMouseButtonEventArgs.MouseKey, this.mLastMouseButtonEventArgs.Modifiers, this.mLastMouseButtonEventArgs.Type == 6U);
                     if (this.mCurrWin != null)
                     {
                         // Finishing, or dropping where nothing accepts, sends a leave event to the
                         // current target and ends with a false result.
-                        if (action == DragAction.Finish || action == DragAction.Drop && !this.DragResult)
+                        if (action == DragAction.Cancel || action == DragAction.Drop && !this.DragResult)
                         {
                             Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
                             this.mbDragResult = false;

@@ -25,6 +25,8 @@ namespace Sims3.UI
 		/// kICCount equals 10, the number of contexts, and is not itself a valid context.
 		/// </summary>
 		kICCount,
-		kClicked
+		kClicked,
+		kNone,
+		Default
 	}
 }

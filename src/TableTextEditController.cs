@@ -53,7 +53,7 @@ namespace Sims3.UI
         {
             // Only a default-context focus loss commits the text, and accepting the text always
             // commits it.
-            if(eventArgs.InputContext == UIInputContext.Default)
+            if(eventArgs.InputContext == InputContext.Default)
             {
                 FireCellChanged(UpdateFlags.kForceUpdate);
             }

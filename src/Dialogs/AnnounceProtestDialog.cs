@@ -322,7 +322,7 @@ namespace Sims3.UI.Dialogs
 
 		private void OnFocusLost(WindowBase sender, UIFocusChangeEventArgs eventArgs)
 		{
-			if (eventArgs.InputContext == UIInputContext.kNone)
+			if (eventArgs.InputContext == InputContext.kNone)
 			{
 				ValidateCaption();
 			}
