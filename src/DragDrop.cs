@@ -96,7 +96,7 @@ namespace Sims3.UI
             Vector2 position = this.mOrigWin.ScreenToWindow(this.mCurrCursorPosition);
             UIManager.PreShutdownDragDrop();
             UIManager.SetOverrideCursor(0U);
-            this.mOrigWin.FireDragEvent(84968196U, position, ref this.mbDragResult, this.mLastMouseButtonEventArgs != null ? this.mLastMouseButtonEventArgs.Modifiers : Modifiers.kModifierNone);
+            this.mOrigWin.FireDragEvent(84968196U, position, ref this.mbDragResult, this.mLastMouseButtonEventArgs != null ? this.mLastMouseButtonEventArgs.Modifiers : Modifiers.kModifierMaskNone);
             UIManager.ShutdownDragDrop();
             Simulator.DestroyObject(this.ObjectId);
         }
@@ -139,18 +139,18 @@ namespace Sims3.UI
                     // true) turns it into a drop, otherwise the drag finishes; the origin window
                     // may still change the action.
                     if (this.mbDragRelease && this.mLastMouseButtonEventArgs.Type == 7U || !this.mbDragRelease && this.mLastMouseButtonEventArgs.Type == 6U)
-                        action = this.DragResult ? DragAction.Drop : DragAction.Finish;
+                        action = this.DragResult ? DragAction.Drop : DragAction.Cancel;
                     if (this.mOrigWin != null)
                         this.mOrigWin.FireDragQueryContinueEvent(ref action, this.mCurrWin, this.mLastMouseButtonEventArgs.MouseKey, this.mLastMouseButtonEventArgs.Modifiers, this.mLastMouseButtonEventArgs.Type == 6U);
                     if (this.mCurrWin != null)
                     {
                         // Finishing, or dropping where nothing accepts, sends a leave event to the
                         // current target and ends with a false result.
-                        if (action == DragAction.Finish || action == DragAction.Drop && !this.DragResult)
+                        if (action == DragAction.Cancel || action == DragAction.Drop && !this.DragResult)
                         {
                             Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
                             this.mbDragResult = false;
-                            this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                            this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                             this.EndDrag();
                             this.mLastMouseButtonEventArgs = (UIMouseEventArgs)null;
                             return;
@@ -161,7 +161,7 @@ namespace Sims3.UI
                             // Capture is released around the drop event so the target can handle
                             // its own input, then retaken so EndDrag releases it consistently.
                             UIManager.ReleaseCapture(InputContext.kICMouse, UIManager.GetMainWindow());
-                            this.mCurrWin.FireDragEvent(84968195U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                            this.mCurrWin.FireDragEvent(84968195U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                             UIManager.SetCaptureTarget(InputContext.kICMouse, UIManager.GetMainWindow(), true);
                             this.EndDrag();
                             this.mLastMouseButtonEventArgs = (UIMouseEventArgs)null;
@@ -178,21 +178,21 @@ namespace Sims3.UI
                     if (this.mCurrWin != null)
                     {
                         Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
-                        this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                        this.mCurrWin.FireDragEvent(84968193U, position, ref leaveResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                         this.mbDragResult = false;
                     }
                     this.mCurrWin = windowUnderCursor;
                     if (this.mCurrWin != null)
                     {
                         Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
-                        this.mCurrWin.FireDragEvent(84968192U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
-                        this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                        this.mCurrWin.FireDragEvent(84968192U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
+                        this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                     }
                 }
                 if (this.mCurrWin != null && cursorMoved)
                 {
                     Vector2 position = this.mCurrWin.ScreenToWindow(this.mCurrCursorPosition);
-                    this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierNone);
+                    this.mCurrWin.FireDragEvent(84968194U, position, ref this.mbDragResult, mouseEventArgs != null ? mouseEventArgs.Modifiers : Modifiers.kModifierMaskNone);
                 }
                 // The cursor is only reset when acceptance changes, not on every tick.
                 uint cursorId = this.mbDragResult ? this.mValidCursorID : this.mInvalidCursorID;
