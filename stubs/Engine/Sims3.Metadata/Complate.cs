@@ -68,9 +68,6 @@ namespace Sims3.Metadata
 		}
 
 		private Dictionary<string, string> mParameters = new Dictionary<string, string>();
-		private Variable[] mVariables = new Variable[0];
-		private TexturePart[] mParts = new TexturePart[0];
-		private TexturePart[] mProcessedParts = new TexturePart[0];
 
 		public string Name { get; }
 
@@ -86,20 +83,11 @@ namespace Sims3.Metadata
 			get { return 0u; }
 		}
 
-		public Variable[] Variables
-		{
-			get { return mVariables; }
-		}
+		public Variable[] Variables { get; } = new Variable[0];
 
-		public TexturePart[] Parts
-		{
-			get { return mParts; }
-		}
+		public TexturePart[] Parts { get; } = new TexturePart[0];
 
-		public TexturePart[] ProcessedParts
-		{
-			get { return mProcessedParts; }
-		}
+		public TexturePart[] ProcessedParts { get; } = new TexturePart[0];
 
 		public string this[string parameter]
 		{
@@ -114,7 +102,7 @@ namespace Sims3.Metadata
 
 		public Variable FindVariable(string name)
 		{
-			foreach (Variable variable in mVariables)
+			foreach (Variable variable in Variables)
 			{
 				if (variable.Name == name)
 				{
@@ -172,7 +160,7 @@ namespace Sims3.Metadata
 		{
 		}
 
-		public static bool SetupDesignSwap(DesignModeSwap swap, object modelGroups, string preset, bool useStencils, object stencils)
+		public static bool SetupDesignSwap(DesignModeSwap swap, SortedList<string, Complate> modelGroups, string preset, bool useStencils, SortedList<string, bool> stencils)
 		{
 			return false;
 		}
