@@ -127,6 +127,10 @@ namespace Sims3.UI
 
 		private static BuildController sController = null;
 
+		private static VoidEventHandler kk;
+
+		private static VoidEventHandler kl;
+
 		/// <summary>
 		/// The event accessors are synchronized, so subscribing and unsubscribing from different
 		/// threads cannot lose a handler. They are raised when full design editing is entered or
@@ -218,7 +222,7 @@ namespace Sims3.UI
 					BuildBuyPreset preset = product.PresetMatchingString(toolMessage.Arg4, true);
 					if (preset != null)
 					{
-						SelectWallCreateTab(preset.Subsort, false);
+						SelectWallCreateTab((BuildBuyProduct.eWallPatternSubsort)preset.Subsort, false);
 						SelectCatalogGridItem(mCurrentCatalogGrid, preset, true);
 					}
 				}
@@ -237,7 +241,7 @@ namespace Sims3.UI
 					BuildBuyPreset preset = product.PresetMatchingString(toolMessage.Arg4, true);
 					if (preset != null)
 					{
-						SelectFloorCreateTab(preset.Subsort, false);
+						SelectFloorCreateTab((BuildBuyProduct.eFloorPatternSubsort)preset.Subsort, false);
 						SelectCatalogGridItem(mCurrentCatalogGrid, preset, true);
 					}
 				}

@@ -66,6 +66,7 @@ namespace Sims3.UI
         enum ControlID : uint
         {
             Unknown = 0,
+            None = Unknown,
             ItemThumbnailWindow     = 0x20,
             ItemNameText            = 0x21,
             ItemPriceText           = 0x22,
@@ -120,6 +121,36 @@ namespace Sims3.UI
             ToolSelectionPuckBasementButton         = 0x1016,
             ToolSelectionPuckHalfWallsButton        = 0x1017,
             ToolSelectionPuckFountainButton         = 0x1018,
+
+            // Catalog tool puck tabs: OnToolSelectionPuckButtonClick switches on these, and it is
+            // wired to the puck buttons above (and to the collection button), so each tab is the
+            // ID of its button. The last four have no button of their own.
+            CatalogToolPuckFencesTab                = ToolSelectionPuckFencesButton,
+            CatalogToolPuckGatesTab                 = ToolSelectionPuckGatesButton,
+            CatalogToolPuckWallTab                  = ToolSelectionPuckWallsButton,
+            CatalogToolPuckWallPaintTab             = ToolSelectionPuckWallpaperButton,
+            CatalogToolPuckHalfWallTab              = ToolSelectionPuckHalfWallsButton,
+            CatalogToolPuckFloorTab                 = ToolSelectionPuckFloorsButton,
+            CatalogToolPuckFoundationTab            = ToolSelectionPuckFoundationsButton,
+            CatalogToolPuckBasementTab              = ToolSelectionPuckBasementButton,
+            CatalogToolPuckStairsTab                = ToolSelectionPuckStairsButton,
+            CatalogToolPuckRoofTab                  = ToolSelectionPuckRoofsButton,
+            CatalogToolPuckDoorsTab                 = ToolSelectionPuckDoorsButton,
+            CatalogToolPuckWindowsTab               = ToolSelectionPuckWindowsButton,
+            CatalogToolPuckColumnTab                = ToolSelectionPuckColumnsButton,
+            CatalogToolPuckRabbitHoleTab            = ToolSelectionPuckRabbitHolesButton,
+            CatalogToolPuckPoolTab                  = ToolSelectionPuckPoolsButton,
+            CatalogToolPuckDecksTab                 = ToolSelectionPuckFountainButton,
+            CatalogToolPuckGardeningTreesTab        = ToolSelectionPuckTreesButton,
+            CatalogToolPuckGardeningFlowersTab      = ToolSelectionPuckFlowersButton,
+            CatalogToolPuckGroundCover              = ToolSelectionPuckTerrainPaintButton,
+            CatalogToolPuckTerrainTab               = ToolSelectionPuckPondsButton,
+            CatalogToolPuckTerrainTabTerrainTab     = ToolSelectionPuckTerrainSculptButton,
+            CatalogCollectionTab                    = CatalogPuckSelectCollectionButton,
+            CatalogToolPuckConstructionTab          = 0x1019,
+            CatalogToolPuckVehiclesTab              = 0x101a,
+            CatalogToolPuckGardeningTab             = 0x101b,
+            CatalogToolPuckGardeningPlantsTab       = 0x101c,
 
             //Terrain Paint/Erase
             TerrainPaintToolsWindow     = 0x250,
@@ -231,6 +262,14 @@ namespace Sims3.UI
             FloorPaintWoodTab       = 0x3403,
             FloorPaintCeilingTileTab= 0x340A,
             FloorPaintAllTab        = 0x3409,
+            FloorPaintDefaultTab        = 0x340B,
+            FloorPaintNaturalTab        = 0x340C,
+            FloorPaintMarbleTab         = 0x340D,
+            FloorPaintStoneBrickTab     = 0x340E,
+            FloorPaintWallTilesTab      = 0x340F,
+            FloorPaintFunAndGamesTab    = 0x3410,
+            FloorPaintMedicalTab        = 0x3411,
+            FloorPaintArabianNightsTab  = 0x3412,
 
             //Generic Building Catalog
             GenericCatalogWindow            = 0x350,
@@ -254,6 +293,8 @@ namespace Sims3.UI
             TerrainBrushButton1     = 0xA370,
             TerrainButtonOverlay1   = 0xB370,
             TerrainSoftnessSlider1  = 0xC370,
+            TerrainBrushesOverlayCycleColorButtons  = 0xD370,
+            TerrainBrushesOverlayItemsOnly          = 0xE370,
 
             TerrainBrushesShowToolsBackground   = 0x37A,
             TerrainBrushesNoToolsBackground     = 0x37B,
@@ -331,6 +372,7 @@ namespace Sims3.UI
             PoolsLeftMiddleContracted       = 0x6EE34B9,
             PoolsRightMiddle                = 0x6EE34BE,
             PoolsRightMiddleExpanded        = 0x6EE34BF,
+            PoolCatalogPoolButton           = 0x6EE34A3,
 
             //Fountain Design Panel
             FountainCatalogToolButton                   = 0x6EE34D0,
@@ -338,6 +380,7 @@ namespace Sims3.UI
             CurvedFountainToolButton                    = 0x6EE34D5,
             CurvedAdjustableFountainButton              = 0x6EE34D6,
             FountainCatalogIconButton                   = 0x6EE34DF,
+            PoolCatalogFountainButton                   = 0x6EE34D3,
 
             //Curved Pool Adjustable Panel
             CurvedPoolAdjustableToolButton              = 0xA67D7F0,
@@ -359,6 +402,11 @@ namespace Sims3.UI
             //Fountain Objects catalog
             FountainObjectsSelectFountainButton = 0x6EE34EF,
             FountainObjectsCatalogIconButton    = 0x6EE34EE,
+
+            // OnPoolSelectButtonClick returns to the pool state for the two buttons of the
+            // objects catalog that lead back (pool and fountain).
+            PoolButtonPoolObjects           = PoolObjectsSelectPoolButton,
+            PoolButtonPoolObjectsOverlay    = FountainObjectsSelectFountainButton,
 
             //Roof Create Panel.
             RoofCatalogWindow               = 0x3B0,
@@ -534,6 +582,7 @@ namespace Sims3.UI
             WallTool,
             RoofPitchTool,
             CurvedPool,
+            Dezone,
             Count,
         }
 
@@ -581,7 +630,7 @@ namespace Sims3.UI
             Room,
             Diagonal,
             HalfWall,
-
+            None,
         };
 
         enum ResourceType

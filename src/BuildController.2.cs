@@ -299,7 +299,7 @@ namespace Sims3.UI
 
             // Only Fence and Gates pick a window. Any other fence type leaves
             // mCurrentCatalogWindow null, and nothing new is shown.
-            if (mFenceCreateType == FenceCreateType.Fence)
+            if (mFenceCreateType == FenceCreateType.Fences)
             {
               mCurrentCatalogWindow = mFenceCatalogWindow;
 

@@ -524,7 +524,7 @@ namespace Sims3.UI
         private void SetupToolMode()
         {
             uint osMode = uint.MaxValue;
-            if ((mItemState == ItemState.Default) || (mItemState == ItemState.WallPaint) ||
+            if ((mItemState == ItemState.Wall) || (mItemState == ItemState.WallPaint) ||
                 ((mItemState == ItemState.Foundation) && (mToolState == ToolState.Paint)))
             {
                 switch (mToolState)

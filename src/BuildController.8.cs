@@ -110,8 +110,8 @@ namespace Sims3.UI
                     {
                         mStairsTabContainer.Visible = true;
                     }
-                    // Reopens whichever of stairs or ramp was last chosen.
-                    SetItemState(mStairType == StairType.Stairs ? ItemState.Stairs : ItemState.Ramp);
+                    // Reopens whichever of stairs or spiral stairs was last chosen.
+                    SetItemState(mStairType == StairType.Stair ? ItemState.Stairs : ItemState.SpiralStairscase);
                     ShowMiddlePuck(true);
                     break;
                 case (uint)ControlID.CatalogToolPuckRoofTab:

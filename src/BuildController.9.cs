@@ -62,7 +62,7 @@ namespace Sims3.UI
                     break;
 
                 case BuildBuyProduct.eFloorPatternSubsort.WallFloor_Unknown:
-                    tabId = (uint)ControlID.FloorPaintMisecellaneousTab;
+                    tabId = (uint)ControlID.FloorPaintMiscTab;
                     break;
             }
 
@@ -442,7 +442,7 @@ namespace Sims3.UI
             UserToolUtils.ToolInputGeneric((UserToolUtils.ToolInputID)(BuildBuyEvent.EventCodes.EnableRailingAutoSet),
                 0.0f,
                 0.0f,
-                (button.ID == (uint)ControlID.AutoRailingsOnButton ? 1 : 0),
+                (button.ID == (uint)ControlID.AutoRailingsOnRadioButton ? 1 : 0),
                 0);
             
         }

@@ -327,7 +327,7 @@ namespace Sims3.UI
                     // foundation catalog. Square wins when selected, and anything else means
                     // diagonal.
                     case ItemState.Foundation:
-                        mDeckType = mFoundationCatalogSquareButton.Selected ? DeckType.FoundationSquare : DeckType.FoundationDiagonal;
+                        mDeckType = mFoundationCatalogSquareButton.Selected ? DeckType.Foundation : DeckType.DiagonalFoundation;
                         break;
                     case ItemState.Deck:
                         mDeckType = DeckType.Deck;
@@ -336,9 +336,9 @@ namespace Sims3.UI
                     // alone decides the deck type and which puck button is highlighted. The flag
                     // must be set before this call.
                     case ItemState.Pool:
-                        mDeckType = mbEnteredThroughFountain ? DeckType.FountainSquare : DeckType.PoolSquare;
+                        mDeckType = mbEnteredThroughFountain ? DeckType.Fountain : DeckType.Pool;
                         mCurrentToolsWindow = mPoolsCatalogWindow;
-                        id = mbEnteredThroughFountain ? ControlID.ToolSelectionPuckFountainsButton : ControlID.ToolSelectionPuckPoolsButton;
+                        id = mbEnteredThroughFountain ? ControlID.ToolSelectionPuckFountainButton : ControlID.ToolSelectionPuckPoolsButton;
                         break;
                     case ItemState.Land:
                         mCurrentToolsWindow = mTerrainSculptToolsWindow;
@@ -351,7 +351,7 @@ namespace Sims3.UI
                     // Basement keeps its own mBasementType rather than mDeckType. Like
                     // foundations, it takes its shape from the square button in its catalog.
                     case ItemState.Basement:
-                        mBasementType = mBasementCatalogSquareButton.Selected ? BasementType.FoundationSquare : BasementType.FoundationDiagonal;
+                        mBasementType = mBasementCatalogSquareButton.Selected ? BasementType.ShapeRectangle : BasementType.ShapeDiamond;
                         break;
                 }
 

@@ -28,6 +28,8 @@ namespace Sims3.UI
             TabContainerSortByFunction = 8962,
             SizeMarkerSortByRoom = 9216,
             SizeMarkerSortByFunction = 9217,
+            RoomEmpty = 9218,
+            CategoryEmpty = 9219,
             TabContainer = 95163649,
             CategoryText = 95163650,
             CatalogGrid = 95163652,
@@ -103,6 +105,19 @@ namespace Sims3.UI
             FeaturedItemBorder = 48,
             FeaturedItemDownloading = 49,
             FeaturedItemSaleIcon = 50,
+            NewItem = 51,
+            SaleParent = 52,
+            SaleIndicator = 53,
+            SaleIcon = 54,
+            // Children of the catalog cells, as BuildController reads them from the same cell
+            // layouts: 32 thumbnail, 33 name, 34 price, 35 content icon. The collection picker
+            // entry has its icon as child 1.
+            ThumbImage = 32,
+            PatternImage = 32,
+            ProductName1 = 33,
+            CatalogPrice = 34,
+            CustomContentIndicator = ContentIcon,
+            Collection_Image = 1,
             ChangingPaintingBorder = 230209760,
             CollectionParentWindow = 1040,
             CollectionOnlyBG = 1041,
@@ -259,6 +274,8 @@ namespace Sims3.UI
             TakeSnapshot = 39129345,
             TopDownCamToggle = 39129346,
             DeleteProductFromInventoryWhileDragging = 39129092,
+            // BlueprintController sends this same cancel as 39129091u.
+            CancelCurrentOperation = 39129091,
         }
 
         #endregion

@@ -59,6 +59,10 @@ namespace Sims3.UI
             }
         }
 
+        private static VoidEventHandler ko;
+
+        private static VoidEventHandler kp;
+
         #region UI Trigger Codes
         /// <summary>
         /// Handles shortcut triggers. While a tutorial runs only the live-mode and

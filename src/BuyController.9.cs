@@ -414,7 +414,7 @@ namespace Sims3.UI
                     {
                         ResourceKey resourceKey = realArgs.Arg1;
                         UserToolUtils.BuildBuyProductType xType = UserToolUtils.BuildBuyProductType.Object;
-                        BuildBuy.BuildBuyProduct product = UserToolUtils.GetProduct(xType, resourceKey);
+                        SimIFace.BuildBuy.BuildBuyProduct product = UserToolUtils.GetProduct(xType, resourceKey);
 
                         if (product != null)
                         {

@@ -1721,7 +1721,7 @@ namespace Sims3.UI
                 mBuyingMask.Visible = false;
 
                 // if both of them succeeded, close up the store.
-                if ((result == BuyResult.Successful) && (recipeResult == BuyResult.Successful))
+                if ((result == BuyResult.Successfull) && (recipeResult == BuyResult.Successfull))
                 {
                     Audio.StartSound("ui_object_buy");
                     // Closing is deferred to a one-shot task instead of being done inside this

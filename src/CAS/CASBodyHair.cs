@@ -203,7 +203,7 @@ namespace Sims3.UI.CAS
                 model.OnSetHairColor += new SetHairColorDelegate(OnSetHairColor);
                 model.OnPresetAppliedToPart += new PresetAppliedToPart(OnPresetAppliedToPart);
 
-                SimDescription simDescription = Responder.Instance.CASModel.CurrentSimDescription;
+                ISimDescription simDescription = Responder.Instance.CASModel.CurrentSimDescription;
 
                 {
                     // The loop walks every numeric ID from LegsGroupButton through

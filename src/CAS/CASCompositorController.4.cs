@@ -153,7 +153,7 @@ namespace Sims3.UI.CAS
 
 		{
 
-			if (mDragType != DragTypes.kNone) CancelDragDrop() ;
+			if (mDragType != DragType.None) CancelDragDrop() ;
 
 		}
 

@@ -218,7 +218,7 @@ namespace Sims3.UI.CAS
             // Panel height only changes in CAS mode. It grows from 500 to 521 when the swatches
             // outnumber the visible cells (rows times columns), which leaves room for the
             // scrollbar.
-            if (Responder.Instance.CASModel.CASMode == CASDesignerMode.CAS)
+            if (Responder.Instance.CASModel.CASMode == CASMode.Full)
             {
                 bool flag = (long)this.mColorPresetsGrid.Count > (long)((ulong)((long)(this.mColorPresetsGrid.VisibleRows * this.mColorPresetsGrid.VisibleColumns)));
                 CASFacialDetails.gSingleton.SetLongPanelHeight(flag);

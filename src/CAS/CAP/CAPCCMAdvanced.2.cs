@@ -272,7 +272,7 @@ namespace Sims3.UI.CAS.CAP
 		private bool AddLayerTypeGridItem(ItemGrid catalog, ResourceKey layoutKey, CASPartPreset preset, bool isWardrobePart)
 		{
 			ResourceKeyContentCategory contentType = UIUtils.GetCustomContentType(preset.mPart.Key, preset.mPresetId);
-			IWindow window = UIManager.LoadLayout(layoutKey);
+			Layout window = UIManager.LoadLayout(layoutKey);
 			WindowBase windowByExportID = window.GetWindowByExportID(1);
 			if (windowByExportID != null)
 			{
@@ -717,7 +717,7 @@ namespace Sims3.UI.CAS.CAP
 				return false;
 			}
 			ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("CAPPeltLayerItem", 0u);
-			IWindow window = UIManager.LoadLayout(layoutKey);
+			Layout window = UIManager.LoadLayout(layoutKey);
 			win = window.GetWindowByExportID(1);
 			return true;
 		}

@@ -7,6 +7,7 @@ using Sims3.Metadata;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.SimIFace.CustomContent;
+using CustomContent = Sims3.SimIFace.CustomContent;
 using Sims3.SimIFace.Enums;
 using Sims3.UI;
 using Rect = Sims3.SimIFace.Rect;

@@ -104,6 +104,7 @@ namespace Sims3.UI
         Cancel,
         Continue,
         Drop,
+        Finish = Cancel,
     }
     public delegate void Function();
     public delegate void FunctionWithParam(object param);
