@@ -105,7 +105,6 @@ namespace Sims3.UI
         Cancel,
         Continue,
         Drop,
-        Finish = Cancel,
     }
     public delegate void Function();
     public delegate void FunctionWithParam(object param);
