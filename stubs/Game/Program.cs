@@ -1,0 +1,32 @@
+// Stand-in for the host: starts the UI as the game does, then reads typed commands, one a line.
+using System;
+
+namespace Sims3.Game
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Host.Boot();
+			Console.Write(args.Length > 0 ? Host.Execute("state " + args[0]) : Host.ShowMainMenu());
+			string line;
+			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				if (line.Trim() == "quit")
+				{
+					break;
+				}
+				try
+				{
+					Console.Write(Host.Execute(line));
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("Error: " + (e.InnerException ?? e).Message);
+				}
+			}
+			Console.WriteLine(Host.QuitRequested ? "The game quit." : "Bye.");
+			return 0;
+		}
+	}
+}
