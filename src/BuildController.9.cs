@@ -63,7 +63,7 @@ namespace Sims3.UI
                     break;
 
                 case BuildBuyProduct.eFloorPatternSubsort.WallFloor_Unknown:
-                    tabId = (uint)ControlID.FloorPaintMisecellaneousTab;
+                    tabId = (uint)ControlID.FloorPaintMiscTab;
                     break;
             }
 
@@ -443,7 +443,7 @@ namespace Sims3.UI
             UserToolUtils.ToolInputGeneric((UserToolUtils.ToolInputID)(BuildBuyEvent.EventCodes.EnableRailingAutoSet),
                 0.0f,
                 0.0f,
-                (button.ID == (uint)ControlID.AutoRailingsOnButton ? 1 : 0),
+                (button.ID == (uint)ControlID.AutoRailingsOnRadioButton ? 1 : 0),
                 0);
             
         }
