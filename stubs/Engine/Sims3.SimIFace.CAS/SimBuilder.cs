@@ -8,7 +8,7 @@ namespace Sims3.SimIFace.CAS
 	{
 		public static KeyValuePair<string, Dictionary<string, Complate>> GetPresetEntryFromPresetString(string preset)
 		{
-			return new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, new Dictionary<string, Complate>());
+			return new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, null);
 		}
 
 		public static string GetPresetStringFromPresetEntry(KeyValuePair<string, Dictionary<string, Complate>> entry)
