@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Sims3.Metadata;
-using Sims3.UI.Common;
 using Sims3.UI.Controller;
 
 namespace Sims3.UI.CAS

@@ -4,7 +4,6 @@ using Sims3.SimIFace.CAS;
 using Sims3.UI.CAS;
 using System.Collections.Generic;
 using Math = System.Math;
-using Common = Sims3.UI.Common;
 
 namespace Sims3.UI.CAS
 {
