@@ -249,10 +249,12 @@ namespace Sims3.SimIFace
 			}
 		}
 
-		// The newest visible, enabled window with that control ID (modal dialogs and new layouts first).
+		// The newest visible, enabled window with that control ID, in the modal window first.
 		private Node Find(uint id)
 		{
-			return FindIn(mMain, n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0);
+			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0;
+			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
+			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)

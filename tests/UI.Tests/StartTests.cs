@@ -1,0 +1,59 @@
+using System.Linq;
+using Sims3.Game;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Sims3.UI.Tests
+{
+	// The engine is one per process: every test runs on the UI that the start's own boot code brings up.
+	[Collection("UI")]
+	public class StartTests
+	{
+		public StartTests()
+		{
+			Host.Boot();
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		// J1: the main menu comes up, the installation check refuses, and the game quits.
+		[Fact]
+		public void MainMenuComesUpAndTheLicenceCheckQuitsTheGame()
+		{
+			GameStandIn.Set("LocalizationModel.LocalizeString", "Refused");
+			string screen = Host.ShowMainMenu();
+			Assert.Contains("MainMenu", screen);
+			Assert.Contains("\"Refused\"", screen);
+			Assert.False(Host.QuitRequested);
+			for (int i = 0; i < 4 && !Host.QuitRequested; i++)
+			{
+				Host.Execute("click 2");
+			}
+			Assert.True(Host.QuitRequested);
+			GameStandIn.Answers.Remove("LocalizationModel.LocalizeString");
+		}
+
+		// J4: the accept/cancel prompt shows its text, answers the button clicked, and locks the clock meanwhile.
+		[Theory]
+		[InlineData(2, "True")]
+		[InlineData(3, "False")]
+		public void AcceptCancelPromptAnswersTheButtonClicked(int button, string answer)
+		{
+			string screen = Host.Execute("call Sims3.UI.AcceptCancelDialog.Show \"Sure?\"");
+			Assert.Contains("Text 0x1 \"Sure?\"", screen);
+			Assert.Contains("ClockSpeedModel.LockGameSpeed(Pause)", Calls());
+			int locks = Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed"));
+			screen = Host.Execute("click " + button);
+			Assert.Contains("Sims3.UI.AcceptCancelDialog.Show => " + answer, screen);
+			Assert.DoesNotContain("Sure?", screen);
+			Assert.Equal(locks + 1, Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed")));
+		}
+	}
+}
