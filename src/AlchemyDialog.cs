@@ -165,7 +165,7 @@ namespace Sims3.UI
 		/// The result starts as "Invalid" so that closing without a choice never returns a recipe.
 		/// </summary>
 		public AlchemyDialog(List<AlchemyRecipeEntry> allRecipeList, List<AlchemyRecipeEntry> knownRecipeList)
-			: base(kLayoutName, kExportID, hideOkCancel: true, ModalDialog.PauseMode.PauseSimulator)
+			: base(kLayoutName, kExportID, windowModal: true, ModalDialog.PauseMode.PauseSimulator)
 		{
 			mRecipeTable = (mModalDialogWindow.GetChildByID(224087920u, recurse: true) as TableContainer);
 			mRecipeTable.SelectionChanged += OnRowSelected;

@@ -1431,7 +1431,7 @@ namespace Sims3.UI
 
 		private void OnPreviewButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
-			ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Blueprint:ProcessingText"), throwAway: false, createLegacyContent: true);
+			ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Blueprint:ProcessingText"), delay: false, sleep: true);
 			EnterPreviewMode();
 			Simulator.AddObject(new OneShotFunctionTask(RealizeTask));
 		}
@@ -1615,7 +1615,7 @@ namespace Sims3.UI
 				if (World.HandToolGetObjectHeld() != ObjectGuid.InvalidObjectGuid)
 				{
 					mCatalogGrid.SelectedItem = -1;
-					mBuyModel.SelectBuyProduct(null, bIgnoreFunds: false);
+					mBuyModel.SelectBuyProduct(null, bHide: false);
 					return;
 				}
 				ClearTools();
@@ -1793,7 +1793,7 @@ namespace Sims3.UI
 				mPuckController.LiveModeEnabled = false;
 				mPuckController.mIsBuildModeDisabled = true;
 				mPuckController.mIsBuyModeDisabled = true;
-				BorderTreatmentsController.SetButtonEnabled(enable: false);
+				BorderTreatmentsController.SetButtonEnabled(enabled: false);
 				UIManager.GetSceneWindow().StopForwardingAllEvents();
 				if (mTriggerHandleBlueprintPreview != uint.MaxValue)
 				{
@@ -1835,7 +1835,7 @@ namespace Sims3.UI
 				mPuckController.BuildModeEnabled = true;
 				mPuckController.BuyModeEnabled = true;
 				mPuckController.LiveModeEnabled = true;
-				BorderTreatmentsController.SetButtonEnabled(enable: true);
+				BorderTreatmentsController.SetButtonEnabled(enabled: true);
 				if (mTriggerHandleBlueprintPreview != uint.MaxValue)
 				{
 					UIManager.GetSceneWindow().DeactivateTriggerHook(mTriggerHandleBlueprintPreview);

@@ -80,7 +80,7 @@ namespace Sims3.UI
             BBCompositorManager.Unload();
             // Inventory mode is turned off before the inventory placement callback is removed.
             this.SetInventoryMode(false);
-            World.OnPlaceObjectIntoInventoryCallback -= new World.InventoryEventHandler(this.OnPlaceObjectIntoInventory);
+            World.OnPlaceObjectIntoInventoryCallback -= new World.InventoryEventHandler(OnPlaceObjectIntoInventory);
             World.UnloadHeightMapRelatedData(false);
             // A pending auto-place task and its notification are torn down before the base
             // dispose, so neither outlives the window.

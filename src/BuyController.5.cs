@@ -340,7 +340,7 @@ namespace Sims3.UI
                     instanceName = "Store" + instanceName;
                 }
                 ResourceKey uiLayoutKey = ResourceKey.CreateUILayoutKey(instanceName, 0);
-                Window tabWindow = UIManager.LoadLayout(uiLayoutKey).GetWindowByExportID(1);
+                WindowBase tabWindow = UIManager.LoadLayout(uiLayoutKey).GetWindowByExportID(1);
                 TabControl newTabControl = tabWindow as TabControl;
                 newTabControl.Tag = data.Tag;
                 newTabControl.TooltipText = data.TooltipText;

@@ -157,7 +157,7 @@ namespace Sims3.UI
 			Text text = (mNotificationWindow.GetChildByID((uint)ControlIDs.kPostText, true) as Text);
 			text.Caption = mText;
 
-			Window bg = mNotificationWindow;
+			WindowBase bg = mNotificationWindow;
 
 			TextEdit editText = (mNotificationWindow.GetChildByID((uint)ControlIDs.kPostTextEdit, true) as TextEdit);
 
@@ -301,7 +301,6 @@ namespace Sims3.UI
 
 				default:
 				{
-					Window memImage;
 					memImage = mNotificationWindow.GetChildByID((uint)ControlIDs.kMemoryBG, true) as Window;
 					memImage.Visible = false;
 					memImage = mNotificationWindow.GetChildByID((uint)ControlIDs.kThumbOneImage, true) as Window;

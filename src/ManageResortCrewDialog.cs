@@ -48,7 +48,7 @@ namespace Sims3.UI
 		/// shown; costs must have at least as many entries as the rows reached.
 		/// </summary>
 		protected ManageResortCrewDialog(List<int> qualityCounts, float[] costs, int maxEmployees)
-			: base("ManageResortCrewDialog", 65536, hideOkCancel: true, ModalDialog.PauseMode.PauseSimulator)
+			: base("ManageResortCrewDialog", 65536, windowModal: true, ModalDialog.PauseMode.PauseSimulator)
 		{
 			if (!(mModalDialogWindow != null))
 			{

@@ -777,10 +777,10 @@ public class ObjectPicker : Window
                     case ColumnType.kRelationship:
                         {
                             RelationshipColumn relationshipColumn = columnInfo as RelationshipColumn;
-                            // Pet images are turned off in this constructor. Whether a
+                            // Cheat dragging is turned off in this constructor. Whether a
                             // relationship is pet-to-pet is passed separately through
                             // SetRelationshipImage.
-                            TableRelationshipController tableRelationshipController = new TableRelationshipController(cellWindows[i], usePetRelImages: false);
+                            TableRelationshipController tableRelationshipController = new TableRelationshipController(cellWindows[i], enableCheats: false);
                             tableRelationshipController.Number = relationshipColumn.Relationship;
                             if (relationshipColumn.bFillInfo)
                             {

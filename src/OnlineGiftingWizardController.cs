@@ -363,7 +363,7 @@ namespace Sims3.UI
             }
 
             // The returned image name is not used here.
-            string dummyString = mWizardModel.GetImageNameForSteps();
+            List<UIImage> dummyString = mWizardModel.GetImageNameForSteps();
 
             // Bring the correct step into focus
             mFlowWindows[(int)p].Visible = true;

@@ -484,7 +484,7 @@ namespace Sims3.UI
 		/// </summary>
 		private void OnTemperatureRadioClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
-			int buttonID = eventArgs.ButtonID;
+			uint buttonID = eventArgs.ButtonID;
 			switch (buttonID)
 			{
 			case 233060188:

@@ -71,7 +71,7 @@ namespace Sims3.UI
                         break;
                     }
 
-                    Button itemButton = mNotificationWindow.GetChildByID( (uint)(ControlIDs.FSItem1 + i), true ) as Button;
+                    Button itemButton = mNotificationWindow.GetChildByID( (uint)(ControlIDs.FSItem1 + (uint)i), true ) as Button;
                     itemButton.Visible = true;
                     itemButton.Click += new UIEventHandler<UIButtonClickEventArgs>( OnLearnMore );
                     // The tag holds the list index that OnLearnMore reads back to pick the item.
@@ -96,7 +96,7 @@ namespace Sims3.UI
                 for (int i = mItemList.Count; i < kMaxItems; i++)
                 {
                     // Hide buttons if the list isn't full
-                    Button itemButton = mNotificationWindow.GetChildByID( (uint)(ControlIDs.FSItem1 + i), true ) as Button;
+                    Button itemButton = mNotificationWindow.GetChildByID( (uint)(ControlIDs.FSItem1 + (uint)i), true ) as Button;
                     itemButton.Visible = false;
                     delta -= itemButton.Area.Height + 5; // Add 5 for the padding
                 }
@@ -137,7 +137,7 @@ namespace Sims3.UI
                     break;
                 }
 
-                Button itemButton = mNotificationWindow.GetChildByID( (uint)(ControlIDs.FSItem1 + i), true ) as Button;
+                Button itemButton = mNotificationWindow.GetChildByID( (uint)(ControlIDs.FSItem1 + (uint)i), true ) as Button;
                 itemButton.Click -= new UIEventHandler<UIButtonClickEventArgs>( OnLearnMore );
             }
 

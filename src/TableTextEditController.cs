@@ -66,7 +66,7 @@ namespace Sims3.UI
             TableTextEditController otherController = obj as TableTextEditController;
             if(otherController != null)
             {
-                return Comparer.Compare(Entry, otherController.Entry);
+                return EAText.Comparer.Compare(Entry, otherController.Entry);
             }
 
             return 0;

@@ -375,7 +375,7 @@ namespace Sims3.UI
                 {
                     // In CAS the name and portrait strip is hidden, and the dialog's top edge is
                     // moved down by that strip's height.
-                    Window topPortion = mModalDialogWindow.GetChildByID((uint)ControlIDs.TopPortionWindow, true);
+                    WindowBase topPortion = mModalDialogWindow.GetChildByID((uint)ControlIDs.TopPortionWindow, true);
                     topPortion.Visible = false;
 
                     Area = mModalDialogWindow.Area;

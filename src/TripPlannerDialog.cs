@@ -236,7 +236,7 @@ namespace Sims3.UI
             uint i;
             for (i = 0; i < 10; ++i)
             {
-                mDurationText[i] = mModalDialogWindow.GetChildByID((uint)(ControlID.kTextDurationStart + (int)i), true) as Text;
+                mDurationText[i] = mModalDialogWindow.GetChildByID((uint)(ControlID.kTextDurationStart + i), true) as Text;
             }
 
             // Gap between the first two labels as laid out, i.e. the slot width for one step.

@@ -121,7 +121,7 @@ namespace Sims3.UI
 				ImageDrawable imageDrawable = window.Drawable as ImageDrawable;
 				if (imageDrawable != null && simDesc != null)
 				{
-					ThumbnailKey key = simDesc.GetThumbnailKey((ThumbnailSize)1, 0u);
+					ThumbnailKey key = simDesc.GetThumbnailKey((ThumbnailSize)1, 0);
 					key.mCamera = ThumbnailCamera.Normal;
 					imageDrawable.Image = UIManager.GetThumbnailImage(key);
 					window.Invalidate();

@@ -244,7 +244,7 @@ namespace Sims3.UI.Controller
          // Color channels are 0..255 and the compositor takes 0..1, so 128 becomes about 0.502.
          Sims3.SimIFace.Vector3 clr = new Sims3.SimIFace.Vector3((float)color.Red / 255f, (float)color.Green / 255f, (float)color.Blue / 255f);
          string preset = mEyePartPreset.mPresetString;
-         KeyValuePair<string, Dictionary<string, Complate>> entry = CompositorUtil.GetPresetEntry(preset);
+         KeyValuePair<string, Dictionary<string, Complate>> entry = CompositorUtil.GetPresetEntry(preset, 0, false);
 
          // Only the first material variable, "Pattern A", carries the eye colour; the other three
          // names are not read here.
@@ -307,7 +307,7 @@ namespace Sims3.UI.Controller
                  for (uint presetIndex = 0; presetIndex < count; presetIndex++)
                  {
                      string p = CASUtils.PartDataGetPreset(mEyePartPreset.mPart.Key, presetIndex);
-                     KeyValuePair<string, Dictionary<string, Complate>> entry = CompositorUtil.GetPresetEntry(p);
+                     KeyValuePair<string, Dictionary<string, Complate>> entry = CompositorUtil.GetPresetEntry(p, 0, false);
                      Complate comp = entry.Value[kMaterialVariableNames[0]];
 
                      Sims3.SimIFace.Vector3 existingColor = CompositorUtil.GetPatternColor(comp, 0);
@@ -378,7 +378,7 @@ namespace Sims3.UI.Controller
      Sims3.SimIFace.Color GetEyeColor()
      {
          string preset = mEyePartPreset.mPresetString;
-         KeyValuePair<string, Dictionary<string, Complate>> entry = CompositorUtil.GetPresetEntry(preset);
+         KeyValuePair<string, Dictionary<string, Complate>> entry = CompositorUtil.GetPresetEntry(preset, 0, false);
          string matVar = kMaterialVariableNames[0];
 
          Complate comp = entry.Value[matVar];

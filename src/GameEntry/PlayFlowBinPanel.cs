@@ -51,7 +51,7 @@ namespace Sims3.UI.GameEntry
 					case SortType.Name:
 						// A null household name sorts as an empty string, so unnamed households
 						// come first in the forward order.
-						return Comparer.Compare(item1.HouseholdName == null ? "" : item1.HouseholdName, item2.HouseholdName == null ? "" : item2.HouseholdName);
+						return EAText.Comparer.Compare(item1.HouseholdName == null ? "" : item1.HouseholdName, item2.HouseholdName == null ? "" : item2.HouseholdName);
 					case SortType.Funds:
 						// Funds, export time and modified time compare item2 against item1, so
 						// their forward order is largest or newest first. Name and Difficulty run

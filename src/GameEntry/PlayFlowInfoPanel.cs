@@ -568,7 +568,7 @@ namespace Sims3.UI.GameEntry
                     {
                         // The info handed to the import flow is looked up again by content id in
                         // the bin model rather than taken from the shown copy.
-                        UIBinInfo info = Responder.Instance.BinModel.FindExportBinInfo(mInfo.ContentId);
+                        IExportBinContents info = Responder.Instance.BinModel.FindExportBinInfo(mInfo.ContentId);
                         pi.HouseholdSelectApproved(info);
                     }
                 }

@@ -395,7 +395,7 @@ namespace Sims3.UI.GameEntry
 					// Setup Handler so we can hide the puck if the focus leaves our controls.
 					mWallModeGroup.FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(OnWallModeFocusChange);
 					mWallModeGroup.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(OnWallModeFocusChange);
-					foreach (Window mode in mWallModes)
+					foreach (Button mode in mWallModes)
 					{
 						mode.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(OnWallModeFocusChange);
 					}
@@ -411,7 +411,7 @@ namespace Sims3.UI.GameEntry
 					// Remove Handlers
 					mWallModeGroup.FocusLost -= new UIEventHandler<UIFocusChangeEventArgs>(OnWallModeFocusChange);
 					mWallModeGroup.FocusAcquired -= new UIEventHandler<UIFocusChangeEventArgs>(OnWallModeFocusChange);
-					foreach (Window mode in mWallModes)
+					foreach (Button mode in mWallModes)
 					{
 						mode.FocusAcquired -= new UIEventHandler<UIFocusChangeEventArgs>(OnWallModeFocusChange);
 					}

@@ -199,7 +199,7 @@ namespace Sims3.UI.Hud
 
 			// All and FilterBy show every category; any other tag shows only rewards in
 			// exactly that category.
-			LifetimeRewardCategories filterType = (LifetimeRewardCategories)mFiltersDropdown.EntryTags[mFiltersDropdown.CurrentSelection];
+			LifetimeRewardCategories filterType = (LifetimeRewardCategories)mFiltersDropdown.EntryTags[(int)mFiltersDropdown.CurrentSelection];
 
 			foreach (List<IUIRewardTrait> rewardList in mStoreItemDictionary.Values)
 			{

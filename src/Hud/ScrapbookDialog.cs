@@ -362,7 +362,7 @@ namespace Sims3.UI.Hud
 			if (this.mBioSaveButton != null && !this.mBioSaveButton.Enabled)
 			{
 				this.mBioSaveButton.Enabled = true;
-				this.mBioSaveButton.EffectList[0].TriggerEffect(false);
+				(this.mBioSaveButton.EffectList[0] as EffectBase).TriggerEffect(false);
 			}
 			eventArgs.Handled = true;
 		}
@@ -370,7 +370,7 @@ namespace Sims3.UI.Hud
 		{
 			// Disabling and resetting the effect means the next edit re-enables the button.
 			this.mBioSaveButton.Enabled = false;
-			this.mBioSaveButton.EffectList[0].ResetEffect(false);
+			(this.mBioSaveButton.EffectList[0] as EffectBase).ResetEffect(false);
 			this.mHudModel.GetSimDescription().Bio = this.mBioTextEdit.Caption;
 			eventArgs.Handled = true;
 		}

@@ -17,6 +17,16 @@ namespace Sims3.SimIFace
 			get { return Value != 0uL; }
 		}
 
+		public int CompareTo(object obj)
+		{
+			return Value.CompareTo(((ObjectGuid)obj).Value);
+		}
+
+		public T ObjectFromId<T>() where T : class
+		{
+			return null;
+		}
+
 		public static bool operator ==(ObjectGuid a, ObjectGuid b)
 		{
 			return a.Value == b.Value;
