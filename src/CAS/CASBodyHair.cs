@@ -900,7 +900,7 @@ namespace Sims3.UI.CAS
 
                     for (int i = 0; i < kNumHairColors; i++)
                     {
-                        WindowBase idx = swatch.GetChildByID((uint)(ControlIDs.ItemThumbnailColor1 + i), false);
+                        WindowBase idx = swatch.GetChildByID((uint)(ControlIDs.ItemThumbnailColor1 + (uint)i), false);
                         // Swatches beyond the number of colors the preset holds are hidden. At
                         // most kNumHairColors are ever shown.
                         if (i < colorInfo.Colors.Length)

@@ -41,7 +41,7 @@ namespace Sims3.UI.CAS
 		Window mBioWindow = null;
 		FadeEffect mFadeEffect = null;
 		float mFadeTime;
-		CASState mTargetState = null;
+		CASState mTargetState = CASState.None;
 		UINodeShutdownCallback mUINodeShutdown = null;
 		static Layout sCharacterLayout = null;
 		internal static CASCharacter gSingleton = null;

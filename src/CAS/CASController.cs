@@ -811,7 +811,7 @@ namespace Sims3.UI.CAS
             return true;
         }
 
-        internal bool SetFullbodyCam(bool lerp)
+        internal bool SetFullbodyCam(bool value)
         {
             CASAgeGenderFlags species = Responder.Instance.CASModel.Species;
             // Full body uses the body camera for humans and the legs camera for every other
@@ -824,7 +824,7 @@ namespace Sims3.UI.CAS
 
             UpdateSimPostureAndPosition(false);
 
-            RefreshCamera(lerp ? CASCameraLerp.LERP_FAST : CASCameraLerp.LERP_IMMEDIATE);
+            RefreshCamera(value ? CASCameraLerp.LERP_FAST : CASCameraLerp.LERP_IMMEDIATE);
             return true;
         }
 

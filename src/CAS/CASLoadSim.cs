@@ -909,7 +909,7 @@ namespace Sims3.UI.CAS
                 // household limits, and clears the undo stack so undo cannot step back into
                 // browsing.
                 cASModel.RequestReplaceSim(Responder.Instance.CASModel.PreviewSimIndex);
-                cASModel.RequestUpdateCurrentSim(forceCount: true);
+                cASModel.RequestUpdateCurrentSim(bAllCategories: true);
                 cASModel.RequestClearStack();
             }
             // The return state is switched to the sim or pet editor to match what was loaded.
@@ -1072,7 +1072,7 @@ namespace Sims3.UI.CAS
                 if (simDescriptionKeyPair.mSimDesc.IsValid)
                 {
                     mCurrSimDescKeyPair = simDescriptionKeyPair;
-                    cASModel.RequestLoadSim(simDescriptionKeyPair.mSimDesc, updateHistory: true);
+                    cASModel.RequestLoadSim(simDescriptionKeyPair.mSimDesc, inHousehold: true);
                     SetCustomButtonStates();
                     UpdateTooltips(simDescriptionKeyPair.mSimDesc.Species);
                 }

@@ -208,7 +208,7 @@ public class CASMermaid : Window, ICASUINode
                 controlIDs = ControlIDs.TopButton;
             }
 
-            Button button = GetChildByID((uint)controlIDs, includeSubChildren: true) as Button;
+            Button button = GetChildByID((uint)controlIDs, recurse: true) as Button;
             if (button != null)
             {
                 button.Selected = true;

@@ -235,7 +235,7 @@ namespace Sims3.UI.CAS
 				// The controller is not deactivated when the close leads to the Dresser top state.
 				if (mTargetState.mTopState != CASTopState.Dresser)
 				{
-					CASController.Singleton.Activate(activate: false);
+					CASController.Singleton.Activate(fastTransition: false);
 				}
 				// Unload is queued as a one-shot task rather than called here, so the layout is
 				// not disposed while its own fade event is still being handled.
@@ -287,7 +287,7 @@ namespace Sims3.UI.CAS
 				// was Beard or BodyHair and the button is now hidden for this age or occult type,
 				// it falls back to Hair.
 				CASController.Singleton.mCurrUINode = this;
-				CASController.Singleton.SetFullbodyCam(state: true);
+				CASController.Singleton.SetFullbodyCam(value: true);
 				CASPhysicalState mLastPhysicalState = sLastPhysicalState;
 				bool flag = false;
 				switch (mLastPhysicalState)
@@ -356,7 +356,7 @@ namespace Sims3.UI.CAS
 				{
 					this.UINodeShutdown(state);
 				}
-				CASController.Singleton.Activate(activate: false);
+				CASController.Singleton.Activate(fastTransition: false);
 				Unload();
 				break;
 			}

@@ -582,7 +582,7 @@ namespace Sims3.UI.CAS
 
             for (int i = 0; i < mMaxTraits; i++)
             {
-                Button button = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + i), true) as Button;
+                Button button = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + (uint)i), true) as Button;
                 if (button != null)
                 {
                     button.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Traits:AddTraits");
@@ -596,7 +596,7 @@ namespace Sims3.UI.CAS
 
         void UpdateExternalTraitIcon(int index, ITraitEntryInfo trait)
         {
-            Button iconHost = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + index), true) as Button;
+            Button iconHost = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + (uint)index), true) as Button;
             if (iconHost != null)
             {
                 MultiDrawable drawable = iconHost.Drawable as MultiDrawable;
@@ -665,7 +665,7 @@ namespace Sims3.UI.CAS
             int index = 0;
             for (; index < mMaxTraits; index++)
             {
-                WindowBase window = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + index), true);
+                WindowBase window = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + (uint)index), true);
                 window.Position = new Vector2(x + index * (traitIconWidth + gap), y);
 
                 // Make the glows visible.
@@ -678,7 +678,7 @@ namespace Sims3.UI.CAS
             for (; index < kDefaultNumTraits; index++)
             {
                 // Hack disable the other traits.
-                WindowBase window = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + index), true);
+                WindowBase window = mTraitsWindow.GetChildByID((uint)(ControlIDs.ExternalTraitIcon1 + (uint)index), true);
                 window.Visible = false;
 
                 // Disable the glow checkmarks as well.

@@ -42,7 +42,7 @@ namespace Sims3.UI.CAS
         public CASPhysicalState mPhysicalState;
         public CASClothingState mClothingState;
 
-        public CASState(CASTopState topState, CASMidState midState, CASPhysicalState physicalState, CASClothingState clothingState)
+        public CASState(CASTopState topState, CASMidState midState = CASMidState.None, CASPhysicalState physicalState = CASPhysicalState.None, CASClothingState clothingState = CASClothingState.None)
         {
             mTopState = topState;
             mMidState = midState;

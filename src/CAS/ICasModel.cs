@@ -373,7 +373,7 @@ namespace Sims3.UI.CAS
         void Quit();
         string GetDesignPreset(CASPart part);
         KeyValuePair<string, Dictionary<string, Complate>> GetDesignPresetEntry(CASPart part);
-        void RequestAddCASPart(CASPart part, bool randomizeDesign);
+        void RequestAddCASPart(CASPart part, bool randomizeDesign = false);
         void RequestAddCASPart(CASPart part, string preset);
         void RequestAddCASPartAndApplyBlend(CASPart part, BaseBlend blend, float blendAmount);
         void RequestRemoveCASPart(CASPart part);
@@ -414,7 +414,7 @@ namespace Sims3.UI.CAS
 
         bool ShareOutfit(string packageName, string description, ulong uniformComponents);
         void EditCASPart();
-        void SimsVisible(bool visible);
+        void SimsVisible(bool value);
         bool EditingExistingSim();
 
         void LTRForceChangeState(ISimDescription simDesc1, ISimDescription simDesc2, LongTermRelationshipTypes relation);

@@ -405,7 +405,7 @@ namespace Sims3.UI.CAS.CAP
         /// colors[i-1] is written to the variable "Color{i}" as "x,y,z,1", so alpha is always
         /// stored as 1. Slots the complate does not define are skipped.
         /// </summary>
-        private KeyValuePair<string, Dictionary<string, Complate>> InjectCoatColors(Color[] colors, KeyValuePair<string, Dictionary<string, Complate>> presetEntry)
+        private static KeyValuePair<string, Dictionary<string, Complate>> InjectCoatColors(Color[] colors, KeyValuePair<string, Dictionary<string, Complate>> presetEntry)
         {
             Complate complate = null;
             if (presetEntry.Value.TryGetValue(presetEntry.Key, out complate))

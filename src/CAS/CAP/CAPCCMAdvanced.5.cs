@@ -139,7 +139,7 @@ namespace Sims3.UI.CAS.CAP
 			CAPSmallSingleColorPickerDialog.OnColorSaved += this.OnColorShiftSaved;
 			CAPSmallSingleColorPickerDialog.OnDialogClosed += this.OnDialogShiftClosed;
 			KeyValuePair<string, Dictionary<string, Complate>> patterns = CompositorUtil.GetPatternsFromCASPart(casPart);
-			Color[] coatColors = this.ExtractCoatColors(patterns, false);
+			Color[] coatColors = ExtractCoatColors(patterns, false);
 			if (coatColors != null)
 			{
 				// The picker starts from the first coat colour.
@@ -233,7 +233,7 @@ namespace Sims3.UI.CAS.CAP
 						if (this.mLinkedCompParts.Contains(comparableCASPart))
 						{
 							KeyValuePair<string, Dictionary<string, Complate>> patterns = CompositorUtil.GetPatternsFromCASPart(comparableCASPart.CASPart);
-							this.UpdateColors(itemGridCellItem.mWin, this.ExtractCoatColors(patterns, false));
+							this.UpdateColors(itemGridCellItem.mWin, ExtractCoatColors(patterns, false));
 						}
 					}
 					this.ReselectCurrentHairPresetItem();

@@ -125,8 +125,8 @@ namespace Sims3.UI.CAS.CAP
         private int mInitialSliderValue;
         private CASPartPreset mBlankPartPreset;
         private OutfitCategories mInitialOutfitCategory = OutfitCategories.Formal;
-        private readonly Vector2 kInvalidMousePos = new Vector2(-1f, -1f);
-        private readonly StockCursorIds[] kCursors = new StockCursorIds[]
+        private static readonly Vector2 kInvalidMousePos = new Vector2(-1f, -1f);
+        private static readonly StockCursorIds[] kCursors = new StockCursorIds[]
         {
             StockCursorIds.SizeWE,
             StockCursorIds.SizeNWSE,

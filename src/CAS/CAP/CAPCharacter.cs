@@ -21,7 +21,7 @@ namespace Sims3.UI.CAS.CAP
 
         private FadeEffect mFadeEffect = null;
         private float mFadeTime;
-        private CASState mTargetState = null;
+        private CASState mTargetState = CASState.None;
         public event UINodeShutdownCallback UINodeShutdown;
 
         private uint mCurrentPlayingSound = 0;

@@ -748,7 +748,7 @@ namespace Sims3.UI.CAS.CAP
 				num++;
 			}
 			int num2 = 0;
-			using (ArrayList.Enumerator enumerator = this.mPartsList.GetEnumerator())
+			IEnumerator enumerator = this.mPartsList.GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{

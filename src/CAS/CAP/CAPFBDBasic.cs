@@ -87,7 +87,7 @@ namespace Sims3.UI.CAS.CAP
 		/// Next state.
 		/// NOTE: The CAS UI controller handles the Forward/Back concept.
 		/// </summary>
-		private CASState mTargetState = null;
+		private CASState mTargetState = CASState.None;
 
 		/// <summary>
 		/// Handlers of the UINodeShutdown event.

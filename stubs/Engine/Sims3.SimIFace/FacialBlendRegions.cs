@@ -14,6 +14,8 @@ namespace Sims3.SimIFace
 		FBDLightLoEar,
 		FBDEyes,
 		FBDNose,
+		FBDHead,
+		FBDMouth,
 		FBDTorsoDetail,
 		FBDLowerLegDetail
 	}
