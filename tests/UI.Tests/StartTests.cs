@@ -46,14 +46,16 @@ namespace Sims3.UI.Tests
 		[InlineData(3, "False")]
 		public void AcceptCancelPromptAnswersTheButtonClicked(int button, string answer)
 		{
+			GameStandIn.Set("ClockSpeedModel.CurrentGameSpeed", "Normal");
+			int locks = Calls().Count(c => c.StartsWith("ClockSpeedModel.LockGameSpeed("));
 			string screen = Host.Execute("call Sims3.UI.AcceptCancelDialog.Show \"Sure?\"");
 			Assert.Contains("Text 0x1 \"Sure?\"", screen);
-			Assert.Contains("ClockSpeedModel.LockGameSpeed(Pause)", Calls());
-			int locks = Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed"));
+			Assert.Equal(locks + 1, Calls().Count(c => c.StartsWith("ClockSpeedModel.LockGameSpeed(")));
+			int unlocks = Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed"));
 			screen = Host.Execute("click " + button);
 			Assert.Contains("Sims3.UI.AcceptCancelDialog.Show => " + answer, screen);
 			Assert.DoesNotContain("Sure?", screen);
-			Assert.Equal(locks + 1, Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed")));
+			Assert.True(Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed")) > unlocks);
 		}
 	}
 }

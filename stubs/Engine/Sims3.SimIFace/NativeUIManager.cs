@@ -49,6 +49,7 @@ namespace Sims3.SimIFace
 			public int FirstColumn, FirstRow;
 			public int ExportID = -1;
 			public bool IsWindow;
+			public UIDrawableType Drawable = UIDrawableType.kStdDrawable;
 		}
 
 		private class Hook
@@ -471,7 +472,7 @@ namespace Sims3.SimIFace
 		}
 
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
-		// id, export, caption, tooltip, visible, enabled, selected, area ("left top right bottom"),
+		// id, export, caption, tooltip, visible, enabled, selected, area ("left top right bottom"), drawable,
 		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
@@ -496,6 +497,10 @@ namespace Sims3.SimIFace
 				string[] parts = xml.GetAttribute("area").Split(' ');
 				node.Props[kPropArea] = new Rect(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture),
 					float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+			}
+			if (xml.HasAttribute("drawable"))
+			{
+				node.Drawable = (UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + xml.GetAttribute("drawable") + "Drawable");
 			}
 			if (xml.HasAttribute("columns"))
 			{
@@ -923,11 +928,14 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = UIDrawableType.kStdDrawable;
-				if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
-				else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
-				else if (node.ClassId == kClassIds["Scrollbar"]) type = UIDrawableType.kScrollbarDrawable;
-				else if (node.ClassId == kClassIds["Slider"]) type = UIDrawableType.kSliderDrawableWin;
+				UIDrawableType type = node.Drawable;
+				if (type == UIDrawableType.kStdDrawable)
+				{
+					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
+					else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
+					else if (node.ClassId == kClassIds["Scrollbar"]) type = UIDrawableType.kScrollbarDrawable;
+					else if (node.ClassId == kClassIds["Slider"]) type = UIDrawableType.kSliderDrawableWin;
+				}
 				drawable = NewNode((uint)type).Handle;
 				node.Props[key] = drawable;
 			}
