@@ -199,7 +199,7 @@ namespace Sims3.SimIFace
 			return false;
 		}
 
-		// The visible window tree as text: class, ID, caption, and whether disabled or selected.
+		// The visible window tree as text: class, ID, caption, and whether disabled or selected (empty plain windows left out).
 		public string Screen()
 		{
 			StringBuilder text = new StringBuilder();
@@ -230,6 +230,10 @@ namespace Sims3.SimIFace
 				}
 			}
 			string caption = Get<string>(node, kPropCaption);
+			if (name == "Window" && string.IsNullOrEmpty(caption) && !node.Children.Exists(c => (Get<uint>(c, kPropFlags) & kFlagVisible) != 0))
+			{
+				return;
+			}
 			text.Append(' ', depth * 2).Append(name).Append(" 0x").Append(Get<uint>(node, kPropID).ToString("X"));
 			if (!string.IsNullOrEmpty(caption))
 			{
