@@ -213,6 +213,11 @@ namespace Sims3.SimIFace
 			{
 				return;
 			}
+			StringBuilder children = new StringBuilder();
+			foreach (Node child in node.Children)
+			{
+				Print(child, depth + 1, children);
+			}
 			string name = "Window";
 			foreach (KeyValuePair<string, uint> pair in kClassIds)
 			{
@@ -226,11 +231,11 @@ namespace Sims3.SimIFace
 			{
 				if (pair.Value == custom && custom != 0)
 				{
-					name = pair.Key.Substring(pair.Key.LastIndexOf('.') + 1);
+					name = pair.Key.Substring(pair.Key.LastIndexOfAny(new char[] { '.', '+' }) + 1);
 				}
 			}
 			string caption = Get<string>(node, kPropCaption);
-			if (name == "Window" && string.IsNullOrEmpty(caption) && !node.Children.Exists(c => (Get<uint>(c, kPropFlags) & kFlagVisible) != 0))
+			if (name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0)
 			{
 				return;
 			}
@@ -247,11 +252,7 @@ namespace Sims3.SimIFace
 			{
 				text.Append(" [selected]");
 			}
-			text.Append('\n');
-			foreach (Node child in node.Children)
-			{
-				Print(child, depth + 1, text);
-			}
+			text.Append('\n').Append(children);
 		}
 
 		// The newest visible, enabled window with that control ID, in the modal window first.
