@@ -57,5 +57,39 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("Sure?", screen);
 			Assert.True(Calls().Count(c => c.StartsWith("ClockSpeedModel.UnlockGameSpeed")) > unlocks);
 		}
+		// The prompt's keyboard triggers: OK confirms; forward moves the selection to Cancel, which OK then activates.
+		[Theory]
+		[InlineData("0x042B0000", "True")]
+		[InlineData("0x042B0002 0x042B0000", "False")]
+		public void AcceptCancelPromptAnswersItsTriggers(string triggers, string answer)
+		{
+			Host.Execute("call Sims3.UI.AcceptCancelDialog.Show \"Sure?\"");
+			string screen = "";
+			foreach (string code in triggers.Split(' '))
+			{
+				screen = Host.Execute("trigger " + code);
+			}
+			Assert.Contains("Sims3.UI.AcceptCancelDialog.Show => " + answer, screen);
+		}
+
+		// With modal dialogs off the prompt answers false unseen, unless it is forced to show.
+		[Fact]
+		public void AcceptCancelPromptHonoursModalDialogsOff()
+		{
+			ModalDialog.EnableModalDialogs = false;
+			try
+			{
+				string screen = Host.Execute("call Sims3.UI.AcceptCancelDialog.Show \"Quiet?\"");
+				Assert.Contains("Sims3.UI.AcceptCancelDialog.Show => False", screen);
+				Assert.DoesNotContain("Quiet?", screen);
+				screen = Host.Execute("call Sims3.UI.AcceptCancelDialog.Show \"Forced?\" true");
+				Assert.Contains("Text 0x1 \"Forced?\"", screen);
+				Host.Execute("click 3");
+			}
+			finally
+			{
+				ModalDialog.EnableModalDialogs = true;
+			}
+		}
 	}
 }
