@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
+using Sims3.SimIFace;
 using Sims3.Game;
 using Xunit;
 
@@ -32,6 +35,16 @@ namespace Sims3.UI.Tests
 			Assert.Contains("MainMenu", screen);
 			Assert.Contains("\"Refused\"", screen);
 			Assert.False(Host.QuitRequested);
+			// The tooltip manager runs: over the options button, its tooltip comes up in the tooltip layer.
+			Host.NativeUI.SetCursorPosition(new Vector2(1000f, 20f));
+			Stopwatch waited = Stopwatch.StartNew();
+			while (!screen.Contains("Window 0x372D508") && waited.ElapsedMilliseconds < 5000)
+			{
+				Thread.Sleep(50);
+				screen = Host.Frames(1);
+			}
+			Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Refused\"", screen);
+			Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 			for (int i = 0; i < 4 && !Host.QuitRequested; i++)
 			{
 				Host.Execute("click 2");

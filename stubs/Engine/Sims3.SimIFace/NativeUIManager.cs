@@ -22,7 +22,7 @@ namespace Sims3.SimIFace
 		private const uint kPropFlags = 0xEEC1B000, kPropID = 0xEEC1B001, kPropCommandID = 0xEEC1B002, kPropArea = 0xEEC1B005;
 		private const uint kPropCaption = 0xEEC1B00A, kPropCustomControlID = 0x03AA2000, kPropButtonState = 0xEEC1D001;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
-		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kButtonSelected = 0x4;
+		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
 		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
@@ -72,7 +72,7 @@ namespace Sims3.SimIFace
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
 		private UIShuttingDownCallback mShutdownCallback;
-		private Vector2 mCursor;
+		private Vector2 mCursor = new Vector2(-1f, -1f);
 
 		public NativeUIManager(string dataFolder)
 		{
@@ -494,6 +494,7 @@ namespace Sims3.SimIFace
 			{
 				node.Props[0xEEC1B00F] = xml.GetAttribute("tooltip");
 			}
+			node.Props[kPropArea] = new Rect(0f, 0f, 0f, 0f);
 			uint flags = (xml.GetAttribute("visible") == "false" ? 0 : kFlagVisible) | (xml.GetAttribute("enabled") == "false" ? 0 : kFlagEnabled);
 			node.Props[kPropFlags] = flags;
 			node.Props[kPropButtonState] = xml.GetAttribute("selected") == "true" ? kButtonSelected : 0u;
@@ -590,15 +591,19 @@ namespace Sims3.SimIFace
 			mShutdownCallback = callback;
 		}
 
-		// The main window holds the scene window and the UI's top window, whose children are the layers.
+		// The main window holds the scene window and the UI's top window, whose children are the layers
+		// (the mouse passes through the top window and the layers).
 		public void InitUIHierarchy()
 		{
 			Attach(mMain, NewWindow("SceneMgrWindow", kSceneWindowID));
 			Node top = NewWindow("Window", kTopWindowID);
+			top.Props[kPropFlags] = kFlagVisible | kFlagEnabled | kFlagIgnoreMouse;
 			Attach(mMain, top);
 			for (uint id = kTopWindowID + 1; id <= kTopWindowID + 0x16; id++)
 			{
-				Attach(top, NewWindow("Window", id));
+				Node layer = NewWindow("Window", id);
+				layer.Props[kPropFlags] = kFlagVisible | kFlagEnabled | kFlagIgnoreMouse;
+				Attach(top, layer);
 			}
 		}
 
@@ -1292,10 +1297,15 @@ namespace Sims3.SimIFace
 		{
 		}
 
-		// No pointer moves over this screen: no window is under the cursor.
+		// The deepest visible window under the point, the newest first.
 		public uint GetWindowFromPoint(Vector2 pos)
 		{
-			return 0;
+			Node hit = FindIn(mMain, n => n.IsWindow && (Get<uint>(n, kPropFlags) & kFlagIgnoreMouse) == 0 && GetPhysicalArea(n.Handle).Contains(pos));
+			if (hit == null && GetPhysicalArea(mMain.Handle).Contains(pos))
+			{
+				hit = mMain;
+			}
+			return hit != null ? Give(hit) : 0;
 		}
 
 		public void SetOverrideCursor(uint cursorID)
