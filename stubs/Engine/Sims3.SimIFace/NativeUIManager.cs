@@ -21,6 +21,7 @@ namespace Sims3.SimIFace
 
 		private const uint kPropFlags = 0xEEC1B000, kPropID = 0xEEC1B001, kPropCommandID = 0xEEC1B002, kPropArea = 0xEEC1B005;
 		private const uint kPropCaption = 0xEEC1B00A, kPropCustomControlID = 0x03AA2000, kPropButtonState = 0xEEC1D001;
+		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
 		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
@@ -124,6 +125,23 @@ namespace Sims3.SimIFace
 			if (button == null)
 			{
 				return false;
+			}
+			// A toggle flips its Selected bit; a radio button takes it from the others of its group.
+			uint state = Get<uint>(button, kPropButtonState);
+			if (Get<uint>(button, kPropButtonType) == kButtonToggle)
+			{
+				button.Props[kPropButtonState] = state ^ kButtonSelected;
+			}
+			else if (Get<uint>(button, kPropButtonType) == kButtonRadio && button.Parent != null)
+			{
+				foreach (Node other in button.Parent.Children)
+				{
+					if (Get<uint>(other, kPropButtonType) == kButtonRadio && Get<uint>(other, kPropButtonGroup) == Get<uint>(button, kPropButtonGroup))
+					{
+						other.Props[kPropButtonState] = Get<uint>(other, kPropButtonState) & ~kButtonSelected;
+					}
+				}
+				button.Props[kPropButtonState] = state | kButtonSelected;
 			}
 			uint selected = (Get<uint>(button, kPropButtonState) & kButtonSelected) != 0 ? 1u : 0u;
 			return Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
@@ -477,7 +495,8 @@ namespace Sims3.SimIFace
 		}
 
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
-		// id, export, caption, tooltip, visible, enabled, selected, area ("left top right bottom"), drawable,
+		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
+		// area ("left top right bottom"), drawable,
 		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
@@ -503,6 +522,11 @@ namespace Sims3.SimIFace
 				string[] parts = xml.GetAttribute("area").Split(' ');
 				node.Props[kPropArea] = new Rect(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture),
 					float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+			}
+			if (xml.HasAttribute("buttonType"))
+			{
+				node.Props[kPropButtonType] = xml.GetAttribute("buttonType") == "Toggle" ? kButtonToggle : xml.GetAttribute("buttonType") == "Radio" ? kButtonRadio : 1u;
+				node.Props[kPropButtonGroup] = Number(xml.GetAttribute("group"));
 			}
 			if (xml.HasAttribute("drawable"))
 			{
