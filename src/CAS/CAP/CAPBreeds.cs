@@ -7,8 +7,6 @@ using Sims3.UI;
 using Sims3.UI.Controller;
 using Sims3.UI.Hud;
 using Sims3.UI.Store;
-using Command = Sims3.SimIFace.Command;
-using eCamOrientation = Sims3.SimIFace.CAS.CAS.eCamOrientation;
 
 namespace Sims3.UI.CAS.CAP
 {
