@@ -56,7 +56,6 @@ namespace Sims3.SimIFace
 		private class Hook
 		{
 			public uint Window;
-			public string Map;
 			public bool Active = true;
 		}
 
@@ -72,7 +71,6 @@ namespace Sims3.SimIFace
 		private Node mMain;
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
-		private UIShuttingDownCallback mShutdownCallback;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
 
 		public NativeUIManager(string dataFolder)
@@ -306,23 +304,18 @@ namespace Sims3.SimIFace
 		// Calls the UI's event callback with fresh references, as the native side does.
 		private bool Send(uint handle, uint eventType, int arg1, int arg2, int arg3, float f1, string text)
 		{
-			Node node;
-			if (mEventCallback == null || !mNodes.TryGetValue(handle, out node) || !node.Events.Contains(eventType))
-			{
-				return false;
-			}
-			bool result = false;
-			return mEventCallback(Give(node), eventType, Give(node), 0, arg1, arg2, arg3, f1, 0f, 0f, 0f, ref result, text);
+			Node node = NodeOf(handle);
+			return node != null && Send(node, eventType, node, arg1, arg2, arg3, f1, text);
 		}
 
-		private bool SendFrom(Node target, uint eventType, Node source)
+		private bool Send(Node target, uint eventType, Node source, int arg1, int arg2, int arg3, float f1, string text)
 		{
 			if (mEventCallback == null || !target.Events.Contains(eventType))
 			{
 				return false;
 			}
 			bool result = false;
-			return mEventCallback(Give(target), eventType, Give(source), 0, 0, 0, 0, 0f, 0f, 0f, 0f, ref result, null);
+			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, 0f, 0f, 0f, ref result, text);
 		}
 
 		// ---- Windows and handles ----
@@ -390,7 +383,7 @@ namespace Sims3.SimIFace
 			parent.Children.Add(child);
 			if (IsAttached(parent))
 			{
-				Walk(child, n => SendFrom(n, kEventAttach, n));
+				Walk(child, n => Send(n, kEventAttach, n, 0, 0, 0, 0f, null));
 			}
 		}
 
@@ -405,7 +398,7 @@ namespace Sims3.SimIFace
 			child.Parent = null;
 			if (attached)
 			{
-				Walk(child, n => SendFrom(n, kEventDetach, n));
+				Walk(child, n => Send(n, kEventDetach, n, 0, 0, 0, 0f, null));
 			}
 		}
 
@@ -485,11 +478,11 @@ namespace Sims3.SimIFace
 			}
 			foreach (Node control in customControls)
 			{
-				SendFrom(mMain, kEventPreLoad, control);
+				Send(mMain, kEventPreLoad, control, 0, 0, 0, 0f, null);
 			}
 			foreach (Node control in customControls)
 			{
-				SendFrom(mMain, kEventLoad, control);
+				Send(mMain, kEventLoad, control, 0, 0, 0, 0f, null);
 			}
 			return layout;
 		}
@@ -612,7 +605,6 @@ namespace Sims3.SimIFace
 
 		public void RegisterShutdownCallback(UIShuttingDownCallback callback)
 		{
-			mShutdownCallback = callback;
 		}
 
 		// The main window holds the scene window and the UI's top window, whose children are the layers
@@ -1371,7 +1363,6 @@ namespace Sims3.SimIFace
 			uint handle = NewNode(0).Handle;
 			Hook hook = new Hook();
 			hook.Window = winHandle;
-			hook.Map = map;
 			mHooks[handle] = hook;
 			return handle;
 		}
@@ -1478,14 +1469,6 @@ namespace Sims3.SimIFace
 		public Color PickPixel(ResourceKey imageKey, float x, float y)
 		{
 			return new Color(0u);
-		}
-
-		public void Shutdown()
-		{
-			if (mShutdownCallback != null)
-			{
-				mShutdownCallback();
-			}
 		}
 	}
 }
