@@ -4,7 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Sims3.Game
@@ -16,6 +19,8 @@ namespace Sims3.Game
 		public static readonly List<string> Calls = new List<string>();
 		public static readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
 		private static readonly Dictionary<string, GameStandIn> sByName = new Dictionary<string, GameStandIn>();
+		private static readonly Dictionary<string, object> sObjects = new Dictionary<string, object>();
+		private static readonly Dictionary<string, int> sCallCounts = new Dictionary<string, int>();
 
 		public const string RootName = "Responder";
 
@@ -44,6 +49,8 @@ namespace Sims3.Game
 				Calls.Clear();
 			}
 			Answers.Clear();
+			sObjects.Clear();
+			sCallCounts.Clear();
 		}
 
 		// Sets the answer of "Model.Member"; text is converted to the member's type when it is asked.
@@ -95,16 +102,21 @@ namespace Sims3.Game
 			Type returnType = method.ReturnType;
 			if (!(name.StartsWith("get_") && returnType.IsInterface && !Answers.ContainsKey(key)))
 			{
-				Record(key + (name.StartsWith("get_") ? "" : "(" + ShowArgs(args) + ")"));
+				object shown;
+				Record(key + (name.StartsWith("get_") ? "" : "(" + ShowArgs(args) + ")") + (Answers.TryGetValue(key, out shown) ? " => " + System.Convert.ToString(shown, CultureInfo.InvariantCulture) : ""));
 			}
+			FillByRef(key, method.GetParameters(), args);
 			if (returnType == typeof(void))
 			{
 				return null;
 			}
-			object answer;
-			if (Answers.TryGetValue(key, out answer))
+			if (IsSet(key))
 			{
-				return Convert(answer, returnType);
+				return Build(returnType, key);
+			}
+			if (member == "LocalizeString")
+			{
+				return Localized(args);
 			}
 			object nested;
 			if (!mNested.TryGetValue(key, out nested))
@@ -116,6 +128,153 @@ namespace Sims3.Game
 				}
 			}
 			return nested;
+		}
+
+		// The game fills out and ref arguments with what was set for "Model.Method.argument", or on the
+		// K-th call with what was set for "Model.Method.argument.K".
+		private static void FillByRef(string key, ParameterInfo[] parameters, object[] args)
+		{
+			int count;
+			sCallCounts.TryGetValue(key, out count);
+			sCallCounts[key] = ++count;
+			for (int i = 0; i < parameters.Length; i++)
+			{
+				string name = key + "." + parameters[i].Name;
+				if (parameters[i].ParameterType.IsByRef && IsSet(IsSet(name + "." + count) ? name += "." + count : name))
+				{
+					args[i] = Build(parameters[i].ParameterType.GetElementType(), name, args[i]);
+				}
+			}
+		}
+
+		// Without an answer the game's text is its key followed by its parameters, so each screen shows
+		// which text the code chose.
+		private static string Localized(object[] args)
+		{
+			object[] parameters = args[args.Length - 1] as object[] ?? new object[0];
+			string entry = args.OfType<string>().FirstOrDefault() ?? "0x" + System.Convert.ToUInt64(args[0]).ToString("X");
+			return parameters.Length == 0 ? entry : entry + " (" + string.Join(", ", parameters) + ")";
+		}
+
+		// True if an answer was set for the name or for anything under it ("name.Member", "name.K").
+		public static bool IsSet(string name)
+		{
+			return Answers.ContainsKey(name) || Answers.Keys.Any(k => k.StartsWith(name + "."));
+		}
+
+		// What the game hands over under a name: the answer set for it, converted to the type; for a
+		// collection, as many items as the answer says, item K built under "name.K" (a dictionary's key
+		// under "name.K.Key" if set, else under "name.K" if it is an object, else K); a stand-in of that name for an interface; a delegate that records
+		// its calls; else an object (the one given, or one kept under that name) with each public field
+		// and property that has something set under "name.Member" built the same way.
+		public static object Build(Type type, string name, object into = null)
+		{
+			object answer;
+			int count = 0;
+			if (Answers.TryGetValue(name, out answer) && !(answer is string && IsCollection(type) && int.TryParse((string)answer, out count)))
+			{
+				return answer is string && (string)answer != name ? FromText(type, (string)answer, into) : Convert(answer, type);
+			}
+			if (type.IsArray)
+			{
+				Array array = Array.CreateInstance(type.GetElementType(), count);
+				for (int i = 0; i < count; i++)
+				{
+					array.SetValue(Build(type.GetElementType(), name + "." + (i + 1)), i);
+				}
+				return array;
+			}
+			if (IsCollection(type))
+			{
+				Type[] arguments = type.GetGenericArguments();
+				object collection = Default(type, null);
+				for (int i = 1; i <= count; i++)
+				{
+					string item = name + "." + i;
+					if (collection is IDictionary)
+					{
+						object key = IsSet(item + ".Key") ? Build(arguments[0], item + ".Key") : IsComposite(arguments[0]) || arguments[0].IsInterface ? Build(arguments[0], item) : Convert(i.ToString(CultureInfo.InvariantCulture), arguments[0]);
+						((IDictionary)collection).Add(key, Build(arguments[1], item));
+					}
+					else
+					{
+						((IList)collection).Add(Build(arguments[0], item));
+					}
+				}
+				return collection;
+			}
+			if (type.IsInterface)
+			{
+				object standIn;
+				if (!sObjects.TryGetValue(type.FullName + " " + name, out standIn))
+				{
+					GameStandIn known;
+					standIn = sObjects[type.FullName + " " + name] = sByName.TryGetValue(name, out known) && type.IsInstanceOfType(known) ? known : Create(type, name);
+				}
+				return standIn;
+			}
+			if (typeof(Delegate).IsAssignableFrom(type))
+			{
+				return Recorder(type, name);
+			}
+			if (!IsComposite(type))
+			{
+				return Default(type, null);
+			}
+			if (into == null && !sObjects.TryGetValue(name, out into) || !type.IsInstanceOfType(into))
+			{
+				into = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
+			}
+			sObjects[name] = into;
+			foreach (MemberInfo member in type.GetMembers(BindingFlags.Public | BindingFlags.Instance))
+			{
+				FieldInfo field = member as FieldInfo;
+				PropertyInfo property = member as PropertyInfo;
+				if (field != null && !field.IsInitOnly && IsSet(name + "." + field.Name))
+				{
+					field.SetValue(into, Build(field.FieldType, name + "." + field.Name, field.GetValue(into)));
+				}
+				else if (property != null && property.CanWrite && property.GetIndexParameters().Length == 0 && IsSet(name + "." + property.Name))
+				{
+					property.SetValue(into, Build(property.PropertyType, name + "." + property.Name));
+				}
+			}
+			return into;
+		}
+
+		// A value given as text: itself for text, numbers, enums and ids; "null"; else the name under which
+		// it was set (a collection's items, a stand-in, a delegate, an object's members).
+		public static object FromText(Type type, string text, object into = null)
+		{
+			if (text == "null")
+			{
+				return null;
+			}
+			return IsComposite(type) || IsCollection(type) || type.IsInterface || typeof(Delegate).IsAssignableFrom(type) ? Build(type, text, into) : Convert(text, type);
+		}
+
+		private static bool IsCollection(Type type)
+		{
+			return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type) && (type.IsArray || type.IsGenericType && Default(type, null) is ICollection);
+		}
+
+		// A class or struct with members of its own, as against text, numbers, enums and ids.
+		private static bool IsComposite(Type type)
+		{
+			return !type.IsPrimitive && !type.IsEnum && type != typeof(string) && !type.IsInterface && !typeof(Delegate).IsAssignableFrom(type)
+				&& !TypeDescriptor.GetConverter(type).CanConvertFrom(typeof(string)) && type.GetConstructor(new[] { typeof(ulong) }) == null;
+		}
+
+		// A delegate that the game hands in: it records its call and its arguments, and returns the default.
+		private static Delegate Recorder(Type type, string name)
+		{
+			MethodInfo invoke = type.GetMethod("Invoke");
+			ParameterExpression[] parameters = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+			Expression record = Expression.Call(typeof(GameStandIn).GetMethod(nameof(Record), BindingFlags.NonPublic | BindingFlags.Static),
+				Expression.Call(typeof(string).GetMethod(nameof(string.Concat), new[] { typeof(string), typeof(string), typeof(string) }), Expression.Constant(name + "("),
+					Expression.Call(typeof(GameStandIn).GetMethod(nameof(ShowArgs), BindingFlags.NonPublic | BindingFlags.Static), Expression.NewArrayInit(typeof(object), parameters.Select(p => Expression.Convert(p, typeof(object))))),
+					Expression.Constant(")")));
+			return Expression.Lambda(type, Expression.Block(invoke.ReturnType, record, Expression.Default(invoke.ReturnType)), parameters).Compile();
 		}
 
 		private static void Record(string call)
@@ -176,6 +335,11 @@ namespace Sims3.Game
 				{
 					return converter.ConvertFromInvariantString(text);
 				}
+				ConstructorInfo id = target.GetConstructor(new[] { typeof(ulong) });
+				if (id != null)
+				{
+					return id.Invoke(new[] { TypeDescriptor.GetConverter(typeof(ulong)).ConvertFromInvariantString(text) });
+				}
 			}
 			return System.Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
 		}
@@ -199,6 +363,10 @@ namespace Sims3.Game
 			if (value is string)
 			{
 				return "\"" + value + "\"";
+			}
+			if (value is IEnumerable)
+			{
+				return "[" + ShowArgs(((IEnumerable)value).Cast<object>().ToArray()) + "]";
 			}
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}

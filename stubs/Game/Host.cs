@@ -18,6 +18,14 @@ namespace Sims3.Game
 		public const int kFramesPerCommand = 5;
 		private static readonly string[] kQuitCalls = { "MainMenuModel.TransitionToQuit", "OptionsModel.QuitToWindows", "OptionsModel.QuitToWindowsAndSave", "OptionsModel.QuitToWindowsNoCheck", "OptionsModel.QuitToLauncher" };
 
+		private static readonly Dictionary<Responder.GameSubState, CASMode> kCASModes = new Dictionary<Responder.GameSubState, CASMode>
+		{
+			{ Responder.GameSubState.CASDresserMode, CASMode.Dresser }, { Responder.GameSubState.CASMirrorMode, CASMode.Mirror },
+			{ Responder.GameSubState.CASTattooMode, CASMode.Tattoo }, { Responder.GameSubState.CASStylistMode, CASMode.Stylist },
+			{ Responder.GameSubState.CASTackMode, CASMode.Tack }, { Responder.GameSubState.CASCollarMode, CASMode.Collar },
+			{ Responder.GameSubState.CASSurgeryFaceMode, CASMode.PlasticSurgeryFace }, { Responder.GameSubState.CASSurgeryBodyMode, CASMode.PlasticSurgeryBody }
+		};
+
 		public static NativeUIManager NativeUI;
 		private static Responder.GameSubState sState = Responder.GameSubState.None;
 		private static readonly List<string> sResults = new List<string>();
@@ -168,8 +176,22 @@ namespace Sims3.Game
 				case Responder.GameSubState.BluePrint:
 					Run(() => BlueprintController.Load(lotId));
 					break;
-				case Responder.GameSubState.CASFullMode:
-					Run(CASController.LoadFullCASMode);
+				case Responder.GameSubState.ShoppingMode:
+					RunEntry(state, typeof(ShoppingController).GetMethod("Load"));
+					break;
+				case Responder.GameSubState.CareerSelectionMode:
+					RunEntry(state, typeof(CareerSelectionDialog).GetMethod("Show", new[] { typeof(bool) }));
+					break;
+				default:
+					if (state.ToString().StartsWith("CAS"))
+					{
+						CASMode mode;
+						if (kCASModes.TryGetValue(state, out mode))
+						{
+							GameStandIn.Set("CASModel.CASMode", mode);
+						}
+						Run(CASController.LoadFullCASMode);
+					}
 					break;
 			}
 		}
@@ -195,6 +217,15 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
+					break;
+				case Responder.GameSubState.ShoppingMode:
+					ShoppingController.Unload();
+					break;
+				default:
+					if (state.ToString().StartsWith("CAS"))
+					{
+						CASController.Unload();
+					}
 					break;
 			}
 		}
@@ -222,25 +253,43 @@ namespace Sims3.Game
 				{
 					for (int i = 0; i < args.Count; i++)
 					{
-						Type target = parameters[i].ParameterType;
-						values[i] = target == typeof(string) ? args[i] : target.IsEnum ? Enum.Parse(target, args[i], true) : Convert.ChangeType(args[i], target, CultureInfo.InvariantCulture);
+						values[i] = GameStandIn.FromText(parameters[i].ParameterType, args[i]);
 					}
 				}
 				catch (Exception)
 				{
 					continue;
 				}
-				Run(() =>
-				{
-					object result = method.Invoke(null, values);
-					lock (sResults)
-					{
-						sResults.Add(name + " => " + (method.ReturnType == typeof(void) ? "done" : Convert.ToString(result, CultureInfo.InvariantCulture)));
-					}
-				});
+				RunEntry(method, values);
 				return;
 			}
 			throw new ArgumentException("No public static " + name + " takes " + args.Count + " such arguments");
+		}
+
+		// Runs an entry point in a task; its result is shown when it returns.
+		private static void RunEntry(MethodInfo method, object[] values)
+		{
+			Run(() =>
+			{
+				object result = method.Invoke(null, values);
+				lock (sResults)
+				{
+					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : Convert.ToString(result, CultureInfo.InvariantCulture)));
+				}
+			});
+		}
+
+		// An entry point that a game state calls with what was set for it: "STATE.argument".
+		private static void RunEntry(Responder.GameSubState state, MethodInfo method)
+		{
+			ParameterInfo[] parameters = method.GetParameters();
+			object[] values = new object[parameters.Length];
+			for (int i = 0; i < values.Length; i++)
+			{
+				string name = state + "." + parameters[i].Name;
+				values[i] = GameStandIn.IsSet(name) || !parameters[i].ParameterType.IsInterface ? GameStandIn.Build(parameters[i].ParameterType, name) : null;
+			}
+			RunEntry(method, values);
 		}
 
 		private static uint Number(string text)
