@@ -354,7 +354,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		private static string Show(object value)
+		public static string Show(object value)
 		{
 			if (value == null)
 			{

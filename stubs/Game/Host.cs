@@ -274,7 +274,7 @@ namespace Sims3.Game
 				object result = method.Invoke(null, values);
 				lock (sResults)
 				{
-					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : Convert.ToString(result, CultureInfo.InvariantCulture)));
+					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : result is System.Collections.IEnumerable && !(result is string) ? GameStandIn.Show(result) : Convert.ToString(result, CultureInfo.InvariantCulture)));
 				}
 			});
 		}

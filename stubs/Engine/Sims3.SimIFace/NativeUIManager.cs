@@ -27,8 +27,9 @@ namespace Sims3.SimIFace
 		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
-		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
-		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
+		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
+		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3, kEventMouseUp = 0x07;
+		private const uint kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
 		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
 
@@ -71,6 +72,9 @@ namespace Sims3.SimIFace
 		private Node mMain;
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
+		private UIResolutionChangedCallback mResolutionChangedCallback;
+		private Resolution mResolution = new Resolution { mWidth = 1024, mHeight = 768, mRefresh = 60 };
+		private bool mFullScreen;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
 
 		public NativeUIManager(string dataFolder)
@@ -152,6 +156,16 @@ namespace Sims3.SimIFace
 			{
 				return false;
 			}
+			// The change is validated first; a change the UI refuses leaves the text as it was.
+			bool valid = true;
+			if (mEventCallback != null && edit.Events.Contains(kEventTextValidate))
+			{
+				mEventCallback(Give(edit), kEventTextValidate, Give(edit), 0, text.Length, 0, 0, 0f, 0f, 0f, 0f, ref valid, text);
+				if (!valid)
+				{
+					return true;
+				}
+			}
 			edit.Props[kPropCaption] = text;
 			return Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
 		}
@@ -177,7 +191,11 @@ namespace Sims3.SimIFace
 			node.Selected.Clear();
 			node.Selected.Add(Cell(column, row));
 			bool handled = Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
-			return Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
+			handled = Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
+			// The button comes up over the cell, at a point that the grid's cursor hit test maps back to it.
+			bool result = false;
+			return (mEventCallback != null && node.Events.Contains(kEventMouseUp) && mEventCallback(Give(node), kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0,
+				(column - node.FirstColumn) * CellSize(node, kPropGridColumnWidth), (row - node.FirstRow) * CellSize(node, kPropGridRowHeight), 0f, 0f, ref result, null)) || handled;
 		}
 
 		public bool Slide(uint id, int value)
@@ -590,6 +608,12 @@ namespace Sims3.SimIFace
 			}
 		}
 
+		// A grid's default column width or row height, at least one point.
+		private float CellSize(Node grid, uint propID)
+		{
+			return Math.Max(1f, Get<float>(grid, propID));
+		}
+
 		private static long Cell(int column, int row)
 		{
 			return ((long)row << 32) | (uint)column;
@@ -600,6 +624,7 @@ namespace Sims3.SimIFace
 		public void SetUICallbacks(UIEventCallback eventCallback, UILocaleChangedCallback localeChangedCallback, UIResolutionChangedCallback resolutionChangedCallback, UIWindowShutdownCallback windowShutdownCallback, UINewContentInstalledCallback newContentInstalledCallback, UIInGameStoreCallback inGameStoreCallback, UINewHotInstallDataCallback newHotInstallDataCallback)
 		{
 			mEventCallback = eventCallback;
+			mResolutionChangedCallback = resolutionChangedCallback;
 			mWindowShutdownCallback = windowShutdownCallback;
 		}
 
@@ -1111,9 +1136,11 @@ namespace Sims3.SimIFace
 					grid.FirstColumn = int1;
 					grid.FirstRow = int2;
 					return true;
-				case 30: // cursor hit test: nothing is under a cursor here
-					uint1 = 0;
-					return false;
+				case 30: // cursor hit test: the cell under a point (cells of the default size, from the first visible one)
+					int1 = grid.FirstColumn + (int)(int1 / CellSize(grid, kPropGridColumnWidth));
+					int2 = grid.FirstRow + (int)(int2 / CellSize(grid, kPropGridRowHeight));
+					uint1 = int1 >= 0 && int2 >= 0 ? kCellArea : 0;
+					return uint1 != 0;
 				case 31: // add to (1) or remove from (0) the selection
 					grid.Selected.Remove(cell);
 					if (uint1 != 0)
@@ -1394,12 +1421,28 @@ namespace Sims3.SimIFace
 			return true;
 		}
 
+		// The display takes the mode at once and tells the UI, which lays itself out again.
 		public void SetResolution(uint width, uint height, uint refresh, bool fullScreen)
 		{
+			Resolution old = mResolution;
+			bool oldFullScreen = mFullScreen;
+			mResolution = new Resolution { mWidth = width, mHeight = height, mRefresh = refresh };
+			mFullScreen = fullScreen;
+			if (mResolutionChangedCallback != null)
+			{
+				mResolutionChangedCallback(old.mWidth, old.mHeight, old.mRefresh, oldFullScreen, width, height, refresh, fullScreen, width, height);
+			}
 		}
 
 		public void UpdateResolution(uint width, uint height, uint refresh, bool fullScreen)
 		{
+			Rect area = new Rect(0f, 0f, width, height);
+			mMain.Props[kPropArea] = area;
+			Node top = FindByID(mMain, kTopWindowID, false);
+			if (top != null)
+			{
+				top.Props[kPropArea] = area;
+			}
 		}
 
 		public void InitMapTagSystem(Vector2 default2DOffset, float outsideBounds, float radius, float pushForce, float collisionDamping, float mass, float pullDamping, float pullForce, float timeStep, float idealSeparation, Rect innerBorder, float minFadeDistance, float maxFadeDistance, uint maxFade)

@@ -1,0 +1,169 @@
+using System.Linq;
+using Sims3.Game;
+using Xunit;
+
+namespace Sims3.UI.Tests
+{
+	// The shared prompts, pickers, tables, notifications and tutorials, tried through their own entry points.
+	[Collection("UI")]
+	public class FrameworkTests
+	{
+		public FrameworkTests()
+		{
+			Host.Boot();
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		// Runs the commands in turn; the screen after the last of them.
+		private static string Run(params string[] commands)
+		{
+			string screen = "";
+			foreach (string command in commands)
+			{
+				screen = Host.Execute(command);
+			}
+			return screen;
+		}
+
+		// J4: the text prompt answers the text typed, its OK disabled while the text is empty.
+		[Theory]
+		[InlineData("Ann")]
+		[InlineData("Bob")]
+		public void StringInputAnswersTheTextTyped(string name)
+		{
+			string screen = Run("call Sims3.UI.StringInputDialog.Show \"Name\" \"Your name?\" \"\"");
+			Assert.Contains("Text 0x1 \"Your name?\"", screen);
+			Assert.Contains("Button 0x3 \"OK\" [disabled]", screen);
+			screen = Run("type 2 " + name);
+			Assert.Contains("Button 0x3 \"OK\"\n", screen);
+			screen = Run("type 2 \"\"");
+			Assert.Contains("Button 0x3 \"OK\" [disabled]", screen);
+			screen = Run("type 2 " + name, "click 3");
+			Assert.Contains("Sims3.UI.StringInputDialog.Show => " + name + "\n", screen);
+		}
+
+		// A number prompt refuses letters: the text stays as it was.
+		[Fact]
+		public void NumberInputRefusesLetters()
+		{
+			string screen = Run("call Sims3.UI.StringInputDialog.Show \"Age\" \"How old?\" \"\" true", "type 2 abc");
+			Assert.Contains("TextEdit 0x2\n", screen);
+			screen = Run("type 2 42", "click 3");
+			Assert.Contains("Sims3.UI.StringInputDialog.Show => 42\n", screen);
+		}
+
+		// Cancel answers empty text.
+		[Fact]
+		public void StringInputCancelAnswersEmptyText()
+		{
+			string screen = Run("call Sims3.UI.StringInputDialog.Show \"Name\" \"Your name?\" \"Ann\"", "click 4");
+			Assert.Contains("Sims3.UI.StringInputDialog.Show => \n", screen);
+		}
+
+		// The two- and three-button prompts answer the button clicked; "don't show again" is kept beside the button.
+		[Theory]
+		[InlineData("TwoButtonDialog.Show \"Go?\" Yes No", "click 2", "True")]
+		[InlineData("TwoButtonDialog.Show \"Go?\" Yes No", "click 3", "False")]
+		[InlineData("ThreeButtonDialog.Show \"Pick\" A B C", "click 3", "SecondButton")]
+		[InlineData("ThreeButtonDialog.Show \"Pick\" A B C", "click 4", "ThirdButton")]
+		[InlineData("TwoButtonDialogNoShowAgain.Show \"Again?\" Yes No", "click 2", "1")]
+		[InlineData("TwoButtonDialogNoShowAgain.Show \"Again?\" Yes No", "click 4|click 3", "2")]
+		[InlineData("TwoButtonDialogNoShowAgain.Show \"Again?\" Yes No", "click 4|click 4|click 2", "1")]
+		public void ButtonPromptsAnswerTheButtonClicked(string call, string clicks, string answer)
+		{
+			string screen = Run("call Sims3.UI." + call);
+			Assert.Contains("Text 0x1 \"" + call.Split('"')[1] + "\"", screen);
+			screen = Run(clicks.Split('|'));
+			Assert.Contains("Sims3.UI." + call.Split(' ')[0] + " => " + answer + "\n", screen);
+		}
+
+		// The message dialogs show their text and return on OK.
+		[Theory]
+		[InlineData("SimpleMessageDialog.Show \"Title\" \"Hello there\"", "Text 0x1 \"Hello there\"", "click 2")]
+		[InlineData("Dialogs.UniversityNotification.Show \"Term starts\"", "Text 0xEC60830 \"Term starts\"", "click 0xEC4B810")]
+		public void MessagesShowTheirTextAndReturnOnOK(string call, string text, string ok)
+		{
+			string screen = Run("call Sims3.UI." + call);
+			Assert.Contains(text, screen);
+			screen = Run(ok);
+			Assert.Contains("Sims3.UI." + call.Split(' ')[0] + " => done", screen);
+			Assert.DoesNotContain(text, screen);
+		}
+
+		// The progress dialog shows at once when asked not to wait, keeps the game from quitting, and closes.
+		[Fact]
+		public void ProgressShowsUntilClosed()
+		{
+			string screen = Run("call Sims3.UI.ProgressDialog.Show \"Working\" false");
+			Assert.Contains("Text 0x1 \"Working\"", screen);
+			Assert.Equal("Responder.DisableQuit()", Calls().Last(c => c.Contains("Quit()")));
+			screen = Run("call Sims3.UI.ProgressDialog.Close");
+			Assert.DoesNotContain("Working", screen);
+			Assert.Equal("Responder.EnableQuit()", Calls().Last(c => c.Contains("Quit()")));
+		}
+
+		// The popup menu lists its items and answers the index of the one picked, or -1 on cancel.
+		[Theory]
+		[InlineData("pick 0x3960c001 1", "1")]
+		[InlineData("pick 0x3960c001 2", "2")]
+		[InlineData("click 0x3960c004", "-1")]
+		public void PopupMenuAnswersTheItemPicked(string pick, string answer)
+		{
+			string screen = Run("set Menu 3", "set Menu.1 Cut", "set Menu.2 Copy", "set Menu.3 Paste", "set Pos.x 100", "set Pos.y 200",
+				"call Sims3.UI.PopupMenu.Show Menu Pos");
+			Assert.Matches("Text 0x2 \"Cut\"\\n(.*\\n)*.*Text 0x2 \"Copy\"\\n(.*\\n)*.*Text 0x2 \"Paste\"", screen);
+			screen = Run(pick);
+			Assert.Contains("Sims3.UI.PopupMenu.Show => " + answer + "\n", screen);
+		}
+
+		// The random-name prompt asks the game's delegate for a name and answers the text typed.
+		[Fact]
+		public void RandomNamePromptAsksForANameAndAnswersTheText()
+		{
+			Run("call Sims3.UI.StringInputDialogRandom.Show \"Name\" \"Lot name?\" \"\" 20 None false Rand");
+			int asked = Calls().Count(c => c == "Rand()");
+			Run("click 9");
+			Assert.Equal(asked + 1, Calls().Count(c => c == "Rand()"));
+			string screen = Run("type 2 Elm", "click 3");
+			Assert.Contains("Sims3.UI.StringInputDialogRandom.Show => Elm\n", screen);
+		}
+
+		// The three-text and new-sim-name prompts answer every text, the defaults and what was typed.
+		[Fact]
+		public void ManyTextPromptsAnswerEveryText()
+		{
+			string screen = Run("set Prompts 3", "set Prompts.1 First", "set Prompts.2 Middle", "set Prompts.3 Last",
+				"set Defaults 3", "set Defaults.1 Ann", "set Defaults.2 \"\"", "set Defaults.3 Lee",
+				"call Sims3.UI.ThreeStringInputDialog.Show \"Names\" Prompts Defaults false");
+			Assert.Contains("Text 0x3 \"Middle\"", screen);
+			screen = Run("type 4 Mae", "click 7");
+			Assert.Contains("Sims3.UI.ThreeStringInputDialog.Show => [\"Ann\", \"Mae\", \"Lee\"]", screen);
+			screen = Run("call Sims3.UI.NewSimNameDialog.Show Ann Lee OK Cancel");
+			Assert.Contains("TextEdit 0x5 \"Lee\"", screen);
+			screen = Run("type 2 Bo", "click 3");
+			Assert.Contains("Sims3.UI.NewSimNameDialog.Show => [\"Bo\", \"Lee\"]", screen);
+		}
+
+		// A change of resolution asks to keep it: cancel brings the old one back, OK keeps the new one.
+		[Fact]
+		public void ResolutionChangeRevertsUnlessConfirmed()
+		{
+			string screen = Run("set Res.mWidth 800", "set Res.mHeight 600", "set Res.mRefresh 60", "call Sims3.UI.UIManager.ChangeResolution Res false");
+			Assert.Contains("Text 0x3 \"15 Ui/Caption/Options:Seconds\"", screen);
+			Assert.Equal(800f, UIManager.ScreenArea.Width);
+			Run("click 2");
+			Assert.Equal(1024f, UIManager.ScreenArea.Width);
+			Run("call Sims3.UI.UIManager.ChangeResolution Res false", "click 1");
+			Assert.Equal(800f, UIManager.ScreenArea.Width);
+			Run("set Res.mWidth 1024", "set Res.mHeight 768", "call Sims3.UI.UIManager.ChangeResolution Res false", "click 1");
+			Assert.Equal(1024f, UIManager.ScreenArea.Width);
+		}
+	}
+}
