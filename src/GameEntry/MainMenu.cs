@@ -1979,7 +1979,7 @@ namespace Sims3.UI.GameEntry
                 return;
             }
 
-            if (mbSavedGameMode == false && mWorldFile.HasFlag(WorldFileMetadataFlags.Fsi) == true)
+            if (mbSavedGameMode == false && mWorldFile != null && mWorldFile.HasFlag(WorldFileMetadataFlags.Fsi) == true)
             {
                 //fsi world file, just ignore the click
                 return;

@@ -1,4 +1,6 @@
-// Stand-in for the host: game-wide queries; only the base game is installed, the installation check refuses, no world is loaded, no mods, no files.
+// Stand-in for the host: game-wide queries; only the base game is installed, the installation check refuses, no world is loaded, no mods; saves are deleted from the search's folder.
+using System.IO;
+
 namespace Sims3.SimIFace
 {
 	public static class GameUtils
@@ -82,6 +84,17 @@ namespace Sims3.SimIFace
 
 		public static bool DeleteSaveFile(string saveFile)
 		{
+			string path = string.IsNullOrEmpty(WorldFileSearch.Folder) || !IsValidFilename(saveFile) ? null : Path.Combine(WorldFileSearch.Folder, saveFile);
+			if (Directory.Exists(path))
+			{
+				Directory.Delete(path, true);
+				return true;
+			}
+			if (File.Exists(path))
+			{
+				File.Delete(path);
+				return true;
+			}
 			return false;
 		}
 

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Sims3.SimIFace;
+using Sims3.Game;
+using Sims3.UI.GameEntry;
+using Xunit;
+
+namespace Sims3.UI.Tests
+{
+	// The screens before and between play: main menu, loading screens, play flow, edit town, moving and real estate.
+	[Collection("UI")]
+	public class GameEntryTests
+	{
+		private const uint kGameEntryLayer = 0x0372D50E;
+
+		public GameEntryTests()
+		{
+			Host.Boot();
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		private static int Count(string prefix)
+		{
+			return Calls().Count(c => c.StartsWith(prefix));
+		}
+
+		// Clicks OK on the prompts in front until none is left.
+		private static string CloseMessages(string screen)
+		{
+			for (int i = 0; i < 4 && screen.Contains("Button 0x2 \"OK\""); i++)
+			{
+				screen = Host.Execute("click 2");
+			}
+			return screen;
+		}
+
+		// A folder with two saves and two towns, named by the setting the engine's file search reads,
+		// and the details the game gives of each.
+		private static string MakeSaveFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "GameEntryTests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "Alpha.sims3"));
+			Directory.CreateDirectory(Path.Combine(folder, "Beta.sims3"));
+			File.WriteAllText(Path.Combine(folder, "Riverview.world"), "");
+			File.WriteAllText(Path.Combine(folder, "Appleton.world"), "");
+			System.Environment.SetEnvironmentVariable(WorldFileSearch.kFolderSetting, folder);
+			int saves = Count("MainMenuModel.GetSaveFileDetails(");
+			int towns = Count("MainMenuModel.GetWorldFileDetails(");
+			GameStandIn.Set("MainMenuModel.GetSaveFileDetails.info." + (saves + 1) + ".mCaption", "Alpha town");
+			GameStandIn.Set("MainMenuModel.GetSaveFileDetails.info." + (saves + 1) + ".mTime", "2");
+			GameStandIn.Set("MainMenuModel.GetSaveFileDetails.info." + (saves + 2) + ".mCaption", "Beta town");
+			GameStandIn.Set("MainMenuModel.GetSaveFileDetails.info." + (saves + 2) + ".mTime", "1");
+			GameStandIn.Set("MainMenuModel.GetWorldFileDetails", "true");
+			GameStandIn.Set("MainMenuModel.GetWorldFileDetails.info." + (towns + 1) + ".mCaption", "Appleton");
+			GameStandIn.Set("MainMenuModel.GetWorldFileDetails.info." + (towns + 2) + ".mCaption", "Riverview");
+			GameStandIn.Set("MainMenuModel.LoadAndTransitionToSaveGame", "true");
+			return folder;
+		}
+
+		private static void RemoveSaveFolder(string folder)
+		{
+			System.Environment.SetEnvironmentVariable(WorldFileSearch.kFolderSetting, null);
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("MainMenuModel.")).ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
+			Directory.Delete(folder, true);
+			// The menu comes down, as when the game leaves it.
+			WindowBase layer = UIManager.GetUITopWindow().GetChildByID(kGameEntryLayer, false);
+			WindowBase menu = null;
+			for (uint i = 0; layer.GetChildByIndex(i) != null; i++)
+			{
+				menu = layer.GetChildByIndex(i);
+			}
+			layer.DestroyChild(menu);
+		}
+
+		// J6: behind the refused licence check, the menu lists the saves and towns of the folder,
+		// plays the save picked, deletes one, and starts a new game in the town picked.
+		[Fact]
+		public void MainMenuPlaysDeletesAndStartsTownsBehindTheRefusedCheck()
+		{
+			string folder = MakeSaveFolder();
+			try
+			{
+				string screen = Host.ShowMainMenu();
+				Assert.Contains("\"Engine:EN_US_ERROR_CRYPTOAPI\"", screen);
+				screen = CloseMessages(screen);
+				Assert.True(Host.QuitRequested);
+				Assert.Contains("\"Alpha town\"", screen);
+				screen = Host.Execute("pick 0xD6DA8D05 1");
+				Assert.Contains("\"Beta town\"", screen);
+				Assert.Equal(2, Regex.Matches(screen, "Text 0xD6DA8D42").Count);
+				Host.Execute("click 0xD6DA8F01");
+				screen = Host.Execute("click 3");
+				Assert.Contains("OptionsModel.SaveName = \"Beta.sims3\"", Calls());
+				Assert.Contains(Calls(), c => c.StartsWith("MainMenuModel.LoadAndTransitionToSaveGame(\"Beta.sims3\""));
+				Host.Execute("click 0xD6DA8D18");
+				screen = Host.Execute("click 2");
+				Assert.False(Directory.Exists(Path.Combine(folder, "Beta.sims3")));
+				Assert.Single(Regex.Matches(screen, "Text 0xD6DA8D42"));
+				Assert.Contains("\"Alpha town\"", screen);
+				Host.Execute("click 0xD6DA8D04");
+				Host.Execute("click 0xD6DA8F24");
+				screen = Host.Execute("pick 0xD6DA8F26 1");
+				Assert.Contains("Button 0xD6DA8F24 \"Riverview\"", screen);
+				Host.Execute("click 0xD6DA8F01");
+				Host.Execute("click 3");
+				Assert.Contains(Calls(), c => c.StartsWith("MainMenuModel.LoadAndTransitionToWorld(\"Riverview.world\", null"));
+			}
+			finally
+			{
+				RemoveSaveFolder(folder);
+			}
+		}
+
+		// Play for a new game with no town picked (none is the default) asks about logging in, then starts nothing.
+		[Fact]
+		public void MainMenuPlayWithNoTownPickedStartsNothing()
+		{
+			string folder = MakeSaveFolder();
+			try
+			{
+				CloseMessages(Host.ShowMainMenu());
+				int starts = Count("MainMenuModel.LoadAndTransitionTo");
+				Host.Execute("click 0xD6DA8D04");
+				string screen = Host.Execute("click 0xD6DA8F01");
+				Assert.Contains("\"Ui/Caption/GameEntry/MainMenu:NotLoggedIn\"", screen);
+				Host.Execute("click 3");
+				Assert.Equal(starts, Count("MainMenuModel.LoadAndTransitionTo"));
+			}
+			finally
+			{
+				RemoveSaveFolder(folder);
+			}
+		}
+	}
+}
