@@ -186,7 +186,7 @@ namespace Sims3.Game
 			}
 			if (IsCollection(type))
 			{
-				Type[] arguments = type.GetGenericArguments();
+				Type[] arguments = type.IsGenericType ? type.GetGenericArguments() : new[] { typeof(object) };
 				object collection = Default(type, null);
 				for (int i = 1; i <= count; i++)
 				{
@@ -255,7 +255,7 @@ namespace Sims3.Game
 
 		private static bool IsCollection(Type type)
 		{
-			return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type) && (type.IsArray || type.IsGenericType && Default(type, null) is ICollection);
+			return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type) && (type.IsArray || (type.IsGenericType || typeof(IList).IsAssignableFrom(type)) && Default(type, null) is ICollection);
 		}
 
 		// A class or struct with members of its own, as against text, numbers, enums and ids.
