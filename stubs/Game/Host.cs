@@ -29,6 +29,7 @@ namespace Sims3.Game
 		public static NativeUIManager NativeUI;
 		private static Responder.GameSubState sState = Responder.GameSubState.None;
 		private static readonly List<string> sResults = new List<string>();
+		private static ObjectGuid sMapTags = ObjectGuid.InvalidObjectGuid;
 
 		// Sets what the game hands the UI, then touches UIManager: its static constructor registers
 		// the callbacks, loads the custom controls and builds the window hierarchy.
@@ -91,7 +92,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
+		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse ID down|up [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -120,6 +121,9 @@ namespace Sims3.Game
 					break;
 				case "trigger":
 					done = NativeUI.Trigger(Number(words[1]));
+					break;
+				case "mouse":
+					done = NativeUI.Mouse(Number(words[1]), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : Vector2.Zero);
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -165,7 +169,7 @@ namespace Sims3.Game
 					Run(() => EditTownController.Load());
 					break;
 				case Responder.GameSubState.LiveMode:
-					Run(() => HudController.Load());
+					Run(LoadLiveMode);
 					break;
 				case Responder.GameSubState.BuildMode:
 					Run(() => BuildController.Load(lotId));
@@ -208,6 +212,9 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.LiveMode:
 					HudController.Unload();
+					PieMenu.Unload();
+					NotificationManager.Unload();
+					Simulator.DestroyObject(sMapTags);
 					break;
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
@@ -228,6 +235,21 @@ namespace Sims3.Game
 					}
 					break;
 			}
+		}
+
+		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache),
+		// the pie menu, the notifications and the map tags.
+		private static void LoadLiveMode()
+		{
+			if (!GameStandIn.IsSet("HudModel.SimImageCache"))
+			{
+				GameStandIn.Set("HudModel.SimImageCache", new HUDSimImageCache());
+			}
+			HudController.Load();
+			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
+			PieMenu.Load();
+			NotificationManager.Load();
+			sMapTags = Simulator.AddObject(new MapTagController());
 		}
 
 		// Runs in a task, as the game runs the UI's entry points.

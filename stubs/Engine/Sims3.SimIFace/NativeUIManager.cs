@@ -20,11 +20,11 @@ namespace Sims3.SimIFace
 		};
 
 		private const uint kPropFlags = 0xEEC1B000, kPropID = 0xEEC1B001, kPropCommandID = 0xEEC1B002, kPropArea = 0xEEC1B005;
-		private const uint kPropCaption = 0xEEC1B00A, kPropCustomControlID = 0x03AA2000, kPropButtonState = 0xEEC1D001;
+		private const uint kPropCaption = 0xEEC1B00A, kPropCustomControlID = 0x03AA2000, kPropCustomControlFlags = 0x03AA2001, kDisposeOnDetach = 0x1, kPropButtonState = 0xEEC1D001;
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
+		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
@@ -190,6 +190,18 @@ namespace Sims3.SimIFace
 			int old = (int)Get<uint>(slider, kPropSliderValue);
 			slider.Props[kPropSliderValue] = (uint)value;
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
+		}
+
+		// The left mouse button goes down or up over the control at a point on screen.
+		public bool Mouse(uint id, bool down, Vector2 position)
+		{
+			Node node = Find(id);
+			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
+			{
+				return false;
+			}
+			bool result = false;
+			return mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0, position.x, position.y, 0f, 0f, ref result, null);
 		}
 
 		// A trigger goes to the newest active hook, the modal window's first.
@@ -560,6 +572,7 @@ namespace Sims3.SimIFace
 			if (xml.HasAttribute("control") && mCustomControlIds.TryGetValue(xml.GetAttribute("control"), out customID))
 			{
 				node.Props[kPropCustomControlID] = customID;
+				node.Props[kPropCustomControlFlags] = kDisposeOnDetach;
 				customControls.Add(node);
 			}
 			return node;
