@@ -354,7 +354,9 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		private static string Show(object value)
+		// A value as the output shows it: text quoted, a collection's items, an object or struct of the UI's
+		// that has no text of its own by its public fields.
+		public static string Show(object value)
 		{
 			if (value == null)
 			{
@@ -368,7 +370,18 @@ namespace Sims3.Game
 			{
 				return "[" + ShowArgs(((IEnumerable)value).Cast<object>().ToArray()) + "]";
 			}
+			Type type = value.GetType();
+			Type declaring = type.GetMethod("ToString", Type.EmptyTypes).DeclaringType;
+			if (IsComposite(type) && (declaring == typeof(object) || declaring == typeof(ValueType)))
+			{
+				return "{" + string.Join(", ", type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + System.Convert.ToString(f.GetValue(value), CultureInfo.InvariantCulture))) + "}";
+			}
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+		}
+
+		public override string ToString()
+		{
+			return mName;
 		}
 	}
 }

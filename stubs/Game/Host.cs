@@ -253,7 +253,8 @@ namespace Sims3.Game
 				{
 					for (int i = 0; i < args.Count; i++)
 					{
-						values[i] = GameStandIn.FromText(parameters[i].ParameterType, args[i]);
+						Type given = parameters[i].ParameterType;
+						values[i] = GameStandIn.FromText(given.IsByRef ? given.GetElementType() : given, args[i]);
 					}
 				}
 				catch (Exception)
@@ -272,9 +273,17 @@ namespace Sims3.Game
 			Run(() =>
 			{
 				object result = method.Invoke(null, values);
+				StringBuilder shown = new StringBuilder(method.ReturnType == typeof(void) ? "done" : GameStandIn.Show(result));
+				foreach (ParameterInfo parameter in method.GetParameters())
+				{
+					if (parameter.ParameterType.IsByRef || values[parameter.Position] is System.Collections.IList)
+					{
+						shown.Append(", ").Append(parameter.Name).Append(" = ").Append(GameStandIn.Show(values[parameter.Position]));
+					}
+				}
 				lock (sResults)
 				{
-					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : Convert.ToString(result, CultureInfo.InvariantCulture)));
+					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + shown);
 				}
 			});
 		}

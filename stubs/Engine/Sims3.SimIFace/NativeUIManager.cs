@@ -27,7 +27,7 @@ namespace Sims3.SimIFace
 		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
-		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
+		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
 		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
 		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
@@ -148,7 +148,7 @@ namespace Sims3.SimIFace
 		public bool Type(uint id, string text)
 		{
 			Node edit = Find(id);
-			if (edit == null)
+			if (edit == null || !Validate(edit, text))
 			{
 				return false;
 			}
@@ -316,6 +316,17 @@ namespace Sims3.SimIFace
 			}
 			bool result = false;
 			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, 0f, 0f, 0f, ref result, text);
+		}
+
+		// The edit's validate handlers see the text first; text that they refuse is not typed.
+		private bool Validate(Node edit, string text)
+		{
+			bool result = true;
+			if (mEventCallback != null && edit.Events.Contains(kEventTextValidate))
+			{
+				mEventCallback(Give(edit), kEventTextValidate, Give(edit), 0, text.Length, 0, 0, 0f, 0f, 0f, 0f, ref result, text);
+			}
+			return result;
 		}
 
 		// ---- Windows and handles ----
