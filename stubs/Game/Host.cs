@@ -180,6 +180,8 @@ namespace Sims3.Game
 					RunEntry(state, typeof(ShoppingController).GetMethod("Load"));
 					break;
 				case Responder.GameSubState.CareerSelectionMode:
+					// The game chooses a career over the live-mode HUD.
+					Run(() => HudController.Load());
 					RunEntry(state, typeof(CareerSelectionDialog).GetMethod("Show", new[] { typeof(bool) }));
 					break;
 				default:
@@ -207,6 +209,7 @@ namespace Sims3.Game
 					EditTownController.Unload();
 					break;
 				case Responder.GameSubState.LiveMode:
+				case Responder.GameSubState.CareerSelectionMode:
 					HudController.Unload();
 					break;
 				case Responder.GameSubState.BuildMode:
