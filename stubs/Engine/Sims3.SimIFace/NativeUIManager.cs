@@ -24,7 +24,7 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
+		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
@@ -192,8 +192,15 @@ namespace Sims3.SimIFace
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
 		}
 
-		// A trigger goes to the newest active hook, the modal window's first.
+		// A key pressed and let go: the trigger goes down, then up; each goes to the newest active hook,
+		// the modal window's first.
 		public bool Trigger(uint code)
+		{
+			bool down = Trigger(code, kEventTriggerDown);
+			return Trigger(code, kEventTriggerUp) || down;
+		}
+
+		private bool Trigger(uint code, uint eventType)
 		{
 			List<uint> handles = new List<uint>(mHooks.Keys);
 			handles.Sort();
@@ -207,7 +214,7 @@ namespace Sims3.SimIFace
 			{
 				Hook hook;
 				if (mHooks.TryGetValue(handle, out hook) && hook.Active && mNodes.ContainsKey(hook.Window)
-					&& Send(hook.Window, kEventTriggerDown, 0, (int)code, 0, 0, null))
+					&& Send(hook.Window, eventType, 0, (int)code, 0, 0, null))
 				{
 					return true;
 				}
