@@ -40,7 +40,7 @@ namespace Sims3.Game
 				return;
 			}
 			NativeUI = new NativeUIManager(AppContext.BaseDirectory);
-			AppDomain.CurrentDomain.SetData("UIManager", NativeUI);
+			AppDomain.CurrentDomain.SetData("UIManager", FinalizerSafeUIManager.Create(NativeUI));
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
 			UIManager.GetMainWindow();
@@ -184,6 +184,8 @@ namespace Sims3.Game
 					RunEntry(state, typeof(ShoppingController).GetMethod("Load"));
 					break;
 				case Responder.GameSubState.CareerSelectionMode:
+					// The game chooses a career over the live-mode HUD.
+					Run(() => HudController.Load());
 					RunEntry(state, typeof(CareerSelectionDialog).GetMethod("Show", new[] { typeof(bool) }));
 					break;
 				default:
@@ -211,6 +213,7 @@ namespace Sims3.Game
 					EditTownController.Unload();
 					break;
 				case Responder.GameSubState.LiveMode:
+				case Responder.GameSubState.CareerSelectionMode:
 					HudController.Unload();
 					PieMenu.Unload();
 					NotificationManager.Unload();
@@ -275,7 +278,8 @@ namespace Sims3.Game
 				{
 					for (int i = 0; i < args.Count; i++)
 					{
-						values[i] = GameStandIn.FromText(parameters[i].ParameterType, args[i]);
+						Type given = parameters[i].ParameterType;
+						values[i] = GameStandIn.FromText(given.IsByRef ? given.GetElementType() : given, args[i]);
 					}
 				}
 				catch (Exception)
@@ -294,9 +298,17 @@ namespace Sims3.Game
 			Run(() =>
 			{
 				object result = method.Invoke(null, values);
+				StringBuilder shown = new StringBuilder(method.ReturnType == typeof(void) ? "done" : result as string ?? GameStandIn.Show(result));
+				foreach (ParameterInfo parameter in method.GetParameters())
+				{
+					if (parameter.ParameterType.IsByRef || values[parameter.Position] is System.Collections.IList)
+					{
+						shown.Append(", ").Append(parameter.Name).Append(" = ").Append(GameStandIn.Show(values[parameter.Position]));
+					}
+				}
 				lock (sResults)
 				{
-					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : result is System.Collections.IEnumerable && !(result is string) ? GameStandIn.Show(result) : Convert.ToString(result, CultureInfo.InvariantCulture)));
+					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + shown);
 				}
 			});
 		}

@@ -120,7 +120,7 @@ namespace Sims3.UI.Tests
 				"call Sims3.UI.PopupMenu.Show Menu Pos");
 			Assert.Matches("Text 0x2 \"Cut\"\\n(.*\\n)*.*Text 0x2 \"Copy\"\\n(.*\\n)*.*Text 0x2 \"Paste\"", screen);
 			screen = Run(pick);
-			Assert.Contains("Sims3.UI.PopupMenu.Show => " + answer + "\n", screen);
+			Assert.Contains("Sims3.UI.PopupMenu.Show => " + answer + ", items = ", screen);
 		}
 
 		// The random-name prompt asks the game's delegate for a name and answers the text typed.

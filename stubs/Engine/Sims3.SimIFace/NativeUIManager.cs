@@ -24,11 +24,11 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
+		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
-		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3, kEventMouseUp = 0x07;
+		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
 		private const uint kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
 		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
@@ -68,6 +68,7 @@ namespace Sims3.SimIFace
 		private readonly Dictionary<uint, uint> mFocus = new Dictionary<uint, uint>();
 		private readonly List<uint> mModal = new List<uint>();
 		private readonly List<KeyValuePair<uint, uint>> mPending = new List<KeyValuePair<uint, uint>>();
+		private readonly System.Collections.Concurrent.ConcurrentQueue<Action> mDeferred = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 		private uint mNextHandle = 1;
 		private Node mMain;
 		private UIEventCallback mEventCallback;
@@ -105,6 +106,11 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
+			Action deferred;
+			while (mDeferred.TryDequeue(out deferred))
+			{
+				deferred();
+			}
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -119,6 +125,12 @@ namespace Sims3.SimIFace
 					Send(node.Handle, kEventTick, 0, 0, 0, 0, null);
 				}
 			}
+		}
+
+		// A call from outside the turn (the finalizers' thread), done at the start of the next frame.
+		public void Defer(Action call)
+		{
+			mDeferred.Enqueue(call);
 		}
 
 		public bool Click(uint id)
@@ -152,19 +164,9 @@ namespace Sims3.SimIFace
 		public bool Type(uint id, string text)
 		{
 			Node edit = Find(id);
-			if (edit == null)
+			if (edit == null || !Validate(edit, text))
 			{
 				return false;
-			}
-			// The change is validated first; a change the UI refuses leaves the text as it was.
-			bool valid = true;
-			if (mEventCallback != null && edit.Events.Contains(kEventTextValidate))
-			{
-				mEventCallback(Give(edit), kEventTextValidate, Give(edit), 0, text.Length, 0, 0, 0f, 0f, 0f, 0f, ref valid, text);
-				if (!valid)
-				{
-					return true;
-				}
 			}
 			edit.Props[kPropCaption] = text;
 			return Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
@@ -222,8 +224,15 @@ namespace Sims3.SimIFace
 			return mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0, position.x, position.y, 0f, 0f, ref result, null);
 		}
 
-		// A trigger goes to the newest active hook, the modal window's first.
+		// A key pressed and let go: the trigger goes down, then up; each goes to the newest active hook,
+		// the modal window's first.
 		public bool Trigger(uint code)
+		{
+			bool down = Trigger(code, kEventTriggerDown);
+			return Trigger(code, kEventTriggerUp) || down;
+		}
+
+		private bool Trigger(uint code, uint eventType)
 		{
 			List<uint> handles = new List<uint>(mHooks.Keys);
 			handles.Sort();
@@ -237,7 +246,7 @@ namespace Sims3.SimIFace
 			{
 				Hook hook;
 				if (mHooks.TryGetValue(handle, out hook) && hook.Active && mNodes.ContainsKey(hook.Window)
-					&& Send(hook.Window, kEventTriggerDown, 0, (int)code, 0, 0, null))
+					&& Send(hook.Window, eventType, 0, (int)code, 0, 0, null))
 				{
 					return true;
 				}
@@ -346,6 +355,17 @@ namespace Sims3.SimIFace
 			}
 			bool result = false;
 			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, 0f, 0f, 0f, ref result, text);
+		}
+
+		// The edit's validate handlers see the text first; text that they refuse is not typed.
+		private bool Validate(Node edit, string text)
+		{
+			bool result = true;
+			if (mEventCallback != null && edit.Events.Contains(kEventTextValidate))
+			{
+				mEventCallback(Give(edit), kEventTextValidate, Give(edit), 0, text.Length, 0, 0, 0f, 0f, 0f, 0f, ref result, text);
+			}
+			return result;
 		}
 
 		// ---- Windows and handles ----
