@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Sims3.Game;
 using Xunit;
@@ -6,11 +8,23 @@ namespace Sims3.UI.Tests
 {
 	// The shared prompts, pickers, tables, notifications and tutorials, tried through their own entry points.
 	[Collection("UI")]
-	public class FrameworkTests
+	public class FrameworkTests : IDisposable
 	{
+		private readonly HashSet<string> mAnswers;
+
 		public FrameworkTests()
 		{
 			Host.Boot();
+			mAnswers = new HashSet<string>(GameStandIn.Answers.Keys);
+		}
+
+		// The answers a test set are removed after it.
+		public void Dispose()
+		{
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => !mAnswers.Contains(k)).ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
 		}
 
 		private static string[] Calls()
@@ -164,6 +178,97 @@ namespace Sims3.UI.Tests
 			Assert.Equal(800f, UIManager.ScreenArea.Width);
 			Run("set Res.mWidth 1024", "set Res.mHeight 768", "call Sims3.UI.UIManager.ChangeResolution Res false", "click 1");
 			Assert.Equal(1024f, UIManager.ScreenArea.Width);
+		}
+
+		// J5: the list picker lists the items and answers the object of the one picked; OK waits for a pick.
+		[Theory]
+		[InlineData(1, "Table")]
+		[InlineData(2, "Lamp")]
+		public void ListPickerAnswersTheItemPicked(int item, string answer)
+		{
+			string screen = Run("set Objs 3", "set Objs.1.mName Chair", "set Objs.1.mObject chair", "set Objs.2.mName Table", "set Objs.2.mObject Table",
+				"set Objs.3.mName Lamp", "set Objs.3.mObject Lamp", "call Sims3.UI.ObjectListPickerDialog.Show Objs");
+			Assert.Matches("Text 0x0 \"Chair\"\\n.*Text 0x0 \"Table\"\\n.*Text 0x0 \"Lamp\"", screen);
+			Assert.Contains("Button 0x2 \"OK\" [disabled]", screen);
+			screen = Run("pick 1 " + item);
+			Assert.Contains("Button 0x2 \"OK\"\n", screen);
+			screen = Run("click 2");
+			Assert.Contains("Sims3.UI.ObjectListPickerDialog.Show => " + answer + "\n", screen);
+		}
+
+		// OK by its trigger with nothing picked answers nothing; so does cancel after a pick.
+		[Theory]
+		[InlineData("trigger 0x042B0000")]
+		[InlineData("pick 1 1|click 3")]
+		public void ListPickerAnswersNothingUnlessAnItemIsPicked(string input)
+		{
+			Run("set Objs 2", "set Objs.1.mName Chair", "set Objs.1.mObject chair", "set Objs.2.mName Table", "set Objs.2.mObject Table",
+				"call Sims3.UI.ObjectListPickerDialog.Show Objs");
+			string screen = Run(input.Split('|'));
+			Assert.Contains("Sims3.UI.ObjectListPickerDialog.Show => \n", screen);
+		}
+
+		// Two services, neither active (an accepted one stays active in the game's objects).
+		private static void SetServices()
+		{
+			Run("set ServicesModel.GetServices 2", "set ServicesModel.GetServices.1.mName Maid", "set ServicesModel.GetServices.1.mPrice 50",
+				"set ServicesModel.GetServices.1.mActiveButMissingRequirementToolTip \"\"", "set ServicesModel.GetServices.2.mName Repairman",
+				"set ServicesModel.GetServices.2.mPrice 80", "set ServicesModel.GetServices.2.mActiveButMissingRequirementToolTip \"\"", "set ServicesModel.GetServices.2.mActive false",
+				"set ServicesModel.GetTotalFunds 1000", "set ServicesModel.CanRequestServiceFromPhone true", "set ServicesModel.MakeServiceRequest true");
+		}
+
+		// J34 with J2: the services table lists both services; Accept waits for a row; the second row picked is the one requested.
+		[Fact]
+		public void ServicesRequestTheServicePicked()
+		{
+			SetServices();
+			string screen = Run("call Sims3.UI.ServicesController.Show 7");
+			Assert.Matches("Text 0x1 \"Maid\"\\n(.*\\n)*.*Text 0x1 \"Repairman\"\\n", screen);
+			Assert.Contains("Button 0x6D4DC02 \"Accept\" [disabled]", screen);
+			screen = Run("pick 0x06D4DC01 2");
+			Assert.Contains("Button 0x6D4DC02 \"Accept\"\n", screen);
+			screen = Run("click 0x06D4DC02");
+			Assert.Contains("Sims3.UI.ServicesController.Show => True", screen);
+			Assert.Equal("ServicesModel.MakeServiceRequest(ServicesModel.GetServices.2) => true", Calls().Last(c => c.StartsWith("ServicesModel.")));
+		}
+
+		// A service dearer than the funds cannot be accepted.
+		[Fact]
+		public void ServicesRefuseAServiceBeyondTheFunds()
+		{
+			SetServices();
+			string screen = Run("set ServicesModel.GetTotalFunds 60", "call Sims3.UI.ServicesController.Show 7", "pick 0x06D4DC01 2");
+			Assert.Contains("Button 0x6D4DC02 \"Accept\" [disabled]", screen);
+			screen = Run("pick 0x06D4DC01 0");
+			Assert.Contains("Button 0x6D4DC02 \"Accept\"\n", screen);
+			screen = Run("click 0x06D4DC03");
+			Assert.Contains("Sims3.UI.ServicesController.Show => False", screen);
+		}
+
+		// When the phone cannot call the service, nothing is requested.
+		[Fact]
+		public void ServicesRequestNothingWhenThePhoneCannotCall()
+		{
+			SetServices();
+			Run("set ServicesModel.CanRequestServiceFromPhone false", "call Sims3.UI.ServicesController.Show 7", "pick 0x06D4DC01 2");
+			string screen = Run("click 0x06D4DC02");
+			Assert.Contains("Sims3.UI.ServicesController.Show => False", screen);
+			Assert.Equal("ServicesModel.CanRequestServiceFromPhone(ServicesModel.GetServices.2) => false", Calls().Last(c => c.StartsWith("ServicesModel.")));
+		}
+
+		// J34: the shift dialog answers the shifts set on OK, and the starting shifts on cancel.
+		[Theory]
+		[InlineData("click 6|click 2", "5")]
+		[InlineData("click 4|click 2", "None")]
+		[InlineData("click 4|click 5|click 3", "Day")]
+		public void SetHoursAnswersTheShiftsSet(string clicks, string answer)
+		{
+			string screen = Run("set Hours.dayShiftStartText 8", "set Hours.nightShiftStartText 16", "set Hours.graveyardShiftStartText 24",
+				"set Hours.nightShiftCost 12", "call Sims3.UI.SetHoursDialog.Show Day Hours");
+			Assert.Contains("Button 0x4 [selected]", screen);
+			Assert.Contains("Text 0x0 \"Ui/Caption/SetHoursDialog:Night (16, 24, 12)\"", screen);
+			screen = Run(clicks.Split('|'));
+			Assert.Contains("Sims3.UI.SetHoursDialog.Show => " + answer + "\n", screen);
 		}
 	}
 }

@@ -44,6 +44,8 @@ namespace Sims3.SimIFace
 			public HashSet<uint> Events = new HashSet<uint>();
 			public List<uint> Effects = new List<uint>();
 			public List<string> Items = new List<string>();
+			public Dictionary<uint, string> Designer = new Dictionary<uint, string>();
+			public Dictionary<uint, Delegate> Setters = new Dictionary<uint, Delegate>();
 			public int Selection = -1;
 			public Dictionary<long, uint> CellWindows = new Dictionary<long, uint>();
 			public Dictionary<long, object> Cells = new Dictionary<long, object>();
@@ -502,13 +504,26 @@ namespace Sims3.SimIFace
 			{
 				Send(mMain, kEventLoad, control, 0, 0, 0, 0f, null);
 			}
+			// Then each control takes the values the layout gives its designer properties.
+			foreach (Node control in customControls)
+			{
+				foreach (KeyValuePair<uint, string> property in control.Designer)
+				{
+					Delegate setter;
+					if (control.Setters.TryGetValue(property.Key, out setter))
+					{
+						setter.DynamicInvoke(PropertyValue(setter.Method.GetParameters()[0].ParameterType, property.Value));
+					}
+				}
+			}
 			return layout;
 		}
 
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
 		// area ("left top right bottom"), drawable,
-		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
+		// columns and rows (grids), and child windows, Effect elements (type), Item elements (combo boxes) and
+		// Property elements (id, value: a custom control's designer property).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
 			Node node = NewWindow(xml.HasAttribute("class") ? xml.GetAttribute("class") : "Window", Number(xml.GetAttribute("id")));
@@ -567,6 +582,10 @@ namespace Sims3.SimIFace
 				{
 					node.Items.Add(element.InnerText);
 				}
+				else if (element.Name == "Property")
+				{
+					node.Designer[Number(element.GetAttribute("id"))] = element.GetAttribute("value");
+				}
 				else
 				{
 					Node built = Build(element, customControls);
@@ -581,6 +600,22 @@ namespace Sims3.SimIFace
 				customControls.Add(node);
 			}
 			return node;
+		}
+
+		// A designer property's value as text: numbers (hex with 0x), true/false, text, "x y" points and "l t r b" rectangles.
+		private static object PropertyValue(Type type, string text)
+		{
+			string[] parts = text.Split(' ');
+			if (type == typeof(Vector2))
+			{
+				return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
+			}
+			if (type == typeof(Rect))
+			{
+				return new Rect(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture),
+					float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+			}
+			return text.StartsWith("0x") ? Convert.ChangeType(Number(text), type, CultureInfo.InvariantCulture) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
 		private static uint Number(string text)
@@ -658,6 +693,11 @@ namespace Sims3.SimIFace
 
 		public void RegisterCustomControlDelegates(uint winHandle, uint propID, ushort typeID, Delegate getDelegate, Delegate setDelegate)
 		{
+			Node node = NodeOf(winHandle);
+			if (node != null && setDelegate != null)
+			{
+				node.Setters[propID] = setDelegate;
+			}
 		}
 
 		public void RegisterEvent(uint winHandle, uint eventType)
