@@ -270,5 +270,31 @@ namespace Sims3.UI.Tests
 			screen = Run(clicks.Split('|'));
 			Assert.Contains("Sims3.UI.SetHoursDialog.Show => " + answer + "\n", screen);
 		}
+
+		// J5: the phone's sim picker lists both sims with their relationship and answers the sim picked.
+		[Fact]
+		public void PhoneSimPickerAnswersTheSimPicked()
+		{
+			string screen = Run("set Sims 2", "set Sims.1.FirstName Ann", "set Sims.1.LastName Lee", "set Sims.1.SimDescription Ann", "set Sims.1.RelationshipText Friend",
+				"set Sims.2.FirstName Bob", "set Sims.2.LastName Ray", "set Sims.2.SimDescription Bob", "set Sims.2.RelationshipText Enemy",
+				"call Sims3.UI.PhoneSimPicker.Show true PauseSimulator Sims Call OK Cancel");
+			Assert.Matches("\"Ui/Caption/ObjectPicker:FirstLastName \\(Ann, Lee\\)\"\\n.*\\n.*\"Friend\"\\n(.*\\n)*.*\"Ui/Caption/ObjectPicker:FirstLastName \\(Bob, Ray\\)\"\\n.*\\n.*\"Enemy\"", screen);
+			Assert.Contains("Button 0x2 \"OK\" [disabled]", screen);
+			screen = Run("pick 0x5EF6BD0 2");
+			Assert.Contains("Button 0x2 \"OK\"\n", screen);
+			screen = Run("click 2");
+			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => [\"Bob\"]", screen);
+		}
+
+		// A coworker gets a tab of its own beside All; cancel answers nothing.
+		[Fact]
+		public void PhoneSimPickerFilesCoworkersAndAnswersNothingOnCancel()
+		{
+			string screen = Run("set Sims 2", "set Sims.1.FirstName Ann", "set Sims.2.FirstName Bob", "set Sims.2.CoWorker true",
+				"call Sims3.UI.PhoneSimPicker.Show true PauseSimulator Sims Call OK Cancel");
+			Assert.Equal(2, screen.Split("FilterTabControl").Length - 1);
+			screen = Run("pick 0x5EF6BD0 0", "click 3");
+			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => \n", screen);
+		}
 	}
 }

@@ -53,7 +53,7 @@ namespace Sims3.SimIFace
 			public int FirstColumn, FirstRow;
 			public int ExportID = -1;
 			public bool IsWindow;
-			public UIDrawableType Drawable = UIDrawableType.kStdDrawable;
+			public UIDrawableType? Drawable;
 		}
 
 		private class Hook
@@ -1019,8 +1019,9 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = node.Drawable;
-				if (type == UIDrawableType.kStdDrawable)
+				// A control's own kind of drawable unless the layout names one.
+				UIDrawableType type = node.Drawable ?? UIDrawableType.kStdDrawable;
+				if (node.Drawable == null)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
 					else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
