@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Sims3.Game;
 using Xunit;
 
@@ -295,6 +297,140 @@ namespace Sims3.UI.Tests
 			Assert.Equal(2, screen.Split("FilterTabControl").Length - 1);
 			screen = Run("pick 0x5EF6BD0 0", "click 3");
 			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => \n", screen);
+		}
+
+		// Frames after the given real time, as the game's clock runs meanwhile.
+		private static string FramesAfter(int milliseconds)
+		{
+			Thread.Sleep(milliseconds);
+			return Host.Frames(2);
+		}
+
+		// J24: two notices of two categories are filed under their tabs; the newest of the first shows; the hidden one goes
+		// when its own timeout passes (tuned short here, as the game's tuning may), and the close button removes the shown one.
+		[Fact]
+		public void NotificationsAreFiledShownClosedAndTimedOut()
+		{
+			FieldInfo timeout = typeof(Notification).GetField("kIndividualTimeout", BindingFlags.NonPublic | BindingFlags.Static);
+			object tuned = timeout.GetValue(null);
+			timeout.SetValue(null, 2f);
+			// A notice's own timeout stands still while a window is modal: one left modal by another test is set aside meanwhile.
+			WindowBase modal = UIManager.GetModalWindow();
+			if (modal != null)
+			{
+				UIManager.EndModal(modal);
+			}
+			try
+			{
+				Run("set HudModel.CurrentGameSpeed Normal", "call Sims3.UI.NotificationManager.Load", "set Fmt.mText \"Bills are due\"", "set Fmt.mStyle kSystemMessage",
+					"call Sims3.UI.StyledNotification.Show Fmt", "call Sims3.UI.TutorialetteNotification.Show Lesson/Moving 3");
+				string screen = FramesAfter(700);
+				Assert.Contains("Button 0x994F903 \"Information\" [selected]\n", screen);
+				Assert.Contains("Button 0x994F904 \"Lessons\"\n", screen);
+				Assert.Contains("Text 0x6 \"Bills are due\"", screen);
+				Assert.DoesNotContain("Lesson/Moving", screen);
+				screen = FramesAfter(1600);
+				Assert.Contains("Button 0x994F904 \"Lessons\" [disabled]", screen);
+				Assert.Contains("Text 0x6 \"Bills are due\"", screen);
+				screen = Run("click 20");
+				Assert.DoesNotContain("Window 0x994F90B", screen);
+			}
+			finally
+			{
+				if (modal != null)
+				{
+					UIManager.BeginModal(modal);
+				}
+				timeout.SetValue(null, tuned);
+				Run("call Sims3.UI.NotificationManager.Unload");
+			}
+		}
+
+		// Closing the shown notice brings up the other category's; paging is hidden with one notice a category.
+		[Fact]
+		public void ClosingANoticeShowsTheOtherCategory()
+		{
+			Run("set HudModel.CurrentGameSpeed Normal", "call Sims3.UI.NotificationManager.Load", "set Fmt.mText Hello", "set Fmt.mStyle kSimTalking",
+				"call Sims3.UI.StyledNotification.Show Fmt", "call Sims3.UI.TutorialetteNotification.Show Lesson/Moving 3");
+			string screen = FramesAfter(700);
+			Assert.Contains("Button 0x994F905 \"Chatty\" [selected]", screen);
+			Assert.DoesNotContain("Button 0x994F900", screen);
+			screen = Run("click 20");
+			Assert.Contains("Button 0x994F904 \"Lessons\" [selected]", screen);
+			Assert.Contains("Text 0x6 \"Lesson/Moving\"", screen);
+			Assert.Contains("Button 0x994F905 \"Chatty\" [disabled]", screen);
+			Run("call Sims3.UI.NotificationManager.Unload");
+		}
+
+		private static void SetLessons()
+		{
+			Run("set TutorialModel.Tutorialettes 2", "set TutorialModel.Tutorialettes.1.mName Skills", "set TutorialModel.Tutorialettes.1.mPages 3",
+				"set TutorialModel.Tutorialettes.1.mPages.1.mText SkillPage1", "set TutorialModel.Tutorialettes.1.mPages.1.mImage skill1",
+				"set TutorialModel.Tutorialettes.1.mPages.2.mText SkillPage2", "set TutorialModel.Tutorialettes.1.mPages.2.mImage skill2",
+				"set TutorialModel.Tutorialettes.1.mPages.3.mText SkillPage3", "set TutorialModel.Tutorialettes.1.mPages.3.mImage skill3",
+				"set TutorialModel.Tutorialettes.2.mName Moving", "set TutorialModel.Tutorialettes.2.mIndex 1", "set TutorialModel.Tutorialettes.2.mPages 1",
+				"set TutorialModel.Tutorialettes.2.mPages.1.mText MovePage1", "set TutorialModel.Tutorialettes.2.mPages.1.mImage move1");
+		}
+
+		// J26: the lesson browser lists the lessons by name; the second picked and a page turned tell the game name, page and count.
+		[Fact]
+		public void LessonBrowserPagesThroughTheLessonPicked()
+		{
+			SetLessons();
+			string screen = Run("call Sims3.UI.TutorialetteDialog.Show");
+			Assert.Matches("Text 0xC0000011 \"Moving\"\\n.*\\n.*Text 0xC0000011 \"Skills\"", screen);
+			screen = Run("pick 0x10 1");
+			Assert.Contains("Text 0x9 \"SkillPage1\"", screen);
+			Assert.Equal("TutorialModel.OnPageUpdated(\"Skills\", 0, 3)", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			screen = Run("click 5");
+			Assert.Contains("Text 0x4 \"2/3\"", screen);
+			Assert.Contains("Text 0x9 \"SkillPage2\"", screen);
+			Assert.Equal("TutorialModel.OnPageUpdated(\"Skills\", 1, 3)", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			screen = Run("click 6", "click 2");
+			Assert.Equal("TutorialModel.OnPageUpdated(\"Skills\", 0, 3)", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			Assert.DoesNotContain("SkillPage", screen);
+		}
+
+		// A lesson asked for by its index opens at its first page; a lesson of one page has no page buttons.
+		[Fact]
+		public void LessonBrowserOpensTheLessonAskedFor()
+		{
+			SetLessons();
+			Host.Execute("call Sims3.UI.TutorialetteDialog.Show 1");
+			string screen = Host.Frames(2);
+			Assert.Contains("Text 0x9 \"MovePage1\"", screen);
+			Assert.DoesNotContain("Window 0x7", screen);
+			Run("click 2");
+		}
+
+		// The tutorial bubble shows its text with Next disabled; its close button quits the tutorial; Close takes it down.
+		[Fact]
+		public void TutorialBubbleShowsItsTextAndCloses()
+		{
+			string screen = Run("call Sims3.UI.TutorialBubbleDialog.Show Tut/Hello 0x8FEFFA02 true None false 0");
+			Assert.Contains("Text 0x2 \"Tut/Hello\"", screen);
+			Assert.Contains("Button 0x3 \"Next\" [disabled]", screen);
+			Run("click 13");
+			Assert.Equal("TutorialModel.QuitTutorial()", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			screen = Run("call Sims3.UI.TutorialBubbleDialog.Close");
+			Assert.DoesNotContain("Tut/Hello", screen);
+		}
+
+		// The control mask covers the HUD's controls; showing a control lifts its mask, hiding it masks it again.
+		[Fact]
+		public void ControlMaskLiftsAndRestoresTheMaskOfTheControlNamed()
+		{
+			string screen = Run("call Sims3.UI.TutorialControlMask.Show");
+			Assert.Contains("Window 0x10000002 \"Mask\"", screen);
+			screen = Run("call Sims3.UI.TutorialControlMask.ShowControl Buy false");
+			Assert.DoesNotContain("Window 0x10000002", screen);
+			Assert.Contains("Window 0x1000000C \"Mask\"", screen);
+			Assert.Contains("Sims3.UI.TutorialControlMask.IsVisible => True", Run("call Sims3.UI.TutorialControlMask.IsVisible Buy"));
+			Assert.Contains("Sims3.UI.TutorialControlMask.IsVisible => False", Run("call Sims3.UI.TutorialControlMask.IsVisible Options"));
+			screen = Run("call Sims3.UI.TutorialControlMask.HideControl Buy");
+			Assert.Contains("Window 0x10000002 \"Mask\"", screen);
+			screen = Run("call Sims3.UI.TutorialControlMask.Hide Close");
+			Assert.DoesNotContain("\"Mask\"", screen);
 		}
 	}
 }

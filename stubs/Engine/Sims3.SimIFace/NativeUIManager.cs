@@ -825,7 +825,9 @@ namespace Sims3.SimIFace
 			{
 				foreach (Node root in roots)
 				{
-					Node found = root.ExportID == exportID ? root : FindIn(root, n => n.ExportID == exportID);
+					// Hidden windows are found too.
+					Node found = null;
+					Walk(root, n => found = found ?? (n.ExportID == exportID ? n : null));
 					if (found != null)
 					{
 						return Give(found);
