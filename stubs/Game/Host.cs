@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Sims3.SimIFace;
@@ -298,10 +299,11 @@ namespace Sims3.Game
 			Run(() =>
 			{
 				object result = method.Invoke(null, values);
-				StringBuilder shown = new StringBuilder(method.ReturnType == typeof(void) ? "done" : result as string ?? GameStandIn.Show(result));
+				StringBuilder shown = new StringBuilder(method.ReturnType == typeof(void) ? "done" : result as string ?? (result == null ? "" : GameStandIn.Show(result)));
+				// Then what the UI may have written back: out and ref arguments, lists of numbers.
 				foreach (ParameterInfo parameter in method.GetParameters())
 				{
-					if (parameter.ParameterType.IsByRef || values[parameter.Position] is System.Collections.IList)
+					if (parameter.ParameterType.IsByRef || values[parameter.Position] is System.Collections.IList && (parameter.ParameterType.GetElementType() ?? parameter.ParameterType.GetGenericArguments().FirstOrDefault() ?? typeof(object)).IsPrimitive)
 					{
 						shown.Append(", ").Append(parameter.Name).Append(" = ").Append(GameStandIn.Show(values[parameter.Position]));
 					}

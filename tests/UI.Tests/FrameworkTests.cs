@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Sims3.Game;
 using Xunit;
 
@@ -6,11 +10,23 @@ namespace Sims3.UI.Tests
 {
 	// The shared prompts, pickers, tables, notifications and tutorials, tried through their own entry points.
 	[Collection("UI")]
-	public class FrameworkTests
+	public class FrameworkTests : IDisposable
 	{
+		private readonly HashSet<string> mAnswers;
+
 		public FrameworkTests()
 		{
 			Host.Boot();
+			mAnswers = new HashSet<string>(GameStandIn.Answers.Keys);
+		}
+
+		// The answers a test set are removed after it.
+		public void Dispose()
+		{
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => !mAnswers.Contains(k)).ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
 		}
 
 		private static string[] Calls()
@@ -120,7 +136,7 @@ namespace Sims3.UI.Tests
 				"call Sims3.UI.PopupMenu.Show Menu Pos");
 			Assert.Matches("Text 0x2 \"Cut\"\\n(.*\\n)*.*Text 0x2 \"Copy\"\\n(.*\\n)*.*Text 0x2 \"Paste\"", screen);
 			screen = Run(pick);
-			Assert.Contains("Sims3.UI.PopupMenu.Show => " + answer + ", items = ", screen);
+			Assert.Contains("Sims3.UI.PopupMenu.Show => " + answer + "\n", screen);
 		}
 
 		// The random-name prompt asks the game's delegate for a name and answers the text typed.
@@ -164,6 +180,257 @@ namespace Sims3.UI.Tests
 			Assert.Equal(800f, UIManager.ScreenArea.Width);
 			Run("set Res.mWidth 1024", "set Res.mHeight 768", "call Sims3.UI.UIManager.ChangeResolution Res false", "click 1");
 			Assert.Equal(1024f, UIManager.ScreenArea.Width);
+		}
+
+		// J5: the list picker lists the items and answers the object of the one picked; OK waits for a pick.
+		[Theory]
+		[InlineData(1, "Table")]
+		[InlineData(2, "Lamp")]
+		public void ListPickerAnswersTheItemPicked(int item, string answer)
+		{
+			string screen = Run("set Objs 3", "set Objs.1.mName Chair", "set Objs.1.mObject chair", "set Objs.2.mName Table", "set Objs.2.mObject Table",
+				"set Objs.3.mName Lamp", "set Objs.3.mObject Lamp", "call Sims3.UI.ObjectListPickerDialog.Show Objs");
+			Assert.Matches("Text 0x0 \"Chair\"\\n.*Text 0x0 \"Table\"\\n.*Text 0x0 \"Lamp\"", screen);
+			Assert.Contains("Button 0x2 \"OK\" [disabled]", screen);
+			screen = Run("pick 1 " + item);
+			Assert.Contains("Button 0x2 \"OK\"\n", screen);
+			screen = Run("click 2");
+			Assert.Contains("Sims3.UI.ObjectListPickerDialog.Show => " + answer + "\n", screen);
+		}
+
+		// OK by its trigger with nothing picked answers nothing; so does cancel after a pick.
+		[Theory]
+		[InlineData("trigger 0x042B0000")]
+		[InlineData("pick 1 1|click 3")]
+		public void ListPickerAnswersNothingUnlessAnItemIsPicked(string input)
+		{
+			Run("set Objs 2", "set Objs.1.mName Chair", "set Objs.1.mObject chair", "set Objs.2.mName Table", "set Objs.2.mObject Table",
+				"call Sims3.UI.ObjectListPickerDialog.Show Objs");
+			string screen = Run(input.Split('|'));
+			Assert.Contains("Sims3.UI.ObjectListPickerDialog.Show => \n", screen);
+		}
+
+		// Two services, neither active (an accepted one stays active in the game's objects).
+		private static void SetServices()
+		{
+			Run("set ServicesModel.GetServices 2", "set ServicesModel.GetServices.1.mName Maid", "set ServicesModel.GetServices.1.mPrice 50",
+				"set ServicesModel.GetServices.1.mActiveButMissingRequirementToolTip \"\"", "set ServicesModel.GetServices.2.mName Repairman",
+				"set ServicesModel.GetServices.2.mPrice 80", "set ServicesModel.GetServices.2.mActiveButMissingRequirementToolTip \"\"", "set ServicesModel.GetServices.2.mActive false",
+				"set ServicesModel.GetTotalFunds 1000", "set ServicesModel.CanRequestServiceFromPhone true", "set ServicesModel.MakeServiceRequest true");
+		}
+
+		// J34 with J2: the services table lists both services; Accept waits for a row; the second row picked is the one requested.
+		[Fact]
+		public void ServicesRequestTheServicePicked()
+		{
+			SetServices();
+			string screen = Run("call Sims3.UI.ServicesController.Show 7");
+			Assert.Matches("Text 0x1 \"Maid\"\\n(.*\\n)*.*Text 0x1 \"Repairman\"\\n", screen);
+			Assert.Contains("Button 0x6D4DC02 \"Accept\" [disabled]", screen);
+			screen = Run("pick 0x06D4DC01 2");
+			Assert.Contains("Button 0x6D4DC02 \"Accept\"\n", screen);
+			screen = Run("click 0x06D4DC02");
+			Assert.Contains("Sims3.UI.ServicesController.Show => True", screen);
+			Assert.Equal("ServicesModel.MakeServiceRequest(ServicesModel.GetServices.2) => true", Calls().Last(c => c.StartsWith("ServicesModel.")));
+		}
+
+		// A service dearer than the funds cannot be accepted.
+		[Fact]
+		public void ServicesRefuseAServiceBeyondTheFunds()
+		{
+			SetServices();
+			string screen = Run("set ServicesModel.GetTotalFunds 60", "call Sims3.UI.ServicesController.Show 7", "pick 0x06D4DC01 2");
+			Assert.Contains("Button 0x6D4DC02 \"Accept\" [disabled]", screen);
+			screen = Run("pick 0x06D4DC01 0");
+			Assert.Contains("Button 0x6D4DC02 \"Accept\"\n", screen);
+			screen = Run("click 0x06D4DC03");
+			Assert.Contains("Sims3.UI.ServicesController.Show => False", screen);
+		}
+
+		// When the phone cannot call the service, nothing is requested.
+		[Fact]
+		public void ServicesRequestNothingWhenThePhoneCannotCall()
+		{
+			SetServices();
+			Run("set ServicesModel.CanRequestServiceFromPhone false", "call Sims3.UI.ServicesController.Show 7", "pick 0x06D4DC01 2");
+			string screen = Run("click 0x06D4DC02");
+			Assert.Contains("Sims3.UI.ServicesController.Show => False", screen);
+			Assert.Equal("ServicesModel.CanRequestServiceFromPhone(ServicesModel.GetServices.2) => false", Calls().Last(c => c.StartsWith("ServicesModel.")));
+		}
+
+		// J34: the shift dialog answers the shifts set on OK, and the starting shifts on cancel.
+		[Theory]
+		[InlineData("click 6|click 2", "5")]
+		[InlineData("click 4|click 2", "None")]
+		[InlineData("click 4|click 5|click 3", "Day")]
+		public void SetHoursAnswersTheShiftsSet(string clicks, string answer)
+		{
+			string screen = Run("set Hours.dayShiftStartText 8", "set Hours.nightShiftStartText 16", "set Hours.graveyardShiftStartText 24",
+				"set Hours.nightShiftCost 12", "call Sims3.UI.SetHoursDialog.Show Day Hours");
+			Assert.Contains("Button 0x4 [selected]", screen);
+			Assert.Contains("Text 0x0 \"Ui/Caption/SetHoursDialog:Night (16, 24, 12)\"", screen);
+			screen = Run(clicks.Split('|'));
+			Assert.Contains("Sims3.UI.SetHoursDialog.Show => " + answer + "\n", screen);
+		}
+
+		// J5: the phone's sim picker lists both sims with their relationship and answers the sim picked.
+		[Fact]
+		public void PhoneSimPickerAnswersTheSimPicked()
+		{
+			string screen = Run("set Sims 2", "set Sims.1.FirstName Ann", "set Sims.1.LastName Lee", "set Sims.1.SimDescription Ann", "set Sims.1.RelationshipText Friend",
+				"set Sims.2.FirstName Bob", "set Sims.2.LastName Ray", "set Sims.2.SimDescription Bob", "set Sims.2.RelationshipText Enemy",
+				"call Sims3.UI.PhoneSimPicker.Show true PauseSimulator Sims Call OK Cancel");
+			Assert.Matches("\"Ui/Caption/ObjectPicker:FirstLastName \\(Ann, Lee\\)\"\\n.*\\n.*\"Friend\"\\n(.*\\n)*.*\"Ui/Caption/ObjectPicker:FirstLastName \\(Bob, Ray\\)\"\\n.*\\n.*\"Enemy\"", screen);
+			Assert.Contains("Button 0x2 \"OK\" [disabled]", screen);
+			screen = Run("pick 0x5EF6BD0 2");
+			Assert.Contains("Button 0x2 \"OK\"\n", screen);
+			screen = Run("click 2");
+			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => [\"Bob\"]", screen);
+		}
+
+		// A coworker gets a tab of its own beside All; cancel answers nothing.
+		[Fact]
+		public void PhoneSimPickerFilesCoworkersAndAnswersNothingOnCancel()
+		{
+			string screen = Run("set Sims 2", "set Sims.1.FirstName Ann", "set Sims.2.FirstName Bob", "set Sims.2.CoWorker true",
+				"call Sims3.UI.PhoneSimPicker.Show true PauseSimulator Sims Call OK Cancel");
+			Assert.Equal(2, screen.Split("FilterTabControl").Length - 1);
+			screen = Run("pick 0x5EF6BD0 0", "click 3");
+			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => \n", screen);
+		}
+
+		// Frames after the given real time, as the game's clock runs meanwhile.
+		private static string FramesAfter(int milliseconds)
+		{
+			Thread.Sleep(milliseconds);
+			return Host.Frames(2);
+		}
+
+		// J24: two notices of two categories are filed under their tabs; the newest of the first shows; the hidden one goes
+		// when its own timeout passes (tuned short here, as the game's tuning may), and the close button removes the shown one.
+		[Fact]
+		public void NotificationsAreFiledShownClosedAndTimedOut()
+		{
+			FieldInfo timeout = typeof(Notification).GetField("kIndividualTimeout", BindingFlags.NonPublic | BindingFlags.Static);
+			object tuned = timeout.GetValue(null);
+			timeout.SetValue(null, 2f);
+			// A notice's own timeout stands still while a window is modal: one left modal by another test is set aside meanwhile.
+			WindowBase modal = UIManager.GetModalWindow();
+			if (modal != null)
+			{
+				UIManager.EndModal(modal);
+			}
+			try
+			{
+				Run("set HudModel.CurrentGameSpeed Normal", "call Sims3.UI.NotificationManager.Load", "set Fmt.mText \"Bills are due\"", "set Fmt.mStyle kSystemMessage",
+					"call Sims3.UI.StyledNotification.Show Fmt", "call Sims3.UI.TutorialetteNotification.Show Lesson/Moving 3");
+				string screen = FramesAfter(700);
+				Assert.Contains("Button 0x994F903 \"Information\" [selected]\n", screen);
+				Assert.Contains("Button 0x994F904 \"Lessons\"\n", screen);
+				Assert.Contains("Text 0x6 \"Bills are due\"", screen);
+				Assert.DoesNotContain("Lesson/Moving", screen);
+				screen = FramesAfter(1600);
+				Assert.Contains("Button 0x994F904 \"Lessons\" [disabled]", screen);
+				Assert.Contains("Text 0x6 \"Bills are due\"", screen);
+				screen = Run("click 20");
+				Assert.DoesNotContain("Window 0x994F90B", screen);
+			}
+			finally
+			{
+				if (modal != null)
+				{
+					UIManager.BeginModal(modal);
+				}
+				timeout.SetValue(null, tuned);
+				Run("call Sims3.UI.NotificationManager.Unload");
+			}
+		}
+
+		// Closing the shown notice brings up the other category's; paging is hidden with one notice a category.
+		[Fact]
+		public void ClosingANoticeShowsTheOtherCategory()
+		{
+			Run("set HudModel.CurrentGameSpeed Normal", "call Sims3.UI.NotificationManager.Load", "set Fmt.mText Hello", "set Fmt.mStyle kSimTalking",
+				"call Sims3.UI.StyledNotification.Show Fmt", "call Sims3.UI.TutorialetteNotification.Show Lesson/Moving 3");
+			string screen = FramesAfter(700);
+			Assert.Contains("Button 0x994F905 \"Chatty\" [selected]", screen);
+			Assert.DoesNotContain("Button 0x994F900", screen);
+			screen = Run("click 20");
+			Assert.Contains("Button 0x994F904 \"Lessons\" [selected]", screen);
+			Assert.Contains("Text 0x6 \"Lesson/Moving\"", screen);
+			Assert.Contains("Button 0x994F905 \"Chatty\" [disabled]", screen);
+			Run("call Sims3.UI.NotificationManager.Unload");
+		}
+
+		private static void SetLessons()
+		{
+			Run("set TutorialModel.Tutorialettes 2", "set TutorialModel.Tutorialettes.1.mName Skills", "set TutorialModel.Tutorialettes.1.mPages 3",
+				"set TutorialModel.Tutorialettes.1.mPages.1.mText SkillPage1", "set TutorialModel.Tutorialettes.1.mPages.1.mImage skill1",
+				"set TutorialModel.Tutorialettes.1.mPages.2.mText SkillPage2", "set TutorialModel.Tutorialettes.1.mPages.2.mImage skill2",
+				"set TutorialModel.Tutorialettes.1.mPages.3.mText SkillPage3", "set TutorialModel.Tutorialettes.1.mPages.3.mImage skill3",
+				"set TutorialModel.Tutorialettes.2.mName Moving", "set TutorialModel.Tutorialettes.2.mIndex 1", "set TutorialModel.Tutorialettes.2.mPages 1",
+				"set TutorialModel.Tutorialettes.2.mPages.1.mText MovePage1", "set TutorialModel.Tutorialettes.2.mPages.1.mImage move1");
+		}
+
+		// J26: the lesson browser lists the lessons by name; the second picked and a page turned tell the game name, page and count.
+		[Fact]
+		public void LessonBrowserPagesThroughTheLessonPicked()
+		{
+			SetLessons();
+			string screen = Run("call Sims3.UI.TutorialetteDialog.Show");
+			Assert.Matches("Text 0xC0000011 \"Moving\"\\n.*\\n.*Text 0xC0000011 \"Skills\"", screen);
+			screen = Run("pick 0x10 1");
+			Assert.Contains("Text 0x9 \"SkillPage1\"", screen);
+			Assert.Equal("TutorialModel.OnPageUpdated(\"Skills\", 0, 3)", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			screen = Run("click 5");
+			Assert.Contains("Text 0x4 \"2/3\"", screen);
+			Assert.Contains("Text 0x9 \"SkillPage2\"", screen);
+			Assert.Equal("TutorialModel.OnPageUpdated(\"Skills\", 1, 3)", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			screen = Run("click 6", "click 2");
+			Assert.Equal("TutorialModel.OnPageUpdated(\"Skills\", 0, 3)", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			Assert.DoesNotContain("SkillPage", screen);
+		}
+
+		// A lesson asked for by its index opens at its first page; a lesson of one page has no page buttons.
+		[Fact]
+		public void LessonBrowserOpensTheLessonAskedFor()
+		{
+			SetLessons();
+			Host.Execute("call Sims3.UI.TutorialetteDialog.Show 1");
+			string screen = Host.Frames(2);
+			Assert.Contains("Text 0x9 \"MovePage1\"", screen);
+			Assert.DoesNotContain("Window 0x7", screen);
+			Run("click 2");
+		}
+
+		// The tutorial bubble shows its text with Next disabled; its close button quits the tutorial; Close takes it down.
+		[Fact]
+		public void TutorialBubbleShowsItsTextAndCloses()
+		{
+			string screen = Run("call Sims3.UI.TutorialBubbleDialog.Show Tut/Hello 0x8FEFFA02 true None false 0");
+			Assert.Contains("Text 0x2 \"Tut/Hello\"", screen);
+			Assert.Contains("Button 0x3 \"Next\" [disabled]", screen);
+			Run("click 13");
+			Assert.Equal("TutorialModel.QuitTutorial()", Calls().Last(c => c.StartsWith("TutorialModel.")));
+			screen = Run("call Sims3.UI.TutorialBubbleDialog.Close");
+			Assert.DoesNotContain("Tut/Hello", screen);
+		}
+
+		// The control mask covers the HUD's controls; showing a control lifts its mask, hiding it masks it again.
+		[Fact]
+		public void ControlMaskLiftsAndRestoresTheMaskOfTheControlNamed()
+		{
+			string screen = Run("call Sims3.UI.TutorialControlMask.Show");
+			Assert.Contains("Window 0x10000002 \"Mask\"", screen);
+			screen = Run("call Sims3.UI.TutorialControlMask.ShowControl Buy false");
+			Assert.DoesNotContain("Window 0x10000002", screen);
+			Assert.Contains("Window 0x1000000C \"Mask\"", screen);
+			Assert.Contains("Sims3.UI.TutorialControlMask.IsVisible => True", Run("call Sims3.UI.TutorialControlMask.IsVisible Buy"));
+			Assert.Contains("Sims3.UI.TutorialControlMask.IsVisible => False", Run("call Sims3.UI.TutorialControlMask.IsVisible Options"));
+			screen = Run("call Sims3.UI.TutorialControlMask.HideControl Buy");
+			Assert.Contains("Window 0x10000002 \"Mask\"", screen);
+			screen = Run("call Sims3.UI.TutorialControlMask.Hide Close");
+			Assert.DoesNotContain("\"Mask\"", screen);
 		}
 	}
 }
