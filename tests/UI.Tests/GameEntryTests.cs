@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Sims3.SimIFace;
 using Sims3.Game;
@@ -137,6 +138,30 @@ namespace Sims3.UI.Tests
 				Assert.Contains("\"Ui/Caption/GameEntry/MainMenu:NotLoggedIn\"", screen);
 				Host.Execute("click 3");
 				Assert.Equal(starts, Count("MainMenuModel.LoadAndTransitionTo"));
+			}
+			finally
+			{
+				RemoveSaveFolder(folder);
+			}
+		}
+		// The menu's options popup: Credits scrolls the lines of the credits data; Quit asks the game to quit.
+		[Fact]
+		public void MainMenuOptionsShowCreditsAndQuit()
+		{
+			string folder = MakeSaveFolder();
+			try
+			{
+				CloseMessages(Host.ShowMainMenu());
+				string screen = Host.Execute("click 0xD6DA8D01");
+				Assert.Contains("Text 0x2 \"Ui/Caption/MainMenu:Credits\"", screen);
+				screen = Host.Execute("pick 0x3960C001 2");
+				Assert.Matches("GameEntryCredits 0x0\\n(.*\\n)*? *Text 0x0 \"Design\"\\n *Text 0x0 \"Programming\"", screen);
+				typeof(MainMenu).Assembly.GetType("Sims3.UI.GameEntry.GameEntryCredits").GetMethod("Unload", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+				int quits = Count("MainMenuModel.TransitionToQuit()");
+				Host.Execute("click 0xD6DA8D01");
+				screen = Host.Execute("pick 0x3960C001 3");
+				Assert.DoesNotContain("GameEntryCredits", screen);
+				Assert.Equal(quits + 1, Count("MainMenuModel.TransitionToQuit()"));
 			}
 			finally
 			{

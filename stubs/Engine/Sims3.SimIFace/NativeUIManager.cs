@@ -28,7 +28,8 @@ namespace Sims3.SimIFace
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
-		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
+		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3, kEventMouseUp = 0x07;
+		private const uint kPropGridGutter = 0xEEC2B001, kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
 		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
 
@@ -43,6 +44,7 @@ namespace Sims3.SimIFace
 			public HashSet<uint> Events = new HashSet<uint>();
 			public List<uint> Effects = new List<uint>();
 			public List<string> Items = new List<string>();
+			public Dictionary<uint, string> Designed = new Dictionary<uint, string>();
 			public int Selection = -1;
 			public Dictionary<long, uint> CellWindows = new Dictionary<long, uint>();
 			public Dictionary<long, object> Cells = new Dictionary<long, object>();
@@ -177,7 +179,12 @@ namespace Sims3.SimIFace
 			node.Selected.Clear();
 			node.Selected.Add(Cell(column, row));
 			bool handled = Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
-			return Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
+			handled = Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
+			// The button comes up over the middle of the cell.
+			Rect gutter = Get<Rect>(node, kPropGridGutter);
+			float width = Get<float>(node, kPropGridColumnWidth), height = Get<float>(node, kPropGridRowHeight);
+			Vector2 point = new Vector2(gutter.TopLeft.x + (column - node.FirstColumn + 0.5f) * width, gutter.TopLeft.y + (row - node.FirstRow + 0.5f) * height);
+			return Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y) || handled;
 		}
 
 		public bool Slide(uint id, int value)
@@ -308,14 +315,14 @@ namespace Sims3.SimIFace
 			return node != null && Send(node, eventType, node, arg1, arg2, arg3, f1, text);
 		}
 
-		private bool Send(Node target, uint eventType, Node source, int arg1, int arg2, int arg3, float f1, string text)
+		private bool Send(Node target, uint eventType, Node source, int arg1, int arg2, int arg3, float f1, string text, float f2 = 0f)
 		{
 			if (mEventCallback == null || !target.Events.Contains(eventType))
 			{
 				return false;
 			}
 			bool result = false;
-			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, 0f, 0f, 0f, ref result, text);
+			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, f2, 0f, 0f, ref result, text);
 		}
 
 		// ---- Windows and handles ----
@@ -490,7 +497,8 @@ namespace Sims3.SimIFace
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
 		// area ("left top right bottom"), drawable,
-		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
+		// columns and rows (grids), and child windows, Effect elements (type), Item elements (combo boxes) and
+		// Property elements (id, value: a custom control's designer property).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
 			Node node = NewWindow(xml.HasAttribute("class") ? xml.GetAttribute("class") : "Window", Number(xml.GetAttribute("id")));
@@ -548,6 +556,10 @@ namespace Sims3.SimIFace
 				else if (element.Name == "Item")
 				{
 					node.Items.Add(element.InnerText);
+				}
+				else if (element.Name == "Property")
+				{
+					node.Designed[Number(element.GetAttribute("id"))] = element.GetAttribute("value");
 				}
 				else
 				{
@@ -631,8 +643,23 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// A designer property that the layout gives (numbers apart by spaces for a vector or rect) is set as the control registers it.
 		public void RegisterCustomControlDelegates(uint winHandle, uint propID, ushort typeID, Delegate getDelegate, Delegate setDelegate)
 		{
+			Node node = NodeOf(winHandle);
+			string text;
+			if (node == null || setDelegate == null || !node.Designed.TryGetValue(propID, out text))
+			{
+				return;
+			}
+			Type type = setDelegate.Method.GetParameters()[0].ParameterType;
+			object value = text;
+			if (type != typeof(string))
+			{
+				float[] n = Array.ConvertAll(text.Split(' '), part => float.Parse(part, CultureInfo.InvariantCulture));
+				value = type == typeof(Vector2) ? new Vector2(n[0], n[1]) : type == typeof(Rect) ? new Rect(n[0], n[1], n[2], n[3]) : Convert.ChangeType(n[0], type, CultureInfo.InvariantCulture);
+			}
+			setDelegate.DynamicInvoke(value);
 		}
 
 		public void RegisterEvent(uint winHandle, uint eventType)
@@ -1111,9 +1138,13 @@ namespace Sims3.SimIFace
 					grid.FirstColumn = int1;
 					grid.FirstRow = int2;
 					return true;
-				case 30: // cursor hit test: nothing is under a cursor here
-					uint1 = 0;
-					return false;
+				case 30: // cursor hit test: the cell under the point, by the default cell size past the gutter
+					Rect gutter = Get<Rect>(grid, kPropGridGutter);
+					float width = Get<float>(grid, kPropGridColumnWidth), height = Get<float>(grid, kPropGridRowHeight);
+					int1 = width > 0f ? (int)Math.Floor((int1 - gutter.TopLeft.x) / width) + grid.FirstColumn : -1;
+					int2 = height > 0f ? (int)Math.Floor((int2 - gutter.TopLeft.y) / height) + grid.FirstRow : -1;
+					uint1 = grid.CellWindows.ContainsKey(Cell(int1, int2)) ? kCellArea : 0;
+					return uint1 != 0;
 				case 31: // add to (1) or remove from (0) the selection
 					grid.Selected.Remove(cell);
 					if (uint1 != 0)
