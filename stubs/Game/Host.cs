@@ -28,6 +28,7 @@ namespace Sims3.Game
 
 		public static NativeUIManager NativeUI;
 		private static Responder.GameSubState sState = Responder.GameSubState.None;
+		private static uint sMainMenuLayout;
 		private static readonly List<string> sResults = new List<string>();
 
 		// Sets what the game hands the UI, then touches UIManager: its static constructor registers
@@ -48,8 +49,15 @@ namespace Sims3.Game
 		// The game loads the main menu's layout itself; its root is the MainMenu custom control.
 		public static string ShowMainMenu()
 		{
-			NativeUI.LoadLayoutAndAddToWindowByID(ResourceKey.CreateUILayoutKey("MainMenu", 0), (uint)UICategory.GameEntry);
+			sMainMenuLayout = NativeUI.LoadLayoutAndAddToWindowByID(ResourceKey.CreateUILayoutKey("MainMenu", 0), (uint)UICategory.GameEntry);
 			return Frames(kFramesPerCommand);
+		}
+
+		// The game takes the main menu's layout down when it leaves the menu.
+		public static void LeaveMainMenu()
+		{
+			NativeUI.ShutdownLayout(sMainMenuLayout);
+			NativeUI.DestroyLayout(sMainMenuLayout);
 		}
 
 		public static bool QuitRequested
@@ -92,7 +100,7 @@ namespace Sims3.Game
 		}
 
 		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
-		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
+		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, raise Model.Event ARGS, calls.
 		public static string Execute(string line)
 		{
 			List<string> words = Split(line);
@@ -132,6 +140,9 @@ namespace Sims3.Game
 				case "call":
 					Call(words[1], words.GetRange(2, words.Count - 2));
 					break;
+				case "raise":
+					done = GameStandIn.Raise(words[1], words.GetRange(2, words.Count - 2).ToArray());
+					break;
 				case "calls":
 					lock (GameStandIn.Calls)
 					{
@@ -156,6 +167,11 @@ namespace Sims3.Game
 			GameStandIn.Set("Responder.InBlueprintMode", state == Responder.GameSubState.BluePrint);
 			GameStandIn.Set("Responder.InEditTownMode", state == Responder.GameSubState.EditTown);
 			GameStandIn.Set("Responder.InCasMode", state.ToString().StartsWith("CAS"));
+			if (state != Responder.GameSubState.None && MapTagController.Instance == null)
+			{
+				// The game's world keeps its map tags from the first mode that shows it.
+				Simulator.AddObject(new MapTagController());
+			}
 			switch (state)
 			{
 				case Responder.GameSubState.PlayFlow:

@@ -14,11 +14,11 @@ namespace Sims3.UI.Tests
 	[Collection("UI")]
 	public class GameEntryTests
 	{
-		private const uint kGameEntryLayer = 0x0372D50E;
-
 		public GameEntryTests()
 		{
 			Host.Boot();
+			// A message another test left open keeps its task waiting, and play's single task would wait on it.
+			CloseMessages(Host.Frames(0));
 		}
 
 		private static string[] Calls()
@@ -75,14 +75,7 @@ namespace Sims3.UI.Tests
 				GameStandIn.Answers.Remove(key);
 			}
 			Directory.Delete(folder, true);
-			// The menu comes down, as when the game leaves it.
-			WindowBase layer = UIManager.GetUITopWindow().GetChildByID(kGameEntryLayer, false);
-			WindowBase menu = null;
-			for (uint i = 0; layer.GetChildByIndex(i) != null; i++)
-			{
-				menu = layer.GetChildByIndex(i);
-			}
-			layer.DestroyChild(menu);
+			Host.LeaveMainMenu();
 		}
 
 		// J6: behind the refused licence check, the menu lists the saves and towns of the folder,
@@ -166,6 +159,89 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				RemoveSaveFolder(folder);
+			}
+		}
+
+		private static void RemoveAnswers(params string[] models)
+		{
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => models.Any(m => k.StartsWith(m + "."))).ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
+		}
+
+		// The game's lot info for the next map tag the player picks.
+		private static void SetLotInfo(ulong lotId, string household)
+		{
+			GameStandIn.Set("BinModel.GetLotInfo.LotId", lotId.ToString());
+			GameStandIn.Set("BinModel.GetLotInfo.HouseholdId", "7");
+			GameStandIn.Set("BinModel.GetLotInfo.HouseholdName", household);
+		}
+
+		// J8: play flow comes up and initializes the model; Create household goes to CAS; In world with two
+		// lots picked from the game's map tags plays the second; the puck's options save and edit the town.
+		[Fact]
+		public void PlayFlowCreatesPlaysInWorldSavesAndEditsTown()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("PlayFlowModel.Initialize()", Calls());
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.MainMenuNewGame);
+				string screen = Host.Execute("show");
+				Assert.Contains("Button 0xAB002 \"In world\"", screen);
+				int toCAS = Count("PlayFlowModel.GotoCAS()");
+				Host.Execute("click 0xAB001");
+				Assert.Equal(toCAS + 1, Count("PlayFlowModel.GotoCAS()"));
+
+				Host.Execute("click 0xAB002");
+				SetLotInfo(101, "Goths");
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 101UL, MaptagTypes.AvailableHousehold);
+				SetLotInfo(102, "Pleasants");
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 102UL, MaptagTypes.AvailableHousehold);
+				screen = Host.Execute("click 0x36FC9701");
+				Assert.Contains("Text 0xAD101 \"Pleasants\"", screen);
+				GameStandIn.Set("HudModel.IsPlayFlowState", "true");
+				Host.Execute("click 0xAA204");
+				Assert.Contains("PlayFlowModel.PlayExisting(102)", Calls());
+
+				int saves = Count("OptionsModel.SaveGame(True)");
+				Host.Execute("click 704513");
+				Host.Execute("pick 0x3960C001 0");
+				Assert.Equal(saves + 1, Count("OptionsModel.SaveGame(True)"));
+				int edits = Count("OptionsModel.EditTown()");
+				Host.Execute("click 704513");
+				Host.Execute("pick 0x3960C001 1");
+				Assert.Equal(edits + 1, Count("OptionsModel.EditTown()"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("BinModel", "HudModel");
+			}
+		}
+
+		// In world, Play before a lot is chosen is not on screen and plays nothing.
+		[Fact]
+		public void PlayFlowInWorldPlaysNothingBeforeALotIsChosen()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.MainMenuNewGame);
+				Host.Execute("click 0xAB002");
+				int plays = Count("PlayFlowModel.PlayExisting(");
+				string screen = Host.Execute("click 0xAA204");
+				Assert.StartsWith("Nothing took 0xAA204", screen);
+				Assert.Equal(plays, Count("PlayFlowModel.PlayExisting("));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
 			}
 		}
 	}

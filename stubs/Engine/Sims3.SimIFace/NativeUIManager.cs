@@ -704,9 +704,10 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
+		// Frees the layout itself; its windows stay where they were added until ShutdownLayout takes them down
+		// (the UI's layouts are freed this way, some only when their wrapper is collected).
 		public void DestroyLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
 			mLayouts.Remove(layoutHandle);
 			mNodes.Remove(layoutHandle);
 		}
