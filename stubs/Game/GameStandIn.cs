@@ -223,7 +223,7 @@ namespace Sims3.Game
 			}
 			if (into == null && !sObjects.TryGetValue(name, out into) || !type.IsInstanceOfType(into))
 			{
-				into = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
+				into = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : Construct(type, name);
 			}
 			sObjects[name] = into;
 			foreach (MemberInfo member in type.GetMembers(BindingFlags.Public | BindingFlags.Instance))
@@ -240,6 +240,18 @@ namespace Sims3.Game
 				}
 			}
 			return into;
+		}
+
+		// A class without a parameterless constructor: made through its longest constructor when something is set
+		// under one of its arguments ("name.argument"; the others default), else left uninitialized.
+		private static object Construct(Type type, string name)
+		{
+			ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+			if (constructor == null || !constructor.GetParameters().Any(p => IsSet(name + "." + p.Name)))
+			{
+				return RuntimeHelpers.GetUninitializedObject(type);
+			}
+			return constructor.Invoke(constructor.GetParameters().Select(p => IsSet(name + "." + p.Name) ? Build(p.ParameterType, name + "." + p.Name) : Default(p.ParameterType, null)).ToArray());
 		}
 
 		// A value given as text: itself for text, numbers, enums and ids; "null"; else the name under which

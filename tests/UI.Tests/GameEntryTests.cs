@@ -174,7 +174,7 @@ namespace Sims3.UI.Tests
 		private static void SetLotInfo(ulong lotId, string household)
 		{
 			GameStandIn.Set("BinModel.GetLotInfo.LotId", lotId.ToString());
-			GameStandIn.Set("BinModel.GetLotInfo.HouseholdId", "7");
+			GameStandIn.Set("BinModel.GetLotInfo.householdId", "7");
 			GameStandIn.Set("BinModel.GetLotInfo.HouseholdName", household);
 		}
 
@@ -242,6 +242,50 @@ namespace Sims3.UI.Tests
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
+			}
+		}
+
+		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
+		// cancelled; an occupied lot goes through eviction first.
+		[Fact]
+		public void EditTownBulldozesTheLotPickedOnceConfirmed()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.EditTown, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x53AFAD22");
+				GameStandIn.Set("EditTownModel.GetLotValidity", "Valid");
+				GameStandIn.Set("EditTownModel.FindLotBinInfo.LotId", "301");
+				GameStandIn.Set("EditTownModel.FindLotBinInfo.householdId", ulong.MaxValue.ToString());
+				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Text 0x1 \"Ui/Caption/GameEntry/EditTown:BulldozeConfirm\"", screen);
+				int bulldozed = Count("EditTownModel.BulldozeLot(");
+				Host.Execute("click 3");
+				Assert.Equal(bulldozed, Count("EditTownModel.BulldozeLot("));
+				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 2");
+				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot(301)"));
+
+				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.LotId", "302");
+				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.householdId", "9");
+				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.HouseholdName", "Goths");
+				GameStandIn.Raise("EditTownModel.MaptagSelected", 302UL, MaptagTypes.AvailableHousehold);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("\"Ui/Caption/GameEntry/EditTown:BulldozeWarning (Goths)\"", screen);
+				screen = Host.Execute("click 2");
+				Assert.Contains("Text 0xE7A40004 \"Goths\"", screen);
+				Host.Execute("click 0xE7A40003");
+				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot("));
+				Assert.DoesNotContain(Calls(), c => c.StartsWith("EditTownModel.EvictHousehold("));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("EditTownModel");
 			}
 		}
 	}
