@@ -110,6 +110,12 @@ namespace Sims3.Game
 			{
 				return null;
 			}
+			// An answer set for the call as "calls" shows it, "Model.Method(arguments)", before one for every call.
+			string call = key + "(" + ShowArgs(args) + ")";
+			if (!name.StartsWith("get_") && IsSet(call))
+			{
+				return Build(returnType, call);
+			}
 			if (IsSet(key))
 			{
 				return Build(returnType, key);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Sims3.SimIFace;
 using Sims3.Game;
 using Sims3.UI.GameEntry;
@@ -162,9 +163,9 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		private static void RemoveAnswers(params string[] models)
+		private static void RemoveAnswers(params string[] prefixes)
 		{
-			foreach (string key in GameStandIn.Answers.Keys.Where(k => models.Any(m => k.StartsWith(m + "."))).ToList())
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => prefixes.Any(p => k.StartsWith(p))).ToList())
 			{
 				GameStandIn.Answers.Remove(key);
 			}
@@ -219,7 +220,7 @@ namespace Sims3.UI.Tests
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
-				RemoveAnswers("BinModel", "HudModel");
+				RemoveAnswers("BinModel.", "HudModel.");
 			}
 		}
 
@@ -285,7 +286,56 @@ namespace Sims3.UI.Tests
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
-				RemoveAnswers("EditTownModel");
+				RemoveAnswers("EditTownModel.");
+			}
+		}
+
+		// The windows of the UI's top window, found by control ID.
+		private static T Find<T>(uint id) where T : WindowBase
+		{
+			return UIManager.GetUITopWindow().GetChildByID(id, true) as T;
+		}
+
+		private const string kTipPick = "Responder.GetRandomObjectFromList(";
+		private static readonly string[] kTips = { "Gameplay/GameTips:SaveOften", "Gameplay/GameTips:VisitNeighbours" };
+
+		// J7: the new-game loading screen welcomes to the town, shows a game tip and the next after the
+		// tunable interval, fills its bar as frames pass, and once unloaded comes down and tells the game.
+		[Fact]
+		public void NewGameLoadingScreenShowsTipsFillsAndComesDown()
+		{
+			FieldInfo interval = typeof(LoadingScreenController).GetField("kSecondsBetweenGameTips", BindingFlags.NonPublic | BindingFlags.Static);
+			object seconds = interval.GetValue(null);
+			try
+			{
+				// The game's tuning sets the interval.
+				interval.SetValue(null, 1);
+				GameStandIn.Set("Town.mCaption", "Riverview");
+				// The game picks each tip from those not yet seen.
+				GameStandIn.Set(kTipPick + "[\"" + kTips[0] + "\", \"" + kTips[1] + "\"])", kTips[0]);
+				GameStandIn.Set(kTipPick + "[\"" + kTips[1] + "\"])", kTips[1]);
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
+				Assert.Contains("Text 0x6EB5220 \"Ui/Caption/GameEntry/LoadingScreen:WelcomeText (Riverview)\"", screen);
+				Assert.Contains("Text 0x6EB5201 \"" + kTips[0] + "\"", screen);
+				float filled = Find<FillBarController>(0x06EB5200).Value;
+				Thread.Sleep(2100);
+				screen = Host.Frames(2);
+				Assert.True(Find<FillBarController>(0x06EB5200).Value > filled);
+				Assert.Contains("Text 0x6EB5201 \"" + kTips[1] + "\"", screen);
+
+				int disposed = Count("HudModel.LoadingScreenDisposed()");
+				LoadingScreenController.Unload();
+				Host.Frames(6);
+				Thread.Sleep(600);
+				screen = Host.Frames(2);
+				Assert.DoesNotContain("0x6EB5201", screen);
+				Assert.Equal(disposed + 1, Count("HudModel.LoadingScreenDisposed()"));
+			}
+			finally
+			{
+				interval.SetValue(null, seconds);
+				RemoveAnswers("Town.", kTipPick);
+				LoadingScreenController.UnloadNow();
 			}
 		}
 	}
