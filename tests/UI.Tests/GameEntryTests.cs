@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Sims3.SimIFace;
 using Sims3.Game;
 using Sims3.UI.GameEntry;
@@ -13,11 +15,11 @@ namespace Sims3.UI.Tests
 	[Collection("UI")]
 	public class GameEntryTests
 	{
-		private const uint kGameEntryLayer = 0x0372D50E;
-
 		public GameEntryTests()
 		{
 			Host.Boot();
+			// A message another test left open keeps its task waiting, and play's single task would wait on it.
+			CloseMessages(Host.Frames(0));
 		}
 
 		private static string[] Calls()
@@ -74,14 +76,7 @@ namespace Sims3.UI.Tests
 				GameStandIn.Answers.Remove(key);
 			}
 			Directory.Delete(folder, true);
-			// The menu comes down, as when the game leaves it.
-			WindowBase layer = UIManager.GetUITopWindow().GetChildByID(kGameEntryLayer, false);
-			WindowBase menu = null;
-			for (uint i = 0; layer.GetChildByIndex(i) != null; i++)
-			{
-				menu = layer.GetChildByIndex(i);
-			}
-			layer.DestroyChild(menu);
+			Host.LeaveMainMenu();
 		}
 
 		// J6: behind the refused licence check, the menu lists the saves and towns of the folder,
@@ -141,6 +136,206 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				RemoveSaveFolder(folder);
+			}
+		}
+		// The menu's options popup: Credits scrolls the lines of the credits data; Quit asks the game to quit.
+		[Fact]
+		public void MainMenuOptionsShowCreditsAndQuit()
+		{
+			string folder = MakeSaveFolder();
+			try
+			{
+				CloseMessages(Host.ShowMainMenu());
+				string screen = Host.Execute("click 0xD6DA8D01");
+				Assert.Contains("Text 0x2 \"Ui/Caption/MainMenu:Credits\"", screen);
+				screen = Host.Execute("pick 0x3960C001 2");
+				Assert.Matches("GameEntryCredits 0x0\\n(.*\\n)*? *Text 0x0 \"Design\"\\n *Text 0x0 \"Programming\"", screen);
+				typeof(MainMenu).Assembly.GetType("Sims3.UI.GameEntry.GameEntryCredits").GetMethod("Unload", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+				int quits = Count("MainMenuModel.TransitionToQuit()");
+				Host.Execute("click 0xD6DA8D01");
+				screen = Host.Execute("pick 0x3960C001 3");
+				Assert.DoesNotContain("GameEntryCredits", screen);
+				Assert.Equal(quits + 1, Count("MainMenuModel.TransitionToQuit()"));
+			}
+			finally
+			{
+				RemoveSaveFolder(folder);
+			}
+		}
+
+		private static void RemoveAnswers(params string[] prefixes)
+		{
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => prefixes.Any(p => k.StartsWith(p))).ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
+		}
+
+		// The game's lot info for the next map tag the player picks.
+		private static void SetLotInfo(ulong lotId, string household)
+		{
+			GameStandIn.Set("BinModel.GetLotInfo.LotId", lotId.ToString());
+			GameStandIn.Set("BinModel.GetLotInfo.householdId", "7");
+			GameStandIn.Set("BinModel.GetLotInfo.HouseholdName", household);
+		}
+
+		// J8: play flow comes up and initializes the model; Create household goes to CAS; In world with two
+		// lots picked from the game's map tags plays the second; the puck's options save and edit the town.
+		[Fact]
+		public void PlayFlowCreatesPlaysInWorldSavesAndEditsTown()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("PlayFlowModel.Initialize()", Calls());
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.MainMenuNewGame);
+				string screen = Host.Execute("show");
+				Assert.Contains("Button 0xAB002 \"In world\"", screen);
+				int toCAS = Count("PlayFlowModel.GotoCAS()");
+				Host.Execute("click 0xAB001");
+				Assert.Equal(toCAS + 1, Count("PlayFlowModel.GotoCAS()"));
+
+				Host.Execute("click 0xAB002");
+				SetLotInfo(101, "Goths");
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 101UL, MaptagTypes.AvailableHousehold);
+				SetLotInfo(102, "Pleasants");
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 102UL, MaptagTypes.AvailableHousehold);
+				screen = Host.Execute("click 0x36FC9701");
+				Assert.Contains("Text 0xAD101 \"Pleasants\"", screen);
+				GameStandIn.Set("HudModel.IsPlayFlowState", "true");
+				Host.Execute("click 0xAA204");
+				Assert.Contains("PlayFlowModel.PlayExisting(102)", Calls());
+
+				int saves = Count("OptionsModel.SaveGame(True)");
+				Host.Execute("click 704513");
+				Host.Execute("pick 0x3960C001 0");
+				Assert.Equal(saves + 1, Count("OptionsModel.SaveGame(True)"));
+				int edits = Count("OptionsModel.EditTown()");
+				Host.Execute("click 704513");
+				Host.Execute("pick 0x3960C001 1");
+				Assert.Equal(edits + 1, Count("OptionsModel.EditTown()"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("BinModel.", "HudModel.");
+			}
+		}
+
+		// In world, Play before a lot is chosen is not on screen and plays nothing.
+		[Fact]
+		public void PlayFlowInWorldPlaysNothingBeforeALotIsChosen()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.MainMenuNewGame);
+				Host.Execute("click 0xAB002");
+				int plays = Count("PlayFlowModel.PlayExisting(");
+				string screen = Host.Execute("click 0xAA204");
+				Assert.StartsWith("Nothing took 0xAA204", screen);
+				Assert.Equal(plays, Count("PlayFlowModel.PlayExisting("));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+			}
+		}
+
+		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
+		// cancelled; an occupied lot goes through eviction first.
+		[Fact]
+		public void EditTownBulldozesTheLotPickedOnceConfirmed()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.EditTown, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x53AFAD22");
+				GameStandIn.Set("EditTownModel.GetLotValidity", "Valid");
+				GameStandIn.Set("EditTownModel.FindLotBinInfo.LotId", "301");
+				GameStandIn.Set("EditTownModel.FindLotBinInfo.householdId", ulong.MaxValue.ToString());
+				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Text 0x1 \"Ui/Caption/GameEntry/EditTown:BulldozeConfirm\"", screen);
+				int bulldozed = Count("EditTownModel.BulldozeLot(");
+				Host.Execute("click 3");
+				Assert.Equal(bulldozed, Count("EditTownModel.BulldozeLot("));
+				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 2");
+				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot(301)"));
+
+				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.LotId", "302");
+				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.householdId", "9");
+				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.HouseholdName", "Goths");
+				GameStandIn.Raise("EditTownModel.MaptagSelected", 302UL, MaptagTypes.AvailableHousehold);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("\"Ui/Caption/GameEntry/EditTown:BulldozeWarning (Goths)\"", screen);
+				screen = Host.Execute("click 2");
+				Assert.Contains("Text 0xE7A40004 \"Goths\"", screen);
+				Host.Execute("click 0xE7A40003");
+				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot("));
+				Assert.DoesNotContain(Calls(), c => c.StartsWith("EditTownModel.EvictHousehold("));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("EditTownModel.");
+			}
+		}
+
+		// The windows of the UI's top window, found by control ID.
+		private static T Find<T>(uint id) where T : WindowBase
+		{
+			return UIManager.GetUITopWindow().GetChildByID(id, true) as T;
+		}
+
+		private const string kTipPick = "Responder.GetRandomObjectFromList(";
+		private static readonly string[] kTips = { "Gameplay/GameTips:SaveOften", "Gameplay/GameTips:VisitNeighbours" };
+
+		// J7: the new-game loading screen welcomes to the town, shows a game tip and the next after the
+		// tunable interval, fills its bar as frames pass, and once unloaded comes down and tells the game.
+		[Fact]
+		public void NewGameLoadingScreenShowsTipsFillsAndComesDown()
+		{
+			FieldInfo interval = typeof(LoadingScreenController).GetField("kSecondsBetweenGameTips", BindingFlags.NonPublic | BindingFlags.Static);
+			object seconds = interval.GetValue(null);
+			try
+			{
+				// The game's tuning sets the interval.
+				interval.SetValue(null, 1);
+				GameStandIn.Set("Town.mCaption", "Riverview");
+				// The game picks each tip from those not yet seen.
+				GameStandIn.Set(kTipPick + "[\"" + kTips[0] + "\", \"" + kTips[1] + "\"])", kTips[0]);
+				GameStandIn.Set(kTipPick + "[\"" + kTips[1] + "\"])", kTips[1]);
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
+				Assert.Contains("Text 0x6EB5220 \"Ui/Caption/GameEntry/LoadingScreen:WelcomeText (Riverview)\"", screen);
+				Assert.Contains("Text 0x6EB5201 \"" + kTips[0] + "\"", screen);
+				float filled = Find<FillBarController>(0x06EB5200).Value;
+				Thread.Sleep(2100);
+				screen = Host.Frames(2);
+				Assert.True(Find<FillBarController>(0x06EB5200).Value > filled);
+				Assert.Contains("Text 0x6EB5201 \"" + kTips[1] + "\"", screen);
+
+				int disposed = Count("HudModel.LoadingScreenDisposed()");
+				LoadingScreenController.Unload();
+				Host.Frames(6);
+				Thread.Sleep(600);
+				screen = Host.Frames(2);
+				Assert.DoesNotContain("0x6EB5201", screen);
+				Assert.Equal(disposed + 1, Count("HudModel.LoadingScreenDisposed()"));
+			}
+			finally
+			{
+				interval.SetValue(null, seconds);
+				RemoveAnswers("Town.", kTipPick);
+				LoadingScreenController.UnloadNow();
 			}
 		}
 	}

@@ -29,7 +29,7 @@ namespace Sims3.SimIFace
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
 		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
-		private const uint kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
+		private const uint kPropGridGutter = 0xEEC2B001, kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
 		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
 
@@ -44,7 +44,7 @@ namespace Sims3.SimIFace
 			public HashSet<uint> Events = new HashSet<uint>();
 			public List<uint> Effects = new List<uint>();
 			public List<string> Items = new List<string>();
-			public Dictionary<uint, string> Designer = new Dictionary<uint, string>();
+			public Dictionary<uint, string> Designed = new Dictionary<uint, string>();
 			public Dictionary<uint, Delegate> Setters = new Dictionary<uint, Delegate>();
 			public int Selection = -1;
 			public Dictionary<long, uint> CellWindows = new Dictionary<long, uint>();
@@ -196,10 +196,11 @@ namespace Sims3.SimIFace
 			node.Selected.Add(Cell(column, row));
 			bool handled = Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
 			handled = Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
-			// The button comes up over the cell, at a point that the grid's cursor hit test maps back to it.
-			bool result = false;
-			return (mEventCallback != null && node.Events.Contains(kEventMouseUp) && mEventCallback(Give(node), kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0,
-				(column - node.FirstColumn) * CellSize(node, kPropGridColumnWidth), (row - node.FirstRow) * CellSize(node, kPropGridRowHeight), 0f, 0f, ref result, null)) || handled;
+			// The button comes up over the middle of the cell.
+			Rect gutter = Get<Rect>(node, kPropGridGutter);
+			float width = Get<float>(node, kPropGridColumnWidth), height = Get<float>(node, kPropGridRowHeight);
+			Vector2 point = new Vector2(gutter.TopLeft.x + (column - node.FirstColumn + 0.5f) * width, gutter.TopLeft.y + (row - node.FirstRow + 0.5f) * height);
+			return Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y) || handled;
 		}
 
 		public bool Slide(uint id, int value)
@@ -349,14 +350,14 @@ namespace Sims3.SimIFace
 			return node != null && Send(node, eventType, node, arg1, arg2, arg3, f1, text);
 		}
 
-		private bool Send(Node target, uint eventType, Node source, int arg1, int arg2, int arg3, float f1, string text)
+		private bool Send(Node target, uint eventType, Node source, int arg1, int arg2, int arg3, float f1, string text, float f2 = 0f)
 		{
 			if (mEventCallback == null || !target.Events.Contains(eventType))
 			{
 				return false;
 			}
 			bool result = false;
-			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, 0f, 0f, 0f, ref result, text);
+			return mEventCallback(Give(target), eventType, Give(source), 0, arg1, arg2, arg3, f1, f2, 0f, 0f, ref result, text);
 		}
 
 		// The edit's validate handlers see the text first; text that they refuse is not typed.
@@ -539,7 +540,7 @@ namespace Sims3.SimIFace
 			// Then each control takes the values the layout gives its designer properties.
 			foreach (Node control in customControls)
 			{
-				foreach (KeyValuePair<uint, string> property in control.Designer)
+				foreach (KeyValuePair<uint, string> property in control.Designed)
 				{
 					Delegate setter;
 					if (control.Setters.TryGetValue(property.Key, out setter))
@@ -616,7 +617,7 @@ namespace Sims3.SimIFace
 				}
 				else if (element.Name == "Property")
 				{
-					node.Designer[Number(element.GetAttribute("id"))] = element.GetAttribute("value");
+					node.Designed[Number(element.GetAttribute("id"))] = element.GetAttribute("value");
 				}
 				else
 				{
@@ -677,11 +678,6 @@ namespace Sims3.SimIFace
 		}
 
 		// A grid's default column width or row height, at least one point.
-		private float CellSize(Node grid, uint propID)
-		{
-			return Math.Max(1f, Get<float>(grid, propID));
-		}
-
 		private static long Cell(int column, int row)
 		{
 			return ((long)row << 32) | (uint)column;
@@ -724,6 +720,7 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// A designer property that the layout gives (numbers apart by spaces for a vector or rect) is set as the control registers it.
 		public void RegisterCustomControlDelegates(uint winHandle, uint propID, ushort typeID, Delegate getDelegate, Delegate setDelegate)
 		{
 			Node node = NodeOf(winHandle);
@@ -775,9 +772,10 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
+		// Frees the layout itself; its windows stay where they were added until ShutdownLayout takes them down
+		// (the UI's layouts are freed this way, some only when their wrapper is collected).
 		public void DestroyLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
 			mLayouts.Remove(layoutHandle);
 			mNodes.Remove(layoutHandle);
 		}
@@ -858,9 +856,9 @@ namespace Sims3.SimIFace
 			{
 				foreach (Node root in roots)
 				{
-					// Hidden windows are found too.
+					// Hidden windows are found too; an ancestor before the windows of layouts added under it later.
 					Node found = null;
-					Walk(root, n => found = found ?? (n.ExportID == exportID ? n : null));
+					Walk(root, n => found = n.ExportID == exportID ? n : found);
 					if (found != null)
 					{
 						return Give(found);
@@ -1212,10 +1210,12 @@ namespace Sims3.SimIFace
 					grid.FirstColumn = int1;
 					grid.FirstRow = int2;
 					return true;
-				case 30: // cursor hit test: the cell under a point (cells of the default size, from the first visible one)
-					int1 = grid.FirstColumn + (int)(int1 / CellSize(grid, kPropGridColumnWidth));
-					int2 = grid.FirstRow + (int)(int2 / CellSize(grid, kPropGridRowHeight));
-					uint1 = int1 >= 0 && int2 >= 0 ? kCellArea : 0;
+				case 30: // cursor hit test: the cell under the point, by the default cell size past the gutter
+					Rect gutter = Get<Rect>(grid, kPropGridGutter);
+					float width = Get<float>(grid, kPropGridColumnWidth), height = Get<float>(grid, kPropGridRowHeight);
+					int1 = width > 0f ? (int)Math.Floor((int1 - gutter.TopLeft.x) / width) + grid.FirstColumn : -1;
+					int2 = height > 0f ? (int)Math.Floor((int2 - gutter.TopLeft.y) / height) + grid.FirstRow : -1;
+					uint1 = grid.CellWindows.ContainsKey(Cell(int1, int2)) ? kCellArea : 0;
 					return uint1 != 0;
 				case 31: // add to (1) or remove from (0) the selection
 					grid.Selected.Remove(cell);
