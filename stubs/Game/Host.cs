@@ -91,7 +91,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
+		// One command: show, click ID, type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE,
 		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -111,6 +111,9 @@ namespace Sims3.Game
 					break;
 				case "type":
 					done = NativeUI.Type(Number(words[1]), words.Count > 2 ? words[2] : "");
+					break;
+				case "enter":
+					done = NativeUI.Enter(Number(words[1]));
 					break;
 				case "pick":
 					done = NativeUI.Pick(Number(words[1]), int.Parse(words[2], CultureInfo.InvariantCulture));
@@ -253,7 +256,8 @@ namespace Sims3.Game
 				{
 					for (int i = 0; i < args.Count; i++)
 					{
-						values[i] = GameStandIn.FromText(parameters[i].ParameterType, args[i]);
+						Type parameter = parameters[i].ParameterType;
+						values[i] = GameStandIn.FromText(parameter.IsByRef ? parameter.GetElementType() : parameter, args[i]);
 					}
 				}
 				catch (Exception)
@@ -266,15 +270,23 @@ namespace Sims3.Game
 			throw new ArgumentException("No public static " + name + " takes " + args.Count + " such arguments");
 		}
 
-		// Runs an entry point in a task; its result is shown when it returns.
+		// Runs an entry point in a task; its result is shown when it returns, then what it wrote into ref and out arguments.
 		private static void RunEntry(MethodInfo method, object[] values)
 		{
 			Run(() =>
 			{
 				object result = method.Invoke(null, values);
+				StringBuilder text = new StringBuilder(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : result is System.Collections.IEnumerable && !(result is string) ? GameStandIn.Show(result) : Convert.ToString(result, CultureInfo.InvariantCulture)));
+				foreach (ParameterInfo parameter in method.GetParameters())
+				{
+					if (parameter.ParameterType.IsByRef)
+					{
+						text.Append(", ").Append(parameter.Name).Append(" = ").Append(GameStandIn.Show(values[parameter.Position]));
+					}
+				}
 				lock (sResults)
 				{
-					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : result is System.Collections.IEnumerable && !(result is string) ? GameStandIn.Show(result) : Convert.ToString(result, CultureInfo.InvariantCulture)));
+					sResults.Add(text.ToString());
 				}
 			});
 		}

@@ -432,5 +432,31 @@ namespace Sims3.UI.Tests
 			screen = Run("call Sims3.UI.TutorialControlMask.Hide Close");
 			Assert.DoesNotContain("\"Mask\"", screen);
 		}
+
+		// J5: the colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.
+		[Theory]
+		[InlineData("click 0x72C62D03", "True, color = (1, 0.24999945, 0.19999999)")]
+		[InlineData("click 0x72C62D04", "False, color = (0.5, 0.25, 0)")]
+		public void ColorPickerAnswersTheColourChosen(string button, string answer)
+		{
+			string screen = Run("set Col.x 0.5", "set Col.y 0.25", "set Col.z 0", "call Sims3.UI.ColorPickerDialog.Show Col swatch");
+			Assert.Matches("TextEdit 0x72C62D11 \"128\"\\n.*TextEdit 0x72C62D12 \"64\"\\n.*TextEdit 0x72C62D13 \"0\"", screen);
+			Run("type 0x72C62D11 255", "enter 0x72C62D11", "type 0x72C62D13 51", "enter 0x72C62D13");
+			screen = Run(button);
+			Assert.Contains("Sims3.UI.ColorPickerDialog.Show => " + answer + "\n", screen);
+		}
+
+		// A colour value refuses letters, and one beyond 255 is taken as 255.
+		[Fact]
+		public void ColorPickerKeepsValuesInRange()
+		{
+			Run("set Col.x 0", "set Col.y 0", "set Col.z 0", "call Sims3.UI.ColorPickerDialog.Show Col swatch");
+			string screen = Run("type 0x72C62D12 abc");
+			Assert.Contains("TextEdit 0x72C62D12 \"0\"", screen);
+			screen = Run("type 0x72C62D12 300", "enter 0x72C62D12");
+			Assert.Contains("TextEdit 0x72C62D12 \"255\"", screen);
+			screen = Run("click 0x72C62D03");
+			Assert.Contains("Sims3.UI.ColorPickerDialog.Show => True, color = (0, 1, 5.9604645E-08)", screen);
+		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host: the native UI manager. Windows, layouts, effects, drawables and images
 // live in memory under stable numeric handles; layouts are read from the plain layout files.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -27,7 +28,7 @@ namespace Sims3.SimIFace
 		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
-		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
+		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventTextAccept = 0x16, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
 		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3, kEventMouseUp = 0x07;
 		private const uint kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
@@ -70,6 +71,8 @@ namespace Sims3.SimIFace
 		private readonly Dictionary<uint, uint> mFocus = new Dictionary<uint, uint>();
 		private readonly List<uint> mModal = new List<uint>();
 		private readonly List<KeyValuePair<uint, uint>> mPending = new List<KeyValuePair<uint, uint>>();
+		// What the UI lets go of, also from its finalizers on another thread: done between frames.
+		private readonly ConcurrentQueue<Action> mReleases = new ConcurrentQueue<Action>();
 		private uint mNextHandle = 1;
 		private Node mMain;
 		private UIEventCallback mEventCallback;
@@ -107,6 +110,11 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
+			Action release;
+			while (mReleases.TryDequeue(out release))
+			{
+				release();
+			}
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -170,6 +178,13 @@ namespace Sims3.SimIFace
 			}
 			edit.Props[kPropCaption] = text;
 			return Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
+		}
+
+		// Enter pressed in a text edit accepts its text.
+		public bool Enter(uint id)
+		{
+			Node edit = Find(id);
+			return edit != null && Send(edit.Handle, kEventTextAccept, (int)id, 0, 0, 0, null);
 		}
 
 		public bool Pick(uint id, int index)
@@ -742,11 +757,25 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
+		// The layout lets go of its windows: those in no window and held by nothing go (Shutdown takes the rest down).
 		public void DestroyLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
-			mLayouts.Remove(layoutHandle);
-			mNodes.Remove(layoutHandle);
+			mReleases.Enqueue(() =>
+			{
+				List<Node> roots;
+				if (mLayouts.TryGetValue(layoutHandle, out roots))
+				{
+					foreach (Node root in roots)
+					{
+						if (root.Parent == null && root.Refs == 0 && mNodes.ContainsKey(root.Handle))
+						{
+							Destroy(root);
+						}
+					}
+				}
+				mLayouts.Remove(layoutHandle);
+				mNodes.Remove(layoutHandle);
+			});
 		}
 
 		public void ShutdownLayout(uint layoutHandle)
@@ -766,12 +795,12 @@ namespace Sims3.SimIFace
 
 		public void DestroyUIImage(uint imageHandle)
 		{
-			mNodes.Remove(imageHandle);
+			mReleases.Enqueue(() => mNodes.Remove(imageHandle));
 		}
 
 		public void DestroyUIHitMask(uint hitMaskHandle)
 		{
-			mNodes.Remove(hitMaskHandle);
+			mReleases.Enqueue(() => mNodes.Remove(hitMaskHandle));
 		}
 
 		// No thumbnails are rendered here: the placeholder stands.
@@ -870,11 +899,14 @@ namespace Sims3.SimIFace
 		// A handle is a counted reference: this releases one; the window itself lives in its tree.
 		public void DestroyWindow(uint winHandle)
 		{
-			Node node = NodeOf(winHandle);
-			if (node != null && node.Refs > 0)
+			mReleases.Enqueue(() =>
 			{
-				node.Refs--;
-			}
+				Node node = NodeOf(winHandle);
+				if (node != null && node.Refs > 0)
+				{
+					node.Refs--;
+				}
+			});
 		}
 
 		public void MoveDrawOrder(uint winHandle, bool front)
@@ -1287,7 +1319,7 @@ namespace Sims3.SimIFace
 
 		public void DestroyEffect(uint effectHandle)
 		{
-			mNodes.Remove(effectHandle);
+			mReleases.Enqueue(() => mNodes.Remove(effectHandle));
 		}
 
 		// An effect plays out on the next frame: its windows hear EffectFinished then.
