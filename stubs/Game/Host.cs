@@ -101,7 +101,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse ID down|up [X Y],
+		// One command: show, click ID, type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse ID down|up [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, raise Model.Event ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -121,6 +121,9 @@ namespace Sims3.Game
 					break;
 				case "type":
 					done = NativeUI.Type(Number(words[1]), words.Count > 2 ? words[2] : "");
+					break;
+				case "enter":
+					done = NativeUI.Enter(Number(words[1]));
 					break;
 				case "pick":
 					done = NativeUI.Pick(Number(words[1]), int.Parse(words[2], CultureInfo.InvariantCulture));
@@ -309,7 +312,7 @@ namespace Sims3.Game
 			throw new ArgumentException("No public static " + name + " takes " + args.Count + " such arguments");
 		}
 
-		// Runs an entry point in a task; its result is shown when it returns.
+		// Runs an entry point in a task; its result is shown when it returns, then what it wrote into ref and out arguments.
 		private static void RunEntry(MethodInfo method, object[] values)
 		{
 			Run(() =>
