@@ -6,7 +6,8 @@ using Sims3.UI.Hud;
 namespace Sims3.UI.CAS
 {
 	// The puck of Create-a-Sim: undo and redo, the household skewer, the werewolf button, the
-	// content type filter, the input blocker and the back button of the advanced pet editors.
+	// content type filter, the input blocker, the back button of the advanced pet editors, and
+	// the household buttons (add a sim, genetics, load a sim, accept the household).
 	public class CASPuck : Window
 	{
 		private enum ControlIDs : uint
@@ -15,6 +16,10 @@ namespace Sims3.UI.CAS
 			UndoButton = 0x05DBA001,
 			RedoButton = 0x05DBA002,
 			WerewolfButton = 0x05DBA003,
+			AddSimButton = 0x05DBA004,
+			GeneticsButton = 0x05DBA005,
+			LoadSimButton = 0x05DBA006,
+			AcceptButton = 0x05DBA007,
 			SkewerWindow = 0x05DBA010,
 			SkewerGrid = 0x05DBA011,
 			ContentTypeFilter = 0x05DBA020,
@@ -135,6 +140,11 @@ namespace Sims3.UI.CAS
 			mAdvancedPuckWindow.Visible = false;
 			Button backButton = GetChildByID((uint)ControlIDs.AdvancedBackButton, true) as Button;
 			backButton.Click += OnAdvancedBackClick;
+
+			(GetChildByID((uint)ControlIDs.AddSimButton, true) as Button).Click += OnAddSimClick;
+			(GetChildByID((uint)ControlIDs.GeneticsButton, true) as Button).Click += OnGeneticsClick;
+			(GetChildByID((uint)ControlIDs.LoadSimButton, true) as Button).Click += OnLoadSimClick;
+			(GetChildByID((uint)ControlIDs.AcceptButton, true) as Button).Click += OnAcceptClick;
 
 			mInputBlocker = GetChildByID((uint)ControlIDs.InputBlocker, true);
 			mInputBlocker.Visible = false;
@@ -538,6 +548,79 @@ namespace Sims3.UI.CAS
 				return;
 			}
 			SetSkewerThumbnail(mSkewerItems[mCurrentPreviewSim], model.GetCurrentOutfit(), true);
+		}
+
+		#endregion
+
+		#region Household
+
+		// A new member joins with a blank name and no traits; the household caps refuse more.
+		private void OnAddSimClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
+		{
+			eventArgs.Handled = true;
+			ICASModel model = Responder.Instance.CASModel;
+			if (mUiBusy || mAttemptingToAdd || model.NumSimsInHousehold >= kMaxSimsPerHousehold || model.NumInHousehold >= kMaxPerHousehold)
+			{
+				return;
+			}
+			mAttemptingToAdd = true;
+			ShowInputBlocker();
+			model.RequestAddSimToHousehold(true);
+		}
+
+		private void OnGeneticsClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
+		{
+			eventArgs.Handled = true;
+			if (!mUiBusy && !mAttemptingToAdd)
+			{
+				CASController.Singleton.SetCurrentState(CASState.Genetics);
+			}
+		}
+
+		private void OnLoadSimClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
+		{
+			eventArgs.Handled = true;
+			if (!mUiBusy && !mAttemptingToAdd)
+			{
+				CASController.Singleton.SetCurrentState(new CASState(CASTopState.LoadSim, CASMidState.None, CASPhysicalState.None, CASClothingState.None));
+			}
+		}
+
+		// Every member must have its required items before the household moves on to the family
+		// screen; the dialog runs in a task of its own, since it is modal.
+		private void OnAcceptClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
+		{
+			eventArgs.Handled = true;
+			if (!mUiBusy && !mAttemptingToAdd)
+			{
+				Simulator.AddObject(new OneShotFunctionTask(AcceptHouseholdTask));
+			}
+		}
+
+		private void AcceptHouseholdTask()
+		{
+			ICASModel model = Responder.Instance.CASModel;
+			List<ISimDescription> sims = model.GetSimsInHousehold();
+			for (int i = 0; i < sims.Count; i++)
+			{
+				if (!CASRequiredItemsDialog.ShouldShow(sims[i]))
+				{
+					continue;
+				}
+				if (i != mCurrentPreviewSim)
+				{
+					model.RequestSetPreviewSim(i);
+					while (model.IsProcessing())
+					{
+						Simulator.Sleep(0);
+					}
+				}
+				if (!CASRequiredItemsDialog.Show())
+				{
+					return;
+				}
+			}
+			CASController.Singleton.SetCurrentState(CASState.Family);
 		}
 
 		#endregion

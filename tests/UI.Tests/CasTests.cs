@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Sims3.Game;
+using Xunit;
+
+namespace Sims3.UI.Tests
+{
+	// Create-a-Sim (J10) and its design tool (J14), each brought up from the start's CASFullMode state.
+	[Collection("UI")]
+	public class CasTests : IDisposable
+	{
+		private readonly Dictionary<string, object> mAnswers;
+
+		public CasTests()
+		{
+			Host.Boot();
+			mAnswers = new Dictionary<string, object>(GameStandIn.Answers);
+			GameStandIn.Set("CASModel.Species", "Human");
+			GameStandIn.Set("CASModel.Gender", "Male");
+			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
+			GameStandIn.Set("CASModel.MaxTraits", "5");
+		}
+
+		// Leaves CAS, closes the exit screen a saved household brings up, and puts the answers back.
+		public void Dispose()
+		{
+			Host.Enter(Responder.GameSubState.None, 0);
+			Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Close");
+			WaitFor(() => !Sims3.UI.CAS.CASExitLoadScreen.Loading());
+			foreach (string key in GameStandIn.Answers.Keys.ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
+			foreach (KeyValuePair<string, object> answer in mAnswers)
+			{
+				GameStandIn.Answers[answer.Key] = answer.Value;
+			}
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		private static int Count(string call)
+		{
+			return Calls().Count(c => c.StartsWith(call));
+		}
+
+		private static string WaitFor(Func<bool> done)
+		{
+			string screen = Host.Frames(1);
+			Stopwatch waited = Stopwatch.StartNew();
+			while (!done() && waited.ElapsedMilliseconds < 6000)
+			{
+				Thread.Sleep(50);
+				screen = Host.Frames(1);
+			}
+			return screen;
+		}
+
+		// A household of the given sims, each named as given ("" for none) and with two traits.
+		private static void SetHousehold(params string[] firstNames)
+		{
+			GameStandIn.Set("CASModel.GetSimsInHousehold", firstNames.Length.ToString());
+			GameStandIn.Set("CASModel.NumSimsInHousehold", firstNames.Length.ToString());
+			GameStandIn.Set("CASModel.NumInHousehold", firstNames.Length.ToString());
+			for (int i = 1; i <= firstNames.Length; i++)
+			{
+				string sim = "CASModel.GetSimsInHousehold." + i;
+				GameStandIn.Set(sim + ".FirstName", firstNames[i - 1]);
+				GameStandIn.Set(sim + ".LastName", "Lee");
+				GameStandIn.Set(sim + ".Species", "Human");
+				GameStandIn.Set(sim + ".CountVisibleTraits", "2");
+				GameStandIn.Set(sim + ".GetOutfit.Key", "0");
+			}
+		}
+
+		private static string EnterCas()
+		{
+			Host.Enter(Responder.GameSubState.CASFullMode, 0);
+			return Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// J10: the basics sheet sets gender, names and age on the model.
+		[Fact]
+		public void BasicsSheetSetsGenderNamesAndAge()
+		{
+			SetHousehold("Ann");
+			Assert.Contains("CASCharacterSheet", EnterCas());
+			string screen = Host.Execute("click 0x777000");
+			Assert.Contains("CASBasics", screen);
+			Host.Execute("click 0x5DB9704");
+			Host.Execute("type 0x5DB9701 Ann");
+			Host.Execute("type 0x5DB9702 Lee");
+			Host.Execute("click 0x5DB9709");
+			string[] calls = Calls();
+			Assert.Contains("CASModel.Gender = Female", calls);
+			Assert.Contains("CASModel.FirstName = \"Ann\"", calls);
+			Assert.Contains("CASModel.LastName = \"Lee\"", calls);
+			Assert.Contains("CASModel.Age = Adult", calls);
+		}
+
+		// J10: accepting from the puck leads to the family screen, whose Accept saves the household;
+		// with two sims whose relationships were never visited it asks first.
+		[Fact]
+		public void AcceptSavesTheHousehold()
+		{
+			SetHousehold("Ann", "Bob");
+			GameStandIn.Set("CASModel.IsValidHouseholdName", "true");
+			EnterCas();
+			string screen = Host.Execute("click 0x05DBA007");
+			Assert.Contains("CAF 0x0", screen);
+			Assert.DoesNotContain("Button 0x20 \"Accept\"", screen);
+			int saves = Count("CASModel.RequestSaveHousehold(");
+			screen = Host.Execute("click 0x100");
+			Assert.Contains("\"Ui/Caption/CAF/Misc:ConfirmNoRelationships\"", screen);
+			Assert.Equal(saves, Count("CASModel.RequestSaveHousehold("));
+			Host.Execute("click 2");
+			Assert.Equal(saves + 1, Count("CASModel.RequestSaveHousehold("));
+		}
+
+		// A member without a name stops the accept: the required-items dialog comes up instead of
+		// the family screen, with its Accept disabled, and Cancel leaves the household unsaved.
+		[Fact]
+		public void AcceptWithAMissingNameShowsTheRequiredItems()
+		{
+			SetHousehold("Ann", "");
+			EnterCas();
+			string screen = Host.Execute("click 0x05DBA007");
+			Assert.DoesNotContain("CAF 0x0", screen);
+			Assert.Contains("Button 0x20 \"Accept\" [disabled]", screen);
+			Assert.Contains("CASModel.RequestSetPreviewSim(1)", Calls());
+			screen = Host.Execute("click 0x21");
+			Assert.DoesNotContain("Button 0x20", screen);
+			Assert.DoesNotContain("CAF 0x0", screen);
+		}
+	}
+}
