@@ -171,6 +171,11 @@ namespace Sims3.Game
 		{
 			object answer;
 			int count = 0;
+			// An item of an untyped list (object) is built as the type named under "name.Type".
+			if (type == typeof(object) && Answers.TryGetValue(name + ".Type", out answer))
+			{
+				type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)answer)).First(t => t != null);
+			}
 			if (Answers.TryGetValue(name, out answer) && !(answer is string && IsCollection(type) && int.TryParse((string)answer, out count)))
 			{
 				return answer is string && (string)answer != name ? FromText(type, (string)answer, into) : Convert(answer, type);
@@ -186,7 +191,7 @@ namespace Sims3.Game
 			}
 			if (IsCollection(type))
 			{
-				Type[] arguments = type.GetGenericArguments();
+				Type[] arguments = type.IsGenericType ? type.GetGenericArguments() : new[] { typeof(object) };
 				object collection = Default(type, null);
 				for (int i = 1; i <= count; i++)
 				{
@@ -255,7 +260,7 @@ namespace Sims3.Game
 
 		private static bool IsCollection(Type type)
 		{
-			return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type) && (type.IsArray || type.IsGenericType && Default(type, null) is ICollection);
+			return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type) && (type.IsArray || (type.IsGenericType || typeof(IList).IsAssignableFrom(type)) && Default(type, null) is ICollection);
 		}
 
 		// A class or struct with members of its own, as against text, numbers, enums and ids.

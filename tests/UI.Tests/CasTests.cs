@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Xunit;
 
 namespace Sims3.UI.Tests
@@ -80,6 +81,20 @@ namespace Sims3.UI.Tests
 				GameStandIn.Set(sim + ".CountVisibleTraits", "2");
 				GameStandIn.Set(sim + ".GetOutfit.Key", "0");
 			}
+			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
+		}
+
+		// The model's visible parts of a body type: one part for each name, whose base design is src/Data/NAME.xml.
+		private static void SetParts(string bodyType, params string[] names)
+		{
+			GameStandIn.Set("CASModel.GetVisibleCASParts", names.Length.ToString());
+			for (int i = 1; i <= names.Length; i++)
+			{
+				string part = "CASModel.GetVisibleCASParts." + i;
+				GameStandIn.Set(part + ".Type", "Sims3.SimIFace.CAS.CASPart");
+				GameStandIn.Set(part + ".Key.InstanceId", ResourceUtils.HashString64(names[i - 1]).ToString());
+				GameStandIn.Set(part + ".BodyType", bodyType);
+			}
 		}
 
 		private static string EnterCas()
@@ -140,6 +155,21 @@ namespace Sims3.UI.Tests
 			screen = Host.Execute("click 0x21");
 			Assert.DoesNotContain("Button 0x20", screen);
 			Assert.DoesNotContain("CAF 0x0", screen);
+		}
+	
+		// J10: the hair sheet lists the model's two hair parts; picking the second, not worn, adds it
+		// with its base design.
+		[Fact]
+		public void HairSheetAddsThePickedHair()
+		{
+			SetHousehold("Ann");
+			SetParts("Hair", "HairShort", "HairLong");
+			EnterCas();
+			Host.Execute("click 0x777001");
+			string screen = Host.Execute("click 0x5DB9C03");
+			Assert.Contains("CASHair 0x0", screen);
+			Host.Execute("pick 0x5DBCF21 1");
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairLong\""));
 		}
 	}
 }

@@ -954,7 +954,8 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = node.Drawable;
+				// The parts of a multi drawable are icons; a window draws with the kind its class draws with.
+				UIDrawableType type = node.ClassId == (uint)UIDrawableType.kMultiDrawable ? UIDrawableType.kIconDrawable : node.Drawable;
 				if (type == UIDrawableType.kStdDrawable)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
