@@ -80,6 +80,7 @@ namespace Sims3.UI.Tests
 				GameStandIn.Set(sim + ".Species", "Human");
 				GameStandIn.Set(sim + ".CountVisibleTraits", "2");
 				GameStandIn.Set(sim + ".GetOutfit.Key", "0");
+				GameStandIn.Set(sim + ".CASGenealogy.ISpouse", "null");
 			}
 			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
 		}
@@ -170,6 +171,56 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASHair 0x0", screen);
 			Host.Execute("pick 0x5DBCF21 1");
 			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairLong\""));
+		}
+	
+		// J10: personality: two traits picked go to the model; with the cap of two reached, Add
+		// refuses a third.
+		[Fact]
+		public void TraitsPickerSetsTwoTraitsAndRefusesAThird()
+		{
+			SetHousehold("Ann");
+			GameStandIn.Set("CASModel.MaxTraits", "2");
+			GameStandIn.Set("CASModel.GetDictionaryTraits", "3");
+			for (int i = 1; i <= 3; i++)
+			{
+				GameStandIn.Set("CASModel.GetDictionaryTraits." + i + ".TraitGuid", "1" + i);
+				GameStandIn.Set("CASModel.GetDictionaryTraits." + i + ".CasGroup", "Social");
+				GameStandIn.Set("CASModel.GetDictionaryTraits." + i + ".TraitValidForAgeSpecies", "true");
+			}
+			EnterCas();
+			Host.Execute("click 0x777003");
+			Assert.Contains("Button 0x6 \"Add\" [disabled]", Host.Execute("click 0x5E53401"));
+			Assert.Contains("Button 0x6 \"Add\"\n", Host.Execute("pick 7 0"));
+			Host.Execute("click 6");
+			Host.Execute("pick 7 1");
+			Host.Execute("click 6");
+			Assert.Contains("Button 0x6 \"Add\" [disabled]", Host.Execute("pick 7 2"));
+			Host.Execute("click 13");
+			Assert.Contains("CASModel.RequestSetTraits([11, 12], False)", Calls());
+		}
+	
+		// J10: the family screen's relationship editor lays out both members of the household.
+		[Fact]
+		public void FamilyScreenShowsBothMembers()
+		{
+			SetHousehold("Ann", "Bob");
+			EnterCas();
+			Host.Execute("click 0x05DBA007");
+			string screen = Host.Execute("click 0x102");
+			Assert.Matches("CASFamilyScreen 0x0\\n(.*\\n)*? *Window 0x5DA4904\\n *CAFThumb 0x0\\n *CAFThumb 0x0\\n", screen);
+		}
+
+		// J10: the puck opens the load-sim sheet, which closes back to the summary, and the genetics sheet.
+		[Fact]
+		public void PuckOpensLoadSimAndGenetics()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			string screen = Host.Execute("click 0x05DBA006");
+			Assert.Contains("CASLoadSim 0x0", screen);
+			Assert.Contains("Text 0x5DA9820 \"Ui/Caption/CAS/LoadSim:HeaderSim\"", screen);
+			Assert.DoesNotContain("CASLoadSim 0x0", Host.Execute("click 0x5DA97FF"));
+			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
 		}
 	}
 }
