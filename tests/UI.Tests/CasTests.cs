@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime;
 using System.Threading;
 using Sims3.Game;
 using Sims3.SimIFace;
@@ -14,10 +15,15 @@ namespace Sims3.UI.Tests
 	public class CasTests : IDisposable
 	{
 		private readonly Dictionary<string, object> mAnswers;
+		private readonly bool mNoCollection;
 
 		public CasTests()
 		{
 			Host.Boot();
+			// The UI's finalizers reach the native stand-in from the collector's thread; none may run mid-frame.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			mNoCollection = GC.TryStartNoGCRegion(200000000);
 			mAnswers = new Dictionary<string, object>(GameStandIn.Answers);
 			GameStandIn.Set("CASModel.Species", "Human");
 			GameStandIn.Set("CASModel.Gender", "Male");
@@ -38,6 +44,10 @@ namespace Sims3.UI.Tests
 			foreach (KeyValuePair<string, object> answer in mAnswers)
 			{
 				GameStandIn.Answers[answer.Key] = answer.Value;
+			}
+			if (mNoCollection && GCSettings.LatencyMode == GCLatencyMode.NoGCRegion)
+			{
+				GC.EndNoGCRegion();
 			}
 		}
 
