@@ -31,10 +31,12 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("CASModel.MaxTraits", "5");
 		}
 
-		// Leaves CAS, closes the exit screen a saved household brings up, and puts the answers back.
+		// Leaves CAS, drops the design tool that CAS keeps loaded, closes the exit screen a saved
+		// household brings up, and puts the answers back.
 		public void Dispose()
 		{
 			Host.Enter(Responder.GameSubState.None, 0);
+			Host.Execute("call Sims3.UI.CAS.CASCompositorController.Unload");
 			Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Close");
 			WaitFor(() => !Sims3.UI.CAS.CASExitLoadScreen.Loading());
 			foreach (string key in GameStandIn.Answers.Keys.ToList())
@@ -231,6 +233,68 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Text 0x5DA9820 \"Ui/Caption/CAS/LoadSim:HeaderSim\"", screen);
 			Assert.DoesNotContain("CASLoadSim 0x0", Host.Execute("click 0x5DA97FF"));
 			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
+		}
+	
+		// The clothing sheet of a human in everyday wear, the model's two tops listed, the first worn.
+		private static string OpenTops()
+		{
+			SetHousehold("Ann");
+			SetParts("UpperBody", "TopShirt", "TopBlouse");
+			GameStandIn.Set("CASModel.CurrentSimDescription.IsHuman", "true");
+			GameStandIn.Set("CASModel.GetWornParts", "1");
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("TopShirt").ToString());
+			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "UpperBody");
+			EnterCas();
+			return Host.Execute("click 0x777005");
+		}
+
+		// J10: the tops category lists one row for each of the model's two tops.
+		[Fact]
+		public void ClothingCategoryListsARowForEachPart()
+		{
+			string screen = OpenTops();
+			Assert.Equal(2, screen.Split("CASClothingRow 0x0").Length - 1);
+			Assert.Contains("Button 0x5DBCF11 \"Tops\" [selected]", screen);
+		}
+
+		// J14: the design button brings up the design tool on the worn top, with the material categories
+		// of src/Data; picking a design commits it to the part, and closing finalizes it.
+		[Fact]
+		public void DesignToolCommitsThePickedDesignAndFinalizesOnClose()
+		{
+			OpenTops();
+			int finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
+			Host.Execute("click 0x5DBCF1A");
+			string screen = Host.Frames(Host.kFramesPerCommand);
+			Assert.Contains("CASCompositorController 0x0", screen);
+			Assert.Matches("Window 0x15000\\n(.*\\n)*? *ItemGrid 0x15005\\n *Grid 0x6000002\\n *Window 0x0", screen);
+			string[] calls = Calls();
+			Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Fabric\", [])", calls);
+			Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", calls);
+			int commits = Count("CASModel.RequestCommitPresetToPart(");
+			Host.Execute("pick 0x15005 0");
+			Assert.Equal(commits + 1, Count("CASModel.RequestCommitPresetToPart("));
+			finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
+			screen = Host.Execute("click 0x1200A");
+			Assert.Equal(finals + 1, Count("CASModel.RequestFinalizeCommitPresetToPart("));
+			Assert.DoesNotContain("CASCompositorController 0x0", screen);
+			Assert.Contains("CASClothingCategory 0x0", screen);
+		}
+
+		// J14: cancelling a changed design asks first, then undoes the change on the model.
+		[Fact]
+		public void DesignToolCancelAsksAndUndoes()
+		{
+			OpenTops();
+			Host.Execute("click 0x5DBCF1A");
+			Host.Frames(Host.kFramesPerCommand);
+			Host.Execute("pick 0x15005 0");
+			int undos = Count("CASModel.RequestUndo(");
+			Assert.Contains("\"Ui/Caption/CreateAStyle:ConfirmCancelPrompt\"", Host.Execute("click 0x12015"));
+			Assert.Equal(undos, Count("CASModel.RequestUndo("));
+			string screen = Host.Execute("click 2");
+			Assert.Equal(undos + 1, Count("CASModel.RequestUndo("));
+			Assert.DoesNotContain("CASCompositorController 0x0", screen);
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Sims3.SimIFace
 		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
 		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
-		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
+		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000, kPropEffectDuration = 0x4F2B0000;
 
 		private class Node
 		{
@@ -543,6 +543,10 @@ namespace Sims3.SimIFace
 				if (element.Name == "Effect")
 				{
 					Node effect = NewNode((uint)Enum.Parse(typeof(UIEffectType), "k" + element.GetAttribute("type") + "Effect"));
+					if (element.HasAttribute("duration"))
+					{
+						effect.Props[kPropEffectDuration] = float.Parse(element.GetAttribute("duration"), CultureInfo.InvariantCulture);
+					}
 					node.Effects.Add(effect.Handle);
 				}
 				else if (element.Name == "Item")
@@ -878,7 +882,8 @@ namespace Sims3.SimIFace
 			}
 			bool wasVisible = (Get<uint>(node, kPropFlags) & kFlagVisible) != 0;
 			node.Props[propID] = value;
-			// A visibility change plays the window's fade, which finishes on the next frame.
+			// A visibility change plays the window's fade, which finishes on the next frame: the fade
+			// transition and the effect both report it.
 			if (propID == kPropFlags && wasVisible != ((value & kFlagVisible) != 0))
 			{
 				foreach (uint effect in node.Effects)
@@ -886,6 +891,7 @@ namespace Sims3.SimIFace
 					if (GetClassID(effect) == kFadeEffect)
 					{
 						mPending.Add(new KeyValuePair<uint, uint>(handle, kEventFadeFinished));
+						mPending.Add(new KeyValuePair<uint, uint>(handle, kEventEffectFinished));
 						break;
 					}
 				}
