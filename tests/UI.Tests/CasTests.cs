@@ -296,5 +296,33 @@ namespace Sims3.UI.Tests
 			Assert.Equal(undos + 1, Count("CASModel.RequestUndo("));
 			Assert.DoesNotContain("CASCompositorController 0x0", screen);
 		}
+	
+		// J10: the puck's add button asks the model for a new member with a blank name and no traits,
+		// and refuses while the household is full.
+		[Fact]
+		public void AddSimAddsAMemberUpToTheHouseholdCap()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			int adds = Count("CASModel.RequestAddSimToHousehold(");
+			Host.Execute("click 0x05DBA004");
+			Assert.Equal(adds + 1, Count("CASModel.RequestAddSimToHousehold("));
+			Assert.Equal("CASModel.RequestAddSimToHousehold(True)", Calls().Last(c => c.StartsWith("CASModel.RequestAddSimToHousehold(")));
+			GameStandIn.Raise("CASModel.OnSimAddedToHousehold", 1);
+			GameStandIn.Set("CASModel.NumSimsInHousehold", Sims3.UI.CAS.CASPuck.kMaxSimsPerHousehold.ToString());
+			Host.Execute("click 0x05DBA004");
+			Assert.Equal(adds + 1, Count("CASModel.RequestAddSimToHousehold("));
+		}
+
+		// J10: when the game closes CAS down, the UI quits the model.
+		[Fact]
+		public void ClosingDownQuitsTheModel()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			int quits = Count("CASModel.Quit(");
+			Assert.True(GameStandIn.Raise("CASModel.ClosingDown"));
+			Assert.True(Count("CASModel.Quit(") > quits);
+		}
 	}
 }
