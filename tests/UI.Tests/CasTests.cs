@@ -235,8 +235,8 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
 		}
 	
-		// The clothing sheet of a human in everyday wear, the model's two tops listed, the first worn.
-		private static string OpenTops()
+		// CAS on a human in everyday wear, the model's two tops listed, the first worn.
+		private static void EnterWithTops()
 		{
 			SetHousehold("Ann");
 			SetParts("UpperBody", "TopShirt", "TopBlouse");
@@ -245,6 +245,12 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("TopShirt").ToString());
 			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "UpperBody");
 			EnterCas();
+		}
+
+		// The clothing sheet, on the tops.
+		private static string OpenTops()
+		{
+			EnterWithTops();
 			return Host.Execute("click 0x777005");
 		}
 
@@ -323,6 +329,47 @@ namespace Sims3.UI.Tests
 			int quits = Count("CASModel.Quit(");
 			Assert.True(GameStandIn.Raise("CASModel.ClosingDown"));
 			Assert.True(Count("CASModel.Quit(") > quits);
+		}
+	
+		// J10: every face sub-editor and the facial hair sheets open from their buttons.
+		[Theory]
+		[InlineData("0x777002", "0x5DB9C02", "CASHeadEars")]
+		[InlineData("0x777002", "0x5DB9C04", "CASEyes")]
+		[InlineData("0x777002", "0x5DB9C05", "CASMouth")]
+		[InlineData("0x777002", "0x5DB9C06", "CASNose")]
+		[InlineData("0x777002", "0x5DB9C09", "CASMoles")]
+		[InlineData("0x777001", "0x5DB9C09", "CASEyebrows")]
+		[InlineData("0x777001", "0x5DB9C0A", "CASBeard")]
+		public void FaceAndLooksSubEditorsOpen(string sheetButton, string editorButton, string editor)
+		{
+			EnterWithTops();
+			Host.Execute("click " + sheetButton);
+			Assert.Contains(editor + " 0x0", Host.Execute("click " + editorButton));
+		}
+
+		// J10: the hair sheet's advanced button opens the colour dialog on the hair's four colours; OK closes it.
+		[Fact]
+		public void HairColourDialogOpensOnTheFourColours()
+		{
+			SetHousehold("Ann");
+			SetParts("Hair", "HairShort", "HairLong");
+			EnterCas();
+			Host.Execute("click 0x777001");
+			Host.Execute("click 0x5DB9C03");
+			string screen = Host.Execute("click 0x5DBB950");
+			Assert.Contains("Text 0x8 \"Ui/Caption/CAS/Hair:HairColor\"", screen);
+			Assert.Contains("CASModel.GetHairColor(Hair, 3)", Calls());
+			Assert.DoesNotContain("Ui/Caption/CAS/Hair:HairColor", Host.Execute("click 49"));
+		}
+	
+		// J10: the make-up sheet opens on a sim wearing none.
+		[Fact]
+		public void MakeupSheetOpens()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			Host.Execute("click 0x777002");
+			Assert.Contains("CASMakeup 0x0", Host.Execute("click 0x5DB9C0A"));
 		}
 	}
 }
