@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime;
+using System.Threading;
+using Sims3.Game;
+using Sims3.SimIFace;
+using Xunit;
+
+namespace Sims3.UI.Tests
+{
+	// Create-a-Sim (J10) and its design tool (J14), each brought up from the start's CASFullMode state.
+	[Collection("UI")]
+	public class CasTests : IDisposable
+	{
+		private readonly Dictionary<string, object> mAnswers;
+		private readonly bool mNoCollection;
+
+		public CasTests()
+		{
+			Host.Boot();
+			// The UI's finalizers reach the native stand-in from the collector's thread; none may run mid-frame.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			mNoCollection = GC.TryStartNoGCRegion(200000000);
+			mAnswers = new Dictionary<string, object>(GameStandIn.Answers);
+			GameStandIn.Set("CASModel.Species", "Human");
+			GameStandIn.Set("CASModel.Gender", "Male");
+			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
+			GameStandIn.Set("CASModel.MaxTraits", "5");
+		}
+
+		// Leaves CAS, drops the design tool that CAS keeps loaded, closes the exit screen a saved
+		// household brings up, and puts the answers back.
+		public void Dispose()
+		{
+			Host.Enter(Responder.GameSubState.None, 0);
+			Host.Execute("call Sims3.UI.CAS.CASCompositorController.Unload");
+			Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Close");
+			WaitFor(() => !Sims3.UI.CAS.CASExitLoadScreen.Loading());
+			foreach (string key in GameStandIn.Answers.Keys.ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
+			foreach (KeyValuePair<string, object> answer in mAnswers)
+			{
+				GameStandIn.Answers[answer.Key] = answer.Value;
+			}
+			if (mNoCollection && GCSettings.LatencyMode == GCLatencyMode.NoGCRegion)
+			{
+				GC.EndNoGCRegion();
+			}
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		private static int Count(string call)
+		{
+			return Calls().Count(c => c.StartsWith(call));
+		}
+
+		private static string WaitFor(Func<bool> done)
+		{
+			string screen = Host.Frames(1);
+			Stopwatch waited = Stopwatch.StartNew();
+			while (!done() && waited.ElapsedMilliseconds < 6000)
+			{
+				Thread.Sleep(50);
+				screen = Host.Frames(1);
+			}
+			return screen;
+		}
+
+		// A household of the given sims, each named as given ("" for none) and with two traits.
+		private static void SetHousehold(params string[] firstNames)
+		{
+			GameStandIn.Set("CASModel.GetSimsInHousehold", firstNames.Length.ToString());
+			GameStandIn.Set("CASModel.NumSimsInHousehold", firstNames.Length.ToString());
+			GameStandIn.Set("CASModel.NumInHousehold", firstNames.Length.ToString());
+			for (int i = 1; i <= firstNames.Length; i++)
+			{
+				string sim = "CASModel.GetSimsInHousehold." + i;
+				GameStandIn.Set(sim + ".FirstName", firstNames[i - 1]);
+				GameStandIn.Set(sim + ".LastName", "Lee");
+				GameStandIn.Set(sim + ".Species", "Human");
+				GameStandIn.Set(sim + ".CountVisibleTraits", "2");
+				GameStandIn.Set(sim + ".GetOutfit.Key", "0");
+				GameStandIn.Set(sim + ".CASGenealogy.ISpouse", "null");
+			}
+			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
+		}
+
+		// The model's visible parts of a body type: one part for each name, whose base design is src/Data/NAME.xml.
+		private static void SetParts(string bodyType, params string[] names)
+		{
+			GameStandIn.Set("CASModel.GetVisibleCASParts", names.Length.ToString());
+			for (int i = 1; i <= names.Length; i++)
+			{
+				string part = "CASModel.GetVisibleCASParts." + i;
+				GameStandIn.Set(part + ".Type", "Sims3.SimIFace.CAS.CASPart");
+				GameStandIn.Set(part + ".Key.InstanceId", ResourceUtils.HashString64(names[i - 1]).ToString());
+				GameStandIn.Set(part + ".BodyType", bodyType);
+			}
+		}
+
+		private static string EnterCas()
+		{
+			Host.Enter(Responder.GameSubState.CASFullMode, 0);
+			return Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// J10: the basics sheet sets gender, names and age on the model.
+		[Fact]
+		public void BasicsSheetSetsGenderNamesAndAge()
+		{
+			SetHousehold("Ann");
+			Assert.Contains("CASCharacterSheet", EnterCas());
+			string screen = Host.Execute("click 0x777000");
+			Assert.Contains("CASBasics", screen);
+			Host.Execute("click 0x5DB9704");
+			Host.Execute("type 0x5DB9701 Ann");
+			Host.Execute("type 0x5DB9702 Lee");
+			Host.Execute("click 0x5DB9709");
+			string[] calls = Calls();
+			Assert.Contains("CASModel.Gender = Female", calls);
+			Assert.Contains("CASModel.FirstName = \"Ann\"", calls);
+			Assert.Contains("CASModel.LastName = \"Lee\"", calls);
+			Assert.Contains("CASModel.Age = Adult", calls);
+		}
+
+		// J10: accepting from the puck leads to the family screen, whose Accept saves the household;
+		// with two sims whose relationships were never visited it asks first.
+		[Fact]
+		public void AcceptSavesTheHousehold()
+		{
+			SetHousehold("Ann", "Bob");
+			GameStandIn.Set("CASModel.IsValidHouseholdName", "true");
+			EnterCas();
+			string screen = Host.Execute("click 0x05DBA007");
+			Assert.Contains("CAF 0x0", screen);
+			Assert.DoesNotContain("Button 0x20 \"Accept\"", screen);
+			int saves = Count("CASModel.RequestSaveHousehold(");
+			screen = Host.Execute("click 0x100");
+			Assert.Contains("\"Ui/Caption/CAF/Misc:ConfirmNoRelationships\"", screen);
+			Assert.Equal(saves, Count("CASModel.RequestSaveHousehold("));
+			Host.Execute("click 2");
+			Assert.Equal(saves + 1, Count("CASModel.RequestSaveHousehold("));
+		}
+
+		// A member without a name stops the accept: the required-items dialog comes up instead of
+		// the family screen, with its Accept disabled, and Cancel leaves the household unsaved.
+		[Fact]
+		public void AcceptWithAMissingNameShowsTheRequiredItems()
+		{
+			SetHousehold("Ann", "");
+			EnterCas();
+			string screen = Host.Execute("click 0x05DBA007");
+			Assert.DoesNotContain("CAF 0x0", screen);
+			Assert.Contains("Button 0x20 \"Accept\" [disabled]", screen);
+			Assert.Contains("CASModel.RequestSetPreviewSim(1)", Calls());
+			screen = Host.Execute("click 0x21");
+			Assert.DoesNotContain("Button 0x20", screen);
+			Assert.DoesNotContain("CAF 0x0", screen);
+		}
+	
+		// J10: the hair sheet lists the model's two hair parts; picking the second, not worn, adds it
+		// with its base design.
+		[Fact]
+		public void HairSheetAddsThePickedHair()
+		{
+			SetHousehold("Ann");
+			SetParts("Hair", "HairShort", "HairLong");
+			EnterCas();
+			Host.Execute("click 0x777001");
+			string screen = Host.Execute("click 0x5DB9C03");
+			Assert.Contains("CASHair 0x0", screen);
+			Host.Execute("pick 0x5DBCF21 1");
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairLong\""));
+		}
+	
+		// J10: personality: two traits picked go to the model; with the cap of two reached, Add
+		// refuses a third.
+		[Fact]
+		public void TraitsPickerSetsTwoTraitsAndRefusesAThird()
+		{
+			SetHousehold("Ann");
+			GameStandIn.Set("CASModel.MaxTraits", "2");
+			GameStandIn.Set("CASModel.GetDictionaryTraits", "3");
+			for (int i = 1; i <= 3; i++)
+			{
+				GameStandIn.Set("CASModel.GetDictionaryTraits." + i + ".TraitGuid", "1" + i);
+				GameStandIn.Set("CASModel.GetDictionaryTraits." + i + ".CasGroup", "Social");
+				GameStandIn.Set("CASModel.GetDictionaryTraits." + i + ".TraitValidForAgeSpecies", "true");
+			}
+			EnterCas();
+			Host.Execute("click 0x777003");
+			Assert.Contains("Button 0x6 \"Add\" [disabled]", Host.Execute("click 0x5E53401"));
+			Assert.Contains("Button 0x6 \"Add\"\n", Host.Execute("pick 7 0"));
+			Host.Execute("click 6");
+			Host.Execute("pick 7 1");
+			Host.Execute("click 6");
+			Assert.Contains("Button 0x6 \"Add\" [disabled]", Host.Execute("pick 7 2"));
+			Host.Execute("click 13");
+			Assert.Contains("CASModel.RequestSetTraits([11, 12], False)", Calls());
+		}
+	
+		// J10: the family screen's relationship editor lays out both members of the household.
+		[Fact]
+		public void FamilyScreenShowsBothMembers()
+		{
+			SetHousehold("Ann", "Bob");
+			EnterCas();
+			Host.Execute("click 0x05DBA007");
+			string screen = Host.Execute("click 0x102");
+			Assert.Matches("CASFamilyScreen 0x0\\n(.*\\n)*? *Window 0x5DA4904\\n *CAFThumb 0x0\\n *CAFThumb 0x0\\n", screen);
+		}
+
+		// J10: the puck opens the load-sim sheet, which closes back to the summary, and the genetics sheet.
+		[Fact]
+		public void PuckOpensLoadSimAndGenetics()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			string screen = Host.Execute("click 0x05DBA006");
+			Assert.Contains("CASLoadSim 0x0", screen);
+			Assert.Contains("Text 0x5DA9820 \"Ui/Caption/CAS/LoadSim:HeaderSim\"", screen);
+			Assert.DoesNotContain("CASLoadSim 0x0", Host.Execute("click 0x5DA97FF"));
+			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
+		}
+	
+		// CAS on a human in everyday wear, the model's two tops listed, the first worn.
+		private static void EnterWithTops()
+		{
+			SetHousehold("Ann");
+			SetParts("UpperBody", "TopShirt", "TopBlouse");
+			GameStandIn.Set("CASModel.CurrentSimDescription.IsHuman", "true");
+			GameStandIn.Set("CASModel.GetWornParts", "1");
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("TopShirt").ToString());
+			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "UpperBody");
+			EnterCas();
+		}
+
+		// The clothing sheet, on the tops.
+		private static string OpenTops()
+		{
+			EnterWithTops();
+			return Host.Execute("click 0x777005");
+		}
+
+		// J10: the tops category lists one row for each of the model's two tops.
+		[Fact]
+		public void ClothingCategoryListsARowForEachPart()
+		{
+			string screen = OpenTops();
+			Assert.Equal(2, screen.Split("CASClothingRow 0x0").Length - 1);
+			Assert.Contains("Button 0x5DBCF11 \"Tops\" [selected]", screen);
+		}
+
+		// J14: the design button brings up the design tool on the worn top, with the material categories
+		// of src/Data; picking a design commits it to the part, and closing finalizes it.
+		[Fact]
+		public void DesignToolCommitsThePickedDesignAndFinalizesOnClose()
+		{
+			OpenTops();
+			int finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
+			Host.Execute("click 0x5DBCF1A");
+			string screen = Host.Frames(Host.kFramesPerCommand);
+			Assert.Contains("CASCompositorController 0x0", screen);
+			Assert.Matches("Window 0x15000\\n(.*\\n)*? *ItemGrid 0x15005\\n *Grid 0x6000002\\n *Window 0x0", screen);
+			string[] calls = Calls();
+			Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Fabric\", [])", calls);
+			Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", calls);
+			int commits = Count("CASModel.RequestCommitPresetToPart(");
+			Host.Execute("pick 0x15005 0");
+			Assert.Equal(commits + 1, Count("CASModel.RequestCommitPresetToPart("));
+			finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
+			screen = Host.Execute("click 0x1200A");
+			Assert.Equal(finals + 1, Count("CASModel.RequestFinalizeCommitPresetToPart("));
+			Assert.DoesNotContain("CASCompositorController 0x0", screen);
+			Assert.Contains("CASClothingCategory 0x0", screen);
+		}
+
+		// J14: cancelling a changed design asks first, then undoes the change on the model.
+		[Fact]
+		public void DesignToolCancelAsksAndUndoes()
+		{
+			OpenTops();
+			Host.Execute("click 0x5DBCF1A");
+			Host.Frames(Host.kFramesPerCommand);
+			Host.Execute("pick 0x15005 0");
+			int undos = Count("CASModel.RequestUndo(");
+			Assert.Contains("\"Ui/Caption/CreateAStyle:ConfirmCancelPrompt\"", Host.Execute("click 0x12015"));
+			Assert.Equal(undos, Count("CASModel.RequestUndo("));
+			string screen = Host.Execute("click 2");
+			Assert.Equal(undos + 1, Count("CASModel.RequestUndo("));
+			Assert.DoesNotContain("CASCompositorController 0x0", screen);
+		}
+	
+		// J10: the puck's add button asks the model for a new member with a blank name and no traits,
+		// and refuses while the household is full.
+		[Fact]
+		public void AddSimAddsAMemberUpToTheHouseholdCap()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			int adds = Count("CASModel.RequestAddSimToHousehold(");
+			Host.Execute("click 0x05DBA004");
+			Assert.Equal(adds + 1, Count("CASModel.RequestAddSimToHousehold("));
+			Assert.Equal("CASModel.RequestAddSimToHousehold(True)", Calls().Last(c => c.StartsWith("CASModel.RequestAddSimToHousehold(")));
+			GameStandIn.Raise("CASModel.OnSimAddedToHousehold", 1);
+			GameStandIn.Set("CASModel.NumSimsInHousehold", Sims3.UI.CAS.CASPuck.kMaxSimsPerHousehold.ToString());
+			Host.Execute("click 0x05DBA004");
+			Assert.Equal(adds + 1, Count("CASModel.RequestAddSimToHousehold("));
+		}
+
+		// J10: when the game closes CAS down, the UI quits the model.
+		[Fact]
+		public void ClosingDownQuitsTheModel()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			int quits = Count("CASModel.Quit(");
+			Assert.True(GameStandIn.Raise("CASModel.ClosingDown"));
+			Assert.True(Count("CASModel.Quit(") > quits);
+		}
+	
+		// J10: every face sub-editor and the facial hair sheets open from their buttons.
+		[Theory]
+		[InlineData("0x777002", "0x5DB9C02", "CASHeadEars")]
+		[InlineData("0x777002", "0x5DB9C04", "CASEyes")]
+		[InlineData("0x777002", "0x5DB9C05", "CASMouth")]
+		[InlineData("0x777002", "0x5DB9C06", "CASNose")]
+		[InlineData("0x777002", "0x5DB9C09", "CASMoles")]
+		[InlineData("0x777001", "0x5DB9C09", "CASEyebrows")]
+		[InlineData("0x777001", "0x5DB9C0A", "CASBeard")]
+		public void FaceAndLooksSubEditorsOpen(string sheetButton, string editorButton, string editor)
+		{
+			EnterWithTops();
+			Host.Execute("click " + sheetButton);
+			Assert.Contains(editor + " 0x0", Host.Execute("click " + editorButton));
+		}
+
+		// J10: the hair sheet's advanced button opens the colour dialog on the hair's four colours; OK closes it.
+		[Fact]
+		public void HairColourDialogOpensOnTheFourColours()
+		{
+			SetHousehold("Ann");
+			SetParts("Hair", "HairShort", "HairLong");
+			EnterCas();
+			Host.Execute("click 0x777001");
+			Host.Execute("click 0x5DB9C03");
+			string screen = Host.Execute("click 0x5DBB950");
+			Assert.Contains("Text 0x8 \"Ui/Caption/CAS/Hair:HairColor\"", screen);
+			Assert.Contains("CASModel.GetHairColor(Hair, 3)", Calls());
+			Assert.DoesNotContain("Ui/Caption/CAS/Hair:HairColor", Host.Execute("click 49"));
+		}
+	
+		// J10: the make-up sheet opens on a sim wearing none.
+		[Fact]
+		public void MakeupSheetOpens()
+		{
+			SetHousehold("Ann");
+			EnterCas();
+			Host.Execute("click 0x777002");
+			Assert.Contains("CASMakeup 0x0", Host.Execute("click 0x5DB9C0A"));
+		}
+	}
+}
