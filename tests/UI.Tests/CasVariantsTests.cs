@@ -73,5 +73,45 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Button 0x5DBC512 \"Delete\" [disabled]", screen);
 			Assert.DoesNotContain(CallsSince(start), c => c.StartsWith("CASModel.RequestRemoveOutfit"));
 		}
+
+		// J12: Create-a-Bot comes up on the bot sheet; its random button asks the model for a random robot,
+		// and the head button opens the head sheet with its part selection.
+		[Fact]
+		public void CreateABotComesUpAndRandomizesTheRobot()
+		{
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("CABBotSheet", screen);
+			int start = CallCount();
+			Host.Execute("click 0x7770B2");
+			Assert.Contains("CASModel.RequestRandomizeRobot()", CallsSince(start));
+			screen = Host.Execute("click 0x777001");
+			Assert.Matches("CABHeadSheet 0x0\\n(.*\\n)*? *CABPartSelection", screen);
+		}
+
+		// J13: each in-world variant comes up on its own sheet, the tattoo one with the facial details and tattoo panel.
+		[Theory]
+		[InlineData("CASMirrorMode", "CASMirrorSheet")]
+		[InlineData("CASStylistMode", "CASStylistSheet")]
+		[InlineData("CASTattooMode", "CASTattoo 0x0")]
+		[InlineData("CASSurgeryFaceMode", "CASPlasticSurgeryFaceSheet")]
+		[InlineData("CASSurgeryBodyMode", "CASPlasticSurgeryBodySheet")]
+		public void InWorldVariantComesUpOnItsSheet(string state, string sheet)
+		{
+			string screen = Host.Execute("state " + state);
+			Assert.Contains(sheet, screen);
+		}
+
+		// J13: plastic surgery of the body: moving the thin/heavy slider left of centre asks the model for a thinner body.
+		[Fact]
+		public void BodySurgerySliderReachesTheMorphRequest()
+		{
+			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
+			string screen = Host.Execute("state CASSurgeryBodyMode");
+			Assert.Contains("Slider 0x5DB9715", screen);
+			int start = CallCount();
+			Host.Execute("slide 0x5DB9715 64");
+			Assert.Contains("CASModel.RequestMorphThinFat(0.5, 0, False)", CallsSince(start));
+		}
 	}
 }
