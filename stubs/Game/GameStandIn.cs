@@ -258,10 +258,10 @@ namespace Sims3.Game
 			return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type) && (type.IsArray || (type.IsGenericType || typeof(IList).IsAssignableFrom(type)) && Default(type, null) is ICollection);
 		}
 
-		// A class or struct with members of its own, as against text, numbers, enums and ids.
+		// A class or struct with members of its own, as against text, numbers, enums, ids and plain objects (given as text).
 		private static bool IsComposite(Type type)
 		{
-			return !type.IsPrimitive && !type.IsEnum && type != typeof(string) && !type.IsInterface && !typeof(Delegate).IsAssignableFrom(type)
+			return !type.IsPrimitive && !type.IsEnum && type != typeof(string) && type != typeof(object) && !type.IsInterface && !typeof(Delegate).IsAssignableFrom(type)
 				&& !TypeDescriptor.GetConverter(type).CanConvertFrom(typeof(string)) && type.GetConstructor(new[] { typeof(ulong) }) == null;
 		}
 

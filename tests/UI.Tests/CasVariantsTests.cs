@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Xunit;
 
@@ -112,6 +113,58 @@ namespace Sims3.UI.Tests
 			int start = CallCount();
 			Host.Execute("slide 0x5DB9715 64");
 			Assert.Contains("CASModel.RequestMorphThinFat(0.5, 0, False)", CallsSince(start));
+		}
+
+		// J13: the save-uniform command opens the uniform dialog; Save hands the model the title and the components chosen.
+		[Fact]
+		public void UniformDialogSavesTheComponentsChosen()
+		{
+			Host.Execute("state CASDresserMode");
+			GameStandIn.Set("UniformArgs", "1");
+			GameStandIn.Set("UniformArgs.1", "Police");
+			string screen = Host.Execute("call Sims3.UI.CAS.CASController.OnSaveUniformCommand UniformArgs");
+			Assert.Contains("CASUniformDialog", screen);
+			Host.Execute("click 0xABABAB12");
+			int start = CallCount();
+			screen = Host.Execute("click 0xABABAB00");
+			Assert.DoesNotContain("CASUniformDialog", screen);
+			Assert.Contains("CASModel.RequestSaveUniform(\"Police\", " + (1UL << 62) + ")", CallsSince(start));
+			GameStandIn.Answers.Remove("UniformArgs");
+			GameStandIn.Answers.Remove("UniformArgs.1");
+		}
+
+		// J11: Create-a-Pet comes up on the pet sheet for a cat; the breeds sheet lists the model's two breeds,
+		// and picking the second asks the model for that breed's outfit.
+		[Fact]
+		public void CreateAPetSetsTheBreedPicked()
+		{
+			GameStandIn.Set("CASModel.Species", "Cat");
+			GameStandIn.Set("CASModel.GetPetBreeds", "2");
+			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedOutfitName", "Siamese");
+			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedLocKey", "Breeds:Siamese");
+			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedOutfitName", "Persian");
+			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedLocKey", "Breeds:Persian");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("CAPPetSheet", screen);
+			screen = Host.Execute("click 0x777001");
+			Assert.Contains("CAPBreeds", screen);
+			int start = CallCount();
+			Host.Execute("pick 0xB5B95102 1");
+			ResourceKey persian = ResourceKey.CreateOutfitKey("Persian", ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
+			Assert.Contains("CASModel.RequestSetBreed(" + persian + ")", CallsSince(start));
+		}
+
+		// J11: the coat sheet: the coat worn matches none listed, so Save coat is offered and saves the coat components.
+		[Fact]
+		public void CoatSheetSavesTheCoat()
+		{
+			GameStandIn.Set("CASModel.Species", "Dog");
+			Host.Execute("state CASFullMode");
+			string screen = Host.Execute("click 0x777004");
+			Assert.Contains("CAPCoat", screen);
+			int start = CallCount();
+			Host.Execute("click 0x05DBB90C");
+			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
 		}
 	}
 }

@@ -34,5 +34,11 @@ namespace Sims3.SimIFace.CAS
 		{
 			return null;
 		}
+
+		// An outfit shows as its key.
+		public override string ToString()
+		{
+			return mKey.ToString();
+		}
 	}
 }
