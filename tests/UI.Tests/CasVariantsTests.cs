@@ -166,5 +166,25 @@ namespace Sims3.UI.Tests
 			Host.Execute("click 0x05DBB90C");
 			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
 		}
+
+		// J11: a horse gets its own buttons on the pet sheet; in tack mode its accessories sheet shows the
+		// horse's outfit tabs, and picking the second (Bridle) switches the outfit category.
+		[Fact]
+		public void HorseTackPicksTheBridleTab()
+		{
+			GameStandIn.Set("CASModel.Species", "Horse");
+			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("Window 0x777023", screen);
+			Assert.DoesNotContain("Window 0x777024", screen);
+			screen = Host.Execute("state CASTackMode");
+			Assert.Contains("CAPTackCollarSheet", screen);
+			screen = Host.Execute("click 0x054CA222");
+			Assert.Contains("Button 0x7CECE611 \"Everyday\"", screen);
+			int start = CallCount();
+			screen = Host.Execute("click 0x7CECE612");
+			Assert.Contains("Button 0x7CECE612 \"Bridle\" [selected]", screen);
+			Assert.Contains("CASModel.OutfitCategory = " + OutfitCategories.Bridle, CallsSince(start));
+		}
 	}
 }
