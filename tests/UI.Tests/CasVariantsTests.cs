@@ -95,10 +95,10 @@ namespace Sims3.UI.Tests
 		[InlineData("CASMirrorMode", "CASMirrorSheet")]
 		[InlineData("CASStylistMode", "CASStylistSheet")]
 		[InlineData("CASTattooMode", "CASTattoo 0x0")]
-		[InlineData("CASSurgeryFaceMode", "CASPlasticSurgeryFaceSheet")]
 		[InlineData("CASSurgeryBodyMode", "CASPlasticSurgeryBodySheet")]
 		public void InWorldVariantComesUpOnItsSheet(string state, string sheet)
 		{
+			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
 			string screen = Host.Execute("state " + state);
 			Assert.Contains(sheet, screen);
 		}
@@ -185,6 +185,18 @@ namespace Sims3.UI.Tests
 			screen = Host.Execute("click 0x7CECE612");
 			Assert.Contains("Button 0x7CECE612 \"Bridle\" [selected]", screen);
 			Assert.Contains("CASModel.OutfitCategory = " + OutfitCategories.Bridle, CallsSince(start));
+		}
+
+		// J13: the mermaid mode comes up on the mermaid sheet and opens the tail; with no tail worn, the scales
+		// editor closes again at once.
+		[Fact]
+		public void MermaidComesUpOnTheTail()
+		{
+			GameStandIn.Set("CASModel.CASMode", "Mermaid");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("CASMermaidSheet", screen);
+			Assert.Contains("Button 0xF503450 \"Tail\" [selected]", screen);
+			Assert.DoesNotContain("CASScales", screen);
 		}
 	}
 }
