@@ -90,11 +90,12 @@ namespace Sims3.UI.Tests
 			Assert.Matches("CABHeadSheet 0x0\\n(.*\\n)*? *CABPartSelection", screen);
 		}
 
-		// J13: each in-world variant comes up on its own sheet, the tattoo one with the facial details and tattoo panel.
+		// J13: each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
 		[Theory]
 		[InlineData("CASMirrorMode", "CASMirrorSheet")]
 		[InlineData("CASStylistMode", "CASStylistSheet")]
 		[InlineData("CASTattooMode", "CASTattoo 0x0")]
+		[InlineData("CASSurgeryFaceMode", "CASHeadEars 0x0")]
 		[InlineData("CASSurgeryBodyMode", "CASPlasticSurgeryBodySheet")]
 		public void InWorldVariantComesUpOnItsSheet(string state, string sheet)
 		{
