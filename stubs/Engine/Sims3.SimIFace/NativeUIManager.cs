@@ -690,8 +690,14 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
+		// The windows of a released layout go with it, but for those added to another window since.
 		public void DestroyLayout(uint layoutHandle)
 		{
+			List<Node> roots;
+			if (mLayouts.TryGetValue(layoutHandle, out roots))
+			{
+				roots.RemoveAll(root => root.Parent != null);
+			}
 			DestroyLayoutWindows(layoutHandle);
 			mLayouts.Remove(layoutHandle);
 			mNodes.Remove(layoutHandle);
