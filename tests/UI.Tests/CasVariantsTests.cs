@@ -90,6 +90,23 @@ namespace Sims3.UI.Tests
 			Assert.Matches("CABHeadSheet 0x0\\n(.*\\n)*? *CABPartSelection", screen);
 		}
 
+		// J12: the bot's basics sheet (shown for a male bot) sets the gender and voice picked.
+		[Fact]
+		public void BotBasicsSetGenderAndVoice()
+		{
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			GameStandIn.Set("CASModel.Gender", "Male");
+			Host.Execute("state CASFullMode");
+			string screen = Host.Execute("click 0x777000");
+			Assert.Contains("CABBasicsSheet", screen);
+			int start = CallCount();
+			Host.Execute("click 0x5DB9704");
+			Host.Execute("click 0x8000003");
+			string[] calls = CallsSince(start);
+			Assert.Contains("CASModel.Gender = " + CASAgeGenderFlags.Female, calls);
+			Assert.Contains("CASModel.VoiceVariation = " + VoiceVariationType.High, calls);
+		}
+
 		// J13: each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
 		[Theory]
 		[InlineData("CASMirrorMode", "CASMirrorSheet")]
