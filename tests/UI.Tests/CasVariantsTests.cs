@@ -42,6 +42,25 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// Create-a-Pet for a species whose breeds sheet lists two breeds; the screen of the breeds sheet.
+		private static string OpenBreeds(string species, string first, string second)
+		{
+			GameStandIn.Set("CASModel.Species", species);
+			GameStandIn.Set("CASModel.GetPetBreeds", "2");
+			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedOutfitName", first);
+			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedLocKey", "Breeds:" + first);
+			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedOutfitName", second);
+			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedLocKey", "Breeds:" + second);
+			Assert.Contains("CAPPetSheet", Host.Execute("state CASFullMode"));
+			return Host.Execute("click 0x777001");
+		}
+
+		// The key of a breed's outfit, as the breeds sheet asks the model for it.
+		private static ResourceKey BreedKey(string name)
+		{
+			return ResourceKey.CreateOutfitKey(name, ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
+		}
+
 		// J13: the dresser shows the outfits of the category picked; add and remove reach the model.
 		[Fact]
 		public void DresserAddsAndRemovesOutfitsOfTheCategoryShown()
@@ -61,18 +80,20 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestRemoveOutfit(" + OutfitCategories.Formalwear + ", 1, True)", calls);
 		}
 
-		// The last outfit of a category can't be removed: its delete button is disabled.
-		[Fact]
-		public void DresserKeepsTheLastOutfit()
+		// A category keeps one to three outfits: with one the delete button is disabled, with three the add button.
+		[Theory]
+		[InlineData("1", "0x5DBC512", "Delete", "CASModel.RequestRemoveOutfit")]
+		[InlineData("3", "0x5DA4D08", "Add outfit", "CASModel.RequestAddSelectOutfit")]
+		public void DresserKeepsOneToThreeOutfits(string outfits, string button, string caption, string request)
 		{
-			GameStandIn.Set("CASModel.GetOutfits", "1");
+			GameStandIn.Set("CASModel.GetOutfits", outfits);
 			Host.Execute("state CASDresserMode");
 			Host.Execute("click 0x777000");
 			int start = CallCount();
-			string screen = Host.Execute("click 0x5DBC512");
+			string screen = Host.Execute("click " + button);
 			Assert.Contains("Nothing took", screen);
-			Assert.Contains("Button 0x5DBC512 \"Delete\" [disabled]", screen);
-			Assert.DoesNotContain(CallsSince(start), c => c.StartsWith("CASModel.RequestRemoveOutfit"));
+			Assert.Contains("Button " + button + " \"" + caption + "\" [disabled]", screen);
+			Assert.DoesNotContain(CallsSince(start), c => c.StartsWith(request));
 		}
 
 		// J12: Create-a-Bot comes up on the bot sheet; its random button asks the model for a random robot,
@@ -156,20 +177,26 @@ namespace Sims3.UI.Tests
 		[Fact]
 		public void CreateAPetSetsTheBreedPicked()
 		{
-			GameStandIn.Set("CASModel.Species", "Cat");
-			GameStandIn.Set("CASModel.GetPetBreeds", "2");
-			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedOutfitName", "Siamese");
-			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedLocKey", "Breeds:Siamese");
-			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedOutfitName", "Persian");
-			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedLocKey", "Breeds:Persian");
-			string screen = Host.Execute("state CASFullMode");
-			Assert.Contains("CAPPetSheet", screen);
-			screen = Host.Execute("click 0x777001");
+			string screen = OpenBreeds("Cat", "Siamese", "Persian");
 			Assert.Contains("CAPBreeds", screen);
 			int start = CallCount();
 			Host.Execute("pick 0xB5B95102 1");
-			ResourceKey persian = ResourceKey.CreateOutfitKey("Persian", ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
-			Assert.Contains("CASModel.RequestSetBreed(" + persian + ")", CallsSince(start));
+			Assert.Contains("CASModel.RequestSetBreed(" + BreedKey("Persian") + ")", CallsSince(start));
+		}
+
+		// J11: for a dog the breeds sheet offers little and big dogs; a breed picked from the other size asks the
+		// model for that species and breed together.
+		[Fact]
+		public void BreedOfTheOtherDogSizeChangesTheSpeciesToo()
+		{
+			string screen = OpenBreeds("Dog", "Beagle", "Pug");
+			Assert.Contains("Button 0xB5B95112 \"Big dog\" [selected]", screen);
+			int start = CallCount();
+			Host.Execute("click 0xB5B95111");
+			Host.Execute("pick 0xB5B95102 1");
+			string[] calls = CallsSince(start);
+			Assert.Contains("CASModel.GetPetBreeds(" + CASAgeGenderFlags.LittleDog + ") => 2", calls);
+			Assert.Contains("CASModel.RequestSpeciesAndBreed(" + CASAgeGenderFlags.LittleDog + ", " + BreedKey("Pug") + ")", calls);
 		}
 
 		// J11: the coat sheet: the coat worn matches none listed, so Save coat is offered and saves the coat components.
