@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Sims3.SimIFace.CAS;
 using Xunit;
 
@@ -41,6 +42,25 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// Create-a-Pet for a species whose breeds sheet lists two breeds; the screen of the breeds sheet.
+		private static string OpenBreeds(string species, string first, string second)
+		{
+			GameStandIn.Set("CASModel.Species", species);
+			GameStandIn.Set("CASModel.GetPetBreeds", "2");
+			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedOutfitName", first);
+			GameStandIn.Set("CASModel.GetPetBreeds.1.BreedLocKey", "Breeds:" + first);
+			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedOutfitName", second);
+			GameStandIn.Set("CASModel.GetPetBreeds.2.BreedLocKey", "Breeds:" + second);
+			Assert.Contains("CAPPetSheet", Host.Execute("state CASFullMode"));
+			return Host.Execute("click 0x777001");
+		}
+
+		// The key of a breed's outfit, as the breeds sheet asks the model for it.
+		private static ResourceKey BreedKey(string name)
+		{
+			return ResourceKey.CreateOutfitKey(name, ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
+		}
+
 		// J13: the dresser shows the outfits of the category picked; add and remove reach the model.
 		[Fact]
 		public void DresserAddsAndRemovesOutfitsOfTheCategoryShown()
@@ -60,18 +80,168 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestRemoveOutfit(" + OutfitCategories.Formalwear + ", 1, True)", calls);
 		}
 
-		// The last outfit of a category can't be removed: its delete button is disabled.
-		[Fact]
-		public void DresserKeepsTheLastOutfit()
+		// A category keeps one to three outfits: with one the delete button is disabled, with three the add button.
+		[Theory]
+		[InlineData("1", "0x5DBC512", "Delete", "CASModel.RequestRemoveOutfit")]
+		[InlineData("3", "0x5DA4D08", "Add outfit", "CASModel.RequestAddSelectOutfit")]
+		public void DresserKeepsOneToThreeOutfits(string outfits, string button, string caption, string request)
 		{
-			GameStandIn.Set("CASModel.GetOutfits", "1");
+			GameStandIn.Set("CASModel.GetOutfits", outfits);
 			Host.Execute("state CASDresserMode");
 			Host.Execute("click 0x777000");
 			int start = CallCount();
-			string screen = Host.Execute("click 0x5DBC512");
+			string screen = Host.Execute("click " + button);
 			Assert.Contains("Nothing took", screen);
-			Assert.Contains("Button 0x5DBC512 \"Delete\" [disabled]", screen);
-			Assert.DoesNotContain(CallsSince(start), c => c.StartsWith("CASModel.RequestRemoveOutfit"));
+			Assert.Contains("Button " + button + " \"" + caption + "\" [disabled]", screen);
+			Assert.DoesNotContain(CallsSince(start), c => c.StartsWith(request));
+		}
+
+		// J12: Create-a-Bot comes up on the bot sheet; its random button asks the model for a random robot,
+		// and the head button opens the head sheet with its part selection.
+		[Fact]
+		public void CreateABotComesUpAndRandomizesTheRobot()
+		{
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("CABBotSheet", screen);
+			int start = CallCount();
+			Host.Execute("click 0x7770B2");
+			Assert.Contains("CASModel.RequestRandomizeRobot()", CallsSince(start));
+			screen = Host.Execute("click 0x777001");
+			Assert.Matches("CABHeadSheet 0x0\\n(.*\\n)*? *CABPartSelection", screen);
+		}
+
+		// J12: the bot's basics sheet (shown for a male bot) sets the gender and voice picked.
+		[Fact]
+		public void BotBasicsSetGenderAndVoice()
+		{
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			GameStandIn.Set("CASModel.Gender", "Male");
+			Host.Execute("state CASFullMode");
+			string screen = Host.Execute("click 0x777000");
+			Assert.Contains("CABBasicsSheet", screen);
+			int start = CallCount();
+			Host.Execute("click 0x5DB9704");
+			Host.Execute("click 0x8000003");
+			string[] calls = CallsSince(start);
+			Assert.Contains("CASModel.Gender = " + CASAgeGenderFlags.Female, calls);
+			Assert.Contains("CASModel.VoiceVariation = " + VoiceVariationType.High, calls);
+		}
+
+		// J13: each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
+		[Theory]
+		[InlineData("CASMirrorMode", "CASMirrorSheet")]
+		[InlineData("CASStylistMode", "CASStylistSheet")]
+		[InlineData("CASTattooMode", "CASTattoo 0x0")]
+		[InlineData("CASSurgeryFaceMode", "CASHeadEars 0x0")]
+		[InlineData("CASSurgeryBodyMode", "CASPlasticSurgeryBodySheet")]
+		public void InWorldVariantComesUpOnItsSheet(string state, string sheet)
+		{
+			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
+			string screen = Host.Execute("state " + state);
+			Assert.Contains(sheet, screen);
+		}
+
+		// J13: plastic surgery of the body: moving the thin/heavy slider left of centre asks the model for a thinner body.
+		[Fact]
+		public void BodySurgerySliderReachesTheMorphRequest()
+		{
+			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
+			string screen = Host.Execute("state CASSurgeryBodyMode");
+			Assert.Contains("Slider 0x5DB9715", screen);
+			int start = CallCount();
+			Host.Execute("slide 0x5DB9715 64");
+			Assert.Contains("CASModel.RequestMorphThinFat(0.5, 0, False)", CallsSince(start));
+		}
+
+		// J13: the save-uniform command opens the uniform dialog; Save hands the model the title and the components chosen.
+		[Fact]
+		public void UniformDialogSavesTheComponentsChosen()
+		{
+			Host.Execute("state CASDresserMode");
+			GameStandIn.Set("UniformArgs", "1");
+			GameStandIn.Set("UniformArgs.1", "Police");
+			string screen = Host.Execute("call Sims3.UI.CAS.CASController.OnSaveUniformCommand UniformArgs");
+			Assert.Contains("CASUniformDialog", screen);
+			Host.Execute("click 0xABABAB12");
+			int start = CallCount();
+			screen = Host.Execute("click 0xABABAB00");
+			Assert.DoesNotContain("CASUniformDialog", screen);
+			Assert.Contains("CASModel.RequestSaveUniform(\"Police\", " + (1UL << 62) + ")", CallsSince(start));
+			GameStandIn.Answers.Remove("UniformArgs");
+			GameStandIn.Answers.Remove("UniformArgs.1");
+		}
+
+		// J11: Create-a-Pet comes up on the pet sheet for a cat; the breeds sheet lists the model's two breeds,
+		// and picking the second asks the model for that breed's outfit.
+		[Fact]
+		public void CreateAPetSetsTheBreedPicked()
+		{
+			string screen = OpenBreeds("Cat", "Siamese", "Persian");
+			Assert.Contains("CAPBreeds", screen);
+			int start = CallCount();
+			Host.Execute("pick 0xB5B95102 1");
+			Assert.Contains("CASModel.RequestSetBreed(" + BreedKey("Persian") + ")", CallsSince(start));
+		}
+
+		// J11: for a dog the breeds sheet offers little and big dogs; a breed picked from the other size asks the
+		// model for that species and breed together.
+		[Fact]
+		public void BreedOfTheOtherDogSizeChangesTheSpeciesToo()
+		{
+			string screen = OpenBreeds("Dog", "Beagle", "Pug");
+			Assert.Contains("Button 0xB5B95112 \"Big dog\" [selected]", screen);
+			int start = CallCount();
+			Host.Execute("click 0xB5B95111");
+			Host.Execute("pick 0xB5B95102 1");
+			string[] calls = CallsSince(start);
+			Assert.Contains("CASModel.GetPetBreeds(" + CASAgeGenderFlags.LittleDog + ") => 2", calls);
+			Assert.Contains("CASModel.RequestSpeciesAndBreed(" + CASAgeGenderFlags.LittleDog + ", " + BreedKey("Pug") + ")", calls);
+		}
+
+		// J11: the coat sheet: the coat worn matches none listed, so Save coat is offered and saves the coat components.
+		[Fact]
+		public void CoatSheetSavesTheCoat()
+		{
+			GameStandIn.Set("CASModel.Species", "Dog");
+			Host.Execute("state CASFullMode");
+			string screen = Host.Execute("click 0x777004");
+			Assert.Contains("CAPCoat", screen);
+			int start = CallCount();
+			Host.Execute("click 0x05DBB90C");
+			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
+		}
+
+		// J11: a horse gets its own buttons on the pet sheet; in tack mode its accessories sheet shows the
+		// horse's outfit tabs, and picking the second (Bridle) switches the outfit category.
+		[Fact]
+		public void HorseTackPicksTheBridleTab()
+		{
+			GameStandIn.Set("CASModel.Species", "Horse");
+			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("Window 0x777023", screen);
+			Assert.DoesNotContain("Window 0x777024", screen);
+			screen = Host.Execute("state CASTackMode");
+			Assert.Contains("CAPTackCollarSheet", screen);
+			screen = Host.Execute("click 0x054CA222");
+			Assert.Contains("Button 0x7CECE611 \"Everyday\"", screen);
+			int start = CallCount();
+			screen = Host.Execute("click 0x7CECE612");
+			Assert.Contains("Button 0x7CECE612 \"Bridle\" [selected]", screen);
+			Assert.Contains("CASModel.OutfitCategory = " + OutfitCategories.Bridle, CallsSince(start));
+		}
+
+		// J13: the mermaid mode comes up on the mermaid sheet and opens the tail; with no tail worn, the scales
+		// editor closes again at once.
+		[Fact]
+		public void MermaidComesUpOnTheTail()
+		{
+			GameStandIn.Set("CASModel.CASMode", "Mermaid");
+			string screen = Host.Execute("state CASFullMode");
+			Assert.Contains("CASMermaidSheet", screen);
+			Assert.Contains("Button 0xF503450 \"Tail\" [selected]", screen);
+			Assert.DoesNotContain("CASScales", screen);
 		}
 	}
 }

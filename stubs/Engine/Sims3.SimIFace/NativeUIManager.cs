@@ -531,13 +531,6 @@ namespace Sims3.SimIFace
 			}
 			uint layout = NewNode(0).Handle;
 			mLayouts[layout] = roots;
-			if (parent != null)
-			{
-				foreach (Node root in roots)
-				{
-					Attach(parent, root);
-				}
-			}
 			foreach (Node control in customControls)
 			{
 				Send(mMain, kEventPreLoad, control, 0, 0, 0, 0f, null);
@@ -546,7 +539,8 @@ namespace Sims3.SimIFace
 			{
 				Send(mMain, kEventLoad, control, 0, 0, 0, 0f, null);
 			}
-			// Then each control takes the values the layout gives its designer properties.
+			// Then each control takes the values the layout gives its designer properties, and the layout
+			// joins its window: the controls' Init runs as they are attached.
 			foreach (Node control in customControls)
 			{
 				foreach (KeyValuePair<uint, string> property in control.Designed)
@@ -556,6 +550,13 @@ namespace Sims3.SimIFace
 					{
 						setter.DynamicInvoke(PropertyValue(setter.Method.GetParameters()[0].ParameterType, property.Value));
 					}
+				}
+			}
+			if (parent != null)
+			{
+				foreach (Node root in roots)
+				{
+					Attach(parent, root);
 				}
 			}
 			return layout;
