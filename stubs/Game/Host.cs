@@ -39,7 +39,7 @@ namespace Sims3.Game
 				return;
 			}
 			NativeUI = new NativeUIManager(AppContext.BaseDirectory);
-			AppDomain.CurrentDomain.SetData("UIManager", NativeUI);
+			AppDomain.CurrentDomain.SetData("UIManager", FinalizerSafeUIManager.Create(NativeUI));
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
 			UIManager.GetMainWindow();

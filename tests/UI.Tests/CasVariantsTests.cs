@@ -232,6 +232,19 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.OutfitCategory = " + OutfitCategories.Bridle, CallsSince(start));
 		}
 
+		// J11: a horse's coat sheet offers mane, tail and hooves; the mane opens its colouring sheet.
+		[Fact]
+		public void HorseCoatOpensTheManeSheet()
+		{
+			GameStandIn.Set("CASModel.Species", "Horse");
+			Host.Execute("state CASFullMode");
+			string screen = Host.Execute("click 0x777004");
+			Assert.Contains("Button 0x5DB9C0C \"Hooves\"", screen);
+			screen = Host.Execute("click 0x05DB9C09");
+			Assert.Contains("Button 0x5DB9C09 \"Mane\" [selected]", screen);
+			Assert.Contains("CAPColoringTMH", screen);
+		}
+
 		// J13: the mermaid mode comes up on the mermaid sheet and opens the tail; with no tail worn, the scales
 		// editor closes again at once.
 		[Fact]

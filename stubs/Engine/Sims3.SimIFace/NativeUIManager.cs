@@ -68,6 +68,7 @@ namespace Sims3.SimIFace
 		private readonly Dictionary<uint, uint> mFocus = new Dictionary<uint, uint>();
 		private readonly List<uint> mModal = new List<uint>();
 		private readonly List<KeyValuePair<uint, uint>> mPending = new List<KeyValuePair<uint, uint>>();
+		private readonly System.Collections.Concurrent.ConcurrentQueue<Action> mDeferred = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 		private uint mNextHandle = 1;
 		private Node mMain;
 		private UIEventCallback mEventCallback;
@@ -102,6 +103,11 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
+			Action deferred;
+			while (mDeferred.TryDequeue(out deferred))
+			{
+				deferred();
+			}
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -116,6 +122,12 @@ namespace Sims3.SimIFace
 					Send(node.Handle, kEventTick, 0, 0, 0, 0, null);
 				}
 			}
+		}
+
+		// A call from outside the turn (the finalizers' thread), done at the start of the next frame.
+		public void Defer(Action call)
+		{
+			mDeferred.Enqueue(call);
 		}
 
 		public bool Click(uint id)
