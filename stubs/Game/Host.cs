@@ -28,6 +28,7 @@ namespace Sims3.Game
 
 		public static NativeUIManager NativeUI;
 		private static Responder.GameSubState sState = Responder.GameSubState.None;
+		private static bool sHudLoaded;
 		private static readonly List<string> sResults = new List<string>();
 
 		// Sets what the game hands the UI, then touches UIManager: its static constructor registers
@@ -156,6 +157,12 @@ namespace Sims3.Game
 			GameStandIn.Set("Responder.InBlueprintMode", state == Responder.GameSubState.BluePrint);
 			GameStandIn.Set("Responder.InEditTownMode", state == Responder.GameSubState.EditTown);
 			GameStandIn.Set("Responder.InCasMode", state.ToString().StartsWith("CAS"));
+			// Build, buy and blueprint modes run in a world whose HUD the game has brought up.
+			if ((state == Responder.GameSubState.BuildMode || state == Responder.GameSubState.BuyMode || state == Responder.GameSubState.BluePrint) && !sHudLoaded)
+			{
+				Run(() => HudController.Load());
+				sHudLoaded = true;
+			}
 			switch (state)
 			{
 				case Responder.GameSubState.PlayFlow:
@@ -166,6 +173,7 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.LiveMode:
 					Run(() => HudController.Load());
+					sHudLoaded = true;
 					break;
 				case Responder.GameSubState.BuildMode:
 					Run(() => BuildController.Load(lotId));

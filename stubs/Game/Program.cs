@@ -8,7 +8,7 @@ namespace Sims3.Game
 		public static int Main(string[] args)
 		{
 			Host.Boot();
-			Console.Write(args.Length > 0 ? Host.Execute("state " + args[0]) : Host.ShowMainMenu());
+			Console.Write(args.Length > 0 ? Host.Execute("state " + string.Join(" ", args)) : Host.ShowMainMenu());
 			string line;
 			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
 			{

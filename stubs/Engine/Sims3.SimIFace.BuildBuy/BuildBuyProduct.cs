@@ -95,28 +95,34 @@ namespace Sims3.SimIFace.BuildBuy
 			Fixed
 		}
 
-		public uint BuildCategoryFlags { get; }
-		public uint BuyCategoryFlags { get; }
-		public ulong BuySubCategoryFlags { get; }
-		public ulong BuySubCategory2Flags { get; }
-		public ulong BuyRoomSubCategoryFlags { get; }
-		public uint RoomTypeFlags { get; }
-		public string CatalogName { get; }
-		public string Description { get; }
-		public string ObjectInstanceName { get; }
-		public int Price { get; }
-		public ResourceKey ProductResourceKey { get; }
-		public uint ProductSetID { get; }
-		public uint NumLevels { get; }
-		public uint NumPresets { get; }
-		public ePatternType PatternType { get; }
-		public bool HasUserPreset { get; }
-		public bool IsAColumn { get; }
-		public bool IsBlueprint { get; }
-		public bool IsBuildableShell { get; }
-		public bool IsPagodaRoof { get; }
-		public bool IsVisibleInWorldBuilder { get; }
-		public bool ShowInCatalog { get; }
+		public uint BuildCategoryFlags { get; set; }
+		public uint BuyCategoryFlags { get; set; }
+		public ulong BuySubCategoryFlags { get; set; }
+		public ulong BuySubCategory2Flags { get; set; }
+		public ulong BuyRoomSubCategoryFlags { get; set; }
+		public uint RoomTypeFlags { get; set; }
+		public string CatalogName { get; set; }
+		public string Description { get; set; }
+		public string ObjectInstanceName { get; set; }
+		public int Price { get; set; }
+		public ResourceKey ProductResourceKey { get; set; }
+		public uint ProductSetID { get; set; }
+		public uint NumLevels { get; set; }
+		public uint NumPresets { get; set; }
+		public ePatternType PatternType { get; set; }
+		public bool HasUserPreset { get; set; }
+		public bool IsAColumn { get; set; }
+		public bool IsBlueprint { get; set; }
+		public bool IsBuildableShell { get; set; }
+		public bool IsPagodaRoof { get; set; }
+		public bool IsVisibleInWorldBuilder { get; set; }
+		public bool ShowInCatalog { get; set; }
+
+		// A product shows as its catalog name.
+		public override string ToString()
+		{
+			return CatalogName;
+		}
 
 		public uint GetProductCategory(UserToolUtils.BuildBuyProductType type)
 		{

@@ -43,6 +43,7 @@ namespace Sims3.SimIFace
 			public HashSet<uint> Events = new HashSet<uint>();
 			public List<uint> Effects = new List<uint>();
 			public List<string> Items = new List<string>();
+			public Dictionary<uint, string> Designed = new Dictionary<uint, string>();
 			public int Selection = -1;
 			public Dictionary<long, uint> CellWindows = new Dictionary<long, uint>();
 			public Dictionary<long, object> Cells = new Dictionary<long, object>();
@@ -66,6 +67,8 @@ namespace Sims3.SimIFace
 		private readonly Dictionary<string, uint> mCustomControlIds = new Dictionary<string, uint>();
 		private readonly Dictionary<uint, uint> mFocus = new Dictionary<uint, uint>();
 		private readonly List<uint> mModal = new List<uint>();
+		private readonly List<uint> mReleasedLayouts = new List<uint>();
+		private readonly List<uint> mReleasedImages = new List<uint>();
 		private readonly List<KeyValuePair<uint, uint>> mPending = new List<KeyValuePair<uint, uint>>();
 		private uint mNextHandle = 1;
 		private Node mMain;
@@ -101,6 +104,7 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
+			DestroyReleasedLayouts();
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -490,7 +494,8 @@ namespace Sims3.SimIFace
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
 		// area ("left top right bottom"), drawable,
-		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
+		// columns and rows (grids), and child windows, Effect elements (type), Item elements (combo boxes) and
+		// Property elements (id, value: a custom control's designer property).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
 			Node node = NewWindow(xml.HasAttribute("class") ? xml.GetAttribute("class") : "Window", Number(xml.GetAttribute("id")));
@@ -548,6 +553,10 @@ namespace Sims3.SimIFace
 				else if (element.Name == "Item")
 				{
 					node.Items.Add(element.InnerText);
+				}
+				else if (element.Name == "Property")
+				{
+					node.Designed[Number(element.GetAttribute("id"))] = element.GetAttribute("value");
 				}
 				else
 				{
@@ -631,8 +640,22 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// A custom control's designer property takes the value that its layout gives it.
 		public void RegisterCustomControlDelegates(uint winHandle, uint propID, ushort typeID, Delegate getDelegate, Delegate setDelegate)
 		{
+			Node node = NodeOf(winHandle);
+			string text;
+			if (node == null || setDelegate == null || !node.Designed.TryGetValue(propID, out text))
+			{
+				return;
+			}
+			Type type = setDelegate.Method.GetParameters()[0].ParameterType;
+			string[] parts = text.Split(' ');
+			float[] numbers = Array.ConvertAll(parts, p => float.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f);
+			object value = type == typeof(Vector2) ? new Vector2(numbers[0], numbers[1])
+				: type == typeof(Rect) ? new Rect(numbers[0], numbers[1], numbers[2], numbers[3])
+				: type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text.StartsWith("0x") ? (object)Number(text) : text, type, CultureInfo.InvariantCulture);
+			setDelegate.DynamicInvoke(value);
 		}
 
 		public void RegisterEvent(uint winHandle, uint eventType)
@@ -677,11 +700,45 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
+		// A layout may be released by the collector's finalizer thread: it goes at the next frame, with
+		// those of its windows that were never added anywhere (the others live on where they were added).
 		public void DestroyLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
-			mLayouts.Remove(layoutHandle);
-			mNodes.Remove(layoutHandle);
+			lock (mReleasedLayouts)
+			{
+				mReleasedLayouts.Add(layoutHandle);
+			}
+		}
+
+		private void DestroyReleasedLayouts()
+		{
+			List<uint> released;
+			lock (mReleasedLayouts)
+			{
+				released = new List<uint>(mReleasedLayouts);
+				mReleasedLayouts.Clear();
+				foreach (uint image in mReleasedImages)
+				{
+					mNodes.Remove(image);
+				}
+				mReleasedImages.Clear();
+			}
+			foreach (uint layoutHandle in released)
+			{
+				List<Node> roots;
+				if (mLayouts.TryGetValue(layoutHandle, out roots))
+				{
+					foreach (Node root in roots)
+					{
+						if (root.Parent == null && mNodes.ContainsKey(root.Handle))
+						{
+							Destroy(root);
+						}
+					}
+				}
+				mLayouts.Remove(layoutHandle);
+				mNodes.Remove(layoutHandle);
+			}
 		}
 
 		public void ShutdownLayout(uint layoutHandle)
@@ -699,14 +756,18 @@ namespace Sims3.SimIFace
 			return NewNode(0).Handle;
 		}
 
+		// Images and hit masks too may be released by the finalizer thread: they go at the next frame.
 		public void DestroyUIImage(uint imageHandle)
 		{
-			mNodes.Remove(imageHandle);
+			lock (mReleasedLayouts)
+			{
+				mReleasedImages.Add(imageHandle);
+			}
 		}
 
 		public void DestroyUIHitMask(uint hitMaskHandle)
 		{
-			mNodes.Remove(hitMaskHandle);
+			DestroyUIImage(hitMaskHandle);
 		}
 
 		// No thumbnails are rendered here: the placeholder stands.
@@ -954,7 +1015,8 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = node.Drawable;
+				// A multi drawable's components are icon drawables.
+				UIDrawableType type = !node.IsWindow && node.ClassId == (uint)UIDrawableType.kMultiDrawable ? UIDrawableType.kIconDrawable : node.Drawable;
 				if (type == UIDrawableType.kStdDrawable)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;

@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.Linq;
+using Sims3.Game;
+using Sims3.SimIFace.BuildBuy;
+using Xunit;
+
+namespace Sims3.UI.Tests
+{
+	// Build, buy and blueprint modes, and the design tool on objects, on the UI that the start brings up.
+	[Collection("UI")]
+	public class BuildBuyTests
+	{
+		public BuildBuyTests()
+		{
+			Host.Boot();
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		private static int Count(string prefix)
+		{
+			return Calls().Count(c => c.StartsWith(prefix));
+		}
+
+		private static BuildBuyProduct Product(string name, int price)
+		{
+			return new BuildBuyProduct { CatalogName = name, Price = price };
+		}
+
+		// J15: build mode comes up on the lot, its tools open their catalogs, and leaving exits it.
+		[Fact]
+		public void BuildModeComesUpPicksAProductAndExits()
+		{
+			BuildBuyProduct second = Product("Door B", 250);
+			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
+			GameStandIn.Set("BuildModel.GetShowBuildProduct", "true");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Door A", 100), second });
+			try
+			{
+				int entered = Count("BuildModel.EnterBuildMode(7)");
+				Host.Enter(Responder.GameSubState.BuildMode, 7);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("BuildController", screen);
+				Assert.Equal(entered + 1, Count("BuildModel.EnterBuildMode(7)"));
+				Assert.DoesNotContain("Window 0x390", screen);
+				screen = Host.Execute("click 0x1005");
+				Assert.Contains("Window 0x390", screen);
+				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Host.Execute("pick 0x393 1");
+				Assert.Contains("BuildModel.SelectBuildProduct(4, Door B)", Calls());
+				Host.Execute("click 0x8FFFFA04");
+				Assert.Contains("BuildModel.ExitBuildMode()", Calls());
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Answers.Remove("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+				GameStandIn.Answers.Remove("BuildModel.GetShowBuildProduct");
+				GameStandIn.Answers.Remove("StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
+		private static void EnterBuildMode()
+		{
+			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
+			Host.Enter(Responder.GameSubState.BuildMode, 7);
+			Host.Frames(Host.kFramesPerCommand);
+		}
+
+		private static void LeaveBuildMode()
+		{
+			Host.Enter(Responder.GameSubState.None, 0);
+			Host.Frames(Host.kFramesPerCommand);
+			GameStandIn.Answers.Remove("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+		}
+
+		// The walls tool starts on the wall create tool; the room create button takes its place.
+		[Fact]
+		public void WallCreateButtonSetsTheWallTool()
+		{
+			EnterBuildMode();
+			try
+			{
+				string screen = Host.Execute("click 0x1002");
+				Assert.Contains("Button 0x301 [selected]", screen);
+				screen = Host.Execute("click 0x302");
+				Assert.Contains("Button 0x302 [selected]", screen);
+				Assert.Contains("Button 0x301\n", screen);
+			}
+			finally
+			{
+				LeaveBuildMode();
+			}
+		}
+
+		// Each tool of the puck opens its own catalog.
+		[Theory]
+		[InlineData("0x1012", "0x340")]
+		[InlineData("0x1009", "0x3B0")]
+		[InlineData("0x1008", "0x3E0")]
+		[InlineData("0x1013", "0x6EE34E8")]
+		[InlineData("0x100B", "0x380")]
+		[InlineData("0x100F", "0x3C0")]
+		[InlineData("0x1005", "0x390")]
+		[InlineData("0x1014", "0x390")]
+		public void EachToolOpensItsCatalog(string tool, string catalog)
+		{
+			EnterBuildMode();
+			try
+			{
+				Assert.DoesNotContain("Window " + catalog + "\n", Host.Frames(0));
+				Assert.Contains("Window " + catalog + "\n", Host.Execute("click " + tool));
+			}
+			finally
+			{
+				LeaveBuildMode();
+			}
+		}
+	}
+}
