@@ -59,11 +59,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.Frames(Host.kFramesPerCommand);
-				GameStandIn.Answers.Remove("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
-				GameStandIn.Answers.Remove("BuildModel.GetShowBuildProduct");
-				GameStandIn.Answers.Remove("StoreUI.GetBBFeaturedStoreItems");
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
 			}
 		}
 
@@ -74,11 +70,15 @@ namespace Sims3.UI.Tests
 			Host.Frames(Host.kFramesPerCommand);
 		}
 
-		private static void LeaveBuildMode()
+		// Back to no game state, with the answers that a test set removed.
+		private static void Leave(params string[] answers)
 		{
 			Host.Enter(Responder.GameSubState.None, 0);
 			Host.Frames(Host.kFramesPerCommand);
-			GameStandIn.Answers.Remove("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+			foreach (string answer in answers)
+			{
+				GameStandIn.Answers.Remove(answer);
+			}
 		}
 
 		// The walls tool starts on the wall create tool; the room create button takes its place.
@@ -96,7 +96,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				LeaveBuildMode();
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
 			}
 		}
 
@@ -120,7 +120,39 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				LeaveBuildMode();
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+			}
+		}
+	
+		// J16: buy mode comes up with the rooms and categories of BuyCatalog; a product dearer than the
+		// funds is selected as unaffordable.
+		[Fact]
+		public void BuyModeShowsTheCatalogAndSelectsProductsAgainstTheFunds()
+		{
+			GameStandIn.Set("BuyModel.AvailableFunds", "150");
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			GameStandIn.Set("HudModel.GetCurrentSimInfo.mName", "Ann");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Chair A", 100), Product("Sofa B", 250) });
+			try
+			{
+				int entered = Count("BuyModel.EnterBuyMode(7)");
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(entered + 1, Count("BuyModel.EnterBuyMode(7)"));
+				Assert.Equal(2, screen.Split('\n').Count(l => l.Trim() == "TabControl 0x0"));
+				Host.Execute("click 0x5B17301");
+				screen = Host.Execute("click 0x6E8E6D0");
+				Assert.Contains("BuyModel.SetLastCategoryFilter(0, 1)", Calls());
+				Assert.Contains("Text 0x22 \"§100\"", screen);
+				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Host.Execute("pick 0x2102 0");
+				Assert.Contains("BuyModel.SelectBuyProduct(Chair A, False)", Calls());
+				Host.Execute("pick 0x2102 1");
+				Assert.Contains("BuyModel.SelectBuyProduct(Sofa B, True)", Calls());
+			}
+			finally
+			{
+				Leave("BuyModel.AvailableFunds", "BuyModel.GetShowBuyProduct", "HudModel.GetCurrentSimInfo.mName", "StoreUI.GetBBFeaturedStoreItems");
 			}
 		}
 	}
