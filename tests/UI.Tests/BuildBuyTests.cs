@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Sims3.SimIFace.BuildBuy;
 using Xunit;
 
@@ -153,6 +156,46 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				Leave("BuyModel.AvailableFunds", "BuyModel.GetShowBuyProduct", "HudModel.GetCurrentSimInfo.mName", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+	
+		// J17: blueprint mode shows the rooms of BlueprintCatalog, selects the blueprint picked, offers its
+		// preview once the engine reports a blueprint on the lot, and exits through the model.
+		[Fact]
+		public void BlueprintModeSelectsABlueprintAndOffersItsPreview()
+		{
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom A", Price = 100, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000 });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom B", Price = 250, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000 });
+			try
+			{
+				int entered = Count("BuyModel.EnterBlueprintMode(7)");
+				Host.Enter(Responder.GameSubState.BluePrint, 7);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(entered + 1, Count("BuyModel.EnterBlueprintMode(7)"));
+				Assert.Equal(2, screen.Split('\n').Count(l => l.Trim() == "TabControl 0x0"));
+				Assert.Contains("Text 0x5AC1602 \"§250\"", screen);
+				Assert.Contains("Button 0x5AC1608 [disabled]", screen);
+				Host.Execute("pick 0x2101 1");
+				Assert.Contains("BuyModel.SelectBuyProduct(Bedroom B, False)", Calls());
+				int placed = Count("Responder.SendBlueprintPlacedEvent()");
+				UserToolUtils.BlueprintOnLot = true;
+				EventHandler undoRedo = (EventHandler)typeof(World).GetField("OnUndoRedoStateChangeCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				undoRedo(null, new World.UndoRedoStateChangeEventArgs { UndoListLen = 1 });
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Button 0x5AC1608\n", screen);
+				Assert.Equal(placed + 1, Count("Responder.SendBlueprintPlacedEvent()"));
+				// With no blueprint left on the lot, the mode's back button leaves at once.
+				UserToolUtils.BlueprintOnLot = false;
+				Host.Execute("click 0x8FDFFA04");
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("BuyModel.ExitBlueprintMode()", Calls());
+			}
+			finally
+			{
+				UserToolUtils.Products.Clear();
+				UserToolUtils.BlueprintOnLot = false;
+				Leave("BuyModel.GetShowBuyProduct");
 			}
 		}
 	}
