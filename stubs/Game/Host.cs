@@ -28,7 +28,6 @@ namespace Sims3.Game
 
 		public static NativeUIManager NativeUI;
 		private static Responder.GameSubState sState = Responder.GameSubState.None;
-		private static bool sHudLoaded;
 		private static readonly List<string> sResults = new List<string>();
 
 		// Sets what the game hands the UI, then touches UIManager: its static constructor registers
@@ -40,7 +39,7 @@ namespace Sims3.Game
 				return;
 			}
 			NativeUI = new NativeUIManager(AppContext.BaseDirectory);
-			AppDomain.CurrentDomain.SetData("UIManager", NativeUI);
+			AppDomain.CurrentDomain.SetData("UIManager", FinalizerSafeUIManager.Create(NativeUI));
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
 			UIManager.GetMainWindow();
@@ -157,12 +156,6 @@ namespace Sims3.Game
 			GameStandIn.Set("Responder.InBlueprintMode", state == Responder.GameSubState.BluePrint);
 			GameStandIn.Set("Responder.InEditTownMode", state == Responder.GameSubState.EditTown);
 			GameStandIn.Set("Responder.InCasMode", state.ToString().StartsWith("CAS"));
-			// Build, buy and blueprint modes run in a world whose HUD the game has brought up.
-			if ((state == Responder.GameSubState.BuildMode || state == Responder.GameSubState.BuyMode || state == Responder.GameSubState.BluePrint) && !sHudLoaded)
-			{
-				Run(() => HudController.Load());
-				sHudLoaded = true;
-			}
 			switch (state)
 			{
 				case Responder.GameSubState.PlayFlow:
@@ -173,15 +166,18 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.LiveMode:
 					Run(() => HudController.Load());
-					sHudLoaded = true;
 					break;
 				case Responder.GameSubState.BuildMode:
+					// The game builds, buys and places blueprints over the live-mode HUD.
+					Run(() => HudController.Load());
 					Run(() => BuildController.Load(lotId));
 					break;
 				case Responder.GameSubState.BuyMode:
+					Run(() => HudController.Load());
 					Run(() => BuyController.Load(lotId));
 					break;
 				case Responder.GameSubState.BluePrint:
+					Run(() => HudController.Load());
 					Run(() => BlueprintController.Load(lotId));
 					break;
 				case Responder.GameSubState.ShoppingMode:
@@ -219,12 +215,15 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
+					HudController.Unload();
 					break;
 				case Responder.GameSubState.BuyMode:
 					BuyController.Unload();
+					HudController.Unload();
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
+					HudController.Unload();
 					break;
 				case Responder.GameSubState.ShoppingMode:
 					ShoppingController.Unload();

@@ -8,7 +8,9 @@ namespace Sims3.Game
 		public static int Main(string[] args)
 		{
 			Host.Boot();
-			Console.Write(args.Length > 0 ? Host.Execute("state " + string.Join(" ", args)) : Host.ShowMainMenu());
+			// "STATE LOT": the state's lot.
+			ulong lot;
+			Console.Write(args.Length > 0 ? Host.Execute("state " + args[0] + (args.Length > 1 && ulong.TryParse(args[1], out lot) ? " " + lot : "")) : Host.ShowMainMenu());
 			string line;
 			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
 			{

@@ -67,9 +67,8 @@ namespace Sims3.SimIFace
 		private readonly Dictionary<string, uint> mCustomControlIds = new Dictionary<string, uint>();
 		private readonly Dictionary<uint, uint> mFocus = new Dictionary<uint, uint>();
 		private readonly List<uint> mModal = new List<uint>();
-		private readonly List<uint> mReleasedLayouts = new List<uint>();
-		private readonly List<uint> mReleasedImages = new List<uint>();
 		private readonly List<KeyValuePair<uint, uint>> mPending = new List<KeyValuePair<uint, uint>>();
+		private readonly System.Collections.Concurrent.ConcurrentQueue<Action> mDeferred = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 		private uint mNextHandle = 1;
 		private Node mMain;
 		private UIEventCallback mEventCallback;
@@ -104,7 +103,11 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
-			DestroyReleasedLayouts();
+			Action deferred;
+			while (mDeferred.TryDequeue(out deferred))
+			{
+				deferred();
+			}
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -119,6 +122,12 @@ namespace Sims3.SimIFace
 					Send(node.Handle, kEventTick, 0, 0, 0, 0, null);
 				}
 			}
+		}
+
+		// A call from outside the turn (the finalizers' thread), done at the start of the next frame.
+		public void Defer(Action call)
+		{
+			mDeferred.Enqueue(call);
 		}
 
 		public bool Click(uint id)
@@ -700,45 +709,17 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
-		// A layout may be released by the collector's finalizer thread: it goes at the next frame, with
-		// those of its windows that were never added anywhere (the others live on where they were added).
+		// The windows of a released layout go with it, but for those added to another window since.
 		public void DestroyLayout(uint layoutHandle)
 		{
-			lock (mReleasedLayouts)
+			List<Node> roots;
+			if (mLayouts.TryGetValue(layoutHandle, out roots))
 			{
-				mReleasedLayouts.Add(layoutHandle);
+				roots.RemoveAll(root => root.Parent != null);
 			}
-		}
-
-		private void DestroyReleasedLayouts()
-		{
-			List<uint> released;
-			lock (mReleasedLayouts)
-			{
-				released = new List<uint>(mReleasedLayouts);
-				mReleasedLayouts.Clear();
-				foreach (uint image in mReleasedImages)
-				{
-					mNodes.Remove(image);
-				}
-				mReleasedImages.Clear();
-			}
-			foreach (uint layoutHandle in released)
-			{
-				List<Node> roots;
-				if (mLayouts.TryGetValue(layoutHandle, out roots))
-				{
-					foreach (Node root in roots)
-					{
-						if (root.Parent == null && mNodes.ContainsKey(root.Handle))
-						{
-							Destroy(root);
-						}
-					}
-				}
-				mLayouts.Remove(layoutHandle);
-				mNodes.Remove(layoutHandle);
-			}
+			DestroyLayoutWindows(layoutHandle);
+			mLayouts.Remove(layoutHandle);
+			mNodes.Remove(layoutHandle);
 		}
 
 		public void ShutdownLayout(uint layoutHandle)
@@ -756,18 +737,14 @@ namespace Sims3.SimIFace
 			return NewNode(0).Handle;
 		}
 
-		// Images and hit masks too may be released by the finalizer thread: they go at the next frame.
 		public void DestroyUIImage(uint imageHandle)
 		{
-			lock (mReleasedLayouts)
-			{
-				mReleasedImages.Add(imageHandle);
-			}
+			mNodes.Remove(imageHandle);
 		}
 
 		public void DestroyUIHitMask(uint hitMaskHandle)
 		{
-			DestroyUIImage(hitMaskHandle);
+			mNodes.Remove(hitMaskHandle);
 		}
 
 		// No thumbnails are rendered here: the placeholder stands.
@@ -1015,8 +992,8 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				// A multi drawable's components are icon drawables.
-				UIDrawableType type = !node.IsWindow && node.ClassId == (uint)UIDrawableType.kMultiDrawable ? UIDrawableType.kIconDrawable : node.Drawable;
+				// The parts of a multi drawable are icons; a window draws with the kind its class draws with.
+				UIDrawableType type = node.ClassId == (uint)UIDrawableType.kMultiDrawable ? UIDrawableType.kIconDrawable : node.Drawable;
 				if (type == UIDrawableType.kStdDrawable)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
