@@ -171,6 +171,11 @@ namespace Sims3.Game
 		{
 			object answer;
 			int count = 0;
+			// An item of an untyped list (object) is built as the type named under "name.Type".
+			if (type == typeof(object) && Answers.TryGetValue(name + ".Type", out answer))
+			{
+				type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)answer)).First(t => t != null);
+			}
 			if (Answers.TryGetValue(name, out answer) && !(answer is string && IsCollection(type) && int.TryParse((string)answer, out count)))
 			{
 				return answer is string && (string)answer != name ? FromText(type, (string)answer, into) : Convert(answer, type);
