@@ -103,6 +103,29 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// The interior designer's window shows the gig's requirements; turning in waits until all are met.
+		[Fact]
+		public void RenovationWindowShowsTheRequirements()
+		{
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements", "2");
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements.1.Label", "Sofa");
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements.1.Satisfied", "true");
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements.2.Label", "Lamp");
+			EnterBuildMode();
+			try
+			{
+				string screen = Host.Frames(0);
+				Assert.Matches("Window 0x91CCF10\\n *Text 0x1 \"Sofa\"\\n *Window 0x91CCF11\\n *Text 0x1 \"Lamp\"", screen);
+				Assert.DoesNotContain("Window 0x91CCF12", screen);
+				Assert.Contains("Button 0x9B5F511 [disabled]", screen);
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.InteriorDesignerModel.GetRequirements", "BuildModel.InteriorDesignerModel.GetRequirements.1.Label",
+					"BuildModel.InteriorDesignerModel.GetRequirements.1.Satisfied", "BuildModel.InteriorDesignerModel.GetRequirements.2.Label");
+			}
+		}
+
 		// Each tool of the puck opens its own catalog.
 		[Theory]
 		[InlineData("0x1012", "0x340")]
