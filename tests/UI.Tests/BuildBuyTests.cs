@@ -182,6 +182,60 @@ namespace Sims3.UI.Tests
 			}
 		}
 	
+		// A featured store item shows in the catalog by its name but cannot be placed: picking it selects
+		// nothing to place, and nothing is bought.
+		[Fact]
+		public void FeaturedStoreItemStaysUnpaid()
+		{
+			GameStandIn.Set("Featured.Name", "Store Sofa");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { GameStandIn.Create<Sims3.UI.Store.IFeaturedStoreItem>("Featured") });
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				Assert.Contains("Text 0x21 \"Store Sofa\"", Host.Execute("click 0x6E8E6D0"));
+				int presets = Count("BuyModel.SelectBuyPreset(null, False)");
+				Host.Execute("pick 0x2102 0");
+				Assert.Equal(presets + 1, Count("BuyModel.SelectBuyPreset(null, False)"));
+				Assert.Equal(0, Count("StoreUI.PurchaseFeaturedStoreItem("));
+			}
+			finally
+			{
+				Leave("Featured.Name", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
+		// The sell panel comes up for the object the hand tool lifts, with the price the game offers for it;
+		// an object the game will not buy back shows why instead of how to sell it.
+		[Theory]
+		[InlineData("true", "Text 0x6E0C475", "Text 0x6E0C477")]
+		[InlineData("false", "Text 0x6E0C477", "Text 0x6E0C475")]
+		public void SellPanelShowsThePriceOfTheObjectLifted(string canSell, string shown, string hidden)
+		{
+			GameStandIn.Set("BuyModel.GetObjectCatalogName", "Old sofa");
+			GameStandIn.Set("HudModel.CanSellObjs", canSell);
+			GameStandIn.Set("HudModel.CanSellObjs.price", "75");
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Assert.DoesNotContain("Window 0x6E0C470", Host.Frames(Host.kFramesPerCommand));
+				World.HandToolEventHandler lifted = (World.HandToolEventHandler)typeof(World).GetField("OnHandToolRotateToMoveCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				lifted(null, new World.HandToolEventArgs { ObjectId = new ObjectGuid(42) });
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Window 0x6E0C470", screen);
+				Assert.Contains("Text 0x6E0C473 \"Old sofa\"", screen);
+				Assert.Contains("Text 0x6E0C474 \"§75\"", screen);
+				Assert.Contains(shown, screen);
+				Assert.DoesNotContain(hidden, screen);
+				Assert.DoesNotContain("Window 0x6E0C470", Host.Execute("click 0x6E0C472"));
+			}
+			finally
+			{
+				Leave("BuyModel.GetObjectCatalogName", "HudModel.CanSellObjs", "HudModel.CanSellObjs.price");
+			}
+		}
+
 		// J17: blueprint mode shows the rooms of BlueprintCatalog, selects the blueprint picked, offers its
 		// preview once the engine reports a blueprint on the lot, and exits through the model.
 		[Fact]
