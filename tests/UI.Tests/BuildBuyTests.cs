@@ -236,6 +236,60 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		private static void SetCollections()
+		{
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData", "2");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.1.CollectionId", "11");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.1.CollectionName", "Kitchen");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.2.CollectionId", "12");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.2.CollectionName", "Garden");
+		}
+
+		private static readonly string[] kCollections = { "BuyModel.CollectionInfo.CollectionData", "BuyModel.CollectionInfo.CollectionData.1.CollectionId",
+			"BuyModel.CollectionInfo.CollectionData.1.CollectionName", "BuyModel.CollectionInfo.CollectionData.2.CollectionId", "BuyModel.CollectionInfo.CollectionData.2.CollectionName" };
+
+		// The collections catalog of buy mode: a new collection is named and saved; organizing keeps the
+		// order of the two collections; the collection picker answers the second one picked.
+		[Fact]
+		public void CollectionDialogsOpenFromBuyModeAndSaveTheChange()
+		{
+			SetCollections();
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				string screen = Host.Execute("click 0x5B706D1");
+				Assert.Contains("Button 0x413", screen);
+				Assert.DoesNotContain("Button 0x413 [disabled]", screen);
+				// A new collection cannot be accepted without a name; cancelling drops it again.
+				screen = Host.Execute("click 0x429");
+				Assert.Contains("Button 0x22 \"OK\" [disabled]", screen);
+				Assert.Single(UserToolUtils.CollectionNames);
+				Host.Execute("click 35");
+				Assert.Empty(UserToolUtils.CollectionNames);
+				// The first collection, renamed, is saved under its id.
+				Host.Execute("pick 0x412 0");
+				Assert.Contains("TextEdit 0x24 \"Kitchen\"", Host.Execute("click 0x415"));
+				Host.Execute("type 36 Pantry");
+				Host.Execute("click 34");
+				Assert.Equal("Pantry", UserToolUtils.CollectionNames[11]);
+				Host.Execute("click 0x413");
+				Host.Execute("click 2");
+				Assert.Equal(new ulong[] { 11, 12 }, UserToolUtils.CollectionOrder);
+				Host.Execute("call Sims3.UI.Controller.EditCollectionsDialog.Show Picked true");
+				// The cells hold windows of ID 1 too: the dialog's grid is picked by its own ID.
+				Host.Execute("pick 0x6000002 1");
+				Host.Execute("click 2");
+				Assert.Contains("Picked(12)", Calls());
+			}
+			finally
+			{
+				UserToolUtils.CollectionNames.Clear();
+				UserToolUtils.CollectionOrder = new ulong[0];
+				Leave(kCollections);
+			}
+		}
+
 		// J17: blueprint mode shows the rooms of BlueprintCatalog, selects the blueprint picked, offers its
 		// preview once the engine reports a blueprint on the lot, and exits through the model.
 		[Fact]

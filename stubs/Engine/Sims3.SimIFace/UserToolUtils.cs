@@ -264,21 +264,30 @@ namespace Sims3.SimIFace
 			return new List<object>();
 		}
 
+		// The collections the engine was given: their names by id, and the order last set.
+		public static readonly Dictionary<ulong, string> CollectionNames = new Dictionary<ulong, string>();
+		public static ulong[] CollectionOrder = new ulong[0];
+		private static ulong sLastCollectionId = 0x1000;
+
 		public static ulong CreateNewCollection(string name, uint productVersion, ResourceKey iconKey, bool notify)
 		{
-			return 0;
+			CollectionNames[++sLastCollectionId] = name;
+			return sLastCollectionId;
 		}
 
 		public static void ModifyCollectionInfo(ulong collectionId, string name, uint productVersion, ResourceKey iconKey, bool notify)
 		{
+			CollectionNames[collectionId] = name;
 		}
 
 		public static void DeleteCollection(ulong collectionId, bool notify)
 		{
+			CollectionNames.Remove(collectionId);
 		}
 
 		public static void SetCollectionOrder(ulong[] collectionIds)
 		{
+			CollectionOrder = collectionIds;
 		}
 
 		public static void SetItemOrderInCollection(ulong collectionId, byte[] objectData, uint[] presetIds)
