@@ -192,12 +192,16 @@ namespace Sims3.Game
 					Run(LoadLiveMode);
 					break;
 				case Responder.GameSubState.BuildMode:
+					// The game builds, buys and places blueprints over the live-mode HUD.
+					Run(() => HudController.Load());
 					Run(() => BuildController.Load(lotId));
 					break;
 				case Responder.GameSubState.BuyMode:
+					Run(() => HudController.Load());
 					Run(() => BuyController.Load(lotId));
 					break;
 				case Responder.GameSubState.BluePrint:
+					Run(() => HudController.Load());
 					Run(() => BlueprintController.Load(lotId));
 					break;
 				case Responder.GameSubState.ShoppingMode:
@@ -241,12 +245,15 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
+					HudController.Unload();
 					break;
 				case Responder.GameSubState.BuyMode:
 					BuyController.Unload();
+					HudController.Unload();
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
+					HudController.Unload();
 					break;
 				case Responder.GameSubState.ShoppingMode:
 					ShoppingController.Unload();

@@ -663,6 +663,10 @@ namespace Sims3.SimIFace
 				return new Rect(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture),
 					float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
 			}
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, text);
+			}
 			return text.StartsWith("0x") ? Convert.ChangeType(Number(text), type, CultureInfo.InvariantCulture) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 

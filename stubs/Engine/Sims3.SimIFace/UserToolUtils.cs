@@ -185,7 +185,7 @@ namespace Sims3.SimIFace
 
 		public static bool IsBlueprintOnLot()
 		{
-			return false;
+			return BlueprintOnLot;
 		}
 
 		public static void DeleteBlueprintsOnLot()
@@ -207,9 +207,16 @@ namespace Sims3.SimIFace
 			return new List<object>();
 		}
 
+		// The object products the engine has loaded (none unless a test adds some), as the category
+		// masks pick them.
+		public static readonly List<BuildBuyProduct> Products = new List<BuildBuyProduct>();
+
+		// Whether the lot holds a placed blueprint (only a test sets it).
+		public static bool BlueprintOnLot;
+
 		public static List<object> GetObjectProductListFiltered(uint buyCategoryFlags, uint buildCategoryFlags, ulong buySubCategoryFlags, ulong buySubCategory2Flags, ulong buyRoomSubCategoryFlags, ulong filterFlags, uint roomTypeFlags, uint roomTypeFlagsToExclude, uint flags)
 		{
-			return new List<object>();
+			return Products.FindAll(p => (p.BuyCategoryFlags & buyCategoryFlags) != 0 && (p.BuildCategoryFlags & buildCategoryFlags) != 0).ConvertAll(p => (object)p);
 		}
 
 		public static uint[] GetObjectProductPresetIdList(ResourceKey productKey)
@@ -257,21 +264,30 @@ namespace Sims3.SimIFace
 			return new List<object>();
 		}
 
+		// The collections the engine was given: their names by id, and the order last set.
+		public static readonly Dictionary<ulong, string> CollectionNames = new Dictionary<ulong, string>();
+		public static ulong[] CollectionOrder = new ulong[0];
+		private static ulong sLastCollectionId = 0x1000;
+
 		public static ulong CreateNewCollection(string name, uint productVersion, ResourceKey iconKey, bool notify)
 		{
-			return 0;
+			CollectionNames[++sLastCollectionId] = name;
+			return sLastCollectionId;
 		}
 
 		public static void ModifyCollectionInfo(ulong collectionId, string name, uint productVersion, ResourceKey iconKey, bool notify)
 		{
+			CollectionNames[collectionId] = name;
 		}
 
 		public static void DeleteCollection(ulong collectionId, bool notify)
 		{
+			CollectionNames.Remove(collectionId);
 		}
 
 		public static void SetCollectionOrder(ulong[] collectionIds)
 		{
+			CollectionOrder = collectionIds;
 		}
 
 		public static void SetItemOrderInCollection(ulong collectionId, byte[] objectData, uint[] presetIds)

@@ -1,0 +1,333 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Sims3.Game;
+using Sims3.SimIFace;
+using Sims3.SimIFace.BuildBuy;
+using Xunit;
+
+namespace Sims3.UI.Tests
+{
+	// Build, buy and blueprint modes, and the design tool on objects, on the UI that the start brings up.
+	[Collection("UI")]
+	public class BuildBuyTests
+	{
+		public BuildBuyTests()
+		{
+			Host.Boot();
+		}
+
+		private static string[] Calls()
+		{
+			lock (GameStandIn.Calls)
+			{
+				return GameStandIn.Calls.ToArray();
+			}
+		}
+
+		private static int Count(string prefix)
+		{
+			return Calls().Count(c => c.StartsWith(prefix));
+		}
+
+		private static BuildBuyProduct Product(string name, int price)
+		{
+			return new BuildBuyProduct { CatalogName = name, Price = price };
+		}
+
+		// J15: build mode comes up on the lot, its tools open their catalogs, and leaving exits it.
+		[Fact]
+		public void BuildModeComesUpPicksAProductAndExits()
+		{
+			BuildBuyProduct second = Product("Door B", 250);
+			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
+			GameStandIn.Set("BuildModel.GetShowBuildProduct", "true");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Door A", 100), second });
+			try
+			{
+				int entered = Count("BuildModel.EnterBuildMode(7)");
+				Host.Enter(Responder.GameSubState.BuildMode, 7);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("BuildController", screen);
+				Assert.Equal(entered + 1, Count("BuildModel.EnterBuildMode(7)"));
+				Assert.DoesNotContain("Window 0x390", screen);
+				screen = Host.Execute("click 0x1005");
+				Assert.Contains("Window 0x390", screen);
+				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Host.Execute("pick 0x393 1");
+				Assert.Contains("BuildModel.SelectBuildProduct(4, Door B)", Calls());
+				Host.Execute("click 0x8FFFFA04");
+				Assert.Contains("BuildModel.ExitBuildMode()", Calls());
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
+		private static void EnterBuildMode()
+		{
+			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
+			Host.Enter(Responder.GameSubState.BuildMode, 7);
+			Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// Back to no game state, with the answers that a test set removed.
+		private static void Leave(params string[] answers)
+		{
+			Host.Enter(Responder.GameSubState.None, 0);
+			Host.Frames(Host.kFramesPerCommand);
+			foreach (string answer in answers)
+			{
+				GameStandIn.Answers.Remove(answer);
+			}
+		}
+
+		// The walls tool starts on the wall create tool; the room create button takes its place.
+		[Fact]
+		public void WallCreateButtonSetsTheWallTool()
+		{
+			EnterBuildMode();
+			try
+			{
+				string screen = Host.Execute("click 0x1002");
+				Assert.Contains("Button 0x301 [selected]", screen);
+				screen = Host.Execute("click 0x302");
+				Assert.Contains("Button 0x302 [selected]", screen);
+				Assert.Contains("Button 0x301\n", screen);
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+			}
+		}
+
+		// The interior designer's window shows the gig's requirements; turning in waits until all are met.
+		[Fact]
+		public void RenovationWindowShowsTheRequirements()
+		{
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements", "2");
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements.1.Label", "Sofa");
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements.1.Satisfied", "true");
+			GameStandIn.Set("BuildModel.InteriorDesignerModel.GetRequirements.2.Label", "Lamp");
+			EnterBuildMode();
+			try
+			{
+				string screen = Host.Frames(0);
+				Assert.Matches("Window 0x91CCF10\\n *Text 0x1 \"Sofa\"\\n *Window 0x91CCF11\\n *Text 0x1 \"Lamp\"", screen);
+				Assert.DoesNotContain("Window 0x91CCF12", screen);
+				Assert.Contains("Button 0x9B5F511 [disabled]", screen);
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.InteriorDesignerModel.GetRequirements", "BuildModel.InteriorDesignerModel.GetRequirements.1.Label",
+					"BuildModel.InteriorDesignerModel.GetRequirements.1.Satisfied", "BuildModel.InteriorDesignerModel.GetRequirements.2.Label");
+			}
+		}
+
+		// Each tool of the puck opens its own catalog.
+		[Theory]
+		[InlineData("0x1012", "0x340")]
+		[InlineData("0x1009", "0x3B0")]
+		[InlineData("0x1008", "0x3E0")]
+		[InlineData("0x1013", "0x6EE34E8")]
+		[InlineData("0x100B", "0x380")]
+		[InlineData("0x100F", "0x3C0")]
+		[InlineData("0x1005", "0x390")]
+		[InlineData("0x1014", "0x390")]
+		public void EachToolOpensItsCatalog(string tool, string catalog)
+		{
+			EnterBuildMode();
+			try
+			{
+				Assert.DoesNotContain("Window " + catalog + "\n", Host.Frames(0));
+				Assert.Contains("Window " + catalog + "\n", Host.Execute("click " + tool));
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+			}
+		}
+	
+		// J16: buy mode comes up with the rooms and categories of BuyCatalog; a product dearer than the
+		// funds is selected as unaffordable.
+		[Fact]
+		public void BuyModeShowsTheCatalogAndSelectsProductsAgainstTheFunds()
+		{
+			GameStandIn.Set("BuyModel.AvailableFunds", "150");
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			GameStandIn.Set("HudModel.GetCurrentSimInfo.mName", "Ann");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Chair A", 100), Product("Sofa B", 250) });
+			try
+			{
+				int entered = Count("BuyModel.EnterBuyMode(7)");
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(entered + 1, Count("BuyModel.EnterBuyMode(7)"));
+				Assert.Equal(2, screen.Split('\n').Count(l => l.Trim() == "TabControl 0x0"));
+				Host.Execute("click 0x5B17301");
+				screen = Host.Execute("click 0x6E8E6D0");
+				Assert.Contains("BuyModel.SetLastCategoryFilter(0, 1)", Calls());
+				Assert.Contains("Text 0x22 \"§100\"", screen);
+				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Host.Execute("pick 0x2102 0");
+				Assert.Contains("BuyModel.SelectBuyProduct(Chair A, False)", Calls());
+				Host.Execute("pick 0x2102 1");
+				Assert.Contains("BuyModel.SelectBuyProduct(Sofa B, True)", Calls());
+			}
+			finally
+			{
+				Leave("BuyModel.AvailableFunds", "BuyModel.GetShowBuyProduct", "HudModel.GetCurrentSimInfo.mName", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+	
+		// A featured store item shows in the catalog by its name but cannot be placed: picking it selects
+		// nothing to place, and nothing is bought.
+		[Fact]
+		public void FeaturedStoreItemStaysUnpaid()
+		{
+			GameStandIn.Set("Featured.Name", "Store Sofa");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { GameStandIn.Create<Sims3.UI.Store.IFeaturedStoreItem>("Featured") });
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				Assert.Contains("Text 0x21 \"Store Sofa\"", Host.Execute("click 0x6E8E6D0"));
+				int presets = Count("BuyModel.SelectBuyPreset(null, False)");
+				Host.Execute("pick 0x2102 0");
+				Assert.Equal(presets + 1, Count("BuyModel.SelectBuyPreset(null, False)"));
+				Assert.Equal(0, Count("StoreUI.PurchaseFeaturedStoreItem("));
+			}
+			finally
+			{
+				Leave("Featured.Name", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
+		// The sell panel comes up for the object the hand tool lifts, with the price the game offers for it;
+		// an object the game will not buy back shows why instead of how to sell it.
+		[Theory]
+		[InlineData("true", "Text 0x6E0C475", "Text 0x6E0C477")]
+		[InlineData("false", "Text 0x6E0C477", "Text 0x6E0C475")]
+		public void SellPanelShowsThePriceOfTheObjectLifted(string canSell, string shown, string hidden)
+		{
+			GameStandIn.Set("BuyModel.GetObjectCatalogName", "Old sofa");
+			GameStandIn.Set("HudModel.CanSellObjs", canSell);
+			GameStandIn.Set("HudModel.CanSellObjs.price", "75");
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Assert.DoesNotContain("Window 0x6E0C470", Host.Frames(Host.kFramesPerCommand));
+				World.HandToolEventHandler lifted = (World.HandToolEventHandler)typeof(World).GetField("OnHandToolRotateToMoveCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				lifted(null, new World.HandToolEventArgs { ObjectId = new ObjectGuid(42) });
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Window 0x6E0C470", screen);
+				Assert.Contains("Text 0x6E0C473 \"Old sofa\"", screen);
+				Assert.Contains("Text 0x6E0C474 \"§75\"", screen);
+				Assert.Contains(shown, screen);
+				Assert.DoesNotContain(hidden, screen);
+				Assert.DoesNotContain("Window 0x6E0C470", Host.Execute("click 0x6E0C472"));
+			}
+			finally
+			{
+				Leave("BuyModel.GetObjectCatalogName", "HudModel.CanSellObjs", "HudModel.CanSellObjs.price");
+			}
+		}
+
+		private static void SetCollections()
+		{
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData", "2");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.1.CollectionId", "11");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.1.CollectionName", "Kitchen");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.2.CollectionId", "12");
+			GameStandIn.Set("BuyModel.CollectionInfo.CollectionData.2.CollectionName", "Garden");
+		}
+
+		private static readonly string[] kCollections = { "BuyModel.CollectionInfo.CollectionData", "BuyModel.CollectionInfo.CollectionData.1.CollectionId",
+			"BuyModel.CollectionInfo.CollectionData.1.CollectionName", "BuyModel.CollectionInfo.CollectionData.2.CollectionId", "BuyModel.CollectionInfo.CollectionData.2.CollectionName" };
+
+		// The collections catalog of buy mode: a new collection is named and saved; organizing keeps the
+		// order of the two collections; the collection picker answers the second one picked.
+		[Fact]
+		public void CollectionDialogsOpenFromBuyModeAndSaveTheChange()
+		{
+			SetCollections();
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				string screen = Host.Execute("click 0x5B706D1");
+				Assert.Contains("Button 0x413", screen);
+				Assert.DoesNotContain("Button 0x413 [disabled]", screen);
+				// A new collection cannot be accepted without a name; cancelling drops it again.
+				screen = Host.Execute("click 0x429");
+				Assert.Contains("Button 0x22 \"OK\" [disabled]", screen);
+				Assert.Single(UserToolUtils.CollectionNames);
+				Host.Execute("click 35");
+				Assert.Empty(UserToolUtils.CollectionNames);
+				// The first collection, renamed, is saved under its id.
+				Host.Execute("pick 0x412 0");
+				Assert.Contains("TextEdit 0x24 \"Kitchen\"", Host.Execute("click 0x415"));
+				Host.Execute("type 36 Pantry");
+				Host.Execute("click 34");
+				Assert.Equal("Pantry", UserToolUtils.CollectionNames[11]);
+				Host.Execute("click 0x413");
+				Host.Execute("click 2");
+				Assert.Equal(new ulong[] { 11, 12 }, UserToolUtils.CollectionOrder);
+				Host.Execute("call Sims3.UI.Controller.EditCollectionsDialog.Show Picked true");
+				// The cells hold windows of ID 1 too: the dialog's grid is picked by its own ID.
+				Host.Execute("pick 0x6000002 1");
+				Host.Execute("click 2");
+				Assert.Contains("Picked(12)", Calls());
+			}
+			finally
+			{
+				UserToolUtils.CollectionNames.Clear();
+				UserToolUtils.CollectionOrder = new ulong[0];
+				Leave(kCollections);
+			}
+		}
+
+		// J17: blueprint mode shows the rooms of BlueprintCatalog, selects the blueprint picked, offers its
+		// preview once the engine reports a blueprint on the lot, and exits through the model.
+		[Fact]
+		public void BlueprintModeSelectsABlueprintAndOffersItsPreview()
+		{
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom A", Price = 100, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000 });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom B", Price = 250, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000 });
+			try
+			{
+				int entered = Count("BuyModel.EnterBlueprintMode(7)");
+				Host.Enter(Responder.GameSubState.BluePrint, 7);
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(entered + 1, Count("BuyModel.EnterBlueprintMode(7)"));
+				Assert.Equal(2, screen.Split('\n').Count(l => l.Trim() == "TabControl 0x0"));
+				Assert.Contains("Text 0x5AC1602 \"§250\"", screen);
+				Assert.Contains("Button 0x5AC1608 [disabled]", screen);
+				Host.Execute("pick 0x2101 1");
+				Assert.Contains("BuyModel.SelectBuyProduct(Bedroom B, False)", Calls());
+				int placed = Count("Responder.SendBlueprintPlacedEvent()");
+				UserToolUtils.BlueprintOnLot = true;
+				EventHandler undoRedo = (EventHandler)typeof(World).GetField("OnUndoRedoStateChangeCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				undoRedo(null, new World.UndoRedoStateChangeEventArgs { UndoListLen = 1 });
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Button 0x5AC1608\n", screen);
+				Assert.Equal(placed + 1, Count("Responder.SendBlueprintPlacedEvent()"));
+				// With no blueprint left on the lot, the mode's back button leaves at once.
+				UserToolUtils.BlueprintOnLot = false;
+				Host.Execute("click 0x8FDFFA04");
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("BuyModel.ExitBlueprintMode()", Calls());
+			}
+			finally
+			{
+				UserToolUtils.Products.Clear();
+				UserToolUtils.BlueprintOnLot = false;
+				Leave("BuyModel.GetShowBuyProduct");
+			}
+		}
+	}
+}
