@@ -92,7 +92,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse ID down|up [X Y],
+		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID down|up [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -123,7 +123,8 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					done = NativeUI.Mouse(Number(words[1]), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : Vector2.Zero);
+					string[] path = words[1].Split('/');
+					done = NativeUI.Mouse(path.Length > 1 ? Number(path[0]) : 0, Number(path[path.Length - 1]), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : (Vector2?)null);
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -212,6 +213,7 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.LiveMode:
 					HudController.Unload();
+					PieMenu.MenuItemSelected -= OnMenuItemSelected;
 					PieMenu.Unload();
 					NotificationManager.Unload();
 					Simulator.DestroyObject(sMapTags);
@@ -248,8 +250,18 @@ namespace Sims3.Game
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
 			PieMenu.Load();
+			PieMenu.MenuItemSelected += OnMenuItemSelected;
 			NotificationManager.Load();
 			sMapTags = Simulator.AddObject(new MapTagController());
+		}
+
+		// The game acts on the pie menu item picked.
+		private static void OnMenuItemSelected(MenuItem item)
+		{
+			lock (sResults)
+			{
+				sResults.Add("PieMenu.MenuItemSelected => " + item.mName);
+			}
 		}
 
 		// Runs in a task, as the game runs the UI's entry points.

@@ -75,5 +75,72 @@ namespace Sims3.UI.Tests
 				Host.Frames(Host.kFramesPerCommand);
 			}
 		}
+		// J18: a household of two in the skewer: pressing the second selects it; an interaction queue
+		// of two: releasing the second cancels it.
+		[Fact]
+		public void SkewerSelectsTheSimAndTheQueueCancelsTheInteractionClicked()
+		{
+			string[] answers = { "HudModel.GetHouseholdHumanSims", "HudModel.SelectSim", "HudModel.GetInteractionList", "HudModel.IsInteractionCancellableByPlayer" };
+			GameStandIn.Set("HudModel.GetHouseholdHumanSims", "2");
+			GameStandIn.Set("HudModel.GetHouseholdHumanSims.1.mGuid", "11");
+			GameStandIn.Set("HudModel.GetHouseholdHumanSims.2.mGuid", "12");
+			GameStandIn.Set("HudModel.SelectSim", true);
+			GameStandIn.Set("HudModel.GetInteractionList", "2");
+			GameStandIn.Set("HudModel.GetInteractionList.1.Id", "101");
+			GameStandIn.Set("HudModel.GetInteractionList.1.GroupId", "1");
+			GameStandIn.Set("HudModel.GetInteractionList.2.Id", "102");
+			GameStandIn.Set("HudModel.GetInteractionList.2.GroupId", "2");
+			GameStandIn.Set("HudModel.IsInteractionCancellableByPlayer", true);
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("mouse 0xF6FDA502/3 down");
+				Assert.Equal("HudModel.SelectSim(000000000000000C) => True", Calls().Last(c => c.StartsWith("HudModel.SelectSim(")));
+				Host.Execute("mouse 0x04F67D00 up 150 30");
+				Assert.Equal("HudModel.CancelInteraction(102)", Calls().Last(c => c.StartsWith("HudModel.CancelInteraction(")));
+			}
+			finally
+			{
+				foreach (string answer in answers)
+				{
+					foreach (string key in GameStandIn.Answers.Keys.Where(k => k == answer || k.StartsWith(answer + ".")).ToList())
+					{
+						GameStandIn.Answers.Remove(key);
+					}
+				}
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+			}
+		}
+
+		// J18: the pie menu shows the two items of the tree it is given, and picking the second tells
+		// the game which.
+		[Fact]
+		public void PieMenuShowsItsItemsAndReportsThePick()
+		{
+			GameStandIn.Set("Tree.mRoot.mChildren", "2");
+			GameStandIn.Set("Tree.mRoot.mChildren.1.mName", "Eat");
+			GameStandIn.Set("Tree.mRoot.mChildren.2.mName", "Sleep");
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				string screen = Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position");
+				Assert.Matches("Window 0x8ED0D610\n *Text 0x1 \"Eat\"", screen);
+				Assert.Matches("Window 0x8ED0D616\n *Text 0x1 \"Sleep\"", screen);
+				screen = Host.Execute("mouse 0x8ED0D616 up");
+				Assert.Contains("PieMenu.MenuItemSelected => Sleep", screen);
+				Assert.DoesNotContain("\"Eat\"", screen);
+			}
+			finally
+			{
+				GameStandIn.Answers.Remove("Tree.mRoot.mChildren");
+				GameStandIn.Answers.Remove("Tree.mRoot.mChildren.1.mName");
+				GameStandIn.Answers.Remove("Tree.mRoot.mChildren.2.mName");
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+			}
+		}
 	}
 }

@@ -24,7 +24,7 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
+		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventFocusAcquired = 0x1A;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
@@ -50,7 +50,7 @@ namespace Sims3.SimIFace
 			public int FirstColumn, FirstRow;
 			public int ExportID = -1;
 			public bool IsWindow;
-			public UIDrawableType Drawable = UIDrawableType.kStdDrawable;
+			public UIDrawableType? Drawable;
 		}
 
 		private class Hook
@@ -192,16 +192,24 @@ namespace Sims3.SimIFace
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
 		}
 
-		// The left mouse button goes down or up over the control at a point on screen.
-		public bool Mouse(uint id, bool down, Vector2 position)
+		// The left mouse button goes down or up over the control with that ID (inside the window with
+		// parentId, if not 0; under the point, if one is given).
+		public bool Mouse(uint parentId, uint id, bool down, Vector2? position)
 		{
-			Node node = Find(id);
+			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
+				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value));
+			Node parent = parentId != 0 ? Find(parentId) : null;
+			Node node = parentId != 0 ? (parent != null ? FindIn(parent, match) : null) : FindIn(mMain, match);
 			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
 			{
 				return false;
 			}
+			// The pointer comes over the control first: it takes the mouse focus.
+			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
+			Vector2 at = position ?? Vector2.Zero;
 			bool result = false;
-			return mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0, position.x, position.y, 0f, 0f, ref result, null);
+			mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0, at.x, at.y, 0f, 0f, ref result, null);
+			return true;
 		}
 
 		// A trigger goes to the newest active hook, the modal window's first.
@@ -967,8 +975,8 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = node.Drawable;
-				if (type == UIDrawableType.kStdDrawable)
+				UIDrawableType type = node.Drawable ?? UIDrawableType.kStdDrawable;
+				if (node.Drawable == null)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
 					else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
