@@ -92,7 +92,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID down|up [X Y],
+		// One command: show, click [PARENT/]ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID down|up [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -108,7 +108,7 @@ namespace Sims3.Game
 				case "show":
 					return Frames(0);
 				case "click":
-					done = NativeUI.Click(Number(words[1]));
+					done = NativeUI.Click(Parent(words[1]), Number(Last(words[1])));
 					break;
 				case "type":
 					done = NativeUI.Type(Number(words[1]), words.Count > 2 ? words[2] : "");
@@ -123,8 +123,7 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					string[] path = words[1].Split('/');
-					done = NativeUI.Mouse(path.Length > 1 ? Number(path[0]) : 0, Number(path[path.Length - 1]), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : (Vector2?)null);
+					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : (Vector2?)null);
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -324,6 +323,17 @@ namespace Sims3.Game
 				values[i] = GameStandIn.IsSet(name) || !parameters[i].ParameterType.IsInterface ? GameStandIn.Build(parameters[i].ParameterType, name) : null;
 			}
 			RunEntry(method, values);
+		}
+
+		// A control is named by its ID, or PARENT/ID: the one inside the window with ID PARENT.
+		private static uint Parent(string path)
+		{
+			return path.Contains('/') ? Number(path.Substring(0, path.IndexOf('/'))) : 0;
+		}
+
+		private static string Last(string path)
+		{
+			return path.Substring(path.IndexOf('/') + 1);
 		}
 
 		private static uint Number(string text)

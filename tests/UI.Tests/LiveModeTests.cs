@@ -42,9 +42,9 @@ namespace Sims3.UI.Tests
 				Host.Execute("click 0x8FEFFA02");
 				Assert.Equal(builds + 1, Count("HudModel.TransitionToBuildMode("));
 				Host.Execute("click 0x47E97A01");
-				Assert.Equal("HudModel.CurrentGameSpeed = Paused", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed =")));
+				Assert.Equal("HudModel.CurrentGameSpeed = Paused", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed = ")));
 				Host.Execute("click 0x47E97A04");
-				Assert.Equal("HudModel.CurrentGameSpeed = Triple", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed =")));
+				Assert.Equal("HudModel.CurrentGameSpeed = Triple", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed = ")));
 			}
 			finally
 			{
@@ -140,6 +140,25 @@ namespace Sims3.UI.Tests
 				GameStandIn.Answers.Remove("Tree.mRoot.mChildren.2.mName");
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
+			}
+		}
+		// J18: the clock speed strip comes up, shows itself for the model it is given, and its
+		// buttons set that model's speed.
+		[Fact]
+		public void ClockSpeedStripSetsTheSpeedOfItsModel()
+		{
+			Assert.Contains("SimClockSpeedUi.Load => True", Host.Execute("call Sims3.UI.SimClockSpeedUi.Load"));
+			try
+			{
+				string screen = Host.Execute("call Sims3.UI.SimClockSpeedUi.Show ClockSpeedModel");
+				Assert.Contains("SimClockSpeedUi.Show => True", screen);
+				Assert.Contains("Button 0x2 \"Normal\" [selected]", screen);
+				Host.Execute("click 0x372D503/4");
+				Assert.Equal("ClockSpeedModel.CurrentGameSpeed = Triple", Calls().Last(c => c.StartsWith("ClockSpeedModel.CurrentGameSpeed = ")));
+			}
+			finally
+			{
+				Assert.DoesNotContain("SimClockSpeedUi 0x0", Host.Execute("call Sims3.UI.SimClockSpeedUi.Unload"));
 			}
 		}
 	}

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 
 namespace Sims3.SimIFace
@@ -61,6 +62,8 @@ namespace Sims3.SimIFace
 
 		private readonly Dictionary<uint, Node> mNodes = new Dictionary<uint, Node>();
 		private readonly Dictionary<uint, List<Node>> mLayouts = new Dictionary<uint, List<Node>>();
+		private readonly List<Action> mReleases = new List<Action>();
+		private Thread mFrameThread;
 		private readonly Dictionary<uint, Hook> mHooks = new Dictionary<uint, Hook>();
 		private readonly Dictionary<ulong, string> mLayoutFiles = new Dictionary<ulong, string>();
 		private readonly Dictionary<string, uint> mCustomControlIds = new Dictionary<string, uint>();
@@ -101,6 +104,17 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
+			mFrameThread = Thread.CurrentThread;
+			List<Action> releases;
+			lock (mReleases)
+			{
+				releases = new List<Action>(mReleases);
+				mReleases.Clear();
+			}
+			foreach (Action release in releases)
+			{
+				release();
+			}
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -119,7 +133,13 @@ namespace Sims3.SimIFace
 
 		public bool Click(uint id)
 		{
-			Node button = Find(id);
+			return Click(0, id);
+		}
+
+		// A click on the control with that ID inside the window with parentId (if not 0).
+		public bool Click(uint parentId, uint id)
+		{
+			Node button = Find(parentId, id, null);
 			if (button == null)
 			{
 				return false;
@@ -196,10 +216,7 @@ namespace Sims3.SimIFace
 		// parentId, if not 0; under the point, if one is given).
 		public bool Mouse(uint parentId, uint id, bool down, Vector2? position)
 		{
-			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
-				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value));
-			Node parent = parentId != 0 ? Find(parentId) : null;
-			Node node = parentId != 0 ? (parent != null ? FindIn(parent, match) : null) : FindIn(mMain, match);
+			Node node = Find(parentId, id, position);
 			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
 			{
 				return false;
@@ -297,6 +314,19 @@ namespace Sims3.SimIFace
 			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0;
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
 			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
+		}
+
+		// The newest visible control with that ID inside the newest window with parentId (if not 0) and
+		// under the point (if given).
+		private Node Find(uint parentId, uint id, Vector2? position)
+		{
+			if (parentId == 0 && position == null)
+			{
+				return Find(id);
+			}
+			Node parent = parentId != 0 ? Find(parentId) : mMain;
+			return parent == null ? null : FindIn(parent, n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
+				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value)));
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
@@ -595,14 +625,16 @@ namespace Sims3.SimIFace
 			return text.StartsWith("0x") ? Convert.ToUInt32(text.Substring(2), 16) : uint.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		private void DestroyLayoutWindows(uint layoutHandle)
+		// Shutting a layout down destroys its windows; destroying it releases the layout and only those
+		// of its windows that are in no window tree.
+		private void DestroyLayoutWindows(uint layoutHandle, bool attachedToo)
 		{
 			List<Node> roots;
 			if (mLayouts.TryGetValue(layoutHandle, out roots))
 			{
 				foreach (Node root in roots)
 				{
-					if (mNodes.ContainsKey(root.Handle))
+					if (mNodes.ContainsKey(root.Handle) && (attachedToo || root.Parent == null))
 					{
 						Destroy(root);
 					}
@@ -700,14 +732,33 @@ namespace Sims3.SimIFace
 
 		public void DestroyLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
+			if (Later(() => DestroyLayout(layoutHandle)))
+			{
+				return;
+			}
+			DestroyLayoutWindows(layoutHandle, false);
 			mLayouts.Remove(layoutHandle);
 			mNodes.Remove(layoutHandle);
 		}
 
+		// The UI's finalizers release layouts, images and effects on a thread of their own; that work
+		// is done at the start of the next frame.
+		private bool Later(Action release)
+		{
+			if (Thread.CurrentThread == mFrameThread || Simulator.CheckYieldingContext())
+			{
+				return false;
+			}
+			lock (mReleases)
+			{
+				mReleases.Add(release);
+			}
+			return true;
+		}
+
 		public void ShutdownLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
+			DestroyLayoutWindows(layoutHandle, true);
 		}
 
 		public uint LoadUIImage(ResourceKey key)
@@ -722,12 +773,18 @@ namespace Sims3.SimIFace
 
 		public void DestroyUIImage(uint imageHandle)
 		{
-			mNodes.Remove(imageHandle);
+			if (!Later(() => DestroyUIImage(imageHandle)))
+			{
+				mNodes.Remove(imageHandle);
+			}
 		}
 
 		public void DestroyUIHitMask(uint hitMaskHandle)
 		{
-			mNodes.Remove(hitMaskHandle);
+			if (!Later(() => DestroyUIHitMask(hitMaskHandle)))
+			{
+				mNodes.Remove(hitMaskHandle);
+			}
 		}
 
 		// No thumbnails are rendered here: the placeholder stands.
@@ -1238,7 +1295,10 @@ namespace Sims3.SimIFace
 
 		public void DestroyEffect(uint effectHandle)
 		{
-			mNodes.Remove(effectHandle);
+			if (!Later(() => DestroyEffect(effectHandle)))
+			{
+				mNodes.Remove(effectHandle);
+			}
 		}
 
 		// An effect plays out on the next frame: its windows hear EffectFinished then.
