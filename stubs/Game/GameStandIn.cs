@@ -59,7 +59,7 @@ namespace Sims3.Game
 			Answers[member] = value;
 		}
 
-		// Raises event "Model.Event" with the given arguments; false if nobody listens.
+		// Raises event "Model.Event" with the given arguments (text as in FromText); false if nobody listens.
 		public static bool Raise(string modelEvent, params object[] args)
 		{
 			int dot = modelEvent.LastIndexOf('.');
@@ -74,7 +74,7 @@ namespace Sims3.Game
 			object[] converted = new object[parameters.Length];
 			for (int i = 0; i < parameters.Length; i++)
 			{
-				converted[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : Default(parameters[i].ParameterType, null);
+				converted[i] = i >= args.Length ? Default(parameters[i].ParameterType, null) : args[i] is string ? FromText(parameters[i].ParameterType, (string)args[i]) : Convert(args[i], parameters[i].ParameterType);
 			}
 			handler.DynamicInvoke(converted);
 			return true;

@@ -92,8 +92,8 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click [PARENT/]ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID down|up [X Y],
-		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
+		// One command: show, click [PARENT/]ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up [X Y],
+		// frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
 			List<string> words = Split(line);
@@ -123,7 +123,7 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : (Vector2?)null);
+					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down"), words[2].StartsWith("right"), words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : (Vector2?)null);
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -132,6 +132,9 @@ namespace Sims3.Game
 					break;
 				case "set":
 					GameStandIn.Set(words[1], words.Count > 2 ? words[2] : "");
+					break;
+				case "raise":
+					done = GameStandIn.Raise(words[1], words.GetRange(2, words.Count - 2).ToArray());
 					break;
 				case "call":
 					Call(words[1], words.GetRange(2, words.Count - 2));
@@ -239,7 +242,7 @@ namespace Sims3.Game
 		}
 
 		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache),
-		// the pie menu, the notifications and the map tags.
+		// the pie menu, the notifications and the map tags (with the game's map tag table, plain unless given).
 		private static void LoadLiveMode()
 		{
 			if (!GameStandIn.IsSet("HudModel.SimImageCache"))
@@ -250,6 +253,23 @@ namespace Sims3.Game
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
 			PieMenu.Load();
 			PieMenu.MenuItemSelected += OnMenuItemSelected;
+			// The map tags model that the game creates is the one its property answers.
+			foreach (string member in new[] { "Responder.CreateMapTagsModel", "Responder.MapTagsModel" })
+			{
+				if (!GameStandIn.IsSet(member))
+				{
+					GameStandIn.Set(member, "MapTagsModel");
+				}
+			}
+			if (MapTagController.sSpreadsheetData == null)
+			{
+				Dictionary<MapTagType, MapTagController.MapTagData> data = new Dictionary<MapTagType, MapTagController.MapTagData>();
+				foreach (MapTagType type in Enum.GetValues(typeof(MapTagType)))
+				{
+					data[type] = new MapTagController.MapTagData { TagType = type };
+				}
+				MapTagController.SetMapTagData(data);
+			}
 			NotificationManager.Load();
 			sMapTags = Simulator.AddObject(new MapTagController());
 		}

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Sims3.Game;
 using Xunit;
 
@@ -159,6 +160,48 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				Assert.DoesNotContain("SimClockSpeedUi 0x0", Host.Execute("call Sims3.UI.SimClockSpeedUi.Unload"));
+			}
+		}
+		// J25: two map tags come up through the model's event, each in the map tag layer; a right
+		// click on the rabbit hole's tag focuses the camera on it, on the sim's on its position; a
+		// tag removed through the model goes.
+		[Fact]
+		public void MapTagsComeAndGoAndFocusTheCamera()
+		{
+			string[] answers = { "MapTagsModel.GetAdditionalRabbitHoleIconKeys", "Sim.TagType", "Sim.AlwaysShow", "Sim.IsActive", "Sim.ObjectGuid", "Hole.TagType", "Hole.AlwaysShow", "Hole.IsActive", "Hole.ObjectGuid" };
+			string[] values = { "null", "NPCSim", "true", "true", "21", "RabbitHole", "true", "true", "31" };
+			for (int i = 0; i < answers.Length; i++)
+			{
+				GameStandIn.Set(answers[i], values[i]);
+			}
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("raise MapTagsModel.MapTagAdded Sim");
+				string screen = Host.Execute("raise MapTagsModel.MapTagAdded Hole");
+				Assert.Equal(2, Regex.Matches(screen, "MapTagWin 0x0").Count);
+				Host.Execute("mouse 0x10 rightup");
+				Assert.Equal("CameraModel.FocusOnRabbithole(000000000000001F)", Calls().Last(c => c.StartsWith("CameraModel.Focus")));
+				screen = Host.Execute("raise MapTagsModel.MapTagRemoved Hole");
+				Assert.Single(Regex.Matches(screen, "MapTagWin 0x0"));
+				Host.Execute("mouse 0x10 rightup");
+				Assert.StartsWith("CameraModel.FocusOnGivenPosition(", Calls().Last(c => c.StartsWith("CameraModel.Focus")));
+				// A left click asks the tag alone, and moves no camera.
+				int focuses = Count("CameraModel.Focus");
+				int clicks = Count("Sim.ClickedOn(");
+				Host.Execute("mouse 0x10 up");
+				Assert.Equal(focuses, Count("CameraModel.Focus"));
+				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
+			}
+			finally
+			{
+				foreach (string answer in answers)
+				{
+					GameStandIn.Answers.Remove(answer);
+				}
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
 			}
 		}
 	}

@@ -31,7 +31,7 @@ namespace Sims3.SimIFace
 		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
 		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
-		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000;
+		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000, kMouseRight = 1002;
 
 		private class Node
 		{
@@ -212,9 +212,9 @@ namespace Sims3.SimIFace
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
 		}
 
-		// The left mouse button goes down or up over the control with that ID (inside the window with
-		// parentId, if not 0; under the point, if one is given).
-		public bool Mouse(uint parentId, uint id, bool down, Vector2? position)
+		// The left (or right) mouse button goes down or up over the control with that ID (inside the
+		// window with parentId, if not 0; under the point, if one is given).
+		public bool Mouse(uint parentId, uint id, bool down, bool right, Vector2? position)
 		{
 			Node node = Find(parentId, id, position);
 			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
@@ -225,7 +225,7 @@ namespace Sims3.SimIFace
 			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
 			Vector2 at = position ?? Vector2.Zero;
 			bool result = false;
-			mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0, at.x, at.y, 0f, 0f, ref result, null);
+			mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)(right ? kMouseRight : kMouseLeft), 0, 0, at.x, at.y, 0f, 0f, ref result, null);
 			return true;
 		}
 
