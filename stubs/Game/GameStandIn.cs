@@ -368,6 +368,12 @@ namespace Sims3.Game
 			{
 				return "[" + ShowArgs(((IEnumerable)value).Cast<object>().ToArray()) + "]";
 			}
+			// A struct of the game's without a text of its own shows its public fields.
+			Type type = value.GetType();
+			if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.GetMethod("ToString", Type.EmptyTypes).DeclaringType == typeof(ValueType))
+			{
+				return "{" + string.Join(", ", type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Show(f.GetValue(value)))) + "}";
+			}
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 	}

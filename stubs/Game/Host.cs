@@ -30,6 +30,7 @@ namespace Sims3.Game
 		private static Responder.GameSubState sState = Responder.GameSubState.None;
 		private static readonly List<string> sResults = new List<string>();
 		private static ObjectGuid sMapTags = ObjectGuid.InvalidObjectGuid;
+		private static bool sSceneReady;
 
 		// Sets what the game hands the UI, then touches UIManager: its static constructor registers
 		// the callbacks, loads the custom controls and builds the window hierarchy.
@@ -40,6 +41,7 @@ namespace Sims3.Game
 				return;
 			}
 			NativeUI = new NativeUIManager(AppContext.BaseDirectory);
+			NativeUI.HostAnswer = (name, type) => GameStandIn.IsSet(name) ? GameStandIn.Build(type, name) : null;
 			AppDomain.CurrentDomain.SetData("UIManager", NativeUI);
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
@@ -214,6 +216,7 @@ namespace Sims3.Game
 					EditTownController.Unload();
 					break;
 				case Responder.GameSubState.LiveMode:
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					HudController.Unload();
 					PieMenu.MenuItemSelected -= OnMenuItemSelected;
 					PieMenu.Unload();
@@ -251,6 +254,13 @@ namespace Sims3.Game
 			}
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
+			// The world's scene window sends its mouse events to the game (its Init starts that).
+			if (!sSceneReady)
+			{
+				UIManager.GetSceneWindow().Init();
+				sSceneReady = true;
+			}
+			UIManager.GetSceneWindow().StartForwardingEventsToGame();
 			PieMenu.Load();
 			PieMenu.MenuItemSelected += OnMenuItemSelected;
 			// The map tags model that the game creates is the one its property answers.

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Sims3.Game;
@@ -27,92 +28,85 @@ namespace Sims3.UI.Tests
 			return Calls().Count(c => c.StartsWith(call));
 		}
 
+		private static string Last(string call)
+		{
+			return Calls().Last(c => c.StartsWith(call));
+		}
+
+		// Gives the game's answers ("Name=Value"), brings live mode up, runs the body, then removes the
+		// answers and leaves live mode.
+		private static void InLiveMode(string[] answers, Action<string> body)
+		{
+			foreach (string answer in answers)
+			{
+				GameStandIn.Set(answer.Substring(0, answer.IndexOf('=')), answer.Substring(answer.IndexOf('=') + 1));
+			}
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				body(Host.Frames(Host.kFramesPerCommand));
+			}
+			finally
+			{
+				foreach (string answer in answers)
+				{
+					GameStandIn.Answers.Remove(answer.Substring(0, answer.IndexOf('=')));
+				}
+				Host.Enter(Responder.GameSubState.None, 0);
+				Assert.DoesNotContain("Puck", Host.Frames(Host.kFramesPerCommand));
+			}
+		}
+
 		// J18: the HUD comes up; the puck's Build button asks the game for build mode, and the time
 		// control's buttons set the game speed.
 		[Fact]
 		public void HudComesUpAndItsPuckAndTimeControlReachTheGame()
 		{
-			GameStandIn.Set("HudModel.CanEnableBuildBuy", true);
-			try
+			InLiveMode(new[] { "HudModel.CanEnableBuildBuy=true" }, screen =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				string screen = Host.Frames(Host.kFramesPerCommand);
 				Assert.Contains("Puck 0x0", screen);
 				Assert.Contains("Navigation 0x0", screen);
 				int builds = Count("HudModel.TransitionToBuildMode(");
 				Host.Execute("click 0x8FEFFA02");
 				Assert.Equal(builds + 1, Count("HudModel.TransitionToBuildMode("));
 				Host.Execute("click 0x47E97A01");
-				Assert.Equal("HudModel.CurrentGameSpeed = Paused", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed = ")));
+				Assert.Equal("HudModel.CurrentGameSpeed = Paused", Last("HudModel.CurrentGameSpeed = "));
 				Host.Execute("click 0x47E97A04");
-				Assert.Equal("HudModel.CurrentGameSpeed = Triple", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed = ")));
-			}
-			finally
-			{
-				GameStandIn.Answers.Remove("HudModel.CanEnableBuildBuy");
-				GameStandIn.Answers.Remove("HudModel.CurrentGameSpeed");
-				Host.Enter(Responder.GameSubState.None, 0);
-				Assert.DoesNotContain("Puck", Host.Frames(Host.kFramesPerCommand));
-			}
+				Assert.Equal("HudModel.CurrentGameSpeed = Triple", Last("HudModel.CurrentGameSpeed = "));
+			});
+			GameStandIn.Answers.Remove("HudModel.CurrentGameSpeed");
 		}
 
 		// A puck whose game refuses build and buy keeps those buttons off: a click asks nothing.
 		[Fact]
 		public void PuckWithoutBuildBuyAsksNothing()
 		{
-			GameStandIn.Set("HudModel.CanEnableBuildBuy", false);
-			try
+			InLiveMode(new[] { "HudModel.CanEnableBuildBuy=false" }, screen =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				Assert.Contains("Button 0x8FEFFA02 \"Build\" [disabled]", Host.Frames(Host.kFramesPerCommand));
+				Assert.Contains("Button 0x8FEFFA02 \"Build\" [disabled]", screen);
 				int builds = Count("HudModel.TransitionToBuildMode(");
 				Assert.Contains("Nothing took 0x8FEFFA02", Host.Execute("click 0x8FEFFA02"));
 				Assert.Equal(builds, Count("HudModel.TransitionToBuildMode("));
-			}
-			finally
-			{
-				GameStandIn.Answers.Remove("HudModel.CanEnableBuildBuy");
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.Frames(Host.kFramesPerCommand);
-			}
+			});
 		}
+
 		// J18: a household of two in the skewer: pressing the second selects it; an interaction queue
 		// of two: releasing the second cancels it.
 		[Fact]
 		public void SkewerSelectsTheSimAndTheQueueCancelsTheInteractionClicked()
 		{
-			string[] answers = { "HudModel.GetHouseholdHumanSims", "HudModel.SelectSim", "HudModel.GetInteractionList", "HudModel.IsInteractionCancellableByPlayer" };
-			GameStandIn.Set("HudModel.GetHouseholdHumanSims", "2");
-			GameStandIn.Set("HudModel.GetHouseholdHumanSims.1.mGuid", "11");
-			GameStandIn.Set("HudModel.GetHouseholdHumanSims.2.mGuid", "12");
-			GameStandIn.Set("HudModel.SelectSim", true);
-			GameStandIn.Set("HudModel.GetInteractionList", "2");
-			GameStandIn.Set("HudModel.GetInteractionList.1.Id", "101");
-			GameStandIn.Set("HudModel.GetInteractionList.1.GroupId", "1");
-			GameStandIn.Set("HudModel.GetInteractionList.2.Id", "102");
-			GameStandIn.Set("HudModel.GetInteractionList.2.GroupId", "2");
-			GameStandIn.Set("HudModel.IsInteractionCancellableByPlayer", true);
-			try
+			InLiveMode(new[]
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				Host.Frames(Host.kFramesPerCommand);
+				"HudModel.GetHouseholdHumanSims=2", "HudModel.GetHouseholdHumanSims.1.mGuid=11", "HudModel.GetHouseholdHumanSims.2.mGuid=12", "HudModel.SelectSim=true",
+				"HudModel.GetInteractionList=2", "HudModel.GetInteractionList.1.Id=101", "HudModel.GetInteractionList.1.GroupId=1",
+				"HudModel.GetInteractionList.2.Id=102", "HudModel.GetInteractionList.2.GroupId=2", "HudModel.IsInteractionCancellableByPlayer=true"
+			}, screen =>
+			{
 				Host.Execute("mouse 0xF6FDA502/3 down");
-				Assert.Equal("HudModel.SelectSim(000000000000000C) => True", Calls().Last(c => c.StartsWith("HudModel.SelectSim(")));
+				Assert.Equal("HudModel.SelectSim(000000000000000C) => true", Last("HudModel.SelectSim("));
 				Host.Execute("mouse 0x04F67D00 up 150 30");
-				Assert.Equal("HudModel.CancelInteraction(102)", Calls().Last(c => c.StartsWith("HudModel.CancelInteraction(")));
-			}
-			finally
-			{
-				foreach (string answer in answers)
-				{
-					foreach (string key in GameStandIn.Answers.Keys.Where(k => k == answer || k.StartsWith(answer + ".")).ToList())
-					{
-						GameStandIn.Answers.Remove(key);
-					}
-				}
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.Frames(Host.kFramesPerCommand);
-			}
+				Assert.Equal("HudModel.CancelInteraction(102)", Last("HudModel.CancelInteraction("));
+			});
 		}
 
 		// J18: the pie menu shows the two items of the tree it is given, and picking the second tells
@@ -120,29 +114,17 @@ namespace Sims3.UI.Tests
 		[Fact]
 		public void PieMenuShowsItsItemsAndReportsThePick()
 		{
-			GameStandIn.Set("Tree.mRoot.mChildren", "2");
-			GameStandIn.Set("Tree.mRoot.mChildren.1.mName", "Eat");
-			GameStandIn.Set("Tree.mRoot.mChildren.2.mName", "Sleep");
-			try
+			InLiveMode(new[] { "Tree.mRoot.mChildren=2", "Tree.mRoot.mChildren.1.mName=Eat", "Tree.mRoot.mChildren.2.mName=Sleep" }, screen =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				Host.Frames(Host.kFramesPerCommand);
-				string screen = Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position");
-				Assert.Matches("Window 0x8ED0D610\n *Text 0x1 \"Eat\"", screen);
-				Assert.Matches("Window 0x8ED0D616\n *Text 0x1 \"Sleep\"", screen);
+				screen = Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position");
+				Assert.Matches("Window 0x8ED0D610\\n *Text 0x1 \"Eat\"", screen);
+				Assert.Matches("Window 0x8ED0D616\\n *Text 0x1 \"Sleep\"", screen);
 				screen = Host.Execute("mouse 0x8ED0D616 up");
 				Assert.Contains("PieMenu.MenuItemSelected => Sleep", screen);
 				Assert.DoesNotContain("\"Eat\"", screen);
-			}
-			finally
-			{
-				GameStandIn.Answers.Remove("Tree.mRoot.mChildren");
-				GameStandIn.Answers.Remove("Tree.mRoot.mChildren.1.mName");
-				GameStandIn.Answers.Remove("Tree.mRoot.mChildren.2.mName");
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.Frames(Host.kFramesPerCommand);
-			}
+			});
 		}
+
 		// J18: the clock speed strip comes up, shows itself for the model it is given, and its
 		// buttons set that model's speed.
 		[Fact]
@@ -155,54 +137,63 @@ namespace Sims3.UI.Tests
 				Assert.Contains("SimClockSpeedUi.Show => True", screen);
 				Assert.Contains("Button 0x2 \"Normal\" [selected]", screen);
 				Host.Execute("click 0x372D503/4");
-				Assert.Equal("ClockSpeedModel.CurrentGameSpeed = Triple", Calls().Last(c => c.StartsWith("ClockSpeedModel.CurrentGameSpeed = ")));
+				Assert.Equal("ClockSpeedModel.CurrentGameSpeed = Triple", Last("ClockSpeedModel.CurrentGameSpeed = "));
 			}
 			finally
 			{
 				Assert.DoesNotContain("SimClockSpeedUi 0x0", Host.Execute("call Sims3.UI.SimClockSpeedUi.Unload"));
 			}
 		}
+
+		// J19: a click in the world asks the engine what lies under the cursor and hands the game
+		// that pick; with the pie menu open, the click only closes it.
+		[Fact]
+		public void SceneClickHandsTheGameThePick()
+		{
+			InLiveMode(new[]
+			{
+				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "UIManager.GetPickInfo.worldPos.x=3",
+				"Tree.mRoot.mChildren=1", "Tree.mRoot.mChildren.1.mName=Eat"
+			}, screen =>
+			{
+				Host.Execute("mouse 0x34B248B down");
+				Host.Execute("mouse 0x34B248B up");
+				Assert.StartsWith("HudModel.ForwardGameplayClickEvent({mX=0, mY=0, mObjectId=42, mObjectType=Object, mWorldPos=(3, 0, 0),", Last("HudModel.ForwardGameplayClickEvent("));
+				int clicks = Count("HudModel.ForwardGameplayClickEvent(");
+				Assert.Contains("\"Eat\"", Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position"));
+				Assert.DoesNotContain("\"Eat\"", Host.Execute("mouse 0x34B248B up"));
+				Assert.Equal(clicks, Count("HudModel.ForwardGameplayClickEvent("));
+			});
+		}
+
 		// J25: two map tags come up through the model's event, each in the map tag layer; a right
 		// click on the rabbit hole's tag focuses the camera on it, on the sim's on its position; a
 		// tag removed through the model goes.
 		[Fact]
 		public void MapTagsComeAndGoAndFocusTheCamera()
 		{
-			string[] answers = { "MapTagsModel.GetAdditionalRabbitHoleIconKeys", "Sim.TagType", "Sim.AlwaysShow", "Sim.IsActive", "Sim.ObjectGuid", "Hole.TagType", "Hole.AlwaysShow", "Hole.IsActive", "Hole.ObjectGuid" };
-			string[] values = { "null", "NPCSim", "true", "true", "21", "RabbitHole", "true", "true", "31" };
-			for (int i = 0; i < answers.Length; i++)
+			InLiveMode(new[]
 			{
-				GameStandIn.Set(answers[i], values[i]);
-			}
-			try
+				"MapTagsModel.GetAdditionalRabbitHoleIconKeys=null", "Sim.TagType=NPCSim", "Sim.AlwaysShow=true", "Sim.IsActive=true", "Sim.ObjectGuid=21",
+				"Hole.TagType=RabbitHole", "Hole.AlwaysShow=true", "Hole.IsActive=true", "Hole.ObjectGuid=31"
+			}, screen =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				Host.Frames(Host.kFramesPerCommand);
 				Host.Execute("raise MapTagsModel.MapTagAdded Sim");
-				string screen = Host.Execute("raise MapTagsModel.MapTagAdded Hole");
+				screen = Host.Execute("raise MapTagsModel.MapTagAdded Hole");
 				Assert.Equal(2, Regex.Matches(screen, "MapTagWin 0x0").Count);
 				Host.Execute("mouse 0x10 rightup");
-				Assert.Equal("CameraModel.FocusOnRabbithole(000000000000001F)", Calls().Last(c => c.StartsWith("CameraModel.Focus")));
+				Assert.Equal("CameraModel.FocusOnRabbithole(000000000000001F)", Last("CameraModel.Focus"));
 				screen = Host.Execute("raise MapTagsModel.MapTagRemoved Hole");
 				Assert.Single(Regex.Matches(screen, "MapTagWin 0x0"));
 				Host.Execute("mouse 0x10 rightup");
-				Assert.StartsWith("CameraModel.FocusOnGivenPosition(", Calls().Last(c => c.StartsWith("CameraModel.Focus")));
+				Assert.StartsWith("CameraModel.FocusOnGivenPosition(", Last("CameraModel.Focus"));
 				// A left click asks the tag alone, and moves no camera.
 				int focuses = Count("CameraModel.Focus");
 				int clicks = Count("Sim.ClickedOn(");
 				Host.Execute("mouse 0x10 up");
 				Assert.Equal(focuses, Count("CameraModel.Focus"));
 				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
-			}
-			finally
-			{
-				foreach (string answer in answers)
-				{
-					GameStandIn.Answers.Remove(answer);
-				}
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.Frames(Host.kFramesPerCommand);
-			}
+			});
 		}
 	}
 }

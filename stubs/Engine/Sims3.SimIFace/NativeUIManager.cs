@@ -76,6 +76,9 @@ namespace Sims3.SimIFace
 		private UIWindowShutdownCallback mWindowShutdownCallback;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
 
+		// The host's answer under a name, for what only the engine knows (null: none given).
+		public Func<string, Type, object> HostAnswer;
+
 		public NativeUIManager(string dataFolder)
 		{
 			string layouts = Path.Combine(dataFolder, "Layouts");
@@ -1509,8 +1512,17 @@ namespace Sims3.SimIFace
 			return false;
 		}
 
+		// What lies under the cursor in the scene: what the host gives as "UIManager.GetPickInfo.ARGUMENT"
+		// (objectId, objectType, worldPos), else nothing.
 		public void GetPickInfo(uint winHandle, ref int x, ref int y, ref ulong objectId, ref uint objectType, ref Vector3 worldPos, ref Vector3 displayPos, ref int casId)
 		{
+			if (HostAnswer != null)
+			{
+				objectId = (ulong)(HostAnswer("UIManager.GetPickInfo.objectId", typeof(ulong)) ?? objectId);
+				objectType = (uint)(HostAnswer("UIManager.GetPickInfo.objectType", typeof(uint)) ?? objectType);
+				worldPos = (Vector3)(HostAnswer("UIManager.GetPickInfo.worldPos", typeof(Vector3)) ?? worldPos);
+				displayPos = worldPos;
+			}
 		}
 
 		public string GetSaveGameMetadata(string saveFile, ref uint householdThumbnailHandle, ref uint lotThumbnailHandle)
