@@ -195,5 +195,25 @@ namespace Sims3.UI.Tests
 				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
 			});
 		}
+		// J20, J21: the Skills tab shows the skills panel with a row for each of two skills; clicking
+		// the second opens the skill journal on it, with a tab for each; OK closes the journal.
+		[Fact]
+		public void SkillsTabOpensTheJournalOnTheSkillClicked()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.SkillPanelEntries=2", "HudModel.SkillPanelEntries.1.Name=Logic", "HudModel.SkillPanelEntries.2.Name=Juggling",
+				"HudModel.SkillJournalEntries=2", "HudModel.SkillJournalEntries.1.Name=Logic", "HudModel.SkillJournalEntries.2.Name=Juggling"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C03");
+				Assert.Equal(2, Regex.Matches(screen, "Button 0x64A80A9\\n").Count);
+				screen = Host.Execute("click 105545897");
+				Assert.Contains("Text 0x5EF6BD4 \"Ui/Caption/HUD/SkillJournal:SkillsName (Ann)\"", screen);
+				Assert.Contains("Text 0x5EF6BD5 \"Juggling\"", screen);
+				Assert.Equal(2, Regex.Matches(screen, "SkewerTabControl").Count);
+				Assert.DoesNotContain("0x5EF6BD5", Host.Execute("click 99576785"));
+			});
+		}
 	}
 }
