@@ -215,5 +215,29 @@ namespace Sims3.UI.Tests
 				Assert.DoesNotContain("0x5EF6BD5", Host.Execute("click 99576785"));
 			});
 		}
+		// J20: the Opportunities tab shows the sim's two adventure opportunities; a right click on
+		// the second asks first, and accepting the warning cancels that one.
+		[Fact]
+		public void OpportunityCancelledAfterTheWarning()
+		{
+			string data = "OpportunityTrackerModel.GetOpportunity.opportunity.";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "OpportunityTrackerModel.GetOpportunity=true",
+				data + "1.mGuid=71", data + "1.mName=Fish", data + "1.mIsAdventure=true", data + "1.mProgressText=1", data + "1.mProgressText.1=Catch one", data + "1.mDeadline=Today",
+				data + "2.mGuid=72", data + "2.mName=Dig", data + "2.mIsAdventure=true", data + "2.mProgressText=0", data + "2.mDeadline=Soon"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C07");
+				Assert.Contains("Text 0x6EF61B0 \"Fish\"", screen);
+				Assert.Contains("Text 0x6EF61B1 \"Catch one\nToday\"", screen);
+				int cancels = Count("OpportunityTrackerModel.CancelOpportunity(");
+				screen = Host.Execute("mouse 0x06EF61C1 rightdown");
+				Assert.Contains("Text 0x1 \"Ui/Caption/EP01/Opportunities:CancelOpportunityWarning\"", screen);
+				Assert.Equal(cancels, Count("OpportunityTrackerModel.CancelOpportunity("));
+				Host.Execute("click 2");
+				Assert.Equal("OpportunityTrackerModel.CancelOpportunity(72, True)", Last("OpportunityTrackerModel.CancelOpportunity("));
+			});
+		}
 	}
 }
