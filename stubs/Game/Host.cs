@@ -94,7 +94,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click [PARENT/]ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up [X Y],
+		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -110,7 +110,7 @@ namespace Sims3.Game
 				case "show":
 					return Frames(0);
 				case "click":
-					done = NativeUI.Click(Parent(words[1]), Number(Last(words[1])));
+					done = NativeUI.Click(Parent(words[1]), Number(Last(words[1])), Point(words, 2));
 					break;
 				case "type":
 					done = NativeUI.Type(Number(words[1]), words.Count > 2 ? words[2] : "");
@@ -125,7 +125,7 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down"), words[2].StartsWith("right"), words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : (Vector2?)null);
+					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down"), words[2].StartsWith("right"), Point(words, 3));
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -361,7 +361,13 @@ namespace Sims3.Game
 			return path.Contains('/') ? Number(path.Substring(0, path.IndexOf('/'))) : 0;
 		}
 
-		private static string Last(string path)
+		// A point on screen given as the two words from index (none: null).
+		private static Vector2? Point(List<string> words, int index)
+		{
+			return words.Count > index + 1 ? new Vector2(float.Parse(words[index], CultureInfo.InvariantCulture), float.Parse(words[index + 1], CultureInfo.InvariantCulture)) : (Vector2?)null;
+		}
+
+				private static string Last(string path)
 		{
 			return path.Substring(path.IndexOf('/') + 1);
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Xunit;
 
 namespace Sims3.UI.Tests
@@ -237,6 +238,50 @@ namespace Sims3.UI.Tests
 				Assert.Equal(cancels, Count("OpportunityTrackerModel.CancelOpportunity("));
 				Host.Execute("click 2");
 				Assert.Equal("OpportunityTrackerModel.CancelOpportunity(72, True)", Last("OpportunityTrackerModel.CancelOpportunity("));
+			});
+		}
+		// A family: Ann with two parents, Bob and Cat, and two children, Dan and Eve, each sim and
+		// genealogy the other's.
+		private static readonly string[] kFamily =
+		{
+			"HudModel.GetSimDescription=Me", "Me.FullName=Ann", "Me.CASGenealogy=MeG", "MeG.IMiniSimDescription=Me", "MeG.ISpouse=null",
+			"MeG.IParents=2", "MeG.IParents.1=DadG", "MeG.IParents.2=MomG", "MeG.IChildren=2", "MeG.IChildren.1=KidG1", "MeG.IChildren.2=KidG2",
+			"DadG.IMiniSimDescription=Dad", "Dad.FullName=Bob", "Dad.CASGenealogy=DadG", "DadG.ISpouse=MomG", "DadG.IChildren=1", "DadG.IChildren.1=MeG",
+			"MomG.IMiniSimDescription=Mom", "Mom.FullName=Cat", "Mom.CASGenealogy=MomG", "MomG.ISpouse=DadG", "MomG.IChildren=1", "MomG.IChildren.1=MeG",
+			"KidG1.IMiniSimDescription=Kid1", "Kid1.FullName=Dan", "Kid1.CASGenealogy=KidG1", "KidG1.ISpouse=null", "KidG1.IParents=1", "KidG1.IParents.1=MeG",
+			"KidG2.IMiniSimDescription=Kid2", "Kid2.FullName=Eve", "Kid2.CASGenealogy=KidG2", "KidG2.ISpouse=null", "KidG2.IParents=1", "KidG2.IParents.1=MeG",
+			"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.OccultInfo.OccultType=None",
+			"HudModel.SimUniversityGraduateTrait=null", "HudModel.SimSocialGroupTrait=null", "HudModel.SimTraits=2",
+			"HudModel.SimTraits.1.TraitNameInfo=Brave", "HudModel.SimTraits.2.TraitNameInfo=Kind"
+		};
+
+		// J20, J21: the Simology tab shows the sim's name and two traits; its family tree button
+		// shows the tree of the sim the game describes, parents and children; clicking a child
+		// re-centres the tree on that child; OK closes it.
+		[Fact]
+		public void SimologyShowsTheSimAndItsFamilyTree()
+		{
+			InLiveMode(kFamily, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C01");
+				Assert.Contains("Text 0xEF984401 \"Ann\"", screen);
+				Assert.Matches("Text 0x2 \"Brave\"(.*\n)*.*Text 0x2 \"Kind\"", screen);
+				screen = Host.Execute("click 0xEF984410");
+				Assert.Contains("Text 0x6930700 \"Ann\"", screen);
+				Assert.Equal(5, Regex.Matches(screen, "FamilyTreeThumb").Count);
+				WindowBase thumbs = UIManager.GetUITopWindow().GetChildByID(0x6930703, true);
+				for (uint i = 0; thumbs.GetChildByIndex(i) != null; i++)
+				{
+					WindowBase thumb = thumbs.GetChildByIndex(i);
+					if (thumb is FamilyTreeThumb && thumb.TooltipText == "Dan")
+					{
+						Vector2 center = thumb.WindowToScreen(new Vector2(thumb.Area.Width / 2f, thumb.Area.Height / 2f));
+						screen = Host.Execute("click 0 " + center.x + " " + center.y);
+						break;
+					}
+				}
+				Assert.Contains("Text 0x6930700 \"Dan\"", screen);
+				Assert.DoesNotContain("0x6930700", Host.Execute("click 0x6930702"));
 			});
 		}
 	}

@@ -52,6 +52,7 @@ namespace Sims3.SimIFace
 			public int ExportID = -1;
 			public bool IsWindow;
 			public UIDrawableType? Drawable;
+			public List<UIDrawableType> Parts = new List<UIDrawableType>();
 		}
 
 		private class Hook
@@ -136,13 +137,14 @@ namespace Sims3.SimIFace
 
 		public bool Click(uint id)
 		{
-			return Click(0, id);
+			return Click(0, id, null);
 		}
 
-		// A click on the control with that ID inside the window with parentId (if not 0).
-		public bool Click(uint parentId, uint id)
+		// A click on the control with that ID inside the window with parentId (if not 0) and under
+		// the point (if given).
+		public bool Click(uint parentId, uint id, Vector2? position)
 		{
-			Node button = Find(parentId, id, null);
+			Node button = Find(parentId, id, position);
 			if (button == null)
 			{
 				return false;
@@ -319,15 +321,16 @@ namespace Sims3.SimIFace
 			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
 		}
 
-		// The newest visible control with that ID inside the newest window with parentId (if not 0) and
-		// under the point (if given).
+		// The newest visible control with that ID inside the newest window with parentId (if not 0, else
+		// inside the modal dialog if one is up) and under the point (if given).
 		private Node Find(uint parentId, uint id, Vector2? position)
 		{
 			if (parentId == 0 && position == null)
 			{
 				return Find(id);
 			}
-			Node parent = parentId != 0 ? Find(parentId) : mMain;
+			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
+			Node parent = parentId != 0 ? Find(parentId) : modal ?? mMain;
 			return parent == null ? null : FindIn(parent, n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
 				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value)));
 		}
@@ -542,7 +545,7 @@ namespace Sims3.SimIFace
 
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
-		// area ("left top right bottom"), drawable,
+		// area ("left top right bottom"), drawable (and the types of a multi drawable's parts),
 		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
@@ -577,6 +580,10 @@ namespace Sims3.SimIFace
 			if (xml.HasAttribute("drawable"))
 			{
 				node.Drawable = (UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + xml.GetAttribute("drawable") + "Drawable");
+			}
+			foreach (string part in xml.GetAttribute("parts").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				node.Parts.Add((UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + part + "Drawable"));
 			}
 			if (xml.HasAttribute("columns"))
 			{
@@ -1036,15 +1043,18 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = node.Drawable ?? UIDrawableType.kStdDrawable;
-				if (node.Drawable == null)
+				// A multi drawable's component K is of the K-th type in the window's "parts".
+				UIDrawableType type = !node.IsWindow && componentID < node.Parts.Count ? node.Parts[(int)componentID] : node.Drawable ?? UIDrawableType.kStdDrawable;
+				if (node.IsWindow && node.Drawable == null)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
 					else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
 					else if (node.ClassId == kClassIds["Scrollbar"]) type = UIDrawableType.kScrollbarDrawable;
 					else if (node.ClassId == kClassIds["Slider"]) type = UIDrawableType.kSliderDrawableWin;
 				}
-				drawable = NewNode((uint)type).Handle;
+				Node made = NewNode((uint)type);
+				made.Parts = node.Parts;
+				drawable = made.Handle;
 				node.Props[key] = drawable;
 			}
 			return drawable;
