@@ -32,6 +32,7 @@ namespace Sims3.Game
 		private static uint sMainMenuLayout;
 		private static readonly List<string> sResults = new List<string>();
 		private static ObjectGuid sMapTags = ObjectGuid.InvalidObjectGuid;
+		private static bool sSceneReady;
 
 		// Sets what the game hands the UI, then touches UIManager: its static constructor registers
 		// the callbacks, loads the custom controls and builds the window hierarchy.
@@ -42,6 +43,7 @@ namespace Sims3.Game
 				return;
 			}
 			NativeUI = new NativeUIManager(AppContext.BaseDirectory);
+			NativeUI.HostAnswer = (name, type) => GameStandIn.IsSet(name) ? GameStandIn.Build(type, name) : null;
 			AppDomain.CurrentDomain.SetData("UIManager", FinalizerSafeUIManager.Create(NativeUI));
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
@@ -101,8 +103,8 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse ID down|up [X Y],
-		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, raise Model.Event ARGS, calls.
+		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up [X Y],
+		// frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
 			List<string> words = Split(line);
@@ -117,7 +119,7 @@ namespace Sims3.Game
 				case "show":
 					return Frames(0);
 				case "click":
-					done = NativeUI.Click(Number(words[1]));
+					done = NativeUI.Click(Parent(words[1]), Number(Last(words[1])), Point(words, 2));
 					break;
 				case "type":
 					done = NativeUI.Type(Number(words[1]), words.Count > 2 ? words[2] : "");
@@ -135,7 +137,7 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					done = NativeUI.Mouse(Number(words[1]), words[2] == "down", words.Count > 4 ? new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) : Vector2.Zero);
+					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down"), words[2].StartsWith("right"), Point(words, 3));
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -145,11 +147,11 @@ namespace Sims3.Game
 				case "set":
 					GameStandIn.Set(words[1], words.Count > 2 ? words[2] : "");
 					break;
-				case "call":
-					Call(words[1], words.GetRange(2, words.Count - 2));
-					break;
 				case "raise":
 					done = GameStandIn.Raise(words[1], words.GetRange(2, words.Count - 2).ToArray());
+					break;
+				case "call":
+					Call(words[1], words.GetRange(2, words.Count - 2));
 					break;
 				case "calls":
 					lock (GameStandIn.Calls)
@@ -238,7 +240,9 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.LiveMode:
 				case Responder.GameSubState.CareerSelectionMode:
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					HudController.Unload();
+					PieMenu.MenuItemSelected -= OnMenuItemSelected;
 					PieMenu.Unload();
 					NotificationManager.Unload();
 					Simulator.DestroyObject(sMapTags);
@@ -268,7 +272,7 @@ namespace Sims3.Game
 		}
 
 		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache),
-		// the pie menu, the notifications and the map tags.
+		// the pie menu, the notifications and the map tags (with the game's map tag table, plain unless given).
 		private static void LoadLiveMode()
 		{
 			if (!GameStandIn.IsSet("HudModel.SimImageCache"))
@@ -277,9 +281,43 @@ namespace Sims3.Game
 			}
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
+			// The world's scene window sends its mouse events to the game (its Init starts that).
+			if (!sSceneReady)
+			{
+				UIManager.GetSceneWindow().Init();
+				sSceneReady = true;
+			}
+			UIManager.GetSceneWindow().StartForwardingEventsToGame();
 			PieMenu.Load();
+			PieMenu.MenuItemSelected += OnMenuItemSelected;
+			// The map tags model that the game creates is the one its property answers.
+			foreach (string member in new[] { "Responder.CreateMapTagsModel", "Responder.MapTagsModel" })
+			{
+				if (!GameStandIn.IsSet(member))
+				{
+					GameStandIn.Set(member, "MapTagsModel");
+				}
+			}
+			if (MapTagController.sSpreadsheetData == null)
+			{
+				Dictionary<MapTagType, MapTagController.MapTagData> data = new Dictionary<MapTagType, MapTagController.MapTagData>();
+				foreach (MapTagType type in Enum.GetValues(typeof(MapTagType)))
+				{
+					data[type] = new MapTagController.MapTagData { TagType = type };
+				}
+				MapTagController.SetMapTagData(data);
+			}
 			NotificationManager.Load();
 			sMapTags = Simulator.AddObject(new MapTagController());
+		}
+
+		// The game acts on the pie menu item picked.
+		private static void OnMenuItemSelected(MenuItem item)
+		{
+			lock (sResults)
+			{
+				sResults.Add("PieMenu.MenuItemSelected => " + item.mName);
+			}
 		}
 
 		// Runs in a task, as the game runs the UI's entry points.
@@ -352,6 +390,23 @@ namespace Sims3.Game
 				values[i] = GameStandIn.IsSet(name) || !parameters[i].ParameterType.IsInterface ? GameStandIn.Build(parameters[i].ParameterType, name) : null;
 			}
 			RunEntry(method, values);
+		}
+
+		// A control is named by its ID, or PARENT/ID: the one inside the window with ID PARENT.
+		private static uint Parent(string path)
+		{
+			return path.Contains('/') ? Number(path.Substring(0, path.IndexOf('/'))) : 0;
+		}
+
+		// A point on screen given as the two words from index (none: null).
+		private static Vector2? Point(List<string> words, int index)
+		{
+			return words.Count > index + 1 ? new Vector2(float.Parse(words[index], CultureInfo.InvariantCulture), float.Parse(words[index + 1], CultureInfo.InvariantCulture)) : (Vector2?)null;
+		}
+
+		private static string Last(string path)
+		{
+			return path.Substring(path.IndexOf('/') + 1);
 		}
 
 		private static uint Number(string text)

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Xunit;
 
 namespace Sims3.UI.Tests
@@ -26,54 +29,260 @@ namespace Sims3.UI.Tests
 			return Calls().Count(c => c.StartsWith(call));
 		}
 
+		private static string Last(string call)
+		{
+			return Calls().Last(c => c.StartsWith(call));
+		}
+
+		// Gives the game's answers ("Name=Value"), brings live mode up, runs the body, then removes the
+		// answers and leaves live mode.
+		private static void InLiveMode(string[] answers, Action<string> body)
+		{
+			foreach (string answer in answers)
+			{
+				GameStandIn.Set(answer.Substring(0, answer.IndexOf('=')), answer.Substring(answer.IndexOf('=') + 1));
+			}
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				body(Host.Frames(Host.kFramesPerCommand));
+			}
+			finally
+			{
+				foreach (string answer in answers)
+				{
+					GameStandIn.Answers.Remove(answer.Substring(0, answer.IndexOf('=')));
+				}
+				Host.Enter(Responder.GameSubState.None, 0);
+				Assert.DoesNotContain("Puck", Host.Frames(Host.kFramesPerCommand));
+			}
+		}
+
 		// J18: the HUD comes up; the puck's Build button asks the game for build mode, and the time
 		// control's buttons set the game speed.
 		[Fact]
 		public void HudComesUpAndItsPuckAndTimeControlReachTheGame()
 		{
-			GameStandIn.Set("HudModel.CanEnableBuildBuy", true);
-			try
+			InLiveMode(new[] { "HudModel.CanEnableBuildBuy=true" }, screen =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				string screen = Host.Frames(Host.kFramesPerCommand);
 				Assert.Contains("Puck 0x0", screen);
 				Assert.Contains("Navigation 0x0", screen);
 				int builds = Count("HudModel.TransitionToBuildMode(");
 				Host.Execute("click 0x8FEFFA02");
 				Assert.Equal(builds + 1, Count("HudModel.TransitionToBuildMode("));
 				Host.Execute("click 0x47E97A01");
-				Assert.Equal("HudModel.CurrentGameSpeed = Paused", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed =")));
+				Assert.Equal("HudModel.CurrentGameSpeed = Paused", Last("HudModel.CurrentGameSpeed = "));
 				Host.Execute("click 0x47E97A04");
-				Assert.Equal("HudModel.CurrentGameSpeed = Triple", Calls().Last(c => c.StartsWith("HudModel.CurrentGameSpeed =")));
-			}
-			finally
-			{
-				GameStandIn.Answers.Remove("HudModel.CanEnableBuildBuy");
-				GameStandIn.Answers.Remove("HudModel.CurrentGameSpeed");
-				Host.Enter(Responder.GameSubState.None, 0);
-				Assert.DoesNotContain("Puck", Host.Frames(Host.kFramesPerCommand));
-			}
+				Assert.Equal("HudModel.CurrentGameSpeed = Triple", Last("HudModel.CurrentGameSpeed = "));
+			});
+			GameStandIn.Answers.Remove("HudModel.CurrentGameSpeed");
 		}
 
 		// A puck whose game refuses build and buy keeps those buttons off: a click asks nothing.
 		[Fact]
 		public void PuckWithoutBuildBuyAsksNothing()
 		{
-			GameStandIn.Set("HudModel.CanEnableBuildBuy", false);
-			try
+			InLiveMode(new[] { "HudModel.CanEnableBuildBuy=false" }, screen =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
-				Assert.Contains("Button 0x8FEFFA02 \"Build\" [disabled]", Host.Frames(Host.kFramesPerCommand));
+				Assert.Contains("Button 0x8FEFFA02 \"Build\" [disabled]", screen);
 				int builds = Count("HudModel.TransitionToBuildMode(");
 				Assert.Contains("Nothing took 0x8FEFFA02", Host.Execute("click 0x8FEFFA02"));
 				Assert.Equal(builds, Count("HudModel.TransitionToBuildMode("));
+			});
+		}
+
+		// J18: a household of two in the skewer: pressing the second selects it; an interaction queue
+		// of two: releasing the second cancels it.
+		[Fact]
+		public void SkewerSelectsTheSimAndTheQueueCancelsTheInteractionClicked()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetHouseholdHumanSims=2", "HudModel.GetHouseholdHumanSims.1.mGuid=11", "HudModel.GetHouseholdHumanSims.2.mGuid=12", "HudModel.SelectSim=true",
+				"HudModel.GetInteractionList=2", "HudModel.GetInteractionList.1.Id=101", "HudModel.GetInteractionList.1.GroupId=1",
+				"HudModel.GetInteractionList.2.Id=102", "HudModel.GetInteractionList.2.GroupId=2", "HudModel.IsInteractionCancellableByPlayer=true"
+			}, screen =>
+			{
+				Host.Execute("mouse 0xF6FDA502/3 down");
+				Assert.Equal("HudModel.SelectSim(000000000000000C) => true", Last("HudModel.SelectSim("));
+				Host.Execute("mouse 0x04F67D00 up 150 30");
+				Assert.Equal("HudModel.CancelInteraction(102)", Last("HudModel.CancelInteraction("));
+			});
+		}
+
+		// J18: the pie menu shows the two items of the tree it is given, and picking the second tells
+		// the game which.
+		[Fact]
+		public void PieMenuShowsItsItemsAndReportsThePick()
+		{
+			InLiveMode(new[] { "Tree.mRoot.mChildren=2", "Tree.mRoot.mChildren.1.mName=Eat", "Tree.mRoot.mChildren.2.mName=Sleep" }, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position");
+				Assert.Matches("Window 0x8ED0D610\\n *Text 0x1 \"Eat\"", screen);
+				Assert.Matches("Window 0x8ED0D616\\n *Text 0x1 \"Sleep\"", screen);
+				screen = Host.Execute("mouse 0x8ED0D616 up");
+				Assert.Contains("PieMenu.MenuItemSelected => Sleep", screen);
+				Assert.DoesNotContain("\"Eat\"", screen);
+			});
+		}
+
+		// J18: the clock speed strip comes up, shows itself for the model it is given, and its
+		// buttons set that model's speed.
+		[Fact]
+		public void ClockSpeedStripSetsTheSpeedOfItsModel()
+		{
+			Assert.Contains("SimClockSpeedUi.Load => True", Host.Execute("call Sims3.UI.SimClockSpeedUi.Load"));
+			try
+			{
+				string screen = Host.Execute("call Sims3.UI.SimClockSpeedUi.Show ClockSpeedModel");
+				Assert.Contains("SimClockSpeedUi.Show => True", screen);
+				Assert.Contains("Button 0x2 \"Normal\" [selected]", screen);
+				Host.Execute("click 0x372D503/4");
+				Assert.Equal("ClockSpeedModel.CurrentGameSpeed = Triple", Last("ClockSpeedModel.CurrentGameSpeed = "));
 			}
 			finally
 			{
-				GameStandIn.Answers.Remove("HudModel.CanEnableBuildBuy");
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.Frames(Host.kFramesPerCommand);
+				Assert.DoesNotContain("SimClockSpeedUi 0x0", Host.Execute("call Sims3.UI.SimClockSpeedUi.Unload"));
 			}
+		}
+
+		// J19: a click in the world asks the engine what lies under the cursor and hands the game
+		// that pick; with the pie menu open, the click only closes it.
+		[Fact]
+		public void SceneClickHandsTheGameThePick()
+		{
+			InLiveMode(new[]
+			{
+				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "UIManager.GetPickInfo.worldPos.x=3",
+				"Tree.mRoot.mChildren=1", "Tree.mRoot.mChildren.1.mName=Eat"
+			}, screen =>
+			{
+				Host.Execute("mouse 0x34B248B down");
+				Host.Execute("mouse 0x34B248B up");
+				Assert.StartsWith("HudModel.ForwardGameplayClickEvent({mX=0, mY=0, mObjectId=42, mObjectType=Object, mWorldPos=(3, 0, 0),", Last("HudModel.ForwardGameplayClickEvent("));
+				int clicks = Count("HudModel.ForwardGameplayClickEvent(");
+				Assert.Contains("\"Eat\"", Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position"));
+				Assert.DoesNotContain("\"Eat\"", Host.Execute("mouse 0x34B248B up"));
+				Assert.Equal(clicks, Count("HudModel.ForwardGameplayClickEvent("));
+			});
+		}
+
+		// J25: two map tags come up through the model's event, each in the map tag layer; a right
+		// click on the rabbit hole's tag focuses the camera on it, on the sim's on its position; a
+		// tag removed through the model goes.
+		[Fact]
+		public void MapTagsComeAndGoAndFocusTheCamera()
+		{
+			InLiveMode(new[]
+			{
+				"MapTagsModel.GetAdditionalRabbitHoleIconKeys=null", "Sim.TagType=NPCSim", "Sim.AlwaysShow=true", "Sim.IsActive=true", "Sim.ObjectGuid=21",
+				"Hole.TagType=RabbitHole", "Hole.AlwaysShow=true", "Hole.IsActive=true", "Hole.ObjectGuid=31"
+			}, screen =>
+			{
+				Host.Execute("raise MapTagsModel.MapTagAdded Sim");
+				screen = Host.Execute("raise MapTagsModel.MapTagAdded Hole");
+				Assert.Equal(2, Regex.Matches(screen, "MapTagWin 0x0").Count);
+				Host.Execute("mouse 0x10 rightup");
+				Assert.Equal("CameraModel.FocusOnRabbithole(000000000000001F)", Last("CameraModel.Focus"));
+				screen = Host.Execute("raise MapTagsModel.MapTagRemoved Hole");
+				Assert.Single(Regex.Matches(screen, "MapTagWin 0x0"));
+				Host.Execute("mouse 0x10 rightup");
+				Assert.StartsWith("CameraModel.FocusOnGivenPosition(", Last("CameraModel.Focus"));
+				// A left click asks the tag alone, and moves no camera.
+				int focuses = Count("CameraModel.Focus");
+				int clicks = Count("Sim.ClickedOn(");
+				Host.Execute("mouse 0x10 up");
+				Assert.Equal(focuses, Count("CameraModel.Focus"));
+				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
+			});
+		}
+		// J20, J21: the Skills tab shows the skills panel with a row for each of two skills; clicking
+		// the second opens the skill journal on it, with a tab for each; OK closes the journal.
+		[Fact]
+		public void SkillsTabOpensTheJournalOnTheSkillClicked()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.SkillPanelEntries=2", "HudModel.SkillPanelEntries.1.Name=Logic", "HudModel.SkillPanelEntries.2.Name=Juggling",
+				"HudModel.SkillJournalEntries=2", "HudModel.SkillJournalEntries.1.Name=Logic", "HudModel.SkillJournalEntries.2.Name=Juggling"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C03");
+				Assert.Equal(2, Regex.Matches(screen, "Button 0x64A80A9\\n").Count);
+				screen = Host.Execute("click 105545897");
+				Assert.Contains("Text 0x5EF6BD4 \"Ui/Caption/HUD/SkillJournal:SkillsName (Ann)\"", screen);
+				Assert.Contains("Text 0x5EF6BD5 \"Juggling\"", screen);
+				Assert.Equal(2, Regex.Matches(screen, "SkewerTabControl").Count);
+				Assert.DoesNotContain("0x5EF6BD5", Host.Execute("click 99576785"));
+			});
+		}
+		// J20: the Opportunities tab shows the sim's two adventure opportunities; a right click on
+		// the second asks first, and accepting the warning cancels that one.
+		[Fact]
+		public void OpportunityCancelledAfterTheWarning()
+		{
+			string data = "OpportunityTrackerModel.GetOpportunity.opportunity.";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "OpportunityTrackerModel.GetOpportunity=true",
+				data + "1.mGuid=71", data + "1.mName=Fish", data + "1.mIsAdventure=true", data + "1.mProgressText=1", data + "1.mProgressText.1=Catch one", data + "1.mDeadline=Today",
+				data + "2.mGuid=72", data + "2.mName=Dig", data + "2.mIsAdventure=true", data + "2.mProgressText=0", data + "2.mDeadline=Soon"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C07");
+				Assert.Contains("Text 0x6EF61B0 \"Fish\"", screen);
+				Assert.Contains("Text 0x6EF61B1 \"Catch one\nToday\"", screen);
+				int cancels = Count("OpportunityTrackerModel.CancelOpportunity(");
+				screen = Host.Execute("mouse 0x06EF61C1 rightdown");
+				Assert.Contains("Text 0x1 \"Ui/Caption/EP01/Opportunities:CancelOpportunityWarning\"", screen);
+				Assert.Equal(cancels, Count("OpportunityTrackerModel.CancelOpportunity("));
+				Host.Execute("click 2");
+				Assert.Equal("OpportunityTrackerModel.CancelOpportunity(72, True)", Last("OpportunityTrackerModel.CancelOpportunity("));
+			});
+		}
+		// A family: Ann with two parents, Bob and Cat, and two children, Dan and Eve, each sim and
+		// genealogy the other's.
+		private static readonly string[] kFamily =
+		{
+			"HudModel.GetSimDescription=Me", "Me.FullName=Ann", "Me.CASGenealogy=MeG", "MeG.IMiniSimDescription=Me", "MeG.ISpouse=null",
+			"MeG.IParents=2", "MeG.IParents.1=DadG", "MeG.IParents.2=MomG", "MeG.IChildren=2", "MeG.IChildren.1=KidG1", "MeG.IChildren.2=KidG2",
+			"DadG.IMiniSimDescription=Dad", "Dad.FullName=Bob", "Dad.CASGenealogy=DadG", "DadG.ISpouse=MomG", "DadG.IChildren=1", "DadG.IChildren.1=MeG",
+			"MomG.IMiniSimDescription=Mom", "Mom.FullName=Cat", "Mom.CASGenealogy=MomG", "MomG.ISpouse=DadG", "MomG.IChildren=1", "MomG.IChildren.1=MeG",
+			"KidG1.IMiniSimDescription=Kid1", "Kid1.FullName=Dan", "Kid1.CASGenealogy=KidG1", "KidG1.ISpouse=null", "KidG1.IParents=1", "KidG1.IParents.1=MeG",
+			"KidG2.IMiniSimDescription=Kid2", "Kid2.FullName=Eve", "Kid2.CASGenealogy=KidG2", "KidG2.ISpouse=null", "KidG2.IParents=1", "KidG2.IParents.1=MeG",
+			"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.OccultInfo.OccultType=None",
+			"HudModel.SimUniversityGraduateTrait=null", "HudModel.SimSocialGroupTrait=null", "HudModel.SimTraits=2",
+			"HudModel.SimTraits.1.TraitNameInfo=Brave", "HudModel.SimTraits.2.TraitNameInfo=Kind"
+		};
+
+		// J20, J21: the Simology tab shows the sim's name and two traits; its family tree button
+		// shows the tree of the sim the game describes, parents and children; clicking a child
+		// re-centres the tree on that child; OK closes it.
+		[Fact]
+		public void SimologyShowsTheSimAndItsFamilyTree()
+		{
+			InLiveMode(kFamily, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C01");
+				Assert.Contains("Text 0xEF984401 \"Ann\"", screen);
+				Assert.Matches("Text 0x2 \"Brave\"(.*\n)*.*Text 0x2 \"Kind\"", screen);
+				screen = Host.Execute("click 0xEF984410");
+				Assert.Contains("Text 0x6930700 \"Ann\"", screen);
+				Assert.Equal(5, Regex.Matches(screen, "FamilyTreeThumb").Count);
+				WindowBase thumbs = UIManager.GetUITopWindow().GetChildByID(0x6930703, true);
+				for (uint i = 0; thumbs.GetChildByIndex(i) != null; i++)
+				{
+					WindowBase thumb = thumbs.GetChildByIndex(i);
+					if (thumb is FamilyTreeThumb && thumb.TooltipText == "Dan")
+					{
+						Vector2 center = thumb.WindowToScreen(new Vector2(thumb.Area.Width / 2f, thumb.Area.Height / 2f));
+						screen = Host.Execute("click 0 " + center.x + " " + center.y);
+						break;
+					}
+				}
+				Assert.Contains("Text 0x6930700 \"Dan\"", screen);
+				Assert.DoesNotContain("0x6930700", Host.Execute("click 0x6930702"));
+			});
 		}
 	}
 }

@@ -50,6 +50,11 @@ namespace Sims3.UI.Tests
 				Host.Execute("click 2");
 			}
 			Assert.True(Host.QuitRequested);
+			// The game would end here; the messages still up are closed for the tests that follow.
+			for (int i = 0; i < 4 && Host.Frames(0).Contains("Button 0x2 \"OK\""); i++)
+			{
+				Host.Execute("click 2");
+			}
 			GameStandIn.Answers.Remove("LocalizationModel.LocalizeString");
 		}
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 
 namespace Sims3.SimIFace
@@ -25,14 +26,14 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19;
+		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19, kEventFocusAcquired = 0x1A, kEventVisibilityChange = 0x21;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventTextAccept = 0x16, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
 		private const uint kEventGridSelection = 0x9A1552D2, kEventGridClick = 0x9A1552D3;
 		private const uint kPropGridGutter = 0xEEC2B001, kPropGridColumnWidth = 0xEEC2B00C, kPropGridRowHeight = 0xEEC2B00D;
 		private const uint kMainWindowID = 0x0, kSceneWindowID = 0x034B248B, kTopWindowID = 0x0372D500;
-		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000, kPropEffectDuration = 0x4F2B0000;
+		private const uint kFadeEffect = 0, kCellArea = 5, kMouseLeft = 1000, kMouseRight = 1002, kPropEffectDuration = 0x4F2B0000;
 
 		private class Node
 		{
@@ -55,6 +56,7 @@ namespace Sims3.SimIFace
 			public int ExportID = -1;
 			public bool IsWindow;
 			public UIDrawableType? Drawable;
+			public List<UIDrawableType> Parts = new List<UIDrawableType>();
 		}
 
 		private class Hook
@@ -81,6 +83,9 @@ namespace Sims3.SimIFace
 		private Resolution mResolution = new Resolution { mWidth = 1024, mHeight = 768, mRefresh = 60 };
 		private bool mFullScreen;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
+
+		// The host's answer under a name, for what only the engine knows (null: none given).
+		public Func<string, Type, object> HostAnswer;
 
 		public NativeUIManager(string dataFolder)
 		{
@@ -139,7 +144,14 @@ namespace Sims3.SimIFace
 
 		public bool Click(uint id)
 		{
-			Node button = Find(id);
+			return Click(0, id, null);
+		}
+
+		// A click on the control with that ID inside the window with parentId (if not 0) and under
+		// the point (if given).
+		public bool Click(uint parentId, uint id, Vector2? position)
+		{
+			Node button = Find(parentId, id, position);
 			if (button == null)
 			{
 				return false;
@@ -224,16 +236,21 @@ namespace Sims3.SimIFace
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
 		}
 
-		// The left mouse button goes down or up over the control at a point on screen.
-		public bool Mouse(uint id, bool down, Vector2 position)
+		// The left (or right) mouse button goes down or up over the control with that ID (inside the
+		// window with parentId, if not 0; under the point, if one is given).
+		public bool Mouse(uint parentId, uint id, bool down, bool right, Vector2? position)
 		{
-			Node node = Find(id);
+			Node node = Find(parentId, id, position);
 			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
 			{
 				return false;
 			}
+			// The pointer comes over the control first: it takes the mouse focus.
+			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
+			Vector2 at = position ?? Vector2.Zero;
 			bool result = false;
-			return mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)kMouseLeft, 0, 0, position.x, position.y, 0f, 0f, ref result, null);
+			mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)(right ? kMouseRight : kMouseLeft), 0, 0, at.x, at.y, 0f, 0f, ref result, null);
+			return true;
 		}
 
 		// A key pressed and let go: the trigger goes down, then up; each goes to the newest active hook,
@@ -328,6 +345,20 @@ namespace Sims3.SimIFace
 			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0;
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
 			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
+		}
+
+		// The newest visible control with that ID inside the newest window with parentId (if not 0, else
+		// inside the modal dialog if one is up) and under the point (if given).
+		private Node Find(uint parentId, uint id, Vector2? position)
+		{
+			if (parentId == 0 && position == null)
+			{
+				return Find(id);
+			}
+			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
+			Node parent = parentId != 0 ? Find(parentId) : modal ?? mMain;
+			return parent == null ? null : FindIn(parent, n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
+				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value)));
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
@@ -437,15 +468,27 @@ namespace Sims3.SimIFace
 
 		private void Attach(Node parent, Node child)
 		{
-			if (child.Parent != null)
+			Attach(parent, new List<Node> { child });
+		}
+
+		// The windows join the parent together, then hear Attach: each one's Init sees the others there.
+		private void Attach(Node parent, List<Node> children)
+		{
+			foreach (Node child in children)
 			{
-				child.Parent.Children.Remove(child);
+				if (child.Parent != null)
+				{
+					child.Parent.Children.Remove(child);
+				}
+				child.Parent = parent;
+				parent.Children.Add(child);
 			}
-			child.Parent = parent;
-			parent.Children.Add(child);
 			if (IsAttached(parent))
 			{
-				Walk(child, n => Send(n, kEventAttach, n, 0, 0, 0, 0f, null));
+				foreach (Node child in children)
+				{
+					Walk(child, n => Send(n, kEventAttach, n, 0, 0, 0, 0f, null));
+				}
 			}
 		}
 
@@ -554,17 +597,14 @@ namespace Sims3.SimIFace
 			}
 			if (parent != null)
 			{
-				foreach (Node root in roots)
-				{
-					Attach(parent, root);
-				}
+				Attach(parent, roots);
 			}
 			return layout;
 		}
 
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
-		// area ("left top right bottom"), drawable,
+		// area ("left top right bottom"), drawable (and the types of a multi drawable's parts),
 		// columns and rows (grids), and child windows, Effect elements (type), Item elements (combo boxes) and
 		// Property elements (id, value: a custom control's designer property).
 		private Node Build(XmlElement xml, List<Node> customControls)
@@ -600,6 +640,10 @@ namespace Sims3.SimIFace
 			if (xml.HasAttribute("drawable"))
 			{
 				node.Drawable = (UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + xml.GetAttribute("drawable") + "Drawable");
+			}
+			foreach (string part in xml.GetAttribute("parts").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				node.Parts.Add((UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + part + "Drawable"));
 			}
 			if (xml.HasAttribute("columns"))
 			{
@@ -679,14 +723,16 @@ namespace Sims3.SimIFace
 			return text.StartsWith("0x") ? Convert.ToUInt32(text.Substring(2), 16) : uint.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		private void DestroyLayoutWindows(uint layoutHandle)
+		// Shutting a layout down destroys its windows; destroying it releases the layout and only those
+		// of its windows that are in no window tree.
+		private void DestroyLayoutWindows(uint layoutHandle, bool attachedToo)
 		{
 			List<Node> roots;
 			if (mLayouts.TryGetValue(layoutHandle, out roots))
 			{
 				foreach (Node root in roots)
 				{
-					if (mNodes.ContainsKey(root.Handle))
+					if (mNodes.ContainsKey(root.Handle) && (attachedToo || root.Parent == null))
 					{
 						Destroy(root);
 					}
@@ -813,7 +859,7 @@ namespace Sims3.SimIFace
 
 		public void ShutdownLayout(uint layoutHandle)
 		{
-			DestroyLayoutWindows(layoutHandle);
+			DestroyLayoutWindows(layoutHandle, true);
 		}
 
 		public uint LoadUIImage(ResourceKey key)
@@ -1010,10 +1056,11 @@ namespace Sims3.SimIFace
 			}
 			bool wasVisible = (Get<uint>(node, kPropFlags) & kFlagVisible) != 0;
 			node.Props[propID] = value;
-			// A visibility change plays the window's fade, which finishes on the next frame: the fade
-			// transition and the effect both report it.
+			// A visibility change is told to the window, and plays its fade, which finishes on the next frame:
+			// the fade transition and the effect both report it.
 			if (propID == kPropFlags && wasVisible != ((value & kFlagVisible) != 0))
 			{
+				Send(node, kEventVisibilityChange, node, wasVisible ? 0 : 1, 0, 0, 0f, null);
 				foreach (uint effect in node.Effects)
 				{
 					if (GetClassID(effect) == kFadeEffect)
@@ -1088,16 +1135,19 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				// The parts of a multi drawable are icons; else a control's own kind of drawable unless the layout names one.
-				UIDrawableType type = node.ClassId == (uint)UIDrawableType.kMultiDrawable ? UIDrawableType.kIconDrawable : node.Drawable ?? UIDrawableType.kStdDrawable;
-				if (node.Drawable == null && type == UIDrawableType.kStdDrawable)
+				// A multi drawable's component K is of the K-th type in the window's "parts", else an icon; else a
+				// control's own kind of drawable unless the layout names one.
+				UIDrawableType type = !node.IsWindow && componentID < node.Parts.Count ? node.Parts[(int)componentID] : node.ClassId == (uint)UIDrawableType.kMultiDrawable ? UIDrawableType.kIconDrawable : node.Drawable ?? UIDrawableType.kStdDrawable;
+				if (node.IsWindow && node.Drawable == null)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
 					else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
 					else if (node.ClassId == kClassIds["Scrollbar"]) type = UIDrawableType.kScrollbarDrawable;
 					else if (node.ClassId == kClassIds["Slider"]) type = UIDrawableType.kSliderDrawableWin;
 				}
-				drawable = NewNode((uint)type).Handle;
+				Node made = NewNode((uint)type);
+				made.Parts = node.Parts;
+				drawable = made.Handle;
 				node.Props[key] = drawable;
 			}
 			return drawable;
@@ -1583,8 +1633,17 @@ namespace Sims3.SimIFace
 			return false;
 		}
 
+		// What lies under the cursor in the scene: what the host gives as "UIManager.GetPickInfo.ARGUMENT"
+		// (objectId, objectType, worldPos), else nothing.
 		public void GetPickInfo(uint winHandle, ref int x, ref int y, ref ulong objectId, ref uint objectType, ref Vector3 worldPos, ref Vector3 displayPos, ref int casId)
 		{
+			if (HostAnswer != null)
+			{
+				objectId = (ulong)(HostAnswer("UIManager.GetPickInfo.objectId", typeof(ulong)) ?? objectId);
+				objectType = (uint)(HostAnswer("UIManager.GetPickInfo.objectType", typeof(uint)) ?? objectType);
+				worldPos = (Vector3)(HostAnswer("UIManager.GetPickInfo.worldPos", typeof(Vector3)) ?? worldPos);
+				displayPos = worldPos;
+			}
 		}
 
 		public string GetSaveGameMetadata(string saveFile, ref uint householdThumbnailHandle, ref uint lotThumbnailHandle)
