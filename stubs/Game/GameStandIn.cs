@@ -354,9 +354,14 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// A value as the output shows it: text quoted, a collection's items, an object or struct of the UI's
-		// that has no text of its own by its public fields.
+		// A value as the output shows it: text quoted, a collection's items, an object or struct that has no
+		// text of its own by its public fields and properties (at the top level).
 		public static string Show(object value)
+		{
+			return Show(value, true);
+		}
+
+		private static string Show(object value, bool members)
 		{
 			if (value == null)
 			{
@@ -372,9 +377,11 @@ namespace Sims3.Game
 			}
 			Type type = value.GetType();
 			Type declaring = type.GetMethod("ToString", Type.EmptyTypes).DeclaringType;
-			if (IsComposite(type) && (declaring == typeof(object) || declaring == typeof(ValueType)))
+			if (members && IsComposite(type) && (declaring == typeof(object) || declaring == typeof(ValueType)))
 			{
-				return "{" + string.Join(", ", type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + System.Convert.ToString(f.GetValue(value), CultureInfo.InvariantCulture))) + "}";
+				IEnumerable<string> fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Show(f.GetValue(value), false));
+				IEnumerable<string> properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0).Select(p => p.Name + "=" + Show(p.GetValue(value), false));
+				return "{" + string.Join(", ", fields.Concat(properties)) + "}";
 			}
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}

@@ -51,6 +51,7 @@ namespace Sims3.SimIFace
 			public int ExportID = -1;
 			public bool IsWindow;
 			public UIDrawableType Drawable = UIDrawableType.kStdDrawable;
+			public Dictionary<uint, string> Designer = new Dictionary<uint, string>();
 		}
 
 		private class Hook
@@ -508,7 +509,8 @@ namespace Sims3.SimIFace
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
 		// area ("left top right bottom"), drawable,
-		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
+		// columns and rows (grids), and child windows, Effect elements (type), Item elements (combo boxes) and
+		// Property elements (id, value: a custom control's designer property, set when the control registers it).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
 			Node node = NewWindow(xml.HasAttribute("class") ? xml.GetAttribute("class") : "Window", Number(xml.GetAttribute("id")));
@@ -566,6 +568,10 @@ namespace Sims3.SimIFace
 				else if (element.Name == "Item")
 				{
 					node.Items.Add(element.InnerText);
+				}
+				else if (element.Name == "Property")
+				{
+					node.Designer[Number(element.GetAttribute("id"))] = element.GetAttribute("value");
 				}
 				else
 				{
@@ -651,6 +657,13 @@ namespace Sims3.SimIFace
 
 		public void RegisterCustomControlDelegates(uint winHandle, uint propID, ushort typeID, Delegate getDelegate, Delegate setDelegate)
 		{
+			Node node = NodeOf(winHandle);
+			string value;
+			if (node != null && setDelegate != null && node.Designer.TryGetValue(propID, out value))
+			{
+				Type type = setDelegate.Method.GetParameters()[0].ParameterType;
+				setDelegate.DynamicInvoke(type == typeof(string) ? value : type == typeof(uint) ? Number(value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
+			}
 		}
 
 		public void RegisterEvent(uint winHandle, uint eventType)
