@@ -99,7 +99,7 @@ namespace Sims3.SimIFace
 
 		// ---- Host side: frames and input, as the game's native UI sends them ----
 
-		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
+		// One frame: every ready task once, then finished effects, then Tick to the windows that asked, oldest first.
 		public void RunFrame()
 		{
 			Simulator.RunFrame();
@@ -109,7 +109,9 @@ namespace Sims3.SimIFace
 			{
 				Send(item.Key, item.Value, 0, 0, 0, 0, null);
 			}
-			foreach (Node node in new List<Node>(mNodes.Values))
+			List<Node> nodes = new List<Node>(mNodes.Values);
+			nodes.Sort((a, b) => a.Handle.CompareTo(b.Handle));
+			foreach (Node node in nodes)
 			{
 				if (node.IsWindow && node.Events.Contains(kEventTick) && mNodes.ContainsKey(node.Handle))
 				{
