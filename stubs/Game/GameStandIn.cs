@@ -131,7 +131,8 @@ namespace Sims3.Game
 		}
 
 		// The game fills out and ref arguments with what was set for "Model.Method.argument", or on the
-		// K-th call with what was set for "Model.Method.argument.K".
+		// K-th call with what was set for "Model.Method.argument.K"; it adds to a list handed to it the
+		// items set for "Model.Method.argument".
 		private static void FillByRef(string key, ParameterInfo[] parameters, object[] args)
 		{
 			int count;
@@ -143,6 +144,13 @@ namespace Sims3.Game
 				if (parameters[i].ParameterType.IsByRef && IsSet(IsSet(name + "." + count) ? name += "." + count : name))
 				{
 					args[i] = Build(parameters[i].ParameterType.GetElementType(), name, args[i]);
+				}
+				else if (args[i] is IList && !((IList)args[i]).IsFixedSize && IsSet(name))
+				{
+					foreach (object item in (IList)Build(parameters[i].ParameterType, name))
+					{
+						((IList)args[i]).Add(item);
+					}
 				}
 			}
 		}
