@@ -109,13 +109,14 @@ namespace Sims3.SimIFace
 			{
 				Send(item.Key, item.Value, 0, 0, 0, 0, null);
 			}
-			List<Node> nodes = new List<Node>(mNodes.Values);
-			nodes.Sort((a, b) => a.Handle.CompareTo(b.Handle));
-			foreach (Node node in nodes)
+			List<uint> handles = new List<uint>(mNodes.Keys);
+			handles.Sort();
+			foreach (uint handle in handles)
 			{
-				if (node.IsWindow && node.Events.Contains(kEventTick) && mNodes.ContainsKey(node.Handle))
+				Node node;
+				if (mNodes.TryGetValue(handle, out node) && node.IsWindow && node.Events.Contains(kEventTick))
 				{
-					Send(node.Handle, kEventTick, 0, 0, 0, 0, null);
+					Send(handle, kEventTick, 0, 0, 0, 0, null);
 				}
 			}
 		}
