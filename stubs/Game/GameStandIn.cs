@@ -137,7 +137,8 @@ namespace Sims3.Game
 		}
 
 		// The game fills out and ref arguments with what was set for "Model.Method.argument", or on the
-		// K-th call with what was set for "Model.Method.argument.K".
+		// K-th call with what was set for "Model.Method.argument.K"; it adds to a list handed to it the
+		// items set for "Model.Method.argument".
 		private static void FillByRef(string key, ParameterInfo[] parameters, object[] args)
 		{
 			int count;
@@ -149,6 +150,13 @@ namespace Sims3.Game
 				if (parameters[i].ParameterType.IsByRef && IsSet(IsSet(name + "." + count) ? name += "." + count : name))
 				{
 					args[i] = Build(parameters[i].ParameterType.GetElementType(), name, args[i]);
+				}
+				else if (args[i] is IList && !((IList)args[i]).IsFixedSize && IsSet(name))
+				{
+					foreach (object item in (IList)Build(parameters[i].ParameterType, name))
+					{
+						((IList)args[i]).Add(item);
+					}
 				}
 			}
 		}
@@ -377,9 +385,14 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// A value as the output shows it: text quoted, a collection's items, an object or struct of the UI's
-		// that has no text of its own by its public fields.
+		// A value as the output shows it: text quoted, a collection's items, an object or struct that has no
+		// text of its own by its public fields and properties (at the top level).
 		public static string Show(object value)
+		{
+			return Show(value, true);
+		}
+
+		private static string Show(object value, bool members)
 		{
 			if (value == null)
 			{
@@ -401,9 +414,11 @@ namespace Sims3.Game
 				return name;
 			}
 			Type declaring = type.GetMethod("ToString", Type.EmptyTypes).DeclaringType;
-			if (IsComposite(type) && (declaring == typeof(object) || declaring == typeof(ValueType)))
+			if (members && IsComposite(type) && (declaring == typeof(object) || declaring == typeof(ValueType)))
 			{
-				return "{" + string.Join(", ", type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + System.Convert.ToString(f.GetValue(value), CultureInfo.InvariantCulture))) + "}";
+				IEnumerable<string> fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Show(f.GetValue(value), false));
+				IEnumerable<string> properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0).Select(p => p.Name + "=" + Show(p.GetValue(value), false));
+				return "{" + string.Join(", ", fields.Concat(properties)) + "}";
 			}
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}

@@ -363,7 +363,7 @@ namespace Sims3.Game
 			Run(() =>
 			{
 				object result = method.Invoke(null, values);
-				StringBuilder shown = new StringBuilder(method.ReturnType == typeof(void) ? "done" : result as string ?? (result == null ? "" : GameStandIn.Show(result)));
+				StringBuilder shown = new StringBuilder(method.ReturnType == typeof(void) ? "done" : result as string ?? GameStandIn.Show(result));
 				// Then what the UI may have written back: out and ref arguments, lists of numbers.
 				foreach (ParameterInfo parameter in method.GetParameters())
 				{

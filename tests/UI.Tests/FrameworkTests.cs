@@ -207,7 +207,7 @@ namespace Sims3.UI.Tests
 			Run("set Objs 2", "set Objs.1.mName Chair", "set Objs.1.mObject chair", "set Objs.2.mName Table", "set Objs.2.mObject Table",
 				"call Sims3.UI.ObjectListPickerDialog.Show Objs");
 			string screen = Run(input.Split('|'));
-			Assert.Contains("Sims3.UI.ObjectListPickerDialog.Show => \n", screen);
+			Assert.Contains("Sims3.UI.ObjectListPickerDialog.Show => null\n", screen);
 		}
 
 		// Two services, neither active (an accepted one stays active in the game's objects).
@@ -296,7 +296,7 @@ namespace Sims3.UI.Tests
 				"call Sims3.UI.PhoneSimPicker.Show true PauseSimulator Sims Call OK Cancel");
 			Assert.Equal(2, screen.Split("FilterTabControl").Length - 1);
 			screen = Run("pick 0x5EF6BD0 0", "click 3");
-			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => \n", screen);
+			Assert.Contains("Sims3.UI.PhoneSimPicker.Show => null\n", screen);
 		}
 
 		// Frames after the given real time, as the game's clock runs meanwhile.

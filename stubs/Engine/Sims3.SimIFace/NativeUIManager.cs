@@ -112,7 +112,7 @@ namespace Sims3.SimIFace
 
 		// ---- Host side: frames and input, as the game's native UI sends them ----
 
-		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
+		// One frame: every ready task once, then finished effects, then Tick to the windows that asked, oldest first.
 		public void RunFrame()
 		{
 			Action deferred;
@@ -127,11 +127,14 @@ namespace Sims3.SimIFace
 			{
 				Send(item.Key, item.Value, 0, 0, 0, 0, null);
 			}
-			foreach (Node node in new List<Node>(mNodes.Values))
+			List<uint> handles = new List<uint>(mNodes.Keys);
+			handles.Sort();
+			foreach (uint handle in handles)
 			{
-				if (node.IsWindow && node.Events.Contains(kEventTick) && mNodes.ContainsKey(node.Handle))
+				Node node;
+				if (mNodes.TryGetValue(handle, out node) && node.IsWindow && node.Events.Contains(kEventTick))
 				{
-					Send(node.Handle, kEventTick, 0, 0, 0, 0, null);
+					Send(handle, kEventTick, 0, 0, 0, 0, null);
 				}
 			}
 		}
