@@ -170,21 +170,26 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CAF 0x0", screen);
 		}
 	
-		// J10: the hair sheet lists the model's two hair parts; picking the second, not worn, adds it
-		// with its base design.
+		// J10: the hair sheet lists the model's two hair parts with their base designs from src/Data;
+		// picking the worn one commits the design to it, picking the other adds that part.
 		[Fact]
-		public void HairSheetAddsThePickedHair()
+		public void HairSheetCommitsOrAddsThePickedHair()
 		{
 			SetHousehold("Ann");
 			SetParts("Hair", "HairShort", "HairLong");
+			GameStandIn.Set("CASModel.GetWornParts", "1");
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("HairLong").ToString());
+			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "Hair");
 			EnterCas();
 			Host.Execute("click 0x777001");
 			string screen = Host.Execute("click 0x5DB9C03");
 			Assert.Contains("CASHair 0x0", screen);
 			Host.Execute("pick 0x5DBCF21 1");
-			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairLong\""));
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestCommitPresetToPart(") && c.Contains("part=\"HairLong\""));
+			Host.Execute("pick 0x5DBCF21 0");
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairShort\""));
 		}
-	
+
 		// J10: personality: two traits picked go to the model; with the cap of two reached, Add
 		// refuses a third.
 		[Fact]
