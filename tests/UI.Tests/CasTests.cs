@@ -154,6 +154,20 @@ namespace Sims3.UI.Tests
 			Assert.Equal(saves + 1, Count("CASModel.RequestSaveHousehold("));
 		}
 
+		// The family screen's Accept saves nothing while the model refuses the household's name.
+		[Fact]
+		public void AcceptWithAnInvalidHouseholdNameSavesNothing()
+		{
+			SetHousehold("Ann");
+			GameStandIn.Set("CASModel.IsValidHouseholdName", "false");
+			EnterCas();
+			Assert.Contains("CAF 0x0", Host.Execute("click 0x05DBA007"));
+			int saves = Count("CASModel.RequestSaveHousehold(");
+			Host.Execute("click 0x100");
+			Assert.Contains("CASModel.IsValidHouseholdName() => false", Calls());
+			Assert.Equal(saves, Count("CASModel.RequestSaveHousehold("));
+		}
+
 		// A member without a name stops the accept: the required-items dialog comes up instead of
 		// the family screen, with its Accept disabled, and Cancel leaves the household unsaved.
 		[Fact]
