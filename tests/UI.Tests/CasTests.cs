@@ -154,6 +154,20 @@ namespace Sims3.UI.Tests
 			Assert.Equal(saves + 1, Count("CASModel.RequestSaveHousehold("));
 		}
 
+		// The family screen's Accept saves nothing while the model refuses the household's name.
+		[Fact]
+		public void AcceptWithAnInvalidHouseholdNameSavesNothing()
+		{
+			SetHousehold("Ann");
+			GameStandIn.Set("CASModel.IsValidHouseholdName", "false");
+			EnterCas();
+			Assert.Contains("CAF 0x0", Host.Execute("click 0x05DBA007"));
+			int saves = Count("CASModel.RequestSaveHousehold(");
+			Host.Execute("click 0x100");
+			Assert.Contains("CASModel.IsValidHouseholdName() => false", Calls());
+			Assert.Equal(saves, Count("CASModel.RequestSaveHousehold("));
+		}
+
 		// A member without a name stops the accept: the required-items dialog comes up instead of
 		// the family screen, with its Accept disabled, and Cancel leaves the household unsaved.
 		[Fact]
@@ -170,21 +184,26 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CAF 0x0", screen);
 		}
 	
-		// J10: the hair sheet lists the model's two hair parts; picking the second, not worn, adds it
-		// with its base design.
+		// J10: the hair sheet lists the model's two hair parts with their base designs from src/Data;
+		// picking the worn one commits the design to it, picking the other adds that part.
 		[Fact]
-		public void HairSheetAddsThePickedHair()
+		public void HairSheetCommitsOrAddsThePickedHair()
 		{
 			SetHousehold("Ann");
 			SetParts("Hair", "HairShort", "HairLong");
+			GameStandIn.Set("CASModel.GetWornParts", "1");
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("HairLong").ToString());
+			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "Hair");
 			EnterCas();
 			Host.Execute("click 0x777001");
 			string screen = Host.Execute("click 0x5DB9C03");
 			Assert.Contains("CASHair 0x0", screen);
 			Host.Execute("pick 0x5DBCF21 1");
-			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairLong\""));
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestCommitPresetToPart(") && c.Contains("part=\"HairLong\""));
+			Host.Execute("pick 0x5DBCF21 0");
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairShort\""));
 		}
-	
+
 		// J10: personality: two traits picked go to the model; with the cap of two reached, Add
 		// refuses a third.
 		[Fact]
