@@ -206,6 +206,49 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// The catalog's product filter: checking the base game's cell leaves only the base game's products.
+		[Fact]
+		public void ProductFilterNarrowsTheCatalog()
+		{
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			GameStandIn.Set("Featured.Name", "Store Sofa");
+			BuildBuyProduct baseGame = Product("Chair A", 100);
+			baseGame.ProductResourceKey = new ResourceKey(1, 0, ResourceUtils.ProductVersionToGroupId(ProductVersion.BaseGame));
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { baseGame, GameStandIn.Create<Sims3.UI.Store.IFeaturedStoreItem>("Featured") });
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				string screen = Host.Execute("click 0x6E8E6D0");
+				Assert.Contains("\"Store Sofa\"", screen);
+				Assert.Contains("\"§100\"", screen);
+				string opened = Host.Execute("click 0x2202");
+				Assert.Contains("CatalogProductFilter 0xB4EF550", opened);
+				// The newest check box of the filter's cells is the last one, the base game's. A modal dialog
+				// that another test left standing would take the click first: it is set aside meanwhile.
+				WindowBase dialogs = UIManager.GetUITopWindow().GetChildByID((uint)UICategory.Dialogs, false);
+				bool shown = dialogs.Visible;
+				List<uint> modals = new List<uint>();
+				for (uint modal = Host.NativeUI.GetModalWindow(); modal != 0; modal = Host.NativeUI.GetModalWindow())
+				{
+					Host.NativeUI.EndModal(modal);
+					Host.NativeUI.DestroyWindow(modal);
+					modals.Insert(0, modal);
+				}
+				dialogs.Visible = false;
+				screen = Host.Execute("click 1");
+				dialogs.Visible = shown;
+				modals.ForEach(modal => Host.NativeUI.BeginModal(modal));
+				Assert.DoesNotContain("\"Store Sofa\"", screen);
+				Assert.Contains("\"§100\"", screen);
+			}
+			finally
+			{
+				Leave("BuyModel.GetShowBuyProduct", "Featured.Name", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
 		// The sell panel comes up for the object the hand tool lifts, with the price the game offers for it;
 		// an object the game will not buy back shows why instead of how to sell it.
 		[Theory]
