@@ -372,5 +372,28 @@ namespace Sims3.UI.Tests
 				Leave("BuyModel.GetShowBuyProduct");
 			}
 		}
+	
+		// J14 in buy mode, as far as it goes here: buy mode brings the build/buy compositor up, its design
+		// button turns it on for the next object picked, and the hand tool turns it off.
+		[Fact]
+		public void DesignButtonTurnsTheCompositorOnAndTheHandToolOff()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.False(BBCompositorManager.Instance.CompositorEnabled);
+				int entered = Count("BuyModel.OnEnteredDesignMode()");
+				Assert.Contains("Button 0x5B70760 [selected]", Host.Execute("click 0x5B70760"));
+				Assert.Equal(entered + 1, Count("BuyModel.OnEnteredDesignMode()"));
+				Assert.True(BBCompositorManager.Instance.CompositorEnabled);
+				Assert.Contains("Button 0x5B70640 [selected]", Host.Execute("click 0x5B70640"));
+				Assert.False(BBCompositorManager.Instance.CompositorEnabled);
+			}
+			finally
+			{
+				Leave();
+			}
+		}
 	}
 }
