@@ -338,5 +338,49 @@ namespace Sims3.UI.Tests
 				LoadingScreenController.UnloadNow();
 			}
 		}
+
+		// The moving model's sims of one side, each one the model lets move.
+		private static void SetSims(bool source, params string[] names)
+		{
+			string sims = "Mover.GetSims(" + source + ")";
+			GameStandIn.Set(sims, names.Length.ToString());
+			for (int i = 0; i < names.Length; i++)
+			{
+				GameStandIn.Set(sims + "." + (i + 1), "true");
+				GameStandIn.Set(sims + "." + (i + 1) + ".Key", names[i]);
+				GameStandIn.Set(names[i] + ".FullName", names[i] + " Sim");
+			}
+		}
+
+		// J33: the moving dialog with two sims on each side moves the one picked across, and OK, confirmed,
+		// has the moving model apply it.
+		[Fact]
+		public void MoveDialogMovesTheSimPickedAcrossAndApplies()
+		{
+			string[] sims = { "Ann", "Bob", "Cy", "Di" };
+			try
+			{
+				SetSims(true, sims[0], sims[1]);
+				SetSims(false, sims[2], sims[3]);
+				Host.Execute("call Sims3.UI.MoveDialog.Show Mover");
+				string screen = Host.Execute("call Sims3.UI.MoveDialog.Run");
+				Assert.Matches("ItemGrid 0x19\\n(.*\\n)*?.*\"Ann Sim\"\\n(.*\\n)*?.*\"Bob Sim\"\\n(.*\\n)*? *ItemGrid 0x119\\n(.*\\n)*?.*\"Cy Sim\"\\n(.*\\n)*?.*\"Di Sim\"", screen);
+				// With no sim picked the arrow moves nobody.
+				screen = Host.Execute("click 5");
+				Assert.Matches("ItemGrid 0x19\\n(.*\\n)*?.*\"Bob Sim\"\\n(.*\\n)*? *ItemGrid 0x119", screen);
+				Host.Execute("pick 0x19 1");
+				screen = Host.Execute("click 5");
+				Assert.Matches("ItemGrid 0x119\\n(.*\\n)*?.*\"Bob Sim\"", screen);
+				Host.Execute("click 3");
+				screen = Host.Execute("click 2");
+				Assert.Contains("Mover.Apply()", Calls());
+				Assert.Contains("Sims3.UI.MoveDialog.Run => Accepted", screen);
+			}
+			finally
+			{
+				MoveDialog.Shutdown();
+				RemoveAnswers("Mover.", sims[0], sims[1], sims[2], sims[3]);
+			}
+		}
 	}
 }
