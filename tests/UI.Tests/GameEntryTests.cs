@@ -382,5 +382,51 @@ namespace Sims3.UI.Tests
 				RemoveAnswers("Mover.", sims[0], sims[1], sims[2], sims[3]);
 			}
 		}
+
+		// J33: the real estate dialog lists two owned properties and sells the second one picked; of two
+		// properties for sale, one dearer than the household's funds can't be bought, the other can.
+		[Fact]
+		public void RealEstateSellsThePropertyPickedAndBuysOnlyWhatFundsAllow()
+		{
+			try
+			{
+				GameStandIn.Set("Owned", "2");
+				GameStandIn.Set("Owned.1.PropertyType", "PrivateLot");
+				GameStandIn.Set("Owned.1.LocalizedName", "Beach");
+				GameStandIn.Set("Owned.2.PropertyType", "PrivateLot");
+				GameStandIn.Set("Owned.2.LocalizedName", "Lake");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale", "2");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.1.Name", "Castle");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.1.Cost", "90000");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.2.Name", "Cabin");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.2.Cost", "800");
+				GameStandIn.Set("BuyModel.AvailableFunds", "1000");
+				string screen = Host.Execute("call Sims3.UI.RealEstateDialog.Show Owned");
+				Assert.Matches("TableContainer 0x3\\n(.*\\n)*?.*\"Beach\"\\n(.*\\n)*?.*\"Lake\"", screen);
+				Assert.Contains("Button 0x10 \"Sell\" [disabled]", screen);
+				// The table's grid has three cells to a row: the second row begins at cell 3.
+				Host.Execute("pick 0x3 3");
+				screen = Host.Execute("click 0x10");
+				Assert.Contains(Calls(), c => c.StartsWith("RealEstateModel.SellProperty("));
+				Assert.Matches("TableContainer 0x3\\n(.*\\n)*?.*\"Beach\"", screen);
+				Assert.DoesNotContain("\"Lake\"", screen);
+
+				Host.Execute("click 0x14");
+				// The table lists Cabin, then Castle.
+				screen = Host.Execute("pick 0x18 3");
+				Assert.Contains("Button 0x17 \"Buy\" [disabled]", screen);
+				Host.Execute("click 0x17");
+				Assert.DoesNotContain("RealEstateModel.GetPropertiesForSale.1.Buy()", Calls());
+				screen = Host.Execute("pick 0x18 0");
+				Assert.Contains("Button 0x17 \"Buy\"\n", screen);
+				Host.Execute("click 0x17");
+				Assert.Contains("RealEstateModel.GetPropertiesForSale.2.Buy()", Calls());
+			}
+			finally
+			{
+				Host.Execute("click 1");
+				RemoveAnswers("Owned", "RealEstateModel.", "BuyModel.");
+			}
+		}
 	}
 }
