@@ -227,11 +227,13 @@ namespace Sims3.Game
 			{
 				return Default(type, null);
 			}
-			if (into == null && !sObjects.TryGetValue(name, out into) || !type.IsInstanceOfType(into))
+			// An object made through its constructor is kept for the arguments it was made from.
+			string kept = name + (type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? "" : Arguments(type, name));
+			if (into == null && !sObjects.TryGetValue(kept, out into) || !type.IsInstanceOfType(into))
 			{
 				into = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : Construct(type, name);
 			}
-			sObjects[name] = into;
+			sObjects[kept] = into;
 			foreach (MemberInfo member in type.GetMembers(BindingFlags.Public | BindingFlags.Instance))
 			{
 				FieldInfo field = member as FieldInfo;
@@ -250,9 +252,22 @@ namespace Sims3.Game
 
 		// A class without a parameterless constructor: made through its longest constructor when something is set
 		// under one of its arguments ("name.argument"; the others default), else left uninitialized.
+		private static ConstructorInfo LongestConstructor(Type type)
+		{
+			return type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+		}
+
+		// The constructor arguments set for a name, as text.
+		private static string Arguments(Type type, string name)
+		{
+			ConstructorInfo constructor = LongestConstructor(type);
+			object answer;
+			return constructor == null ? "" : "(" + string.Join(", ", constructor.GetParameters().Select(p => Answers.TryGetValue(name + "." + p.Name, out answer) ? p.Name + "=" + answer : "")) + ")";
+		}
+
 		private static object Construct(Type type, string name)
 		{
-			ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+			ConstructorInfo constructor = LongestConstructor(type);
 			if (constructor == null || !constructor.GetParameters().Any(p => IsSet(name + "." + p.Name)))
 			{
 				return RuntimeHelpers.GetUninitializedObject(type);

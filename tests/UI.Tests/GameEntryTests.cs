@@ -246,47 +246,80 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
-		// cancelled; an occupied lot goes through eviction first.
-		[Fact]
-		public void EditTownBulldozesTheLotPickedOnceConfirmed()
+		// The player picks a lot's map tag in edit town.
+		private static string PickOnMap(ulong lotId, MaptagTypes type)
 		{
+			GameStandIn.Raise("EditTownModel.MaptagSelected", lotId, type);
+			return Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
+		// cancelled; an occupied lot goes through eviction first. The library lists two households; the second,
+		// selected and placed on an empty house picked on the map, its purchase confirmed, is placed from it.
+		[Fact]
+		public void EditTownBulldozesLotsAndPlacesFromTheLibrary()
+		{
+			const string library = "EditTownModel.GetExportBinInfoList";
 			try
 			{
+				GameStandIn.Set(library, "2");
+				string[] households = { "Goths", "Pleasants" };
+				for (int i = 1; i <= 2; i++)
+				{
+					GameStandIn.Set(library + "." + i + ".householdName", households[i - 1]);
+					GameStandIn.Set(library + "." + i + ".householdId", (10 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".lotId", ulong.MaxValue.ToString());
+					GameStandIn.Set(library + "." + i + ".LotTypeFilter", "1");
+					GameStandIn.Set(library + "." + i + ".contentId", (20 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".binType", "Household");
+				}
 				Host.Enter(Responder.GameSubState.EditTown, 0);
 				Host.Frames(Host.kFramesPerCommand);
 				Host.Execute("click 0x53AFAD22");
 				GameStandIn.Set("EditTownModel.GetLotValidity", "Valid");
 				GameStandIn.Set("EditTownModel.FindLotBinInfo.LotId", "301");
 				GameStandIn.Set("EditTownModel.FindLotBinInfo.householdId", ulong.MaxValue.ToString());
-				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
-				string screen = Host.Frames(Host.kFramesPerCommand);
+				string screen = PickOnMap(301UL, MaptagTypes.AvailableEmptyLot);
 				Assert.Contains("Text 0x1 \"Ui/Caption/GameEntry/EditTown:BulldozeConfirm\"", screen);
 				int bulldozed = Count("EditTownModel.BulldozeLot(");
 				Host.Execute("click 3");
 				Assert.Equal(bulldozed, Count("EditTownModel.BulldozeLot("));
-				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
-				Host.Frames(Host.kFramesPerCommand);
+				PickOnMap(301UL, MaptagTypes.AvailableEmptyLot);
 				Host.Execute("click 2");
 				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot(301)"));
 
 				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.LotId", "302");
 				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.householdId", "9");
 				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.HouseholdName", "Goths");
-				GameStandIn.Raise("EditTownModel.MaptagSelected", 302UL, MaptagTypes.AvailableHousehold);
-				screen = Host.Frames(Host.kFramesPerCommand);
+				screen = PickOnMap(302UL, MaptagTypes.AvailableHousehold);
 				Assert.Contains("\"Ui/Caption/GameEntry/EditTown:BulldozeWarning (Goths)\"", screen);
 				screen = Host.Execute("click 2");
 				Assert.Contains("Text 0xE7A40004 \"Goths\"", screen);
 				Host.Execute("click 0xE7A40003");
 				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot("));
 				Assert.DoesNotContain(Calls(), c => c.StartsWith("EditTownModel.EvictHousehold("));
+
+				Host.Execute("pick 0x43A1F901 1");
+				object second = GameStandIn.Build(typeof(UIBinInfo), library + ".2");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.SetCurrentSelection(") && c.EndsWith(", Library)"));
+				// The game tells the UI which item is now selected.
+				GameStandIn.Raise("EditTownModel.ItemSelected", second, InfoSource.Library);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("TextEdit 0x36FC9724 \"Pleasants\"", screen);
+				Host.Execute("click 0x36FC9701");
+				GameStandIn.Set("EditTownModel.PayForLot", "true");
+				GameStandIn.Set("EditTownModel.FindLotBinInfo.LotId", "401");
+				GameStandIn.Set("BinModel.GetLotInfo.lotAddress", "1 Elm Street");
+				screen = PickOnMap(401UL, MaptagTypes.AvailableEmptyHouse);
+				Assert.Contains("Text 0xBFF301 \"1 Elm Street\"", screen);
+				Host.Execute("click 0xBFF103");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.PlaceFromExportBin(") && c.EndsWith(", 401, MoveIn)"));
 			}
 			finally
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
-				RemoveAnswers("EditTownModel.");
+				RemoveAnswers("EditTownModel.", "BinModel.");
 			}
 		}
 
