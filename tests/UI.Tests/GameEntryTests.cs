@@ -255,7 +255,8 @@ namespace Sims3.UI.Tests
 
 		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
 		// cancelled; an occupied lot goes through eviction first. The library lists two households; the second,
-		// selected and placed on an empty house picked on the map, its purchase confirmed, is placed from it.
+		// selected and placed on an empty house picked on the map, its purchase confirmed, is placed from it; a
+		// household's new name given in the change-info dialog and an empty lot's new type reach the model.
 		[Fact]
 		public void EditTownBulldozesLotsAndPlacesFromTheLibrary()
 		{
@@ -314,12 +315,43 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0xBFF301 \"1 Elm Street\"", screen);
 				Host.Execute("click 0xBFF103");
 				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.PlaceFromExportBin(") && c.EndsWith(", 401, MoveIn)"));
+
+				// A household in town: its info changed through the change-info dialog reaches the model.
+				GameStandIn.Set("InTown.householdName", "Goths");
+				GameStandIn.Set("InTown.lotName", "Elm House");
+				GameStandIn.Set("InTown.binType", "InWorldHousehold");
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "InTown"), InfoSource.World);
+				Host.Execute("click 0x36FC9704");
+				screen = Host.Execute("type 0xE7BE7DC4 Munsters");
+				Assert.Contains("TextEdit 0xE7BE7DC6 \"Elm House\"", screen);
+				Host.Execute("click 0xE7BE7DC1");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.SetHouseholdLotDescription(") && c.Contains(", \"Munsters\", ") && c.Contains("\"Elm House\""));
+
+				// An empty lot made a community lot of the second type the game offers.
+				GameStandIn.Set("EditTownModel.LotIsEmpty", "true");
+				GameStandIn.Set("EditTownModel.ChangeLotType", "true");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes", "2");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.1.Key", "kDormBasic");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.1", "Dorm");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.2.Key", "kDormSocial");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.2", "Social dorm");
+				GameStandIn.Set("EmptyLot.lotId", "501");
+				GameStandIn.Set("EmptyLot.binType", "InWorldLot");
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "EmptyLot"), InfoSource.World);
+				Host.Execute("click 0x36FC9709");
+				screen = Host.Execute("click 3");
+				Assert.Contains("Button 0x20 \"OK\" [disabled]", screen);
+				Host.Execute("pick 4 2");
+				screen = Host.Execute("click 32");
+				Assert.Contains("EditTownModel.ChangeLotType(501, False, Commercial, kDormSocial, " , string.Join("\n", Calls()));
+				Assert.Contains("\"Ui/Caption/EditTown/ChangeLotType:SuccessSocial dorm\"", screen);
+				Host.Execute("click 2");
 			}
 			finally
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
-				RemoveAnswers("EditTownModel.", "BinModel.");
+				RemoveAnswers("EditTownModel.", "BinModel.", "InTown.", "EmptyLot.");
 			}
 		}
 
