@@ -343,7 +343,7 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Button 0x20 \"OK\" [disabled]", screen);
 				Host.Execute("pick 4 2");
 				screen = Host.Execute("click 32");
-				Assert.Contains("EditTownModel.ChangeLotType(501, False, Commercial, kDormSocial, " , string.Join("\n", Calls()));
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.ChangeLotType(501, False, Commercial, kDormSocial, "));
 				Assert.Contains("\"Ui/Caption/EditTown/ChangeLotType:SuccessSocial dorm\"", screen);
 				Host.Execute("click 2");
 			}

@@ -63,6 +63,7 @@ namespace Sims3.SimIFace
 
 		private readonly Dictionary<uint, Node> mNodes = new Dictionary<uint, Node>();
 		private readonly Dictionary<uint, List<Node>> mLayouts = new Dictionary<uint, List<Node>>();
+		private readonly System.Collections.Concurrent.ConcurrentQueue<uint> mDropped = new System.Collections.Concurrent.ConcurrentQueue<uint>();
 		private readonly Dictionary<uint, Hook> mHooks = new Dictionary<uint, Hook>();
 		private readonly Dictionary<ulong, string> mLayoutFiles = new Dictionary<ulong, string>();
 		private readonly Dictionary<string, uint> mCustomControlIds = new Dictionary<string, uint>();
@@ -103,6 +104,11 @@ namespace Sims3.SimIFace
 		// One frame: every ready task once, then finished effects, then Tick to the windows that asked.
 		public void RunFrame()
 		{
+			uint dropped;
+			while (mDropped.TryDequeue(out dropped))
+			{
+				mNodes.Remove(dropped);
+			}
 			Simulator.RunFrame();
 			List<KeyValuePair<uint, uint>> pending = new List<KeyValuePair<uint, uint>>(mPending);
 			mPending.Clear();
@@ -475,7 +481,10 @@ namespace Sims3.SimIFace
 				}
 			}
 			uint layout = NewNode(0).Handle;
-			mLayouts[layout] = roots;
+			lock (mLayouts)
+			{
+				mLayouts[layout] = roots;
+			}
 			if (parent != null)
 			{
 				foreach (Node root in roots)
@@ -589,7 +598,12 @@ namespace Sims3.SimIFace
 		private void DestroyLayoutWindows(uint layoutHandle)
 		{
 			List<Node> roots;
-			if (mLayouts.TryGetValue(layoutHandle, out roots))
+			bool found;
+			lock (mLayouts)
+			{
+				found = mLayouts.TryGetValue(layoutHandle, out roots);
+			}
+			if (found)
 			{
 				foreach (Node root in roots)
 				{
@@ -704,12 +718,22 @@ namespace Sims3.SimIFace
 			return Load(key, FindByID(mMain, parentID, true));
 		}
 
-		// Frees the layout itself; its windows stay where they were added until ShutdownLayout takes them down
-		// (the UI's layouts are freed this way, some only when their wrapper is collected).
+		// Images, hit masks and effects are freed by the UI's finalizers too, on the collector's thread: their
+		// entries go at the start of the next frame.
+		private void Drop(uint handle)
+		{
+			mDropped.Enqueue(handle);
+		}
+
+		// Frees the layout itself; its windows stay where they were added until ShutdownLayout takes them down.
+		// The UI frees some layouts only when their wrapper is collected, on the collector's thread: only the
+		// layout list, under its lock, is touched.
 		public void DestroyLayout(uint layoutHandle)
 		{
-			mLayouts.Remove(layoutHandle);
-			mNodes.Remove(layoutHandle);
+			lock (mLayouts)
+			{
+				mLayouts.Remove(layoutHandle);
+			}
 		}
 
 		public void ShutdownLayout(uint layoutHandle)
@@ -729,12 +753,12 @@ namespace Sims3.SimIFace
 
 		public void DestroyUIImage(uint imageHandle)
 		{
-			mNodes.Remove(imageHandle);
+			Drop(imageHandle);
 		}
 
 		public void DestroyUIHitMask(uint hitMaskHandle)
 		{
-			mNodes.Remove(hitMaskHandle);
+			Drop(hitMaskHandle);
 		}
 
 		// No thumbnails are rendered here: the placeholder stands.
@@ -784,7 +808,12 @@ namespace Sims3.SimIFace
 		public uint GetWindowByExportID(uint layoutHandle, int exportID)
 		{
 			List<Node> roots;
-			if (mLayouts.TryGetValue(layoutHandle, out roots))
+			bool known;
+			lock (mLayouts)
+			{
+				known = mLayouts.TryGetValue(layoutHandle, out roots);
+			}
+			if (known)
 			{
 				foreach (Node root in roots)
 				{
@@ -1249,7 +1278,7 @@ namespace Sims3.SimIFace
 
 		public void DestroyEffect(uint effectHandle)
 		{
-			mNodes.Remove(effectHandle);
+			Drop(effectHandle);
 		}
 
 		// An effect plays out on the next frame: its windows hear EffectFinished then.
