@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Sims3.SimIFace;
 using Sims3.Game;
+using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
 using Xunit;
 
@@ -491,6 +493,59 @@ namespace Sims3.UI.Tests
 			{
 				Host.Execute("click 1");
 				RemoveAnswers("Owned", "RealEstateModel.", "BuyModel.");
+			}
+		}
+
+		// The other loading screens: a saved game's shows its household, a trip's names the destination and
+		// plays its loop, CAS's entry screen names the CAS mode, its exit screen and the lot mini-load come up
+		// and go; the mini-load stops when the game's screen-masked step does not go on.
+		[Fact]
+		public void OtherLoadingScreensComeUpAndGo()
+		{
+			try
+			{
+				GameStandIn.Set("Save.mHouseholdName", "Goths");
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadSaveGameLoadingScreen Save");
+				Assert.Contains("Text 0x6EB5211 \"Goths\"", screen);
+				LoadingScreenController.UnloadNow();
+
+				screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadTravellingLoadingScreen Paris Paris false false");
+				Assert.Contains("Text 0x6EB5220 \"Ui/Caption/TravelLoadingScreen:TravelingTo (Paris)\"", screen);
+				Assert.Contains("HudModel.PlayLoadLoopAudio(Paris)", Calls());
+				int stops = Count("HudModel.StopLoadLoopAudio()");
+				LoadingScreenController.UnloadNow();
+				Assert.Equal(stops + 1, Count("HudModel.StopLoadLoopAudio()"));
+
+				GameStandIn.Set("CASModel.CASMode", "Stylist");
+				screen = Host.Execute("call Sims3.UI.CAS.LoadScreen.Show");
+				Assert.Contains("Text 0x1 \"Ui/Caption/CAS/Loadscreen:StylingCaption\"", screen);
+				screen = Host.Execute("call Sims3.UI.CAS.LoadScreen.Close");
+				Assert.DoesNotContain("StylingCaption", screen);
+
+				int delays = Count("HudModel.DelayNextStateStartup()");
+				Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Show false");
+				Assert.Equal(delays + 1, Count("HudModel.DelayNextStateStartup()"));
+				Assert.True(CASExitLoadScreen.Loading());
+				// Closed, it stays its minimum time, then fades out.
+				Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Close");
+				Stopwatch waited = Stopwatch.StartNew();
+				while (CASExitLoadScreen.Loading() && waited.ElapsedMilliseconds < 6000)
+				{
+					Thread.Sleep(100);
+					Host.Frames(1);
+				}
+				Assert.False(CASExitLoadScreen.Loading());
+
+				screen = Host.Execute("call Sims3.UI.GameEntry.MiniLoad.Show true 301 Masked Loaded Unmasked null");
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Masked(null)", Calls());
+				Assert.DoesNotContain("Loaded(null)", Calls());
+				Assert.False(MiniLoad.Loading);
+			}
+			finally
+			{
+				LoadingScreenController.UnloadNow();
+				RemoveAnswers("Save.", "CASModel.");
 			}
 		}
 	}
