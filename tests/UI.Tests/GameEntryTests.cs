@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -546,6 +547,44 @@ namespace Sims3.UI.Tests
 			{
 				LoadingScreenController.UnloadNow();
 				RemoveAnswers("Save.", "CASModel.");
+			}
+		}
+
+		// J7: with interactive loading on, the loader asks to find one of two objects; its object found scores
+		// its points and the loader asks for the other; the other, not yet asked for, can't be clicked.
+		[Fact]
+		public void InteractiveLoaderScoresTheObjectFound()
+		{
+			FindableObject lamp = new FindableObject { mLocalizedFindText = "Find the lamp", mButtonIds = new ulong[] { 0x100 }, mPointValue = 10 };
+			FindableObject cat = new FindableObject { mLocalizedFindText = "Find the cat", mButtonIds = new ulong[] { 0x101 }, mPointValue = 20 };
+			try
+			{
+				DeviceConfig.SetOption("EnableInteractiveLoading", 1);
+				// The host hands the UI its interactive screens.
+				LoadingScreenController.sInteractiveLoadScreens = new List<InteractiveLoadingData>();
+				for (int i = 0; i < 2; i++)
+				{
+					LoadingScreenController.sInteractiveLoadScreens.Add(new InteractiveLoadingData { mLayoutName = "InteractiveLoadingScreen", mFindables = new List<FindableObject> { lamp, cat } });
+				}
+				LoadingScreenController.ClearPointsEarned();
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
+				FindableObject asked = screen.Contains("\"Find the lamp\"") ? lamp : cat;
+				FindableObject other = asked == lamp ? cat : lamp;
+				Assert.Contains("Text 0xFDAE9B0 \"" + asked.mLocalizedFindText + "\"", screen);
+				screen = Host.Execute("click 0x" + other.mButtonIds[0].ToString("X"));
+				Assert.StartsWith("Nothing took", screen);
+				Assert.Equal(0, LoadingScreenController.GetPointsEarnedDuringLastLoad());
+				screen = Host.Execute("click 0x" + asked.mButtonIds[0].ToString("X"));
+				Assert.Equal(asked.mPointValue, LoadingScreenController.GetPointsEarnedDuringLastLoad());
+				Assert.Contains("Text 0xFDAE9F0 \"Gameplay/Systems/InteractiveLoad:PointsEarned (" + asked.mPointValue + ")\"", screen);
+				Assert.Contains("Text 0xFDAE9B0 \"" + other.mLocalizedFindText + "\"", screen);
+			}
+			finally
+			{
+				LoadingScreenController.UnloadNow();
+				LoadingScreenController.sInteractiveLoadScreens = null;
+				LoadingScreenController.ClearPointsEarned();
+				DeviceConfig.SetOption("EnableInteractiveLoading", 0);
 			}
 		}
 	}
