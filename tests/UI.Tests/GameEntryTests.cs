@@ -256,6 +256,22 @@ namespace Sims3.UI.Tests
 			return Host.Frames(Host.kFramesPerCommand);
 		}
 
+		// Two households without a lot in a list of the game's, their bin info made from its constructor's
+		// arguments (under "list.K" + info), with content IDs after the one given.
+		private static void SetHouseholds(string list, string info, int contentIds)
+		{
+			string[] households = { "Goths", "Pleasants" };
+			GameStandIn.Set(list, households.Length.ToString());
+			for (int i = 1; i <= households.Length; i++)
+			{
+				string item = list + "." + i + info;
+				GameStandIn.Set(item + ".householdName", households[i - 1]);
+				GameStandIn.Set(item + ".contentId", (contentIds + i).ToString());
+				GameStandIn.Set(item + ".binType", "Household");
+				GameStandIn.Set(item + ".lotId", ulong.MaxValue.ToString());
+			}
+		}
+
 		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
 		// cancelled; an occupied lot goes through eviction first. The library lists two households; the second,
 		// selected and placed on an empty house picked on the map, its purchase confirmed, is placed from it; a
@@ -266,16 +282,11 @@ namespace Sims3.UI.Tests
 			const string library = "EditTownModel.GetExportBinInfoList";
 			try
 			{
-				GameStandIn.Set(library, "2");
-				string[] households = { "Goths", "Pleasants" };
+				SetHouseholds(library, "", 20);
 				for (int i = 1; i <= 2; i++)
 				{
-					GameStandIn.Set(library + "." + i + ".householdName", households[i - 1]);
 					GameStandIn.Set(library + "." + i + ".householdId", (10 + i).ToString());
-					GameStandIn.Set(library + "." + i + ".lotId", ulong.MaxValue.ToString());
 					GameStandIn.Set(library + "." + i + ".LotTypeFilter", "1");
-					GameStandIn.Set(library + "." + i + ".contentId", (20 + i).ToString());
-					GameStandIn.Set(library + "." + i + ".binType", "Household");
 				}
 				Host.Enter(Responder.GameSubState.EditTown, 0);
 				Host.Frames(Host.kFramesPerCommand);
@@ -585,6 +596,64 @@ namespace Sims3.UI.Tests
 				LoadingScreenController.sInteractiveLoadScreens = null;
 				LoadingScreenController.ClearPointsEarned();
 				DeviceConfig.SetOption("EnableInteractiveLoading", 0);
+			}
+		}
+
+		// J8 import: of two households in the library bin, the second picked and placed, on a house picked on
+		// the map and bought unfurnished, is played there; where the game finds no lot it can afford, the
+		// flow says so and goes no further.
+		[Fact]
+		public void PlayFlowImportPlaysTheHouseholdPickedFromTheBin()
+		{
+			const string bin = "BinModel.ExportBinContents";
+			try
+			{
+				SetHouseholds(bin, ".BinInfo", 30);
+				for (int i = 1; i <= 2; i++)
+				{
+					string item = bin + "." + i;
+					GameStandIn.Set(item + ".Type", "Household");
+					GameStandIn.Set(item + ".ContentId", (30 + i).ToString());
+					GameStandIn.Set(item + ".LotId", ulong.MaxValue.ToString());
+					GameStandIn.Set(item + ".HasHumanSims", "true");
+					// The game finds a bin item by its content ID.
+					GameStandIn.Set("BinModel.FindExportBinInfo(" + (30 + i) + ")", item);
+				}
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.MainMenuNewGame);
+				Host.Execute("click 0xAB003");
+
+				// The first: the game finds no lot the household can afford.
+				GameStandIn.Set("PlayFlowModel.CheckLotAvailability", "NoneAffordable");
+				Host.Execute("pick 0xAE001 0");
+				string screen = Host.Execute("click 0x36FC9701");
+				Assert.Contains("\"Ui/Caption/GameEntry/PlayFlow/Instructions/Title:ErrorNoneAffordable\"", screen);
+				Host.Execute("click 0xAA201");
+
+				GameStandIn.Set("PlayFlowModel.CheckLotAvailability", "LotsAvailable");
+				screen = Host.Execute("pick 0xAE001 1");
+				Assert.Contains("TextEdit 0x36FC9724 \"Pleasants\"", screen);
+				Host.Execute("click 0x36FC9701");
+				Assert.Contains("PlayFlowModel.SelectedBinContentId = 32", Calls());
+				GameStandIn.Set("PlayFlowModel.GetLotPrice", "true");
+				GameStandIn.Set("PlayFlowModel.GetLotPrice.unfurnishedPrice", "500");
+				GameStandIn.Set("PlayFlowModel.GetLotPrice.furnishedPrice", "800");
+				GameStandIn.Set("BinModel.GetLotInfo.LotId", "601");
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 601UL, MaptagTypes.AvailableEmptyHouse);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Text 0xBFF201 \"§500\"", screen);
+				Host.Execute("click 0xBFF101");
+				Host.Execute("click 0xBFF103");
+				GameStandIn.Set("HudModel.IsPlayFlowState", "true");
+				Host.Execute("click 0xAA204");
+				Assert.Contains(Calls(), c => c.StartsWith("PlayFlowModel.PlayBinHousehold(") && c.EndsWith(", 601, False)"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("BinModel.", "PlayFlowModel.", "HudModel.");
 			}
 		}
 	}
