@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Sims3.SimIFace;
 using Sims3.Game;
+using Sims3.UI.CAS;
 using Sims3.UI.GameEntry;
 using Xunit;
 
@@ -246,47 +249,123 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
-		// cancelled; an occupied lot goes through eviction first.
-		[Fact]
-		public void EditTownBulldozesTheLotPickedOnceConfirmed()
+		// The player picks a lot's map tag in edit town.
+		private static string PickOnMap(ulong lotId, MaptagTypes type)
 		{
+			GameStandIn.Raise("EditTownModel.MaptagSelected", lotId, type);
+			return Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// Two households without a lot in a list of the game's, their bin info made from its constructor's
+		// arguments (under "list.K" + info), with content IDs after the one given.
+		private static void SetHouseholds(string list, string info, int contentIds)
+		{
+			string[] households = { "Goths", "Pleasants" };
+			GameStandIn.Set(list, households.Length.ToString());
+			for (int i = 1; i <= households.Length; i++)
+			{
+				string item = list + "." + i + info;
+				GameStandIn.Set(item + ".householdName", households[i - 1]);
+				GameStandIn.Set(item + ".contentId", (contentIds + i).ToString());
+				GameStandIn.Set(item + ".binType", "Household");
+				GameStandIn.Set(item + ".lotId", ulong.MaxValue.ToString());
+			}
+		}
+
+		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
+		// cancelled; an occupied lot goes through eviction first. The library lists two households; the second,
+		// selected and placed on an empty house picked on the map, its purchase confirmed, is placed from it; a
+		// household's new name given in the change-info dialog and an empty lot's new type reach the model.
+		[Fact]
+		public void EditTownBulldozesLotsAndPlacesFromTheLibrary()
+		{
+			const string library = "EditTownModel.GetExportBinInfoList";
 			try
 			{
+				SetHouseholds(library, "", 20);
+				for (int i = 1; i <= 2; i++)
+				{
+					GameStandIn.Set(library + "." + i + ".householdId", (10 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".LotTypeFilter", "1");
+				}
 				Host.Enter(Responder.GameSubState.EditTown, 0);
 				Host.Frames(Host.kFramesPerCommand);
 				Host.Execute("click 0x53AFAD22");
 				GameStandIn.Set("EditTownModel.GetLotValidity", "Valid");
 				GameStandIn.Set("EditTownModel.FindLotBinInfo.LotId", "301");
 				GameStandIn.Set("EditTownModel.FindLotBinInfo.householdId", ulong.MaxValue.ToString());
-				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
-				string screen = Host.Frames(Host.kFramesPerCommand);
+				string screen = PickOnMap(301UL, MaptagTypes.AvailableEmptyLot);
 				Assert.Contains("Text 0x1 \"Ui/Caption/GameEntry/EditTown:BulldozeConfirm\"", screen);
 				int bulldozed = Count("EditTownModel.BulldozeLot(");
 				Host.Execute("click 3");
 				Assert.Equal(bulldozed, Count("EditTownModel.BulldozeLot("));
-				GameStandIn.Raise("EditTownModel.MaptagSelected", 301UL, MaptagTypes.AvailableEmptyLot);
-				Host.Frames(Host.kFramesPerCommand);
+				PickOnMap(301UL, MaptagTypes.AvailableEmptyLot);
 				Host.Execute("click 2");
 				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot(301)"));
 
 				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.LotId", "302");
 				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.householdId", "9");
 				GameStandIn.Set("EditTownModel.FindHouseholdBinInfo.HouseholdName", "Goths");
-				GameStandIn.Raise("EditTownModel.MaptagSelected", 302UL, MaptagTypes.AvailableHousehold);
-				screen = Host.Frames(Host.kFramesPerCommand);
+				screen = PickOnMap(302UL, MaptagTypes.AvailableHousehold);
 				Assert.Contains("\"Ui/Caption/GameEntry/EditTown:BulldozeWarning (Goths)\"", screen);
 				screen = Host.Execute("click 2");
 				Assert.Contains("Text 0xE7A40004 \"Goths\"", screen);
 				Host.Execute("click 0xE7A40003");
 				Assert.Equal(bulldozed + 1, Count("EditTownModel.BulldozeLot("));
 				Assert.DoesNotContain(Calls(), c => c.StartsWith("EditTownModel.EvictHousehold("));
+
+				Host.Execute("pick 0x43A1F901 1");
+				object second = GameStandIn.Build(typeof(UIBinInfo), library + ".2");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.SetCurrentSelection(") && c.EndsWith(", Library)"));
+				// The game tells the UI which item is now selected.
+				GameStandIn.Raise("EditTownModel.ItemSelected", second, InfoSource.Library);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("TextEdit 0x36FC9724 \"Pleasants\"", screen);
+				Host.Execute("click 0x36FC9701");
+				GameStandIn.Set("EditTownModel.PayForLot", "true");
+				GameStandIn.Set("EditTownModel.FindLotBinInfo.LotId", "401");
+				GameStandIn.Set("BinModel.GetLotInfo.lotAddress", "1 Elm Street");
+				screen = PickOnMap(401UL, MaptagTypes.AvailableEmptyHouse);
+				Assert.Contains("Text 0xBFF301 \"1 Elm Street\"", screen);
+				Host.Execute("click 0xBFF103");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.PlaceFromExportBin(") && c.EndsWith(", 401, MoveIn)"));
+
+				// A household in town: its info changed through the change-info dialog reaches the model.
+				GameStandIn.Set("InTown.householdName", "Goths");
+				GameStandIn.Set("InTown.lotName", "Elm House");
+				GameStandIn.Set("InTown.binType", "InWorldHousehold");
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "InTown"), InfoSource.World);
+				Host.Execute("click 0x36FC9704");
+				screen = Host.Execute("type 0xE7BE7DC4 Munsters");
+				Assert.Contains("TextEdit 0xE7BE7DC6 \"Elm House\"", screen);
+				Host.Execute("click 0xE7BE7DC1");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.SetHouseholdLotDescription(") && c.Contains(", \"Munsters\", ") && c.Contains("\"Elm House\""));
+
+				// An empty lot made a community lot of the second type the game offers.
+				GameStandIn.Set("EditTownModel.LotIsEmpty", "true");
+				GameStandIn.Set("EditTownModel.ChangeLotType", "true");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes", "2");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.1.Key", "kDormBasic");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.1", "Dorm");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.2.Key", "kDormSocial");
+				GameStandIn.Set("EditTownModel.GetCommercialSubTypes.2", "Social dorm");
+				GameStandIn.Set("EmptyLot.lotId", "501");
+				GameStandIn.Set("EmptyLot.binType", "InWorldLot");
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "EmptyLot"), InfoSource.World);
+				Host.Execute("click 0x36FC9709");
+				screen = Host.Execute("click 3");
+				Assert.Contains("Button 0x20 \"OK\" [disabled]", screen);
+				Host.Execute("pick 4 2");
+				screen = Host.Execute("click 32");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.ChangeLotType(501, False, Commercial, kDormSocial, "));
+				Assert.Contains("\"Ui/Caption/EditTown/ChangeLotType:SuccessSocial dorm\"", screen);
+				Host.Execute("click 2");
 			}
 			finally
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.Frames(Host.kFramesPerCommand);
-				RemoveAnswers("EditTownModel.");
+				RemoveAnswers("EditTownModel.", "BinModel.", "InTown.", "EmptyLot.");
 			}
 		}
 
@@ -336,6 +415,246 @@ namespace Sims3.UI.Tests
 				interval.SetValue(null, seconds);
 				RemoveAnswers("Town.", kTipPick);
 				LoadingScreenController.UnloadNow();
+			}
+		}
+
+		// The moving model's sims of one side, each one the model lets move.
+		private static void SetSims(bool source, params string[] names)
+		{
+			string sims = "Mover.GetSims(" + source + ")";
+			GameStandIn.Set(sims, names.Length.ToString());
+			for (int i = 0; i < names.Length; i++)
+			{
+				GameStandIn.Set(sims + "." + (i + 1), "true");
+				GameStandIn.Set(sims + "." + (i + 1) + ".Key", names[i]);
+				GameStandIn.Set(names[i] + ".FullName", names[i] + " Sim");
+			}
+		}
+
+		// J33: the moving dialog with two sims on each side moves the one picked across, and OK, confirmed,
+		// has the moving model apply it.
+		[Fact]
+		public void MoveDialogMovesTheSimPickedAcrossAndApplies()
+		{
+			string[] sims = { "Ann", "Bob", "Cy", "Di" };
+			try
+			{
+				SetSims(true, sims[0], sims[1]);
+				SetSims(false, sims[2], sims[3]);
+				Host.Execute("call Sims3.UI.MoveDialog.Show Mover");
+				string screen = Host.Execute("call Sims3.UI.MoveDialog.Run");
+				Assert.Matches("ItemGrid 0x19\\n(.*\\n)*?.*\"Ann Sim\"\\n(.*\\n)*?.*\"Bob Sim\"\\n(.*\\n)*? *ItemGrid 0x119\\n(.*\\n)*?.*\"Cy Sim\"\\n(.*\\n)*?.*\"Di Sim\"", screen);
+				// With no sim picked the arrow moves nobody.
+				screen = Host.Execute("click 5");
+				Assert.Matches("ItemGrid 0x19\\n(.*\\n)*?.*\"Bob Sim\"\\n(.*\\n)*? *ItemGrid 0x119", screen);
+				Host.Execute("pick 0x19 1");
+				screen = Host.Execute("click 5");
+				Assert.Matches("ItemGrid 0x119\\n(.*\\n)*?.*\"Bob Sim\"", screen);
+				Host.Execute("click 3");
+				screen = Host.Execute("click 2");
+				Assert.Contains("Mover.Apply()", Calls());
+				Assert.Contains("Sims3.UI.MoveDialog.Run => Accepted", screen);
+			}
+			finally
+			{
+				MoveDialog.Shutdown();
+				RemoveAnswers("Mover.", sims[0], sims[1], sims[2], sims[3]);
+			}
+		}
+
+		// J33: the real estate dialog lists two owned properties and sells the second one picked; of two
+		// properties for sale, one dearer than the household's funds can't be bought, the other can.
+		[Fact]
+		public void RealEstateSellsThePropertyPickedAndBuysOnlyWhatFundsAllow()
+		{
+			try
+			{
+				GameStandIn.Set("Owned", "2");
+				GameStandIn.Set("Owned.1.PropertyType", "PrivateLot");
+				GameStandIn.Set("Owned.1.LocalizedName", "Beach");
+				GameStandIn.Set("Owned.2.PropertyType", "PrivateLot");
+				GameStandIn.Set("Owned.2.LocalizedName", "Lake");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale", "2");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.1.Name", "Castle");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.1.Cost", "90000");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.2.Name", "Cabin");
+				GameStandIn.Set("RealEstateModel.GetPropertiesForSale.2.Cost", "800");
+				GameStandIn.Set("BuyModel.AvailableFunds", "1000");
+				string screen = Host.Execute("call Sims3.UI.RealEstateDialog.Show Owned");
+				Assert.Matches("TableContainer 0x3\\n(.*\\n)*?.*\"Beach\"\\n(.*\\n)*?.*\"Lake\"", screen);
+				Assert.Contains("Button 0x10 \"Sell\" [disabled]", screen);
+				// The table's grid has three cells to a row: the second row begins at cell 3.
+				Host.Execute("pick 0x3 3");
+				screen = Host.Execute("click 0x10");
+				Assert.Contains(Calls(), c => c.StartsWith("RealEstateModel.SellProperty("));
+				Assert.Matches("TableContainer 0x3\\n(.*\\n)*?.*\"Beach\"", screen);
+				Assert.DoesNotContain("\"Lake\"", screen);
+
+				Host.Execute("click 0x14");
+				// The table lists Cabin, then Castle.
+				screen = Host.Execute("pick 0x18 3");
+				Assert.Contains("Button 0x17 \"Buy\" [disabled]", screen);
+				Host.Execute("click 0x17");
+				Assert.DoesNotContain("RealEstateModel.GetPropertiesForSale.1.Buy()", Calls());
+				screen = Host.Execute("pick 0x18 0");
+				Assert.Contains("Button 0x17 \"Buy\"\n", screen);
+				Host.Execute("click 0x17");
+				Assert.Contains("RealEstateModel.GetPropertiesForSale.2.Buy()", Calls());
+			}
+			finally
+			{
+				// The dialog's OK trigger closes it (its grid's cells hold texts with the OK button's ID).
+				Host.Execute("trigger 0x042B0000");
+				RemoveAnswers("Owned", "RealEstateModel.", "BuyModel.");
+			}
+		}
+
+		// The other loading screens: a saved game's shows its household, a trip's names the destination and
+		// plays its loop, CAS's entry screen names the CAS mode, its exit screen and the lot mini-load come up
+		// and go; the mini-load stops when the game's screen-masked step does not go on.
+		[Fact]
+		public void OtherLoadingScreensComeUpAndGo()
+		{
+			try
+			{
+				GameStandIn.Set("Save.mHouseholdName", "Goths");
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadSaveGameLoadingScreen Save");
+				Assert.Contains("Text 0x6EB5211 \"Goths\"", screen);
+				LoadingScreenController.UnloadNow();
+
+				screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadTravellingLoadingScreen Paris Paris false false");
+				Assert.Contains("Text 0x6EB5220 \"Ui/Caption/TravelLoadingScreen:TravelingTo (Paris)\"", screen);
+				Assert.Contains("HudModel.PlayLoadLoopAudio(Paris)", Calls());
+				int stops = Count("HudModel.StopLoadLoopAudio()");
+				LoadingScreenController.UnloadNow();
+				Assert.Equal(stops + 1, Count("HudModel.StopLoadLoopAudio()"));
+
+				GameStandIn.Set("CASModel.CASMode", "Stylist");
+				screen = Host.Execute("call Sims3.UI.CAS.LoadScreen.Show");
+				Assert.Contains("Text 0x1 \"Ui/Caption/CAS/Loadscreen:StylingCaption\"", screen);
+				screen = Host.Execute("call Sims3.UI.CAS.LoadScreen.Close");
+				Assert.DoesNotContain("StylingCaption", screen);
+
+				int delays = Count("HudModel.DelayNextStateStartup()");
+				Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Show false");
+				Assert.Equal(delays + 1, Count("HudModel.DelayNextStateStartup()"));
+				Assert.True(CASExitLoadScreen.Loading());
+				// Closed, it stays its minimum time, then fades out.
+				Host.Execute("call Sims3.UI.CAS.CASExitLoadScreen.Close");
+				Stopwatch waited = Stopwatch.StartNew();
+				while (CASExitLoadScreen.Loading() && waited.ElapsedMilliseconds < 6000)
+				{
+					Thread.Sleep(100);
+					Host.Frames(1);
+				}
+				Assert.False(CASExitLoadScreen.Loading());
+
+				screen = Host.Execute("call Sims3.UI.GameEntry.MiniLoad.Show true 301 Masked Loaded Unmasked null");
+				Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Masked(null)", Calls());
+				Assert.DoesNotContain("Loaded(null)", Calls());
+				Assert.False(MiniLoad.Loading);
+			}
+			finally
+			{
+				LoadingScreenController.UnloadNow();
+				RemoveAnswers("Save.", "CASModel.");
+			}
+		}
+
+		// J7: with interactive loading on, the loader asks to find one of two objects; its object found scores
+		// its points and the loader asks for the other; the other, not yet asked for, can't be clicked.
+		[Fact]
+		public void InteractiveLoaderScoresTheObjectFound()
+		{
+			FindableObject lamp = new FindableObject { mLocalizedFindText = "Find the lamp", mButtonIds = new ulong[] { 0x100 }, mPointValue = 10 };
+			FindableObject cat = new FindableObject { mLocalizedFindText = "Find the cat", mButtonIds = new ulong[] { 0x101 }, mPointValue = 20 };
+			try
+			{
+				DeviceConfig.SetOption("EnableInteractiveLoading", 1);
+				// The host hands the UI its interactive screens.
+				LoadingScreenController.sInteractiveLoadScreens = new List<InteractiveLoadingData>();
+				for (int i = 0; i < 2; i++)
+				{
+					LoadingScreenController.sInteractiveLoadScreens.Add(new InteractiveLoadingData { mLayoutName = "InteractiveLoadingScreen", mFindables = new List<FindableObject> { lamp, cat } });
+				}
+				LoadingScreenController.ClearPointsEarned();
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
+				FindableObject asked = screen.Contains("\"Find the lamp\"") ? lamp : cat;
+				FindableObject other = asked == lamp ? cat : lamp;
+				Assert.Contains("Text 0xFDAE9B0 \"" + asked.mLocalizedFindText + "\"", screen);
+				screen = Host.Execute("click 0x" + other.mButtonIds[0].ToString("X"));
+				Assert.StartsWith("Nothing took", screen);
+				Assert.Equal(0, LoadingScreenController.GetPointsEarnedDuringLastLoad());
+				screen = Host.Execute("click 0x" + asked.mButtonIds[0].ToString("X"));
+				Assert.Equal(asked.mPointValue, LoadingScreenController.GetPointsEarnedDuringLastLoad());
+				Assert.Contains("Text 0xFDAE9F0 \"Gameplay/Systems/InteractiveLoad:PointsEarned (" + asked.mPointValue + ")\"", screen);
+				Assert.Contains("Text 0xFDAE9B0 \"" + other.mLocalizedFindText + "\"", screen);
+			}
+			finally
+			{
+				LoadingScreenController.UnloadNow();
+				LoadingScreenController.sInteractiveLoadScreens = null;
+				LoadingScreenController.ClearPointsEarned();
+				DeviceConfig.SetOption("EnableInteractiveLoading", 0);
+			}
+		}
+
+		// J8 import: of two households in the library bin, the second picked and placed, on a house picked on
+		// the map and bought unfurnished, is played there; where the game finds no lot it can afford, the
+		// flow says so and goes no further.
+		[Fact]
+		public void PlayFlowImportPlaysTheHouseholdPickedFromTheBin()
+		{
+			const string bin = "BinModel.ExportBinContents";
+			try
+			{
+				SetHouseholds(bin, ".BinInfo", 30);
+				for (int i = 1; i <= 2; i++)
+				{
+					string item = bin + "." + i;
+					GameStandIn.Set(item + ".Type", "Household");
+					GameStandIn.Set(item + ".ContentId", (30 + i).ToString());
+					GameStandIn.Set(item + ".LotId", ulong.MaxValue.ToString());
+					GameStandIn.Set(item + ".HasHumanSims", "true");
+					// The game finds a bin item by its content ID.
+					GameStandIn.Set("BinModel.FindExportBinInfo(" + (30 + i) + ")", item);
+				}
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.MainMenuNewGame);
+				Host.Execute("click 0xAB003");
+
+				// The first: the game finds no lot the household can afford.
+				GameStandIn.Set("PlayFlowModel.CheckLotAvailability", "NoneAffordable");
+				Host.Execute("pick 0xAE001 0");
+				string screen = Host.Execute("click 0x36FC9701");
+				Assert.Contains("\"Ui/Caption/GameEntry/PlayFlow/Instructions/Title:ErrorNoneAffordable\"", screen);
+				Host.Execute("click 0xAA201");
+
+				GameStandIn.Set("PlayFlowModel.CheckLotAvailability", "LotsAvailable");
+				screen = Host.Execute("pick 0xAE001 1");
+				Assert.Contains("TextEdit 0x36FC9724 \"Pleasants\"", screen);
+				Host.Execute("click 0x36FC9701");
+				Assert.Contains("PlayFlowModel.SelectedBinContentId = 32", Calls());
+				GameStandIn.Set("PlayFlowModel.GetLotPrice", "true");
+				GameStandIn.Set("PlayFlowModel.GetLotPrice.unfurnishedPrice", "500");
+				GameStandIn.Set("PlayFlowModel.GetLotPrice.furnishedPrice", "800");
+				GameStandIn.Set("BinModel.GetLotInfo.LotId", "601");
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 601UL, MaptagTypes.AvailableEmptyHouse);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Contains("Text 0xBFF201 \"§500\"", screen);
+				Host.Execute("click 0xBFF101");
+				Host.Execute("click 0xBFF103");
+				GameStandIn.Set("HudModel.IsPlayFlowState", "true");
+				Host.Execute("click 0xAA204");
+				Assert.Contains(Calls(), c => c.StartsWith("PlayFlowModel.PlayBinHousehold(") && c.EndsWith(", 601, False)"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("BinModel.", "PlayFlowModel.", "HudModel.");
 			}
 		}
 	}
