@@ -54,6 +54,7 @@ namespace Sims3.UI.Tests
 					GameStandIn.Answers.Remove(answer.Substring(0, answer.IndexOf('=')));
 				}
 				Host.Enter(Responder.GameSubState.None, 0);
+				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 				Assert.DoesNotContain("Puck", Host.Frames(Host.kFramesPerCommand));
 			}
 		}
