@@ -321,18 +321,23 @@ namespace Sims3.SimIFace
 			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
 		}
 
-		// The newest visible control with that ID inside the newest window with parentId (if not 0, else
-		// inside the modal dialog if one is up) and under the point (if given).
+		// The newest visible control with that ID inside the newest window with parentId (if not 0; else
+		// the modal dialog's first) and under the point (if given).
 		private Node Find(uint parentId, uint id, Vector2? position)
 		{
 			if (parentId == 0 && position == null)
 			{
 				return Find(id);
 			}
+			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
+				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value));
+			if (parentId != 0)
+			{
+				Node parent = Find(parentId);
+				return parent != null ? FindIn(parent, match) : null;
+			}
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
-			Node parent = parentId != 0 ? Find(parentId) : modal ?? mMain;
-			return parent == null ? null : FindIn(parent, n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
-				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value)));
+			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
