@@ -284,5 +284,21 @@ namespace Sims3.UI.Tests
 				Assert.DoesNotContain("0x6930700", Host.Execute("click 0x6930702"));
 			});
 		}
+		// J20: the Relationships tab lists the sim's two relationships, each with its relationship
+		// name.
+		[Fact]
+		public void RelationshipsTabListsTheRelationships()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentRelationships=2",
+				"HudModel.CurrentRelationships.1.Key=Bob", "HudModel.CurrentRelationships.1.Type=kFriend", "HudModel.CurrentRelationships.1.CurrentLTRNameLocalized=Friend", "HudModel.CurrentRelationships.1.Value=40",
+				"HudModel.CurrentRelationships.2.Key=Cat", "HudModel.CurrentRelationships.2.Type=kFriend", "HudModel.CurrentRelationships.2.CurrentLTRNameLocalized=Enemy", "HudModel.CurrentRelationships.2.Value=-60"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C05");
+				Assert.Matches("RelationshipsPanel 0x0\\n(.*\\n)*.*Text 0x3 \"Friend\"\\n(.*\\n)*.*Text 0x3 \"Enemy\"", screen);
+			});
+		}
 	}
 }
