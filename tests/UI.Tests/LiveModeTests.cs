@@ -300,5 +300,33 @@ namespace Sims3.UI.Tests
 				Assert.Matches("RelationshipsPanel 0x0\\n(.*\\n)*.*Text 0x3 \"Friend\"\\n(.*\\n)*.*Text 0x3 \"Enemy\"", screen);
 			});
 		}
+		// J21: the celebrity journal shows the sim's name and the two statistics the game tracks;
+		// OK closes it.
+		[Fact]
+		public void CelebrityJournalShowsTheTrackedStats()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.mCelebrityLevel=2", "HudModel.CelebrityJournalEntry.TrackedStats=2",
+				"HudModel.CelebrityJournalEntry.TrackedStats.1.Description=Autographs", "HudModel.CelebrityJournalEntry.TrackedStats.2.Description=Parties"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.CelebrityJournalDialog.Show");
+				Assert.Contains("Text 0x5EF6BD4 \"Ui/Caption/HUD/CelebrityJournal:DialogTitle (Ann)\"", screen);
+				Assert.Contains("Text 0x5EF6BE2 \"Autographs\nParties\"", screen);
+				Assert.Contains("CelebrityJournalDialog.Show => done", Host.Execute("click 0x5EF6BD1"));
+			});
+		}
+
+		// J21: the life event snapshot shows the picture it is given until it is clicked.
+		[Fact]
+		public void LifeEventSnapshotClosesWhenClicked()
+		{
+			string screen = Host.Execute("call Sims3.UI.Dialogs.LifeEventSnapshotDialog.Show Snap");
+			Assert.Contains("Text 0xB344A50 \"Click to close\"", screen);
+			screen = Host.Execute("mouse 0xB342480 up");
+			Assert.Contains("LifeEventSnapshotDialog.Show => done", screen);
+			Assert.DoesNotContain("0xB344A50", screen);
+		}
 	}
 }
