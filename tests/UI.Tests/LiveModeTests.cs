@@ -328,5 +328,16 @@ namespace Sims3.UI.Tests
 			Assert.Contains("LifeEventSnapshotDialog.Show => done", screen);
 			Assert.DoesNotContain("0xB344A50", screen);
 		}
+		// J20: the lifetime rewards tab shows the sim's points to spend and its total.
+		[Fact]
+		public void RewardsTabShowsTheLifetimePoints()
+		{
+			InLiveMode(new[] { "HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentLifetimePoints=2500", "HudModel.TotalLifetimePoints=9000" }, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C04");
+				Assert.Contains("Text 0x2FA51C05 \"2,500\"", screen);
+				Assert.Contains("Text 0x2FA51C06 \"9,000\"", screen);
+			});
+		}
 	}
 }
