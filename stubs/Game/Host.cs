@@ -94,7 +94,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up [X Y],
+		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up|move [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -125,7 +125,7 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down"), words[2].StartsWith("right"), Point(words, 3));
+					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down") ? 0x06u : words[2].EndsWith("up") ? 0x07u : 0x08u, words[2].StartsWith("right"), Point(words, 3));
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -264,12 +264,9 @@ namespace Sims3.Game
 			PieMenu.Load();
 			PieMenu.MenuItemSelected += OnMenuItemSelected;
 			// The map tags model that the game creates is the one its property answers.
-			foreach (string member in new[] { "Responder.CreateMapTagsModel", "Responder.MapTagsModel" })
+			if (!GameStandIn.IsSet("Responder.CreateMapTagsModel") && Responder.Instance.MapTagsModel != null)
 			{
-				if (!GameStandIn.IsSet(member))
-				{
-					GameStandIn.Set(member, "MapTagsModel");
-				}
+				GameStandIn.Set("Responder.CreateMapTagsModel", "MapTagsModel");
 			}
 			if (MapTagController.sSpreadsheetData == null)
 			{

@@ -339,5 +339,45 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x2FA51C06 \"9,000\"", screen);
 			});
 		}
+		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
+		// it allows is picked up when dragged, and dropped on another object where the game allows it.
+		[Fact]
+		public void LiveDragPicksUpWhatTheGameAllowsAndDropsItOnAnObject()
+		{
+			InLiveMode(new[]
+			{
+				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "LiveDragHelperModel.HandToolGetObjectToAttach=42",
+				"LiveDragHelperModel.HandToolCanPickupObject=false", "LiveDragHelperModel.PickCurrentlyOnActiveLot=true", "LiveDragHelperModel.HandToolCanDropOnObject=true"
+			}, screen =>
+			{
+				try
+				{
+					int pickups = Count("LiveDragHelperModel.AddObjectToWorld(");
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Host.Execute("mouse 0x34B248B up 200 200");
+					Assert.Equal(pickups, Count("LiveDragHelperModel.AddObjectToWorld("));
+					GameStandIn.Set("LiveDragHelperModel.HandToolCanPickupObject", true);
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Assert.Equal("LiveDragHelperModel.AddObjectToWorld(000000000000002A)", Last("LiveDragHelperModel.AddObjectToWorld("));
+					GameStandIn.Set("UIManager.GetPickInfo.objectId", "43");
+					Host.Execute("mouse 0x34B248B move 300 300");
+					Host.Execute("mouse 0x34B248B up 300 300");
+					Assert.Equal("LiveDragHelperModel.HandToolDropOnObject(000000000000002B)", Last("LiveDragHelperModel.HandToolDropOnObject("));
+				}
+				finally
+				{
+					// The object the game has not taken out of the hand stays in the drag; dropped where
+					// nothing takes it, the drag ends and the hand lets go.
+					GameStandIn.Answers.Remove("LiveDragHelperModel.HandToolCanPickupObject");
+					GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
+					Host.Execute("mouse 0x34B248B move 310 310");
+					Host.Execute("mouse 0x34B248B up 310 310");
+					World.HandToolDetach();
+					Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
+				}
+			});
+		}
 	}
 }

@@ -76,6 +76,7 @@ namespace Sims3.SimIFace
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
+		private uint mCapture;
 
 		// The host's answer under a name, for what only the engine knows (null: none given).
 		public Func<string, Type, object> HostAnswer;
@@ -217,12 +218,17 @@ namespace Sims3.SimIFace
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
 		}
 
-		// The left (or right) mouse button goes down or up over the control with that ID (inside the
-		// window with parentId, if not 0; under the point, if one is given).
-		public bool Mouse(uint parentId, uint id, bool down, bool right, Vector2? position)
+		// The left (or right) mouse button goes down or up (or the mouse moves) over the control with
+		// that ID (inside the window with parentId, if not 0; under the point, if one is given, where the
+		// cursor goes); a window that holds the mouse capture gets it wherever it is.
+		public bool Mouse(uint parentId, uint id, uint eventType, bool right, Vector2? position)
 		{
-			Node node = Find(parentId, id, position);
-			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
+			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? Find(parentId, id, position);
+			if (position != null)
+			{
+				mCursor = position.Value;
+			}
+			if (node == null || mEventCallback == null || !node.Events.Contains(eventType))
 			{
 				return false;
 			}
@@ -230,7 +236,7 @@ namespace Sims3.SimIFace
 			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
 			Vector2 at = position ?? Vector2.Zero;
 			bool result = false;
-			mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)(right ? kMouseRight : kMouseLeft), 0, 0, at.x, at.y, 0f, 0f, ref result, null);
+			mEventCallback(Give(node), eventType, Give(node), 0, (int)(right ? kMouseRight : kMouseLeft), 0, 0, at.x, at.y, 0f, 0f, ref result, null);
 			return true;
 		}
 
@@ -1388,15 +1394,20 @@ namespace Sims3.SimIFace
 
 		public uint GetCaptureTarget(uint inputContext)
 		{
-			return 0;
+			return Give(mCapture);
 		}
 
 		public void SetCaptureTarget(uint inputContext, uint winHandle, bool captureOnlyMouseButtons)
 		{
+			mCapture = NodeOf(winHandle) != null ? NodeOf(winHandle).Handle : 0;
 		}
 
 		public void ReleaseCapture(uint inputContext, uint winHandle)
 		{
+			if (NodeOf(winHandle) != null && NodeOf(winHandle).Handle == mCapture)
+			{
+				mCapture = 0;
+			}
 		}
 
 		public Vector2 GetCursorPosition()

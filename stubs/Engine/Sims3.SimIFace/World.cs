@@ -128,6 +128,8 @@ namespace Sims3.SimIFace
 		public delegate void DesignModeFoundPatternEventHandler(object sender, DesignModePatternEventArgs eventArgs);
 		public delegate bool IsInLiveDragModeEventHandler(object sender, EventArgs eventArgs);
 
+		private static ObjectGuid sHandToolObject = ObjectGuid.InvalidObjectGuid;
+
 		public static event HandToolEventHandler OnHandToolEditCallback;
 		public static event HandToolEventHandler OnHandToolPickupCallback;
 		public static event HandToolEventHandler OnHandToolRotateToMoveCallback;
@@ -143,19 +145,23 @@ namespace Sims3.SimIFace
 		public static event EventHandler RefreshRoofPitchButtonVisibilityCallback;
 		public static event EventHandler StoreFeaturedItemPurchaseResultCallback;
 
+		// The hand tool holds one object at a time: the one attached last, until it is detached.
 		public static bool HandToolAttach(ObjectGuid objectId, bool liveDrag)
 		{
-			return false;
+			sHandToolObject = objectId;
+			return true;
 		}
 
 		public static ObjectGuid HandToolDetach()
 		{
-			return ObjectGuid.InvalidObjectGuid;
+			ObjectGuid held = sHandToolObject;
+			sHandToolObject = ObjectGuid.InvalidObjectGuid;
+			return held;
 		}
 
 		public static ObjectGuid HandToolGetObjectHeld()
 		{
-			return ObjectGuid.InvalidObjectGuid;
+			return sHandToolObject;
 		}
 
 		public static void HandToolShow()
