@@ -379,5 +379,19 @@ namespace Sims3.UI.Tests
 				}
 			});
 		}
+		// J21: a life event shows its name, description and age as the game words them for the sim;
+		// OK keeps it.
+		[Fact]
+		public void LifeEventShowsTheMemory()
+		{
+			InLiveMode(new[] { "Event.GetLocalizedName=Wedding", "Event.GetLocalizedDescription=Ann married Bob", "Event.GetLocalizedAge=Adult" }, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Dialogs.LifeEventDialog.Show Event false");
+				Assert.Contains("TextEdit 0xAE15650 \"Wedding\"", screen);
+				Assert.Contains("TextEdit 0xAE15630 \"Ann married Bob\"", screen);
+				Assert.Contains("Text 0xAE15640 \"Adult\"", screen);
+				Assert.Contains("LifeEventDialog.Show => True", Host.Execute("click 2"));
+			});
+		}
 	}
 }
