@@ -393,5 +393,33 @@ namespace Sims3.UI.Tests
 				Assert.Contains("LifeEventDialog.Show => True", Host.Execute("click 2"));
 			});
 		}
+		// Points at a spot on screen until the tooltip layer shows the text, as the tooltip manager
+		// brings it up after its delay; then takes the pointer away.
+		private static string Hover(Vector2 spot, string text)
+		{
+			Host.NativeUI.SetCursorPosition(spot);
+			string screen = Host.Frames(1);
+			System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
+			while (!screen.Contains(text) && waited.ElapsedMilliseconds < 5000)
+			{
+				System.Threading.Thread.Sleep(50);
+				screen = Host.Frames(1);
+			}
+			Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
+			Host.Frames(Host.kFramesPerCommand);
+			return screen;
+		}
+
+		// J18: the sim display names the selected sim over its portrait, and its mood over the mood
+		// meter.
+		[Fact]
+		public void SimDisplayNamesTheSimAndItsMood()
+		{
+			InLiveMode(new[] { "HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.mCelebrityLevel=0", "HudModel.GetCurrentSimInfo.mActualMoodFlavor=3" }, screen =>
+			{
+				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ann\"", Hover(new Vector2(50f, 650f), "\"Ann\""));
+				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ui/Tooltip/HUD/SimDisplay:MoodFlavor3\"", Hover(new Vector2(120f, 650f), "MoodFlavor3"));
+			});
+		}
 	}
 }
