@@ -244,13 +244,21 @@ namespace Sims3.Game
 			}
 		}
 
-		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache),
+		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache and the motive ranges),
 		// the pie menu, the notifications and the map tags (with the game's map tag table, plain unless given).
 		private static void LoadLiveMode()
 		{
 			if (!GameStandIn.IsSet("HudModel.SimImageCache"))
 			{
 				GameStandIn.Set("HudModel.SimImageCache", new HUDSimImageCache());
+			}
+			// The game's ranges of the six motives, plain unless given.
+			foreach (string range in new[] { "HudModel.MotiveValueMins", "HudModel.MotiveValueMaxs" })
+			{
+				if (!GameStandIn.IsSet(range))
+				{
+					GameStandIn.Set(range, "6");
+				}
 			}
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;

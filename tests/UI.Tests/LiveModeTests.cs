@@ -421,5 +421,26 @@ namespace Sims3.UI.Tests
 				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ui/Tooltip/HUD/SimDisplay:MoodFlavor3\"", Hover(new Vector2(120f, 650f), "MoodFlavor3"));
 			});
 		}
+		// J20: the Motives tab shows the six motives; each bar fills as far as the game's value
+		// lies between the motive's bounds.
+		[Fact]
+		public void MotivesTabFillsTheBarsFromTheValues()
+		{
+			string info = "HudModel.GetCurrentSimInfo.";
+			InLiveMode(new[]
+			{
+				info + "mName=Ann", info + "OccultInfo.OccultType=None", info + "mBuffs=0", info + "mMotives=6", info + "mMotives.1.mValue=50", info + "mMotives.2.mValue=-50",
+				"HudModel.MotiveValueMins=6", "HudModel.MotiveValueMaxs=6", "HudModel.MotiveValueMins.1=-100", "HudModel.MotiveValueMaxs.1=100",
+				"HudModel.MotiveValueMins.2=-100", "HudModel.MotiveValueMaxs.2=100"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C08");
+				Assert.Matches("MotivesPanel 0x0\\n(.*\\n)*.*Text 0x6FE0000 \"Hunger\"(.*\\n)*.*Text 0x6FE0000 \"Fun\"", screen);
+				Host.Execute("raise HudModel.SimChanged 11");
+				WindowBase panel = UIManager.GetUITopWindow().GetChildByID(0x6FDDE00, true).Parent;
+				Assert.Equal(150f, panel.GetChildByID(0x6FDDE00, true).GetChildByID(0x6FDDF03, true).Area.Width);
+				Assert.Equal(50f, panel.GetChildByID(0x6FDDE01, true).GetChildByID(0x6FDDF03, true).Area.Width);
+			});
+		}
 	}
 }
