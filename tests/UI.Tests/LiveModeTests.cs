@@ -442,5 +442,21 @@ namespace Sims3.UI.Tests
 				Assert.Equal(50f, panel.GetChildByID(0x6FDDE01, true).GetChildByID(0x6FDDF03, true).Area.Width);
 			});
 		}
+		// J20: the Career tab shows the sim's job and its pay; the school button there shows its school.
+		[Fact]
+		public void CareerTabShowsTheJobAndTheSchool()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentOccupation.CurLevelJobTitle=Intern", "HudModel.CurrentOccupation.PayPerHourOrStipend=20",
+				"HudModel.CurrentSchool.CurLevelJobTitle=Pupil"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C02");
+				Assert.Contains("Text 0x6525F03 \"Intern\"", screen);
+				Assert.Contains("Text 0x6525F04 \"Ui/Caption/CareerSelection:Pay (20)\"", screen);
+				Assert.Contains("Text 0x6525F03 \"Pupil\"", Host.Execute("click 0x6525F22"));
+			});
+		}
 	}
 }
