@@ -458,5 +458,19 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x6525F03 \"Pupil\"", Host.Execute("click 0x6525F22"));
 			});
 		}
+		// J20: the Inventory tab shows the sim's two stacks, each with its count.
+		[Fact]
+		public void InventoryTabShowsTheStacks()
+		{
+			string items = "HudModel.CurrentSimInventory.InventoryItems";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", items + "=2", items + ".1.Count=3", items + ".1.TopObject=51", items + ".2.Count=2", items + ".2.TopObject=52"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C06");
+				Assert.Matches("InventoryPanel 0x0\\n(.*\\n)*? *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"3\"\\n *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"2\"", screen);
+			});
+		}
 	}
 }
