@@ -472,5 +472,25 @@ namespace Sims3.UI.Tests
 				Assert.Matches("InventoryPanel 0x0\\n(.*\\n)*? *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"3\"\\n *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"2\"", screen);
 			});
 		}
+		// J21: the scrapbook pages the sim's memories; clicking the second opens it in the life event
+		// dialog.
+		[Fact]
+		public void ScrapbookOpensTheMemoryClicked()
+		{
+			string events = "HudModel.LifeEventManager.GetVisibleLifeEvents";
+			InLiveMode(new[]
+			{
+				events + "=2", events + ".1.IsVisible=true", events + ".1.GetLocalizedName=Born", events + ".2.IsVisible=true", events + ".2.GetLocalizedName=Wedding"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.ScrapbookDialog.Show");
+				Assert.Contains("Text 0xB0349A0 \"Ui/Caption/Hud/Scrapbook:Pagination (1, 1)\"", screen);
+				Host.Execute("mouse 182517858 down");
+				screen = Host.Execute("mouse 182517858 up");
+				Assert.Contains("TextEdit 0xAE15650 \"Wedding\"", screen);
+				Host.Execute("click 3");
+				Assert.Contains("ScrapbookDialog.Show => done", Host.Execute("click 141904416"));
+			});
+		}
 	}
 }
