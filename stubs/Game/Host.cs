@@ -103,7 +103,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up [X Y],
+		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up|move [X Y],
 		// frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -137,7 +137,7 @@ namespace Sims3.Game
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
-					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down"), words[2].StartsWith("right"), Point(words, 3));
+					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down") ? 0x06u : words[2].EndsWith("up") ? 0x07u : 0x08u, words[2].StartsWith("right"), Point(words, 3));
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -271,13 +271,21 @@ namespace Sims3.Game
 			}
 		}
 
-		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache),
+		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache and the motive ranges),
 		// the pie menu, the notifications and the map tags (with the game's map tag table, plain unless given).
 		private static void LoadLiveMode()
 		{
 			if (!GameStandIn.IsSet("HudModel.SimImageCache"))
 			{
 				GameStandIn.Set("HudModel.SimImageCache", new HUDSimImageCache());
+			}
+			// The game's ranges of the six motives, plain unless given.
+			foreach (string range in new[] { "HudModel.MotiveValueMins", "HudModel.MotiveValueMaxs" })
+			{
+				if (!GameStandIn.IsSet(range))
+				{
+					GameStandIn.Set(range, "6");
+				}
 			}
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
@@ -291,12 +299,9 @@ namespace Sims3.Game
 			PieMenu.Load();
 			PieMenu.MenuItemSelected += OnMenuItemSelected;
 			// The map tags model that the game creates is the one its property answers.
-			foreach (string member in new[] { "Responder.CreateMapTagsModel", "Responder.MapTagsModel" })
+			if (!GameStandIn.IsSet("Responder.CreateMapTagsModel") && Responder.Instance.MapTagsModel != null)
 			{
-				if (!GameStandIn.IsSet(member))
-				{
-					GameStandIn.Set(member, "MapTagsModel");
-				}
+				GameStandIn.Set("Responder.CreateMapTagsModel", "MapTagsModel");
 			}
 			if (MapTagController.sSpreadsheetData == null)
 			{

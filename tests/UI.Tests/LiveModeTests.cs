@@ -53,6 +53,11 @@ namespace Sims3.UI.Tests
 				{
 					GameStandIn.Answers.Remove(answer.Substring(0, answer.IndexOf('=')));
 				}
+				// A prompt the body left up is cancelled.
+				for (int i = 0; i < 3 && UIManager.GetModalWindow() != null; i++)
+				{
+					Host.Execute("trigger 0x042B0001");
+				}
 				Host.Enter(Responder.GameSubState.None, 0);
 				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 				Assert.DoesNotContain("Puck", Host.Frames(Host.kFramesPerCommand));
@@ -283,6 +288,214 @@ namespace Sims3.UI.Tests
 				}
 				Assert.Contains("Text 0x6930700 \"Dan\"", screen);
 				Assert.DoesNotContain("0x6930700", Host.Execute("click 0x6930702"));
+			});
+		}
+		// J20: the Relationships tab lists the sim's two relationships, each with its relationship
+		// name.
+		[Fact]
+		public void RelationshipsTabListsTheRelationships()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentRelationships=2",
+				"HudModel.CurrentRelationships.1.Key=Bob", "HudModel.CurrentRelationships.1.Type=kFriend", "HudModel.CurrentRelationships.1.CurrentLTRNameLocalized=Friend", "HudModel.CurrentRelationships.1.Value=40",
+				"HudModel.CurrentRelationships.2.Key=Cat", "HudModel.CurrentRelationships.2.Type=kFriend", "HudModel.CurrentRelationships.2.CurrentLTRNameLocalized=Enemy", "HudModel.CurrentRelationships.2.Value=-60"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C05");
+				Assert.Matches("RelationshipsPanel 0x0\\n(.*\\n)*.*Text 0x3 \"Friend\"\\n(.*\\n)*.*Text 0x3 \"Enemy\"", screen);
+			});
+		}
+		// J21: the celebrity journal shows the sim's name and the two statistics the game tracks;
+		// OK closes it.
+		[Fact]
+		public void CelebrityJournalShowsTheTrackedStats()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.mCelebrityLevel=2", "HudModel.CelebrityJournalEntry.TrackedStats=2",
+				"HudModel.CelebrityJournalEntry.TrackedStats.1.Description=Autographs", "HudModel.CelebrityJournalEntry.TrackedStats.2.Description=Parties"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.CelebrityJournalDialog.Show");
+				Assert.Contains("Text 0x5EF6BD4 \"Ui/Caption/HUD/CelebrityJournal:DialogTitle (Ann)\"", screen);
+				Assert.Contains("Text 0x5EF6BE2 \"Autographs\nParties\"", screen);
+				Assert.Contains("CelebrityJournalDialog.Show => done", Host.Execute("click 0x5EF6BD1"));
+			});
+		}
+
+		// J21: the life event snapshot shows the picture it is given until it is clicked.
+		[Fact]
+		public void LifeEventSnapshotClosesWhenClicked()
+		{
+			string screen = Host.Execute("call Sims3.UI.Dialogs.LifeEventSnapshotDialog.Show Snap");
+			Assert.Contains("Text 0xB344A50 \"Click to close\"", screen);
+			screen = Host.Execute("mouse 0xB342480 up");
+			Assert.Contains("LifeEventSnapshotDialog.Show => done", screen);
+			Assert.DoesNotContain("0xB344A50", screen);
+		}
+		// J20: the lifetime rewards tab shows the sim's points to spend and its total.
+		[Fact]
+		public void RewardsTabShowsTheLifetimePoints()
+		{
+			InLiveMode(new[] { "HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentLifetimePoints=2500", "HudModel.TotalLifetimePoints=9000" }, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C04");
+				Assert.Contains("Text 0x2FA51C05 \"2,500\"", screen);
+				Assert.Contains("Text 0x2FA51C06 \"9,000\"", screen);
+			});
+		}
+		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
+		// it allows is picked up when dragged, and dropped on another object where the game allows it.
+		[Fact]
+		public void LiveDragPicksUpWhatTheGameAllowsAndDropsItOnAnObject()
+		{
+			InLiveMode(new[]
+			{
+				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "LiveDragHelperModel.HandToolGetObjectToAttach=42",
+				"LiveDragHelperModel.HandToolCanPickupObject=false", "LiveDragHelperModel.PickCurrentlyOnActiveLot=true", "LiveDragHelperModel.HandToolCanDropOnObject=true"
+			}, screen =>
+			{
+				try
+				{
+					int pickups = Count("LiveDragHelperModel.AddObjectToWorld(");
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Host.Execute("mouse 0x34B248B up 200 200");
+					Assert.Equal(pickups, Count("LiveDragHelperModel.AddObjectToWorld("));
+					GameStandIn.Set("LiveDragHelperModel.HandToolCanPickupObject", true);
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Assert.Equal("LiveDragHelperModel.AddObjectToWorld(000000000000002A)", Last("LiveDragHelperModel.AddObjectToWorld("));
+					GameStandIn.Set("UIManager.GetPickInfo.objectId", "43");
+					Host.Execute("mouse 0x34B248B move 300 300");
+					Host.Execute("mouse 0x34B248B up 300 300");
+					Assert.Equal("LiveDragHelperModel.HandToolDropOnObject(000000000000002B)", Last("LiveDragHelperModel.HandToolDropOnObject("));
+				}
+				finally
+				{
+					// The object the game has not taken out of the hand stays in the drag; dropped where
+					// nothing takes it, the drag ends and the hand lets go.
+					GameStandIn.Answers.Remove("LiveDragHelperModel.HandToolCanPickupObject");
+					GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
+					Host.Execute("mouse 0x34B248B move 310 310");
+					Host.Execute("mouse 0x34B248B up 310 310");
+					World.HandToolDetach();
+					Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
+				}
+			});
+		}
+		// J21: a life event shows its name, description and age as the game words them for the sim;
+		// OK keeps it.
+		[Fact]
+		public void LifeEventShowsTheMemory()
+		{
+			InLiveMode(new[] { "Event.GetLocalizedName=Wedding", "Event.GetLocalizedDescription=Ann married Bob", "Event.GetLocalizedAge=Adult" }, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Dialogs.LifeEventDialog.Show Event false");
+				Assert.Contains("TextEdit 0xAE15650 \"Wedding\"", screen);
+				Assert.Contains("TextEdit 0xAE15630 \"Ann married Bob\"", screen);
+				Assert.Contains("Text 0xAE15640 \"Adult\"", screen);
+				Assert.Contains("LifeEventDialog.Show => True", Host.Execute("click 2"));
+			});
+		}
+		// Points at a spot on screen until the tooltip layer shows the text, as the tooltip manager
+		// brings it up after its delay; then takes the pointer away.
+		private static string Hover(Vector2 spot, string text)
+		{
+			Host.NativeUI.SetCursorPosition(spot);
+			string screen = Host.Frames(1);
+			System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
+			while (!screen.Contains(text) && waited.ElapsedMilliseconds < 5000)
+			{
+				System.Threading.Thread.Sleep(50);
+				screen = Host.Frames(1);
+			}
+			Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
+			Host.Frames(Host.kFramesPerCommand);
+			return screen;
+		}
+
+		// J18: the sim display names the selected sim over its portrait, and its mood over the mood
+		// meter.
+		[Fact]
+		public void SimDisplayNamesTheSimAndItsMood()
+		{
+			InLiveMode(new[] { "HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.mCelebrityLevel=0", "HudModel.GetCurrentSimInfo.mActualMoodFlavor=3" }, screen =>
+			{
+				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ann\"", Hover(new Vector2(50f, 650f), "\"Ann\""));
+				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ui/Tooltip/HUD/SimDisplay:MoodFlavor3\"", Hover(new Vector2(120f, 650f), "MoodFlavor3"));
+			});
+		}
+		// J20: the Motives tab shows the six motives; each bar fills as far as the game's value
+		// lies between the motive's bounds.
+		[Fact]
+		public void MotivesTabFillsTheBarsFromTheValues()
+		{
+			string info = "HudModel.GetCurrentSimInfo.";
+			InLiveMode(new[]
+			{
+				info + "mName=Ann", info + "OccultInfo.OccultType=None", info + "mBuffs=0", info + "mMotives=6", info + "mMotives.1.mValue=50", info + "mMotives.2.mValue=-50",
+				"HudModel.MotiveValueMins=6", "HudModel.MotiveValueMaxs=6", "HudModel.MotiveValueMins.1=-100", "HudModel.MotiveValueMaxs.1=100",
+				"HudModel.MotiveValueMins.2=-100", "HudModel.MotiveValueMaxs.2=100"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C08");
+				Assert.Matches("MotivesPanel 0x0\\n(.*\\n)*.*Text 0x6FE0000 \"Hunger\"(.*\\n)*.*Text 0x6FE0000 \"Fun\"", screen);
+				Host.Execute("raise HudModel.SimChanged 11");
+				WindowBase panel = UIManager.GetUITopWindow().GetChildByID(0x6FDDE00, true).Parent;
+				Assert.Equal(150f, panel.GetChildByID(0x6FDDE00, true).GetChildByID(0x6FDDF03, true).Area.Width);
+				Assert.Equal(50f, panel.GetChildByID(0x6FDDE01, true).GetChildByID(0x6FDDF03, true).Area.Width);
+			});
+		}
+		// J20: the Career tab shows the sim's job and its pay; the school button there shows its school.
+		[Fact]
+		public void CareerTabShowsTheJobAndTheSchool()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentOccupation.CurLevelJobTitle=Intern", "HudModel.CurrentOccupation.PayPerHourOrStipend=20",
+				"HudModel.CurrentSchool.CurLevelJobTitle=Pupil"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C02");
+				Assert.Contains("Text 0x6525F03 \"Intern\"", screen);
+				Assert.Contains("Text 0x6525F04 \"Ui/Caption/CareerSelection:Pay (20)\"", screen);
+				Assert.Contains("Text 0x6525F03 \"Pupil\"", Host.Execute("click 0x6525F22"));
+			});
+		}
+		// J20: the Inventory tab shows the sim's two stacks, each with its count.
+		[Fact]
+		public void InventoryTabShowsTheStacks()
+		{
+			string items = "HudModel.CurrentSimInventory.InventoryItems";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", items + "=2", items + ".1.Count=3", items + ".1.TopObject=51", items + ".2.Count=2", items + ".2.TopObject=52"
+			}, screen =>
+			{
+				screen = Host.Execute("click 0x1BA48C06");
+				Assert.Matches("InventoryPanel 0x0\\n(.*\\n)*? *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"3\"\\n *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"2\"", screen);
+			});
+		}
+		// J21: the scrapbook pages the sim's memories; clicking the second opens it in the life event
+		// dialog.
+		[Fact]
+		public void ScrapbookOpensTheMemoryClicked()
+		{
+			string events = "HudModel.LifeEventManager.GetVisibleLifeEvents";
+			InLiveMode(new[]
+			{
+				events + "=2", events + ".1.IsVisible=true", events + ".1.GetLocalizedName=Born", events + ".2.IsVisible=true", events + ".2.GetLocalizedName=Wedding"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.ScrapbookDialog.Show");
+				Assert.Contains("Text 0xB0349A0 \"Ui/Caption/Hud/Scrapbook:Pagination (1, 1)\"", screen);
+				Host.Execute("mouse 182517858 down");
+				screen = Host.Execute("mouse 182517858 up");
+				Assert.Contains("TextEdit 0xAE15650 \"Wedding\"", screen);
+				Host.Execute("click 3");
+				Assert.Contains("ScrapbookDialog.Show => done", Host.Execute("click 141904416"));
 			});
 		}
 	}

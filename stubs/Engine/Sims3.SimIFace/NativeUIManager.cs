@@ -83,6 +83,7 @@ namespace Sims3.SimIFace
 		private Resolution mResolution = new Resolution { mWidth = 1024, mHeight = 768, mRefresh = 60 };
 		private bool mFullScreen;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
+		private uint mCapture;
 
 		// The host's answer under a name, for what only the engine knows (null: none given).
 		public Func<string, Type, object> HostAnswer;
@@ -239,12 +240,17 @@ namespace Sims3.SimIFace
 			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
 		}
 
-		// The left (or right) mouse button goes down or up over the control with that ID (inside the
-		// window with parentId, if not 0; under the point, if one is given).
-		public bool Mouse(uint parentId, uint id, bool down, bool right, Vector2? position)
+		// The left (or right) mouse button goes down or up (or the mouse moves) over the control with
+		// that ID (inside the window with parentId, if not 0; under the point, if one is given, where the
+		// cursor goes); a window that holds the mouse capture gets it wherever it is.
+		public bool Mouse(uint parentId, uint id, uint eventType, bool right, Vector2? position)
 		{
-			Node node = Find(parentId, id, position);
-			if (node == null || mEventCallback == null || !node.Events.Contains(down ? kEventMouseDown : kEventMouseUp))
+			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? Find(parentId, id, position);
+			if (position != null)
+			{
+				mCursor = position.Value;
+			}
+			if (node == null || mEventCallback == null || !node.Events.Contains(eventType))
 			{
 				return false;
 			}
@@ -252,7 +258,7 @@ namespace Sims3.SimIFace
 			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
 			Vector2 at = position ?? Vector2.Zero;
 			bool result = false;
-			mEventCallback(Give(node), down ? kEventMouseDown : kEventMouseUp, Give(node), 0, (int)(right ? kMouseRight : kMouseLeft), 0, 0, at.x, at.y, 0f, 0f, ref result, null);
+			mEventCallback(Give(node), eventType, Give(node), 0, (int)(right ? kMouseRight : kMouseLeft), 0, 0, at.x, at.y, 0f, 0f, ref result, null);
 			return true;
 		}
 
@@ -350,18 +356,23 @@ namespace Sims3.SimIFace
 			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
 		}
 
-		// The newest visible control with that ID inside the newest window with parentId (if not 0, else
-		// inside the modal dialog if one is up) and under the point (if given).
+		// The newest visible control with that ID inside the newest window with parentId (if not 0; else
+		// the modal dialog's first) and under the point (if given).
 		private Node Find(uint parentId, uint id, Vector2? position)
 		{
 			if (parentId == 0 && position == null)
 			{
 				return Find(id);
 			}
+			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
+				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value));
+			if (parentId != 0)
+			{
+				Node parent = Find(parentId);
+				return parent != null ? FindIn(parent, match) : null;
+			}
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
-			Node parent = parentId != 0 ? Find(parentId) : modal ?? mMain;
-			return parent == null ? null : FindIn(parent, n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
-				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value)));
+			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
@@ -1480,15 +1491,20 @@ namespace Sims3.SimIFace
 
 		public uint GetCaptureTarget(uint inputContext)
 		{
-			return 0;
+			return Give(mCapture);
 		}
 
 		public void SetCaptureTarget(uint inputContext, uint winHandle, bool captureOnlyMouseButtons)
 		{
+			mCapture = NodeOf(winHandle) != null ? NodeOf(winHandle).Handle : 0;
 		}
 
 		public void ReleaseCapture(uint inputContext, uint winHandle)
 		{
+			if (NodeOf(winHandle) != null && NodeOf(winHandle).Handle == mCapture)
+			{
+				mCapture = 0;
+			}
 		}
 
 		public Vector2 GetCursorPosition()
