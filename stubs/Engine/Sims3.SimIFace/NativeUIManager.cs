@@ -24,7 +24,7 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19;
+		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19, kEventVisibilityChange = 0x21;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
@@ -912,9 +912,10 @@ namespace Sims3.SimIFace
 			}
 			bool wasVisible = (Get<uint>(node, kPropFlags) & kFlagVisible) != 0;
 			node.Props[propID] = value;
-			// A visibility change plays the window's fade, which finishes on the next frame.
+			// A visibility change is told to the window and plays its fade, which finishes on the next frame.
 			if (propID == kPropFlags && wasVisible != ((value & kFlagVisible) != 0))
 			{
+				Send(node, kEventVisibilityChange, node, wasVisible ? 0 : 1, 0, 0, 0f, null);
 				foreach (uint effect in node.Effects)
 				{
 					if (GetClassID(effect) == kFadeEffect)
@@ -995,6 +996,8 @@ namespace Sims3.SimIFace
 					else if (node.ClassId == kClassIds["ComboBox"]) type = UIDrawableType.kComboBoxDrawable;
 					else if (node.ClassId == kClassIds["Scrollbar"]) type = UIDrawableType.kScrollbarDrawable;
 					else if (node.ClassId == kClassIds["Slider"]) type = UIDrawableType.kSliderDrawableWin;
+					// A multi drawable draws the states with its first component and an icon with its second.
+					else if (node.ClassId == (uint)UIDrawableType.kMultiDrawable && componentID == 1) type = UIDrawableType.kIconDrawable;
 				}
 				drawable = NewNode((uint)type).Handle;
 				node.Props[key] = drawable;
