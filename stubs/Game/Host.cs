@@ -91,7 +91,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click ID, type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
+		// One command: show, click ID (or OUTER/ID), type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
 		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
@@ -107,7 +107,8 @@ namespace Sims3.Game
 				case "show":
 					return Frames(0);
 				case "click":
-					done = NativeUI.Click(Number(words[1]));
+					string[] path = words[1].Split('/');
+					done = NativeUI.Click(Number(path[path.Length - 1]), path.Length > 1 ? Number(path[0]) : 0);
 					break;
 				case "type":
 					done = NativeUI.Type(Number(words[1]), words.Count > 2 ? words[2] : "");

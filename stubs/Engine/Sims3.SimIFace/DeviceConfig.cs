@@ -6,6 +6,8 @@ namespace Sims3.SimIFace
 	public static class DeviceConfig
 	{
 		private static Dictionary<string, uint> sOptions = new Dictionary<string, uint>();
+		// What the machine allows where an option's range depends on it: one choice of high-detail lots.
+		private static Dictionary<string, uint> sDefaults = new Dictionary<string, uint> { { "NumMaxActiveLotOptions", 1 } };
 		private static Dictionary<string, int> sProperties = new Dictionary<string, int>();
 		private static bool sRegistryTelemetryEnabled;
 
@@ -21,8 +23,7 @@ namespace Sims3.SimIFace
 
 		public static bool GetOptionDefault(string name, out uint value)
 		{
-			value = 0;
-			return false;
+			return sDefaults.TryGetValue(name, out value);
 		}
 
 		public static int GetProperty(string name, int defaultValue)

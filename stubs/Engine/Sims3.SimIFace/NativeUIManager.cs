@@ -117,9 +117,11 @@ namespace Sims3.SimIFace
 			}
 		}
 
-		public bool Click(uint id)
+		// within: the control ID of a window that holds the button (0: anywhere), for buttons that share an ID.
+		public bool Click(uint id, uint within = 0)
 		{
-			Node button = Find(id);
+			Node outer = within != 0 ? Find(within) : null;
+			Node button = outer != null ? FindIn(outer, n => n.IsWindow && Get<uint>(n, kPropID) == id) : Find(id);
 			if (button == null)
 			{
 				return false;
