@@ -1,5 +1,6 @@
 // Stand-in for the host: starts the UI as the game does, then reads typed commands, one a line.
 using System;
+using Sims3.SimIFace;
 
 namespace Sims3.Game
 {
@@ -8,6 +9,8 @@ namespace Sims3.Game
 		public static int Main(string[] args)
 		{
 			Host.Boot();
+			// "STATE online": the online services answer signed in.
+			OnlineFeatures.SignedIn = args.Length > 1 && args[1] == "online";
 			Console.Write(args.Length > 0 ? Host.Execute("state " + args[0]) : Host.ShowMainMenu());
 			string line;
 			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)

@@ -68,5 +68,35 @@ namespace Sims3.UI.Tests
 			Assert.Equal("0", ToggleEdgeScrolling(kOptionsCancel));
 			Assert.Equal(changed, Count("OptionsModel.OnOptionsChanged()"));
 		}
+
+		// J29: offline, the sign-in shows the code's not-connected message and calls nothing after it.
+		[Fact]
+		public void SignInOfflineShowsTheMessageAndCallsNothing()
+		{
+			int successes = Count("OnSuccess(");
+			string screen = Host.Execute("call Sims3.UI.Dialogs.LoginDialog.PromptIfSuccessCall OnSuccess");
+			Assert.Contains("\"Ui/Caption/SocialFeatures:NetworkNotConnectedTitleMsg\"", screen);
+			screen = Host.Execute("click 2");
+			Assert.DoesNotContain("NetworkNotConnected", screen);
+			Assert.Equal(successes, Count("OnSuccess("));
+		}
+
+		// Signed in, the sign-in asks nothing and calls what comes after it.
+		[Fact]
+		public void SignedInCallsWhatComesAfter()
+		{
+			int successes = Count("OnSuccess(");
+			OnlineFeatures.SignedIn = true;
+			try
+			{
+				string screen = Host.Execute("call Sims3.UI.Dialogs.LoginDialog.PromptIfSuccessCall OnSuccess");
+				Assert.DoesNotContain("NetworkNotConnected", screen);
+				Assert.Equal(successes + 1, Count("OnSuccess("));
+			}
+			finally
+			{
+				OnlineFeatures.SignedIn = false;
+			}
+		}
 	}
 }

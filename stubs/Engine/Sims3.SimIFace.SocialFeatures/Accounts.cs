@@ -1,4 +1,4 @@
-// Stand-in for the host: the online account. Offline: nobody is logged in.
+// Stand-in for the host: the online account. Offline nobody is logged in; signed in (OnlineFeatures.SignedIn), the player is.
 using Sims3.Gameplay.UI;
 
 namespace Sims3.SimIFace.SocialFeatures
@@ -7,12 +7,12 @@ namespace Sims3.SimIFace.SocialFeatures
 	{
 		public static bool IsLoggedIn()
 		{
-			return false;
+			return OnlineFeatures.SignedIn;
 		}
 
 		public static bool IsLoggedInFromLauncherOrWeb()
 		{
-			return false;
+			return OnlineFeatures.SignedIn;
 		}
 
 		public static void Logout(bool clearSession)

@@ -1,4 +1,5 @@
-// Stand-in for the host: online services and the launcher link. Offline: nothing connects, nothing is sent.
+// Stand-in for the host: online services and the launcher link. Offline: nothing connects, nothing is sent;
+// signed in (the start's online form), connected and logged in, and nothing more.
 using System.Collections.Generic;
 using Sims3Launcher;
 
@@ -19,11 +20,14 @@ namespace Sims3.SimIFace
 			NEW_REGION_SUCCESSFUL
 		}
 
+		// Set by the start's online form: connected to the internet and logged in to the online account.
+		public static bool SignedIn;
+
 		private static Dictionary<S3L_CookieKeys, string> sCookies = new Dictionary<S3L_CookieKeys, string>();
 
 		public static bool IsConnectedToInternet()
 		{
-			return false;
+			return SignedIn;
 		}
 
 		public static bool IsSims3ServiceUnreachable()
@@ -33,12 +37,12 @@ namespace Sims3.SimIFace
 
 		public static bool IsLoggedIn()
 		{
-			return false;
+			return SignedIn;
 		}
 
 		public static bool Login(ref bool noCredentials, ref bool cancelled, bool promptLogin, ref bool joinNow, ref bool forgotPassword, ref bool ignoredResult, ref bool originAccount, ref bool crossroadsAccount, ref bool invalidVersion, ref bool serversDown)
 		{
-			return false;
+			return SignedIn;
 		}
 
 		public static void HandlePromptForCredentialsResponse(bool loginResult, string username, string password, bool keepLoggedIn, bool rememberEmail, out string errorMessage)
