@@ -25,6 +25,12 @@ namespace Sims3.Game
 		public const string RootName = "Responder";
 
 		private string mName;
+
+		// The name it answers under, as a result shows it.
+		public override string ToString()
+		{
+			return mName;
+		}
 		private readonly Dictionary<string, Delegate> mEvents = new Dictionary<string, Delegate>();
 		private readonly Dictionary<string, object> mNested = new Dictionary<string, object>();
 

@@ -267,15 +267,23 @@ namespace Sims3.Game
 			throw new ArgumentException("No public static " + name + " takes " + args.Count + " such arguments");
 		}
 
-		// Runs an entry point in a task; its result is shown when it returns.
+		// Runs an entry point in a task; its result, and what it wrote into ref and out arguments, show when it returns.
 		private static void RunEntry(MethodInfo method, object[] values)
 		{
 			Run(() =>
 			{
 				object result = method.Invoke(null, values);
+				string shown = method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : Convert.ToString(result, CultureInfo.InvariantCulture));
+				foreach (ParameterInfo parameter in method.GetParameters())
+				{
+					if (parameter.ParameterType.IsByRef)
+					{
+						shown += ", " + parameter.Name + " => " + Convert.ToString(values[parameter.Position], CultureInfo.InvariantCulture);
+					}
+				}
 				lock (sResults)
 				{
-					sResults.Add(method.DeclaringType.FullName + "." + method.Name + " => " + (method.ReturnType == typeof(void) ? "done" : Convert.ToString(result, CultureInfo.InvariantCulture)));
+					sResults.Add(shown);
 				}
 			});
 		}

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Sims3.SimIFace;
 using Sims3.Game;
@@ -7,8 +9,10 @@ namespace Sims3.UI.Tests
 {
 	// Options, store and online: every test runs on the UI that the start's own boot code brings up.
 	[Collection("UI")]
-	public class OnlineTests
+	public class OnlineTests : IDisposable
 	{
+		private readonly List<string> mSet = new List<string>();
+
 		private const string kOptionsOk = "0xA83F6208";
 		private const string kOptionsCancel = "0xA83F6209";
 		private const string kEdgeScrolling = "0xA83F6251";
@@ -17,6 +21,25 @@ namespace Sims3.UI.Tests
 		public OnlineTests()
 		{
 			Host.Boot();
+		}
+
+		// Answers of the game's models for this test only, as "Model.Member", "value" pairs.
+		private void Set(params string[] pairs)
+		{
+			for (int i = 0; i < pairs.Length; i += 2)
+			{
+				GameStandIn.Set(pairs[i], pairs[i + 1]);
+				mSet.Add(pairs[i]);
+			}
+		}
+
+		public void Dispose()
+		{
+			foreach (string member in mSet)
+			{
+				GameStandIn.Answers.Remove(member);
+			}
+			OnlineFeatures.SignedIn = false;
 		}
 
 		private static string[] Calls()
@@ -30,6 +53,15 @@ namespace Sims3.UI.Tests
 		private static int Count(string call)
 		{
 			return Calls().Count(c => c.StartsWith(call));
+		}
+
+		// Runs a command that makes the call once more; the screen after it.
+		private static string Adds(string call, string command)
+		{
+			int before = Count(call);
+			string screen = Host.Execute(command);
+			Assert.Equal(before + 1, Count(call));
+			return screen;
 		}
 
 		// Opens the options, turns edge scrolling on in the gameplay tab, and closes with the button given.
@@ -97,6 +129,107 @@ namespace Sims3.UI.Tests
 			{
 				OnlineFeatures.SignedIn = false;
 			}
+		}
+
+		// J32: with no blog, making one calls the model; an empty name can't be created, a name can.
+		[Fact]
+		public void BlogIsMadeWithANameOnly()
+		{
+			Host.Execute("call Sims3.UI.BlogAppDialog.Show 5");
+			Adds("BlogAppModel.CreateNewBlog(0000000000000005,", "click 0xE69AB60");
+			string screen = Host.Execute("type 0xE69AB6D \"\"");
+			Assert.Contains("Button 0xE69AB6F \"UI/Caption/BlogApp:CreateThisBlog\" [disabled]", screen);
+			screen = Host.Execute("type 0xE69AB6D Cooking");
+			Assert.Contains("Button 0xE69AB6F \"UI/Caption/BlogApp:CreateThisBlog\"\n", screen);
+			Adds("BlogAppModel.CreateThisBlog(0000000000000005,", "click 0xE69AB6F");
+			Assert.Contains("Sims3.UI.BlogAppDialog.Show => done", Host.Execute("click 4"));
+		}
+
+		// With a blog, the app starts the model's blog and a post typed and sent reaches it.
+		[Fact]
+		public void BlogPostReachesTheModel()
+		{
+			Set("BlogAppModel.SimHasABlog", "true", "BlogAppModel.GetRecentPostTitles", "3", "BlogAppModel.GetRecentPostFollowers", "3");
+			Adds("BlogAppModel.InitBlogApp(0000000000000006)", "call Sims3.UI.BlogAppDialog.Show 6");
+			Host.Execute("click 0xE69AB67");
+			Host.Execute("type 0xEA214A0 Hello");
+			string screen = Host.Execute("click 0xEA21310");
+			Assert.Contains("Sims3.UI.BlogAppDialog.Show => done", screen);
+			Assert.Contains("BlogAppModel.CreateCustomBlogPost(0000000000000006, \"Hello\")", Calls());
+		}
+
+		// J32, dating: two messages show; accepting the second tells it and stamps it accepted.
+		[Fact]
+		public void DatingMessagesShowAndOneIsAccepted()
+		{
+			Set("Msgs", "2", "Msgs.1.LocalizedName", "Ann", "Msgs.2.LocalizedName", "Bob", "Msgs.2.Acceptable", "true");
+			string screen = Host.Execute("call Sims3.UI.OnlineDating.CheckMessagesDialog.Show Msgs");
+			Assert.Matches("Text 0xDFC2542 \"Ann\"(.*\\n)*.*Text 0xDFC2542 \"Bob\"", screen);
+			screen = Host.Execute("click 0xDFC2546");
+			Assert.Contains("Window 0xDFC2545 \"Accepted\"", screen);
+			Assert.Contains("Msgs.2.AcceptRequest()", Calls());
+			Assert.DoesNotContain("Msgs.1.AcceptRequest()", Calls());
+			Host.Execute("click 0xDFC2500");
+		}
+
+		// Browsing two profiles: one picked, next and previous move between them, and sending picks that one.
+		[Fact]
+		public void DatingProfileIsPickedAndSent()
+		{
+			Set("Profiles", "2", "Profiles.1.LocalizedName", "Ann", "Profiles.1.IsFemale", "true", "Profiles.2.LocalizedName", "Eve", "Profiles.2.IsFemale", "true");
+			string screen = Host.Execute("call Sims3.UI.OnlineDating.BrowseDatingProfilesDialog.Show Profiles true");
+			Assert.Matches("Text 0x241 \"Ann\"(.*\\n)*.*Text 0x241 \"Eve\"", screen);
+			Assert.StartsWith("Nothing took", Host.Execute("click 0xDF95011"));
+			screen = Host.Execute("pick 0xDF95003 1");
+			Assert.Contains("Text 0xDC8E006 \"Eve\"", screen);
+			Assert.Contains("Button 0xDF95013 \"Next\" [disabled]", screen);
+			screen = Host.Execute("click 0xDF95012");
+			Assert.Contains("Text 0xDC8E006 \"Ann\"", screen);
+			screen = Host.Execute("click 0xDF95011");
+			Assert.Contains("BrowseDatingProfilesDialog.Show => Profiles.1", screen);
+		}
+
+		// The profile editor keeps the body type picked on OK and answers nothing on Cancel.
+		[Theory]
+		[InlineData("0xDC8E001", "Prof", "Prof.BodyType = Athletic")]
+		[InlineData("0xDC8E002", "", null)]
+		public void DatingProfileEditorAnswersItsButton(string button, string answer, string call)
+		{
+			Set("Prof.LocalizedName", "Ann");
+			string screen = Host.Execute("call Sims3.UI.OnlineDating.CreateProfileDialog.Show Prof true");
+			Assert.Contains("Text 0xDC8E006 \"Ann\"", screen);
+			int kept = Count("Prof.BodyType = ");
+			Host.Execute("pick 0xDC8E008 1");
+			screen = Host.Execute("click " + button);
+			Assert.Contains("CreateProfileDialog.Show => " + answer + "\n", screen);
+			Assert.Equal(call == null ? kept : kept + 1, Count(call ?? "Prof.BodyType = "));
+		}
+
+		// The sim finder hands the model its choices and finds; the relationship changer, not set up, hides confirm.
+		[Fact]
+		public void SimFinderAndRelationshipChangerAnswerTheModel()
+		{
+			Host.Execute("call Sims3.UI.SimFinderAppDialog.Show 5");
+			Adds("SimFinderAppModel.ChangeGendersOfAges(", "pick 0xEA61810 1");
+			Assert.Contains("SimFinderAppDialog.Show => done", Adds("SimFinderAppModel.FindASim(0000000000000005)", "click 0xEA61970"));
+			string screen = Host.Execute("call Sims3.UI.TransmorgrifierAppDialog.Show 5");
+			Assert.DoesNotContain("Button 0xE8B9E00", screen);
+			Adds("TransmorgrifierAppModel.SetupSourceSim(", "click 0xEB20563");
+			Assert.Contains("TransmorgrifierAppDialog.Show => False", Host.Execute("click 0xE8BA530"));
+		}
+
+		// Social groups show the group's activities and switch groups; closing calls nobody.
+		[Fact]
+		public void SocialGroupsShowAndSwitch()
+		{
+			Set("SmartphoneModel.GetSimsToShow", "3", "SmartphoneModel.GetLocalizedActivityStringFromRandomCountAndKey", "2",
+				"SmartphoneModel.GetLocalizedActivityStringFromRandomCountAndKey.1", "Chess", "SmartphoneModel.GetLocalizedActivityStringFromRandomCountAndKey.2", "Robots");
+			string screen = Host.Execute("call Sims3.UI.Controller.Smartphone.SocialGroupsUI.Show 5 null");
+			Assert.Contains("Text 0xEC32190 \"Chess\nRobots\"", screen);
+			screen = Host.Execute("click 0xE7C0CD1");
+			Assert.DoesNotContain("Text 0xEC32190", screen);
+			Assert.Contains("Text 0xEC367E0 \"Chess\nRobots\"", screen);
+			Assert.Contains("SocialGroupsUI.Show => done, toCall => \n", Host.Execute("click 4"));
 		}
 	}
 }
