@@ -92,7 +92,7 @@ namespace Sims3.Game
 		}
 
 		// One command: show, click ID (or OUTER/ID), type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
-		// frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
+		// store ID [TEXT], frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
 			List<string> words = Split(line);
@@ -118,6 +118,9 @@ namespace Sims3.Game
 					break;
 				case "slide":
 					done = NativeUI.Slide(Number(words[1]), int.Parse(words[2], CultureInfo.InvariantCulture));
+					break;
+				case "store":
+					done = NativeUI.StoreMessage((int)Number(words[1]), words.Count > 2 ? words[2] : "");
 					break;
 				case "trigger":
 					done = NativeUI.Trigger(Number(words[1]));

@@ -231,5 +231,17 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Text 0xEC367E0 \"Chess\nRobots\"", screen);
 			Assert.Contains("SocialGroupsUI.Show => done, toCall => \n", Host.Execute("click 4"));
 		}
+
+		// J28: the store browser runs modal, its music on, until the engine's close message comes through the store callback.
+		[Fact]
+		public void StoreBrowserRunsUntilTheEngineClosesIt()
+		{
+			string screen = Host.Execute("call Sims3.UI.InGameBrowser.Show IGS/Ui/Caption/InGameStore:Title");
+			Assert.Contains("Text 0x8D211D0 \"IGS/Ui/Caption/InGameStore:Title\"", screen);
+			Assert.DoesNotContain("InGameBrowser.Show =>", Host.Execute("frames 5"));
+			screen = Adds("HudModel.StopInGameStoreMusicLoopAudio(", "store 0xE");
+			Assert.Contains("Sims3.UI.InGameBrowser.Show => done", screen);
+			Assert.DoesNotContain("InGameStore:Title", screen);
+		}
 	}
 }

@@ -71,6 +71,7 @@ namespace Sims3.SimIFace
 		private Node mMain;
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
+		private UIInGameStoreCallback mInGameStoreCallback;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
 
 		public NativeUIManager(string dataFolder)
@@ -145,6 +146,17 @@ namespace Sims3.SimIFace
 			}
 			uint selected = (Get<uint>(button, kPropButtonState) & kButtonSelected) != 0 ? 1u : 0u;
 			return Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
+		}
+
+		// A message of the engine's store and online services, through the store callback.
+		public bool StoreMessage(int messageId, string text)
+		{
+			if (mInGameStoreCallback == null)
+			{
+				return false;
+			}
+			mInGameStoreCallback(messageId, text);
+			return true;
 		}
 
 		public bool Type(uint id, string text)
@@ -603,6 +615,7 @@ namespace Sims3.SimIFace
 		{
 			mEventCallback = eventCallback;
 			mWindowShutdownCallback = windowShutdownCallback;
+			mInGameStoreCallback = inGameStoreCallback;
 		}
 
 		public void RegisterShutdownCallback(UIShuttingDownCallback callback)
