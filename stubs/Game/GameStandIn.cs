@@ -112,9 +112,16 @@ namespace Sims3.Game
 				Record(key + (name.StartsWith("get_") ? "" : "(" + ShowArgs(args) + ")") + (Answers.TryGetValue(key, out shown) ? " => " + System.Convert.ToString(shown, CultureInfo.InvariantCulture) : ""));
 			}
 			FillByRef(key, method.GetParameters(), args);
+			CallBack(key, method.GetParameters(), args);
 			if (returnType == typeof(void))
 			{
 				return null;
+			}
+			// A plain answer for the K-th call only: "Model.Member.K".
+			string nth = key + "." + sCallCounts[key];
+			if (Answers.ContainsKey(nth) && !IsCollection(returnType) && !IsComposite(returnType) && !returnType.IsInterface)
+			{
+				return Build(returnType, nth);
 			}
 			if (IsSet(key))
 			{
@@ -150,6 +157,29 @@ namespace Sims3.Game
 				{
 					args[i] = Build(parameters[i].ParameterType.GetElementType(), name, args[i]);
 				}
+			}
+		}
+
+		// The game calls back a delegate handed to it when "Model.Method.argument" is set: with that value
+		// for a one-argument delegate, else with what is set under "Model.Method.argument.parameter".
+		private static void CallBack(string key, ParameterInfo[] parameters, object[] args)
+		{
+			for (int i = 0; i < parameters.Length; i++)
+			{
+				string name = key + "." + parameters[i].Name;
+				Delegate callback = args[i] as Delegate;
+				if (callback == null || !IsSet(name))
+				{
+					continue;
+				}
+				ParameterInfo[] callbackParameters = callback.GetType().GetMethod("Invoke").GetParameters();
+				object[] values = new object[callbackParameters.Length];
+				for (int j = 0; j < values.Length; j++)
+				{
+					string valueName = callbackParameters.Length == 1 && Answers.ContainsKey(name) ? name : name + "." + callbackParameters[j].Name;
+					values[j] = IsSet(valueName) ? Build(callbackParameters[j].ParameterType, valueName) : Default(callbackParameters[j].ParameterType, null);
+				}
+				callback.DynamicInvoke(values);
 			}
 		}
 

@@ -42,6 +42,8 @@ namespace Sims3.Game
 			AppDomain.CurrentDomain.SetData("UIManager", NativeUI);
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
+			// Signed in, the online service holds what was set under its query's name.
+			OnlineFeatures.Service = (query, type) => GameStandIn.IsSet(query) ? GameStandIn.Build(type, query) : null;
 			UIManager.GetMainWindow();
 		}
 

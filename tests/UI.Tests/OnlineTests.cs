@@ -243,5 +243,54 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.InGameBrowser.Show => done", screen);
 			Assert.DoesNotContain("InGameStore:Title", screen);
 		}
+
+		// J30: signed in with two friends, the second is picked; a gift of a pack the friend lacks is disabled, the other
+		// picked, a comment typed, and Finish confirmed saves the gift.
+		[Fact]
+		public void GiftGoesToTheFriendPicked()
+		{
+			OnlineFeatures.SignedIn = true;
+			Set("OnlineGiftingWizardModel.GetNumberOfFriends", "2", "OnlineGiftingWizardModel.RequestFriends.f", "done",
+				"Friends.GetCrossroadsName.1", "Ann", "Friends.GetCrossroadsName.2", "Bob", "Friends.GetNucleusID.1", "11", "Friends.GetNucleusID.2", "12",
+				"Profile.GetProfileName.12", "Bob", "OnlineGiftingWizardModel.CanHouseholdAfford", "true",
+				"OnlineGiftingWizardModel.GatherGiftableItems", "2", "OnlineGiftingWizardModel.GatherGiftableItems.1.mObjectName", "Lamp",
+				"OnlineGiftingWizardModel.GatherGiftableItems.1.mProductVersion", "EP1", "OnlineGiftingWizardModel.GatherGiftableItems.2.mObjectName", "Chair",
+				"OnlineGiftingWizardModel.GatherGiftableItems.2.mObjectID", "7", "OnlineGiftingWizardModel.GatherGiftableItems.2.mProductVersion", "BaseGame",
+				"OnlineGiftingWizardModel.GatherGiftableItems.2.mNeededInstalledVersion", "BaseGame");
+			string[] steps = { "PickAGift", "TypeAComment", "FlowComplete" };
+			string state = "OnlineGiftingWizardModel.CurrentState.";
+			string advance = "OnlineGiftingWizardModel.AcceptAndAdvance.";
+			for (int i = 1; i <= steps.Length; i++)
+			{
+				Set(advance + (i + Count(advance.TrimEnd('.') + "(")), steps[i - 1], state + (i + 1 + Count(state.TrimEnd('.'))), i == 1 ? "PickAFriend" : steps[i - 2]);
+			}
+			string screen = Host.Execute("call Sims3.UI.OnlineGiftingWizardController.Show");
+			Assert.Matches("Text 0x2 \"Ann\"(.*\\n)*.*Text 0x2 \"Bob\"", screen);
+			Assert.Contains("Button 0xC5A12D0 \"Next\" [disabled]", screen);
+			Assert.Contains("Text 0xCE5A120 \"Bob\"", Host.Execute("click 0x101"));
+			screen = Adds("OnlineGiftingWizardModel.AcceptAndAdvance(12)", "click 0xC5A12D0");
+			Assert.Matches("Button 0xD5F41C0 \\[disabled\\]\\n *Text 0xC217C20 \"Lamp\"", screen);
+			Assert.Matches("Button 0xD5F41C0\\n *Text 0xC217C20 \"Chair\"", screen);
+			Adds("OnlineGiftingWizardModel.GiftSelected(", "click 0xD5F41C0");
+			Host.Execute("click 0xC5A12D0");
+			Host.Execute("type 0xD645E80 Enjoy");
+			Adds("OnlineGiftingWizardModel.SetUserMessage(\"Enjoy\")", "click 0xC5A12D0");
+			screen = Adds("OnlineGiftingWizardModel.SaveAndEnd()", "click 2");
+			Assert.Contains("OnlineGiftingWizardController.Show => done", screen);
+		}
+
+		// A received care package lists its gifts and answers accepted; a mystery gift declined answers not.
+		[Fact]
+		public void ReceivedGiftsAnswerTheButtonClicked()
+		{
+			Set("Gifts", "2", "Gifts.1.mName", "Lamp", "Gifts.1.mSenderName", "Ann", "Gifts.2.mName", "Chair", "Gift.mName", "Vase");
+			string screen = Host.Execute("call Sims3.UI.CarePackageOpenedPopup.Show Gifts");
+			Assert.Contains("Text 0xDC0B960 \"Ann\"", screen);
+			Assert.Contains("\n• Lamp\n• Chair\"", screen);
+			Assert.Contains("CarePackageOpenedPopup.Show => True", Host.Execute("click 0xDB8F520"));
+			screen = Host.Execute("call Sims3.UI.MysteryGiftOpenedPopup.Show Gift");
+			Assert.Contains("MysteryGiftBoxItemGranted (Vase)", screen);
+			Assert.Contains("MysteryGiftOpenedPopup.Show => False", Host.Execute("click 0xDB8F530"));
+		}
 	}
 }

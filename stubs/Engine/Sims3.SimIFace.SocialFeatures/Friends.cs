@@ -1,4 +1,5 @@
-// Stand-in for the host: the online friend list. Offline: no friends, no search results.
+// Stand-in for the host: the online friend list. Offline: no friends, no search results; signed in, the
+// K-th friend's name and id are what the online service holds (OnlineFeatures.Ask).
 namespace Sims3.SimIFace.SocialFeatures
 {
 	public static class Friends
@@ -10,7 +11,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static string GetCrossroadsName(long nucleusId, uint index, CRFRIENDSTATUS status)
 		{
-			return string.Empty;
+			return OnlineFeatures.Ask("Friends.GetCrossroadsName." + (index + 1), string.Empty);
 		}
 
 		public static string GetCrossroadsDesc(long nucleusId, uint index, CRFRIENDSTATUS status)
@@ -25,7 +26,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static long GetNucleusID(long nucleusId, uint index, CRFRIENDSTATUS status)
 		{
-			return 0;
+			return OnlineFeatures.Ask("Friends.GetNucleusID." + (index + 1), 0L);
 		}
 
 		public static CRFRIENDSTATUS GetFriendStatus(long nucleusId, uint index)

@@ -1,4 +1,5 @@
-// Stand-in for the host: online profiles. Offline: nothing is known about any profile.
+// Stand-in for the host: online profiles. Offline: nothing is known about any profile; signed in, a profile's
+// name and entitlements are what the online service holds (OnlineFeatures.Ask).
 using System;
 
 namespace Sims3.SimIFace.SocialFeatures
@@ -11,7 +12,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static string GetProfileName(long nucleusId)
 		{
-			return string.Empty;
+			return OnlineFeatures.Ask("Profile.GetProfileName." + nucleusId, string.Empty);
 		}
 
 		public static string GetProfilePersona(long nucleusId)
@@ -31,7 +32,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static uint GetProfileEntitlements(long nucleusId)
 		{
-			return 0;
+			return OnlineFeatures.Ask("Profile.GetProfileEntitlements." + nucleusId, 0u);
 		}
 
 		public static bool HasRegisteredProduct(long nucleusId)

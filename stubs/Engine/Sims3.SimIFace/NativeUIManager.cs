@@ -24,7 +24,7 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
+		private const uint kEventMouseDown = 0x06, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
@@ -159,12 +159,18 @@ namespace Sims3.SimIFace
 			return true;
 		}
 
+		// A field still disabled (showing its hint) is clicked into first, as the player does before typing.
 		public bool Type(uint id, string text)
 		{
 			Node edit = Find(id);
 			if (edit == null)
 			{
-				return false;
+				edit = FindIn(mMain, n => n.IsWindow && Get<uint>(n, kPropID) == id);
+				if (edit == null)
+				{
+					return false;
+				}
+				Send(edit.Handle, kEventMouseDown, (int)kMouseLeft, 0, 0, 0, null);
 			}
 			edit.Props[kPropCaption] = text;
 			return Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);

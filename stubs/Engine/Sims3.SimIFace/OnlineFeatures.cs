@@ -1,5 +1,6 @@
 // Stand-in for the host: online services and the launcher link. Offline: nothing connects, nothing is sent;
 // signed in (the start's online form), connected and logged in, and nothing more.
+using System;
 using System.Collections.Generic;
 using Sims3Launcher;
 
@@ -23,7 +24,18 @@ namespace Sims3.SimIFace
 		// Set by the start's online form: connected to the internet and logged in to the online account.
 		public static bool SignedIn;
 
+		// Signed in, what the online service holds for a query such as "Friends.GetCrossroadsName.2" (the
+		// second friend's name); the start answers it with what was set under that name.
+		public static Func<string, Type, object> Service;
+
 		private static Dictionary<S3L_CookieKeys, string> sCookies = new Dictionary<S3L_CookieKeys, string>();
+
+		// The service's answer to a query when signed in, else the offline answer.
+		public static T Ask<T>(string query, T offline)
+		{
+			object answer = SignedIn && Service != null ? Service(query, typeof(T)) : null;
+			return answer == null ? offline : (T)answer;
+		}
 
 		public static bool IsConnectedToInternet()
 		{
