@@ -157,6 +157,10 @@ namespace Sims3.Game
 				{
 					args[i] = Build(parameters[i].ParameterType.GetElementType(), name, args[i]);
 				}
+				else if (parameters[i].ParameterType.IsByRef && args[i] == null)
+				{
+					args[i] = Default(parameters[i].ParameterType.GetElementType(), null);
+				}
 			}
 		}
 

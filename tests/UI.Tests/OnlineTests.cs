@@ -292,5 +292,48 @@ namespace Sims3.UI.Tests
 			Assert.Contains("MysteryGiftBoxItemGranted (Vase)", screen);
 			Assert.Contains("MysteryGiftOpenedPopup.Show => False", Host.Execute("click 0xDB8F530"));
 		}
+
+		// Runs a test in live mode, where the passport book opens, and leaves it after.
+		private static void InLiveMode(Action test)
+		{
+			Host.Enter(Responder.GameSubState.LiveMode, 0);
+			try
+			{
+				test();
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+			}
+		}
+
+		// J31: the passport book lists two eligible sims; the second picked is sent through the wizard.
+		[Fact]
+		public void PassportSendsTheSimPicked()
+		{
+			Set("HudModel.SimImageCache.made", "1", "PassportModel.GetAllPassportEligibleSims", "2", "PassportModel.GetAllPassportEligibleSims.1.mGuid", "21",
+				"PassportModel.GetAllPassportEligibleSims.2.mGuid", "22", "PassportModel.CanHouseholdSendASim", "true");
+			InLiveMode(() =>
+			{
+				Assert.Contains("Button 0xC511901 \"Send a sim\"\n", Host.Execute("call Sims3.UI.PassportBookController.Show"));
+				Assert.Matches("Button 0x1\\n(.*\\n)*.*Button 0x1\\n", Host.Execute("click 0xC44DD30"));
+				Adds("PassportWizard.LaunchSendWizard(0000000000000016)", "click 1");
+				Assert.Contains("PassportBookController.Show => done", Host.Execute("click 0xC413D00"));
+			});
+		}
+
+		// A household that can't send a sim finds "send a sim" disabled, and clicking it launches nothing.
+		[Fact]
+		public void PassportWithNoSimToSendLaunchesNothing()
+		{
+			InLiveMode(() =>
+			{
+				Assert.Contains("Button 0xC511901 \"Send a sim\" [disabled]", Host.Execute("call Sims3.UI.PassportBookController.Show"));
+				int launches = Count("PassportWizard.LaunchSendWizard(");
+				Assert.StartsWith("Nothing took", Host.Execute("click 0xC511901"));
+				Assert.Equal(launches, Count("PassportWizard.LaunchSendWizard("));
+				Host.Execute("click 0xC413D00");
+			});
+		}
 	}
 }

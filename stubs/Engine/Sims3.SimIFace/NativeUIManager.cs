@@ -51,6 +51,7 @@ namespace Sims3.SimIFace
 			public int ExportID = -1;
 			public bool IsWindow;
 			public UIDrawableType Drawable = UIDrawableType.kStdDrawable;
+			public List<UIDrawableType> Components = new List<UIDrawableType>();
 		}
 
 		private class Hook
@@ -509,7 +510,7 @@ namespace Sims3.SimIFace
 
 		// A window element: class (one of the wrapper classes), control (a custom control's type name),
 		// id, export, caption, tooltip, visible, enabled, selected, buttonType (Toggle, Radio) and group,
-		// area ("left top right bottom"), drawable,
+		// area ("left top right bottom"), drawable and, for a Multi drawable, components (its parts' kinds),
 		// columns and rows (grids), and child windows, Effect elements (type) and Item elements (combo boxes).
 		private Node Build(XmlElement xml, List<Node> customControls)
 		{
@@ -544,6 +545,10 @@ namespace Sims3.SimIFace
 			if (xml.HasAttribute("drawable"))
 			{
 				node.Drawable = (UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + xml.GetAttribute("drawable") + "Drawable");
+			}
+			foreach (string component in xml.GetAttribute("components").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				node.Components.Add((UIDrawableType)Enum.Parse(typeof(UIDrawableType), "k" + component + "Drawable"));
 			}
 			if (xml.HasAttribute("columns"))
 			{
@@ -975,7 +980,8 @@ namespace Sims3.SimIFace
 			uint drawable = Get<uint>(node, key);
 			if (drawable == 0)
 			{
-				UIDrawableType type = node.Drawable;
+				// A part of a multi drawable is of the kind its window's layout lists for it.
+				UIDrawableType type = !node.IsWindow && componentID < node.Components.Count ? node.Components[(int)componentID] : node.Drawable;
 				if (type == UIDrawableType.kStdDrawable)
 				{
 					if (node.ClassId == kClassIds["Button"]) type = UIDrawableType.kButtonDrawable;
@@ -983,7 +989,9 @@ namespace Sims3.SimIFace
 					else if (node.ClassId == kClassIds["Scrollbar"]) type = UIDrawableType.kScrollbarDrawable;
 					else if (node.ClassId == kClassIds["Slider"]) type = UIDrawableType.kSliderDrawableWin;
 				}
-				drawable = NewNode((uint)type).Handle;
+				Node made = NewNode((uint)type);
+				made.Components = node.IsWindow ? node.Components : made.Components;
+				drawable = made.Handle;
 				node.Props[key] = drawable;
 			}
 			return drawable;
