@@ -50,7 +50,14 @@ namespace Sims3.Game
 		// The game loads the main menu's layout itself; its root is the MainMenu custom control.
 		public static string ShowMainMenu()
 		{
-			NativeUI.LoadLayoutAndAddToWindowByID(ResourceKey.CreateUILayoutKey("MainMenu", 0), (uint)UICategory.GameEntry);
+			return ShowGameEntry("MainMenu");
+		}
+
+		// A layout the game loads itself, rooted at a custom control: MainMenu, or in launcher mode
+		// (-ccinstall, -ccuninstall, -ccenable) ContentInstaller.
+		private static string ShowGameEntry(string layout)
+		{
+			NativeUI.LoadLayoutAndAddToWindowByID(ResourceKey.CreateUILayoutKey(layout, 0), (uint)UICategory.GameEntry);
 			return Frames(kFramesPerCommand);
 		}
 
@@ -94,7 +101,7 @@ namespace Sims3.Game
 		}
 
 		// One command: show, click ID (or OUTER/ID), type ID TEXT, pick ID ROW, slide ID VALUE, trigger CODE,
-		// store ID [TEXT], frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
+		// store ID [TEXT], load LAYOUT, frames N, state STATE [LOT], set Model.Member VALUE, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
 			List<string> words = Split(line);
@@ -127,6 +134,8 @@ namespace Sims3.Game
 				case "trigger":
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
+				case "load":
+					return ShowGameEntry(words[1]);
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
 				case "state":

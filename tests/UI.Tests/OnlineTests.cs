@@ -21,6 +21,11 @@ namespace Sims3.UI.Tests
 		public OnlineTests()
 		{
 			Host.Boot();
+			// Wrappers that earlier tests dropped are finalized and pooled now, not in the middle of a test:
+			// a wrapper given back to the pool by the finalizer while this test runs can come back as the
+			// wrapper of another window (seen as the gift grid's items going to another window).
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 		}
 
 		// Answers of the game's models for this test only, as "Model.Member", "value" pairs.
@@ -304,6 +309,7 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Execute("frames 1");
 			}
 		}
 
@@ -334,6 +340,56 @@ namespace Sims3.UI.Tests
 				Assert.Equal(launches, Count("PassportWizard.LaunchSendWizard("));
 				Host.Execute("click 0xC413D00");
 			});
+		}
+
+		// Launcher mode: the game loads the content installer with the files it is given, then takes it down.
+		private static string RunInstaller(params string[] files)
+		{
+			string[] args = CommandLine.Args;
+			CommandLine.Args = new[] { "-ccinstall" };
+			int next = Count("ContentManagerModel.GetNextFilename(");
+			GameStandIn.Set("ContentManagerModel.GetFirstFilename", files.Length > 0 ? files[0] : "null");
+			for (int i = 1; i <= files.Length; i++)
+			{
+				GameStandIn.Set("ContentManagerModel.GetNextFilename." + (next + i), i < files.Length ? files[i] : "null");
+			}
+			try
+			{
+				Host.Execute("load ContentInstaller");
+				string screen = Host.Execute("frames 20");
+				Adds("ContentManagerModel.Exit()", "click 0x615DAC1");
+				return screen;
+			}
+			finally
+			{
+				CommandLine.Args = args;
+				GameStandIn.Answers.Remove("ContentManagerModel.GetFirstFilename");
+				// The game quits after its installer; here the engine puts it out of sight, and out of reach by its ID.
+				uint installer = Host.NativeUI.GetChildByID(Host.NativeUI.GetMainWindow(), 0x60DD718, true);
+				Host.NativeUI.SetUInt32Property(installer, 0xEEC1B000, 0);
+				Host.NativeUI.SetUInt32Property(installer, 0xEEC1B001, 0);
+				Host.NativeUI.DestroyWindow(installer);
+			}
+		}
+
+		// J28: the content installer installs two package files, lists each, and OK exits through the model.
+		[Fact]
+		public void ContentInstallerListsBothPackages()
+		{
+			Set("ContentManagerModel.InstallContent", "4096");
+			string screen = RunInstaller("a.package", "b.package");
+			Assert.Contains("Text 0x614E590 \"a.package: Ui/Caption/Install:Success\"", screen);
+			Assert.Contains("Text 0x614E591 \"b.package: Ui/Caption/Install:Success\"", screen);
+			Assert.Contains("Button 0x615DAC1 \"OK\"\n", screen);
+		}
+
+		// With no package file the installer says so and installs nothing.
+		[Fact]
+		public void ContentInstallerWithoutPackagesSaysSo()
+		{
+			int installs = Count("ContentManagerModel.InstallContent(");
+			Assert.Contains("Text 0x614E590 \"Ui/Caption/Install:NoPackagesInstall\"", RunInstaller());
+			Assert.Equal(installs, Count("ContentManagerModel.InstallContent("));
 		}
 	}
 }

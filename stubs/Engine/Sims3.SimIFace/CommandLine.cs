@@ -5,10 +5,13 @@ namespace Sims3.SimIFace
 {
 	public static class CommandLine
 	{
+		// The program's arguments after its name (a test may give its own).
+		public static string[] Args = System.Environment.GetCommandLineArgs()[1..];
+
 		public static string FindSwitch(string name)
 		{
-			string[] args = System.Environment.GetCommandLineArgs();
-			for (int i = 1; i < args.Length; i++)
+			string[] args = Args;
+			for (int i = 0; i < args.Length; i++)
 			{
 				string arg = args[i];
 				if (arg.Length < 2 || (arg[0] != '-' && arg[0] != '/'))
