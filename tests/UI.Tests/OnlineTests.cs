@@ -106,6 +106,43 @@ namespace Sims3.UI.Tests
 			Assert.Equal(changed, Count("OptionsModel.OnOptionsChanged()"));
 		}
 
+		// The graphics tab with two display modes: the second picked and OK changes the mode and brings up the
+		// rollback prompt; kept, the mode stays, reverted, the first comes back.
+		[Theory]
+		[InlineData("1", 1280u)]
+		[InlineData("2", 1024u)]
+		public void OptionsChangeTheResolutionAndAskToKeepIt(string button, uint width)
+		{
+			bool fullScreen;
+			Resolution first = DeviceConfig.GetCurrentResolution(out fullScreen);
+			Host.Execute("call Sims3.UI.OptionsDialog.Show");
+			Host.Execute("pick 0xA83F6211 1");
+			string screen = Host.Execute("click " + kOptionsOk);
+			Assert.Contains("Button 0x1 \"Keep\"", screen);
+			Assert.Equal(1280u, DeviceConfig.GetCurrentResolution(out fullScreen).mWidth);
+			screen = Host.Execute("click " + button);
+			Assert.DoesNotContain("Button 0x1 \"Keep\"", screen);
+			Assert.Equal(width, DeviceConfig.GetCurrentResolution(out fullScreen).mWidth);
+			DeviceConfig.SetCurrentResolution(first, false);
+		}
+
+		// Aging turned off in the extended gameplay tab and story progression turned on in the demographics tab reach the model on OK.
+		[Fact]
+		public void OptionsAgingAndStoryProgressionReachTheModel()
+		{
+			// The model names both options' keys, unset here: both are kept under the empty name.
+			uint kept;
+			DeviceConfig.GetOption("", out kept);
+			Host.Execute("call Sims3.UI.OptionsDialog.Show");
+			Host.Execute("click 0xA83F6255/0x5C27460");
+			Host.Execute("click 0xB4B9F816/0xA83F6256");
+			Host.Execute("click 0xDC34FD0/0x5C27460");
+			Host.Execute("click 0xDC255B0/0xA83F6257");
+			Adds("OptionsModel.StoryProgressionEnabled = True", "click " + kOptionsOk);
+			Assert.Contains("OptionsModel.AgingEnabled = True", Calls());
+			DeviceConfig.SetOption("", kept);
+		}
+
 		// J29: offline, the sign-in shows the code's not-connected message and calls nothing after it.
 		[Fact]
 		public void SignInOfflineShowsTheMessageAndCallsNothing()

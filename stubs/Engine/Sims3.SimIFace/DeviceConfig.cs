@@ -1,4 +1,4 @@
-// Stand-in for the host: the device configuration; options and properties are kept in memory, one display mode, and the disc authentication fails.
+// Stand-in for the host: the device configuration; options and properties are kept in memory, two display modes, and the disc authentication fails.
 using System.Collections.Generic;
 
 namespace Sims3.SimIFace
@@ -59,22 +59,34 @@ namespace Sims3.SimIFace
 			sRegistryTelemetryEnabled = enable;
 		}
 
+		// The display's two modes; the first is the one in use until the UI changes it.
+		private static Resolution[] sModes = { Mode(1024, 768), Mode(1280, 1024) };
+		private static Resolution sCurrent = sModes[0];
+		private static bool sFullScreen;
+
 		public static Resolution[] GetResolutionList()
 		{
-			return new Resolution[] { CurrentResolution() };
+			return (Resolution[])sModes.Clone();
 		}
 
 		public static Resolution GetCurrentResolution(out bool fullScreen)
 		{
-			fullScreen = false;
-			return CurrentResolution();
+			fullScreen = sFullScreen;
+			return sCurrent;
 		}
 
-		private static Resolution CurrentResolution()
+		// The display changes mode (the native UI manager's SetResolution).
+		public static void SetCurrentResolution(Resolution resolution, bool fullScreen)
+		{
+			sCurrent = resolution;
+			sFullScreen = fullScreen;
+		}
+
+		private static Resolution Mode(uint width, uint height)
 		{
 			Resolution resolution = new Resolution();
-			resolution.mWidth = 1024;
-			resolution.mHeight = 768;
+			resolution.mWidth = width;
+			resolution.mHeight = height;
 			resolution.mRefresh = 60;
 			return resolution;
 		}

@@ -73,6 +73,7 @@ namespace Sims3.SimIFace
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
 		private UIInGameStoreCallback mInGameStoreCallback;
+		private UIResolutionChangedCallback mResolutionChangedCallback;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
 
 		public NativeUIManager(string dataFolder)
@@ -627,6 +628,7 @@ namespace Sims3.SimIFace
 			mEventCallback = eventCallback;
 			mWindowShutdownCallback = windowShutdownCallback;
 			mInGameStoreCallback = inGameStoreCallback;
+			mResolutionChangedCallback = resolutionChangedCallback;
 		}
 
 		public void RegisterShutdownCallback(UIShuttingDownCallback callback)
@@ -1423,8 +1425,20 @@ namespace Sims3.SimIFace
 			return true;
 		}
 
+		// The display takes the mode and tells the UI, which sizes itself to it.
 		public void SetResolution(uint width, uint height, uint refresh, bool fullScreen)
 		{
+			bool oldFullScreen;
+			Resolution old = DeviceConfig.GetCurrentResolution(out oldFullScreen);
+			Resolution mode = new Resolution();
+			mode.mWidth = width;
+			mode.mHeight = height;
+			mode.mRefresh = refresh;
+			DeviceConfig.SetCurrentResolution(mode, fullScreen);
+			if (mResolutionChangedCallback != null)
+			{
+				mResolutionChangedCallback(old.mWidth, old.mHeight, old.mRefresh, oldFullScreen, width, height, refresh, fullScreen, width, height);
+			}
 		}
 
 		public void UpdateResolution(uint width, uint height, uint refresh, bool fullScreen)
