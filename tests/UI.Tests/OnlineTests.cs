@@ -173,6 +173,29 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J29: the friend search takes no name of one to three letters; a longer one is searched for in the game picked.
+		[Fact]
+		public void FriendSearchAsksTheModelForALongEnoughName()
+		{
+			Host.Execute("call Sims3.UI.FriendSearchDialog.Show Found");
+			Assert.Contains("Button 0x3 \"OK\" [disabled]", Host.Execute("type 0xA Ann"));
+			Assert.Contains("Button 0x3 \"OK\"\n", Host.Execute("type 0xA Annie"));
+			Host.Execute("pick 0xB 2");
+			string screen = Adds("ConnectedDialogModel.RequestSearchUsersList(0, \"Annie\", False, EP7,", "click 3");
+			Assert.Contains("FriendSearchDialog.Show => Annie", screen);
+		}
+
+		// Sharing can't be confirmed until a network is picked; then it answers the networks picked.
+		[Fact]
+		public void ShareAnswersTheNetworksPicked()
+		{
+			Assert.Contains("Button 0x2 \"OK\" [disabled]", Host.Execute("call Sims3.UI.ShareToSocialNetwork.Show Share?"));
+			Host.Execute("click 4/9");
+			Host.Execute("click 5/9");
+			// Both flags: FacebookSelected (1) and TwitterSelected (2).
+			Assert.Contains("ShareToSocialNetwork.Show => 3\n", Host.Execute("click 2"));
+		}
+
 		// J32: with no blog, making one calls the model; an empty name can't be created, a name can.
 		[Fact]
 		public void BlogIsMadeWithANameOnly()
