@@ -38,6 +38,19 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// Answers of a model member for its next calls, one by one (null: its plain answer).
+		private void SetByCall(string member, params string[] answers)
+		{
+			int done = Count(member);
+			for (int i = 0; i < answers.Length; i++)
+			{
+				if (answers[i] != null)
+				{
+					Set(member + "." + (done + i + 1), answers[i]);
+				}
+			}
+		}
+
 		public void Dispose()
 		{
 			foreach (string member in mSet)
@@ -322,13 +335,8 @@ namespace Sims3.UI.Tests
 				"OnlineGiftingWizardModel.GatherGiftableItems.1.mProductVersion", "EP1", "OnlineGiftingWizardModel.GatherGiftableItems.2.mObjectName", "Chair",
 				"OnlineGiftingWizardModel.GatherGiftableItems.2.mObjectID", "7", "OnlineGiftingWizardModel.GatherGiftableItems.2.mProductVersion", "BaseGame",
 				"OnlineGiftingWizardModel.GatherGiftableItems.2.mNeededInstalledVersion", "BaseGame");
-			string[] steps = { "PickAGift", "TypeAComment", "FlowComplete" };
-			string state = "OnlineGiftingWizardModel.CurrentState.";
-			string advance = "OnlineGiftingWizardModel.AcceptAndAdvance.";
-			for (int i = 1; i <= steps.Length; i++)
-			{
-				Set(advance + (i + Count(advance.TrimEnd('.') + "(")), steps[i - 1], state + (i + 1 + Count(state.TrimEnd('.'))), i == 1 ? "PickAFriend" : steps[i - 2]);
-			}
+			SetByCall("OnlineGiftingWizardModel.CurrentState", null, null, "PickAGift", "TypeAComment");
+			SetByCall("OnlineGiftingWizardModel.AcceptAndAdvance", "PickAGift", "TypeAComment", "FlowComplete");
 			string screen = Host.Execute("call Sims3.UI.OnlineGiftingWizardController.Show");
 			Assert.Matches("Text 0x2 \"Ann\"(.*\\n)*.*Text 0x2 \"Bob\"", screen);
 			Assert.Contains("Button 0xC5A12D0 \"Next\" [disabled]", screen);
@@ -356,6 +364,26 @@ namespace Sims3.UI.Tests
 			screen = Host.Execute("call Sims3.UI.MysteryGiftOpenedPopup.Show Gift");
 			Assert.Contains("MysteryGiftBoxItemGranted (Vase)", screen);
 			Assert.Contains("MysteryGiftOpenedPopup.Show => False", Host.Execute("click 0xDB8F530"));
+		}
+
+		// The host wizard steps through venue, sim and challenge, each the second shown, and confirming saves the flow.
+		[Fact]
+		public void PassportWizardStepsToTheEnd()
+		{
+			OnlineFeatures.SignedIn = true;
+			SetByCall("PassportWizard.CurrentState", null, null, "PickASim", "PickAChallenge");
+			SetByCall("PassportWizard.AcceptAndAdvance", "PickASim", "PickAChallenge", "FlowComplete");
+			Set("PassportWizard.GetEligibleSims", "2", "PassportWizard.GetEligibleSims.1.mGuid", "21", "PassportWizard.GetEligibleSims.2.mGuid", "22",
+				"PassportWizard.GetChallenges", "2", "PassportWizard.GetChallenges.1", "31", "PassportWizard.GetChallenges.2", "32");
+			SetByCall("PassportModel.GetSimName", "Ann", "Bob");
+			Host.Execute("call Sims3.UI.PassportWizardController.StartHostWizard");
+			Assert.Contains("Text 0xCE5A120 \"Hangout\"", Host.Execute("click 0xC5A4BD1"));
+			Adds("PassportWizard.AcceptAndAdvance(1)", "click 0xC5A12D0");
+			Assert.Contains("Text 0xCE5A120 \"Bob\"", Host.Execute("click 0xC60DA51"));
+			Adds("PassportWizard.AcceptAndAdvance(1)", "click 0xC5A12D0");
+			Adds("PassportWizard.GetCrumbStringForChallenge(32)", "click 0xC5A55B1");
+			Adds("PassportWizard.AcceptAndAdvance(32)", "click 0xC5A12D0");
+			Assert.Contains("PassportWizardController.StartHostWizard => done", Adds("PassportWizard.SaveAndEnd()", "click 2"));
 		}
 
 		// Runs a test in live mode, where the passport book opens, and leaves it after.
