@@ -25,6 +25,7 @@ namespace Sims3.Game
 		public const string RootName = "Responder";
 
 		private string mName;
+
 		private readonly Dictionary<string, Delegate> mEvents = new Dictionary<string, Delegate>();
 		private readonly Dictionary<string, object> mNested = new Dictionary<string, object>();
 
@@ -106,6 +107,7 @@ namespace Sims3.Game
 				Record(key + (name.StartsWith("get_") ? "" : "(" + ShowArgs(args) + ")") + (Answers.TryGetValue(key, out shown) ? " => " + System.Convert.ToString(shown, CultureInfo.InvariantCulture) : ""));
 			}
 			FillByRef(key, method.GetParameters(), args);
+			CallBack(key, method.GetParameters(), args);
 			if (returnType == typeof(void))
 			{
 				return null;
@@ -115,6 +117,12 @@ namespace Sims3.Game
 			if (!name.StartsWith("get_") && IsSet(call))
 			{
 				return Build(returnType, call);
+			}
+			// A plain answer for the K-th call only: "Model.Member.K".
+			string nth = key + "." + sCallCounts[key];
+			if (Answers.ContainsKey(nth) && !IsCollection(returnType) && !IsComposite(returnType) && !returnType.IsInterface)
+			{
+				return Build(returnType, nth);
 			}
 			if (IsSet(key))
 			{
@@ -158,6 +166,33 @@ namespace Sims3.Game
 						((IList)args[i]).Add(item);
 					}
 				}
+				else if (parameters[i].ParameterType.IsByRef && args[i] == null)
+				{
+					args[i] = Default(parameters[i].ParameterType.GetElementType(), null);
+				}
+			}
+		}
+
+		// The game calls back a delegate handed to it when "Model.Method.argument" is set: with that value
+		// for a one-argument delegate, else with what is set under "Model.Method.argument.parameter".
+		private static void CallBack(string key, ParameterInfo[] parameters, object[] args)
+		{
+			for (int i = 0; i < parameters.Length; i++)
+			{
+				string name = key + "." + parameters[i].Name;
+				Delegate callback = args[i] as Delegate;
+				if (callback == null || !IsSet(name))
+				{
+					continue;
+				}
+				ParameterInfo[] callbackParameters = callback.GetType().GetMethod("Invoke").GetParameters();
+				object[] values = new object[callbackParameters.Length];
+				for (int j = 0; j < values.Length; j++)
+				{
+					string valueName = callbackParameters.Length == 1 && Answers.ContainsKey(name) ? name : name + "." + callbackParameters[j].Name;
+					values[j] = IsSet(valueName) ? Build(callbackParameters[j].ParameterType, valueName) : Default(callbackParameters[j].ParameterType, null);
+				}
+				callback.DynamicInvoke(values);
 			}
 		}
 
@@ -438,6 +473,7 @@ namespace Sims3.Game
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 
+		// The name it answers under, as a result shows it.
 		public override string ToString()
 		{
 			return mName;

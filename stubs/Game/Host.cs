@@ -47,14 +47,23 @@ namespace Sims3.Game
 			AppDomain.CurrentDomain.SetData("UIManager", FinalizerSafeUIManager.Create(NativeUI));
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
+			// Signed in, the online service holds what was set under its query's name.
+			OnlineFeatures.Service = (query, type) => GameStandIn.IsSet(query) ? GameStandIn.Build(type, query) : null;
 			UIManager.GetMainWindow();
 		}
 
 		// The game loads the main menu's layout itself; its root is the MainMenu custom control.
 		public static string ShowMainMenu()
 		{
-			sMainMenuLayout = NativeUI.LoadLayoutAndAddToWindowByID(ResourceKey.CreateUILayoutKey("MainMenu", 0), (uint)UICategory.GameEntry);
+			sMainMenuLayout = LoadGameEntry("MainMenu");
 			return Frames(kFramesPerCommand);
+		}
+
+		// A layout the game loads itself, rooted at a custom control: MainMenu, or in launcher mode
+		// (-ccinstall, -ccuninstall, -ccenable) ContentInstaller.
+		private static uint LoadGameEntry(string layout)
+		{
+			return NativeUI.LoadLayoutAndAddToWindowByID(ResourceKey.CreateUILayoutKey(layout, 0), (uint)UICategory.GameEntry);
 		}
 
 		// The game takes the main menu's layout down when it leaves the menu.
@@ -104,7 +113,7 @@ namespace Sims3.Game
 		}
 
 		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up|move [X Y],
-		// frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
+		// store ID [TEXT], load LAYOUT, frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
 			List<string> words = Split(line);
@@ -133,11 +142,17 @@ namespace Sims3.Game
 				case "slide":
 					done = NativeUI.Slide(Number(words[1]), int.Parse(words[2], CultureInfo.InvariantCulture));
 					break;
+				case "store":
+					done = NativeUI.StoreMessage((int)Number(words[1]), words.Count > 2 ? words[2] : "");
+					break;
 				case "trigger":
 					done = NativeUI.Trigger(Number(words[1]));
 					break;
 				case "mouse":
 					done = NativeUI.Mouse(Parent(words[1]), Number(Last(words[1])), words[2].EndsWith("down") ? 0x06u : words[2].EndsWith("up") ? 0x07u : 0x08u, words[2].StartsWith("right"), Point(words, 3));
+					break;
+				case "load":
+					LoadGameEntry(words[1]);
 					break;
 				case "frames":
 					return Frames(int.Parse(words[1], CultureInfo.InvariantCulture));

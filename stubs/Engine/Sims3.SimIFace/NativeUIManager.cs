@@ -80,8 +80,7 @@ namespace Sims3.SimIFace
 		private UIEventCallback mEventCallback;
 		private UIWindowShutdownCallback mWindowShutdownCallback;
 		private UIResolutionChangedCallback mResolutionChangedCallback;
-		private Resolution mResolution = new Resolution { mWidth = 1024, mHeight = 768, mRefresh = 60 };
-		private bool mFullScreen;
+		private UIInGameStoreCallback mInGameStoreCallback;
 		private Vector2 mCursor = new Vector2(-1f, -1f);
 		private uint mCapture;
 
@@ -181,10 +180,32 @@ namespace Sims3.SimIFace
 			return Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
 		}
 
+		// A message of the engine's store and online services, through the store callback.
+		public bool StoreMessage(int messageId, string text)
+		{
+			if (mInGameStoreCallback == null)
+			{
+				return false;
+			}
+			mInGameStoreCallback(messageId, text);
+			return true;
+		}
+
+		// A field still disabled (showing its hint) is clicked into first, as the player does before typing.
 		public bool Type(uint id, string text)
 		{
 			Node edit = Find(id);
-			if (edit == null || !Validate(edit, text))
+			if (edit == null)
+			{
+				// A disabled edit (a hint until it is clicked) is clicked into first.
+				edit = FindIn(mMain, n => n.IsWindow && Get<uint>(n, kPropID) == id);
+				if (edit == null)
+				{
+					return false;
+				}
+				Send(edit.Handle, kEventMouseDown, (int)kMouseLeft, 0, 0, 0, null);
+			}
+			if (!Validate(edit, text))
 			{
 				return false;
 			}
@@ -768,6 +789,7 @@ namespace Sims3.SimIFace
 			mEventCallback = eventCallback;
 			mResolutionChangedCallback = resolutionChangedCallback;
 			mWindowShutdownCallback = windowShutdownCallback;
+			mInGameStoreCallback = inGameStoreCallback;
 		}
 
 		public void RegisterShutdownCallback(UIShuttingDownCallback callback)
@@ -1602,13 +1624,12 @@ namespace Sims3.SimIFace
 			return true;
 		}
 
-		// The display takes the mode at once and tells the UI, which lays itself out again.
+		// The display (the engine's device config) takes the mode at once and tells the UI, which lays itself out again.
 		public void SetResolution(uint width, uint height, uint refresh, bool fullScreen)
 		{
-			Resolution old = mResolution;
-			bool oldFullScreen = mFullScreen;
-			mResolution = new Resolution { mWidth = width, mHeight = height, mRefresh = refresh };
-			mFullScreen = fullScreen;
+			bool oldFullScreen;
+			Resolution old = DeviceConfig.GetCurrentResolution(out oldFullScreen);
+			DeviceConfig.SetCurrentResolution(new Resolution { mWidth = width, mHeight = height, mRefresh = refresh }, fullScreen);
 			if (mResolutionChangedCallback != null)
 			{
 				mResolutionChangedCallback(old.mWidth, old.mHeight, old.mRefresh, oldFullScreen, width, height, refresh, fullScreen, width, height);
