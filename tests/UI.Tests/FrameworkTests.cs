@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Sims3.Game;
+using Sims3.SimIFace;
 using Xunit;
 
 namespace Sims3.UI.Tests
@@ -431,6 +432,39 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Window 0x10000002 \"Mask\"", screen);
 			screen = Run("call Sims3.UI.TutorialControlMask.Hide Close");
 			Assert.DoesNotContain("\"Mask\"", screen);
+		}
+
+		// J5: over live mode, the map location picker shows the two locations the game puts on the map as
+		// its own tags; the second clicked shows its name and address, and confirmed is the one answered.
+		[Fact]
+		public void MapTagPickerAnswersTheLocationConfirmed()
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				string screen = Run("set Infos 2", "set Infos.1.TagType Venue", "set Infos.1.LotName Park", "set Infos.1.AlwaysShow true", "set Infos.1.ObjectGuid 41",
+					"set Infos.2.TagType CommunityLot", "set Infos.2.LotName Gym", "set Infos.2.LotAddress \"2 Oak St\"", "set Infos.2.AlwaysShow true", "set Infos.2.ObjectGuid 42",
+					"call Sims3.UI.MapTagPickerDialog.Show Infos \"Invite where?\" \"Invite here?\"");
+				Assert.Contains("Text 0x6A1BA70 \"Invite where?\"", screen);
+				Assert.DoesNotContain("Confirm", screen);
+				// The game's map shows the picker's tags in place of its own.
+				foreach (IMapTag tag in MapTagPickerDialog.Instance.GetCurrentMapTags())
+				{
+					GameStandIn.Raise("MapTagsModel.MapTagAdded", tag);
+				}
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(2, screen.Split("MapTagWin 0x0").Length - 1);
+				screen = Run("mouse 0x10 up");
+				Assert.Contains("Text 0x6A1BA72 \"Gym\"", screen);
+				Assert.Contains("Text 0x6A1BA77 \"2 Oak St\"", screen);
+				screen = Run("click 0x6A1BA75");
+				Assert.Contains("Sims3.UI.MapTagPickerDialog.Show => Infos.2\n", screen);
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
+			}
 		}
 
 		// J5: the colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.
