@@ -434,14 +434,33 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("\"Mask\"", screen);
 		}
 
+		// Runs the body over live mode, then leaves it, the pointer off screen.
+		private static void OverLiveMode(Action body)
+		{
+			try
+			{
+				Host.Enter(Responder.GameSubState.LiveMode, 0);
+				body();
+			}
+			finally
+			{
+				// A picker the body left up is cancelled.
+				if (UIManager.GetModalWindow() != null)
+				{
+					Host.Execute("trigger 0x042B0001");
+				}
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
+			}
+		}
+
 		// J5: over live mode, the map location picker shows the two locations the game puts on the map as
 		// its own tags; the second clicked shows its name and address, and confirmed is the one answered.
 		[Fact]
 		public void MapTagPickerAnswersTheLocationConfirmed()
 		{
-			try
+			OverLiveMode(() =>
 			{
-				Host.Enter(Responder.GameSubState.LiveMode, 0);
 				string screen = Run("set Infos 2", "set Infos.1.TagType Venue", "set Infos.1.LotName Park", "set Infos.1.AlwaysShow true", "set Infos.1.ObjectGuid 41",
 					"set Infos.2.TagType CommunityLot", "set Infos.2.LotName Gym", "set Infos.2.LotAddress \"2 Oak St\"", "set Infos.2.AlwaysShow true", "set Infos.2.ObjectGuid 42",
 					"call Sims3.UI.MapTagPickerDialog.Show Infos \"Invite where?\" \"Invite here?\"");
@@ -459,12 +478,24 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x6A1BA77 \"2 Oak St\"", screen);
 				screen = Run("click 0x6A1BA75");
 				Assert.Contains("Sims3.UI.MapTagPickerDialog.Show => Infos.2\n", screen);
-			}
-			finally
+			});
+		}
+
+		// A lot that is not available is refused when clicked: no confirm panel comes up, and cancel answers nothing.
+		[Fact]
+		public void MapTagPickerRefusesAnUnavailableLot()
+		{
+			OverLiveMode(() =>
 			{
-				Host.Enter(Responder.GameSubState.None, 0);
-				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
-			}
+				Run("set Infos 1", "set Infos.1.TagType UnavailableEmptyLot", "set Infos.1.LotName Field", "set Infos.1.AlwaysShow true", "set Infos.1.ObjectGuid 43",
+					"call Sims3.UI.MapTagPickerDialog.Show Infos Where? Here?");
+				GameStandIn.Raise("MapTagsModel.MapTagAdded", MapTagPickerDialog.Instance.GetCurrentMapTags()[0]);
+				Assert.Contains("MapTagWin 0x0", Host.Frames(Host.kFramesPerCommand));
+				string screen = Run("mouse 0x10 up");
+				Assert.DoesNotContain("Field", screen);
+				screen = Run("click 0xAF201");
+				Assert.Contains("Sims3.UI.MapTagPickerDialog.Show => null\n", screen);
+			});
 		}
 
 		// J5: the colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.
