@@ -158,6 +158,36 @@ namespace Sims3.UI.Tests
 			GameStandIn.Answers.Remove("OptionsModel.AllowAgingOptions");
 		}
 
+		// J27: the music tab lists the two custom tracks the model gives; previewing one takes the model's music mode off.
+		[Fact]
+		public void OptionsMusicTabListsTheCustomTracks()
+		{
+			int next = Count("OptionsModel.GetCustomMusicInfo(") + 1;
+			string info = "OptionsModel.GetCustomMusicInfo.info.";
+			SetByCall("OptionsModel.GetCustomMusicInfo", "true", "true");
+			Set(info + next + ".mSongName", "Sunrise", info + next + ".mSongKey", "a.mp3", info + (next + 1) + ".mSongName", "Rain", info + (next + 1) + ".mSongKey", "b.mp3");
+			Host.Execute("call Sims3.UI.OptionsDialog.Show");
+			Host.Execute("click 0xA83F6205/0x5C27460");
+			string screen = Host.Execute("pick 0xA83F6299 0");
+			Assert.Contains("Text 0x1 \"Sunrise\"", screen);
+			Assert.Contains("Text 0x1 \"Rain\"", screen);
+			Host.Execute("pick 0xA83F6296 1");
+			Adds("OptionsModel.CurMusicMode = 0", "click 0xA83F6297");
+			Host.Execute("click " + kOptionsCancel);
+		}
+
+		// J27: of two songs, the second checked goes to the playlist, and OK answers the playlist set.
+		[Fact]
+		public void PlaylistAnswersTheSongsChecked()
+		{
+			Set("Songs", "2", "Songs.1.SongDisplayName", "Sunrise", "Songs.1.SongFileName", "a.mp3", "Songs.2.SongDisplayName", "Rain", "Songs.2.SongFileName", "b.mp3");
+			string screen = Host.Execute("call Sims3.UI.View.SetPlayListDialog.Show 0 Songs null");
+			Assert.Matches("Text 0x1 \"Sunrise\"(.*\\n)*.*Text 0x1 \"Rain\"", screen);
+			screen = Host.Execute("click 0xC85D360/2");
+			Assert.Matches("TableContainer 0xA83F6296(.*\\n)*.*Text 0x1 \"Rain\"", screen);
+			Assert.Contains("SetPlayListDialog.Show => [Songs.2]", Host.Execute("click 0xA83F6208"));
+		}
+
 		// J29: offline, the sign-in shows the code's not-connected message and calls nothing after it.
 		[Fact]
 		public void SignInOfflineShowsTheMessageAndCallsNothing()
