@@ -462,6 +462,28 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J28: signed in, the dashboard lists the two downloads of the store's manifest; restarting the second posts
+		// its address to the launcher and shows it downloading.
+		[Fact]
+		public void DownloadRestartPostsTheAddressToTheLauncher()
+		{
+			OnlineFeatures.SignedIn = true;
+			string manifest = "CSVFile_List.defaultUserManifest:";
+			Set(manifest, "3", manifest + ".1", "productId,shortDescription,packageId", manifest + ".2", "OFB-SIM3:101,Lamp,p101",
+				manifest + ".3", "OFB-SIM3:102,Red Vase,p102");
+			int posts = OnlineFeatures.PipeMessages.Count;
+			Host.Execute("call Sims3.UI.DownloadDashboard.Show");
+			string screen = Host.Execute("frames 20");
+			Assert.Matches("Text 0x0 \"Lamp\"(.*\\n)*.*Text 0x0 \"Red Vase\"", screen);
+			Host.Execute("click 0x8EC5F30/3");
+			Assert.Contains("Text 0x0 \"IGS/Ui/Caption/DownloadDashboard:Downloading\"", Host.Execute("frames 20"));
+			Assert.Equal(posts + 1, OnlineFeatures.PipeMessages.Count);
+			Assert.Equal("LAUNCHER_MESSAGE_SERVER PIPE_HANDLE_URL sims3://download/?ofbId=OFB-SIM3:102&name=Red+Vase&encryptedAuthToken=",
+				OnlineFeatures.PipeMessages.Last());
+			Assert.Contains("DownloadDashboard.Show => done", Host.Execute("click 0x8EAF3B0"));
+			DownloadDashboard.mObjectsQueuedForDownload.Remove("102");
+		}
+
 		// Launcher mode: the game loads the content installer with the files it is given, then takes it down.
 		private static string RunInstaller(params string[] files)
 		{

@@ -1,5 +1,5 @@
-// Stand-in for the host: online services and the launcher link. Offline: nothing connects, nothing is sent;
-// signed in (the start's online form), connected and logged in, and nothing more.
+// Stand-in for the host: online services and the launcher link. Offline: nothing connects, the launcher's
+// pipe only keeps what is posted; signed in (the start's online form), connected and logged in, and nothing more.
 using System;
 using System.Collections.Generic;
 using Sims3Launcher;
@@ -150,8 +150,15 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// What was posted to the launcher's pipe, one "SERVER MESSAGE text" a post; the launcher reads nothing here.
+		public static List<string> PipeMessages = new List<string>();
+
 		public static void PostPipeMessage(S3L_ServerName server, S3L_NamedPipeMessage message, string text)
 		{
+			lock (PipeMessages)
+			{
+				PipeMessages.Add(server + " " + message + " " + text);
+			}
 		}
 
 		public static void LogTelemetryEvent(TelemetryModuleId module, TelemetryGroupId group, string text)
