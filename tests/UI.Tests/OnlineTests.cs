@@ -176,16 +176,18 @@ namespace Sims3.UI.Tests
 			Host.Execute("click " + kOptionsCancel);
 		}
 
-		// J27: of two songs, the second checked goes to the playlist, and OK answers the playlist set.
-		[Fact]
-		public void PlaylistAnswersTheSongsChecked()
+		// J27: of two songs, the second checked goes to the playlist; OK answers the playlist set, Cancel none.
+		[Theory]
+		[InlineData("0xA83F6208", "[Songs.2]")]
+		[InlineData("0xA83F6209", "[]")]
+		public void PlaylistAnswersTheSongsChecked(string button, string answer)
 		{
 			Set("Songs", "2", "Songs.1.SongDisplayName", "Sunrise", "Songs.1.SongFileName", "a.mp3", "Songs.2.SongDisplayName", "Rain", "Songs.2.SongFileName", "b.mp3");
 			string screen = Host.Execute("call Sims3.UI.View.SetPlayListDialog.Show 0 Songs null");
 			Assert.Matches("Text 0x1 \"Sunrise\"(.*\\n)*.*Text 0x1 \"Rain\"", screen);
 			screen = Host.Execute("click 0xC85D360/2");
 			Assert.Matches("TableContainer 0xA83F6296(.*\\n)*.*Text 0x1 \"Rain\"", screen);
-			Assert.Contains("SetPlayListDialog.Show => [Songs.2]", Host.Execute("click 0xA83F6208"));
+			Assert.Contains("SetPlayListDialog.Show => " + answer + "\n", Host.Execute("click " + button));
 		}
 
 		// J29: offline, the sign-in shows the code's not-connected message and calls nothing after it.
@@ -482,6 +484,17 @@ namespace Sims3.UI.Tests
 				OnlineFeatures.PipeMessages.Last());
 			Assert.Contains("DownloadDashboard.Show => done", Host.Execute("click 0x8EAF3B0"));
 			DownloadDashboard.mObjectsQueuedForDownload.Remove("102");
+		}
+
+		// Offline, the dashboard does not come up.
+		[Fact]
+		public void DownloadDashboardNeedsTheSignIn()
+		{
+			int music = Count("HudModel.StartInGameStoreMusicLoopAudio(");
+			string screen = Host.Execute("call Sims3.UI.DownloadDashboard.Show");
+			Assert.Contains("DownloadDashboard.Show => done", screen);
+			Assert.DoesNotContain("Button 0x8EAF3B0", screen);
+			Assert.Equal(music, Count("HudModel.StartInGameStoreMusicLoopAudio("));
 		}
 
 		// Launcher mode: the game loads the content installer with the files it is given, then takes it down.
