@@ -158,6 +158,38 @@ namespace Sims3.UI.Tests
 			GameStandIn.Answers.Remove("OptionsModel.AllowAgingOptions");
 		}
 
+		// J27: the music tab lists the two custom tracks the model gives; previewing one takes the model's music mode off.
+		[Fact]
+		public void OptionsMusicTabListsTheCustomTracks()
+		{
+			int next = Count("OptionsModel.GetCustomMusicInfo(") + 1;
+			string info = "OptionsModel.GetCustomMusicInfo.info.";
+			SetByCall("OptionsModel.GetCustomMusicInfo", "true", "true");
+			Set(info + next + ".mSongName", "Sunrise", info + next + ".mSongKey", "a.mp3", info + (next + 1) + ".mSongName", "Rain", info + (next + 1) + ".mSongKey", "b.mp3");
+			Host.Execute("call Sims3.UI.OptionsDialog.Show");
+			Host.Execute("click 0xA83F6205/0x5C27460");
+			string screen = Host.Execute("pick 0xA83F6299 0");
+			Assert.Contains("Text 0x1 \"Sunrise\"", screen);
+			Assert.Contains("Text 0x1 \"Rain\"", screen);
+			Host.Execute("pick 0xA83F6296 1");
+			Adds("OptionsModel.CurMusicMode = 0", "click 0xA83F6297");
+			Host.Execute("click " + kOptionsCancel);
+		}
+
+		// J27: of two songs, the second checked goes to the playlist; OK answers the playlist set, Cancel none.
+		[Theory]
+		[InlineData("0xA83F6208", "[Songs.2]")]
+		[InlineData("0xA83F6209", "[]")]
+		public void PlaylistAnswersTheSongsChecked(string button, string answer)
+		{
+			Set("Songs", "2", "Songs.1.SongDisplayName", "Sunrise", "Songs.1.SongFileName", "a.mp3", "Songs.2.SongDisplayName", "Rain", "Songs.2.SongFileName", "b.mp3");
+			string screen = Host.Execute("call Sims3.UI.View.SetPlayListDialog.Show 0 Songs null");
+			Assert.Matches("Text 0x1 \"Sunrise\"(.*\\n)*.*Text 0x1 \"Rain\"", screen);
+			screen = Host.Execute("click 0xC85D360/2");
+			Assert.Matches("TableContainer 0xA83F6296(.*\\n)*.*Text 0x1 \"Rain\"", screen);
+			Assert.Contains("SetPlayListDialog.Show => " + answer + "\n", Host.Execute("click " + button));
+		}
+
 		// J29: offline, the sign-in shows the code's not-connected message and calls nothing after it.
 		[Fact]
 		public void SignInOfflineShowsTheMessageAndCallsNothing()
@@ -430,6 +462,39 @@ namespace Sims3.UI.Tests
 				Assert.Equal(launches, Count("PassportWizard.LaunchSendWizard("));
 				Host.Execute("click 0xC413D00");
 			});
+		}
+
+		// J28: signed in, the dashboard lists the two downloads of the store's manifest; restarting the second posts
+		// its address to the launcher and shows it downloading.
+		[Fact]
+		public void DownloadRestartPostsTheAddressToTheLauncher()
+		{
+			OnlineFeatures.SignedIn = true;
+			string manifest = "CSVFile_List.defaultUserManifest:";
+			Set(manifest, "3", manifest + ".1", "productId,shortDescription,packageId", manifest + ".2", "OFB-SIM3:101,Lamp,p101",
+				manifest + ".3", "OFB-SIM3:102,Red Vase,p102");
+			int posts = OnlineFeatures.PipeMessages.Count;
+			Host.Execute("call Sims3.UI.DownloadDashboard.Show");
+			string screen = Host.Execute("frames 20");
+			Assert.Matches("Text 0x0 \"Lamp\"(.*\\n)*.*Text 0x0 \"Red Vase\"", screen);
+			Host.Execute("click 0x8EC5F30/3");
+			Assert.Contains("Text 0x0 \"IGS/Ui/Caption/DownloadDashboard:Downloading\"", Host.Execute("frames 20"));
+			Assert.Equal(posts + 1, OnlineFeatures.PipeMessages.Count);
+			Assert.Equal("LAUNCHER_MESSAGE_SERVER PIPE_HANDLE_URL sims3://download/?ofbId=OFB-SIM3:102&name=Red+Vase&encryptedAuthToken=",
+				OnlineFeatures.PipeMessages.Last());
+			Assert.Contains("DownloadDashboard.Show => done", Host.Execute("click 0x8EAF3B0"));
+			DownloadDashboard.mObjectsQueuedForDownload.Remove("102");
+		}
+
+		// Offline, the dashboard does not come up.
+		[Fact]
+		public void DownloadDashboardNeedsTheSignIn()
+		{
+			int music = Count("HudModel.StartInGameStoreMusicLoopAudio(");
+			string screen = Host.Execute("call Sims3.UI.DownloadDashboard.Show");
+			Assert.Contains("DownloadDashboard.Show => done", screen);
+			Assert.DoesNotContain("Button 0x8EAF3B0", screen);
+			Assert.Equal(music, Count("HudModel.StartInGameStoreMusicLoopAudio("));
 		}
 
 		// Launcher mode: the game loads the content installer with the files it is given, then takes it down.
