@@ -19,6 +19,7 @@ namespace Sims3.UI.Tests
 		public void Dispose()
 		{
 			Host.Enter(Responder.GameSubState.None, 0);
+			Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 			Host.Frames(10);
 			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("CASModel.")).ToList())
 			{
@@ -111,6 +112,52 @@ namespace Sims3.UI.Tests
 			Assert.Matches("CABHeadSheet 0x0\\n(.*\\n)*? *CABPartSelection", screen);
 		}
 
+		// J12: each part sheet of Create-a-Bot lists the model's two robot parts of its body type, one row each;
+		// a mouse press on the second row's design adds that part.
+		[Theory]
+		[InlineData("0x777001", "Hair")]
+		[InlineData("0x777002", "UpperBody")]
+		[InlineData("0x777003", "LowerBody")]
+		[InlineData("0x777004", "Shoes")]
+		public void BotPartSheetAddsTheSecondPart(string button, string bodyType)
+		{
+			string[] names = { "HairShort", "HairLong" };
+			uint group = ResourceUtils.ProductVersionToGroupId(ProductVersion.EP11);
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			GameStandIn.Set("CASModel.GetVisibleCASParts", "2");
+			for (int i = 1; i <= 2; i++)
+			{
+				string part = "CASModel.GetVisibleCASParts." + i;
+				GameStandIn.Set(part + ".Type", "Sims3.SimIFace.CAS.CASPart");
+				GameStandIn.Set(part + ".Key.GroupId", group.ToString());
+				GameStandIn.Set(part + ".Key.InstanceId", ResourceUtils.HashString64(names[i - 1]).ToString());
+				GameStandIn.Set(part + ".CategoryFlags", "524288");
+				GameStandIn.Set(part + ".BodyType", bodyType);
+			}
+			try
+			{
+				Host.Execute("state CASFullMode");
+				string screen = Host.Execute("click " + button);
+				Assert.Equal(2, screen.Split("CASClothingRow").Length - 1);
+				int start = CallCount();
+				Host.Execute("mouse 0x51 down");
+				Host.Execute("mouse 0x51 up");
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestAddCASPart({Key=" + new ResourceKey(ResourceUtils.HashString64("HairLong"), 0, group) + ", BodyType=" + bodyType));
+			}
+			finally
+			{
+				// The stand-in keeps the parts it built; they are built again plain, so later tests' parts are no robot parts.
+				for (int i = 1; i <= 2; i++)
+				{
+					string part = "CASModel.GetVisibleCASParts." + i;
+					GameStandIn.Set(part + ".Key.GroupId", "0");
+					GameStandIn.Set(part + ".CategoryFlags", "0");
+					GameStandIn.Set(part + ".BodyType", BodyTypes.None.ToString());
+					GameStandIn.Build(typeof(CASPart), part);
+				}
+			}
+		}
+
 		// J12: the bot's basics sheet (shown for a male bot) sets the gender and voice picked.
 		[Fact]
 		public void BotBasicsSetGenderAndVoice()
@@ -140,6 +187,16 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("CASModel.SecondaryNormalMapWeights", "2");
 			string screen = Host.Execute("state " + state);
 			Assert.Contains(sheet, screen);
+		}
+
+		// J13: the stylist's clothing button hands over to the dresser once the stylist sheet has glided away.
+		[Fact]
+		public void StylistClothingOpensTheDresser()
+		{
+			Host.Execute("state CASStylistMode");
+			string screen = Host.Execute("click 0x9508702");
+			Assert.Contains("CASDresserSheet", screen);
+			Assert.DoesNotContain("CASStylistSheet", screen);
 		}
 
 		// J13: plastic surgery of the body: moving the thin/heavy slider left of centre asks the model for a thinner body.

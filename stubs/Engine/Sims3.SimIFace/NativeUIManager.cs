@@ -1092,19 +1092,18 @@ namespace Sims3.SimIFace
 			}
 			bool wasVisible = (Get<uint>(node, kPropFlags) & kFlagVisible) != 0;
 			node.Props[propID] = value;
-			// A visibility change is told to the window, and plays its fade, which finishes on the next frame:
-			// the fade transition and the effect both report it.
+			// A visibility change is told to the window, and plays its effects, which finish on the next frame:
+			// the effect reports it, and a fade also as the fade transition.
 			if (propID == kPropFlags && wasVisible != ((value & kFlagVisible) != 0))
 			{
 				Send(node, kEventVisibilityChange, node, wasVisible ? 0 : 1, 0, 0, 0f, null);
-				foreach (uint effect in node.Effects)
+				if (node.Effects.Exists(effect => GetClassID(effect) == kFadeEffect))
 				{
-					if (GetClassID(effect) == kFadeEffect)
-					{
-						mPending.Add(new KeyValuePair<uint, uint>(handle, kEventFadeFinished));
-						mPending.Add(new KeyValuePair<uint, uint>(handle, kEventEffectFinished));
-						break;
-					}
+					mPending.Add(new KeyValuePair<uint, uint>(handle, kEventFadeFinished));
+				}
+				if (node.Effects.Count > 0)
+				{
+					mPending.Add(new KeyValuePair<uint, uint>(handle, kEventEffectFinished));
 				}
 			}
 		}
