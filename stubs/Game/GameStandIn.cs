@@ -275,9 +275,10 @@ namespace Sims3.Game
 			{
 				return Default(type, null);
 			}
-			// An object made through its constructor is kept for the arguments it was made from.
+			// An object made through its constructor is kept for the arguments it was made from; a struct is made
+			// afresh, so that it holds nothing of an answer since removed.
 			string kept = name + (type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? "" : Arguments(type, name));
-			if (into == null && !sObjects.TryGetValue(kept, out into) || !type.IsInstanceOfType(into))
+			if (into == null && (type.IsValueType || !sObjects.TryGetValue(kept, out into)) || !type.IsInstanceOfType(into))
 			{
 				into = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : Construct(type, name);
 			}
