@@ -97,6 +97,21 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J18: the puck's options menu lists the game menu; picking Save saves the game.
+		[Fact]
+		public void PuckOptionsMenuSavesTheGame()
+		{
+			InLiveMode(new string[0], screen =>
+			{
+				screen = Host.Execute("click 0x8FEFFA16");
+				Assert.Matches("Text 0x2 \"Ui/Caption/Options:Save\"\n(.*\n)*.*Text 0x2 \"Ui/Caption/Options:QuitToWindowsAndSave\"", screen);
+				int saves = Count("OptionsModel.SaveGame(True)");
+				screen = Host.Execute("pick 0x3960c001 0");
+				Assert.Equal(saves + 1, Count("OptionsModel.SaveGame(True)"));
+				Assert.DoesNotContain("0x3960C001", screen);
+			});
+		}
+
 		// J18: a household of two in the skewer: pressing the second selects it; an interaction queue
 		// of two: releasing the second cancels it.
 		[Fact]
