@@ -360,6 +360,32 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x2FA51C06 \"9,000\"", screen);
 			});
 		}
+		// J20: of two lifetime rewards, the one the points cover is bought through the model; the
+		// one they don't cover is greyed and cannot be accepted.
+		[Fact]
+		public void RewardShopBuysOnlyWhatThePointsCover()
+		{
+			string rewards = "HudModel.AllAvailableRewardTraits";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentLifetimePoints=2500", "HudModel.AddRewardTraits=AddWithoutAnimation", rewards + "=1", rewards + ".1=2",
+				rewards + ".1.1.Name=Steel", rewards + ".1.1.Price=5000", rewards + ".1.2.Name=Aqua", rewards + ".1.2.Price=500"
+			}, screen =>
+			{
+				Host.Execute("click 0x1BA48C04");
+				screen = Host.Execute("click 0x2FA51C07");
+				Assert.Matches("Text 0x0 \"Aqua\"\n(.*\n)*.*Text 0x1 \"500\"\n(.*\n)*.*Text 0x0 \"Steel\"\n(.*\n)*.*Text 0x1 \"5,000\"", screen);
+				Assert.Contains("Button 0x3E4E822 \"Accept\" [disabled]", Host.Execute("pick 0x3E4E810 2"));
+				Assert.DoesNotContain("\"Accept\" [disabled]", Host.Execute("pick 0x3E4E810 0"));
+				int buys = Count("HudModel.AddRewardTraits(");
+				screen = Host.Execute("click 0x3E4E822");
+				Assert.Equal(buys + 1, Count("HudModel.AddRewardTraits("));
+				Assert.Equal("HudModel.AddRewardTraits(" + rewards + ".1.2, 500) => AddWithoutAnimation", Last("HudModel.AddRewardTraits("));
+				Assert.Equal("HudModel.CurrentLifetimePoints = 2000", Last("HudModel.CurrentLifetimePoints = "));
+				Assert.DoesNotContain("0x3E4E810", screen);
+			});
+		}
+
 		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
 		// it allows is picked up when dragged, and dropped on another object where the game allows it.
 		[Fact]

@@ -1383,8 +1383,9 @@ namespace Sims3.SimIFace
 			List<string> items = combo.Items;
 			switch (funcID)
 			{
-				case 0: // add
+				case 0: // add (the first entry added to an empty box is selected)
 					items.Add(value);
+					combo.Selection = Math.Max(combo.Selection, 0);
 					return items.Count - 1;
 				case 1: // insert
 					items.Insert(Math.Min(Math.Max(index, 0), items.Count), value);
