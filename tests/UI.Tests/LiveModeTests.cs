@@ -386,6 +386,28 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J21: the collection journal opens on its stats; a collection's tab lists the two
+		// collectables the game gives, with their rarity and count.
+		[Fact]
+		public void CollectionJournalListsTheCollectables()
+		{
+			string info = "HudModel.GetCollectingInfo";
+			InLiveMode(new[]
+			{
+				info + "=2", info + ".1.name=Iron", info + ".1.rarity=Common", info + ".1.numCollected=3", info + ".1.gameVersion=BaseGame",
+				info + ".2.name=Gold", info + ".2.rarity=Rare", info + ".2.numCollected=1", info + ".2.gameVersion=BaseGame"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.CollectionJournalDialog.Show");
+				Assert.Contains("Text 0xDCDCF50 \"UI/Caption/CollectionJournal:HeaderStats\"", screen);
+				// The tabs overlap; only the first (Flora) lies under x 38.
+				screen = Host.Execute("click 0x5EF6BD6/0x5C27460 38 60");
+				Assert.Equal("HudModel.GetCollectingInfo(Flora) => 2", Last("HudModel.GetCollectingInfo("));
+				Assert.Matches("Text 0x0 \"Iron\"\n(.*\n)*.*Text 0x1 \"Common\"\n(.*\n)*.*Text 0x1 \"3\"\n(.*\n)*.*Text 0x0 \"Gold\"\n(.*\n)*.*Text 0x1 \"Rare\"\n(.*\n)*.*Text 0x1 \"1\"", screen);
+				Assert.Contains("CollectionJournalDialog.Show => done", Host.Execute("click 0x5EF6BD1"));
+			});
+		}
+
 		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
 		// it allows is picked up when dragged, and dropped on another object where the game allows it.
 		[Fact]
