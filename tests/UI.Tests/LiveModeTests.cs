@@ -408,6 +408,26 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J21: the adventure journal offers a page for each of the two places the game gives, and
+		// shows the sim's adventure there.
+		[Fact]
+		public void AdventureJournalShowsThePlacesAndTheAdventure()
+		{
+			string pages = "HudModel.AdventureJournalAboutPages", opp = "OpportunityTrackerModel.GetOpportunity.opportunity";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", pages + "=2", pages + ".1.ButtonText=Egypt", pages + ".2.ButtonText=China", pages + ".2.OpportunityIndex=1",
+				"OpportunityTrackerModel.GetOpportunity=true", opp + ".mName=Tomb", opp + ".mDescription=Dig", opp + ".mProgressText=1", opp + ".mProgressText.1=Half",
+				"HudModel.AdventureJournalRelicPageInfo.LifetimeOpportunities=2"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.AdventureJournalDialog.Show");
+				Assert.Matches("Button 0x8755A23 \"Egypt\"\n *Button 0x8755A24 \"China\"", screen);
+				Assert.Matches("Text 0x0 \"Tomb\"\n *Text 0x2 \"Dig\n\nHalf\"", screen);
+				Assert.Contains("AdventureJournalDialog.Show => done", Host.Execute("click 141904416"));
+			});
+		}
+
 		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
 		// it allows is picked up when dragged, and dropped on another object where the game allows it.
 		[Fact]
