@@ -428,6 +428,25 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J21: the time almanac opens on the town's futures; its statue tab lists the two time
+		// statues the game gives and describes the first listed; Close ends it.
+		[Fact]
+		public void TimeAlmanacListsTheStatues()
+		{
+			InLiveMode(new[]
+			{
+				"Effects.IsUtopiaWorldActive=false", "Statues=2", "Statues.1.GetStatueName=Liberty", "Statues.2.GetStatueName=Colossus"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Dialogs.TimeAlmanacDialog.Show 5 Effects null Statues");
+				Assert.Contains("Text 0xFC96C10 \"Ui/Dialog/TimeAlmanac:EventActive\"", screen);
+				screen = Host.Execute("click 0x3000/0x5C27460");
+				Assert.Matches("Text 0x0 \"Colossus\"\n(.*\n)*.*Text 0x0 \"Liberty\"", screen);
+				Assert.Contains("Text 0xF7BF250 \"Colossus\"", screen);
+				Assert.Contains("TimeAlmanacDialog.Show => DoNothing", Host.Execute("click 0x0C219374"));
+			});
+		}
+
 		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
 		// it allows is picked up when dragged, and dropped on another object where the game allows it.
 		[Fact]
