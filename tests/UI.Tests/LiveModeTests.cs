@@ -97,6 +97,21 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J18: the puck's options menu lists the game menu; picking Save saves the game.
+		[Fact]
+		public void PuckOptionsMenuSavesTheGame()
+		{
+			InLiveMode(new string[0], screen =>
+			{
+				screen = Host.Execute("click 0x8FEFFA16");
+				Assert.Matches("Text 0x2 \"Ui/Caption/Options:Save\"\n(.*\n)*.*Text 0x2 \"Ui/Caption/Options:QuitToWindowsAndSave\"", screen);
+				int saves = Count("OptionsModel.SaveGame(True)");
+				screen = Host.Execute("pick 0x3960c001 0");
+				Assert.Equal(saves + 1, Count("OptionsModel.SaveGame(True)"));
+				Assert.DoesNotContain("0x3960C001", screen);
+			});
+		}
+
 		// J18: a household of two in the skewer: pressing the second selects it; an interaction queue
 		// of two: releasing the second cancels it.
 		[Fact]
@@ -345,6 +360,93 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x2FA51C06 \"9,000\"", screen);
 			});
 		}
+		// J20: of two lifetime rewards, the one the points cover is bought through the model; the
+		// one they don't cover is greyed and cannot be accepted.
+		[Fact]
+		public void RewardShopBuysOnlyWhatThePointsCover()
+		{
+			string rewards = "HudModel.AllAvailableRewardTraits";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentLifetimePoints=2500", "HudModel.AddRewardTraits=AddWithoutAnimation", rewards + "=1", rewards + ".1=2",
+				rewards + ".1.1.Name=Steel", rewards + ".1.1.Price=5000", rewards + ".1.2.Name=Aqua", rewards + ".1.2.Price=500"
+			}, screen =>
+			{
+				Host.Execute("click 0x1BA48C04");
+				screen = Host.Execute("click 0x2FA51C07");
+				Assert.Matches("Text 0x0 \"Aqua\"\n(.*\n)*.*Text 0x1 \"500\"\n(.*\n)*.*Text 0x0 \"Steel\"\n(.*\n)*.*Text 0x1 \"5,000\"", screen);
+				Assert.Contains("Button 0x3E4E822 \"Accept\" [disabled]", Host.Execute("pick 0x3E4E810 2"));
+				Assert.DoesNotContain("\"Accept\" [disabled]", Host.Execute("pick 0x3E4E810 0"));
+				int buys = Count("HudModel.AddRewardTraits(");
+				screen = Host.Execute("click 0x3E4E822");
+				Assert.Equal(buys + 1, Count("HudModel.AddRewardTraits("));
+				Assert.Equal("HudModel.AddRewardTraits(" + rewards + ".1.2, 500) => AddWithoutAnimation", Last("HudModel.AddRewardTraits("));
+				Assert.Equal("HudModel.CurrentLifetimePoints = 2000", Last("HudModel.CurrentLifetimePoints = "));
+				Assert.DoesNotContain("0x3E4E810", screen);
+			});
+		}
+
+		// J21: the collection journal opens on its stats; a collection's tab lists the two
+		// collectables the game gives, with their rarity and count.
+		[Fact]
+		public void CollectionJournalListsTheCollectables()
+		{
+			string info = "HudModel.GetCollectingInfo";
+			InLiveMode(new[]
+			{
+				info + "=2", info + ".1.name=Iron", info + ".1.rarity=Common", info + ".1.numCollected=3", info + ".1.gameVersion=BaseGame",
+				info + ".2.name=Gold", info + ".2.rarity=Rare", info + ".2.numCollected=1", info + ".2.gameVersion=BaseGame"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.CollectionJournalDialog.Show");
+				Assert.Contains("Text 0xDCDCF50 \"UI/Caption/CollectionJournal:HeaderStats\"", screen);
+				// The tabs overlap; only the first (Flora) lies under x 38.
+				screen = Host.Execute("click 0x5EF6BD6/0x5C27460 38 60");
+				Assert.Equal("HudModel.GetCollectingInfo(Flora) => 2", Last("HudModel.GetCollectingInfo("));
+				Assert.Matches("Text 0x0 \"Iron\"\n(.*\n)*.*Text 0x1 \"Common\"\n(.*\n)*.*Text 0x1 \"3\"\n(.*\n)*.*Text 0x0 \"Gold\"\n(.*\n)*.*Text 0x1 \"Rare\"\n(.*\n)*.*Text 0x1 \"1\"", screen);
+				Assert.Contains("CollectionJournalDialog.Show => done", Host.Execute("click 0x5EF6BD1"));
+			});
+		}
+
+		// J21: the adventure journal offers a page for each of the two places the game gives, and
+		// shows the sim's adventure there.
+		[Fact]
+		public void AdventureJournalShowsThePlacesAndTheAdventure()
+		{
+			string pages = "HudModel.AdventureJournalAboutPages", opp = "OpportunityTrackerModel.GetOpportunity.opportunity";
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", pages + "=2", pages + ".1.ButtonText=Egypt", pages + ".2.ButtonText=China", pages + ".2.OpportunityIndex=1",
+				"OpportunityTrackerModel.GetOpportunity=true", opp + ".mName=Tomb", opp + ".mDescription=Dig", opp + ".mProgressText=1", opp + ".mProgressText.1=Half",
+				"HudModel.AdventureJournalRelicPageInfo.LifetimeOpportunities=2"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Hud.AdventureJournalDialog.Show");
+				Assert.Matches("Button 0x8755A23 \"Egypt\"\n *Button 0x8755A24 \"China\"", screen);
+				Assert.Matches("Text 0x0 \"Tomb\"\n *Text 0x2 \"Dig\n\nHalf\"", screen);
+				Assert.Contains("AdventureJournalDialog.Show => done", Host.Execute("click 141904416"));
+			});
+		}
+
+		// J21: the time almanac opens on the town's futures; its statue tab lists the two time
+		// statues the game gives and describes the first listed; Close ends it.
+		[Fact]
+		public void TimeAlmanacListsTheStatues()
+		{
+			InLiveMode(new[]
+			{
+				"Effects.IsUtopiaWorldActive=false", "Statues=2", "Statues.1.GetStatueName=Liberty", "Statues.2.GetStatueName=Colossus"
+			}, screen =>
+			{
+				screen = Host.Execute("call Sims3.UI.Dialogs.TimeAlmanacDialog.Show 5 Effects null Statues");
+				Assert.Contains("Text 0xFC96C10 \"Ui/Dialog/TimeAlmanac:EventActive\"", screen);
+				screen = Host.Execute("click 0x3000/0x5C27460");
+				Assert.Matches("Text 0x0 \"Colossus\"\n(.*\n)*.*Text 0x0 \"Liberty\"", screen);
+				Assert.Contains("Text 0xF7BF250 \"Colossus\"", screen);
+				Assert.Contains("TimeAlmanacDialog.Show => DoNothing", Host.Execute("click 0x0C219374"));
+			});
+		}
+
 		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
 		// it allows is picked up when dragged, and dropped on another object where the game allows it.
 		[Fact]
