@@ -16,6 +16,9 @@ namespace Sims3.UI.Tests
 		public BuildBuyTests()
 		{
 			Host.Boot();
+			// Wrappers that earlier tests dropped are finalized now, not in the middle of a test.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 		}
 
 		private static string[] Calls()
