@@ -243,6 +243,54 @@ namespace Sims3.UI.Tests
 			Assert.Contains("ShareToSocialNetwork.Show => 3\n", Host.Execute("click 2"));
 		}
 
+		// J29: the greeting card shows its title and text; signed in without a registered game, sharing says so and
+		// leaves the card up; Cancel answers false.
+		[Fact]
+		public void GreetingCardNeedsARegisteredGameToShare()
+		{
+			Set("Card.Title", "Happy", "Card.Description", "To all");
+			OnlineFeatures.SignedIn = true;
+			string screen = Host.Execute("call Sims3.UI.Dialogs.CrossroadsShareGreetingCardDialog.Show Card");
+			Assert.Contains("TextEdit 0xAE15650 \"Happy\"", screen);
+			Assert.Contains("TextEdit 0xAE15630 \"To all\"", screen);
+			Host.Execute("click 2");
+			screen = Host.Frames(2);
+			Assert.Contains("Text 0x1 \"Ui/Caption/Passport:NoRegisteredGames\"", screen);
+			screen = Host.Execute("click 2");
+			Assert.Contains("TextEdit 0xAE15650 \"Happy\"", screen);
+			Assert.Contains("CrossroadsShareGreetingCardDialog.Show => False", Host.Execute("click 3"));
+		}
+
+		// J29: with connected notices on and the home notice first, a new post comes up through the notification manager
+		// under the Connected tab, with the post's text and author that the online service holds; closing it goes back
+		// to the home notice.
+		[Fact]
+		public void NewPostComesUpAsAConnectedNotice()
+		{
+			Set("HudModel.CurrentGameSpeed", "Normal", "Wall.GetWallPostText.7", "Nice lot", "Wall.GetWallPostAuthor.7", "Ann");
+			OnlineFeatures.SignedIn = true;
+			DeviceConfig.SetOption("ReceiveConnectTNS", 1);
+			try
+			{
+				Host.Execute("call Sims3.UI.NotificationManager.Load");
+				Host.Execute("call Sims3.UI.ConnectHomeNotification.Create");
+				Host.Execute("call Sims3.UI.ConnectedNewPost.Create 7");
+				System.Threading.Thread.Sleep(700);
+				string screen = Host.Frames(2);
+				Assert.Contains("Button 0x994F90D \"Connected\" [selected]", screen);
+				Assert.Contains("Text 0xC \"UI/Wall/TNS:NewPost (Ann)\"", screen);
+				Assert.Contains("Text 0xA \"Nice lot\"", screen);
+				screen = Host.Execute("click 20");
+				Assert.DoesNotContain("Nice lot", screen);
+				Assert.Contains("Button 0x7 \"Post\" [disabled]", screen);
+			}
+			finally
+			{
+				DeviceConfig.SetOption("ReceiveConnectTNS", 0);
+				Host.Execute("call Sims3.UI.NotificationManager.Unload");
+			}
+		}
+
 		// J32: with no blog, making one calls the model; an empty name can't be created, a name can.
 		[Fact]
 		public void BlogIsMadeWithANameOnly()

@@ -1,4 +1,5 @@
-// Stand-in for the host: online walls, posts and comments. Offline: every wall is empty and nothing is sent.
+// Stand-in for the host: online walls, posts and comments. Offline: every wall is empty and nothing is sent; signed in, a
+// post's text and author are what the online service holds (OnlineFeatures.Ask).
 namespace Sims3.SimIFace.SocialFeatures
 {
 	public static class Wall
@@ -25,12 +26,12 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static string GetWallPostText(long nucleusId, long postId)
 		{
-			return string.Empty;
+			return OnlineFeatures.Ask("Wall.GetWallPostText." + postId, string.Empty);
 		}
 
 		public static string GetWallPostAuthor(long nucleusId, long postId)
 		{
-			return string.Empty;
+			return OnlineFeatures.Ask("Wall.GetWallPostAuthor." + postId, string.Empty);
 		}
 
 		public static ResourceKey GetWallPostAuthorImage(long nucleusId, long postId)
