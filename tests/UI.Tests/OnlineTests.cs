@@ -261,34 +261,56 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CrossroadsShareGreetingCardDialog.Show => False", Host.Execute("click 3"));
 		}
 
-		// J29: with connected notices on and the home notice first, a new post comes up through the notification manager
-		// under the Connected tab, with the post's text and author that the online service holds; closing it goes back
-		// to the home notice.
-		[Fact]
-		public void NewPostComesUpAsAConnectedNotice()
+		// With connected notices on, signed in, the home notice first (as the manager asks) and then the notice the
+		// command makes; the screen once it has glided in. The manager is unloaded after the test given.
+		private static void WithConnectedNotice(string command, Action<string> test)
 		{
-			Set("HudModel.CurrentGameSpeed", "Normal", "Wall.GetWallPostText.7", "Nice lot", "Wall.GetWallPostAuthor.7", "Ann");
 			OnlineFeatures.SignedIn = true;
 			DeviceConfig.SetOption("ReceiveConnectTNS", 1);
 			try
 			{
 				Host.Execute("call Sims3.UI.NotificationManager.Load");
 				Host.Execute("call Sims3.UI.ConnectHomeNotification.Create");
-				Host.Execute("call Sims3.UI.ConnectedNewPost.Create 7");
+				Host.Execute(command);
 				System.Threading.Thread.Sleep(700);
 				string screen = Host.Frames(2);
 				Assert.Contains("Button 0x994F90D \"Connected\" [selected]", screen);
-				Assert.Contains("Text 0xC \"UI/Wall/TNS:NewPost (Ann)\"", screen);
-				Assert.Contains("Text 0xA \"Nice lot\"", screen);
-				screen = Host.Execute("click 20");
-				Assert.DoesNotContain("Nice lot", screen);
-				Assert.Contains("Button 0x7 \"Post\" [disabled]", screen);
+				test(screen);
 			}
 			finally
 			{
 				DeviceConfig.SetOption("ReceiveConnectTNS", 0);
 				Host.Execute("call Sims3.UI.NotificationManager.Unload");
 			}
+		}
+
+		// J29: a new post comes up through the notification manager under the Connected tab, with the post's text and
+		// author that the online service holds; closing it goes back to the home notice.
+		[Fact]
+		public void NewPostComesUpAsAConnectedNotice()
+		{
+			Set("HudModel.CurrentGameSpeed", "Normal", "Wall.GetWallPostText.7", "Nice lot", "Wall.GetWallPostAuthor.7", "Ann");
+			WithConnectedNotice("call Sims3.UI.ConnectedNewPost.Create 7", screen =>
+			{
+				Assert.Contains("Text 0xC \"UI/Wall/TNS:NewPost (Ann)\"", screen);
+				Assert.Contains("Text 0xA \"Nice lot\"", screen);
+				screen = Host.Execute("click 20");
+				Assert.DoesNotContain("Nice lot", screen);
+				Assert.Contains("Button 0x7 \"Post\" [disabled]", screen);
+			});
+		}
+
+		// Friend invites that came while away come up as one Connected notice that counts them; its close button takes it away.
+		[Fact]
+		public void OfflineFriendInvitesComeUpCounted()
+		{
+			Set("HudModel.CurrentGameSpeed", "Normal");
+			WithConnectedNotice("call Sims3.UI.ConnectedOfflineMsg.Create PendingFriends 2", screen =>
+			{
+				Assert.Contains("Text 0xC \"Ui/Tooltip/NotificationManager:FriendInvites\"", screen);
+				Assert.Contains("Text 0xA \"Ui/Tooltip/NotificationManager:NumFriendInvites (2)\"", screen);
+				Assert.DoesNotContain("FriendInvites", Host.Execute("click 20"));
+			});
 		}
 
 		// J32: with no blog, making one calls the model; an empty name can't be created, a name can.
