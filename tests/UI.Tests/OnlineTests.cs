@@ -313,6 +313,34 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// Connected messages turned on in the options' network tab and OK keep the option and bring up the home notice.
+		[Fact]
+		public void OptionsTurnOnTheConnectedNotices()
+		{
+			Set("HudModel.CurrentGameSpeed", "Normal", "OptionsModel.CanShowConnectedTNS", "True");
+			DeviceConfig.SetOption("ReceiveConnectTNS", 0);
+			try
+			{
+				Host.Execute("call Sims3.UI.NotificationManager.Load");
+				Host.Execute("call Sims3.UI.OptionsDialog.Show");
+				Host.Execute("click 0xC8858D0/0x5C27460");
+				Host.Execute("click 0xCFF3760");
+				Host.Execute("click " + kOptionsOk);
+				System.Threading.Thread.Sleep(700);
+				string screen = Host.Frames(2);
+				Assert.Contains("Button 0x994F90D \"Connected\" [selected]", screen);
+				Assert.Contains("Button 0x7 \"Post\" [disabled]", screen);
+				uint value;
+				DeviceConfig.GetOption("ReceiveConnectTNS", out value);
+				Assert.Equal(1u, value);
+			}
+			finally
+			{
+				DeviceConfig.SetOption("ReceiveConnectTNS", 0);
+				Host.Execute("call Sims3.UI.NotificationManager.Unload");
+			}
+		}
+
 		// J32: with no blog, making one calls the model; an empty name can't be created, a name can.
 		[Fact]
 		public void BlogIsMadeWithANameOnly()
