@@ -44,6 +44,7 @@ namespace Sims3.Game
 			}
 			NativeUI = new NativeUIManager(AppContext.BaseDirectory);
 			NativeUI.HostAnswer = (name, type) => GameStandIn.IsSet(name) ? GameStandIn.Build(type, name) : null;
+			UserToolUtils.Catalog = NativeUI.HostAnswer;
 			AppDomain.CurrentDomain.SetData("UIManager", FinalizerSafeUIManager.Create(NativeUI));
 			AppDomain.CurrentDomain.SetData("CASUtils", GameStandIn.Create<ICASUtils>("CASUtils"));
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);

@@ -207,16 +207,17 @@ namespace Sims3.SimIFace
 			return new List<object>();
 		}
 
-		// The object products the engine has loaded (none unless a test adds some), as the category
-		// masks pick them.
+		// The object products the engine has loaded (none unless a test adds some, or the start answers
+		// them under "UserToolUtils.Products"), as the category masks pick them.
 		public static readonly List<BuildBuyProduct> Products = new List<BuildBuyProduct>();
+		public static Func<string, Type, object> Catalog;
 
 		// Whether the lot holds a placed blueprint (only a test sets it).
 		public static bool BlueprintOnLot;
 
 		public static List<object> GetObjectProductListFiltered(uint buyCategoryFlags, uint buildCategoryFlags, ulong buySubCategoryFlags, ulong buySubCategory2Flags, ulong buyRoomSubCategoryFlags, ulong filterFlags, uint roomTypeFlags, uint roomTypeFlagsToExclude, uint flags)
 		{
-			return Products.FindAll(p => (p.BuyCategoryFlags & buyCategoryFlags) != 0 && (p.BuildCategoryFlags & buildCategoryFlags) != 0).ConvertAll(p => (object)p);
+			return ((List<BuildBuyProduct>)Catalog?.Invoke("UserToolUtils.Products", typeof(List<BuildBuyProduct>)) ?? Products).FindAll(p => (p.BuyCategoryFlags & buyCategoryFlags) != 0 && (p.BuildCategoryFlags & buildCategoryFlags) != 0).ConvertAll(p => (object)p);
 		}
 
 		public static uint[] GetObjectProductPresetIdList(ResourceKey productKey)
