@@ -223,7 +223,7 @@ namespace Sims3.Game
 			// An item of an untyped list (object) is built as the type named under "name.Type".
 			if (type == typeof(object) && Answers.TryGetValue(name + ".Type", out answer))
 			{
-				type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)answer)).First(t => t != null);
+				type = TypeNamed((string)answer);
 			}
 			if (Answers.TryGetValue(name, out answer) && !(answer is string && IsCollection(type) && int.TryParse((string)answer, out count)))
 			{
@@ -324,15 +324,57 @@ namespace Sims3.Game
 			return constructor.Invoke(constructor.GetParameters().Select(p => IsSet(name + "." + p.Name) ? Build(p.ParameterType, name + "." + p.Name) : Default(p.ParameterType, null)).ToArray());
 		}
 
-		// A value given as text: itself for text, numbers, enums and ids; "null"; else the name under which
-		// it was set (a collection's items, a stand-in, a delegate, an object's members).
+		private static Type TypeNamed(string name)
+		{
+			return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+		}
+
+		// A value given as text: itself for text, numbers, enums and ids; "null"; what the UI holds, named by a
+		// type's public static member and the public members after it ("Sims3.UI.X.Instance.Items()"); else the
+		// name under which it was set (a collection's items, a stand-in, a delegate, an object's members).
 		public static object FromText(Type type, string text, object into = null)
 		{
 			if (text == "null")
 			{
 				return null;
 			}
+			object held;
+			if (type != typeof(string) && HeldByUI(text, out held))
+			{
+				return Convert(held, type);
+			}
 			return IsComposite(type) || IsCollection(type) || type.IsInterface || typeof(Delegate).IsAssignableFrom(type) ? Build(type, text, into) : Convert(text, type);
+		}
+
+		// Reads "Type.Member.Member()...": the first member static, each next one of the value before it (null on null).
+		private static bool HeldByUI(string text, out object value)
+		{
+			value = null;
+			string[] parts = text.Split('.');
+			for (int i = parts.Length - 1; i > 0; i--)
+			{
+				Type type = TypeNamed(string.Join(".", parts, 0, i));
+				if (type == null)
+				{
+					continue;
+				}
+				for (int j = i; j < parts.Length && (value != null || j == i); j++)
+				{
+					string member = parts[j].EndsWith("()") ? parts[j].Substring(0, parts[j].Length - 2) : parts[j];
+					BindingFlags flags = BindingFlags.Public | (j == i ? BindingFlags.Static : BindingFlags.Instance);
+					Type owner = j == i ? type : value.GetType();
+					PropertyInfo property = owner.GetProperty(member, flags);
+					FieldInfo field = owner.GetField(member, flags);
+					MethodInfo method = owner.GetMethod(member, flags, Type.EmptyTypes);
+					if (property == null && field == null && method == null)
+					{
+						return false;
+					}
+					value = property != null ? property.GetValue(value) : field != null ? field.GetValue(value) : method.Invoke(value, null);
+				}
+				return true;
+			}
+			return false;
 		}
 
 		private static bool IsCollection(Type type)

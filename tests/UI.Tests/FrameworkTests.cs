@@ -466,12 +466,8 @@ namespace Sims3.UI.Tests
 					"call Sims3.UI.MapTagPickerDialog.Show Infos \"Invite where?\" \"Invite here?\"");
 				Assert.Contains("Text 0x6A1BA70 \"Invite where?\"", screen);
 				Assert.DoesNotContain("Confirm", screen);
-				// The game's map shows the picker's tags in place of its own.
-				foreach (IMapTag tag in MapTagPickerDialog.Instance.GetCurrentMapTags())
-				{
-					GameStandIn.Raise("MapTagsModel.MapTagAdded", tag);
-				}
-				screen = Host.Frames(Host.kFramesPerCommand);
+				// Asked to refresh its map, the game's map shows the picker's tags in place of its own.
+				screen = Run("set MapTagsModel.GetCurrentMapTags Sims3.UI.MapTagPickerDialog.Instance.GetCurrentMapTags()", "raise MapTagsModel.MapTagRefreshAll");
 				Assert.Equal(2, screen.Split("MapTagWin 0x0").Length - 1);
 				screen = Run("mouse 0x10 up");
 				Assert.Contains("Text 0x6A1BA72 \"Gym\"", screen);
@@ -489,8 +485,7 @@ namespace Sims3.UI.Tests
 			{
 				Run("set Infos 1", "set Infos.1.TagType UnavailableEmptyLot", "set Infos.1.LotName Field", "set Infos.1.AlwaysShow true", "set Infos.1.ObjectGuid 43",
 					"call Sims3.UI.MapTagPickerDialog.Show Infos Where? Here?");
-				GameStandIn.Raise("MapTagsModel.MapTagAdded", MapTagPickerDialog.Instance.GetCurrentMapTags()[0]);
-				Assert.Contains("MapTagWin 0x0", Host.Frames(Host.kFramesPerCommand));
+				Assert.Contains("MapTagWin 0x0", Run("set MapTagsModel.GetCurrentMapTags Sims3.UI.MapTagPickerDialog.Instance.GetCurrentMapTags()", "raise MapTagsModel.MapTagRefreshAll"));
 				string screen = Run("mouse 0x10 up");
 				Assert.DoesNotContain("Field", screen);
 				screen = Run("click 0xAF201");
