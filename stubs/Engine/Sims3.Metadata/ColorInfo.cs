@@ -1,4 +1,5 @@
-// Stand-in for the host: a saved set of colours (hair, makeup, coat or material colour preset).
+// Stand-in for the host: a saved set of colours (hair, makeup, coat or material colour preset); a preset's colours
+// are what the start set for the call ("ColorInfo.FromResourceKey(KEY).Colors"), else none.
 using System.Collections;
 using System.Collections.Generic;
 using Sims3.SimIFace;
@@ -71,7 +72,7 @@ namespace Sims3.Metadata
 
 		public static ColorInfo FromResourceKey(ResourceKey key)
 		{
-			return new ColorInfo();
+			return (ColorInfo)UserToolUtils.Catalog?.Invoke("ColorInfo.FromResourceKey(" + key + ")", typeof(ColorInfo)) ?? new ColorInfo();
 		}
 
 		public static List<ResourceKey> GetColorInfos(ResourceTypes type)

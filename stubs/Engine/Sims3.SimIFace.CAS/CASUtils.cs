@@ -1,4 +1,8 @@
-// Stand-in for the host: Create-a-Sim helpers; part data and presets come from resources that are not present here.
+// Stand-in for the host: Create-a-Sim helpers; part data comes from resources that are not present here, and a
+// part's presets (strings and ids, the same for every part) are what the start set under "CASUtils.PartDataGetPreset"
+// and "CASUtils.PartDataGetPresetId", else none.
+using System.Collections.Generic;
+
 namespace Sims3.SimIFace.CAS
 {
 	public static class CASUtils
@@ -80,17 +84,24 @@ namespace Sims3.SimIFace.CAS
 
 		public static uint PartDataNumPresets(ResourceKey partKey)
 		{
-			return 0u;
+			return (uint)Presets<string>("CASUtils.PartDataGetPreset").Count;
 		}
 
 		public static string PartDataGetPreset(ResourceKey partKey, uint index)
 		{
-			return null;
+			List<string> presets = Presets<string>("CASUtils.PartDataGetPreset");
+			return index < presets.Count ? presets[(int)index] : null;
 		}
 
 		public static uint PartDataGetPresetId(ResourceKey partKey, uint index)
 		{
-			return 0u;
+			List<uint> ids = Presets<uint>("CASUtils.PartDataGetPresetId");
+			return index < ids.Count ? ids[(int)index] : 0u;
+		}
+
+		private static List<T> Presets<T>(string name)
+		{
+			return (List<T>)UserToolUtils.Catalog?.Invoke(name, typeof(List<T>)) ?? new List<T>();
 		}
 
 		public static bool PartDataIsUserPreset(ResourceKey partKey, uint presetId)

@@ -1,15 +1,18 @@
-// Stand-in for the host: the engine's video recorder and snapshot taker. It records nothing.
+// Stand-in for the host: the engine's video recorder and snapshot taker. It records nothing, but keeps whether it
+// was started or stopped and reports each change.
 namespace Sims3.SimIFace.VideoRecording
 {
 	public static class VideoRecorder
 	{
 		public static event VoidEventHandler StatusChanged;
 
+		private static Status sStatus;
+
 		public static Status Status
 		{
 			get
 			{
-				return default(Status);
+				return sStatus;
 			}
 		}
 
@@ -39,10 +42,14 @@ namespace Sims3.SimIFace.VideoRecording
 
 		public static void Start()
 		{
+			sStatus = Status.Recording;
+			StatusChanged?.Invoke();
 		}
 
 		public static void Stop()
 		{
+			sStatus = default(Status);
+			StatusChanged?.Invoke();
 		}
 
 		public static void TakeSnapshot()
