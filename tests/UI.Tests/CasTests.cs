@@ -282,24 +282,51 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Button 0x5DBCF11 \"Tops\" [selected]", screen);
 		}
 
-		// J14: the design button brings up the design tool on the worn top, with the material categories
-		// of src/Data; picking a design commits it to the part, and closing finalizes it.
-		[Fact]
-		public void DesignToolCommitsThePickedDesignAndFinalizesOnClose()
+		// The design tool on the worn top, whose design has one fabric pattern ("Plain"), with the
+		// engine's two fabric patterns in the bin.
+		private static string OpenDesignTool()
 		{
+			string entry = "CASModel.GetDesignPresetEntry.";
+			GameStandIn.Set(entry + "key", "Top");
+			GameStandIn.Set(entry + "value", "2");
+			GameStandIn.Set(entry + "value.1.Key", "Top");
+			GameStandIn.Set(entry + "value.1.Variables", "1");
+			GameStandIn.Set(entry + "value.1.Variables.1.Name", "Pattern A");
+			GameStandIn.Set(entry + "value.1.Variables.1.Type", "pattern");
+			GameStandIn.Set(entry + "value.2.Key", "Pattern A");
+			GameStandIn.Set(entry + "value.2.Name", "Plain");
+			GameStandIn.Set(entry + "value.2.Category", "Fabric");
+			GameStandIn.Set("Pattern.Patterns", "2");
+			string[] names = { "Dots", "Stripes" };
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("Pattern.Patterns." + i + ".Name", names[i - 1]);
+				GameStandIn.Set("Pattern.Patterns." + i + ".Category", "Fabric");
+				GameStandIn.Set("Pattern.Patterns." + i + ".Key.InstanceId", "1" + i);
+			}
 			OpenTops();
-			int finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
 			Host.Execute("click 0x5DBCF1A");
-			string screen = Host.Frames(Host.kFramesPerCommand);
-			Assert.Contains("CASCompositorController 0x0", screen);
-			Assert.Matches("Window 0x15000\\n(.*\\n)*? *ItemGrid 0x15005\\n *Grid 0x6000002\\n *Window 0x0", screen);
+			return WaitFor(() => Sims3.UI.CAS.CASCompositorController.Instance.Enabled);
+		}
+
+		// J14: the design button brings up the design tool on the worn top, with the material categories
+		// of src/Data and the two patterns of the worn fabric's category beside the unsaved current one;
+		// picking the second commits it to the part, and closing finalizes it.
+		[Fact]
+		public void DesignToolCommitsThePickedPatternAndFinalizesOnClose()
+		{
+			string screen = OpenDesignTool();
+			Assert.Contains("CASCompositorController 0x0\n", screen);
+			Assert.Matches("ItemGrid 0x12001\n *Grid 0x6000002\n( *Window 0x0\n *CustomContentIcon 0x22\n){3} *Scrollbar", screen);
+			Assert.Matches("Window 0x15000\n(.*\n)*? *ItemGrid 0x15005\n *Grid 0x6000002\n *Window 0x0", screen);
 			string[] calls = Calls();
 			Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Fabric\", [])", calls);
 			Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", calls);
 			int commits = Count("CASModel.RequestCommitPresetToPart(");
-			Host.Execute("pick 0x15005 0");
+			Host.Execute("pick 0x12001 1");
 			Assert.Equal(commits + 1, Count("CASModel.RequestCommitPresetToPart("));
-			finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
+			Assert.EndsWith("[\"Pattern A\", Stripes]]], False)", Calls().Last(c => c.StartsWith("CASModel.RequestCommitPresetToPart(")));
+			int finals = Count("CASModel.RequestFinalizeCommitPresetToPart(");
 			screen = Host.Execute("click 0x1200A");
 			Assert.Equal(finals + 1, Count("CASModel.RequestFinalizeCommitPresetToPart("));
 			Assert.DoesNotContain("CASCompositorController 0x0", screen);
@@ -310,10 +337,8 @@ namespace Sims3.UI.Tests
 		[Fact]
 		public void DesignToolCancelAsksAndUndoes()
 		{
-			OpenTops();
-			Host.Execute("click 0x5DBCF1A");
-			Host.Frames(Host.kFramesPerCommand);
-			Host.Execute("pick 0x15005 0");
+			OpenDesignTool();
+			Host.Execute("pick 0x12001 1");
 			int undos = Count("CASModel.RequestUndo(");
 			Assert.Contains("\"Ui/Caption/CreateAStyle:ConfirmCancelPrompt\"", Host.Execute("click 0x12015"));
 			Assert.Equal(undos, Count("CASModel.RequestUndo("));

@@ -23,19 +23,19 @@ namespace Sims3.Metadata
 
 			private Dictionary<string, string> mAttributes = new Dictionary<string, string>();
 
-			public string Name { get; }
+			public string Name { get; set; }
 
-			public string Type { get; }
+			public string Type { get; set; }
 
 			public string Value { get; set; }
 
+			// An attribute the variable does not have reads as empty.
 			public string this[string attribute]
 			{
 				get
 				{
 					string value;
-					mAttributes.TryGetValue(attribute, out value);
-					return value;
+					return mAttributes.TryGetValue(attribute, out value) ? value : string.Empty;
 				}
 				set { mAttributes[attribute] = value; }
 			}
@@ -69,21 +69,18 @@ namespace Sims3.Metadata
 
 		private Dictionary<string, string> mParameters = new Dictionary<string, string>();
 
-		public string Name { get; }
+		public string Name { get; set; }
 
-		public string Category { get; }
+		public string Category { get; set; }
 
-		public ResourceKey Key
-		{
-			get { return ResourceKey.kInvalidResourceKey; }
-		}
+		public ResourceKey Key { get; set; } = ResourceKey.kInvalidResourceKey;
 
 		public uint SoundMaterial
 		{
 			get { return 0u; }
 		}
 
-		public Variable[] Variables { get; } = new Variable[0];
+		public Variable[] Variables { get; set; } = new Variable[0];
 
 		public TexturePart[] Parts { get; } = new TexturePart[0];
 
@@ -126,7 +123,7 @@ namespace Sims3.Metadata
 
 		public object Clone()
 		{
-			Complate copy = new Complate();
+			Complate copy = (Complate)MemberwiseClone();
 			copy.mParameters = new Dictionary<string, string>(mParameters);
 			return copy;
 		}
@@ -144,6 +141,12 @@ namespace Sims3.Metadata
 		public Hashtable CreateTextureCompositors(uint index)
 		{
 			return new Hashtable();
+		}
+
+		// A template shows as its name.
+		public override string ToString()
+		{
+			return Name;
 		}
 
 		public static Complate FromXml(ResourceKey key)

@@ -1,5 +1,6 @@
 // Stand-in for the host: the catalogue of design patterns and their cached templates.
 using System.Collections.Generic;
+using System.Linq;
 using Sims3.SimIFace;
 
 namespace Sims3.Metadata
@@ -27,24 +28,30 @@ namespace Sims3.Metadata
 		{
 		}
 
+		// The patterns the engine has loaded: none unless the start answers them under "Pattern.Patterns".
+		private static List<Complate> Patterns
+		{
+			get { return (List<Complate>)UserToolUtils.Catalog?.Invoke("Pattern.Patterns", typeof(List<Complate>)) ?? new List<Complate>(); }
+		}
+
 		public static string[] GetPatternCategories()
 		{
-			return new string[0];
+			return Patterns.Select(p => p.Category).Distinct().ToArray();
 		}
 
 		public static ResourceKey[] GetPatternsForCategory(string category)
 		{
-			return new ResourceKey[0];
+			return Patterns.FindAll(p => p.Category == category).ConvertAll(p => p.Key).ToArray();
 		}
 
 		public static Complate GetComplate(ResourceKey key)
 		{
-			return null;
+			return Patterns.Find(p => p.Key == key);
 		}
 
 		public static string GetComplateName(ResourceKey key)
 		{
-			return null;
+			return GetComplate(key)?.Name;
 		}
 
 		public static byte[] GetCompositor(ResourceKey key)
