@@ -476,14 +476,56 @@ namespace Sims3.UI.Tests
 				}
 				finally
 				{
-					// The object the game has not taken out of the hand stays in the drag; dropped where
-					// nothing takes it, the drag ends and the hand lets go.
 					GameStandIn.Answers.Remove("LiveDragHelperModel.HandToolCanPickupObject");
-					GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
-					Host.Execute("mouse 0x34B248B move 310 310");
-					Host.Execute("mouse 0x34B248B up 310 310");
+					EndDrag();
+				}
+			});
+		}
+
+		// The object the game has not taken out of the hand stays in the drag; dropped where nothing
+		// takes it, the drag ends and the hand lets go.
+		private static void EndDrag()
+		{
+			GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
+			Host.Execute("mouse 0x34B248B move 310 310");
+			Host.Execute("mouse 0x34B248B up 310 310");
+			World.HandToolDetach();
+			Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
+		}
+
+		// J19: the object picked up is offered to the game for placing only where the hand tool
+		// reports a valid spot: where it reports none the drop is refused unasked; where it reports
+		// one the game is asked and the drop taken.
+		[Fact]
+		public void LiveDragPlacesOnlyWhereTheHandToolFindsRoom()
+		{
+			InLiveMode(new[]
+			{
+				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "LiveDragHelperModel.HandToolGetObjectToAttach=42",
+				"LiveDragHelperModel.HandToolCanPickupObject=true", "LiveDragHelperModel.PickCurrentlyOnActiveLot=true", "LiveDragHelperModel.HandToolCanPlace=true",
+				"World.HandToolPlacementValid=false"
+			}, screen =>
+			{
+				try
+				{
+					int asks = Count("LiveDragHelperModel.HandToolCanPlace(");
+					int pickups = Count("LiveDragHelperModel.AddObjectToWorld(");
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Host.Execute("mouse 0x34B248B up 200 200");
+					Assert.Equal(pickups + 1, Count("LiveDragHelperModel.AddObjectToWorld("));
+					Assert.Equal(asks, Count("LiveDragHelperModel.HandToolCanPlace("));
 					World.HandToolDetach();
-					Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
+					GameStandIn.Set("World.HandToolPlacementValid", true);
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Host.Execute("mouse 0x34B248B up 200 200");
+					Assert.Equal("LiveDragHelperModel.HandToolCanPlace(000000000000002A, False) => true", Last("LiveDragHelperModel.HandToolCanPlace("));
+				}
+				finally
+				{
+					GameStandIn.Answers.Remove("World.HandToolPlacementValid");
+					EndDrag();
 				}
 			});
 		}

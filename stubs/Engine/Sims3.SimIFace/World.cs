@@ -1,4 +1,5 @@
-// Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised.
+// Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised
+// but the hand tool's placement validity where the start gives it.
 using System;
 
 namespace Sims3.SimIFace
@@ -164,8 +165,15 @@ namespace Sims3.SimIFace
 			return sHandToolObject;
 		}
 
+		// Shown at the cursor, the object held is tested for placement there: the hand tool reports
+		// what the start set under "World.HandToolPlacementValid" (nothing set: no report).
 		public static void HandToolShow()
 		{
+			object valid = UserToolUtils.Catalog?.Invoke("World.HandToolPlacementValid", typeof(bool));
+			if (valid != null && sHandToolObject != ObjectGuid.InvalidObjectGuid && OnHandToolPlacementValidityChangedCallback != null)
+			{
+				OnHandToolPlacementValidityChangedCallback(null, new HandToolPlacementValidityEventArgs { ObjectId = sHandToolObject, Valid = (bool)valid ? 1u : 0u });
+			}
 		}
 
 		public static void HandToolHide()
