@@ -188,9 +188,9 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J25: two map tags come up through the model's event, each in the map tag layer; a right
-		// click on the rabbit hole's tag focuses the camera on it, on the sim's on its position; a
-		// tag removed through the model goes.
+		// J25: two map tags come up through the model's event, each in the map tag layer, on its
+		// object; a right click on the rabbit hole's tag focuses the camera on it, on the sim's on its
+		// position; a tag removed through the model goes.
 		[Fact]
 		public void MapTagsComeAndGoAndFocusTheCamera()
 		{
@@ -202,7 +202,8 @@ namespace Sims3.UI.Tests
 			{
 				Host.Execute("raise MapTagsModel.MapTagAdded Sim");
 				screen = Host.Execute("raise MapTagsModel.MapTagAdded Hole");
-				Assert.Equal(2, Regex.Matches(screen, "MapTagWin 0x0").Count);
+				Assert.Contains("MapTagWin 0x0 [on 0000000000000015]", screen);
+				Assert.Contains("MapTagWin 0x0 [on 000000000000001F]", screen);
 				Host.Execute("mouse 0x10 rightup");
 				Assert.Equal("CameraModel.FocusOnRabbithole(000000000000001F)", Last("CameraModel.Focus"));
 				screen = Host.Execute("raise MapTagsModel.MapTagRemoved Hole");

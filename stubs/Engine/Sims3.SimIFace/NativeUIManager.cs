@@ -313,7 +313,7 @@ namespace Sims3.SimIFace
 			return false;
 		}
 
-		// The visible window tree as text: class, ID, caption, and whether disabled or selected (empty plain windows left out).
+		// The visible window tree as text: class, ID, caption, whether disabled or selected, and the object it follows (empty plain windows left out).
 		public string Screen()
 		{
 			StringBuilder text = new StringBuilder();
@@ -365,6 +365,11 @@ namespace Sims3.SimIFace
 			if ((Get<uint>(node, kPropButtonState) & kButtonSelected) != 0)
 			{
 				text.Append(" [selected]");
+			}
+			ObjectGuid attachedTo;
+			if (World.WinGetAttachedObj(node.Handle, out attachedTo))
+			{
+				text.Append(" [on ").Append(attachedTo).Append(']');
 			}
 			text.Append('\n').Append(children);
 		}

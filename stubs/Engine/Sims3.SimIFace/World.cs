@@ -1,6 +1,7 @@
 // Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised
 // but the hand tool's placement validity where the start gives it.
 using System;
+using System.Collections.Concurrent;
 
 namespace Sims3.SimIFace
 {
@@ -130,6 +131,7 @@ namespace Sims3.SimIFace
 		public delegate bool IsInLiveDragModeEventHandler(object sender, EventArgs eventArgs);
 
 		private static ObjectGuid sHandToolObject = ObjectGuid.InvalidObjectGuid;
+		private static readonly ConcurrentDictionary<uint, ObjectGuid> sWindowObjects = new ConcurrentDictionary<uint, ObjectGuid>();
 
 		public static event HandToolEventHandler OnHandToolEditCallback;
 		public static event HandToolEventHandler OnHandToolPickupCallback;
@@ -331,12 +333,22 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// A window attached to an object follows it on screen until it is detached.
 		public static void WinAttachToObj(uint winHandle, ObjectGuid objectId, Vector3 effect3DOffset, Vector2 effect2DOffset, bool mapTag, bool simThread, bool stickToScreenBounds)
 		{
+			sWindowObjects[winHandle] = objectId;
 		}
 
 		public static void WinDetachFromObj(uint winHandle, bool simThread, bool mapTag)
 		{
+			ObjectGuid objectId;
+			sWindowObjects.TryRemove(winHandle, out objectId);
+		}
+
+		// The object a window follows, if any.
+		internal static bool WinGetAttachedObj(uint winHandle, out ObjectGuid objectId)
+		{
+			return sWindowObjects.TryGetValue(winHandle, out objectId);
 		}
 
 		public static void WinAttachToWorldPosition(uint winHandle, Vector3 worldPos, Vector2 effect2DOffset, bool mapTag, bool simThread, bool stickToScreenBounds, bool round)
