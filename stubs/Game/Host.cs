@@ -351,7 +351,8 @@ namespace Sims3.Game
 		public static void Call(string name, List<string> args)
 		{
 			int dot = name.LastIndexOf('.');
-			Type type = typeof(UIManager).Assembly.GetType(name.Substring(0, dot), true);
+			// An entry point of the UI, or of the engine where the game calls it.
+			Type type = typeof(UIManager).Assembly.GetType(name.Substring(0, dot)) ?? typeof(World).Assembly.GetType(name.Substring(0, dot), true);
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static))
 			{
 				ParameterInfo[] parameters = method.GetParameters();

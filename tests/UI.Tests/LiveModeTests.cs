@@ -218,6 +218,43 @@ namespace Sims3.UI.Tests
 				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
 			});
 		}
+		// J25: the puck's map view button asks the game's camera; once the camera is in map view, the
+		// filter comes up, a sim's tag and a venue's show under the filter All, and choosing public
+		// spaces in the filter list hides the sim's; leaving map view takes the filter down.
+		[Fact]
+		public void MapViewFilterHidesTheOtherKindOfTag()
+		{
+			InLiveMode(new[]
+			{
+				"MapTagsModel.GetAdditionalRabbitHoleIconKeys=null", "UIManager.CullMapTagByPosition=true",
+				"Sim.TagType=NPCSim", "Sim.IsActive=true", "Sim.ObjectGuid=21", "Sim.FilterType=FriendsHomes",
+				"Venue.TagType=Venue", "Venue.IsActive=true", "Venue.ObjectGuid=31", "Venue.FilterType=PublicSpacesAndActivities"
+			}, screen =>
+			{
+				try
+				{
+					int toggles = Count("CameraModel.ToggleMapView()");
+					Host.Execute("click 0x8FEFFB08");
+					Assert.Equal(toggles + 1, Count("CameraModel.ToggleMapView()"));
+					Assert.Contains("MapViewController 0x0", Host.Execute("call Sims3.SimIFace.CameraController.EnableMapViewMode"));
+					Host.Execute("raise MapTagsModel.MapTagAdded Sim");
+					screen = Host.Execute("raise MapTagsModel.MapTagAdded Venue");
+					Assert.Contains("MapTagWin 0x0 [on 0000000000000015]", screen);
+					Assert.Contains("MapTagWin 0x0 [on 000000000000001F]", screen);
+					screen = Host.Execute("click 0x6BD2001");
+					Assert.Matches("ItemGrid 0x6BD2002\n *Grid 0x6000002\n( *Button 0x0 .*\n){8}", screen);
+					screen = Host.Execute("pick 0x6BD2002 3");
+					Assert.Contains("Text 0x6BD2003 \"0xF434B66180B5E172\"", screen);
+					Assert.DoesNotContain("[on 0000000000000015]", screen);
+					Assert.Contains("MapTagWin 0x0 [on 000000000000001F]", screen);
+				}
+				finally
+				{
+					Assert.DoesNotContain("MapViewController", Host.Execute("call Sims3.SimIFace.CameraController.DisableMapViewMode"));
+					Host.Execute("call Sims3.UI.Hud.MapViewController.ResetFilterOnShutdown");
+				}
+			});
+		}
 		// J20, J21: the Skills tab shows the skills panel with a row for each of two skills; clicking
 		// the second opens the skill journal on it, with a tab for each; OK closes the journal.
 		[Fact]

@@ -1,4 +1,5 @@
-// Stand-in for the host: the game camera; there is no camera here, so it answers the plain default and never raises its events.
+// Stand-in for the host: the game camera; there is no camera here, so it answers the plain default and raises no events but
+// map view's, which it enters and leaves as the game asks.
 using System;
 
 namespace Sims3.SimIFace
@@ -42,13 +43,31 @@ namespace Sims3.SimIFace
 			return default(Vector3);
 		}
 
+		private static bool sMapViewMode;
+
 		public static bool IsMapViewModeEnabled()
 		{
-			return false;
+			return sMapViewMode;
 		}
 
 		public static void EnableMapViewMode()
 		{
+			SetMapViewMode(true);
+		}
+
+		// The game leaves map view (as the UI asks it through CameraModel.ToggleMapView).
+		public static void DisableMapViewMode()
+		{
+			SetMapViewMode(false);
+		}
+
+		private static void SetMapViewMode(bool enabled)
+		{
+			if (sMapViewMode != enabled)
+			{
+				sMapViewMode = enabled;
+				OnCameraMapViewEnabledCallback?.Invoke(enabled);
+			}
 		}
 
 		public static bool IsHorizontalRotationInverted()

@@ -1660,9 +1660,10 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// Whether a map tag's place lies in view: what the host gives as "UIManager.CullMapTagByPosition", else not.
 		public bool CullMapTagByPosition(Vector3 position)
 		{
-			return false;
+			return (bool)(HostAnswer?.Invoke("UIManager.CullMapTagByPosition", typeof(bool)) ?? false);
 		}
 
 		public void UpdateMapTags()
