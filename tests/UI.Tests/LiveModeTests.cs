@@ -188,9 +188,9 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J25: two map tags come up through the model's event, each in the map tag layer; a right
-		// click on the rabbit hole's tag focuses the camera on it, on the sim's on its position; a
-		// tag removed through the model goes.
+		// J25: two map tags come up through the model's event, each in the map tag layer, on its
+		// object; a right click on the rabbit hole's tag focuses the camera on it, on the sim's on its
+		// position; a tag removed through the model goes.
 		[Fact]
 		public void MapTagsComeAndGoAndFocusTheCamera()
 		{
@@ -202,7 +202,8 @@ namespace Sims3.UI.Tests
 			{
 				Host.Execute("raise MapTagsModel.MapTagAdded Sim");
 				screen = Host.Execute("raise MapTagsModel.MapTagAdded Hole");
-				Assert.Equal(2, Regex.Matches(screen, "MapTagWin 0x0").Count);
+				Assert.Contains("MapTagWin 0x0 [on 0000000000000015]", screen);
+				Assert.Contains("MapTagWin 0x0 [on 000000000000001F]", screen);
 				Host.Execute("mouse 0x10 rightup");
 				Assert.Equal("CameraModel.FocusOnRabbithole(000000000000001F)", Last("CameraModel.Focus"));
 				screen = Host.Execute("raise MapTagsModel.MapTagRemoved Hole");
@@ -215,6 +216,43 @@ namespace Sims3.UI.Tests
 				Host.Execute("mouse 0x10 up");
 				Assert.Equal(focuses, Count("CameraModel.Focus"));
 				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
+			});
+		}
+		// J25: the puck's map view button asks the game's camera; once the camera is in map view, the
+		// filter comes up, a sim's tag and a venue's show under the filter All, and choosing public
+		// spaces in the filter list hides the sim's; leaving map view takes the filter down.
+		[Fact]
+		public void MapViewFilterHidesTheOtherKindOfTag()
+		{
+			InLiveMode(new[]
+			{
+				"MapTagsModel.GetAdditionalRabbitHoleIconKeys=null", "UIManager.CullMapTagByPosition=true",
+				"Sim.TagType=NPCSim", "Sim.IsActive=true", "Sim.ObjectGuid=21", "Sim.FilterType=FriendsHomes",
+				"Venue.TagType=Venue", "Venue.IsActive=true", "Venue.ObjectGuid=31", "Venue.FilterType=PublicSpacesAndActivities"
+			}, screen =>
+			{
+				try
+				{
+					int toggles = Count("CameraModel.ToggleMapView()");
+					Host.Execute("click 0x8FEFFB08");
+					Assert.Equal(toggles + 1, Count("CameraModel.ToggleMapView()"));
+					Assert.Contains("MapViewController 0x0", Host.Execute("call Sims3.SimIFace.CameraController.EnableMapViewMode"));
+					Host.Execute("raise MapTagsModel.MapTagAdded Sim");
+					screen = Host.Execute("raise MapTagsModel.MapTagAdded Venue");
+					Assert.Contains("MapTagWin 0x0 [on 0000000000000015]", screen);
+					Assert.Contains("MapTagWin 0x0 [on 000000000000001F]", screen);
+					screen = Host.Execute("click 0x6BD2001");
+					Assert.Matches("ItemGrid 0x6BD2002\n *Grid 0x6000002\n( *Button 0x0 .*\n){8}", screen);
+					screen = Host.Execute("pick 0x6BD2002 3");
+					Assert.Contains("Text 0x6BD2003 \"0xF434B66180B5E172\"", screen);
+					Assert.DoesNotContain("[on 0000000000000015]", screen);
+					Assert.Contains("MapTagWin 0x0 [on 000000000000001F]", screen);
+				}
+				finally
+				{
+					Assert.DoesNotContain("MapViewController", Host.Execute("call Sims3.SimIFace.CameraController.DisableMapViewMode"));
+					Host.Execute("call Sims3.UI.Hud.MapViewController.ResetFilterOnShutdown");
+				}
 			});
 		}
 		// J20, J21: the Skills tab shows the skills panel with a row for each of two skills; clicking
@@ -476,14 +514,56 @@ namespace Sims3.UI.Tests
 				}
 				finally
 				{
-					// The object the game has not taken out of the hand stays in the drag; dropped where
-					// nothing takes it, the drag ends and the hand lets go.
 					GameStandIn.Answers.Remove("LiveDragHelperModel.HandToolCanPickupObject");
-					GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
-					Host.Execute("mouse 0x34B248B move 310 310");
-					Host.Execute("mouse 0x34B248B up 310 310");
+					EndDrag();
+				}
+			});
+		}
+
+		// The object the game has not taken out of the hand stays in the drag; dropped where nothing
+		// takes it, the drag ends and the hand lets go.
+		private static void EndDrag()
+		{
+			GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
+			Host.Execute("mouse 0x34B248B move 310 310");
+			Host.Execute("mouse 0x34B248B up 310 310");
+			World.HandToolDetach();
+			Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
+		}
+
+		// J19: the object picked up is offered to the game for placing only where the hand tool
+		// reports a valid spot: where it reports none the drop is refused unasked; where it reports
+		// one the game is asked and the drop taken.
+		[Fact]
+		public void LiveDragPlacesOnlyWhereTheHandToolFindsRoom()
+		{
+			InLiveMode(new[]
+			{
+				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "LiveDragHelperModel.HandToolGetObjectToAttach=42",
+				"LiveDragHelperModel.HandToolCanPickupObject=true", "LiveDragHelperModel.PickCurrentlyOnActiveLot=true", "LiveDragHelperModel.HandToolCanPlace=true",
+				"World.HandToolPlacementValid=false"
+			}, screen =>
+			{
+				try
+				{
+					int asks = Count("LiveDragHelperModel.HandToolCanPlace(");
+					int pickups = Count("LiveDragHelperModel.AddObjectToWorld(");
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Host.Execute("mouse 0x34B248B up 200 200");
+					Assert.Equal(pickups + 1, Count("LiveDragHelperModel.AddObjectToWorld("));
+					Assert.Equal(asks, Count("LiveDragHelperModel.HandToolCanPlace("));
 					World.HandToolDetach();
-					Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
+					GameStandIn.Set("World.HandToolPlacementValid", true);
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Host.Execute("mouse 0x34B248B up 200 200");
+					Assert.Equal("LiveDragHelperModel.HandToolCanPlace(000000000000002A, False) => true", Last("LiveDragHelperModel.HandToolCanPlace("));
+				}
+				finally
+				{
+					GameStandIn.Answers.Remove("World.HandToolPlacementValid");
+					EndDrag();
 				}
 			});
 		}
