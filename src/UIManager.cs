@@ -1282,6 +1282,15 @@ namespace Sims3.UI
 		{
 			WindowBase window = null;
 			mControlInstanceCache.TryGetValue(winHandle, out window);
+			// A wrapper that the cache dropped while it still takes the window's events comes back, with
+			// its state, instead of a second one.
+			WindowEventData registered;
+			if (window == null && mEventRegistry.TryGetValue(winHandle, out registered) && registered.Window.GetType() == type)
+			{
+				window = registered.Window;
+				mControlInstanceCache.Add(winHandle, window);
+				window.Detach += OnWinDetach;
+			}
 
 			if (window == null && IsPoolableType(type))
 			{

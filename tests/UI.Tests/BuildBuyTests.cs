@@ -398,5 +398,64 @@ namespace Sims3.UI.Tests
 				Leave();
 			}
 		}
+
+		private static readonly string[] kDesignAnswers = { "UIManager.GetPickInfo.objectId", "UIManager.GetPickInfo.objectType", "ObjectDesigner.GetObjectDesignPreset",
+			"Pattern.GetPatternCategories", "Pattern.GetPatternCategories.1", "Pattern.GetPatternsForCategory", "Pattern.GetPatternsForCategory.1.InstanceId", "Pattern.GetPatternsForCategory.2.InstanceId" };
+
+		// Buy mode over the live-mode world, its design tool on, the mouse going down on object 42.
+		private static string DesignObject()
+		{
+			GameStandIn.Set("UIManager.GetPickInfo.objectId", "42");
+			GameStandIn.Set("UIManager.GetPickInfo.objectType", ((uint)ScenePickObjectType.Object).ToString());
+			Host.Enter(Responder.GameSubState.LiveMode, 0);
+			Host.Frames(Host.kFramesPerCommand);
+			Host.Enter(Responder.GameSubState.BuyMode, 7);
+			Host.Frames(Host.kFramesPerCommand);
+			Host.Execute("click 0x5B70760");
+			Host.Execute("mouse 0x34B248B down");
+			Host.Execute("mouse 0x34B248B up");
+			// Design mode starts on a task of its own, a frame later.
+			return Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// J14 in buy mode: the design tool's click on a designable object brings the compositor up on it,
+		// the engine's patterns of the first material category of src/Data in its bin.
+		[Fact]
+		public void DesignToolOnAnObjectShowsItsPatterns()
+		{
+			GameStandIn.Set("ObjectDesigner.GetObjectDesignPreset", "<preset/>");
+			GameStandIn.Set("Pattern.GetPatternCategories", "1");
+			GameStandIn.Set("Pattern.GetPatternCategories.1", "Fabric");
+			GameStandIn.Set("Pattern.GetPatternsForCategory", "2");
+			GameStandIn.Set("Pattern.GetPatternsForCategory.1.InstanceId", "5");
+			GameStandIn.Set("Pattern.GetPatternsForCategory.2.InstanceId", "6");
+			try
+			{
+				string screen = DesignObject();
+				Assert.Matches("CASCompositorController 0x0\\n *Window 0x12000\\n *ItemGrid 0x12001\\n *Grid 0x6000002\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Scrollbar", screen);
+				Assert.Equal(42ul, ObjectDesigner.CurrentObject.Value);
+			}
+			finally
+			{
+				Leave(kDesignAnswers);
+			}
+		}
+
+		// An object without a design says there is nothing to design, and no compositor comes up.
+		[Fact]
+		public void DesignToolOnAnObjectWithoutADesignSaysSo()
+		{
+			try
+			{
+				string screen = DesignObject();
+				Assert.Contains("Text 0x1 \"Ui/Feedback/BuildBuy/Errors:DesignModeNothingHereToDesign\"", screen);
+				Assert.DoesNotContain("CASCompositorController 0x0", screen);
+				Assert.DoesNotContain("DesignModeNothingHereToDesign", Host.Execute("click 2"));
+			}
+			finally
+			{
+				Leave(kDesignAnswers);
+			}
+		}
 	}
 }

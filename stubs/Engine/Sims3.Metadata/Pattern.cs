@@ -27,14 +27,16 @@ namespace Sims3.Metadata
 		{
 		}
 
+		// The pattern categories and each one's patterns: what the start sets under "Pattern.GetPatternCategories"
+		// and "Pattern.GetPatternsForCategory", else none.
 		public static string[] GetPatternCategories()
 		{
-			return new string[0];
+			return (string[])UserToolUtils.Catalog?.Invoke("Pattern.GetPatternCategories", typeof(string[])) ?? new string[0];
 		}
 
 		public static ResourceKey[] GetPatternsForCategory(string category)
 		{
-			return new ResourceKey[0];
+			return (ResourceKey[])UserToolUtils.Catalog?.Invoke("Pattern.GetPatternsForCategory", typeof(ResourceKey[])) ?? new ResourceKey[0];
 		}
 
 		public static Complate GetComplate(ResourceKey key)

@@ -13,9 +13,12 @@ namespace Sims3.SimIFace
 			get { return false; }
 		}
 
+		// The object being designed: the one set last.
+		private static ObjectGuid sObject = ObjectGuid.InvalidObjectGuid;
+
 		public static ObjectGuid CurrentObject
 		{
-			get { return ObjectGuid.InvalidObjectGuid; }
+			get { return sObject; }
 		}
 
 		public static ObjectGuid OriginalObject
@@ -40,6 +43,7 @@ namespace Sims3.SimIFace
 
 		public static void SetObject(ObjectGuid objectGuid)
 		{
+			sObject = objectGuid;
 		}
 
 		public static void SetCASPart(ResourceKey partKey)
@@ -85,9 +89,10 @@ namespace Sims3.SimIFace
 			return null;
 		}
 
+		// The preset of an object the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
 		public static string GetObjectDesignPreset(ObjectGuid objectGuid)
 		{
-			return null;
+			return (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
 		}
 
 		public static string GetBuildBuyDesignPreset(eDesignModeType type, Vector3 point)

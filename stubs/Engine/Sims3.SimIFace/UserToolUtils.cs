@@ -135,8 +135,17 @@ namespace Sims3.SimIFace
 
 		public static event CollectionChangedDelegate OnCollectionChanged;
 
+		// The user tool in use: the last generic message below 100 (11 is the design tool); the higher
+		// messages are requests to it.
+		private const uint kDesignTool = 11;
+		private static uint sUserTool;
+
 		public static void UserToolGeneric(uint message, ResourceKey key)
 		{
+			if (message < 100)
+			{
+				sUserTool = message;
+			}
 		}
 
 		public static void SetCurrentUserTool(uint toolID, ResourceKey arg1, ResourceKey arg2, ResourceKey arg3, string arg4, uint flags)
@@ -153,6 +162,10 @@ namespace Sims3.SimIFace
 
 		public static void ForwardUserToolMouseEvent(UserToolMouseEventType type, float x, float y, uint mouseKey, uint modifiers)
 		{
+			if (type == UserToolMouseEventType.MOUSEEVENT_LEFT_BUTTON_DOWN && sUserTool == kDesignTool)
+			{
+				World.StartDesignMode();
+			}
 		}
 
 		public static void ForwardUserToolTriggerEvent(TriggerAction action, uint triggerCode)

@@ -1,4 +1,4 @@
-// Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised.
+// Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised but design mode's start (the design tool's click).
 using System;
 
 namespace Sims3.SimIFace
@@ -144,6 +144,12 @@ namespace Sims3.SimIFace
 		public static event EventHandler OnUndoRedoStateChangeCallback;
 		public static event EventHandler RefreshRoofPitchButtonVisibilityCallback;
 		public static event EventHandler StoreFeaturedItemPurchaseResultCallback;
+
+		// The design tool starts designing what the mouse goes down on (UserToolUtils passes the click on).
+		internal static void StartDesignMode()
+		{
+			OnDesignModeStartEventHandler?.Invoke(null, EventArgs.Empty);
+		}
 
 		// The hand tool holds one object at a time: the one attached last, until it is detached.
 		public static bool HandToolAttach(ObjectGuid objectId, bool liveDrag)
