@@ -252,6 +252,31 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J16: the catalog's filters are what BuyModel remembers: a category's subcategory kept there comes
+		// back selected when the category opens, and narrows the grid to that subcategory's products.
+		[Fact]
+		public void RememberedSubcategoryNarrowsTheGrid()
+		{
+			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter", "true");
+			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter.value", "2");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Sofa B", 250) });
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				string screen = Host.Execute("click 0x6E8E6D0");
+				Assert.Contains("BuyModel.GetLastSubCategoryFilter(1, 0, 0) => true", Calls());
+				Assert.Matches("TabContainer 0x2302\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460 \\[selected\\]", screen);
+				Assert.StartsWith("StoreUI.GetBBFeaturedStoreItems(1, 4026531839, 2, ", Calls().Last(c => c.StartsWith("StoreUI.GetBBFeaturedStoreItems(")));
+				Assert.Equal("BuyModel.SetLastSubCategoryFilter(1, 2, 18446744073709551615)", Calls().Last(c => c.StartsWith("BuyModel.SetLastSubCategoryFilter(")));
+			}
+			finally
+			{
+				Leave("BuyModel.GetLastSubCategoryFilter", "BuyModel.GetLastSubCategoryFilter.value", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
 		// The sell panel comes up for the object the hand tool lifts, with the price the game offers for it;
 		// an object the game will not buy back shows why instead of how to sell it.
 		[Theory]
@@ -419,7 +444,7 @@ namespace Sims3.UI.Tests
 		}
 
 		// J14 in buy mode: the design tool's click on a designable object brings the compositor up on it,
-		// the engine's patterns of the first material category of src/Data in its bin.
+		// the engine's patterns of the first material category of src/Data in its bin; closing ends it.
 		[Fact]
 		public void DesignToolOnAnObjectShowsItsPatterns()
 		{
@@ -433,7 +458,11 @@ namespace Sims3.UI.Tests
 			{
 				string screen = DesignObject();
 				Assert.Matches("CASCompositorController 0x0\\n *Window 0x12000\\n *ItemGrid 0x12001\\n *Grid 0x6000002\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Scrollbar", screen);
+				Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", Calls());
 				Assert.Equal(42ul, ObjectDesigner.CurrentObject.Value);
+				// Closing ends the design on the object and goes back to the design tool.
+				Assert.DoesNotContain("CASCompositorController 0x0", Host.Execute("click 0x1200A"));
+				Assert.False(ObjectDesigner.CurrentObject.IsValid);
 			}
 			finally
 			{
