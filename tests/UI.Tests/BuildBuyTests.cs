@@ -76,6 +76,14 @@ namespace Sims3.UI.Tests
 			Host.Frames(Host.kFramesPerCommand);
 		}
 
+		// Buy mode, once the default category that it opens half a second in has taken the hand tool back.
+		private static void EnterBuyModeSettled()
+		{
+			Host.Enter(Responder.GameSubState.BuyMode, 7);
+			System.Threading.Thread.Sleep(600);
+			Host.Frames(Host.kFramesPerCommand);
+		}
+
 		// Back to no game state, with the answers that a test set removed.
 		private static void Leave(params string[] answers)
 		{
@@ -252,6 +260,31 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J16: the catalog's filters are what BuyModel remembers: a category's subcategory kept there comes
+		// back selected when the category opens, and narrows the grid to that subcategory's products.
+		[Fact]
+		public void RememberedSubcategoryNarrowsTheGrid()
+		{
+			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter", "true");
+			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter.value", "2");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Sofa B", 250) });
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				string screen = Host.Execute("click 0x6E8E6D0");
+				Assert.Contains("BuyModel.GetLastSubCategoryFilter(1, 0, 0) => true", Calls());
+				Assert.Matches("TabContainer 0x2302\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460 \\[selected\\]", screen);
+				Assert.StartsWith("StoreUI.GetBBFeaturedStoreItems(1, 4026531839, 2, ", Calls().Last(c => c.StartsWith("StoreUI.GetBBFeaturedStoreItems(")));
+				Assert.Equal("BuyModel.SetLastSubCategoryFilter(1, 2, 18446744073709551615)", Calls().Last(c => c.StartsWith("BuyModel.SetLastSubCategoryFilter(")));
+			}
+			finally
+			{
+				Leave("BuyModel.GetLastSubCategoryFilter", "BuyModel.GetLastSubCategoryFilter.value", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
 		// The sell panel comes up for the object the hand tool lifts, with the price the game offers for it;
 		// an object the game will not buy back shows why instead of how to sell it.
 		[Theory]
@@ -383,8 +416,7 @@ namespace Sims3.UI.Tests
 		{
 			try
 			{
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
-				Host.Frames(Host.kFramesPerCommand);
+				EnterBuyModeSettled();
 				Assert.False(BBCompositorManager.Instance.CompositorEnabled);
 				int entered = Count("BuyModel.OnEnteredDesignMode()");
 				Assert.Contains("Button 0x5B70760 [selected]", Host.Execute("click 0x5B70760"));
@@ -396,6 +428,69 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				Leave();
+			}
+		}
+
+		private static readonly string[] kDesignAnswers = { "UIManager.GetPickInfo.objectId", "UIManager.GetPickInfo.objectType", "ObjectDesigner.GetObjectDesignPreset",
+			"Pattern.Patterns", "Pattern.Patterns.1.Category", "Pattern.Patterns.1.Key.InstanceId", "Pattern.Patterns.2.Category", "Pattern.Patterns.2.Key.InstanceId" };
+
+		// Buy mode over the live-mode world, its design tool on, the mouse going down on object 42.
+		private static string DesignObject()
+		{
+			GameStandIn.Set("UIManager.GetPickInfo.objectId", "42");
+			GameStandIn.Set("UIManager.GetPickInfo.objectType", ((uint)ScenePickObjectType.Object).ToString());
+			Host.Enter(Responder.GameSubState.LiveMode, 0);
+			Host.Frames(Host.kFramesPerCommand);
+			EnterBuyModeSettled();
+			Host.Execute("click 0x5B70760");
+			Host.Execute("mouse 0x34B248B down");
+			Host.Execute("mouse 0x34B248B up");
+			// Design mode starts on a task of its own, a frame later.
+			return Host.Frames(Host.kFramesPerCommand);
+		}
+
+		// J14 in buy mode: the design tool's click on a designable object brings the compositor up on it,
+		// the engine's patterns of the first material category of src/Data in its bin; closing ends it.
+		[Fact]
+		public void DesignToolOnAnObjectShowsItsPatterns()
+		{
+			GameStandIn.Set("ObjectDesigner.GetObjectDesignPreset", "<preset/>");
+			GameStandIn.Set("Pattern.Patterns", "2");
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("Pattern.Patterns." + i + ".Category", "Fabric");
+				GameStandIn.Set("Pattern.Patterns." + i + ".Key.InstanceId", (4 + i).ToString());
+			}
+			try
+			{
+				string screen = DesignObject();
+				Assert.Matches("CASCompositorController 0x0\\n *Window 0x12000\\n *ItemGrid 0x12001\\n *Grid 0x6000002\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Scrollbar", screen);
+				Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", Calls());
+				Assert.Equal(42ul, ObjectDesigner.CurrentObject.Value);
+				// Closing ends the design on the object and goes back to the design tool.
+				Assert.DoesNotContain("CASCompositorController 0x0", Host.Execute("click 0x1200A"));
+				Assert.False(ObjectDesigner.CurrentObject.IsValid);
+			}
+			finally
+			{
+				Leave(kDesignAnswers);
+			}
+		}
+
+		// An object without a design says there is nothing to design, and no compositor comes up.
+		[Fact]
+		public void DesignToolOnAnObjectWithoutADesignSaysSo()
+		{
+			try
+			{
+				string screen = DesignObject();
+				Assert.Contains("Text 0x1 \"Ui/Feedback/BuildBuy/Errors:DesignModeNothingHereToDesign\"", screen);
+				Assert.DoesNotContain("CASCompositorController 0x0", screen);
+				Assert.DoesNotContain("DesignModeNothingHereToDesign", Host.Execute("click 2"));
+			}
+			finally
+			{
+				Leave(kDesignAnswers);
 			}
 		}
 	}
