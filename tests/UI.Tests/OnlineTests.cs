@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sims3.SimIFace;
+using Sims3.SimIFace.SocialFeatures;
 using Sims3.Game;
 using Xunit;
 
@@ -218,6 +219,49 @@ namespace Sims3.UI.Tests
 			{
 				OnlineFeatures.SignedIn = false;
 			}
+		}
+
+		// Signed in, in live mode, with the two posts that the wall's request hands back: the wall picked from the puck's
+		// options menu, its screen.
+		private string OpenWallFromThePuck()
+		{
+			OnlineFeatures.SignedIn = true;
+			Set("ConnectedDialogModel.RequestWallPosts.callback", "done", "Wall.GetNumberOfWallPosts", "2", "Wall.GetWallPostXroadsID.1", "7",
+				"Wall.GetWallPostXroadsID.2", "8", "Wall.GetWallPostAuthor.7", "Ann", "Wall.GetWallPostText.7", "Nice lot",
+				"Wall.GetWallPostAuthor.8", "Bob", "Wall.GetWallPostText.8", "New kitchen");
+			Host.Execute("frames 5");
+			string[] menu = Host.Execute("click 0x8FEFFA16").Split('\n').Where(l => l.Contains("Text 0x2 \"")).ToArray();
+			int wall = Array.FindIndex(menu, l => l.Contains("\"Ui/Caption/Options:ConnectedDialog\""));
+			return Adds("ConnectedDialogModel.RequestWallPosts(", "pick 0x3960c001 " + wall);
+		}
+
+		// J29: signed in, the wall from the puck's menu shows the two posts its request handed back; a comment typed under the
+		// second and sent reaches the online service and shows under that post; an empty one can't be sent.
+		[Fact]
+		public void WallShowsThePostsAndSendsAComment()
+		{
+			InLiveMode(() =>
+			{
+				try
+				{
+					string screen = OpenWallFromThePuck();
+					Assert.Matches("Text 0xC219372 \"Ann\"\\n(.*\\n)*.*Text 0xC219373 \"Nice lot\"(.*\\n)*.*Text 0xC219372 \"Bob\"\\n(.*\\n)*.*Text 0xC219373 \"New kitchen\"", screen);
+					// The second post's comment row, at its place on screen.
+					Host.Execute("mouse 0xC219A91 down 100 490");
+					Assert.Contains("Button 0xC219A92 \"Comment\" [disabled]", Host.Execute("type 0xC219A91 \"\""));
+					Assert.StartsWith("Nothing took", Host.Execute("click 0xC219A92 900 490"));
+					Assert.False(Wall.SentComments.ContainsKey(8));
+					Host.Execute("type 0xC219A91 Lovely");
+					screen = Host.Execute("click 0xC219A92 900 490");
+					Assert.Equal(new[] { "Lovely" }, Wall.SentComments[8]);
+					Assert.Matches("Text 0xC219373 \"New kitchen\"\\n.*Window 0xC219371\\n(.*\\n){2}.*Text 0xC229631 \"Lovely\"", screen);
+				}
+				finally
+				{
+					Host.Execute("click 0xC219374");
+					Wall.SentComments.Clear();
+				}
+			});
 		}
 
 		// J29: the friend search takes no name of one to three letters; a longer one is searched for in the game picked.

@@ -1,12 +1,12 @@
 // Stand-in for the host: the online friend list. Offline: no friends, no search results; signed in, the
-// K-th friend's name and id are what the online service holds (OnlineFeatures.Ask).
+// number of friends and the K-th friend's name and id are what the online service holds (OnlineFeatures.Ask).
 namespace Sims3.SimIFace.SocialFeatures
 {
 	public static class Friends
 	{
 		public static uint GetNumberOfFriends(long nucleusId, CRFRIENDSTATUS status)
 		{
-			return 0;
+			return OnlineFeatures.Ask("Friends.GetNumberOfFriends", 0u);
 		}
 
 		public static string GetCrossroadsName(long nucleusId, uint index, CRFRIENDSTATUS status)

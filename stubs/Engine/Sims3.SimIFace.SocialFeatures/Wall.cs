@@ -1,12 +1,18 @@
-// Stand-in for the host: online walls, posts and comments. Offline: every wall is empty and nothing is sent; signed in, a
-// post's text and author are what the online service holds (OnlineFeatures.Ask).
+// Stand-in for the host: online walls, posts and comments. Offline: every wall is empty and nothing is sent; signed in, the
+// wall's posts (their count, the K-th post's id, a post's text and author) are what the online service holds
+// (OnlineFeatures.Ask), and the comments sent to a post are kept and come back as its comments.
+using System.Collections.Generic;
+
 namespace Sims3.SimIFace.SocialFeatures
 {
 	public static class Wall
 	{
+		// The comments sent to each post, in the order sent.
+		public static readonly Dictionary<long, List<string>> SentComments = new Dictionary<long, List<string>>();
+
 		public static uint GetNumberOfWallPosts(long nucleusId)
 		{
-			return 0;
+			return OnlineFeatures.Ask("Wall.GetNumberOfWallPosts", 0u);
 		}
 
 		public static uint GetNumberOfGiftPosts(long nucleusId)
@@ -16,7 +22,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static long GetWallPostXroadsID(long nucleusId, long index)
 		{
-			return 0;
+			return OnlineFeatures.Ask("Wall.GetWallPostXroadsID." + (index + 1), 0L);
 		}
 
 		public static uint GetWallPostType(long nucleusId, long postId)
@@ -71,17 +77,20 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static uint GetNumberOfComments(long nucleusId, long postId)
 		{
-			return 0;
+			List<string> comments;
+			return SentComments.TryGetValue(postId, out comments) ? (uint)comments.Count : 0;
 		}
 
+		// A kept comment's id is its place among the post's comments, from 1.
 		public static long GetCommentXroadsID(long nucleusId, long postId, uint index)
 		{
-			return 0;
+			return index + 1;
 		}
 
 		public static string GetCommentText(long nucleusId, long postId, long commentId)
 		{
-			return string.Empty;
+			List<string> comments;
+			return SentComments.TryGetValue(postId, out comments) && commentId >= 1 && commentId <= comments.Count ? comments[(int)commentId - 1] : string.Empty;
 		}
 
 		public static string GetCommentAuthor(long nucleusId, long postId, long commentId)
@@ -159,6 +168,14 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static void SendComment(long nucleusId, long postId, string text)
 		{
+			if (OnlineFeatures.SignedIn)
+			{
+				if (!SentComments.ContainsKey(postId))
+				{
+					SentComments[postId] = new List<string>();
+				}
+				SentComments[postId].Add(text);
+			}
 		}
 
 		public static void LikePost(long nucleusId, long postId)
