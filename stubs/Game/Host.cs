@@ -193,10 +193,10 @@ namespace Sims3.Game
 			GameStandIn.Set("Responder.InBlueprintMode", state == Responder.GameSubState.BluePrint);
 			GameStandIn.Set("Responder.InEditTownMode", state == Responder.GameSubState.EditTown);
 			GameStandIn.Set("Responder.InCasMode", state.ToString().StartsWith("CAS"));
-			if (state != Responder.GameSubState.None && MapTagController.Instance == null)
+			if (state != Responder.GameSubState.None && state != Responder.GameSubState.LiveMode && MapTagController.Instance == null)
 			{
-				// The game's world keeps its map tags from the first mode that shows it.
-				Simulator.AddObject(new MapTagController());
+				// The game's world keeps its map tags from the first mode that shows it (live mode makes its own).
+				sMapTags = Simulator.AddObject(new MapTagController());
 			}
 			switch (state)
 			{
@@ -329,6 +329,7 @@ namespace Sims3.Game
 				MapTagController.SetMapTagData(data);
 			}
 			NotificationManager.Load();
+			Simulator.DestroyObject(sMapTags);
 			sMapTags = Simulator.AddObject(new MapTagController());
 		}
 

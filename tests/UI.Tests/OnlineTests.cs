@@ -264,6 +264,37 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J29: the wall's friends tab lists the two friends the online service holds once a filter is picked; the second
+		// picked opens that friend's profile with the friend's name.
+		[Fact]
+		public void WallListsTheFriendsAndOpensTheOnePicked()
+		{
+			Set("Friends.GetNumberOfFriends", "2", "Friends.GetCrossroadsName.1", "Ann", "Friends.GetCrossroadsName.2", "Bob", "Friends.GetNucleusID.1", "11",
+				"Friends.GetNucleusID.2", "12", "ConnectedDialogModel.RequestProfile.callback", "done", "Profile.GetPrivacySettingsIsProfileViewable.12", "true",
+				"Profile.GetProfileName.12", "Bob");
+			InLiveMode(() =>
+			{
+				try
+				{
+					OpenWallFromThePuck();
+					Host.Execute("click 0xC352CE0/0x5C27460");
+					string screen = Host.Execute("pick 0xC2BE3C0 0");
+					Assert.Matches("Button 0x100\\n.*Text 0xC217C20 \"Ann\"\\n.*Button 0x101\\n.*Text 0xC217C20 \"Bob\"\\n", screen);
+					int requests = Count("ConnectedDialogModel.RequestProfile(12,");
+					screen = Host.Execute("click 0x101");
+					Assert.True(Count("ConnectedDialogModel.RequestProfile(12,") > requests);
+					Assert.Contains("Text 0xC33EA42 \"Bob\"", screen);
+				}
+				finally
+				{
+					for (int i = 0; i < 2 && UIManager.GetModalWindow() != null; i++)
+					{
+						Host.Execute("click 0xC219374");
+					}
+				}
+			});
+		}
+
 		// J29: the friend search takes no name of one to three letters; a longer one is searched for in the game picked.
 		[Fact]
 		public void FriendSearchAsksTheModelForALongEnoughName()

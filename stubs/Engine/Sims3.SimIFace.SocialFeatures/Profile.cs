@@ -1,5 +1,5 @@
 // Stand-in for the host: online profiles. Offline: nothing is known about any profile; signed in, a profile's
-// name and entitlements are what the online service holds (OnlineFeatures.Ask).
+// name, entitlements and whether it may be viewed are what the online service holds (OnlineFeatures.Ask).
 using System;
 
 namespace Sims3.SimIFace.SocialFeatures
@@ -82,7 +82,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static bool GetPrivacySettingsIsProfileViewable(long nucleusId)
 		{
-			return false;
+			return OnlineFeatures.Ask("Profile.GetPrivacySettingsIsProfileViewable." + nucleusId, false);
 		}
 
 		public static bool GetPrivacySettingsIsFriendsListViewable(long nucleusId)
