@@ -659,6 +659,47 @@ namespace Sims3.UI.Tests
 			DownloadDashboard.mObjectsQueuedForDownload.Remove("102");
 		}
 
+		// J28: in buy mode a featured store item picked shows its price on the preview's buy buttons; bought offline, the
+		// sign-in says the network is not connected and nothing is bought; signed in, the game is asked to buy it, answers
+		// unpaid, and the buy buttons stay up with the price.
+		[Fact]
+		public void FeaturedItemBoughtFromThePreviewStaysUnpaid()
+		{
+			Set("StoreUI.GetBBFeaturedStoreItems", "1", "StoreUI.GetBBFeaturedStoreItems.1.Type", "Sims3.UI.Store.IFeaturedStoreItem",
+				"StoreUI.GetBBFeaturedStoreItems.1.Name", "Store Sofa", "StoreUI.GetBBFeaturedStoreItems.1.PriceString", "200 SimPoints");
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				Host.Execute("click 0x6E8E6D0");
+				Host.Execute("pick 0x2102 0");
+				// The preview comes up half a second after the pick.
+				System.Threading.Thread.Sleep(700);
+				Assert.Contains("Button 0x6E23382 \"200 SimPoints\"\n", Host.Frames(Host.kFramesPerCommand));
+				int purchases = Count("StoreUI.PurchaseFeaturedStoreItem(");
+				Host.Execute("click 0x6E23382");
+				Assert.Contains("\"Ui/Caption/SocialFeatures:NetworkNotConnectedTitleMsg\"", Host.Frames(Host.kFramesPerCommand));
+				Host.Execute("click 2");
+				Assert.Equal(purchases, Count("StoreUI.PurchaseFeaturedStoreItem("));
+				OnlineFeatures.SignedIn = true;
+				Host.Execute("click 0x6E23382");
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(purchases + 1, Count("StoreUI.PurchaseFeaturedStoreItem(StoreUI.GetBBFeaturedStoreItems.1, null,"));
+				Assert.Contains("Button 0x6E23382 \"200 SimPoints\"\n", screen);
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				// Buy mode's own test counts the purchases asked for in the whole run: this test's are taken off the record.
+				lock (GameStandIn.Calls)
+				{
+					GameStandIn.Calls.RemoveAll(c => c.StartsWith("StoreUI.PurchaseFeaturedStoreItem("));
+				}
+			}
+		}
+
 		// Offline, the dashboard does not come up.
 		[Fact]
 		public void DownloadDashboardNeedsTheSignIn()
