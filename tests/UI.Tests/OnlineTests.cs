@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sims3.SimIFace;
+using Sims3.SimIFace.SocialFeatures;
 using Sims3.Game;
 using Xunit;
 
@@ -218,6 +219,80 @@ namespace Sims3.UI.Tests
 			{
 				OnlineFeatures.SignedIn = false;
 			}
+		}
+
+		// Signed in, in live mode, with the two posts that the wall's request hands back: the wall picked from the puck's
+		// options menu, its screen.
+		private string OpenWallFromThePuck()
+		{
+			OnlineFeatures.SignedIn = true;
+			Set("ConnectedDialogModel.RequestWallPosts.callback", "done", "Wall.GetNumberOfWallPosts", "2", "Wall.GetWallPostXroadsID.1", "7",
+				"Wall.GetWallPostXroadsID.2", "8", "Wall.GetWallPostAuthor.7", "Ann", "Wall.GetWallPostText.7", "Nice lot",
+				"Wall.GetWallPostAuthor.8", "Bob", "Wall.GetWallPostText.8", "New kitchen");
+			Host.Execute("frames 5");
+			string[] menu = Host.Execute("click 0x8FEFFA16").Split('\n').Where(l => l.Contains("Text 0x2 \"")).ToArray();
+			int wall = Array.FindIndex(menu, l => l.Contains("\"Ui/Caption/Options:ConnectedDialog\""));
+			return Adds("ConnectedDialogModel.RequestWallPosts(", "pick 0x3960c001 " + wall);
+		}
+
+		// J29: signed in, the wall from the puck's menu shows the two posts its request handed back; a comment typed under the
+		// second and sent reaches the online service and shows under that post; an empty one can't be sent.
+		[Fact]
+		public void WallShowsThePostsAndSendsAComment()
+		{
+			InLiveMode(() =>
+			{
+				try
+				{
+					string screen = OpenWallFromThePuck();
+					Assert.Matches("Text 0xC219372 \"Ann\"\\n(.*\\n)*.*Text 0xC219373 \"Nice lot\"(.*\\n)*.*Text 0xC219372 \"Bob\"\\n(.*\\n)*.*Text 0xC219373 \"New kitchen\"", screen);
+					// The second post's comment row, at its place on screen.
+					Host.Execute("mouse 0xC219A91 down 100 490");
+					Assert.Contains("Button 0xC219A92 \"Comment\" [disabled]", Host.Execute("type 0xC219A91 \"\""));
+					Assert.StartsWith("Nothing took", Host.Execute("click 0xC219A92 900 490"));
+					Assert.False(Wall.SentComments.ContainsKey(8));
+					Host.Execute("type 0xC219A91 Lovely");
+					screen = Host.Execute("click 0xC219A92 900 490");
+					Assert.Equal(new[] { "Lovely" }, Wall.SentComments[8]);
+					Assert.Matches("Text 0xC219373 \"New kitchen\"\\n.*Window 0xC219371\\n(.*\\n){2}.*Text 0xC229631 \"Lovely\"", screen);
+				}
+				finally
+				{
+					Host.Execute("click 0xC219374");
+					Wall.SentComments.Clear();
+				}
+			});
+		}
+
+		// J29: the wall's friends tab lists the two friends the online service holds once a filter is picked; the second
+		// picked opens that friend's profile with the friend's name.
+		[Fact]
+		public void WallListsTheFriendsAndOpensTheOnePicked()
+		{
+			Set("Friends.GetNumberOfFriends", "2", "Friends.GetCrossroadsName.1", "Ann", "Friends.GetCrossroadsName.2", "Bob", "Friends.GetNucleusID.1", "11",
+				"Friends.GetNucleusID.2", "12", "ConnectedDialogModel.RequestProfile.callback", "done", "Profile.GetPrivacySettingsIsProfileViewable.12", "true",
+				"Profile.GetProfileName.12", "Bob");
+			InLiveMode(() =>
+			{
+				try
+				{
+					OpenWallFromThePuck();
+					Host.Execute("click 0xC352CE0/0x5C27460");
+					string screen = Host.Execute("pick 0xC2BE3C0 0");
+					Assert.Matches("Button 0x100\\n.*Text 0xC217C20 \"Ann\"\\n.*Button 0x101\\n.*Text 0xC217C20 \"Bob\"\\n", screen);
+					int requests = Count("ConnectedDialogModel.RequestProfile(12,");
+					screen = Host.Execute("click 0x101");
+					Assert.True(Count("ConnectedDialogModel.RequestProfile(12,") > requests);
+					Assert.Contains("Text 0xC33EA42 \"Bob\"", screen);
+				}
+				finally
+				{
+					for (int i = 0; i < 2 && UIManager.GetModalWindow() != null; i++)
+					{
+						Host.Execute("click 0xC219374");
+					}
+				}
+			});
 		}
 
 		// J29: the friend search takes no name of one to three letters; a longer one is searched for in the game picked.
@@ -582,6 +657,47 @@ namespace Sims3.UI.Tests
 				OnlineFeatures.PipeMessages.Last());
 			Assert.Contains("DownloadDashboard.Show => done", Host.Execute("click 0x8EAF3B0"));
 			DownloadDashboard.mObjectsQueuedForDownload.Remove("102");
+		}
+
+		// J28: in buy mode a featured store item picked shows its price on the preview's buy buttons; bought offline, the
+		// sign-in says the network is not connected and nothing is bought; signed in, the game is asked to buy it, answers
+		// unpaid, and the buy buttons stay up with the price.
+		[Fact]
+		public void FeaturedItemBoughtFromThePreviewStaysUnpaid()
+		{
+			Set("StoreUI.GetBBFeaturedStoreItems", "1", "StoreUI.GetBBFeaturedStoreItems.1.Type", "Sims3.UI.Store.IFeaturedStoreItem",
+				"StoreUI.GetBBFeaturedStoreItems.1.Name", "Store Sofa", "StoreUI.GetBBFeaturedStoreItems.1.PriceString", "200 SimPoints");
+			try
+			{
+				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x5B17301");
+				Host.Execute("click 0x6E8E6D0");
+				Host.Execute("pick 0x2102 0");
+				// The preview comes up half a second after the pick.
+				System.Threading.Thread.Sleep(700);
+				Assert.Contains("Button 0x6E23382 \"200 SimPoints\"\n", Host.Frames(Host.kFramesPerCommand));
+				int purchases = Count("StoreUI.PurchaseFeaturedStoreItem(");
+				Host.Execute("click 0x6E23382");
+				Assert.Contains("\"Ui/Caption/SocialFeatures:NetworkNotConnectedTitleMsg\"", Host.Frames(Host.kFramesPerCommand));
+				Host.Execute("click 2");
+				Assert.Equal(purchases, Count("StoreUI.PurchaseFeaturedStoreItem("));
+				OnlineFeatures.SignedIn = true;
+				Host.Execute("click 0x6E23382");
+				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Equal(purchases + 1, Count("StoreUI.PurchaseFeaturedStoreItem(StoreUI.GetBBFeaturedStoreItems.1, null,"));
+				Assert.Contains("Button 0x6E23382 \"200 SimPoints\"\n", screen);
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				// Buy mode's own test counts the purchases asked for in the whole run: this test's are taken off the record.
+				lock (GameStandIn.Calls)
+				{
+					GameStandIn.Calls.RemoveAll(c => c.StartsWith("StoreUI.PurchaseFeaturedStoreItem("));
+				}
+			}
 		}
 
 		// Offline, the dashboard does not come up.
