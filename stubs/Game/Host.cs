@@ -161,6 +161,11 @@ namespace Sims3.Game
 					Enter((Responder.GameSubState)Enum.Parse(typeof(Responder.GameSubState), words[1], true), words.Count > 2 ? ulong.Parse(words[2], CultureInfo.InvariantCulture) : 0);
 					break;
 				case "set":
+					// The store answers unpaid: no purchase answer (nor its result callback) is set from the start.
+					if (words[1].StartsWith("StoreUI.Purchase"))
+					{
+						return "Purchases stay unpaid\n";
+					}
 					GameStandIn.Set(words[1], words.Count > 2 ? words[2] : "");
 					break;
 				case "raise":

@@ -683,6 +683,7 @@ namespace Sims3.UI.Tests
 				Host.Execute("click 2");
 				Assert.Equal(purchases, Count("StoreUI.PurchaseFeaturedStoreItem("));
 				OnlineFeatures.SignedIn = true;
+				Assert.StartsWith("Purchases stay unpaid\n", Host.Execute("set StoreUI.PurchaseFeaturedStoreItem true"));
 				Host.Execute("click 0x6E23382");
 				string screen = Host.Frames(Host.kFramesPerCommand);
 				Assert.Equal(purchases + 1, Count("StoreUI.PurchaseFeaturedStoreItem(StoreUI.GetBBFeaturedStoreItems.1, null,"));
