@@ -173,7 +173,7 @@ namespace Sims3.UI.Tests
 			try
 			{
 				int entered = Count("BuyModel.EnterBuyMode(7)");
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				EnterBuyModeSettled();
 				string screen = Host.Frames(Host.kFramesPerCommand);
 				Assert.Equal(entered + 1, Count("BuyModel.EnterBuyMode(7)"));
 				Assert.Equal(2, screen.Split('\n').Count(l => l.Trim() == "TabControl 0x0"));
@@ -202,8 +202,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { GameStandIn.Create<Sims3.UI.Store.IFeaturedStoreItem>("Featured") });
 			try
 			{
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
-				Host.Frames(Host.kFramesPerCommand);
+				EnterBuyModeSettled();
 				Host.Execute("click 0x5B17301");
 				Assert.Contains("Text 0x21 \"Store Sofa\"", Host.Execute("click 0x6E8E6D0"));
 				int presets = Count("BuyModel.SelectBuyPreset(null, False)");
@@ -228,8 +227,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { baseGame, GameStandIn.Create<Sims3.UI.Store.IFeaturedStoreItem>("Featured") });
 			try
 			{
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
-				Host.Frames(Host.kFramesPerCommand);
+				EnterBuyModeSettled();
 				Host.Execute("click 0x5B17301");
 				string screen = Host.Execute("click 0x6E8E6D0");
 				Assert.Contains("\"Store Sofa\"", screen);
@@ -270,8 +268,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Sofa B", 250) });
 			try
 			{
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
-				Host.Frames(Host.kFramesPerCommand);
+				EnterBuyModeSettled();
 				Host.Execute("click 0x5B17301");
 				string screen = Host.Execute("click 0x6E8E6D0");
 				Assert.Contains("BuyModel.GetLastSubCategoryFilter(1, 0, 0) => true", Calls());
@@ -297,7 +294,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("HudModel.CanSellObjs.price", "75");
 			try
 			{
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				EnterBuyModeSettled();
 				Assert.DoesNotContain("Window 0x6E0C470", Host.Frames(Host.kFramesPerCommand));
 				World.HandToolEventHandler lifted = (World.HandToolEventHandler)typeof(World).GetField("OnHandToolRotateToMoveCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 				lifted(null, new World.HandToolEventArgs { ObjectId = new ObjectGuid(42) });
@@ -335,8 +332,7 @@ namespace Sims3.UI.Tests
 			SetCollections();
 			try
 			{
-				Host.Enter(Responder.GameSubState.BuyMode, 7);
-				Host.Frames(Host.kFramesPerCommand);
+				EnterBuyModeSettled();
 				string screen = Host.Execute("click 0x5B706D1");
 				Assert.Contains("Button 0x413", screen);
 				Assert.DoesNotContain("Button 0x413 [disabled]", screen);

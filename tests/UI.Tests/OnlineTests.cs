@@ -670,6 +670,8 @@ namespace Sims3.UI.Tests
 			try
 			{
 				Host.Enter(Responder.GameSubState.BuyMode, 7);
+				// Buy mode opens its default room category half a second in.
+				System.Threading.Thread.Sleep(600);
 				Host.Frames(Host.kFramesPerCommand);
 				Host.Execute("click 0x5B17301");
 				Host.Execute("click 0x6E8E6D0");
