@@ -280,7 +280,7 @@ namespace Sims3.Game
 			string kept = name + (type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? "" : Arguments(type, name));
 			if (into == null && (type.IsValueType || !sObjects.TryGetValue(kept, out into)) || !type.IsInstanceOfType(into))
 			{
-				into = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : Construct(type, name);
+				into = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : Construct(type, name);
 			}
 			sObjects[kept] = into;
 			foreach (MemberInfo member in type.GetMembers(BindingFlags.Public | BindingFlags.Instance))
@@ -299,7 +299,7 @@ namespace Sims3.Game
 			return into;
 		}
 
-		// A class without a parameterless constructor: made through its longest constructor when something is set
+		// A class or struct without a parameterless constructor (a key-value pair): made through its longest constructor when something is set
 		// under one of its arguments ("name.argument"; the others default), else left uninitialized.
 		private static ConstructorInfo LongestConstructor(Type type)
 		{

@@ -269,6 +269,47 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
 		}
 
+		// J11: the advanced coat painter lists the worn pelt layers; a colour preset picked is committed to the
+		// selected layer, a copied layer is added, and a layer dragged onto an insertion mark is moved.
+		[Fact]
+		public void CoatPainterCommitsAddsAndMovesLayers()
+		{
+			string[] bodyTypes = { "PeltLayer", "Paint", "Paint" };
+			GameStandIn.Set("CASModel.Species", "Dog");
+			for (int i = 1; i <= 3; i++)
+			{
+				string part = "CASModel.GetWornParts(PeltLayer)." + i;
+				GameStandIn.Set(part + ".Key.InstanceId", (0x10 + i).ToString());
+				GameStandIn.Set(part + ".Key.GroupId", "2");
+				GameStandIn.Set(part + ".BodyType", bodyTypes[i - 1]);
+			}
+			GameStandIn.Set("CASModel.GetWornParts(PeltLayer)", "3");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.key", "Spots");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.value", "1");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.value.1.Key", "Spots");
+			GameStandIn.Set("CASModel.GetMakeupColorPresets", "2");
+			GameStandIn.Set("CASModel.GetMakeupColorPresets.1.InstanceId", "33");
+			GameStandIn.Set("CASModel.GetMakeupColorPresets.2.InstanceId", "34");
+			Host.Execute("state CASFullMode");
+			Host.Execute("click 0x777004");
+			string screen = Host.Execute("click 0x5DBB90D");
+			Assert.Contains("CAPCCMAdvanced", screen);
+			screen = Host.Execute("raise CASModel.OnSimOutfitCategoryChanged Everyday");
+			Assert.Equal(3, screen.Split("Button 0x104").Length - 1);
+			string layer = "{Key=" + new ResourceKey(0x11, 0, 2) + ", BodyType=PeltLayer";
+			int start = CallCount();
+			Host.Execute("pick 0xBDFA105 1");
+			Host.Execute("click 0xBDFA102");
+			Host.Execute("mouse 0xBDFA101/0x6000002 down 10 90");
+			Host.Execute("mouse 0x6000002 move 200 300");
+			Host.Execute("mouse 0xBDFA123 move 150 240");
+			Host.Execute("mouse 0xBDFA123 up 150 240");
+			string[] calls = CallsSince(start);
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestCommitPresetToPart(" + layer) && c.EndsWith(", \"<preset />\", True)"));
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestMovePeltLayer({Key="));
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestAddPeltLayer(" + layer));
+		}
+
 		// J11: a horse gets its own buttons on the pet sheet; in tack mode its accessories sheet shows the
 		// horse's outfit tabs, and picking the second (Bridle) switches the outfit category.
 		[Fact]

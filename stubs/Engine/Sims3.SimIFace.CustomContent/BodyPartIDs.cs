@@ -6,7 +6,7 @@ namespace Sims3.SimIFace.CustomContent
 	public enum BodyPartIDs : uint
 	{
 		BasePelt = (uint)BodyTypes.BasePeltLayer,
-		// CAPColoringTMH uses (BodyTypes)50 for the mane.
-		Mane = 50
+		// The coat painter's added layers: it numbers, copies and erases them as pelt layers.
+		Mane = (uint)BodyTypes.PeltLayer
 	}
 }
