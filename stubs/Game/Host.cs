@@ -141,7 +141,7 @@ namespace Sims3.Game
 					done = NativeUI.Pick(Number(words[1]), int.Parse(words[2], CultureInfo.InvariantCulture));
 					break;
 				case "slide":
-					done = NativeUI.Slide(Number(words[1]), int.Parse(words[2], CultureInfo.InvariantCulture));
+					done = NativeUI.Slide(Parent(words[1]), Number(Last(words[1])), int.Parse(words[2], CultureInfo.InvariantCulture));
 					break;
 				case "store":
 					done = NativeUI.StoreMessage((int)Number(words[1]), words.Count > 2 ? words[2] : "");

@@ -211,6 +211,44 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestMorphThinFat(0.5, 0, False)", CallsSince(start));
 		}
 
+		// J13: plastic surgery of the face: the chin lists the engine's two chin sliders; moving the two-way one
+		// left of centre asks the model for its second blend.
+		[Fact]
+		public void FaceSurgerySliderReachesTheBlendRequest()
+		{
+			string search = "KeySearch.0xB52F5055";
+			GameStandIn.Set(search, "2");
+			for (int i = 1; i <= 2; i++)
+			{
+				string unit = "BlendUnit.0x2" + i;
+				GameStandIn.Set(search + "." + i + ".InstanceId", "0x2" + i);
+				GameStandIn.Set(unit + ".Region", "HeadEars");
+				GameStandIn.Set(unit + ".Category", "Chin");
+				GameStandIn.Set(unit + ".LocalizationKey", "0x5" + i);
+				GameStandIn.Set(unit + ".SortIndex", i.ToString());
+				GameStandIn.Set(unit + ".FacialBlendResourceKeys", i.ToString());
+				GameStandIn.Set(unit + ".FacialBlendResourceKeys.1.InstanceId", "0x31");
+				GameStandIn.Set(unit + ".FacialBlendResourceKeys.2.InstanceId", "0x32");
+			}
+			GameStandIn.Set("BlendUnit.0x22.Bidirectional", "True");
+			try
+			{
+				Host.Execute("state CASSurgeryFaceMode");
+				string screen = Host.Execute("click 98284290");
+				Assert.Equal(2, screen.Split("Slider 0x4").Length - 1);
+				int start = CallCount();
+				Host.Execute("slide 0x5DBBB31/4 -64");
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestSetDualBlendAmount(") && c.EndsWith(", 0, 0.25)"));
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith(search) || k.StartsWith("BlendUnit.")).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
+		}
+
 		// J13: the save-uniform command opens the uniform dialog; Save hands the model the title and the components chosen.
 		[Fact]
 		public void UniformDialogSavesTheComponentsChosen()

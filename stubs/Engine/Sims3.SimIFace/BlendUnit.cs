@@ -1,4 +1,5 @@
-// Stand-in for the host: one face or body slider as its data resource describes it; the resource is not present here.
+// Stand-in for the host: one face or body slider as its data resource describes it: what the start set
+// under "BlendUnit.0xINSTANCE.Member" for the resource's instance ID, else nothing.
 using System;
 using Sims3.SimIFace.CAS;
 
@@ -6,38 +7,47 @@ namespace Sims3.SimIFace
 {
 	public class BlendUnit : IDisposable
 	{
+		private readonly ResourceKey mKey;
+
 		public BlendUnit(ResourceKey key)
 		{
+			mKey = key;
+		}
+
+		private T Answer<T>(string member, T plain)
+		{
+			object answer = UserToolUtils.Catalog?.Invoke("BlendUnit.0x" + mKey.InstanceId.ToString("X") + "." + member, typeof(T));
+			return answer != null ? (T)answer : plain;
 		}
 
 		public FacialBlendRegions Region
 		{
-			get { return FacialBlendRegions.kBlendNone; }
+			get { return Answer("Region", FacialBlendRegions.kBlendNone); }
 		}
 
 		public FacialBlendCategories Category
 		{
-			get { return default(FacialBlendCategories); }
+			get { return Answer("Category", default(FacialBlendCategories)); }
 		}
 
 		public ulong LocalizationKey
 		{
-			get { return 0ul; }
+			get { return Answer("LocalizationKey", 0ul); }
 		}
 
 		public bool Bidirectional
 		{
-			get { return false; }
+			get { return Answer("Bidirectional", false); }
 		}
 
 		public int SortIndex
 		{
-			get { return 0; }
+			get { return Answer("SortIndex", 0); }
 		}
 
 		public ResourceKey[] FacialBlendResourceKeys
 		{
-			get { return null; }
+			get { return Answer<ResourceKey[]>("FacialBlendResourceKeys", null); }
 		}
 
 		public void Dispose()

@@ -1,17 +1,22 @@
-// Stand-in for the host: a search of the installed resources of one type (none installed here).
+// Stand-in for the host: a search of the installed resources of one type: the keys the start set under
+// "KeySearch.0xTYPEID" (e.g. KeySearch.0xB52F5055), else none.
 using System.Collections.Generic;
 
 namespace Sims3.SimIFace
 {
 	public class KeySearch
 	{
+		private readonly uint mTypeId;
+
 		public KeySearch(uint typeId)
 		{
+			mTypeId = typeId;
 		}
 
 		public IEnumerator<ResourceKey> GetEnumerator()
 		{
-			yield break;
+			List<ResourceKey> keys = (List<ResourceKey>)UserToolUtils.Catalog?.Invoke("KeySearch.0x" + mTypeId.ToString("X8"), typeof(List<ResourceKey>));
+			return (keys ?? new List<ResourceKey>()).GetEnumerator();
 		}
 	}
 }

@@ -249,9 +249,9 @@ namespace Sims3.SimIFace
 			return Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y) || handled;
 		}
 
-		public bool Slide(uint id, int value)
+		public bool Slide(uint parentId, uint id, int value)
 		{
-			Node slider = Find(id);
+			Node slider = Find(parentId, id, null);
 			if (slider == null)
 			{
 				return false;
