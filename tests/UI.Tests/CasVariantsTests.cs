@@ -392,5 +392,45 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Button 0xF503450 \"Tail\" [selected]", screen);
 			Assert.DoesNotContain("CASScales", screen);
 		}
+
+		// J13: with a tail worn, the mermaid's scales editor shows one colour channel per enabled pattern of the
+		// tail's preset; a colour typed on the wheel is committed to the tail.
+		[Fact]
+		public void MermaidScalesCommitTheColourTyped()
+		{
+			string entry = "SimBuilder.GetPresetEntryFromPresetString";
+			GameStandIn.Set("CASModel.CASMode", "Mermaid");
+			GameStandIn.Set("CASModel.GetWornParts(Tail)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(Tail).1.Key.InstanceId", "0x41");
+			GameStandIn.Set("CASModel.GetWornParts(Tail).1.BodyType", "Tail");
+			GameStandIn.Set(entry + ".key", "Scales");
+			GameStandIn.Set(entry + ".value", "2");
+			GameStandIn.Set(entry + ".value.1.Key", "Scales");
+			GameStandIn.Set(entry + ".value.1.Variables", "1");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Name", "Pattern A Enabled");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Value", "true");
+			GameStandIn.Set(entry + ".value.2.Key", "Pattern A");
+			GameStandIn.Set(entry + ".value.2.Variables", "1");
+			GameStandIn.Set(entry + ".value.2.Variables.1.Name", "Color 1");
+			GameStandIn.Set(entry + ".value.2.Variables.1.Value", "0.2,0.4,0.6,1");
+			try
+			{
+				string screen = Host.Execute("state CASFullMode");
+				Assert.Contains("CASScales", screen);
+				Assert.Contains("Button 0xF506824 [selected]", screen);
+				Host.Execute("click 0xF506823");
+				Host.Execute("type 0x72C62D11 255");
+				int start = CallCount();
+				Host.Execute("enter 0x72C62D11");
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestCommitPresetToPart({Key=" + new ResourceKey(0x41, 0, 0) + ", BodyType=Tail") && c.EndsWith(", True)"));
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith(entry)).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
+		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Sims3.Metadata
 
 			private Dictionary<string, string> mAttributes = new Dictionary<string, string>();
 
-			public string Name { get; }
+			public string Name { get; set; }
 
 			public string Type { get; }
 
@@ -83,7 +83,7 @@ namespace Sims3.Metadata
 			get { return 0u; }
 		}
 
-		public Variable[] Variables { get; } = new Variable[0];
+		public Variable[] Variables { get; set; } = new Variable[0];
 
 		public TexturePart[] Parts { get; } = new TexturePart[0];
 

@@ -6,9 +6,12 @@ namespace Sims3.SimIFace.CAS
 {
 	public static class SimBuilder
 	{
+		// The templates a preset string parses to: what the start set under SimBuilder.GetPresetEntryFromPresetString
+		// (its key and value), else none.
 		public static KeyValuePair<string, Dictionary<string, Complate>> GetPresetEntryFromPresetString(string preset)
 		{
-			return new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, null);
+			object entry = UserToolUtils.Catalog?.Invoke("SimBuilder.GetPresetEntryFromPresetString", typeof(KeyValuePair<string, Dictionary<string, Complate>>));
+			return entry != null ? (KeyValuePair<string, Dictionary<string, Complate>>)entry : new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, null);
 		}
 
 		public static string GetPresetStringFromPresetEntry(KeyValuePair<string, Dictionary<string, Complate>> entry)
