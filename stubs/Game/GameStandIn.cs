@@ -299,7 +299,7 @@ namespace Sims3.Game
 			return into;
 		}
 
-		// A class or struct without a parameterless constructor (a key-value pair): made through its longest constructor when something is set
+		// A class (or struct) without a parameterless constructor: made through its longest constructor when something is set
 		// under one of its arguments ("name.argument"; the others default), else left uninitialized.
 		private static ConstructorInfo LongestConstructor(Type type)
 		{
