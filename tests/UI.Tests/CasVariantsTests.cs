@@ -211,6 +211,44 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestMorphThinFat(0.5, 0, False)", CallsSince(start));
 		}
 
+		// J13: plastic surgery of the face: the chin lists the engine's two chin sliders; moving the two-way one
+		// left of centre asks the model for its second blend.
+		[Fact]
+		public void FaceSurgerySliderReachesTheBlendRequest()
+		{
+			string search = "KeySearch.0xB52F5055";
+			GameStandIn.Set(search, "2");
+			for (int i = 1; i <= 2; i++)
+			{
+				string unit = "BlendUnit.0x2" + i;
+				GameStandIn.Set(search + "." + i + ".InstanceId", "0x2" + i);
+				GameStandIn.Set(unit + ".Region", "HeadEars");
+				GameStandIn.Set(unit + ".Category", "Chin");
+				GameStandIn.Set(unit + ".LocalizationKey", "0x5" + i);
+				GameStandIn.Set(unit + ".SortIndex", i.ToString());
+				GameStandIn.Set(unit + ".FacialBlendResourceKeys", i.ToString());
+				GameStandIn.Set(unit + ".FacialBlendResourceKeys.1.InstanceId", "0x31");
+				GameStandIn.Set(unit + ".FacialBlendResourceKeys.2.InstanceId", "0x32");
+			}
+			GameStandIn.Set("BlendUnit.0x22.Bidirectional", "True");
+			try
+			{
+				Host.Execute("state CASSurgeryFaceMode");
+				string screen = Host.Execute("click 98284290");
+				Assert.Equal(2, screen.Split("Slider 0x4").Length - 1);
+				int start = CallCount();
+				Host.Execute("slide 0x5DBBB31/4 -64");
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestSetDualBlendAmount(") && c.EndsWith(", 0, 0.25)"));
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith(search) || k.StartsWith("BlendUnit.")).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
+		}
+
 		// J13: the save-uniform command opens the uniform dialog; Save hands the model the title and the components chosen.
 		[Fact]
 		public void UniformDialogSavesTheComponentsChosen()
@@ -269,6 +307,47 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
 		}
 
+		// J11: the advanced coat painter lists the worn pelt layers; a colour preset picked is committed to the
+		// selected layer, a copied layer is added, and a layer dragged onto an insertion mark is moved.
+		[Fact]
+		public void CoatPainterCommitsAddsAndMovesLayers()
+		{
+			string[] bodyTypes = { "PeltLayer", "Paint", "Paint" };
+			GameStandIn.Set("CASModel.Species", "Dog");
+			for (int i = 1; i <= 3; i++)
+			{
+				string part = "CASModel.GetWornParts(PeltLayer)." + i;
+				GameStandIn.Set(part + ".Key.InstanceId", (0x10 + i).ToString());
+				GameStandIn.Set(part + ".Key.GroupId", "2");
+				GameStandIn.Set(part + ".BodyType", bodyTypes[i - 1]);
+			}
+			GameStandIn.Set("CASModel.GetWornParts(PeltLayer)", "3");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.key", "Spots");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.value", "1");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.value.1.Key", "Spots");
+			GameStandIn.Set("CASModel.GetMakeupColorPresets", "2");
+			GameStandIn.Set("CASModel.GetMakeupColorPresets.1.InstanceId", "33");
+			GameStandIn.Set("CASModel.GetMakeupColorPresets.2.InstanceId", "34");
+			Host.Execute("state CASFullMode");
+			Host.Execute("click 0x777004");
+			string screen = Host.Execute("click 0x5DBB90D");
+			Assert.Contains("CAPCCMAdvanced", screen);
+			screen = Host.Execute("raise CASModel.OnSimOutfitCategoryChanged Everyday");
+			Assert.Equal(3, screen.Split("Button 0x104").Length - 1);
+			string layer = "{Key=" + new ResourceKey(0x11, 0, 2) + ", BodyType=PeltLayer";
+			int start = CallCount();
+			Host.Execute("pick 0xBDFA105 1");
+			Host.Execute("click 0xBDFA102");
+			Host.Execute("mouse 0xBDFA101/0x6000002 down 10 90");
+			Host.Execute("mouse 0x6000002 move 200 300");
+			Host.Execute("mouse 0xBDFA123 move 150 240");
+			Host.Execute("mouse 0xBDFA123 up 150 240");
+			string[] calls = CallsSince(start);
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestCommitPresetToPart(" + layer) && c.EndsWith(", \"<preset />\", True)"));
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestMovePeltLayer({Key="));
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestAddPeltLayer(" + layer));
+		}
+
 		// J11: a horse gets its own buttons on the pet sheet; in tack mode its accessories sheet shows the
 		// horse's outfit tabs, and picking the second (Bridle) switches the outfit category.
 		[Fact]
@@ -312,6 +391,46 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASMermaidSheet", screen);
 			Assert.Contains("Button 0xF503450 \"Tail\" [selected]", screen);
 			Assert.DoesNotContain("CASScales", screen);
+		}
+
+		// J13: with a tail worn, the mermaid's scales editor shows one colour channel per enabled pattern of the
+		// tail's preset; a colour typed on the wheel is committed to the tail.
+		[Fact]
+		public void MermaidScalesCommitTheColourTyped()
+		{
+			string entry = "SimBuilder.GetPresetEntryFromPresetString";
+			GameStandIn.Set("CASModel.CASMode", "Mermaid");
+			GameStandIn.Set("CASModel.GetWornParts(Tail)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(Tail).1.Key.InstanceId", "0x41");
+			GameStandIn.Set("CASModel.GetWornParts(Tail).1.BodyType", "Tail");
+			GameStandIn.Set(entry + ".key", "Scales");
+			GameStandIn.Set(entry + ".value", "2");
+			GameStandIn.Set(entry + ".value.1.Key", "Scales");
+			GameStandIn.Set(entry + ".value.1.Variables", "1");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Name", "Pattern A Enabled");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Value", "true");
+			GameStandIn.Set(entry + ".value.2.Key", "Pattern A");
+			GameStandIn.Set(entry + ".value.2.Variables", "1");
+			GameStandIn.Set(entry + ".value.2.Variables.1.Name", "Color 1");
+			GameStandIn.Set(entry + ".value.2.Variables.1.Value", "0.2,0.4,0.6,1");
+			try
+			{
+				string screen = Host.Execute("state CASFullMode");
+				Assert.Contains("CASScales", screen);
+				Assert.Contains("Button 0xF506824 [selected]", screen);
+				Host.Execute("click 0xF506823");
+				Host.Execute("type 0x72C62D11 255");
+				int start = CallCount();
+				Host.Execute("enter 0x72C62D11");
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestCommitPresetToPart({Key=" + new ResourceKey(0x41, 0, 0) + ", BodyType=Tail") && c.EndsWith(", True)"));
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith(entry)).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
 		}
 	}
 }
