@@ -7,7 +7,7 @@ namespace Sims3.UI.CAS
 {
 	// The puck of Create-a-Sim: undo and redo, the household skewer, the werewolf button, the
 	// content type filter, the input blocker, the back button of the advanced pet editors, and
-	// the household buttons (add a sim, genetics, load a sim, accept the household).
+	// the household buttons (add a sim, genetics, load a sim (a robot in Create-a-Bot), accept the household).
 	public class CASPuck : Window
 	{
 		private enum ControlIDs : uint
@@ -582,7 +582,8 @@ namespace Sims3.UI.CAS
 			eventArgs.Handled = true;
 			if (!mUiBusy && !mAttemptingToAdd)
 			{
-				CASController.Singleton.SetCurrentState(new CASState(CASTopState.LoadSim, CASMidState.None, CASPhysicalState.None, CASClothingState.None));
+				CASTopState loadState = (Responder.Instance.CASModel.CASMode == CASMode.CreateABot) ? CASTopState.LoadRobot : CASTopState.LoadSim;
+				CASController.Singleton.SetCurrentState(new CASState(loadState, CASMidState.None, CASPhysicalState.None, CASClothingState.None));
 			}
 		}
 

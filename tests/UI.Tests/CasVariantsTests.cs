@@ -175,6 +175,46 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.VoiceVariation = " + VoiceVariationType.High, calls);
 		}
 
+		// J12: in Create-a-Bot the puck's load button opens the load-robot sheet, which lists the model's two
+		// saved robots; choosing the second asks the model to load it.
+		[Fact]
+		public void LoadRobotLoadsTheSecondRobotChosen()
+		{
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			GameStandIn.Set("CASModel.SimDescriptions", "2");
+			GameStandIn.Set("CASModel.GetOccultTypeFromKey", "Robot");
+			GameStandIn.Set("CASModel.GetSimOutfitFromSimDescriptionKey.key.InstanceId", "0x21");
+			string[] genders = { "Male", "Female" };
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("CASModel.SimDescriptions." + i + ".Type", typeof(ResourceKey).FullName);
+				GameStandIn.Set("CASModel.SimDescriptions." + i + ".InstanceId", (0x20 + i).ToString());
+				GameStandIn.Set("CASModel.GetSimDescription(" + new ResourceKey((ulong)(0x20 + i), 0, 0) + ", kInvalid)", "Bot" + i);
+				GameStandIn.Set("Bot" + i + ".Gender", genders[i - 1]);
+				GameStandIn.Set("Bot" + i + ".IsValid", "true");
+			}
+			try
+			{
+				Host.Execute("state CASFullMode");
+				string screen = Host.Execute("click 0x05DBA006");
+				Assert.Contains("CABLoadRobot 0x0", screen);
+				Assert.Equal(2, screen.Split("CustomContentIcon 0x23").Length - 1);
+				int start = CallCount();
+				Host.Execute("pick 0x5DA9805 1");
+				Assert.Contains("CASModel.RequestLoadSim(Bot2, True)", CallsSince(start));
+				// The model tells the sheet the robot is loaded, which ends its busy cursor.
+				GameStandIn.Raise("CASModel.OnSimLoaded");
+				Host.Frames(2);
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("Bot")).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
+		}
+
 		// J13: each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
 		[Theory]
 		[InlineData("CASMirrorMode", "CASMirrorSheet")]
