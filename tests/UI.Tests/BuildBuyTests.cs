@@ -432,7 +432,24 @@ namespace Sims3.UI.Tests
 		}
 
 		private static readonly string[] kDesignAnswers = { "UIManager.GetPickInfo.objectId", "UIManager.GetPickInfo.objectType", "ObjectDesigner.GetObjectDesignPreset",
-			"Pattern.Patterns", "Pattern.Patterns.1.Category", "Pattern.Patterns.1.Key.InstanceId", "Pattern.Patterns.2.Category", "Pattern.Patterns.2.Key.InstanceId" };
+			"Pattern.Patterns", "Pattern.Patterns.1.Name", "Pattern.Patterns.1.Category", "Pattern.Patterns.1.Key.InstanceId", "Pattern.Patterns.2.Name", "Pattern.Patterns.2.Category", "Pattern.Patterns.2.Key.InstanceId" };
+
+		// The design of object 42 as the engine gives it: one fabric pattern ("Plain").
+		private const string kChairDesign = "<preset><complate name='Chair'><pattern variable='Pattern A' name='Plain' category='Fabric' key='0:0:4'/></complate></preset>";
+
+		// Object 42 with its design, and the engine's two fabric patterns.
+		private static void SetDesign()
+		{
+			GameStandIn.Set("ObjectDesigner.GetObjectDesignPreset", kChairDesign);
+			GameStandIn.Set("Pattern.Patterns", "2");
+			string[] names = { "Dots", "Stripes" };
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("Pattern.Patterns." + i + ".Name", names[i - 1]);
+				GameStandIn.Set("Pattern.Patterns." + i + ".Category", "Fabric");
+				GameStandIn.Set("Pattern.Patterns." + i + ".Key.InstanceId", (4 + i).ToString());
+			}
+		}
 
 		// Buy mode over the live-mode world, its design tool on, the mouse going down on object 42.
 		private static string DesignObject()
@@ -450,26 +467,44 @@ namespace Sims3.UI.Tests
 		}
 
 		// J14 in buy mode: the design tool's click on a designable object brings the compositor up on it,
-		// the engine's patterns of the first material category of src/Data in its bin; closing ends it.
+		// the engine's patterns of its fabric in the bin beside its current one; picking the second and
+		// closing commits that pattern to the object's design and ends it.
 		[Fact]
 		public void DesignToolOnAnObjectShowsItsPatterns()
 		{
-			GameStandIn.Set("ObjectDesigner.GetObjectDesignPreset", "<preset/>");
-			GameStandIn.Set("Pattern.Patterns", "2");
-			for (int i = 1; i <= 2; i++)
-			{
-				GameStandIn.Set("Pattern.Patterns." + i + ".Category", "Fabric");
-				GameStandIn.Set("Pattern.Patterns." + i + ".Key.InstanceId", (4 + i).ToString());
-			}
+			SetDesign();
 			try
 			{
 				string screen = DesignObject();
-				Assert.Matches("CASCompositorController 0x0\\n *Window 0x12000\\n *ItemGrid 0x12001\\n *Grid 0x6000002\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Window 0x0\\n *CustomContentIcon 0x22\\n *Scrollbar", screen);
+				Assert.Matches("CASCompositorController 0x0\\n *Window 0x12000\\n *ItemGrid 0x12001\\n *Grid 0x6000002\\n( *Window 0x0\\n *CustomContentIcon 0x22\\n){3} *Scrollbar", screen);
 				Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", Calls());
 				Assert.Equal(42ul, ObjectDesigner.CurrentObject.Value);
-				// Closing ends the design on the object and goes back to the design tool.
+				Host.Execute("pick 0x12001 1");
+				// Closing commits the design to the object, ends it there and goes back to the design tool.
 				Assert.DoesNotContain("CASCompositorController 0x0", Host.Execute("click 0x1200A"));
 				Assert.False(ObjectDesigner.CurrentObject.IsValid);
+				Assert.Contains("<pattern variable=\"Pattern A\" name=\"Stripes\" category=\"Fabric\"", ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));
+			}
+			finally
+			{
+				// The engine's undo takes the committed design off the object again.
+				UserToolUtils.UserToolGeneric(100, ResourceKey.kInvalidResourceKey);
+				Leave(kDesignAnswers);
+			}
+		}
+
+		// Cancelling a changed design asks first, then the commit is undone: the object keeps its pattern.
+		[Fact]
+		public void DesignToolOnAnObjectCancelKeepsItsDesign()
+		{
+			SetDesign();
+			try
+			{
+				DesignObject();
+				Host.Execute("pick 0x12001 1");
+				Assert.Contains("Text 0x1 \"Ui/Caption/CreateAStyle:ConfirmCancelPrompt\"", Host.Execute("click 0x12015"));
+				Assert.DoesNotContain("CASCompositorController 0x0", Host.Execute("click 2"));
+				Assert.Equal(kChairDesign, ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));
 			}
 			finally
 			{

@@ -12,6 +12,9 @@ namespace Sims3.Metadata
 		public const string kNameAttribute = "name";
 		public const string kTypeAttribute = "type";
 		public const string kEnabledAttribute = "enabled";
+		private const string kVariableAttribute = "variable";
+		private const string kCategoryAttribute = "category";
+		private const string kKeyAttribute = "key";
 
 		public class Variable
 		{
@@ -117,8 +120,25 @@ namespace Sims3.Metadata
 		{
 		}
 
+		// Adds this design to the preset: its name, and each of its patterns under its variable (see ProcessPreset).
 		public void AddToPreset(XmlDocument preset, Dictionary<string, Complate> complates)
 		{
+			XmlElement design = preset.CreateElement("complate");
+			design.SetAttribute(kNameAttribute, Name);
+			foreach (Variable variable in Variables)
+			{
+				Complate pattern;
+				if (variable.Type == Variable.Types.Pattern && complates.TryGetValue(variable.Name, out pattern))
+				{
+					XmlElement element = preset.CreateElement(Variable.Types.Pattern);
+					element.SetAttribute(kVariableAttribute, variable.Name);
+					element.SetAttribute(kNameAttribute, pattern.Name);
+					element.SetAttribute(kCategoryAttribute, pattern.Category);
+					element.SetAttribute(kKeyAttribute, pattern.Key.ToString());
+					design.AppendChild(element);
+				}
+			}
+			preset.DocumentElement.AppendChild(design);
 		}
 
 		public object Clone()
@@ -154,9 +174,30 @@ namespace Sims3.Metadata
 			return null;
 		}
 
+		// A preset holds a design, <preset><complate name="Chair"><pattern variable="Pattern A" name="Plain"
+		// category="Fabric" key="TYPE:GROUP:INSTANCE"/></complate></preset>: the design goes into the lookup
+		// under its name, which is returned, with a pattern variable for each pattern, put in under it.
 		public static string ProcessPreset(XmlDocument preset, Dictionary<string, Complate> complates)
 		{
-			return null;
+			XmlElement design = preset.DocumentElement.FirstChild as XmlElement;
+			if (design == null)
+			{
+				return null;
+			}
+			List<Variable> variables = new List<Variable>();
+			foreach (XmlNode node in design.ChildNodes)
+			{
+				XmlElement element = node as XmlElement;
+				if (element != null && element.Name == Variable.Types.Pattern)
+				{
+					string variable = element.GetAttribute(kVariableAttribute);
+					variables.Add(new Variable { Name = variable, Type = Variable.Types.Pattern });
+					complates[variable] = new Complate { Name = element.GetAttribute(kNameAttribute), Category = element.GetAttribute(kCategoryAttribute), Key = ResourceKey.FromString(element.GetAttribute(kKeyAttribute)) };
+				}
+			}
+			string name = design.GetAttribute(kNameAttribute);
+			complates[name] = new Complate { Name = name, Variables = variables.ToArray() };
+			return name;
 		}
 
 		public static void ConvertPresetToResourceKeys(XmlDocument preset, Dictionary<string, Complate> complates)

@@ -1,4 +1,5 @@
 // Stand-in for the host: the engine's object and CAS part designer (design presets, patterns, compositors).
+using System.Collections.Generic;
 using Sims3.SimIFace.CustomContent;
 
 namespace Sims3.SimIFace
@@ -62,8 +63,34 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// The designs committed to objects, and for undo each one's object with the committed design it replaced (null: none).
+		private static readonly Dictionary<ulong, string> sDesigns = new Dictionary<ulong, string>();
+		private static readonly Stack<KeyValuePair<ObjectGuid, string>> sReplaced = new Stack<KeyValuePair<ObjectGuid, string>>();
+
+		// Saving commits the preset to the object being designed.
 		public static void EndDesigning(bool save, string preset)
 		{
+			if (save && sObject.IsValid)
+			{
+				string replaced;
+				sDesigns.TryGetValue(sObject.Value, out replaced);
+				sReplaced.Push(new KeyValuePair<ObjectGuid, string>(sObject, replaced));
+				sDesigns[sObject.Value] = preset;
+			}
+		}
+
+		// The engine's undo takes back the last design committed.
+		internal static void UndoDesign()
+		{
+			if (sReplaced.Count > 0)
+			{
+				KeyValuePair<ObjectGuid, string> replaced = sReplaced.Pop();
+				sDesigns.Remove(replaced.Key.Value);
+				if (replaced.Value != null)
+				{
+					sDesigns[replaced.Key.Value] = replaced.Value;
+				}
+			}
 		}
 
 		public static void UpdateTextures()
@@ -89,10 +116,11 @@ namespace Sims3.SimIFace
 			return null;
 		}
 
-		// The preset of an object the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
+		// The design committed to the object, else the preset the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
 		public static string GetObjectDesignPreset(ObjectGuid objectGuid)
 		{
-			return (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
+			string preset;
+			return sDesigns.TryGetValue(objectGuid.Value, out preset) ? preset : (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
 		}
 
 		public static string GetBuildBuyDesignPreset(eDesignModeType type, Vector3 point)

@@ -136,15 +136,20 @@ namespace Sims3.SimIFace
 		public static event CollectionChangedDelegate OnCollectionChanged;
 
 		// The user tool in use: the last generic message below 100 (11 is the design tool); the higher
-		// messages are requests to it.
+		// messages are requests to it, 100 the undo.
 		private const uint kDesignTool = 11;
+		private const uint kUndo = 100;
 		private static uint sUserTool;
 
 		public static void UserToolGeneric(uint message, ResourceKey key)
 		{
-			if (message < 100)
+			if (message < kUndo)
 			{
 				sUserTool = message;
+			}
+			else if (message == kUndo)
+			{
+				ObjectDesigner.UndoDesign();
 			}
 		}
 
