@@ -467,8 +467,8 @@ namespace Sims3.UI.Tests
 		}
 
 		// J14 in buy mode: the design tool's click on a designable object brings the compositor up on it,
-		// the engine's patterns of its fabric in the bin beside its current one; picking the second and
-		// closing commits that pattern to the object's design and ends it.
+		// the engine's patterns of its fabric in the bin beside its current one; picking the second puts it
+		// on the object, and closing commits it to the object and ends the design.
 		[Fact]
 		public void DesignToolOnAnObjectShowsItsPatterns()
 		{
@@ -479,11 +479,13 @@ namespace Sims3.UI.Tests
 				Assert.Matches("CASCompositorController 0x0\\n *Window 0x12000\\n *ItemGrid 0x12001\\n *Grid 0x6000002\\n( *Window 0x0\\n *CustomContentIcon 0x22\\n){3} *Scrollbar", screen);
 				Assert.Contains("LocalizationModel.LocalizeString(\"Ui/Caption/CreateAStyle:Leather\", [])", Calls());
 				Assert.Equal(42ul, ObjectDesigner.CurrentObject.Value);
+				// The pick puts the pattern on the object; closing commits it, ends the design and goes back to the design tool.
 				Host.Execute("pick 0x12001 1");
-				// Closing commits the design to the object, ends it there and goes back to the design tool.
+				string stripes = "<pattern variable=\"Pattern A\" name=\"Stripes\" category=\"Fabric\"";
+				Assert.Contains(stripes, ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));
 				Assert.DoesNotContain("CASCompositorController 0x0", Host.Execute("click 0x1200A"));
 				Assert.False(ObjectDesigner.CurrentObject.IsValid);
-				Assert.Contains("<pattern variable=\"Pattern A\" name=\"Stripes\" category=\"Fabric\"", ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));
+				Assert.Contains(stripes, ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));
 			}
 			finally
 			{
@@ -493,15 +495,16 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// Cancelling a changed design asks first, then the commit is undone: the object keeps its pattern.
+		// Cancelling a changed design asks first, then the commit is undone: the object gets its old pattern back.
 		[Fact]
-		public void DesignToolOnAnObjectCancelKeepsItsDesign()
+		public void DesignToolOnAnObjectCancelRestoresItsDesign()
 		{
 			SetDesign();
 			try
 			{
 				DesignObject();
 				Host.Execute("pick 0x12001 1");
+				Assert.Contains("name=\"Stripes\"", ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));
 				Assert.Contains("Text 0x1 \"Ui/Caption/CreateAStyle:ConfirmCancelPrompt\"", Host.Execute("click 0x12015"));
 				Assert.DoesNotContain("CASCompositorController 0x0", Host.Execute("click 2"));
 				Assert.Equal(kChairDesign, ObjectDesigner.GetObjectDesignPreset(new ObjectGuid(42)));

@@ -204,9 +204,11 @@ namespace Sims3.Metadata
 		{
 		}
 
+		// The swap holds the preset's design.
 		public static bool SetupDesignSwap(DesignModeSwap swap, SortedList<string, Complate> modelGroups, string preset, bool useStencils, SortedList<string, bool> stencils)
 		{
-			return false;
+			swap.Preset = preset;
+			return true;
 		}
 	}
 }

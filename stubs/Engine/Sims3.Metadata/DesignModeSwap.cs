@@ -6,6 +6,11 @@ namespace Sims3.Metadata
 {
 	public class DesignModeSwap : IDisposable
 	{
+		// The object it is put on, and the design it holds (given by Complate.SetupDesignSwap).
+		private ObjectGuid mObject = ObjectGuid.InvalidObjectGuid;
+
+		internal string Preset { get; set; }
+
 		public bool IsMaterialBuilt
 		{
 			get { return true; }
@@ -13,7 +18,8 @@ namespace Sims3.Metadata
 
 		public bool SetSourceObject(ObjectGuid objectId)
 		{
-			return false;
+			mObject = objectId;
+			return objectId.IsValid;
 		}
 
 		public bool SetSourceBuildBuy(eDesignModeType type, Vector3 position)
@@ -33,12 +39,21 @@ namespace Sims3.Metadata
 		{
 		}
 
+		// The object shows the design held until the swap is disposed.
 		public void ApplyToObject()
 		{
+			if (mObject.IsValid)
+			{
+				ObjectDesigner.ShowDesign(mObject, Preset);
+			}
 		}
 
 		public void Dispose()
 		{
+			if (mObject.IsValid)
+			{
+				ObjectDesigner.ShowDesign(mObject, null);
+			}
 		}
 	}
 }

@@ -79,6 +79,18 @@ namespace Sims3.SimIFace
 			}
 		}
 
+		// The designs that design swaps show on objects, over the ones committed; null takes one off.
+		private static readonly Dictionary<ulong, string> sShown = new Dictionary<ulong, string>();
+
+		internal static void ShowDesign(ObjectGuid objectGuid, string preset)
+		{
+			sShown.Remove(objectGuid.Value);
+			if (preset != null)
+			{
+				sShown[objectGuid.Value] = preset;
+			}
+		}
+
 		// The engine's undo takes back the last design committed.
 		internal static void UndoDesign()
 		{
@@ -116,11 +128,15 @@ namespace Sims3.SimIFace
 			return null;
 		}
 
-		// The design committed to the object, else the preset the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
+		// The design shown on the object, else the one committed to it, else the preset the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
 		public static string GetObjectDesignPreset(ObjectGuid objectGuid)
 		{
 			string preset;
-			return sDesigns.TryGetValue(objectGuid.Value, out preset) ? preset : (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
+			if (sShown.TryGetValue(objectGuid.Value, out preset) || sDesigns.TryGetValue(objectGuid.Value, out preset))
+			{
+				return preset;
+			}
+			return (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
 		}
 
 		public static string GetBuildBuyDesignPreset(eDesignModeType type, Vector3 point)
