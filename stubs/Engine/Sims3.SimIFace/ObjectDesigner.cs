@@ -1,4 +1,5 @@
 // Stand-in for the host: the engine's object and CAS part designer (design presets, patterns, compositors).
+using System.Collections.Generic;
 using Sims3.SimIFace.CustomContent;
 
 namespace Sims3.SimIFace
@@ -62,8 +63,46 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// The designs committed to objects, and for undo each one's object with the committed design it replaced (null: none).
+		private static readonly Dictionary<ulong, string> sDesigns = new Dictionary<ulong, string>();
+		private static readonly Stack<KeyValuePair<ObjectGuid, string>> sReplaced = new Stack<KeyValuePair<ObjectGuid, string>>();
+
+		// Saving commits the preset to the object being designed.
 		public static void EndDesigning(bool save, string preset)
 		{
+			if (save && sObject.IsValid)
+			{
+				string replaced;
+				sDesigns.TryGetValue(sObject.Value, out replaced);
+				sReplaced.Push(new KeyValuePair<ObjectGuid, string>(sObject, replaced));
+				sDesigns[sObject.Value] = preset;
+			}
+		}
+
+		// The designs that design swaps show on objects, over the ones committed; null takes one off.
+		private static readonly Dictionary<ulong, string> sShown = new Dictionary<ulong, string>();
+
+		internal static void ShowDesign(ObjectGuid objectGuid, string preset)
+		{
+			sShown.Remove(objectGuid.Value);
+			if (preset != null)
+			{
+				sShown[objectGuid.Value] = preset;
+			}
+		}
+
+		// The engine's undo takes back the last design committed.
+		internal static void UndoDesign()
+		{
+			if (sReplaced.Count > 0)
+			{
+				KeyValuePair<ObjectGuid, string> replaced = sReplaced.Pop();
+				sDesigns.Remove(replaced.Key.Value);
+				if (replaced.Value != null)
+				{
+					sDesigns[replaced.Key.Value] = replaced.Value;
+				}
+			}
 		}
 
 		public static void UpdateTextures()
@@ -89,9 +128,14 @@ namespace Sims3.SimIFace
 			return null;
 		}
 
-		// The preset of an object the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
+		// The design shown on the object, else the one committed to it, else the preset the start sets under "ObjectDesigner.GetObjectDesignPreset", else none.
 		public static string GetObjectDesignPreset(ObjectGuid objectGuid)
 		{
+			string preset;
+			if (sShown.TryGetValue(objectGuid.Value, out preset) || sDesigns.TryGetValue(objectGuid.Value, out preset))
+			{
+				return preset;
+			}
 			return (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
 		}
 
