@@ -365,6 +365,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("CASModel.GetDesignPresetEntry.key", "Spots");
 			GameStandIn.Set("CASModel.GetDesignPresetEntry.value", "1");
 			GameStandIn.Set("CASModel.GetDesignPresetEntry.value.1.Key", "Spots");
+			GameStandIn.Set("CASModel.GetDesignPresetEntry.value.1.Name", "Spots");
 			GameStandIn.Set("CASModel.GetMakeupColorPresets", "2");
 			GameStandIn.Set("CASModel.GetMakeupColorPresets.1.InstanceId", "33");
 			GameStandIn.Set("CASModel.GetMakeupColorPresets.2.InstanceId", "34");
@@ -383,7 +384,7 @@ namespace Sims3.UI.Tests
 			Host.Execute("mouse 0xBDFA123 move 150 240");
 			Host.Execute("mouse 0xBDFA123 up 150 240");
 			string[] calls = CallsSince(start);
-			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestCommitPresetToPart(" + layer) && c.EndsWith(", \"<preset />\", True)"));
+			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestCommitPresetToPart(" + layer) && c.EndsWith(", \"<preset><complate name=\"Spots\" /></preset>\", True)"));
 			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestMovePeltLayer({Key="));
 			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestAddPeltLayer(" + layer));
 		}
