@@ -72,7 +72,7 @@ namespace Sims3.Metadata
 
 		public static ColorInfo FromResourceKey(ResourceKey key)
 		{
-			return (ColorInfo)UserToolUtils.Catalog?.Invoke("ColorInfo.FromResourceKey(" + key + ")", typeof(ColorInfo)) ?? new ColorInfo();
+			return UserToolUtils.CatalogAnswer("ColorInfo.FromResourceKey(" + key + ")", new ColorInfo());
 		}
 
 		public static List<ResourceKey> GetColorInfos(ResourceTypes type)

@@ -31,7 +31,7 @@ namespace Sims3.Metadata
 		// The patterns the engine has loaded: none unless the start answers them under "Pattern.Patterns".
 		private static List<Complate> Patterns
 		{
-			get { return (List<Complate>)UserToolUtils.Catalog?.Invoke("Pattern.Patterns", typeof(List<Complate>)) ?? new List<Complate>(); }
+			get { return UserToolUtils.CatalogAnswer("Pattern.Patterns", new List<Complate>()); }
 		}
 
 		public static string[] GetPatternCategories()

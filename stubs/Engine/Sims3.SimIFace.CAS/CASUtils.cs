@@ -84,25 +84,21 @@ namespace Sims3.SimIFace.CAS
 
 		public static uint PartDataNumPresets(ResourceKey partKey)
 		{
-			return (uint)Presets<string>("CASUtils.PartDataGetPreset").Count;
+			return (uint)UserToolUtils.CatalogAnswer("CASUtils.PartDataGetPreset", new List<string>()).Count;
 		}
 
 		public static string PartDataGetPreset(ResourceKey partKey, uint index)
 		{
-			List<string> presets = Presets<string>("CASUtils.PartDataGetPreset");
+			List<string> presets = UserToolUtils.CatalogAnswer("CASUtils.PartDataGetPreset", new List<string>());
 			return index < presets.Count ? presets[(int)index] : null;
 		}
 
 		public static uint PartDataGetPresetId(ResourceKey partKey, uint index)
 		{
-			List<uint> ids = Presets<uint>("CASUtils.PartDataGetPresetId");
+			List<uint> ids = UserToolUtils.CatalogAnswer("CASUtils.PartDataGetPresetId", new List<uint>());
 			return index < ids.Count ? ids[(int)index] : 0u;
 		}
 
-		private static List<T> Presets<T>(string name)
-		{
-			return (List<T>)UserToolUtils.Catalog?.Invoke(name, typeof(List<T>)) ?? new List<T>();
-		}
 
 		public static bool PartDataIsUserPreset(ResourceKey partKey, uint presetId)
 		{

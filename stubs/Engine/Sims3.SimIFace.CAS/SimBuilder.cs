@@ -11,8 +11,7 @@ namespace Sims3.SimIFace.CAS
 		// (its key and value), else none.
 		public static KeyValuePair<string, Dictionary<string, Complate>> GetPresetEntryFromPresetString(string preset)
 		{
-			object entry = UserToolUtils.Catalog?.Invoke("SimBuilder.GetPresetEntryFromPresetString", typeof(KeyValuePair<string, Dictionary<string, Complate>>));
-			return entry != null ? (KeyValuePair<string, Dictionary<string, Complate>>)entry : new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, null);
+			return UserToolUtils.CatalogAnswer("SimBuilder.GetPresetEntryFromPresetString", new KeyValuePair<string, Dictionary<string, Complate>>(string.Empty, null));
 		}
 
 		// The preset text of the entry's design (Complate.AddToPreset), empty when the entry has none.

@@ -16,8 +16,7 @@ namespace Sims3.SimIFace
 
 		private T Answer<T>(string member, T plain)
 		{
-			object answer = UserToolUtils.Catalog?.Invoke("BlendUnit.0x" + mKey.InstanceId.ToString("X") + "." + member, typeof(T));
-			return answer != null ? (T)answer : plain;
+			return UserToolUtils.CatalogAnswer("BlendUnit.0x" + mKey.InstanceId.ToString("X") + "." + member, plain);
 		}
 
 		public FacialBlendRegions Region

@@ -15,8 +15,7 @@ namespace Sims3.SimIFace
 
 		public IEnumerator<ResourceKey> GetEnumerator()
 		{
-			List<ResourceKey> keys = (List<ResourceKey>)UserToolUtils.Catalog?.Invoke("KeySearch.0x" + mTypeId.ToString("X8"), typeof(List<ResourceKey>));
-			return (keys ?? new List<ResourceKey>()).GetEnumerator();
+			return UserToolUtils.CatalogAnswer("KeySearch.0x" + mTypeId.ToString("X8"), new List<ResourceKey>()).GetEnumerator();
 		}
 	}
 }

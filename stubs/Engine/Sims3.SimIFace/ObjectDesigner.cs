@@ -136,7 +136,7 @@ namespace Sims3.SimIFace
 			{
 				return preset;
 			}
-			return (string)UserToolUtils.Catalog?.Invoke("ObjectDesigner.GetObjectDesignPreset", typeof(string));
+			return UserToolUtils.CatalogAnswer<string>("ObjectDesigner.GetObjectDesignPreset", null);
 		}
 
 		public static string GetBuildBuyDesignPreset(eDesignModeType type, Vector3 point)

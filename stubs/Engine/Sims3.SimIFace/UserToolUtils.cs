@@ -230,12 +230,19 @@ namespace Sims3.SimIFace
 		public static readonly List<BuildBuyProduct> Products = new List<BuildBuyProduct>();
 		public static Func<string, Type, object> Catalog;
 
+		// What the start answers under the name (through Catalog), else the plain answer.
+		internal static T CatalogAnswer<T>(string name, T plain)
+		{
+			object answer = Catalog?.Invoke(name, typeof(T));
+			return answer != null ? (T)answer : plain;
+		}
+
 		// Whether the lot holds a placed blueprint (only a test sets it).
 		public static bool BlueprintOnLot;
 
 		public static List<object> GetObjectProductListFiltered(uint buyCategoryFlags, uint buildCategoryFlags, ulong buySubCategoryFlags, ulong buySubCategory2Flags, ulong buyRoomSubCategoryFlags, ulong filterFlags, uint roomTypeFlags, uint roomTypeFlagsToExclude, uint flags)
 		{
-			return ((List<BuildBuyProduct>)Catalog?.Invoke("UserToolUtils.Products", typeof(List<BuildBuyProduct>)) ?? Products).FindAll(p => (p.BuyCategoryFlags & buyCategoryFlags) != 0 && (p.BuildCategoryFlags & buildCategoryFlags) != 0).ConvertAll(p => (object)p);
+			return CatalogAnswer("UserToolUtils.Products", Products).FindAll(p => (p.BuyCategoryFlags & buyCategoryFlags) != 0 && (p.BuildCategoryFlags & buildCategoryFlags) != 0).ConvertAll(p => (object)p);
 		}
 
 		public static uint[] GetObjectProductPresetIdList(ResourceKey productKey)
