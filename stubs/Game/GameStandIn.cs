@@ -9,6 +9,8 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Sims3.UI;
+using Sims3.UI.Store;
 
 namespace Sims3.Game
 {
@@ -21,6 +23,7 @@ namespace Sims3.Game
 		private static readonly Dictionary<string, GameStandIn> sByName = new Dictionary<string, GameStandIn>();
 		private static readonly Dictionary<string, object> sObjects = new Dictionary<string, object>();
 		private static readonly Dictionary<string, int> sCallCounts = new Dictionary<string, int>();
+		private static readonly HashSet<string> sSetByStart = new HashSet<string>();
 
 		public const string RootName = "Responder";
 
@@ -50,6 +53,7 @@ namespace Sims3.Game
 				Calls.Clear();
 			}
 			Answers.Clear();
+			sSetByStart.Clear();
 			sObjects.Clear();
 			sCallCounts.Clear();
 		}
@@ -58,6 +62,33 @@ namespace Sims3.Game
 		public static void Set(string member, object value)
 		{
 			Answers[member] = value;
+			sSetByStart.Remove(member);
+		}
+
+		// An answer the start's command sets: a plain value (a number, an enum) must parse as what the model answers;
+		// no purchase of the game's store answers by it.
+		public static void SetFromStart(string member, string value)
+		{
+			Type answered = AnswerType(member);
+			if (answered != null && (answered.IsEnum || answered.IsPrimitive))
+			{
+				FromText(answered, value);
+			}
+			Set(member, value);
+			sSetByStart.Add(member);
+		}
+
+		// What "Model.Member" (or "Model.Member.K") answers, where the model is a stand-in's or one of the game's; else null.
+		private static Type AnswerType(string name)
+		{
+			string[] parts = name.Split('.');
+			int member = parts.Length - (parts.Length > 2 && char.IsDigit(parts[parts.Length - 1][0]) ? 2 : 1);
+			string model = string.Join(".", parts, 0, member);
+			GameStandIn known;
+			PropertyInfo root = typeof(IResponder).GetProperty(model);
+			IEnumerable<Type> types = sByName.TryGetValue(model, out known) ? known.GetType().GetInterfaces() : root != null ? root.PropertyType.GetInterfaces().Append(root.PropertyType) : new Type[0];
+			MethodInfo method = types.SelectMany(t => t.GetMethods()).FirstOrDefault(m => m.Name == parts[member] || m.Name == "get_" + parts[member]);
+			return method == null ? null : method.ReturnType;
 		}
 
 		// Raises event "Model.Event" with the given arguments (text as in FromText); false if nobody listens.
@@ -101,6 +132,12 @@ namespace Sims3.Game
 				return null;
 			}
 			Type returnType = method.ReturnType;
+			// A purchase of the game's store answers unpaid, whatever the start set for it under any name: only a test's own call may set one.
+			if (method.DeclaringType == typeof(IStoreUIModel) && member.StartsWith("Purchase") && sSetByStart.Any(k => k == key || k.StartsWith(key + ".") || k.StartsWith(key + "(")))
+			{
+				Record(key + "(" + ShowArgs(args) + ") => unpaid");
+				return returnType == typeof(void) ? null : Default(returnType, null);
+			}
 			if (!(name.StartsWith("get_") && returnType.IsInterface && !Answers.ContainsKey(key)))
 			{
 				object shown;

@@ -161,12 +161,8 @@ namespace Sims3.Game
 					Enter((Responder.GameSubState)Enum.Parse(typeof(Responder.GameSubState), words[1], true), words.Count > 2 ? ulong.Parse(words[2], CultureInfo.InvariantCulture) : 0);
 					break;
 				case "set":
-					// The store answers unpaid: no purchase answer (nor its result callback) is set from the start.
-					if (words[1].StartsWith("StoreUI.Purchase"))
-					{
-						return "Purchases stay unpaid\n";
-					}
-					GameStandIn.Set(words[1], words.Count > 2 ? words[2] : "");
+					// The store answers unpaid: no purchase answer (nor its result callback) that the start sets is answered.
+					GameStandIn.SetFromStart(words[1], words.Count > 2 ? words[2] : "");
 					break;
 				case "raise":
 					done = GameStandIn.Raise(words[1], words.GetRange(2, words.Count - 2).ToArray());
@@ -350,7 +346,21 @@ namespace Sims3.Game
 		// Runs in a task, as the game runs the UI's entry points.
 		private static void Run(Function function)
 		{
-			Simulator.AddObject(new OneShotFunctionTask(function));
+			// The UI's one-shot task swallows what its function throws: the start shows it, as a failing command.
+			Simulator.AddObject(new OneShotFunctionTask(() =>
+			{
+				try
+				{
+					function();
+				}
+				catch (Exception e) when (!((e.InnerException ?? e) is ResetException))
+				{
+					lock (sResults)
+					{
+						sResults.Add("Error: " + (e.InnerException ?? e).Message);
+					}
+				}
+			}));
 		}
 
 		// A public static entry point of the UI, called inside a task; its result is shown when it returns.

@@ -661,7 +661,7 @@ namespace Sims3.UI.Tests
 
 		// J28: in buy mode a featured store item picked shows its price on the preview's buy buttons; bought offline, the
 		// sign-in says the network is not connected and nothing is bought; signed in, the game is asked to buy it, answers
-		// unpaid, and the buy buttons stay up with the price.
+		// unpaid though the start set it paid, and the buy buttons stay up with the price.
 		[Fact]
 		public void FeaturedItemBoughtFromThePreviewStaysUnpaid()
 		{
@@ -685,10 +685,13 @@ namespace Sims3.UI.Tests
 				Host.Execute("click 2");
 				Assert.Equal(purchases, Count("StoreUI.PurchaseFeaturedStoreItem("));
 				OnlineFeatures.SignedIn = true;
-				Assert.StartsWith("Purchases stay unpaid\n", Host.Execute("set StoreUI.PurchaseFeaturedStoreItem true"));
+				// Set paid from the start, under the name the store model is reached by.
+				mSet.AddRange(new[] { "Responder.StoreUI", "Shop.PurchaseFeaturedStoreItem" });
+				Host.Execute("set Responder.StoreUI Shop");
+				Host.Execute("set Shop.PurchaseFeaturedStoreItem true");
 				Host.Execute("click 0x6E23382");
 				string screen = Host.Frames(Host.kFramesPerCommand);
-				Assert.Equal(purchases + 1, Count("StoreUI.PurchaseFeaturedStoreItem(StoreUI.GetBBFeaturedStoreItems.1, null,"));
+				Assert.Equal(1, Count("Shop.PurchaseFeaturedStoreItem(StoreUI.GetBBFeaturedStoreItems.1, null,"));
 				Assert.Contains("Button 0x6E23382 \"200 SimPoints\"\n", screen);
 			}
 			finally
