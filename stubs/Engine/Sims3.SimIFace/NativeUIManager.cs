@@ -177,7 +177,8 @@ namespace Sims3.SimIFace
 				button.Props[kPropButtonState] = state | kButtonSelected;
 			}
 			uint selected = (Get<uint>(button, kPropButtonState) & kButtonSelected) != 0 ? 1u : 0u;
-			return Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
+			Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
+			return true;
 		}
 
 		// A message of the engine's store and online services, through the store callback.
@@ -210,14 +211,20 @@ namespace Sims3.SimIFace
 				return false;
 			}
 			edit.Props[kPropCaption] = text;
-			return Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
+			Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
+			return true;
 		}
 
 		// Enter pressed in a text edit accepts its text.
 		public bool Enter(uint id)
 		{
 			Node edit = Find(id);
-			return edit != null && Send(edit.Handle, kEventTextAccept, (int)id, 0, 0, 0, null);
+			if (edit == null)
+			{
+				return false;
+			}
+			Send(edit.Handle, kEventTextAccept, (int)id, 0, 0, 0, null);
+			return true;
 		}
 
 		public bool Pick(uint id, int index)
@@ -234,19 +241,21 @@ namespace Sims3.SimIFace
 			if (node.ClassId == kClassIds["ComboBox"])
 			{
 				node.Selection = index;
-				return Send(node.Handle, kEventComboChange, (int)Get<uint>(node, kPropID), index, 0, 0, null);
+				Send(node.Handle, kEventComboChange, (int)Get<uint>(node, kPropID), index, 0, 0, null);
+				return true;
 			}
 			int columns = Math.Max(1, (int)Get<uint>(node, kPropGridColumns));
 			int column = index % columns, row = index / columns;
 			node.Selected.Clear();
 			node.Selected.Add(Cell(column, row));
-			bool handled = Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
-			handled = Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
+			Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
+			Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null);
 			// The button comes up over the middle of the cell.
 			Rect gutter = Get<Rect>(node, kPropGridGutter);
 			float width = Get<float>(node, kPropGridColumnWidth), height = Get<float>(node, kPropGridRowHeight);
 			Vector2 point = new Vector2(gutter.TopLeft.x + (column - node.FirstColumn + 0.5f) * width, gutter.TopLeft.y + (row - node.FirstRow + 0.5f) * height);
-			return Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y) || handled;
+			Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y);
+			return true;
 		}
 
 		public bool Slide(uint parentId, uint id, int value)
@@ -258,7 +267,8 @@ namespace Sims3.SimIFace
 			}
 			int old = (int)Get<uint>(slider, kPropSliderValue);
 			slider.Props[kPropSliderValue] = (uint)value;
-			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
+			Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
+			return true;
 		}
 
 		// The left (or right) mouse button goes down or up (or the mouse moves) over the control with
