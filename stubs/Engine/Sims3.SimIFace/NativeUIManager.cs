@@ -384,16 +384,16 @@ namespace Sims3.SimIFace
 			text.Append('\n').Append(children);
 		}
 
-		// The newest visible, enabled window with that control ID, in the modal window first.
+		// The newest visible, enabled window with that control ID, in the modal window only while one is up.
 		private Node Find(uint id)
 		{
 			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0;
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
-			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
+			return FindIn(modal ?? mMain, match);
 		}
 
 		// The newest visible control with that ID inside the newest window with parentId (if not 0; else
-		// the modal dialog's first) and under the point (if given).
+		// in the modal dialog only, while one is up) and under the point (if given).
 		private Node Find(uint parentId, uint id, Vector2? position)
 		{
 			if (parentId == 0 && position == null)
@@ -408,7 +408,7 @@ namespace Sims3.SimIFace
 				return parent != null ? FindIn(parent, match) : null;
 			}
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
-			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
+			return FindIn(modal ?? mMain, match);
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
