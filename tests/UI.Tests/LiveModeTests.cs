@@ -581,12 +581,11 @@ namespace Sims3.UI.Tests
 				Assert.Contains("LifeEventDialog.Show => True", Host.Execute("click 2"));
 			});
 		}
-		// Points at a spot on screen until the tooltip layer shows the text, as the tooltip manager
+		// Points at a control until the tooltip layer shows the text, as the tooltip manager
 		// brings it up after its delay; then takes the pointer away.
-		private static string Hover(Vector2 spot, string text)
+		private static string Hover(string id, string text)
 		{
-			Host.NativeUI.SetCursorPosition(spot);
-			string screen = Host.Frames(1);
+			string screen = Host.Execute("mouse " + id + " move");
 			System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
 			while (!screen.Contains(text) && waited.ElapsedMilliseconds < 5000)
 			{
@@ -605,8 +604,8 @@ namespace Sims3.UI.Tests
 		{
 			InLiveMode(new[] { "HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.GetCurrentSimInfo.mCelebrityLevel=0", "HudModel.GetCurrentSimInfo.mActualMoodFlavor=3" }, screen =>
 			{
-				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ann\"", Hover(new Vector2(50f, 650f), "\"Ann\""));
-				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ui/Tooltip/HUD/SimDisplay:MoodFlavor3\"", Hover(new Vector2(120f, 650f), "MoodFlavor3"));
+				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ann\"", Hover("116766721", "\"Ann\""));
+				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ui/Tooltip/HUD/SimDisplay:MoodFlavor3\"", Hover("116766784", "MoodFlavor3"));
 			});
 		}
 		// J20: the Motives tab shows the six motives; each bar fills as far as the game's value

@@ -273,17 +273,18 @@ namespace Sims3.SimIFace
 
 		// The left (or right) mouse button goes down or up (or the mouse moves) over the control with
 		// that ID (inside the window with parentId, if not 0; under the point, if one is given, where the
-		// cursor goes); a window that holds the mouse capture gets it wherever it is.
+		// cursor goes, else over its middle); a window that holds the mouse capture gets it wherever it is.
 		public bool Mouse(uint parentId, uint id, uint eventType, bool right, Vector2? position)
 		{
-			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? Find(parentId, id, position);
-			if (position != null)
+			Node over = Find(parentId, id, position);
+			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? over;
+			if (position != null || over != null)
 			{
-				mCursor = position.Value;
+				mCursor = position ?? GetPhysicalArea(over.Handle).Center();
 			}
 			if (node == null || mEventCallback == null || !node.Events.Contains(eventType))
 			{
-				return false;
+				return node != null;
 			}
 			// The pointer comes over the control first: it takes the mouse focus.
 			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
