@@ -113,7 +113,7 @@ namespace Sims3.Game
 			return text.ToString();
 		}
 
-		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, enter ID, pick ID ROW, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up|move [X Y],
+		// One command: show, click [PARENT/]ID [X Y], type ID TEXT, enter ID, pick ID N, slide ID VALUE, trigger CODE, mouse [PARENT/]ID [right]down|up|move [X Y],
 		// store ID [TEXT], load LAYOUT, frames N, state STATE [LOT], set Model.Member VALUE, raise Model.Event ARGS, call Type.Method ARGS, calls.
 		public static string Execute(string line)
 		{
