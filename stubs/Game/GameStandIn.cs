@@ -332,6 +332,15 @@ namespace Sims3.Game
 				{
 					property.SetValue(into, Build(property.PropertyType, name + "." + property.Name));
 				}
+				// Unset, a text, list or array is empty, as every other answer is.
+				else if (field != null && !field.IsInitOnly && (field.FieldType == typeof(string) || IsCollection(field.FieldType)) && field.GetValue(into) == null)
+				{
+					field.SetValue(into, Default(field.FieldType, null));
+				}
+				else if (property != null && property.CanWrite && property.CanRead && property.GetIndexParameters().Length == 0 && (property.PropertyType == typeof(string) || IsCollection(property.PropertyType)) && property.GetValue(into) == null)
+				{
+					property.SetValue(into, Default(property.PropertyType, null));
+				}
 			}
 			return into;
 		}

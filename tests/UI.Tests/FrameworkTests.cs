@@ -215,8 +215,7 @@ namespace Sims3.UI.Tests
 		private static void SetServices()
 		{
 			Run("set ServicesModel.GetServices 2", "set ServicesModel.GetServices.1.mName Maid", "set ServicesModel.GetServices.1.mPrice 50",
-				"set ServicesModel.GetServices.1.mActiveButMissingRequirementToolTip \"\"", "set ServicesModel.GetServices.2.mName Repairman",
-				"set ServicesModel.GetServices.2.mPrice 80", "set ServicesModel.GetServices.2.mActiveButMissingRequirementToolTip \"\"", "set ServicesModel.GetServices.2.mActive false",
+				"set ServicesModel.GetServices.2.mName Repairman", "set ServicesModel.GetServices.2.mPrice 80", "set ServicesModel.GetServices.2.mActive false",
 				"set ServicesModel.GetTotalFunds 1000", "set ServicesModel.CanRequestServiceFromPhone true", "set ServicesModel.MakeServiceRequest true");
 		}
 

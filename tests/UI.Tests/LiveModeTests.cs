@@ -136,7 +136,7 @@ namespace Sims3.UI.Tests
 		[Fact]
 		public void PieMenuShowsItsItemsAndReportsThePick()
 		{
-			InLiveMode(new[] { "Tree.mRoot.mChildren=2", "Tree.mRoot.mChildren.1.mName=Eat", "Tree.mRoot.mChildren.2.mName=Sleep" }, screen =>
+			InLiveMode(new[] { "Tree.mRoot.mChildren=2", "Tree.mRoot.mChildren.1.mName=Eat", "Tree.mRoot.mChildren.2.mName=Sleep", "Tree.mRoot.mChildren.2.mListObjs=null" }, screen =>
 			{
 				screen = Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position");
 				Assert.Matches("Window 0x8ED0D610\\n *Text 0x1 \"Eat\"", screen);
@@ -285,7 +285,7 @@ namespace Sims3.UI.Tests
 			{
 				"HudModel.GetCurrentSimInfo.mName=Ann", "OpportunityTrackerModel.GetOpportunity=true",
 				data + "1.mGuid=71", data + "1.mName=Fish", data + "1.mIsAdventure=true", data + "1.mProgressText=1", data + "1.mProgressText.1=Catch one", data + "1.mDeadline=Today",
-				data + "2.mGuid=72", data + "2.mName=Dig", data + "2.mIsAdventure=true", data + "2.mProgressText=0", data + "2.mDeadline=Soon"
+				data + "2.mGuid=72", data + "2.mName=Dig", data + "2.mIsAdventure=true", data + "2.mDeadline=Soon"
 			}, screen =>
 			{
 				screen = Host.Execute("click 0x1BA48C07");

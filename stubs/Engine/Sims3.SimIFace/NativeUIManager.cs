@@ -26,7 +26,7 @@ namespace Sims3.SimIFace
 		private const uint kPropButtonType = 0xEEC1D003, kPropButtonGroup = 0xEEC1D005, kButtonToggle = 2, kButtonRadio = 3;
 		private const uint kPropGridColumns = 0xEEC2B00E, kPropGridRows = 0xEEC2B00F, kPropSliderValue = 0xEEC1E001;
 		private const uint kFlagVisible = 0x1, kFlagEnabled = 0x2, kFlagIgnoreMouse = 0x10, kButtonSelected = 0x4;
-		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19, kEventFocusAcquired = 0x1A, kEventVisibilityChange = 0x21;
+		private const uint kEventMouseDown = 0x06, kEventMouseUp = 0x07, kEventMouseMove = 0x08, kEventTick = 0x0C, kEventAttach = 0x10, kEventDetach = 0x11, kEventTriggerDown = 0x18, kEventTriggerUp = 0x19, kEventFocusAcquired = 0x1A, kEventVisibilityChange = 0x21;
 		private const uint kEventFadeFinished = 0x10002, kEventEffectFinished = 0x10003;
 		private const uint kEventPreLoad = 0x036997E5, kEventLoad = 0x036997E6, kEventClick = 0x287259F6;
 		private const uint kEventTextChange = 0x9B1552D8, kEventTextValidate = 0x9B1552DA, kEventTextAccept = 0x16, kEventSliderChange = 0xEF00A884, kEventComboChange = 0x4F13B7E8;
@@ -273,12 +273,12 @@ namespace Sims3.SimIFace
 
 		// The left (or right) mouse button goes down or up (or the mouse moves) over the control with
 		// that ID (inside the window with parentId, if not 0; under the point, if one is given, where the
-		// cursor goes, else over its middle); a window that holds the mouse capture gets it wherever it is.
+		// cursor goes; moved without one, over its middle); a window that holds the mouse capture gets it wherever it is.
 		public bool Mouse(uint parentId, uint id, uint eventType, bool right, Vector2? position)
 		{
 			Node over = Find(parentId, id, position);
 			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? over;
-			if (position != null || over != null)
+			if (position != null || over != null && eventType == kEventMouseMove)
 			{
 				mCursor = position ?? GetPhysicalArea(over.Handle).Center();
 			}
