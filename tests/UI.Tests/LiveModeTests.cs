@@ -623,10 +623,8 @@ namespace Sims3.UI.Tests
 			{
 				screen = Host.Execute("click 0x1BA48C08");
 				Assert.Matches("MotivesPanel 0x0\\n(.*\\n)*.*Text 0x6FE0000 \"Hunger\"(.*\\n)*.*Text 0x6FE0000 \"Fun\"", screen);
-				Host.Execute("raise HudModel.SimChanged 11");
-				WindowBase panel = UIManager.GetUITopWindow().GetChildByID(0x6FDDE00, true).Parent;
-				Assert.Equal(150f, panel.GetChildByID(0x6FDDE00, true).GetChildByID(0x6FDDF03, true).Area.Width);
-				Assert.Equal(50f, panel.GetChildByID(0x6FDDE01, true).GetChildByID(0x6FDDF03, true).Area.Width);
+				screen = Host.Execute("raise HudModel.SimChanged 11");
+				Assert.Matches("Window 0x6FDDE00\\n(.*\\n)*? *Window 0x6FDDF03 \\[filled 75%\\]\\n *Window 0x6FDDE01\\n(.*\\n)*? *Window 0x6FDDF03 \\[filled 25%\\]", screen);
 			});
 		}
 		// J20: the Career tab shows the sim's job and its pay; the school button there shows its school.

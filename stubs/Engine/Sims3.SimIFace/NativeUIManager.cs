@@ -55,6 +55,7 @@ namespace Sims3.SimIFace
 			public int FirstColumn, FirstRow;
 			public int ExportID = -1;
 			public bool IsWindow;
+			public bool Sized;
 			public UIDrawableType? Drawable;
 			public List<UIDrawableType> Parts = new List<UIDrawableType>();
 		}
@@ -324,7 +325,7 @@ namespace Sims3.SimIFace
 			return false;
 		}
 
-		// The visible window tree as text: class, ID, caption, whether disabled or selected, and the object it follows (empty plain windows left out).
+		// The visible window tree as text: class, ID, caption, how much a fill fills, a slider's value, whether disabled or selected, and the object it follows (empty plain windows left out).
 		public string Screen()
 		{
 			StringBuilder text = new StringBuilder();
@@ -360,7 +361,9 @@ namespace Sims3.SimIFace
 				}
 			}
 			string caption = Get<string>(node, kPropCaption);
-			if (name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0)
+			Rect area = Get<Rect>(node, kPropArea), whole = Get<Rect>(node.Parent, kPropArea);
+			bool fill = name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0 && node.Sized && whole.Width > 0f;
+			if (name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0 && !fill)
 			{
 				return;
 			}
@@ -368,6 +371,14 @@ namespace Sims3.SimIFace
 			if (!string.IsNullOrEmpty(caption))
 			{
 				text.Append(" \"").Append(caption).Append('"');
+			}
+			if (fill)
+			{
+				text.Append(" [filled ").Append(Math.Round(100f * (area.Width == whole.Width && whole.Height > 0f ? area.Height / whole.Height : area.Width / whole.Width))).Append("%]");
+			}
+			if (node.ClassId == kClassIds["Slider"])
+			{
+				text.Append(" = ").Append((int)Get<uint>(node, kPropSliderValue));
 			}
 			if ((Get<uint>(node, kPropFlags) & kFlagEnabled) == 0)
 			{
@@ -1141,6 +1152,12 @@ namespace Sims3.SimIFace
 
 		public void SetRectFloatProperty(uint handle, uint propID, Rect value)
 		{
+			Node node = NodeOf(handle);
+			if (node != null && propID == kPropArea && (value.Width != Get<Rect>(node, kPropArea).Width || value.Height != Get<Rect>(node, kPropArea).Height))
+			{
+				// Sized by the code (a bar's fill): the screen shows how much of its parent it fills.
+				node.Sized = true;
+			}
 			Set(handle, propID, value);
 		}
 
