@@ -421,6 +421,8 @@ namespace Sims3.UI.Tests
 				Assert.Equal("HudModel.AddRewardTraits(" + rewards + ".1.2, 500) => AddWithoutAnimation", Last("HudModel.AddRewardTraits("));
 				Assert.Equal("HudModel.CurrentLifetimePoints = 2000", Last("HudModel.CurrentLifetimePoints = "));
 				Assert.DoesNotContain("0x3E4E810", screen);
+				// The game tells of the points spent; the panel shows what the model answers now.
+				Assert.Contains("Text 0x2FA51C05 \"2,000\"", Host.Execute("raise HudModel.LifetimePointsChanged"));
 			});
 		}
 
