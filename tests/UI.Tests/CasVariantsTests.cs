@@ -21,7 +21,7 @@ namespace Sims3.UI.Tests
 			Host.Enter(Responder.GameSubState.None, 0);
 			Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 			Host.Frames(10);
-			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("CASModel.")).ToList())
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("CASModel.") || k.StartsWith("KeySearch.") || k.StartsWith("SimOutfit.")).ToList())
 			{
 				GameStandIn.Answers.Remove(key);
 			}
@@ -345,6 +345,27 @@ namespace Sims3.UI.Tests
 			int start = CallCount();
 			Host.Execute("click 0x05DBB90C");
 			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
+		}
+
+		// J11: the coat sheet lists the engine's two dog outfits whose components are a coat's; picking the second
+		// sets that coat on the model.
+		[Fact]
+		public void CoatSheetSetsTheCoatPicked()
+		{
+			GameStandIn.Set("CASModel.Species", "Dog");
+			GameStandIn.Set("KeySearch.0xDEA2951C", "2");
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("KeySearch.0xDEA2951C." + i + ".InstanceId", "0x2" + i);
+				GameStandIn.Set("KeySearch.0xDEA2951C." + i + ".GroupId", "0x400");
+				GameStandIn.Set("SimOutfit.0x2" + i + ".GetComponents", "0x0060000000000000");
+			}
+			Host.Execute("state CASFullMode");
+			string screen = Host.Execute("click 0x777004");
+			Assert.Matches("ItemGrid 0x5DBCF21\n *Grid 0x6000002\n( *Window 0x0\n *CustomContentIcon 0x23\n){2} *Scrollbar", screen);
+			int start = CallCount();
+			Host.Execute("pick 0x5DBCF21 1");
+			Assert.Contains("CASModel.RequestSetCoat(" + new ResourceKey(0x22, 0, 0x400) + ", True)", CallsSince(start));
 		}
 
 		// J11: the advanced coat painter lists the worn pelt layers; a colour preset picked is committed to the

@@ -1,4 +1,5 @@
-// Stand-in for the host: a saved outfit, named by its resource key; no outfit resources are present, so it holds no parts.
+// Stand-in for the host: a saved outfit, named by its resource key; no outfit resources are present, so it holds no parts,
+// and its components are what the start set under "SimOutfit.0xINSTANCE.GetComponents" for its instance ID, else none.
 namespace Sims3.SimIFace.CAS
 {
 	public class SimOutfit
@@ -27,7 +28,7 @@ namespace Sims3.SimIFace.CAS
 
 		public ulong GetComponents()
 		{
-			return 0ul;
+			return UserToolUtils.CatalogAnswer("SimOutfit.0x" + mKey.InstanceId.ToString("X") + ".GetComponents", 0ul);
 		}
 
 		public string GetPartPreset(ResourceKey partKey)
