@@ -97,7 +97,8 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
 		}
 
-		// The model's visible parts of a body type: one part for each name, whose base design is src/Data/NAME.xml.
+		// The model's visible parts of a body type: one part for each name, with ids 0x31, 0x32, ..., whose base
+		// design the engine answers as <preset part="NAME"/>.
 		private static void SetParts(string bodyType, params string[] names)
 		{
 			GameStandIn.Set("CASModel.GetVisibleCASParts", names.Length.ToString());
@@ -105,8 +106,9 @@ namespace Sims3.UI.Tests
 			{
 				string part = "CASModel.GetVisibleCASParts." + i;
 				GameStandIn.Set(part + ".Type", "Sims3.SimIFace.CAS.CASPart");
-				GameStandIn.Set(part + ".Key.InstanceId", ResourceUtils.HashString64(names[i - 1]).ToString());
+				GameStandIn.Set(part + ".Key.InstanceId", "0x3" + i);
 				GameStandIn.Set(part + ".BodyType", bodyType);
+				GameStandIn.Set("Simulator.LoadXMLString.0x3" + i, "<preset part=\"" + names[i - 1] + "\"/>");
 			}
 		}
 
@@ -184,7 +186,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CAF 0x0", screen);
 		}
 	
-		// J10: the hair sheet lists the model's two hair parts with their base designs from src/Data;
+		// J10: the hair sheet lists the model's two hair parts with the base designs the engine answers;
 		// picking the worn one commits the design to it, picking the other adds that part.
 		[Fact]
 		public void HairSheetCommitsOrAddsThePickedHair()
@@ -192,7 +194,7 @@ namespace Sims3.UI.Tests
 			SetHousehold("Ann");
 			SetParts("Hair", "HairShort", "HairLong");
 			GameStandIn.Set("CASModel.GetWornParts", "1");
-			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("HairLong").ToString());
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", "0x32");
 			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "Hair");
 			EnterCas();
 			Host.Execute("click 0x777001");
@@ -261,7 +263,7 @@ namespace Sims3.UI.Tests
 			SetParts("UpperBody", "TopShirt", "TopBlouse");
 			GameStandIn.Set("CASModel.CurrentSimDescription.IsHuman", "true");
 			GameStandIn.Set("CASModel.GetWornParts", "1");
-			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", ResourceUtils.HashString64("TopShirt").ToString());
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", "0x31");
 			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", "UpperBody");
 			EnterCas();
 		}

@@ -21,7 +21,7 @@ namespace Sims3.UI.Tests
 			Host.Enter(Responder.GameSubState.None, 0);
 			Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 			Host.Frames(10);
-			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("CASModel.") || k.StartsWith("KeySearch.") || k.StartsWith("SimOutfit.")).ToList())
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("CASModel.") || k.StartsWith("KeySearch.") || k.StartsWith("SimOutfit.") || k.StartsWith("Simulator.")).ToList())
 			{
 				GameStandIn.Answers.Remove(key);
 			}
@@ -121,7 +121,6 @@ namespace Sims3.UI.Tests
 		[InlineData("0x777004", "Shoes")]
 		public void BotPartSheetAddsTheSecondPart(string button, string bodyType)
 		{
-			string[] names = { "HairShort", "HairLong" };
 			uint group = ResourceUtils.ProductVersionToGroupId(ProductVersion.EP11);
 			GameStandIn.Set("CASModel.CASMode", "CreateABot");
 			GameStandIn.Set("CASModel.GetVisibleCASParts", "2");
@@ -130,7 +129,8 @@ namespace Sims3.UI.Tests
 				string part = "CASModel.GetVisibleCASParts." + i;
 				GameStandIn.Set(part + ".Type", "Sims3.SimIFace.CAS.CASPart");
 				GameStandIn.Set(part + ".Key.GroupId", group.ToString());
-				GameStandIn.Set(part + ".Key.InstanceId", ResourceUtils.HashString64(names[i - 1]).ToString());
+				GameStandIn.Set(part + ".Key.InstanceId", "0x2" + i);
+				GameStandIn.Set("Simulator.LoadXMLString.0x2" + i, "<preset/>");
 				GameStandIn.Set(part + ".CategoryFlags", "524288");
 				GameStandIn.Set(part + ".BodyType", bodyType);
 			}
@@ -142,7 +142,7 @@ namespace Sims3.UI.Tests
 				int start = CallCount();
 				Host.Execute("mouse 0x51 down");
 				Host.Execute("mouse 0x51 up");
-				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestAddCASPart({Key=" + new ResourceKey(ResourceUtils.HashString64("HairLong"), 0, group) + ", BodyType=" + bodyType));
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestAddCASPart({Key=" + new ResourceKey(0x22, 0, group) + ", BodyType=" + bodyType));
 			}
 			finally
 			{

@@ -205,23 +205,11 @@ namespace Sims3.SimIFace
 			return doc;
 		}
 
-		// The text of the Data/*.xml file whose name hashes to the key's instance id; none
-		// answers null.
+		// The text the start set under "Simulator.LoadXMLString.0xINSTANCE" for the key's instance id
+		// (a CAS part's design preset); none answers null.
 		public static string LoadXMLString(ResourceKey key)
 		{
-			string dir = Path.Combine(AppContext.BaseDirectory, "Data");
-			if (!Directory.Exists(dir))
-			{
-				return null;
-			}
-			foreach (string path in Directory.GetFiles(dir, "*.xml"))
-			{
-				if (ResourceUtils.HashString64(Path.GetFileNameWithoutExtension(path)) == key.InstanceId)
-				{
-					return File.ReadAllText(path);
-				}
-			}
-			return null;
+			return UserToolUtils.CatalogAnswer<string>("Simulator.LoadXMLString.0x" + key.InstanceId.ToString("X"), null);
 		}
 
 		// The host's frame pump: runs every task that is due in this frame once, in the order in
