@@ -121,6 +121,34 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J6: Copy town copies the save picked under the name typed and lists the copy beside its source; a name
+		// already taken shows the warning and copies nothing.
+		[Fact]
+		public void MainMenuCopiesTheTownBesideItsSource()
+		{
+			string folder = MakeSaveFolder();
+			try
+			{
+				CloseMessages(Host.ShowMainMenu());
+				Host.Execute("click 0xD6DA8D1C");
+				Host.Execute("type 2 \"Alpha copy\"");
+				Host.Execute("click 3");
+				Assert.True(Directory.Exists(Path.Combine(folder, "Alpha copy.sims3")));
+				Assert.Contains("Text 0xD6DA8F14 \"Alpha copy\"", Host.Execute("pick 0xD6DA8D05 1"));
+				Assert.Contains("Text 0xD6DA8F14 \"Beta town\"", Host.Execute("pick 0xD6DA8D05 2"));
+				Host.Execute("click 0xD6DA8D1C");
+				Host.Execute("type 2 \"alpha COPY\"");
+				string screen = Host.Execute("click 3");
+				Assert.Contains("\"Ui/Caption/GameEntry/MainMenu:DifferentName (alpha COPY)\"", screen);
+				Assert.Equal(3, Directory.GetDirectories(folder).Length);
+				CloseMessages(screen);
+			}
+			finally
+			{
+				RemoveSaveFolder(folder);
+			}
+		}
+
 		// Play for a new game with no town picked (none is the default) asks about logging in, then starts nothing.
 		[Fact]
 		public void MainMenuPlayWithNoTownPickedStartsNothing()

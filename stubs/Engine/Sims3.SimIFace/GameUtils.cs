@@ -1,4 +1,4 @@
-// Stand-in for the host: game-wide queries; only the base game is installed, the installation check refuses, no world is loaded, no mods; saves are deleted from the search's folder.
+// Stand-in for the host: game-wide queries; only the base game is installed, the installation check refuses, no world is loaded, no mods; saves are deleted and copied in the search's folder.
 using System.IO;
 
 namespace Sims3.SimIFace
@@ -82,9 +82,15 @@ namespace Sims3.SimIFace
 			return !string.IsNullOrEmpty(name) && name.IndexOfAny(kInvalidFilenameChars) < 0;
 		}
 
+		// The save's path in the search's folder; null without a folder or for a name that is no file name.
+		private static string SavePath(string saveFile)
+		{
+			return string.IsNullOrEmpty(WorldFileSearch.Folder) || !IsValidFilename(saveFile) ? null : Path.Combine(WorldFileSearch.Folder, saveFile);
+		}
+
 		public static bool DeleteSaveFile(string saveFile)
 		{
-			string path = string.IsNullOrEmpty(WorldFileSearch.Folder) || !IsValidFilename(saveFile) ? null : Path.Combine(WorldFileSearch.Folder, saveFile);
+			string path = SavePath(saveFile);
 			if (Directory.Exists(path))
 			{
 				Directory.Delete(path, true);
@@ -98,9 +104,40 @@ namespace Sims3.SimIFace
 			return false;
 		}
 
+		// Copies the save (a file or a folder) beside it under the new name, ".sims3" added unless given; false
+		// if the save is not there or a save of that name is.
 		public static bool CopySaveFile(string saveFile, string newName)
 		{
+			string from = SavePath(saveFile);
+			string to = SavePath(newName != null && newName.EndsWith(".sims3", System.StringComparison.OrdinalIgnoreCase) ? newName : newName + ".sims3");
+			if (to == null || File.Exists(to) || Directory.Exists(to))
+			{
+				return false;
+			}
+			if (File.Exists(from))
+			{
+				File.Copy(from, to);
+				return true;
+			}
+			if (Directory.Exists(from))
+			{
+				CopyFolder(from, to);
+				return true;
+			}
 			return false;
+		}
+
+		private static void CopyFolder(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from))
+			{
+				File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+			}
+			foreach (string folder in Directory.GetDirectories(from))
+			{
+				CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+			}
 		}
 
 		public static void FixSaveGameCorruptedByEP1(string saveFile)
