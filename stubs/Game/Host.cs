@@ -17,6 +17,7 @@ namespace Sims3.Game
 	public static class Host
 	{
 		public const int kFramesPerCommand = 5;
+		private const string kInteractiveLoadScreens = "LoadingScreenController.sInteractiveLoadScreens";
 		private static readonly string[] kQuitCalls = { "MainMenuModel.TransitionToQuit", "OptionsModel.QuitToWindows", "OptionsModel.QuitToWindowsAndSave", "OptionsModel.QuitToWindowsNoCheck", "OptionsModel.QuitToLauncher" };
 
 		private static readonly Dictionary<Responder.GameSubState, CASMode> kCASModes = new Dictionary<Responder.GameSubState, CASMode>
@@ -167,6 +168,11 @@ namespace Sims3.Game
 						return "Purchases stay unpaid\n";
 					}
 					GameStandIn.Set(words[1], words.Count > 2 ? words[2] : "");
+					// The game hands the loader its interactive screens (layout, findable objects) as they are set.
+					if (words[1].StartsWith(kInteractiveLoadScreens))
+					{
+						LoadingScreenController.sInteractiveLoadScreens = (List<InteractiveLoadingData>)GameStandIn.Build(typeof(List<InteractiveLoadingData>), kInteractiveLoadScreens);
+					}
 					break;
 				case "raise":
 					done = GameStandIn.Raise(words[1], words.GetRange(2, words.Count - 2).ToArray());

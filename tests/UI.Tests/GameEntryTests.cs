@@ -595,34 +595,40 @@ namespace Sims3.UI.Tests
 		[Fact]
 		public void InteractiveLoaderScoresTheObjectFound()
 		{
-			FindableObject lamp = new FindableObject { mLocalizedFindText = "Find the lamp", mButtonIds = new ulong[] { 0x100 }, mPointValue = 10 };
-			FindableObject cat = new FindableObject { mLocalizedFindText = "Find the cat", mButtonIds = new ulong[] { 0x101 }, mPointValue = 20 };
+			const string screens = "LoadingScreenController.sInteractiveLoadScreens";
+			string[] finds = { "Find the lamp", "Find the cat" };
 			try
 			{
 				DeviceConfig.SetOption("EnableInteractiveLoading", 1);
-				// The host hands the UI its interactive screens.
-				LoadingScreenController.sInteractiveLoadScreens = new List<InteractiveLoadingData>();
-				for (int i = 0; i < 2; i++)
+				// The game hands the UI two interactive screens, each with the lamp (button 0x100, 10 points) and the cat (0x101, 20).
+				Host.Execute("set " + screens + " 2");
+				Host.Execute("set " + screens + ".2 " + screens + ".1");
+				Host.Execute("set " + screens + ".1.mLayoutName InteractiveLoadingScreen");
+				Host.Execute("set " + screens + ".1.mFindables 2");
+				for (int i = 1; i <= 2; i++)
 				{
-					LoadingScreenController.sInteractiveLoadScreens.Add(new InteractiveLoadingData { mLayoutName = "InteractiveLoadingScreen", mFindables = new List<FindableObject> { lamp, cat } });
+					string find = screens + ".1.mFindables." + i;
+					Host.Execute("set " + find + ".mLocalizedFindText \"" + finds[i - 1] + "\"");
+					Host.Execute("set " + find + ".mButtonIds 1");
+					Host.Execute("set " + find + ".mButtonIds.1 " + (0xFF + i));
+					Host.Execute("set " + find + ".mPointValue " + 10 * i);
 				}
 				LoadingScreenController.ClearPointsEarned();
 				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
-				FindableObject asked = screen.Contains("\"Find the lamp\"") ? lamp : cat;
-				FindableObject other = asked == lamp ? cat : lamp;
-				Assert.Contains("Text 0xFDAE9B0 \"" + asked.mLocalizedFindText + "\"", screen);
-				screen = Host.Execute("click 0x" + other.mButtonIds[0].ToString("X"));
+				int asked = screen.Contains("\"Find the lamp\"") ? 0 : 1;
+				Assert.Contains("Text 0xFDAE9B0 \"" + finds[asked] + "\"", screen);
+				screen = Host.Execute("click 0x" + (0x101 - asked).ToString("X"));
 				Assert.StartsWith("Nothing took", screen);
 				Assert.Equal(0, LoadingScreenController.GetPointsEarnedDuringLastLoad());
-				screen = Host.Execute("click 0x" + asked.mButtonIds[0].ToString("X"));
-				Assert.Equal(asked.mPointValue, LoadingScreenController.GetPointsEarnedDuringLastLoad());
-				Assert.Contains("Text 0xFDAE9F0 \"Gameplay/Systems/InteractiveLoad:PointsEarned (" + asked.mPointValue + ")\"", screen);
-				Assert.Contains("Text 0xFDAE9B0 \"" + other.mLocalizedFindText + "\"", screen);
+				screen = Host.Execute("click 0x" + (0x100 + asked).ToString("X"));
+				Assert.Equal(10 * (asked + 1), LoadingScreenController.GetPointsEarnedDuringLastLoad());
+				Assert.Contains("Text 0xFDAE9F0 \"Gameplay/Systems/InteractiveLoad:PointsEarned (" + 10 * (asked + 1) + ")\"", screen);
+				Assert.Contains("Text 0xFDAE9B0 \"" + finds[1 - asked] + "\"", screen);
 			}
 			finally
 			{
 				LoadingScreenController.UnloadNow();
-				LoadingScreenController.sInteractiveLoadScreens = null;
+				RemoveAnswers(screens);
 				LoadingScreenController.ClearPointsEarned();
 				DeviceConfig.SetOption("EnableInteractiveLoading", 0);
 			}
