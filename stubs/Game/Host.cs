@@ -215,7 +215,11 @@ namespace Sims3.Game
 					Run(LoadLiveMode);
 					break;
 				case Responder.GameSubState.BuildMode:
-					// The game builds, buys and places blueprints over the live-mode HUD.
+					// The game builds, buys and places blueprints over the live-mode HUD; its auto-roof product is the default one unless given.
+					if (!GameStandIn.IsSet("BuildModel.GetAutoRoofProduct"))
+					{
+						GameStandIn.Set("BuildModel.GetAutoRoofProduct", new Sims3.SimIFace.BuildBuy.BuildBuyProduct());
+					}
 					Run(() => HudController.Load());
 					Run(() => BuildController.Load(lotId));
 					break;

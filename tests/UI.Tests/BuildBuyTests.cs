@@ -39,14 +39,14 @@ namespace Sims3.UI.Tests
 			return new BuildBuyProduct { CatalogName = name, Price = price };
 		}
 
-		// J15: build mode comes up on the lot, its tools open their catalogs, and leaving exits it.
+		// J15: build mode comes up on the lot, its tools open their catalogs (a door barred from a home lot
+		// greyed out), and leaving exits it.
 		[Fact]
 		public void BuildModeComesUpPicksAProductAndExits()
 		{
-			BuildBuyProduct second = Product("Door B", 250);
-			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
 			GameStandIn.Set("BuildModel.GetShowBuildProduct", "true");
-			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Door A", 100), second });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Door A", Price = 100, BuildCategoryFlags = 2, RoomTypeFlags = 0x200 });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Door B", Price = 250, BuildCategoryFlags = 2 });
 			try
 			{
 				int entered = Count("BuildModel.EnterBuildMode(7)");
@@ -56,22 +56,23 @@ namespace Sims3.UI.Tests
 				Assert.Equal(entered + 1, Count("BuildModel.EnterBuildMode(7)"));
 				Assert.DoesNotContain("Window 0x390", screen);
 				screen = Host.Execute("click 0x1005");
-				Assert.Contains("Window 0x390", screen);
-				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Assert.Matches("Window 0x390\n *ExpandableCatalogGrid 0x393\n.*\n.*\n.*\n *Window 0x0 \\[disabled\\]\n.*\n *Text 0x22 \"§100\"\n.*\n *Window 0x0\n.*\n *Text 0x22 \"§250\"", screen);
+				Host.Execute("pick 0x393 0");
+				Assert.Contains("HudModel.ShowGreyedOutTooltip(\"Ui/Caption/BuildBuy:CommercialInResidentialWarning\", (0, 0))", Calls());
 				Host.Execute("pick 0x393 1");
-				Assert.Contains("BuildModel.SelectBuildProduct(4, Door B)", Calls());
+				Assert.Equal("BuildModel.SelectBuildProduct(4, Door B)", Calls().Last(c => c.StartsWith("BuildModel.SelectBuildProduct(")));
 				Host.Execute("click 0x8FFFFA04");
 				Assert.Contains("BuildModel.ExitBuildMode()", Calls());
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
+				UserToolUtils.Products.Clear();
+				Leave("BuildModel.GetShowBuildProduct");
 			}
 		}
 
 		private static void EnterBuildMode()
 		{
-			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
 			Host.Enter(Responder.GameSubState.BuildMode, 7);
 			Host.Frames(Host.kFramesPerCommand);
 		}
@@ -110,7 +111,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+				Leave();
 			}
 		}
 
@@ -132,7 +133,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.InteriorDesignerModel.GetRequirements", "BuildModel.InteriorDesignerModel.GetRequirements.1.Label",
+				Leave("BuildModel.InteriorDesignerModel.GetRequirements", "BuildModel.InteriorDesignerModel.GetRequirements.1.Label",
 					"BuildModel.InteriorDesignerModel.GetRequirements.1.Satisfied", "BuildModel.InteriorDesignerModel.GetRequirements.2.Label");
 			}
 		}
@@ -157,7 +158,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+				Leave();
 			}
 		}
 	
@@ -259,13 +260,16 @@ namespace Sims3.UI.Tests
 		}
 
 		// J16: the catalog's filters are what BuyModel remembers: a category's subcategory kept there comes
-		// back selected when the category opens, and narrows the grid to that subcategory's products.
+		// back selected when the category opens, and narrows the grid to that subcategory's products (the
+		// engine's sofa, not its chair).
 		[Fact]
 		public void RememberedSubcategoryNarrowsTheGrid()
 		{
 			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter", "true");
 			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter.value", "2");
-			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Sofa B", 250) });
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Chair A", Price = 100, BuyCategoryFlags = 1, BuildCategoryFlags = 1, BuySubCategoryFlags = 1 });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Sofa B", Price = 250, BuyCategoryFlags = 1, BuildCategoryFlags = 1, BuySubCategoryFlags = 2 });
 			try
 			{
 				EnterBuyModeSettled();
@@ -275,10 +279,13 @@ namespace Sims3.UI.Tests
 				Assert.Matches("TabContainer 0x2302\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460 \\[selected\\]", screen);
 				Assert.StartsWith("StoreUI.GetBBFeaturedStoreItems(1, 4026531839, 2, ", Calls().Last(c => c.StartsWith("StoreUI.GetBBFeaturedStoreItems(")));
 				Assert.Equal("BuyModel.SetLastSubCategoryFilter(1, 2, 18446744073709551615)", Calls().Last(c => c.StartsWith("BuyModel.SetLastSubCategoryFilter(")));
+				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Assert.DoesNotContain("Text 0x22 \"§100\"", screen);
 			}
 			finally
 			{
-				Leave("BuyModel.GetLastSubCategoryFilter", "BuyModel.GetLastSubCategoryFilter.value", "StoreUI.GetBBFeaturedStoreItems");
+				UserToolUtils.Products.Clear();
+				Leave("BuyModel.GetLastSubCategoryFilter", "BuyModel.GetLastSubCategoryFilter.value", "BuyModel.GetShowBuyProduct");
 			}
 		}
 
