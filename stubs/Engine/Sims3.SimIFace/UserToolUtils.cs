@@ -240,9 +240,18 @@ namespace Sims3.SimIFace
 		// Whether the lot holds a placed blueprint (only a test sets it).
 		public static bool BlueprintOnLot;
 
+		// A product is listed when it shares a bit with each mask: the buy and build categories, the subcategory, the second
+		// subcategory and the room subcategory; a mask of every bit lists every product.
 		public static List<object> GetObjectProductListFiltered(uint buyCategoryFlags, uint buildCategoryFlags, ulong buySubCategoryFlags, ulong buySubCategory2Flags, ulong buyRoomSubCategoryFlags, ulong filterFlags, uint roomTypeFlags, uint roomTypeFlagsToExclude, uint flags)
 		{
-			return CatalogAnswer("UserToolUtils.Products", Products).FindAll(p => (p.BuyCategoryFlags & buyCategoryFlags) != 0 && (p.BuildCategoryFlags & buildCategoryFlags) != 0).ConvertAll(p => (object)p);
+			return CatalogAnswer("UserToolUtils.Products", Products).FindAll(p => InMask(p.BuyCategoryFlags, buyCategoryFlags, uint.MaxValue) && InMask(p.BuildCategoryFlags, buildCategoryFlags, uint.MaxValue)
+				&& InMask(p.BuySubCategoryFlags, buySubCategoryFlags, ulong.MaxValue) && InMask(p.BuySubCategory2Flags, buySubCategory2Flags, ulong.MaxValue)
+				&& InMask(p.BuyRoomSubCategoryFlags, buyRoomSubCategoryFlags, ulong.MaxValue)).ConvertAll(p => (object)p);
+		}
+
+		private static bool InMask(ulong productFlags, ulong mask, ulong every)
+		{
+			return mask == every || (productFlags & mask) != 0;
 		}
 
 		public static uint[] GetObjectProductPresetIdList(ResourceKey productKey)
