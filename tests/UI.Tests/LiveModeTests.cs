@@ -178,9 +178,9 @@ namespace Sims3.UI.Tests
 				"Tree.mRoot.mChildren=1", "Tree.mRoot.mChildren.1.mName=Eat"
 			}, screen =>
 			{
-				Host.Execute("mouse 0x34B248B down");
-				Host.Execute("mouse 0x34B248B up");
-				Assert.StartsWith("HudModel.ForwardGameplayClickEvent({mX=0, mY=0, mObjectId=42, mObjectType=Object, mWorldPos=(3, 0, 0),", Last("HudModel.ForwardGameplayClickEvent("));
+				Host.Execute("mouse 0x34B248B down 100 120");
+				Host.Execute("mouse 0x34B248B up 100 120");
+				Assert.StartsWith("HudModel.ForwardGameplayClickEvent({mX=100, mY=120, mObjectId=42, mObjectType=Object, mWorldPos=(3, 0, 0),", Last("HudModel.ForwardGameplayClickEvent("));
 				int clicks = Count("HudModel.ForwardGameplayClickEvent(");
 				Assert.Contains("\"Eat\"", Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position"));
 				Assert.DoesNotContain("\"Eat\"", Host.Execute("mouse 0x34B248B up"));
@@ -190,14 +190,15 @@ namespace Sims3.UI.Tests
 
 		// J25: two map tags come up through the model's event, each in the map tag layer, on its
 		// object; a right click on the rabbit hole's tag focuses the camera on it, on the sim's on its
-		// position; a tag removed through the model goes.
+		// place (the top middle of the bounds the engine gives); a tag removed through the model goes.
 		[Fact]
 		public void MapTagsComeAndGoAndFocusTheCamera()
 		{
 			InLiveMode(new[]
 			{
 				"MapTagsModel.GetAdditionalRabbitHoleIconKeys=null", "Sim.TagType=NPCSim", "Sim.AlwaysShow=true", "Sim.IsActive=true", "Sim.ObjectGuid=21",
-				"Hole.TagType=RabbitHole", "Hole.AlwaysShow=true", "Hole.IsActive=true", "Hole.ObjectGuid=31"
+				"Hole.TagType=RabbitHole", "Hole.AlwaysShow=true", "Hole.IsActive=true", "Hole.ObjectGuid=31",
+				"UIManager.GetMapTagInfo.bbMin.x=2", "UIManager.GetMapTagInfo.bbMax.x=4", "UIManager.GetMapTagInfo.bbMax.y=4", "UIManager.GetMapTagInfo.bbMax.z=6"
 			}, screen =>
 			{
 				Host.Execute("raise MapTagsModel.MapTagAdded Sim");
@@ -209,7 +210,7 @@ namespace Sims3.UI.Tests
 				screen = Host.Execute("raise MapTagsModel.MapTagRemoved Hole");
 				Assert.Single(Regex.Matches(screen, "MapTagWin 0x0"));
 				Host.Execute("mouse 0x10 rightup");
-				Assert.StartsWith("CameraModel.FocusOnGivenPosition(", Last("CameraModel.Focus"));
+				Assert.StartsWith("CameraModel.FocusOnGivenPosition((3, 4, 3), ", Last("CameraModel.Focus"));
 				// A left click asks the tag alone, and moves no camera.
 				int focuses = Count("CameraModel.Focus");
 				int clicks = Count("Sim.ClickedOn(");

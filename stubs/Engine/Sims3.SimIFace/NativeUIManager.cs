@@ -1674,15 +1674,22 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// The bounds of a map tag's lot or object: what the host gives as "UIManager.GetMapTagInfo.bbMin" and ".bbMax", else none.
 		public bool GetMapTagInfo(ulong objectId, ref Vector3 bbMin, ref Vector3 bbMax)
 		{
-			return false;
+			object min = HostAnswer?.Invoke("UIManager.GetMapTagInfo.bbMin", typeof(Vector3)), max = HostAnswer?.Invoke("UIManager.GetMapTagInfo.bbMax", typeof(Vector3));
+			bbMin = (Vector3)(min ?? bbMin);
+			bbMax = (Vector3)(max ?? bbMax);
+			return min != null || max != null;
 		}
 
-		// What lies under the cursor in the scene: what the host gives as "UIManager.GetPickInfo.ARGUMENT"
-		// (objectId, objectType, worldPos), else nothing.
+		// What lies under the cursor in the scene: the cursor's place in the window, and what the host gives as
+		// "UIManager.GetPickInfo.ARGUMENT" (objectId, objectType, worldPos), else nothing.
 		public void GetPickInfo(uint winHandle, ref int x, ref int y, ref ulong objectId, ref uint objectType, ref Vector3 worldPos, ref Vector3 displayPos, ref int casId)
 		{
+			Vector2 cursor = WindowScreenTransform(winHandle, mCursor, false);
+			x = (int)cursor.x;
+			y = (int)cursor.y;
 			if (HostAnswer != null)
 			{
 				objectId = (ulong)(HostAnswer("UIManager.GetPickInfo.objectId", typeof(ulong)) ?? objectId);
