@@ -84,6 +84,27 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.StringInputDialog.Show => \n", screen);
 		}
 
+		// J4: the prompt of several lines answers the lines typed.
+		[Fact]
+		public void MultiLineInputAnswersTheLinesTyped()
+		{
+			string screen = Run("call Sims3.UI.StringInputDialog.Show \"Bio\" \"About you\" \"\" false true", "type 2 \"Likes cats\\nand dogs\"");
+			Assert.Contains("Text 0x5 \"Bio\"", screen);
+			screen = Run("click 3");
+			Assert.Contains("Sims3.UI.StringInputDialog.Show => Likes cats\\nand dogs\n", screen);
+		}
+
+		// J4: the two-text prompt answers both texts typed, its OK disabled while the first is empty.
+		[Fact]
+		public void TwoStringInputAnswersBothTextsTyped()
+		{
+			string screen = Run("call Sims3.UI.TwoStringInputDialog.Show Share Name About \"\" \"\" \"\" \"\" true", "type 5 \"By the sea\"");
+			Assert.Contains("Text 0x6 \"About\"", screen);
+			Assert.Contains("Button 0x3 \"OK\" [disabled]", screen);
+			screen = Run("type 2 Villa", "click 3");
+			Assert.Contains("Sims3.UI.TwoStringInputDialog.Show => [\"Villa\", \"By the sea\"]\n", screen);
+		}
+
 		// The two- and three-button prompts answer the button clicked; "don't show again" is kept beside the button.
 		[Theory]
 		[InlineData("TwoButtonDialog.Show \"Go?\" Yes No", "click 2", "True")]
