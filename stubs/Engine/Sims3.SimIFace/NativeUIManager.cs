@@ -177,7 +177,8 @@ namespace Sims3.SimIFace
 				button.Props[kPropButtonState] = state | kButtonSelected;
 			}
 			uint selected = (Get<uint>(button, kPropButtonState) & kButtonSelected) != 0 ? 1u : 0u;
-			return Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
+			Send(button.Handle, kEventClick, (int)id, (int)Get<uint>(button, kPropCommandID), (int)selected, 0, null);
+			return true;
 		}
 
 		// A message of the engine's store and online services, through the store callback.
@@ -210,14 +211,20 @@ namespace Sims3.SimIFace
 				return false;
 			}
 			edit.Props[kPropCaption] = text;
-			return Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
+			Send(edit.Handle, kEventTextChange, (int)id, text.Length, 0, 0, text);
+			return true;
 		}
 
 		// Enter pressed in a text edit accepts its text.
 		public bool Enter(uint id)
 		{
 			Node edit = Find(id);
-			return edit != null && Send(edit.Handle, kEventTextAccept, (int)id, 0, 0, 0, null);
+			if (edit == null)
+			{
+				return false;
+			}
+			Send(edit.Handle, kEventTextAccept, (int)id, 0, 0, 0, null);
+			return true;
 		}
 
 		public bool Pick(uint id, int index)
@@ -234,19 +241,21 @@ namespace Sims3.SimIFace
 			if (node.ClassId == kClassIds["ComboBox"])
 			{
 				node.Selection = index;
-				return Send(node.Handle, kEventComboChange, (int)Get<uint>(node, kPropID), index, 0, 0, null);
+				Send(node.Handle, kEventComboChange, (int)Get<uint>(node, kPropID), index, 0, 0, null);
+				return true;
 			}
 			int columns = Math.Max(1, (int)Get<uint>(node, kPropGridColumns));
 			int column = index % columns, row = index / columns;
 			node.Selected.Clear();
 			node.Selected.Add(Cell(column, row));
-			bool handled = Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
-			handled = Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null) || handled;
+			Send(node.Handle, kEventGridSelection, (int)Get<uint>(node, kPropID), index, 0, 0, null);
+			Send(node.Handle, kEventGridClick, column, row, (int)kCellArea, kMouseLeft, null);
 			// The button comes up over the middle of the cell.
 			Rect gutter = Get<Rect>(node, kPropGridGutter);
 			float width = Get<float>(node, kPropGridColumnWidth), height = Get<float>(node, kPropGridRowHeight);
 			Vector2 point = new Vector2(gutter.TopLeft.x + (column - node.FirstColumn + 0.5f) * width, gutter.TopLeft.y + (row - node.FirstRow + 0.5f) * height);
-			return Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y) || handled;
+			Send(node, kEventMouseUp, node, (int)kMouseLeft, 0, 0, point.x, null, point.y);
+			return true;
 		}
 
 		public bool Slide(uint parentId, uint id, int value)
@@ -258,22 +267,24 @@ namespace Sims3.SimIFace
 			}
 			int old = (int)Get<uint>(slider, kPropSliderValue);
 			slider.Props[kPropSliderValue] = (uint)value;
-			return Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
+			Send(slider.Handle, kEventSliderChange, (int)id, old, value, 0, null);
+			return true;
 		}
 
 		// The left (or right) mouse button goes down or up (or the mouse moves) over the control with
 		// that ID (inside the window with parentId, if not 0; under the point, if one is given, where the
-		// cursor goes); a window that holds the mouse capture gets it wherever it is.
+		// cursor goes, else over its middle); a window that holds the mouse capture gets it wherever it is.
 		public bool Mouse(uint parentId, uint id, uint eventType, bool right, Vector2? position)
 		{
-			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? Find(parentId, id, position);
-			if (position != null)
+			Node over = Find(parentId, id, position);
+			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? over;
+			if (position != null || over != null)
 			{
-				mCursor = position.Value;
+				mCursor = position ?? GetPhysicalArea(over.Handle).Center();
 			}
 			if (node == null || mEventCallback == null || !node.Events.Contains(eventType))
 			{
-				return false;
+				return node != null;
 			}
 			// The pointer comes over the control first: it takes the mouse focus.
 			Send(node, kEventFocusAcquired, node, 0, 0, 0, 0f, null);
@@ -374,16 +385,16 @@ namespace Sims3.SimIFace
 			text.Append('\n').Append(children);
 		}
 
-		// The newest visible, enabled window with that control ID, in the modal window first.
+		// The newest visible, enabled window with that control ID, in the modal window only while one is up.
 		private Node Find(uint id)
 		{
 			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0;
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
-			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
+			return FindIn(modal ?? mMain, match);
 		}
 
 		// The newest visible control with that ID inside the newest window with parentId (if not 0; else
-		// the modal dialog's first) and under the point (if given).
+		// in the modal dialog only, while one is up) and under the point (if given).
 		private Node Find(uint parentId, uint id, Vector2? position)
 		{
 			if (parentId == 0 && position == null)
@@ -398,7 +409,7 @@ namespace Sims3.SimIFace
 				return parent != null ? FindIn(parent, match) : null;
 			}
 			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
-			return (modal != null ? FindIn(modal, match) : null) ?? FindIn(mMain, match);
+			return FindIn(modal ?? mMain, match);
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
