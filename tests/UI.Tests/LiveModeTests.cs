@@ -583,7 +583,7 @@ namespace Sims3.UI.Tests
 		}
 		// Points at a spot on screen until the tooltip layer shows the text, as the tooltip manager
 		// brings it up after its delay; then takes the pointer away.
-		private static string Hover(Vector2 spot, string text)
+		internal static string Hover(Vector2 spot, string text)
 		{
 			Host.NativeUI.SetCursorPosition(spot);
 			string screen = Host.Frames(1);

@@ -637,6 +637,32 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// J31: signed in, the book lists the wall's challenge ad but not its plain post; accepting the ad asks the game
+		// for an open travel slot; with none open, the ad's Accept and "send a sim" are disabled and say so on hover.
+		[Fact]
+		public void PassportChallengeAdNeedsAnOpenTravelSlot()
+		{
+			OnlineFeatures.SignedIn = true;
+			Set("HudModel.SimImageCache.made", "1", "PassportModel.GetAllPassportEligibleSims", "1", "PassportModel.CanHouseholdSendASim", "true",
+				"PassportModel.RequestPassportHWA.callback", "null", "Wall.GetNumberOfWallPosts", "2", "Wall.GetWallPostXroadsID.1", "41",
+				"Wall.GetWallPostXroadsID.2", "42", "Wall.GetWallPostType.41", "PASSPORT_CHALLENGE_XROADS_CHALLENGE", "Wall.GetWallPostNucleusID.41", "7",
+				"Wall.GetWallPostNucleusID.42", "7", "Wall.GetWallPostText.41", "Cook in Paris", "Wall.GetWallPostText.42", "Hello");
+			InLiveMode(() =>
+			{
+				string screen = Host.Execute("call Sims3.UI.PassportBookController.Show");
+				Assert.Contains("Text 0xC219373 \"Cook in Paris\"", screen);
+				Assert.DoesNotContain("\"Hello\"", screen);
+				Adds("PassportModel.VerifyUserHasOpenSendSlot()", "click 0xC85D4A0");
+				Host.Execute("click 0xC413D00");
+				Set("Passport.GetAvailableTravelSlot", "6");
+				screen = Host.Execute("call Sims3.UI.PassportBookController.Show");
+				Assert.Contains("Button 0xC85D4A0 \"Accept\" [disabled]", screen);
+				Assert.Contains("Button 0xC511901 \"Send a sim\" [disabled]", screen);
+				Assert.Contains("\"Ui/Tooltip/Passport:NoFreeSlots\"", LiveModeTests.Hover(new Vector2(100f, 140f), "NoFreeSlots"));
+				Host.Execute("click 0xC413D00");
+			});
+		}
+
 		// J28: signed in, the dashboard lists the two downloads of the store's manifest; restarting the second posts
 		// its address to the launcher and shows it downloading.
 		[Fact]

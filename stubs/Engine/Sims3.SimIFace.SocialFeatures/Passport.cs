@@ -1,11 +1,12 @@
-// Stand-in for the host: the online passport (travel) service. Offline: no passports, no messages.
+// Stand-in for the host: the online passport (travel) service. Offline: no passports, no messages. The travel slot
+// open is what the start set under "Passport.GetAvailableTravelSlot" (6: none), else the first.
 namespace Sims3.SimIFace.SocialFeatures
 {
 	public static class Passport
 	{
 		public static PASSPORTSLOT GetAvailableTravelSlot()
 		{
-			return default(PASSPORTSLOT);
+			return UserToolUtils.CatalogAnswer("Passport.GetAvailableTravelSlot", default(PASSPORTSLOT));
 		}
 
 		// -1 is no host.

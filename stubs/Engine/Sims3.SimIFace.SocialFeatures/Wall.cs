@@ -1,5 +1,5 @@
 // Stand-in for the host: online walls, posts and comments. Offline: every wall is empty and nothing is sent; signed in, the
-// wall's posts (their count, the K-th post's id, a post's text and author) are what the online service holds
+// wall's posts (their count, the K-th post's id, a post's type, text, author and author's id) are what the online service holds
 // (OnlineFeatures.Ask), and the comments sent to a post are kept and come back as its comments.
 using System.Collections.Generic;
 
@@ -27,7 +27,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static uint GetWallPostType(long nucleusId, long postId)
 		{
-			return 0;
+			return (uint)OnlineFeatures.Ask("Wall.GetWallPostType." + postId, CROSSROADSWALLPOSTTYPE.CROSSROADSWALLPOST_PLAIN);
 		}
 
 		public static string GetWallPostText(long nucleusId, long postId)
@@ -52,7 +52,7 @@ namespace Sims3.SimIFace.SocialFeatures
 
 		public static long GetWallPostNucleusID(long nucleusId, long postId)
 		{
-			return 0;
+			return OnlineFeatures.Ask("Wall.GetWallPostNucleusID." + postId, 0L);
 		}
 
 		public static uint GetWallPostTime(long nucleusId, long postId)
