@@ -224,14 +224,17 @@ namespace Sims3.Game
 					// The game builds, buys and places blueprints over the live-mode HUD.
 					Run(() => HudController.Load());
 					Run(() => BuildController.Load(lotId));
+					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BuyMode:
 					Run(() => HudController.Load());
 					Run(() => BuyController.Load(lotId));
+					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BluePrint:
 					Run(() => HudController.Load());
 					Run(() => BlueprintController.Load(lotId));
+					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.ShoppingMode:
 					RunEntry(state, typeof(ShoppingController).GetMethod("Load"));
@@ -277,14 +280,17 @@ namespace Sims3.Game
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
 					HudController.Unload();
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BuyMode:
 					BuyController.Unload();
 					HudController.Unload();
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
 					HudController.Unload();
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.ShoppingMode:
 					ShoppingController.Unload();
@@ -342,6 +348,17 @@ namespace Sims3.Game
 			NotificationManager.Load();
 			Simulator.DestroyObject(sMapTags);
 			sMapTags = Simulator.AddObject(new MapTagController());
+		}
+
+		// The game's build, buy and blueprint states send the scene window's input (keys, mouse) to the user tools.
+		private static void ForwardSceneToUserTools()
+		{
+			if (!sSceneReady)
+			{
+				UIManager.GetSceneWindow().Init();
+				sSceneReady = true;
+			}
+			UIManager.GetSceneWindow().StartForwardingEventsToUserTools();
 		}
 
 		// The game acts on the pie menu item picked.

@@ -95,6 +95,31 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J38: the snapshot key in build mode flashes the camera and leaves the snapshot's path; the flash of the next
+		// snapshot tells where the first was left, once.
+		[Fact]
+		public void SnapshotKeyLeavesAPathTheNextFlashTellsOnce()
+		{
+			EnterBuildMode();
+			try
+			{
+				Host.Execute("trigger 0x02551101");
+				string notice = "LocalizationModel.LocalizeString(\"Ui/Feedback/Video:SnapshotTaken\", [\"" + SimIFace.VideoRecording.VideoRecorder.LastSnapshotPath + "\"])";
+				Assert.NotEmpty(SimIFace.VideoRecording.VideoRecorder.LastSnapshotPath);
+				Assert.Equal(0, Count(notice));
+				Host.Execute("frames 20");
+				Host.Execute("trigger 0x02551101");
+				Assert.Equal(1, Count(notice));
+				Host.Execute("frames 20");
+				Host.Execute("trigger 0x02551101");
+				Assert.Equal(1, Count(notice));
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+			}
+		}
+
 		// The walls tool starts on the wall create tool; the room create button takes its place.
 		[Fact]
 		public void WallCreateButtonSetsTheWallTool()

@@ -1,5 +1,8 @@
 // Stand-in for the host: the engine's video recorder and snapshot taker. It records nothing, but keeps whether it
-// was started or stopped and reports each change.
+// was started or stopped and reports each change; a snapshot renders no image, but leaves its path (the snapshot's
+// file name, numbered, in the folder "Screenshots") as the last one to show.
+using System.IO;
+
 namespace Sims3.SimIFace.VideoRecording
 {
 	public static class VideoRecorder
@@ -28,11 +31,15 @@ namespace Sims3.SimIFace.VideoRecording
 			}
 		}
 
+		private const string kSnapshotFolder = "Screenshots";
+		private static string sLastSnapshotPath = string.Empty;
+		private static int sSnapshots;
+
 		public static string LastSnapshotPath
 		{
 			get
 			{
-				return string.Empty;
+				return sLastSnapshotPath;
 			}
 		}
 
@@ -54,6 +61,8 @@ namespace Sims3.SimIFace.VideoRecording
 
 		public static void TakeSnapshot()
 		{
+			sLastSnapshotPath = Path.Combine(kSnapshotFolder, SnapshotFileName + "_" + ++sSnapshots + ".png");
+			ShowLastSnapshotPath = true;
 		}
 	}
 }

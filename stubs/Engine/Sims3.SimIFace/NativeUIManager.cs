@@ -1598,6 +1598,8 @@ namespace Sims3.SimIFace
 			uint handle = NewNode(0).Handle;
 			Hook hook = new Hook();
 			hook.Window = winHandle;
+			// A hook of manual activation (2) takes triggers only once it is activated.
+			hook.Active = activationMode != 2;
 			mHooks[handle] = hook;
 			return handle;
 		}
