@@ -584,7 +584,7 @@ namespace Sims3.UI.Tests
 		}
 		// Points at a control until the tooltip layer shows the text, as the tooltip manager
 		// brings it up after its delay; then takes the pointer away.
-		private static string Hover(string id, string text)
+		internal static string Hover(string id, string text)
 		{
 			string screen = Host.Execute("mouse " + id + " move");
 			System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
