@@ -50,7 +50,28 @@ namespace Sims3.Game
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
 			// Signed in, the online service holds what was set under its query's name.
 			OnlineFeatures.Service = (query, type) => GameStandIn.IsSet(query) ? GameStandIn.Build(type, query) : null;
+			UserToolUtils.OnCollectionChanged += LoadCollections;
 			UIManager.GetMainWindow();
+		}
+
+		// The game's collection info follows the engine's collections: one created or renamed there is named so in it.
+		private static void LoadCollections()
+		{
+			const string data = "BuyModel.CollectionInfo.CollectionData";
+			object given;
+			int count = GameStandIn.Answers.TryGetValue(data, out given) ? int.Parse(given.ToString(), CultureInfo.InvariantCulture) : 0;
+			foreach (KeyValuePair<ulong, string> collection in UserToolUtils.CollectionNames)
+			{
+				string id = collection.Key.ToString(CultureInfo.InvariantCulture);
+				int item = Enumerable.Range(1, count).FirstOrDefault(k => GameStandIn.Answers.TryGetValue(data + "." + k + ".CollectionId", out given) && given.ToString() == id);
+				if (item == 0)
+				{
+					item = ++count;
+					GameStandIn.Set(data, count.ToString(CultureInfo.InvariantCulture));
+					GameStandIn.Set(data + "." + item + ".CollectionId", id);
+				}
+				GameStandIn.Set(data + "." + item + ".CollectionName", collection.Value);
+			}
 		}
 
 		// The game loads the main menu's layout itself; its root is the MainMenu custom control.

@@ -349,12 +349,15 @@ namespace Sims3.UI.Tests
 				Assert.Single(UserToolUtils.CollectionNames);
 				Host.Execute("click 35");
 				Assert.Empty(UserToolUtils.CollectionNames);
-				// The first collection, renamed, is saved under its id.
+				// The first collection, renamed, is saved under its id; the game's collections follow, so edited
+				// again it shows its new name.
 				Host.Execute("pick 0x412 0");
 				Assert.Contains("TextEdit 0x24 \"Kitchen\"", Host.Execute("click 0x415"));
 				Host.Execute("type 36 Pantry");
 				Host.Execute("click 34");
 				Assert.Equal("Pantry", UserToolUtils.CollectionNames[11]);
+				Assert.Contains("TextEdit 0x24 \"Pantry\"", Host.Execute("click 0x415"));
+				Host.Execute("click 35");
 				Host.Execute("click 0x413");
 				Host.Execute("click 2");
 				Assert.Equal(new ulong[] { 11, 12 }, UserToolUtils.CollectionOrder);

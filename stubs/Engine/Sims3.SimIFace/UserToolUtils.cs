@@ -304,20 +304,32 @@ namespace Sims3.SimIFace
 		public static ulong[] CollectionOrder = new ulong[0];
 		private static ulong sLastCollectionId = 0x1000;
 
+		// A change asked with notify is reported to those listening (the game's collection info, the catalogs).
 		public static ulong CreateNewCollection(string name, uint productVersion, ResourceKey iconKey, bool notify)
 		{
 			CollectionNames[++sLastCollectionId] = name;
+			CollectionChanged(notify);
 			return sLastCollectionId;
 		}
 
 		public static void ModifyCollectionInfo(ulong collectionId, string name, uint productVersion, ResourceKey iconKey, bool notify)
 		{
 			CollectionNames[collectionId] = name;
+			CollectionChanged(notify);
 		}
 
 		public static void DeleteCollection(ulong collectionId, bool notify)
 		{
 			CollectionNames.Remove(collectionId);
+			CollectionChanged(notify);
+		}
+
+		private static void CollectionChanged(bool notify)
+		{
+			if (notify)
+			{
+				OnCollectionChanged?.Invoke();
+			}
 		}
 
 		public static void SetCollectionOrder(ulong[] collectionIds)
