@@ -128,7 +128,7 @@ namespace Sims3.Game
 			{
 				return Build(returnType, key);
 			}
-			if (member == "LocalizeString")
+			if (member == "LocalizeString" || member == "FillInTokens")
 			{
 				return Localized(args);
 			}

@@ -6,11 +6,11 @@ namespace Sims3.SimIFace.BuildBuy
 {
 	public class BuildBuyPreset
 	{
-		public BuildBuyProduct Product { get; }
-		public uint ID { get; }
-		public uint Subsort { get; }
-		public ResourceKey KeyForThumbnail { get; }
-		public ResourceKeyContentCategory ContentCategory { get; }
+		public BuildBuyProduct Product { get; set; }
+		public uint ID { get; set; }
+		public uint Subsort { get; set; }
+		public ResourceKey KeyForThumbnail { get; set; }
+		public ResourceKeyContentCategory ContentCategory { get; set; }
 
 		public void Delete()
 		{

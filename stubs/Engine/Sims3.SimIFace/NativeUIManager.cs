@@ -1716,9 +1716,10 @@ namespace Sims3.SimIFace
 			return "";
 		}
 
+		// A colour picker swatch's colours (ARGB): what the host gives as "UIManager.GetColorPickerSwatches", else none.
 		public uint[] GetColorPickerSwatches(ulong id)
 		{
-			return new uint[0];
+			return (uint[])(HostAnswer?.Invoke("UIManager.GetColorPickerSwatches", typeof(uint[])) ?? new uint[0]);
 		}
 
 		public bool SendBrowserCommand(uint command)

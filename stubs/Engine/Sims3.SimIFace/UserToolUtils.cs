@@ -270,9 +270,10 @@ namespace Sims3.SimIFace
 			return new List<object>();
 		}
 
+		// The wall pattern presets the engine has loaded: what the start answers under "UserToolUtils.WallPatterns".
 		public static List<object> GetWallPatternPresetListByType(uint category)
 		{
-			return new List<object>();
+			return CatalogAnswer("UserToolUtils.WallPatterns", new List<BuildBuyPreset>()).ConvertAll(p => (object)p);
 		}
 
 		public static List<object> GetRoofProductList(bool diagonal)
