@@ -422,6 +422,153 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CAPColoringTMH", screen);
 		}
 
+		// J11: the pet face sheets (face and body, eyes, snout) list the model's two presets for their region;
+		// the second picked is set on the pet at full strength.
+		[Theory]
+		[InlineData("0x40F22210", "0x218491F2")]
+		[InlineData("0x40F22212", "0x9D82E71")]
+		[InlineData("0x40F22213", "0x8AA8B201")]
+		public void PetFaceSheetSetsTheSecondPresetPicked(string tab, string grid)
+		{
+			GameStandIn.Set("CASModel.Species", "Dog");
+			GameStandIn.Set("CASModel.GetPresetBlendsForRegion", "2");
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("CASModel.GetPresetBlendsForRegion." + i + ".Type", typeof(CompoundBlend).FullName);
+				GameStandIn.Set("CASModel.GetPresetBlendsForRegion." + i + ".key.InstanceId", (0x30 + i).ToString());
+			}
+			GameStandIn.Set("CASModel.GetWornParts(EyeColor)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(EyeColor).1.Key.InstanceId", "0x41");
+			Host.Execute("state CASFullMode");
+			Host.Execute("click 0x777002");
+			string screen = Host.Execute("click " + tab);
+			Assert.Equal(2, screen.Split("CustomContentIcon 0x23").Length - 1);
+			int start = CallCount();
+			Host.Execute("pick " + grid + " 1");
+			Assert.Contains("CASModel.RequestSetBlendAmount(CASModel.GetPresetBlendsForRegion.2(), 1)", CallsSince(start));
+		}
+
+		// J11: the advanced face and body editor opened from the face sheet shows the eyes' two colour presets
+		// when the eyes are picked on its map; the second picked is committed to the worn eye colour part.
+		[Fact]
+		public void AdvancedPetEditorCommitsTheSecondEyeColourPreset()
+		{
+			GameStandIn.Set("CASModel.Species", "Dog");
+			GameStandIn.Set("CASModel.GetWornParts(EyeColor)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(EyeColor).1.Key.InstanceId", "0x41");
+			GameStandIn.Set("CASModel.GetVisibleCASParts(EyeColor)", "1");
+			GameStandIn.Set("CASModel.GetVisibleCASParts(EyeColor).1.Type", typeof(CASPart).FullName);
+			GameStandIn.Set("CASModel.GetVisibleCASParts(EyeColor).1.Key.InstanceId", "0x41");
+			GameStandIn.Set("CASUtils.PartDataGetPreset", "2");
+			GameStandIn.Set("CASUtils.PartDataGetPreset.1", "<preset>Green</preset>");
+			GameStandIn.Set("CASUtils.PartDataGetPreset.2", "<preset>Blue</preset>");
+			try
+			{
+				Host.Execute("state CASFullMode");
+				Host.Execute("click 0x777002");
+				Host.Execute("click 0x40F22210");
+				Assert.Contains("CAPFBDAdvanced 0x0", Host.Execute("click 0x218491F3"));
+				Host.Execute("click 0x3D01013");
+				string screen = Host.Execute("click 9");
+				Assert.Contains("Text 0x3D01016 \"Eyes\"", screen);
+				Assert.Equal(2, screen.Split("CustomContentIcon 0x21").Length - 1);
+				int start = CallCount();
+				Host.Execute("pick 0x3D01081 1");
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestCommitPresetToPart({Key=" + new ResourceKey(0x41, 0, 0)) && c.EndsWith(", \"<preset>Blue</preset>\")"));
+			}
+			finally
+			{
+				GameStandIn.Answers.Remove("CASUtils.PartDataGetPreset");
+				GameStandIn.Answers.Remove("CASUtils.PartDataGetPreset.1");
+				GameStandIn.Answers.Remove("CASUtils.PartDataGetPreset.2");
+			}
+		}
+
+		// A colour picker's swatch from the engine: red, then green, the rest black.
+		private static void SetSwatch()
+		{
+			GameStandIn.Set("UIManager.GetColorPickerSwatches", "100");
+			GameStandIn.Set("UIManager.GetColorPickerSwatches.1", "0xFFFF0000");
+			GameStandIn.Set("UIManager.GetColorPickerSwatches.2", "0xFF00FF00");
+		}
+
+		private static void RemoveSwatch()
+		{
+			foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("UIManager.GetColorPickerSwatches")).ToList())
+			{
+				GameStandIn.Answers.Remove(key);
+			}
+		}
+
+		// J11: a unicorn's beard colours open in the multi-colour picker, one channel each; the second swatch
+		// picked for the second channel is the second colour the model is given, and OK commits it.
+		[Fact]
+		public void UnicornBeardPickerGivesTheSwatchPickedToItsChannel()
+		{
+			GameStandIn.Set("CASModel.Species", "Horse");
+			GameStandIn.Set("CASModel.IsUnicorn", "true");
+			GameStandIn.Set("CASModel.GetWornParts(HairDefault)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(HairDefault).1.Key.InstanceId", "0x61");
+			GameStandIn.Set("CASModel.GetWornParts(HairDefault).1.BodyType", "HairDefault");
+			SetSwatch();
+			try
+			{
+				Host.Execute("state CASFullMode");
+				Host.Execute("click 0x777004");
+				Host.Execute("click 0x05DB9C0F");
+				Host.Execute("click 0x5DBB950");
+				Assert.Contains("Button 0x27 \"Channel 4\"", Host.Frames(1));
+				Host.Execute("mouse 0x25 down");
+				Host.Execute("mouse 0x25 up");
+				int start = CallCount();
+				Host.Execute("pick 0x72C62D21 1");
+				string colours = "[FF000000, FF00FF00, FF000000, FF000000]";
+				Assert.Contains("CASModel.RequestSetAllHairColor(HairDefault, " + colours + ", False, 00000000, False)", CallsSince(start));
+				Host.Execute("click 0x31");
+				Assert.Contains("CASModel.RequestSetAllHairColor(HairDefault, " + colours + ", False, 00000000, True)", CallsSince(start));
+			}
+			finally
+			{
+				RemoveSwatch();
+			}
+		}
+
+		// J11: the coat sheet's colour picker shifts the coat to the hue of the swatch picked, the second one
+		// (green) here, and OK commits the shift.
+		[Fact]
+		public void CoatColourPickerShiftsToTheSwatchPicked()
+		{
+			string entry = "CASModel.GetDesignPresetEntry";
+			GameStandIn.Set("CASModel.Species", "Dog");
+			GameStandIn.Set("CASModel.GetWornParts(WholeBody)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(WholeBody).1.Key.InstanceId", "0x51");
+			GameStandIn.Set(entry + ".key", "Coat");
+			GameStandIn.Set(entry + ".value", "1");
+			GameStandIn.Set(entry + ".value.1.Key", "Coat");
+			GameStandIn.Set(entry + ".value.1.Variables", "2");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Name", "Color1 Enabled");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Value", "true");
+			GameStandIn.Set(entry + ".value.1.Variables.2.Name", "Color1");
+			GameStandIn.Set(entry + ".value.1.Variables.2.Value", "0.2,0.4,0.6,1");
+			SetSwatch();
+			try
+			{
+				Host.Execute("state CASFullMode");
+				Host.Execute("click 0x777004");
+				Host.Execute("click 0x05DBB950");
+				Assert.Contains("Text 0x25 \"Ui/Caption/CAS/CAP/CCM:CoatShift\"", Host.Frames(1));
+				int start = CallCount();
+				Host.Execute("pick 0x72C62D21 1");
+				Host.Execute("click 0x31");
+				string part = "{Key=" + new ResourceKey(0x51, 0, 0);
+				Assert.Contains(CallsSince(start), c => c.StartsWith("CASModel.RequestPeltHueShift((0.33333334, 1, 1), " + part) && c.EndsWith(", True)"));
+			}
+			finally
+			{
+				RemoveSwatch();
+			}
+		}
+
 		// J13: the mermaid mode comes up on the mermaid sheet and opens the tail; with no tail worn, the scales
 		// editor closes again at once.
 		[Fact]
