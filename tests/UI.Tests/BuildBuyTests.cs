@@ -69,6 +69,61 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J15: with the pointer over the second door of the catalog, the tooltip names it and gives its price.
+		[Fact]
+		public void CatalogTooltipShowsTheProductUnderThePointer()
+		{
+			GameStandIn.Set("BuildModel.GetShowBuildProduct", "true");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Door A", 100), Product("Door B", 250) });
+			EnterBuildMode();
+			try
+			{
+				Host.Execute("click 0x1005");
+				ItemGrid grid = UIManager.GetUITopWindow().GetChildByID(0x390, true).GetChildByID(0xA5FE43C, true) as ItemGrid;
+				// The middle of the second cell of the grid's first row.
+				Host.NativeUI.SetCursorPosition(grid.WindowToScreen(new Vector2(grid.CellArea.x * 1.5f, grid.CellArea.y / 2f)));
+				string screen = Host.Frames(1);
+				System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
+				while (!screen.Contains("Text 0x6FB8908") && waited.ElapsedMilliseconds < 5000)
+				{
+					System.Threading.Thread.Sleep(50);
+					screen = Host.Frames(1);
+				}
+				Assert.Matches("Text 0x5EE0400 \"Door B\"\\n *Text 0x6FB8908 \"§250\"", screen);
+			}
+			finally
+			{
+				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
+		// J15: the wall paint catalog lists the engine's two wall patterns with their prices; the second
+		// picked is the one selected to paint with.
+		[Fact]
+		public void WallPaintSelectsThePatternPicked()
+		{
+			string[] patterns = { "UserToolUtils.WallPatterns", "UserToolUtils.WallPatterns.1.Product.CatalogName", "UserToolUtils.WallPatterns.1.Product.Price",
+				"UserToolUtils.WallPatterns.2.Product.CatalogName", "UserToolUtils.WallPatterns.2.Product.Price", "BuildModel.GetShowBuildProduct" };
+			string[] values = { "2", "Brick", "5", "Stripes", "8", "true" };
+			for (int i = 0; i < patterns.Length; i++)
+			{
+				GameStandIn.Set(patterns[i], values[i]);
+			}
+			EnterBuildMode();
+			try
+			{
+				string screen = Host.Execute("click 0x1003");
+				Assert.Matches("Text 0x21 \"Brick\"\\n *Text 0x22 \"§5\"(.*\\n)*? *Text 0x21 \"Stripes\"\\n *Text 0x22 \"§8\"", screen);
+				Host.Execute("pick 0x323 1");
+				Assert.Contains("BuildModel.SelectBuildPreset(1, UserToolUtils.WallPatterns.2)", Calls());
+			}
+			finally
+			{
+				Leave(patterns.Concat(new[] { "BuildModel.GetAutoRoofProduct.IsPagodaRoof" }).ToArray());
+			}
+		}
+
 		private static void EnterBuildMode()
 		{
 			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");

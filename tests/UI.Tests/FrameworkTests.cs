@@ -493,6 +493,18 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// The combo box prompt starts on the entry whose value is the default and answers the value of the
+		// entry picked, the second here; cancel answers nothing.
+		[Fact]
+		public void ComboSelectionAnswersTheEntryPicked()
+		{
+			Run("set Items 2", "set Items.1.Key Ann", "set Items.1 a1", "set Items.2.Key Bob", "set Items.2 b2");
+			string screen = Run("call Sims3.UI.ComboSelectionDialog.Show \"Who?\" Items a1", "pick 2 1", "click 3");
+			Assert.Contains("Sims3.UI.ComboSelectionDialog.Show => b2\n", screen);
+			screen = Run("call Sims3.UI.ComboSelectionDialog.Show \"Who?\" Items b2", "click 4");
+			Assert.Contains("Sims3.UI.ComboSelectionDialog.Show => null\n", screen);
+		}
+
 		// J5: the colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.
 		[Theory]
 		[InlineData("click 0x72C62D03", "True, color = (1, 0.24999945, 0.19999999)")]

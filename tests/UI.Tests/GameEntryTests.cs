@@ -369,6 +369,149 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J9: the library's second household, with its lot, placed on an empty lot picked on the map: the place
+		// dialog turns it a quarter and, accepted, places it there.
+		[Fact]
+		public void EditTownPlaceDialogTurnsAndPlacesTheSecondHousehold()
+		{
+			const string library = "EditTownModel.GetExportBinInfoList";
+			try
+			{
+				SetHouseholds(library, "", 20);
+				for (int i = 1; i <= 2; i++)
+				{
+					GameStandIn.Set(library + "." + i + ".binType", "HouseholdLot");
+					GameStandIn.Set(library + "." + i + ".householdId", (10 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".lotId", (30 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".LotTypeFilter", "1");
+				}
+				Host.Enter(Responder.GameSubState.EditTown, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x53AFAD22");
+				Host.Execute("pick 0x43A1F901 1");
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), library + ".2"), InfoSource.Library);
+				Host.Execute("click 0x36FC9701");
+				foreach (string answer in new[] { "GetLotValidity=Valid", "FindLotBinInfo.LotId=401", "FindLotBinInfo.householdId=" + ulong.MaxValue, "LotIsEmpty=true", "BeginPlaceLotContents=true", "PayForLot=true" })
+				{
+					GameStandIn.Set("EditTownModel." + answer.Split('=')[0], answer.Split('=')[1]);
+				}
+				Assert.Contains("Button 0xC1014 [selected]", PickOnMap(401UL, MaptagTypes.AvailableEmptyLot));
+				Host.Execute("click 0xC1002");
+				Assert.Contains("EditTownModel.PlaceLotContents(Rotate90, Center, True)", Calls());
+				Func<string, bool> placed = c => c.StartsWith("EditTownModel.PlaceFromExportBin(" + library + ".2(") && c.EndsWith(", 401, MoveIn)");
+				int before = Calls().Count(placed);
+				Host.Execute("click 0xC1003");
+				Assert.Equal(before + 1, Calls().Count(placed));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("EditTownModel.");
+			}
+		}
+
+		// J9: of two households in town, the second, exported to the library without its lot once the reset is
+		// accepted, is the one the game exports.
+		[Fact]
+		public void EditTownExportsTheSecondHouseholdWithoutItsLot()
+		{
+			string[] households = { "Goths", "Pleasants" };
+			try
+			{
+				for (int i = 1; i <= 2; i++)
+				{
+					GameStandIn.Set("Town" + i + ".householdName", households[i - 1]);
+					GameStandIn.Set("Town" + i + ".householdId", (10 + i).ToString());
+					GameStandIn.Set("Town" + i + ".binType", "InWorldHousehold");
+				}
+				GameStandIn.Set("EditTownModel.CanModifyHousehold", "true");
+				Host.Enter(Responder.GameSubState.EditTown, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "Town1"), InfoSource.World);
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "Town2"), InfoSource.World);
+				Host.Execute("click 0x36FC9705");
+				Assert.Contains("Text 0x288D1704 \"Pleasants\"", Host.Execute("click 2"));
+				Host.Execute("click 0x288D1702");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.ExportHouseholdFromWorld(Town2(") && c.EndsWith(", False)"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("EditTownModel.", "Town1.", "Town2.");
+			}
+		}
+
+		// J8: back from CAS with a household of pets only, the lot picked asks to merge them into its
+		// household; cancel merges nothing, Merge places them there and plays the lot.
+		[Fact]
+		public void PlayFlowMergesThePetHouseholdIntoTheLotPicked()
+		{
+			try
+			{
+				GameStandIn.Set("PlayFlowModel.SelectedBinContentId", "22");
+				GameStandIn.Set("BinModel.FindExportBinInfo.BinInfo.householdName", "Whiskers");
+				SetLotInfo(101, "Goths");
+				GameStandIn.Set("EditTownModel.PlaceFromExportBin", "Success");
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.ReturnFromCAS);
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 101UL, MaptagTypes.AvailableHousehold);
+				Assert.Contains("Text 0xBFF302 \"Goths\"", Host.Frames(Host.kFramesPerCommand));
+				int placed = Count("EditTownModel.PlaceFromExportBin(");
+				int played = Count("PlayFlowModel.PlayExisting(101)");
+				Host.Execute("click 0xBFF104");
+				Assert.Equal(placed, Count("EditTownModel.PlaceFromExportBin("));
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 101UL, MaptagTypes.AvailableHousehold);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0xBFF103");
+				Assert.Contains("EditTownModel.PlaceFromExportBin(BinModel.FindExportBinInfo.BinInfo(, , , , , householdName=Whiskers, , , , , , , , , , , , , , , , ), 101, MoveInActivate, False) => Success", Calls());
+				Assert.Equal(played + 1, Count("PlayFlowModel.PlayExisting(101)"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("PlayFlowModel.", "BinModel.", "EditTownModel.");
+			}
+		}
+
+		// J8: travelling to university, the rent panel of the first dorm (dearer than the funds) refuses to
+		// rent; the second is rented and played.
+		[Fact]
+		public void UniversityRentPanelRentsTheAffordableDorm()
+		{
+			try
+			{
+				GameStandIn.Set("PlayFlowModel.GetTravelHouseholdFunds", "1500");
+				GameStandIn.Set("PlayFlowModel.GetUniversityLotRentalPrice.furnishedPrice.1", "2000");
+				GameStandIn.Set("PlayFlowModel.GetUniversityLotRentalPrice.furnishedPrice", "1200");
+				GameStandIn.Set("HudModel.IsPlayFlowState", "true");
+				for (ulong lot = 201; lot <= 202; lot++)
+				{
+					GameStandIn.Set("BinModel.GetLotInfo(" + lot + ").lotId", lot.ToString());
+				}
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.UniversityTravel);
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 201UL, MaptagTypes.AvailableEmptyHouse);
+				Assert.Contains("Button 0xBFF103 [disabled]", Host.Frames(Host.kFramesPerCommand));
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 202UL, MaptagTypes.AvailableEmptyHouse);
+				Assert.Contains("Text 0xE7D6920 \"§1,200\"", Host.Frames(Host.kFramesPerCommand));
+				Host.Execute("click 0xBFF103");
+				Assert.Contains("PlayFlowModel.ActiveLotId = 202", Calls());
+				Host.Execute("click 0xAA204");
+				Assert.Contains("PlayFlowModel.PlayWithTravelHousehold(202)", Calls());
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("PlayFlowModel.", "BinModel.", "HudModel.");
+			}
+		}
+
 		// The windows of the UI's top window, found by control ID.
 		private static T Find<T>(uint id) where T : WindowBase
 		{
