@@ -1289,13 +1289,21 @@ namespace Sims3.SimIFace
 				case 14: // get cell window
 					uint1 = grid.CellWindows.TryGetValue(cell, out window) ? Give(window) : 0;
 					return uint1 != 0;
-				case 15: // set cell window
-					if (NodeOf(uint1) == null)
+				case 15: // set cell window: it goes to its cell, by the default cell size past the gutter
+					Node placed = NodeOf(uint1);
+					if (placed == null)
 					{
 						return false;
 					}
 					grid.CellWindows[cell] = uint1;
-					Attach(grid, NodeOf(uint1));
+					Attach(grid, placed);
+					Rect cellGutter = Get<Rect>(grid, kPropGridGutter), cellArea = Get<Rect>(placed, kPropArea);
+					float cellWidth = Get<float>(grid, kPropGridColumnWidth), cellHeight = Get<float>(grid, kPropGridRowHeight);
+					if (cellWidth > 0f && cellHeight > 0f)
+					{
+						Vector2 at = cellGutter.TopLeft + new Vector2((int1 - grid.FirstColumn) * cellWidth, (int2 - grid.FirstRow) * cellHeight);
+						placed.Props[kPropArea] = new Rect(at.x, at.y, at.x + cellArea.Width, at.y + cellArea.Height);
+					}
 					return true;
 				case 16: // get cell image
 					object image;
