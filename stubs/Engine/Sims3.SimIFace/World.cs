@@ -1,5 +1,6 @@
 // Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised
-// but the hand tool's placement validity where the start gives it, and design mode's start (the design tool's click).
+// but the hand tool's placement validity where the start gives it, and design mode's start (the design tool's click); a window
+// attached to an object goes to the object's place on screen where the start gives it.
 using System;
 using System.Collections.Concurrent;
 
@@ -339,10 +340,19 @@ namespace Sims3.SimIFace
 		{
 		}
 
-		// A window attached to an object follows it on screen until it is detached.
+		// A window attached to an object follows it on screen until it is detached: it goes to the object's
+		// place on screen that the start set under "World.ObjectScreenPosition.ID" (x, y), if any.
 		public static void WinAttachToObj(uint winHandle, ObjectGuid objectId, Vector3 effect3DOffset, Vector2 effect2DOffset, bool mapTag, bool simThread, bool stickToScreenBounds)
 		{
 			sWindowObjects[winHandle] = objectId;
+			object spot = UserToolUtils.Catalog?.Invoke("World.ObjectScreenPosition." + objectId.Value, typeof(Vector2));
+			IUIManager ui = AppDomain.CurrentDomain.GetData("UIManager") as IUIManager;
+			if (spot != null && ui != null)
+			{
+				Rect area = ui.GetRectFloatProperty(winHandle, 0xEEC1B005);
+				Vector2 at = (Vector2)spot;
+				ui.SetRectFloatProperty(winHandle, 0xEEC1B005, new Rect(at.x, at.y, at.x + area.Width, at.y + area.Height));
+			}
 		}
 
 		public static void WinDetachFromObj(uint winHandle, bool simThread, bool mapTag)
