@@ -220,8 +220,8 @@ namespace Sims3.Game
 		{
 			object answer;
 			int count = 0;
-			// An item of an untyped list (object) is built as the type named under "name.Type".
-			if (type == typeof(object) && Answers.TryGetValue(name + ".Type", out answer))
+			// An item of an untyped list (object), or of a class with subclasses, is built as the type named under "name.Type".
+			if (Answers.TryGetValue(name + ".Type", out answer) && type.IsAssignableFrom(TypeNamed((string)answer)))
 			{
 				type = TypeNamed((string)answer);
 			}
