@@ -17,6 +17,7 @@ namespace Sims3.Game
 	public static class Host
 	{
 		public const int kFramesPerCommand = 5;
+		private const string kInteractiveLoadScreens = "LoadingScreenController.sInteractiveLoadScreens";
 		private static readonly string[] kQuitCalls = { "MainMenuModel.TransitionToQuit", "OptionsModel.QuitToWindows", "OptionsModel.QuitToWindowsAndSave", "OptionsModel.QuitToWindowsNoCheck", "OptionsModel.QuitToLauncher" };
 
 		private static readonly Dictionary<Responder.GameSubState, CASMode> kCASModes = new Dictionary<Responder.GameSubState, CASMode>
@@ -50,7 +51,28 @@ namespace Sims3.Game
 			Responder.Instance = GameStandIn.Create<IResponder>(GameStandIn.RootName);
 			// Signed in, the online service holds what was set under its query's name.
 			OnlineFeatures.Service = (query, type) => GameStandIn.IsSet(query) ? GameStandIn.Build(type, query) : null;
+			UserToolUtils.OnCollectionChanged += LoadCollections;
 			UIManager.GetMainWindow();
+		}
+
+		// The game's collection info follows the engine's collections: one created or renamed there is named so in it.
+		private static void LoadCollections()
+		{
+			const string data = "BuyModel.CollectionInfo.CollectionData";
+			object given;
+			int count = GameStandIn.Answers.TryGetValue(data, out given) ? int.Parse(given.ToString(), CultureInfo.InvariantCulture) : 0;
+			foreach (KeyValuePair<ulong, string> collection in UserToolUtils.CollectionNames)
+			{
+				string id = collection.Key.ToString(CultureInfo.InvariantCulture);
+				int item = Enumerable.Range(1, count).FirstOrDefault(k => GameStandIn.Answers.TryGetValue(data + "." + k + ".CollectionId", out given) && given.ToString() == id);
+				if (item == 0)
+				{
+					item = ++count;
+					GameStandIn.Set(data, count.ToString(CultureInfo.InvariantCulture));
+					GameStandIn.Set(data + "." + item + ".CollectionId", id);
+				}
+				GameStandIn.Set(data + "." + item + ".CollectionName", collection.Value);
+			}
 		}
 
 		// The game loads the main menu's layout itself; its root is the MainMenu custom control.
@@ -163,6 +185,11 @@ namespace Sims3.Game
 				case "set":
 					// The store answers unpaid: no purchase answer (nor its result callback) that the start sets is answered.
 					GameStandIn.SetFromStart(words[1], words.Count > 2 ? words[2] : "");
+					// The game hands the loader its interactive screens (layout, findable objects) as they are set.
+					if (words[1].StartsWith(kInteractiveLoadScreens))
+					{
+						LoadingScreenController.sInteractiveLoadScreens = (List<InteractiveLoadingData>)GameStandIn.Build(typeof(List<InteractiveLoadingData>), kInteractiveLoadScreens);
+					}
 					break;
 				case "raise":
 					done = GameStandIn.Raise(words[1], words.GetRange(2, words.Count - 2).ToArray());
@@ -211,17 +238,24 @@ namespace Sims3.Game
 					Run(LoadLiveMode);
 					break;
 				case Responder.GameSubState.BuildMode:
-					// The game builds, buys and places blueprints over the live-mode HUD.
+					// The game builds, buys and places blueprints over the live-mode HUD; its auto-roof product is the default one unless given.
+					if (!GameStandIn.IsSet("BuildModel.GetAutoRoofProduct"))
+					{
+						GameStandIn.Set("BuildModel.GetAutoRoofProduct", new Sims3.SimIFace.BuildBuy.BuildBuyProduct());
+					}
 					Run(() => HudController.Load());
 					Run(() => BuildController.Load(lotId));
+					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BuyMode:
 					Run(() => HudController.Load());
 					Run(() => BuyController.Load(lotId));
+					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BluePrint:
 					Run(() => HudController.Load());
 					Run(() => BlueprintController.Load(lotId));
+					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.ShoppingMode:
 					RunEntry(state, typeof(ShoppingController).GetMethod("Load"));
@@ -267,14 +301,17 @@ namespace Sims3.Game
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
 					HudController.Unload();
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BuyMode:
 					BuyController.Unload();
 					HudController.Unload();
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
 					HudController.Unload();
+					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.ShoppingMode:
 					ShoppingController.Unload();
@@ -332,6 +369,17 @@ namespace Sims3.Game
 			NotificationManager.Load();
 			Simulator.DestroyObject(sMapTags);
 			sMapTags = Simulator.AddObject(new MapTagController());
+		}
+
+		// The game's build, buy and blueprint states send the scene window's input (keys, mouse) to the user tools.
+		private static void ForwardSceneToUserTools()
+		{
+			if (!sSceneReady)
+			{
+				UIManager.GetSceneWindow().Init();
+				sSceneReady = true;
+			}
+			UIManager.GetSceneWindow().StartForwardingEventsToUserTools();
 		}
 
 		// The game acts on the pie menu item picked.

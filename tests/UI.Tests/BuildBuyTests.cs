@@ -39,14 +39,14 @@ namespace Sims3.UI.Tests
 			return new BuildBuyProduct { CatalogName = name, Price = price };
 		}
 
-		// J15: build mode comes up on the lot, its tools open their catalogs, and leaving exits it.
+		// J15: build mode comes up on the lot, its tools open their catalogs (a door barred from a home lot
+		// greyed out), and leaving exits it.
 		[Fact]
 		public void BuildModeComesUpPicksAProductAndExits()
 		{
-			BuildBuyProduct second = Product("Door B", 250);
-			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
 			GameStandIn.Set("BuildModel.GetShowBuildProduct", "true");
-			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Door A", 100), second });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Door A", Price = 100, BuildCategoryFlags = 2, RoomTypeFlags = 0x200 });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Door B", Price = 250, BuildCategoryFlags = 2 });
 			try
 			{
 				int entered = Count("BuildModel.EnterBuildMode(7)");
@@ -56,22 +56,78 @@ namespace Sims3.UI.Tests
 				Assert.Equal(entered + 1, Count("BuildModel.EnterBuildMode(7)"));
 				Assert.DoesNotContain("Window 0x390", screen);
 				screen = Host.Execute("click 0x1005");
-				Assert.Contains("Window 0x390", screen);
-				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Assert.Matches("Window 0x390\n *ExpandableCatalogGrid 0x393\n.*\n.*\n.*\n *Window 0x0 \\[disabled\\]\n.*\n *Text 0x22 \"§100\"\n.*\n *Window 0x0\n.*\n *Text 0x22 \"§250\"", screen);
+				Host.Execute("pick 0x393 0");
+				Assert.Contains("HudModel.ShowGreyedOutTooltip(\"Ui/Caption/BuildBuy:CommercialInResidentialWarning\", (0, 0))", Calls());
 				Host.Execute("pick 0x393 1");
-				Assert.Contains("BuildModel.SelectBuildProduct(4, Door B)", Calls());
+				Assert.Equal("BuildModel.SelectBuildProduct(4, Door B)", Calls().Last(c => c.StartsWith("BuildModel.SelectBuildProduct(")));
 				Host.Execute("click 0x8FFFFA04");
 				Assert.Contains("BuildModel.ExitBuildMode()", Calls());
 			}
 			finally
 			{
+				UserToolUtils.Products.Clear();
+				Leave("BuildModel.GetShowBuildProduct");
+			}
+		}
+
+		// J15: with the pointer over the second door of the catalog, the tooltip names it and gives its price.
+		[Fact]
+		public void CatalogTooltipShowsTheProductUnderThePointer()
+		{
+			GameStandIn.Set("BuildModel.GetShowBuildProduct", "true");
+			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Door A", 100), Product("Door B", 250) });
+			EnterBuildMode();
+			try
+			{
+				Host.Execute("click 0x1005");
+				ItemGrid grid = UIManager.GetUITopWindow().GetChildByID(0x390, true).GetChildByID(0xA5FE43C, true) as ItemGrid;
+				// The middle of the second cell of the grid's first row.
+				Host.NativeUI.SetCursorPosition(grid.WindowToScreen(new Vector2(grid.CellArea.x * 1.5f, grid.CellArea.y / 2f)));
+				string screen = Host.Frames(1);
+				System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
+				while (!screen.Contains("Text 0x6FB8908") && waited.ElapsedMilliseconds < 5000)
+				{
+					System.Threading.Thread.Sleep(50);
+					screen = Host.Frames(1);
+				}
+				Assert.Matches("Text 0x5EE0400 \"Door B\"\\n *Text 0x6FB8908 \"§250\"", screen);
+			}
+			finally
+			{
+				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
 				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
+			}
+		}
+
+		// J15: the wall paint catalog lists the engine's two wall patterns with their prices; the second
+		// picked is the one selected to paint with.
+		[Fact]
+		public void WallPaintSelectsThePatternPicked()
+		{
+			string[] patterns = { "UserToolUtils.WallPatterns", "UserToolUtils.WallPatterns.1.Product.CatalogName", "UserToolUtils.WallPatterns.1.Product.Price",
+				"UserToolUtils.WallPatterns.2.Product.CatalogName", "UserToolUtils.WallPatterns.2.Product.Price", "BuildModel.GetShowBuildProduct" };
+			string[] values = { "2", "Brick", "5", "Stripes", "8", "true" };
+			for (int i = 0; i < patterns.Length; i++)
+			{
+				GameStandIn.Set(patterns[i], values[i]);
+			}
+			EnterBuildMode();
+			try
+			{
+				string screen = Host.Execute("click 0x1003");
+				Assert.Matches("Text 0x21 \"Brick\"\\n *Text 0x22 \"§5\"(.*\\n)*? *Text 0x21 \"Stripes\"\\n *Text 0x22 \"§8\"", screen);
+				Host.Execute("pick 0x323 1");
+				Assert.Contains("BuildModel.SelectBuildPreset(1, UserToolUtils.WallPatterns.2)", Calls());
+			}
+			finally
+			{
+				Leave(patterns.Concat(new[] { "BuildModel.GetAutoRoofProduct.IsPagodaRoof" }).ToArray());
 			}
 		}
 
 		private static void EnterBuildMode()
 		{
-			GameStandIn.Set("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "false");
 			Host.Enter(Responder.GameSubState.BuildMode, 7);
 			Host.Frames(Host.kFramesPerCommand);
 		}
@@ -95,6 +151,31 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J38: the snapshot key in build mode flashes the camera and leaves the snapshot's path; the flash of the next
+		// snapshot tells where the first was left, once.
+		[Fact]
+		public void SnapshotKeyLeavesAPathTheNextFlashTellsOnce()
+		{
+			EnterBuildMode();
+			try
+			{
+				Host.Execute("trigger 0x02551101");
+				string notice = "LocalizationModel.LocalizeString(\"Ui/Feedback/Video:SnapshotTaken\", [\"" + SimIFace.VideoRecording.VideoRecorder.LastSnapshotPath + "\"])";
+				Assert.NotEmpty(SimIFace.VideoRecording.VideoRecorder.LastSnapshotPath);
+				Assert.Equal(0, Count(notice));
+				Host.Execute("frames 20");
+				Host.Execute("trigger 0x02551101");
+				Assert.Equal(1, Count(notice));
+				Host.Execute("frames 20");
+				Host.Execute("trigger 0x02551101");
+				Assert.Equal(1, Count(notice));
+			}
+			finally
+			{
+				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+			}
+		}
+
 		// The walls tool starts on the wall create tool; the room create button takes its place.
 		[Fact]
 		public void WallCreateButtonSetsTheWallTool()
@@ -110,7 +191,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+				Leave();
 			}
 		}
 
@@ -132,7 +213,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.InteriorDesignerModel.GetRequirements", "BuildModel.InteriorDesignerModel.GetRequirements.1.Label",
+				Leave("BuildModel.InteriorDesignerModel.GetRequirements", "BuildModel.InteriorDesignerModel.GetRequirements.1.Label",
 					"BuildModel.InteriorDesignerModel.GetRequirements.1.Satisfied", "BuildModel.InteriorDesignerModel.GetRequirements.2.Label");
 			}
 		}
@@ -157,7 +238,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+				Leave();
 			}
 		}
 	
@@ -259,13 +340,16 @@ namespace Sims3.UI.Tests
 		}
 
 		// J16: the catalog's filters are what BuyModel remembers: a category's subcategory kept there comes
-		// back selected when the category opens, and narrows the grid to that subcategory's products.
+		// back selected when the category opens, and narrows the grid to that subcategory's products (the
+		// engine's sofa, not its chair).
 		[Fact]
 		public void RememberedSubcategoryNarrowsTheGrid()
 		{
 			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter", "true");
 			GameStandIn.Set("BuyModel.GetLastSubCategoryFilter.value", "2");
-			GameStandIn.Set("StoreUI.GetBBFeaturedStoreItems", new List<object> { Product("Sofa B", 250) });
+			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Chair A", Price = 100, BuyCategoryFlags = 1, BuildCategoryFlags = 1, BuySubCategoryFlags = 1 });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Sofa B", Price = 250, BuyCategoryFlags = 1, BuildCategoryFlags = 1, BuySubCategoryFlags = 2 });
 			try
 			{
 				EnterBuyModeSettled();
@@ -275,10 +359,13 @@ namespace Sims3.UI.Tests
 				Assert.Matches("TabContainer 0x2302\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460\\n *TabControl 0x0\\n *Button 0x5C27460 \\[selected\\]", screen);
 				Assert.StartsWith("StoreUI.GetBBFeaturedStoreItems(1, 4026531839, 2, ", Calls().Last(c => c.StartsWith("StoreUI.GetBBFeaturedStoreItems(")));
 				Assert.Equal("BuyModel.SetLastSubCategoryFilter(1, 2, 18446744073709551615)", Calls().Last(c => c.StartsWith("BuyModel.SetLastSubCategoryFilter(")));
+				Assert.Contains("Text 0x22 \"§250\"", screen);
+				Assert.DoesNotContain("Text 0x22 \"§100\"", screen);
 			}
 			finally
 			{
-				Leave("BuyModel.GetLastSubCategoryFilter", "BuyModel.GetLastSubCategoryFilter.value", "StoreUI.GetBBFeaturedStoreItems");
+				UserToolUtils.Products.Clear();
+				Leave("BuyModel.GetLastSubCategoryFilter", "BuyModel.GetLastSubCategoryFilter.value", "BuyModel.GetShowBuyProduct");
 			}
 		}
 
@@ -342,12 +429,15 @@ namespace Sims3.UI.Tests
 				Assert.Single(UserToolUtils.CollectionNames);
 				Host.Execute("click 35");
 				Assert.Empty(UserToolUtils.CollectionNames);
-				// The first collection, renamed, is saved under its id.
+				// The first collection, renamed, is saved under its id; the game's collections follow, so edited
+				// again it shows its new name.
 				Host.Execute("pick 0x412 0");
 				Assert.Contains("TextEdit 0x24 \"Kitchen\"", Host.Execute("click 0x415"));
 				Host.Execute("type 36 Pantry");
 				Host.Execute("click 34");
 				Assert.Equal("Pantry", UserToolUtils.CollectionNames[11]);
+				Assert.Contains("TextEdit 0x24 \"Pantry\"", Host.Execute("click 0x415"));
+				Host.Execute("click 35");
 				Host.Execute("click 0x413");
 				Host.Execute("click 2");
 				Assert.Equal(new ulong[] { 11, 12 }, UserToolUtils.CollectionOrder);

@@ -84,6 +84,27 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.StringInputDialog.Show => \n", screen);
 		}
 
+		// J4: the prompt of several lines answers the lines typed.
+		[Fact]
+		public void MultiLineInputAnswersTheLinesTyped()
+		{
+			string screen = Run("call Sims3.UI.StringInputDialog.Show \"Bio\" \"About you\" \"\" false true", "type 2 \"Likes cats\\nand dogs\"");
+			Assert.Contains("Text 0x5 \"Bio\"", screen);
+			screen = Run("click 3");
+			Assert.Contains("Sims3.UI.StringInputDialog.Show => Likes cats\\nand dogs\n", screen);
+		}
+
+		// J4: the two-text prompt answers both texts typed, its OK disabled while the first is empty.
+		[Fact]
+		public void TwoStringInputAnswersBothTextsTyped()
+		{
+			string screen = Run("call Sims3.UI.TwoStringInputDialog.Show Share Name About \"\" \"\" \"\" \"\" true", "type 5 \"By the sea\"");
+			Assert.Contains("Text 0x6 \"About\"", screen);
+			Assert.Contains("Button 0x3 \"OK\" [disabled]", screen);
+			screen = Run("type 2 Villa", "click 3");
+			Assert.Contains("Sims3.UI.TwoStringInputDialog.Show => [\"Villa\", \"By the sea\"]\n", screen);
+		}
+
 		// The two- and three-button prompts answer the button clicked; "don't show again" is kept beside the button.
 		[Theory]
 		[InlineData("TwoButtonDialog.Show \"Go?\" Yes No", "click 2", "True")]
@@ -490,6 +511,18 @@ namespace Sims3.UI.Tests
 				screen = Run("click 0xAF201");
 				Assert.Contains("Sims3.UI.MapTagPickerDialog.Show => null\n", screen);
 			});
+		}
+
+		// The combo box prompt starts on the entry whose value is the default and answers the value of the
+		// entry picked, the second here; cancel answers nothing.
+		[Fact]
+		public void ComboSelectionAnswersTheEntryPicked()
+		{
+			Run("set Items 2", "set Items.1.Key Ann", "set Items.1 a1", "set Items.2.Key Bob", "set Items.2 b2");
+			string screen = Run("call Sims3.UI.ComboSelectionDialog.Show \"Who?\" Items a1", "pick 2 1", "click 3");
+			Assert.Contains("Sims3.UI.ComboSelectionDialog.Show => b2\n", screen);
+			screen = Run("call Sims3.UI.ComboSelectionDialog.Show \"Who?\" Items b2", "click 4");
+			Assert.Contains("Sims3.UI.ComboSelectionDialog.Show => null\n", screen);
 		}
 
 		// J5: the colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.

@@ -121,6 +121,34 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J6: Copy town copies the save picked under the name typed and lists the copy beside its source; a name
+		// already taken shows the warning and copies nothing.
+		[Fact]
+		public void MainMenuCopiesTheTownBesideItsSource()
+		{
+			string folder = MakeSaveFolder();
+			try
+			{
+				CloseMessages(Host.ShowMainMenu());
+				Host.Execute("click 0xD6DA8D1C");
+				Host.Execute("type 2 \"Alpha copy\"");
+				Host.Execute("click 3");
+				Assert.True(Directory.Exists(Path.Combine(folder, "Alpha copy.sims3")));
+				Assert.Contains("Text 0xD6DA8F14 \"Alpha copy\"", Host.Execute("pick 0xD6DA8D05 1"));
+				Assert.Contains("Text 0xD6DA8F14 \"Beta town\"", Host.Execute("pick 0xD6DA8D05 2"));
+				Host.Execute("click 0xD6DA8D1C");
+				Host.Execute("type 2 \"alpha COPY\"");
+				string screen = Host.Execute("click 3");
+				Assert.Contains("\"Ui/Caption/GameEntry/MainMenu:DifferentName (alpha COPY)\"", screen);
+				Assert.Equal(3, Directory.GetDirectories(folder).Length);
+				CloseMessages(screen);
+			}
+			finally
+			{
+				RemoveSaveFolder(folder);
+			}
+		}
+
 		// Play for a new game with no town picked (none is the default) asks about logging in, then starts nothing.
 		[Fact]
 		public void MainMenuPlayWithNoTownPickedStartsNothing()
@@ -369,6 +397,149 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J9: the library's second household, with its lot, placed on an empty lot picked on the map: the place
+		// dialog turns it a quarter and, accepted, places it there.
+		[Fact]
+		public void EditTownPlaceDialogTurnsAndPlacesTheSecondHousehold()
+		{
+			const string library = "EditTownModel.GetExportBinInfoList";
+			try
+			{
+				SetHouseholds(library, "", 20);
+				for (int i = 1; i <= 2; i++)
+				{
+					GameStandIn.Set(library + "." + i + ".binType", "HouseholdLot");
+					GameStandIn.Set(library + "." + i + ".householdId", (10 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".lotId", (30 + i).ToString());
+					GameStandIn.Set(library + "." + i + ".LotTypeFilter", "1");
+				}
+				Host.Enter(Responder.GameSubState.EditTown, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0x53AFAD22");
+				Host.Execute("pick 0x43A1F901 1");
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), library + ".2"), InfoSource.Library);
+				Host.Execute("click 0x36FC9701");
+				foreach (string answer in new[] { "GetLotValidity=Valid", "FindLotBinInfo.LotId=401", "FindLotBinInfo.householdId=" + ulong.MaxValue, "LotIsEmpty=true", "BeginPlaceLotContents=true", "PayForLot=true" })
+				{
+					GameStandIn.Set("EditTownModel." + answer.Split('=')[0], answer.Split('=')[1]);
+				}
+				Assert.Contains("Button 0xC1014 [selected]", PickOnMap(401UL, MaptagTypes.AvailableEmptyLot));
+				Host.Execute("click 0xC1002");
+				Assert.Contains("EditTownModel.PlaceLotContents(Rotate90, Center, True)", Calls());
+				Func<string, bool> placed = c => c.StartsWith("EditTownModel.PlaceFromExportBin(" + library + ".2(") && c.EndsWith(", 401, MoveIn)");
+				int before = Calls().Count(placed);
+				Host.Execute("click 0xC1003");
+				Assert.Equal(before + 1, Calls().Count(placed));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("EditTownModel.");
+			}
+		}
+
+		// J9: of two households in town, the second, exported to the library without its lot once the reset is
+		// accepted, is the one the game exports.
+		[Fact]
+		public void EditTownExportsTheSecondHouseholdWithoutItsLot()
+		{
+			string[] households = { "Goths", "Pleasants" };
+			try
+			{
+				for (int i = 1; i <= 2; i++)
+				{
+					GameStandIn.Set("Town" + i + ".householdName", households[i - 1]);
+					GameStandIn.Set("Town" + i + ".householdId", (10 + i).ToString());
+					GameStandIn.Set("Town" + i + ".binType", "InWorldHousehold");
+				}
+				GameStandIn.Set("EditTownModel.CanModifyHousehold", "true");
+				Host.Enter(Responder.GameSubState.EditTown, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "Town1"), InfoSource.World);
+				GameStandIn.Raise("EditTownModel.ItemSelected", GameStandIn.Build(typeof(UIBinInfo), "Town2"), InfoSource.World);
+				Host.Execute("click 0x36FC9705");
+				Assert.Contains("Text 0x288D1704 \"Pleasants\"", Host.Execute("click 2"));
+				Host.Execute("click 0x288D1702");
+				Assert.Contains(Calls(), c => c.StartsWith("EditTownModel.ExportHouseholdFromWorld(Town2(") && c.EndsWith(", False)"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("EditTownModel.", "Town1.", "Town2.");
+			}
+		}
+
+		// J8: back from CAS with a household of pets only, the lot picked asks to merge them into its
+		// household; cancel merges nothing, Merge places them there and plays the lot.
+		[Fact]
+		public void PlayFlowMergesThePetHouseholdIntoTheLotPicked()
+		{
+			try
+			{
+				GameStandIn.Set("PlayFlowModel.SelectedBinContentId", "22");
+				GameStandIn.Set("BinModel.FindExportBinInfo.BinInfo.householdName", "Whiskers");
+				SetLotInfo(101, "Goths");
+				GameStandIn.Set("EditTownModel.PlaceFromExportBin", "Success");
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.ReturnFromCAS);
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 101UL, MaptagTypes.AvailableHousehold);
+				Assert.Contains("Text 0xBFF302 \"Goths\"", Host.Frames(Host.kFramesPerCommand));
+				int placed = Count("EditTownModel.PlaceFromExportBin(");
+				int played = Count("PlayFlowModel.PlayExisting(101)");
+				Host.Execute("click 0xBFF104");
+				Assert.Equal(placed, Count("EditTownModel.PlaceFromExportBin("));
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 101UL, MaptagTypes.AvailableHousehold);
+				Host.Frames(Host.kFramesPerCommand);
+				Host.Execute("click 0xBFF103");
+				Assert.Contains("EditTownModel.PlaceFromExportBin(BinModel.FindExportBinInfo.BinInfo(, , , , , householdName=Whiskers, , , , , , , , , , , , , , , , ), 101, MoveInActivate, False) => Success", Calls());
+				Assert.Equal(played + 1, Count("PlayFlowModel.PlayExisting(101)"));
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("PlayFlowModel.", "BinModel.", "EditTownModel.");
+			}
+		}
+
+		// J8: travelling to university, the rent panel of the first dorm (dearer than the funds) refuses to
+		// rent; the second is rented and played.
+		[Fact]
+		public void UniversityRentPanelRentsTheAffordableDorm()
+		{
+			try
+			{
+				GameStandIn.Set("PlayFlowModel.GetTravelHouseholdFunds", "1500");
+				GameStandIn.Set("PlayFlowModel.GetUniversityLotRentalPrice.furnishedPrice.1", "2000");
+				GameStandIn.Set("PlayFlowModel.GetUniversityLotRentalPrice.furnishedPrice", "1200");
+				GameStandIn.Set("HudModel.IsPlayFlowState", "true");
+				for (ulong lot = 201; lot <= 202; lot++)
+				{
+					GameStandIn.Set("BinModel.GetLotInfo(" + lot + ").lotId", lot.ToString());
+				}
+				Host.Enter(Responder.GameSubState.PlayFlow, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				GameStandIn.Raise("PlayFlowModel.OnModelInitComplete", PlayFlowStartupState.UniversityTravel);
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 201UL, MaptagTypes.AvailableEmptyHouse);
+				Assert.Contains("Button 0xBFF103 [disabled]", Host.Frames(Host.kFramesPerCommand));
+				GameStandIn.Raise("PlayFlowModel.MaptagSelected", 202UL, MaptagTypes.AvailableEmptyHouse);
+				Assert.Contains("Text 0xE7D6920 \"§1,200\"", Host.Frames(Host.kFramesPerCommand));
+				Host.Execute("click 0xBFF103");
+				Assert.Contains("PlayFlowModel.ActiveLotId = 202", Calls());
+				Host.Execute("click 0xAA204");
+				Assert.Contains("PlayFlowModel.PlayWithTravelHousehold(202)", Calls());
+			}
+			finally
+			{
+				Host.Enter(Responder.GameSubState.None, 0);
+				Host.Frames(Host.kFramesPerCommand);
+				RemoveAnswers("PlayFlowModel.", "BinModel.", "HudModel.");
+			}
+		}
+
 		// The windows of the UI's top window, found by control ID.
 		private static T Find<T>(uint id) where T : WindowBase
 		{
@@ -567,34 +738,40 @@ namespace Sims3.UI.Tests
 		[Fact]
 		public void InteractiveLoaderScoresTheObjectFound()
 		{
-			FindableObject lamp = new FindableObject { mLocalizedFindText = "Find the lamp", mButtonIds = new ulong[] { 0x100 }, mPointValue = 10 };
-			FindableObject cat = new FindableObject { mLocalizedFindText = "Find the cat", mButtonIds = new ulong[] { 0x101 }, mPointValue = 20 };
+			const string screens = "LoadingScreenController.sInteractiveLoadScreens";
+			string[] finds = { "Find the lamp", "Find the cat" };
 			try
 			{
 				DeviceConfig.SetOption("EnableInteractiveLoading", 1);
-				// The host hands the UI its interactive screens.
-				LoadingScreenController.sInteractiveLoadScreens = new List<InteractiveLoadingData>();
-				for (int i = 0; i < 2; i++)
+				// The game hands the UI two interactive screens, each with the lamp (button 0x100, 10 points) and the cat (0x101, 20).
+				Host.Execute("set " + screens + " 2");
+				Host.Execute("set " + screens + ".2 " + screens + ".1");
+				Host.Execute("set " + screens + ".1.mLayoutName InteractiveLoadingScreen");
+				Host.Execute("set " + screens + ".1.mFindables 2");
+				for (int i = 1; i <= 2; i++)
 				{
-					LoadingScreenController.sInteractiveLoadScreens.Add(new InteractiveLoadingData { mLayoutName = "InteractiveLoadingScreen", mFindables = new List<FindableObject> { lamp, cat } });
+					string find = screens + ".1.mFindables." + i;
+					Host.Execute("set " + find + ".mLocalizedFindText \"" + finds[i - 1] + "\"");
+					Host.Execute("set " + find + ".mButtonIds 1");
+					Host.Execute("set " + find + ".mButtonIds.1 " + (0xFF + i));
+					Host.Execute("set " + find + ".mPointValue " + 10 * i);
 				}
 				LoadingScreenController.ClearPointsEarned();
 				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
-				FindableObject asked = screen.Contains("\"Find the lamp\"") ? lamp : cat;
-				FindableObject other = asked == lamp ? cat : lamp;
-				Assert.Contains("Text 0xFDAE9B0 \"" + asked.mLocalizedFindText + "\"", screen);
-				screen = Host.Execute("click 0x" + other.mButtonIds[0].ToString("X"));
+				int asked = screen.Contains("\"Find the lamp\"") ? 0 : 1;
+				Assert.Contains("Text 0xFDAE9B0 \"" + finds[asked] + "\"", screen);
+				screen = Host.Execute("click 0x" + (0x101 - asked).ToString("X"));
 				Assert.StartsWith("Nothing took", screen);
 				Assert.Equal(0, LoadingScreenController.GetPointsEarnedDuringLastLoad());
-				screen = Host.Execute("click 0x" + asked.mButtonIds[0].ToString("X"));
-				Assert.Equal(asked.mPointValue, LoadingScreenController.GetPointsEarnedDuringLastLoad());
-				Assert.Contains("Text 0xFDAE9F0 \"Gameplay/Systems/InteractiveLoad:PointsEarned (" + asked.mPointValue + ")\"", screen);
-				Assert.Contains("Text 0xFDAE9B0 \"" + other.mLocalizedFindText + "\"", screen);
+				screen = Host.Execute("click 0x" + (0x100 + asked).ToString("X"));
+				Assert.Equal(10 * (asked + 1), LoadingScreenController.GetPointsEarnedDuringLastLoad());
+				Assert.Contains("Text 0xFDAE9F0 \"Gameplay/Systems/InteractiveLoad:PointsEarned (" + 10 * (asked + 1) + ")\"", screen);
+				Assert.Contains("Text 0xFDAE9B0 \"" + finds[1 - asked] + "\"", screen);
 			}
 			finally
 			{
 				LoadingScreenController.UnloadNow();
-				LoadingScreenController.sInteractiveLoadScreens = null;
+				RemoveAnswers(screens);
 				LoadingScreenController.ClearPointsEarned();
 				DeviceConfig.SetOption("EnableInteractiveLoading", 0);
 			}

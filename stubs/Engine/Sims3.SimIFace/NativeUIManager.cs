@@ -1317,13 +1317,21 @@ namespace Sims3.SimIFace
 				case 14: // get cell window
 					uint1 = grid.CellWindows.TryGetValue(cell, out window) ? Give(window) : 0;
 					return uint1 != 0;
-				case 15: // set cell window
-					if (NodeOf(uint1) == null)
+				case 15: // set cell window: it goes to its cell, by the default cell size past the gutter
+					Node placed = NodeOf(uint1);
+					if (placed == null)
 					{
 						return false;
 					}
 					grid.CellWindows[cell] = uint1;
-					Attach(grid, NodeOf(uint1));
+					Attach(grid, placed);
+					Rect cellGutter = Get<Rect>(grid, kPropGridGutter), cellArea = Get<Rect>(placed, kPropArea);
+					float cellWidth = Get<float>(grid, kPropGridColumnWidth), cellHeight = Get<float>(grid, kPropGridRowHeight);
+					if (cellWidth > 0f && cellHeight > 0f)
+					{
+						Vector2 at = cellGutter.TopLeft + new Vector2((int1 - grid.FirstColumn) * cellWidth, (int2 - grid.FirstRow) * cellHeight);
+						placed.Props[kPropArea] = new Rect(at.x, at.y, at.x + cellArea.Width, at.y + cellArea.Height);
+					}
 					return true;
 				case 16: // get cell image
 					object image;
@@ -1626,6 +1634,8 @@ namespace Sims3.SimIFace
 			uint handle = NewNode(0).Handle;
 			Hook hook = new Hook();
 			hook.Window = winHandle;
+			// A hook of manual activation (2) takes triggers only once it is activated.
+			hook.Active = activationMode != 2;
 			mHooks[handle] = hook;
 			return handle;
 		}
@@ -1702,15 +1712,22 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// The bounds of a map tag's lot or object: what the host gives as "UIManager.GetMapTagInfo.bbMin" and ".bbMax", else none.
 		public bool GetMapTagInfo(ulong objectId, ref Vector3 bbMin, ref Vector3 bbMax)
 		{
-			return false;
+			object min = HostAnswer?.Invoke("UIManager.GetMapTagInfo.bbMin", typeof(Vector3)), max = HostAnswer?.Invoke("UIManager.GetMapTagInfo.bbMax", typeof(Vector3));
+			bbMin = (Vector3)(min ?? bbMin);
+			bbMax = (Vector3)(max ?? bbMax);
+			return min != null || max != null;
 		}
 
-		// What lies under the cursor in the scene: what the host gives as "UIManager.GetPickInfo.ARGUMENT"
-		// (objectId, objectType, worldPos), else nothing.
+		// What lies under the cursor in the scene: the cursor's place in the window, and what the host gives as
+		// "UIManager.GetPickInfo.ARGUMENT" (objectId, objectType, worldPos), else nothing.
 		public void GetPickInfo(uint winHandle, ref int x, ref int y, ref ulong objectId, ref uint objectType, ref Vector3 worldPos, ref Vector3 displayPos, ref int casId)
 		{
+			Vector2 cursor = WindowScreenTransform(winHandle, mCursor, false);
+			x = (int)cursor.x;
+			y = (int)cursor.y;
 			if (HostAnswer != null)
 			{
 				objectId = (ulong)(HostAnswer("UIManager.GetPickInfo.objectId", typeof(ulong)) ?? objectId);
@@ -1744,9 +1761,10 @@ namespace Sims3.SimIFace
 			return "";
 		}
 
+		// A colour picker swatch's colours (ARGB): what the host gives as "UIManager.GetColorPickerSwatches", else none.
 		public uint[] GetColorPickerSwatches(ulong id)
 		{
-			return new uint[0];
+			return (uint[])(HostAnswer?.Invoke("UIManager.GetColorPickerSwatches", typeof(uint[])) ?? new uint[0]);
 		}
 
 		public bool SendBrowserCommand(uint command)
