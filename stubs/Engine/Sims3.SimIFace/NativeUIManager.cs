@@ -277,7 +277,8 @@ namespace Sims3.SimIFace
 		// cursor goes; moved without one, over its middle); a window that holds the mouse capture gets it wherever it is.
 		public bool Mouse(uint parentId, uint id, uint eventType, bool right, Vector2? position)
 		{
-			Node over = Find(parentId, id, position);
+			// The mouse moves over a disabled control too (its tooltip shows).
+			Node over = Find(parentId, id, position, eventType == kEventMouseMove);
 			Node node = (mCapture != 0 ? NodeOf(mCapture) : null) ?? over;
 			if (position != null || over != null && eventType == kEventMouseMove)
 			{
@@ -361,9 +362,11 @@ namespace Sims3.SimIFace
 				}
 			}
 			string caption = Get<string>(node, kPropCaption);
+			// A bar's fill keeps the bar's height (or width) and fills part of its width (or height).
 			Rect area = Get<Rect>(node, kPropArea), whole = Get<Rect>(node.Parent, kPropArea);
-			bool fill = name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0 && node.Sized && whole.Width > 0f;
-			if (name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0 && !fill)
+			float? fill = area.Height == whole.Height && whole.Width > 0f ? area.Width / whole.Width : area.Width == whole.Width && whole.Height > 0f ? area.Height / whole.Height : (float?)null;
+			fill = name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0 && node.Sized ? fill : null;
+			if (name == "Window" && string.IsNullOrEmpty(caption) && children.Length == 0 && fill == null)
 			{
 				return;
 			}
@@ -372,9 +375,9 @@ namespace Sims3.SimIFace
 			{
 				text.Append(" \"").Append(caption).Append('"');
 			}
-			if (fill)
+			if (fill != null)
 			{
-				text.Append(" [filled ").Append(Math.Round(100f * (area.Width == whole.Width && whole.Height > 0f ? area.Height / whole.Height : area.Width / whole.Width))).Append("%]");
+				text.Append(" [filled ").Append(Math.Round(100f * fill.Value)).Append("%]");
 			}
 			if (node.ClassId == kClassIds["Slider"])
 			{
@@ -396,31 +399,45 @@ namespace Sims3.SimIFace
 			text.Append('\n').Append(children);
 		}
 
-		// The newest visible, enabled window with that control ID, in the modal window only while one is up.
-		private Node Find(uint id)
+		// The newest visible, enabled (or, disabledToo, any) window with that control ID, in the modal window only while one is up.
+		private Node Find(uint id, bool disabledToo = false)
 		{
-			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0;
-			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
+			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (disabledToo || (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0);
+			Node modal = Modal();
 			return FindIn(modal ?? mMain, match);
 		}
 
 		// The newest visible control with that ID inside the newest window with parentId (if not 0; else
 		// in the modal dialog only, while one is up) and under the point (if given).
-		private Node Find(uint parentId, uint id, Vector2? position)
+		private Node Find(uint parentId, uint id, Vector2? position, bool disabledToo = false)
 		{
 			if (parentId == 0 && position == null)
 			{
-				return Find(id);
+				return Find(id, disabledToo);
 			}
-			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0
+			Predicate<Node> match = n => n.IsWindow && Get<uint>(n, kPropID) == id && (disabledToo || (Get<uint>(n, kPropFlags) & kFlagEnabled) != 0)
 				&& (position == null || GetPhysicalArea(n.Handle).Contains(position.Value));
 			if (parentId != 0)
 			{
 				Node parent = Find(parentId);
 				return parent != null ? FindIn(parent, match) : null;
 			}
-			Node modal = mModal.Count > 0 ? NodeOf(mModal[mModal.Count - 1]) : null;
+			Node modal = Modal();
 			return FindIn(modal ?? mMain, match);
+		}
+
+		// The modal dialog that is up: the newest visible one of those begun (a progress dialog stays hidden).
+		private Node Modal()
+		{
+			for (int i = mModal.Count - 1; i >= 0; i--)
+			{
+				Node modal = NodeOf(mModal[i]);
+				if ((Get<uint>(modal, kPropFlags) & kFlagVisible) != 0)
+				{
+					return modal;
+				}
+			}
+			return null;
 		}
 
 		private Node FindIn(Node parent, Predicate<Node> match)
