@@ -242,14 +242,17 @@ namespace Sims3.Game
 						GameStandIn.Set("BuildModel.GetAutoRoofProduct", new Sims3.SimIFace.BuildBuy.BuildBuyProduct());
 					}
 					Run(() => HudController.Load());
+					Run(ReadyScene);
 					Run(() => BuildController.Load(lotId));
 					break;
 				case Responder.GameSubState.BuyMode:
 					Run(() => HudController.Load());
+					Run(ReadyScene);
 					Run(() => BuyController.Load(lotId));
 					break;
 				case Responder.GameSubState.BluePrint:
 					Run(() => HudController.Load());
+					Run(ReadyScene);
 					Run(() => BlueprintController.Load(lotId));
 					break;
 				case Responder.GameSubState.ShoppingMode:
@@ -335,12 +338,7 @@ namespace Sims3.Game
 			}
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
-			// The world's scene window sends its mouse events to the game (its Init starts that).
-			if (!sSceneReady)
-			{
-				UIManager.GetSceneWindow().Init();
-				sSceneReady = true;
-			}
+			ReadyScene();
 			UIManager.GetSceneWindow().StartForwardingEventsToGame();
 			PieMenu.Load();
 			PieMenu.MenuItemSelected += OnMenuItemSelected;
@@ -361,6 +359,16 @@ namespace Sims3.Game
 			NotificationManager.Load();
 			Simulator.DestroyObject(sMapTags);
 			sMapTags = Simulator.AddObject(new MapTagController());
+		}
+
+		// The world's scene window sends its mouse events to the game, or to the user tools (its Init starts that).
+		private static void ReadyScene()
+		{
+			if (!sSceneReady)
+			{
+				UIManager.GetSceneWindow().Init();
+				sSceneReady = true;
+			}
 		}
 
 		// The game acts on the pie menu item picked.

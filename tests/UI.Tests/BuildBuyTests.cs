@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Sims3.Game;
 using Sims3.SimIFace;
 using Sims3.SimIFace.BuildBuy;
@@ -163,10 +162,11 @@ namespace Sims3.UI.Tests
 		}
 	
 		// J16: buy mode comes up with the rooms and categories of BuyCatalog; a product dearer than the
-		// funds is selected as unaffordable.
+		// funds is selected as unaffordable; once the hand tool picks it up, its preview comes up.
 		[Fact]
 		public void BuyModeShowsTheCatalogAndSelectsProductsAgainstTheFunds()
 		{
+			GameStandIn.Set("BuyModel.GetObjectCatalogName", "Sofa B");
 			GameStandIn.Set("BuyModel.AvailableFunds", "150");
 			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
 			GameStandIn.Set("HudModel.GetCurrentSimInfo.mName", "Ann");
@@ -187,10 +187,15 @@ namespace Sims3.UI.Tests
 				Assert.Contains("BuyModel.SelectBuyProduct(Chair A, False)", Calls());
 				Host.Execute("pick 0x2102 1");
 				Assert.Contains("BuyModel.SelectBuyProduct(Sofa B, True)", Calls());
+				// The game hands the hand tool the product picked; the preview shows half a second later.
+				Assert.DoesNotContain("Window 0x6E23360", Host.Execute("call Sims3.SimIFace.World.HandToolPickUpProduct Picked 43"));
+				System.Threading.Thread.Sleep(600);
+				screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.Matches("Window 0x6E23360\n.*\n *Text 0x6E23362 \"Sofa B\"\n *Text 0x6E23363 \"§250\"", screen);
 			}
 			finally
 			{
-				Leave("BuyModel.AvailableFunds", "BuyModel.GetShowBuyProduct", "HudModel.GetCurrentSimInfo.mName", "StoreUI.GetBBFeaturedStoreItems");
+				Leave("BuyModel.GetObjectCatalogName", "BuyModel.AvailableFunds", "BuyModel.GetShowBuyProduct", "HudModel.GetCurrentSimInfo.mName", "StoreUI.GetBBFeaturedStoreItems");
 			}
 		}
 	
@@ -289,8 +294,9 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// The sell panel comes up for the object the hand tool lifts, with the price the game offers for it;
-		// an object the game will not buy back shows why instead of how to sell it.
+		// The sell panel comes up for the object the hand tool lifts (the button going down on it, then
+		// the mouse moving), with the price the game offers for it; an object the game will not buy back
+		// shows why instead of how to sell it. Selling it takes it out of the hand.
 		[Theory]
 		[InlineData("true", "Text 0x6E0C475", "Text 0x6E0C477")]
 		[InlineData("false", "Text 0x6E0C477", "Text 0x6E0C475")]
@@ -299,23 +305,23 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("BuyModel.GetObjectCatalogName", "Old sofa");
 			GameStandIn.Set("HudModel.CanSellObjs", canSell);
 			GameStandIn.Set("HudModel.CanSellObjs.price", "75");
+			GameStandIn.Set("UIManager.GetPickInfo.objectId", "42");
 			try
 			{
 				EnterBuyModeSettled();
-				Assert.DoesNotContain("Window 0x6E0C470", Host.Frames(Host.kFramesPerCommand));
-				World.HandToolEventHandler lifted = (World.HandToolEventHandler)typeof(World).GetField("OnHandToolRotateToMoveCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-				lifted(null, new World.HandToolEventArgs { ObjectId = new ObjectGuid(42) });
-				string screen = Host.Frames(Host.kFramesPerCommand);
+				Assert.DoesNotContain("Window 0x6E0C470", Host.Execute("mouse 0x34B248B down 100 100"));
+				string screen = Host.Execute("mouse 0x34B248B move 120 120");
 				Assert.Contains("Window 0x6E0C470", screen);
 				Assert.Contains("Text 0x6E0C473 \"Old sofa\"", screen);
 				Assert.Contains("Text 0x6E0C474 \"§75\"", screen);
 				Assert.Contains(shown, screen);
 				Assert.DoesNotContain(hidden, screen);
 				Assert.DoesNotContain("Window 0x6E0C470", Host.Execute("click 0x6E0C472"));
+				Assert.False(World.HandToolGetObjectHeld().IsValid);
 			}
 			finally
 			{
-				Leave("BuyModel.GetObjectCatalogName", "HudModel.CanSellObjs", "HudModel.CanSellObjs.price");
+				Leave("BuyModel.GetObjectCatalogName", "HudModel.CanSellObjs", "HudModel.CanSellObjs.price", "UIManager.GetPickInfo.objectId");
 			}
 		}
 
@@ -381,8 +387,11 @@ namespace Sims3.UI.Tests
 		public void BlueprintModeSelectsABlueprintAndOffersItsPreview()
 		{
 			GameStandIn.Set("BuyModel.GetShowBuyProduct", "true");
-			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom A", Price = 100, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000 });
-			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom B", Price = 250, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000 });
+			GameStandIn.Set("Picked.CatalogName", "Bedroom B");
+			GameStandIn.Set("Picked.IsBlueprint", "true");
+			GameStandIn.Set("World.HandToolPlacementValid", "false");
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom A", Price = 100, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000, IsBlueprint = true });
+			UserToolUtils.Products.Add(new BuildBuyProduct { CatalogName = "Bedroom B", Price = 250, BuyCategoryFlags = 1, BuildCategoryFlags = 0x10000000, IsBlueprint = true });
 			try
 			{
 				int entered = Count("BuyModel.EnterBlueprintMode(7)");
@@ -394,24 +403,24 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Button 0x5AC1608 [disabled]", screen);
 				Host.Execute("pick 0x2101 1");
 				Assert.Contains("BuyModel.SelectBuyProduct(Bedroom B, False)", Calls());
+				// The game hands the hand tool the blueprint picked; let go where it finds no room, it stays in hand.
 				int placed = Count("Responder.SendBlueprintPlacedEvent()");
-				UserToolUtils.BlueprintOnLot = true;
-				EventHandler undoRedo = (EventHandler)typeof(World).GetField("OnUndoRedoStateChangeCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-				undoRedo(null, new World.UndoRedoStateChangeEventArgs { UndoListLen = 1 });
-				screen = Host.Frames(Host.kFramesPerCommand);
-				Assert.Contains("Button 0x5AC1608\n", screen);
+				Host.Execute("call Sims3.SimIFace.World.HandToolPickUpProduct Picked 51");
+				Host.Execute("mouse 0x34B248B down 200 200");
+				Assert.Contains("Button 0x5AC1608 [disabled]", Host.Execute("mouse 0x34B248B up 200 200"));
+				GameStandIn.Set("World.HandToolPlacementValid", "true");
+				Host.Execute("mouse 0x34B248B down 200 200");
+				Assert.Contains("Button 0x5AC1608\n", Host.Execute("mouse 0x34B248B up 200 200"));
 				Assert.Equal(placed + 1, Count("Responder.SendBlueprintPlacedEvent()"));
-				// With no blueprint left on the lot, the mode's back button leaves at once.
-				UserToolUtils.BlueprintOnLot = false;
-				Host.Execute("click 0x8FDFFA04");
-				Host.Frames(Host.kFramesPerCommand);
+				// With the blueprint on the lot, the mode's back button asks first; deleting it leaves.
+				Assert.Contains("Button 0x3 \"Ui/Caption/Blueprint/LeaveDialog:Delete\"", Host.Execute("click 0x8FDFFA04"));
+				Host.Execute("click 3");
 				Assert.Contains("BuyModel.ExitBlueprintMode()", Calls());
 			}
 			finally
 			{
 				UserToolUtils.Products.Clear();
-				UserToolUtils.BlueprintOnLot = false;
-				Leave("BuyModel.GetShowBuyProduct");
+				Leave("BuyModel.GetShowBuyProduct", "Picked.CatalogName", "Picked.IsBlueprint", "World.HandToolPlacementValid");
 			}
 		}
 	

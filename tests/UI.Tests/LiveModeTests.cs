@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Sims3.Game;
@@ -528,16 +529,19 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("LiveDragHelperModel.PickCurrentlyOnActiveLot", false);
 			Host.Execute("mouse 0x34B248B move 310 310");
 			Host.Execute("mouse 0x34B248B up 310 310");
-			World.HandToolDetach();
 			Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
 		}
 
 		// J19: the object picked up is offered to the game for placing only where the hand tool
-		// reports a valid spot: where it reports none the drop is refused unasked; where it reports
-		// one the game is asked and the drop taken.
+		// reports a valid spot: where it reports none the drop is refused unasked, and the drag ends
+		// with the object put back; where it reports one the game is asked and the drop taken: the
+		// hand tool drops it and lets go, so it is picked up again after.
 		[Fact]
 		public void LiveDragPlacesOnlyWhereTheHandToolFindsRoom()
 		{
+			List<string> edits = new List<string>();
+			World.HandToolEventHandler edited = (sender, args) => edits.Add(((World.HandToolEditEventArgs)args).EditType + " " + args.ObjectId);
+			World.OnHandToolEditCallback += edited;
 			InLiveMode(new[]
 			{
 				"UIManager.GetPickInfo.objectId=42", "UIManager.GetPickInfo.objectType=2", "LiveDragHelperModel.HandToolGetObjectToAttach=42",
@@ -554,15 +558,20 @@ namespace Sims3.UI.Tests
 					Host.Execute("mouse 0x34B248B up 200 200");
 					Assert.Equal(pickups + 1, Count("LiveDragHelperModel.AddObjectToWorld("));
 					Assert.Equal(asks, Count("LiveDragHelperModel.HandToolCanPlace("));
-					World.HandToolDetach();
+					Assert.Empty(edits);
 					GameStandIn.Set("World.HandToolPlacementValid", true);
 					Host.Execute("mouse 0x34B248B down 100 100");
 					Host.Execute("mouse 0x34B248B move 200 200");
 					Host.Execute("mouse 0x34B248B up 200 200");
 					Assert.Equal("LiveDragHelperModel.HandToolCanPlace(000000000000002A, False) => true", Last("LiveDragHelperModel.HandToolCanPlace("));
+					Assert.Equal(new[] { "kEditType_Default 000000000000002A" }, edits);
+					Host.Execute("mouse 0x34B248B down 100 100");
+					Host.Execute("mouse 0x34B248B move 200 200");
+					Assert.Equal(pickups + 3, Count("LiveDragHelperModel.AddObjectToWorld("));
 				}
 				finally
 				{
+					World.OnHandToolEditCallback -= edited;
 					GameStandIn.Answers.Remove("World.HandToolPlacementValid");
 					EndDrag();
 				}

@@ -135,11 +135,14 @@ namespace Sims3.SimIFace
 
 		public static event CollectionChangedDelegate OnCollectionChanged;
 
-		// The user tool in use: the last generic message below 100 (11 is the design tool); the higher
+		// The user tool in use: the last generic message below 100 (4 is the hand tool, 11 the design tool); the higher
 		// messages are requests to it, 100 the undo.
+		private const uint kHandTool = 4;
 		private const uint kDesignTool = 11;
 		private const uint kUndo = 100;
 		private static uint sUserTool;
+		// The placed object the hand tool's button went down on, to lift once the mouse moves.
+		private static ObjectGuid sPressed = ObjectGuid.InvalidObjectGuid;
 
 		public static void UserToolGeneric(uint message, ResourceKey key)
 		{
@@ -161,15 +164,36 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// Accepting a sale sells what the hand tool holds.
 		public static void ToolInputGeneric(ToolInputID id, float value1, float value2, int data1 = 0, int data2 = 0)
 		{
+			if (id == ToolInputID.buildbuy_click_AcceptBuySell)
+			{
+				World.HandToolEdit(World.eEditTypeHandTool.kEditType_Sell);
+			}
 		}
 
+		// The design tool designs what the button goes down on; the empty hand tool lifts the object under the cursor
+		// (the scene pick the start gives) once the mouse moves; letting go drops what the hand tool holds.
 		public static void ForwardUserToolMouseEvent(UserToolMouseEventType type, float x, float y, uint mouseKey, uint modifiers)
 		{
 			if (type == UserToolMouseEventType.MOUSEEVENT_LEFT_BUTTON_DOWN && sUserTool == kDesignTool)
 			{
 				World.StartDesignMode();
+			}
+			else if (type == UserToolMouseEventType.MOUSEEVENT_LEFT_BUTTON_DOWN && sUserTool == kHandTool && World.HandToolGetObjectHeld() == ObjectGuid.InvalidObjectGuid)
+			{
+				sPressed = new ObjectGuid(CatalogAnswer("UIManager.GetPickInfo.objectId", 0ul));
+			}
+			else if (type == UserToolMouseEventType.MOUSEEVENT_MOVED && sPressed != ObjectGuid.InvalidObjectGuid)
+			{
+				World.HandToolLift(sPressed);
+				sPressed = ObjectGuid.InvalidObjectGuid;
+			}
+			else if (type == UserToolMouseEventType.MOUSEEVENT_LEFT_BUTTON_UP)
+			{
+				sPressed = ObjectGuid.InvalidObjectGuid;
+				World.HandToolDrop();
 			}
 		}
 
@@ -181,8 +205,11 @@ namespace Sims3.SimIFace
 		{
 		}
 
+		// Closing the user tools lets go of what the hand tool holds.
 		public static void OnClose()
 		{
+			sPressed = ObjectGuid.InvalidObjectGuid;
+			World.HandToolDetach();
 		}
 
 		public static bool TerrainPaintToolActive()
@@ -208,6 +235,7 @@ namespace Sims3.SimIFace
 
 		public static void DeleteBlueprintsOnLot()
 		{
+			BlueprintOnLot = false;
 		}
 
 		public static BuildBuyProduct GetProduct(BuildBuyProductType type, ResourceKey key)
@@ -237,7 +265,7 @@ namespace Sims3.SimIFace
 			return answer != null ? (T)answer : plain;
 		}
 
-		// Whether the lot holds a placed blueprint (only a test sets it).
+		// Whether the lot holds a placed blueprint (the hand tool placed one, not deleted since).
 		public static bool BlueprintOnLot;
 
 		// A product is listed when it shares a bit with each mask: the buy and build categories, the subcategory, the second

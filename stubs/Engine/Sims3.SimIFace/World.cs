@@ -1,7 +1,9 @@
 // Stand-in for the host: the game world (hand tool, lots, roofs, windows on objects, telemetry); nothing loaded, events never raised
-// but the hand tool's placement validity where the start gives it, and design mode's start (the design tool's click).
+// but the hand tool's (placement validity where the start gives it, pickup of the product the game hands it, lift, drop and
+// sale, and the undo step of a product placed) and design mode's start (the design tool's click).
 using System;
 using System.Collections.Concurrent;
+using Sims3.SimIFace.BuildBuy;
 
 namespace Sims3.SimIFace
 {
@@ -131,6 +133,8 @@ namespace Sims3.SimIFace
 		public delegate bool IsInLiveDragModeEventHandler(object sender, EventArgs eventArgs);
 
 		private static ObjectGuid sHandToolObject = ObjectGuid.InvalidObjectGuid;
+		private static BuildBuyProduct sHandToolProduct;
+		private static uint sUndoListLen;
 		private static readonly ConcurrentDictionary<uint, ObjectGuid> sWindowObjects = new ConcurrentDictionary<uint, ObjectGuid>();
 
 		public static event HandToolEventHandler OnHandToolEditCallback;
@@ -158,6 +162,7 @@ namespace Sims3.SimIFace
 		public static bool HandToolAttach(ObjectGuid objectId, bool liveDrag)
 		{
 			sHandToolObject = objectId;
+			sHandToolProduct = null;
 			return true;
 		}
 
@@ -165,7 +170,49 @@ namespace Sims3.SimIFace
 		{
 			ObjectGuid held = sHandToolObject;
 			sHandToolObject = ObjectGuid.InvalidObjectGuid;
+			sHandToolProduct = null;
 			return held;
+		}
+
+		// The game hands the hand tool the catalog product it picked (as its SelectBuyProduct does), made as the object
+		// of that id: the hand tool holds it and reports the pickup to place it.
+		public static void HandToolPickUpProduct(BuildBuyProduct product, ObjectGuid objectId)
+		{
+			sHandToolObject = objectId;
+			sHandToolProduct = product;
+			OnHandToolPickupCallback?.Invoke(null, new HandToolPickupEventArgs { ObjectId = objectId, PickupType = ePickupTypeHandTool.kPickUpTypeBuildPlace, ProductKey = product.ProductResourceKey });
+		}
+
+		// A press on a placed object that then moves lifts it: the hand tool holds it and reports the rotate turned into a move.
+		internal static void HandToolLift(ObjectGuid objectId)
+		{
+			HandToolAttach(objectId, false);
+			OnHandToolRotateToMoveCallback?.Invoke(null, new HandToolEventArgs { ObjectId = objectId });
+		}
+
+		// The button let go where the hand tool finds room ("World.HandToolPlacementValid") drops what it holds: a product
+		// is placed (one more step to undo; a blueprint stays on the lot), an object lifted is dropped.
+		internal static void HandToolDrop()
+		{
+			object valid = UserToolUtils.Catalog?.Invoke("World.HandToolPlacementValid", typeof(bool));
+			BuildBuyProduct product = sHandToolProduct;
+			if (valid is bool && (bool)valid && HandToolEdit(product != null ? eEditTypeHandTool.kEditType_Place : eEditTypeHandTool.kEditType_Default) && product != null)
+			{
+				UserToolUtils.BlueprintOnLot |= product.IsBlueprint;
+				OnUndoRedoStateChangeCallback?.Invoke(null, new UndoRedoStateChangeEventArgs { UndoListLen = ++sUndoListLen });
+			}
+		}
+
+		// What the hand tool holds is placed, dropped or sold: it lets go of it and reports the edit (false: it held nothing).
+		internal static bool HandToolEdit(eEditTypeHandTool editType)
+		{
+			ObjectGuid held = HandToolDetach();
+			if (held == ObjectGuid.InvalidObjectGuid)
+			{
+				return false;
+			}
+			OnHandToolEditCallback?.Invoke(null, new HandToolEditEventArgs { ObjectId = held, EditType = editType });
+			return true;
 		}
 
 		public static ObjectGuid HandToolGetObjectHeld()
