@@ -244,16 +244,19 @@ namespace Sims3.Game
 						GameStandIn.Set("BuildModel.GetAutoRoofProduct", new Sims3.SimIFace.BuildBuy.BuildBuyProduct());
 					}
 					Run(() => HudController.Load());
+					Run(ReadyScene);
 					Run(() => BuildController.Load(lotId));
 					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BuyMode:
 					Run(() => HudController.Load());
+					Run(ReadyScene);
 					Run(() => BuyController.Load(lotId));
 					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BluePrint:
 					Run(() => HudController.Load());
+					Run(ReadyScene);
 					Run(() => BlueprintController.Load(lotId));
 					Run(ForwardSceneToUserTools);
 					break;
@@ -343,12 +346,7 @@ namespace Sims3.Game
 			}
 			HudController.Load();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
-			// The world's scene window sends its mouse events to the game (its Init starts that).
-			if (!sSceneReady)
-			{
-				UIManager.GetSceneWindow().Init();
-				sSceneReady = true;
-			}
+			ReadyScene();
 			UIManager.GetSceneWindow().StartForwardingEventsToGame();
 			PieMenu.Load();
 			PieMenu.MenuItemSelected += OnMenuItemSelected;
@@ -371,14 +369,19 @@ namespace Sims3.Game
 			sMapTags = Simulator.AddObject(new MapTagController());
 		}
 
-		// The game's build, buy and blueprint states send the scene window's input (keys, mouse) to the user tools.
-		private static void ForwardSceneToUserTools()
+		// The world's scene window sends its mouse events to the game, or to the user tools (its Init starts that).
+		private static void ReadyScene()
 		{
 			if (!sSceneReady)
 			{
 				UIManager.GetSceneWindow().Init();
 				sSceneReady = true;
 			}
+		}
+
+		// The game's build, buy and blueprint states send the scene window's input (keys, mouse) to the user tools.
+		private static void ForwardSceneToUserTools()
+		{
 			UIManager.GetSceneWindow().StartForwardingEventsToUserTools();
 		}
 
