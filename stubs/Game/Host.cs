@@ -243,19 +243,19 @@ namespace Sims3.Game
 					{
 						GameStandIn.Set("BuildModel.GetAutoRoofProduct", new Sims3.SimIFace.BuildBuy.BuildBuyProduct());
 					}
-					Run(() => HudController.Load());
+					Run(LoadHud);
 					Run(ReadyScene);
 					Run(() => BuildController.Load(lotId));
 					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BuyMode:
-					Run(() => HudController.Load());
+					Run(LoadHud);
 					Run(ReadyScene);
 					Run(() => BuyController.Load(lotId));
 					Run(ForwardSceneToUserTools);
 					break;
 				case Responder.GameSubState.BluePrint:
-					Run(() => HudController.Load());
+					Run(LoadHud);
 					Run(ReadyScene);
 					Run(() => BlueprintController.Load(lotId));
 					Run(ForwardSceneToUserTools);
@@ -265,7 +265,7 @@ namespace Sims3.Game
 					break;
 				case Responder.GameSubState.CareerSelectionMode:
 					// The game chooses a career over the live-mode HUD.
-					Run(() => HudController.Load());
+					Run(LoadHud);
 					RunEntry(state, typeof(CareerSelectionDialog).GetMethod("Show", new[] { typeof(bool) }));
 					break;
 				default:
@@ -328,15 +328,14 @@ namespace Sims3.Game
 			}
 		}
 
-		// The live state: the HUD (its layer shown once it is up; the game keeps the sims' image cache and the motive ranges),
-		// the pie menu, the notifications and the map tags (with the game's map tag table, plain unless given).
-		private static void LoadLiveMode()
+		// The HUD that live mode, and build, buy, blueprint and career choice over it, bring up: the game keeps the sims'
+		// image cache and the ranges of the six motives, plain unless given.
+		private static void LoadHud()
 		{
 			if (!GameStandIn.IsSet("HudModel.SimImageCache"))
 			{
 				GameStandIn.Set("HudModel.SimImageCache", new HUDSimImageCache());
 			}
-			// The game's ranges of the six motives, plain unless given.
 			foreach (string range in new[] { "HudModel.MotiveValueMins", "HudModel.MotiveValueMaxs" })
 			{
 				if (!GameStandIn.IsSet(range))
@@ -345,6 +344,13 @@ namespace Sims3.Game
 				}
 			}
 			HudController.Load();
+		}
+
+		// The live state: the HUD (its layer shown once it is up), the pie menu, the notifications and the map tags (with the
+		// game's map tag table, plain unless given).
+		private static void LoadLiveMode()
+		{
+			LoadHud();
 			UIManager.GetUITopWindow().GetChildByID((uint)UICategory.NewHUD, true).Visible = true;
 			ReadyScene();
 			UIManager.GetSceneWindow().StartForwardingEventsToGame();
