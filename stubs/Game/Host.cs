@@ -304,16 +304,19 @@ namespace Sims3.Game
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
 					HudController.Unload();
+					NotificationManager.Unload();
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BuyMode:
 					BuyController.Unload();
 					HudController.Unload();
+					NotificationManager.Unload();
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
 					HudController.Unload();
+					NotificationManager.Unload();
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.ShoppingMode:
@@ -328,7 +331,7 @@ namespace Sims3.Game
 			}
 		}
 
-		// The HUD that live mode, and build, buy, blueprint and career choice over it, bring up: the game keeps the sims'
+		// The HUD and its notifications that live mode, and build, buy, blueprint and career choice over it, bring up: the game keeps the sims'
 		// image cache and the ranges of the six motives, plain unless given.
 		private static void LoadHud()
 		{
@@ -344,9 +347,10 @@ namespace Sims3.Game
 				}
 			}
 			HudController.Load();
+			NotificationManager.Load();
 		}
 
-		// The live state: the HUD (its layer shown once it is up), the pie menu, the notifications and the map tags (with the
+		// The live state: the HUD (its layer shown once it is up), the pie menu and the map tags (with the
 		// game's map tag table, plain unless given).
 		private static void LoadLiveMode()
 		{
@@ -370,7 +374,6 @@ namespace Sims3.Game
 				}
 				MapTagController.SetMapTagData(data);
 			}
-			NotificationManager.Load();
 			Simulator.DestroyObject(sMapTags);
 			sMapTags = Simulator.AddObject(new MapTagController());
 		}
