@@ -82,8 +82,8 @@ namespace Sims3.UI.Tests
 				Host.Execute("click 0x1005");
 				ItemGrid grid = UIManager.GetUITopWindow().GetChildByID(0x390, true).GetChildByID(0xA5FE43C, true) as ItemGrid;
 				// The middle of the second cell of the grid's first row.
-				Host.NativeUI.SetCursorPosition(grid.WindowToScreen(new Vector2(grid.CellArea.x * 1.5f, grid.CellArea.y / 2f)));
-				string screen = Host.Frames(1);
+				Vector2 cell = grid.WindowToScreen(new Vector2(grid.CellArea.x * 1.5f, grid.CellArea.y / 2f));
+				string screen = Host.Execute(FormattableString.Invariant($"mouse 0xA5FE43C move {cell.x} {cell.y}"));
 				System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
 				while (!screen.Contains("Text 0x6FB8908") && waited.ElapsedMilliseconds < 5000)
 				{
@@ -95,7 +95,7 @@ namespace Sims3.UI.Tests
 			finally
 			{
 				Host.NativeUI.SetCursorPosition(new Vector2(-1f, -1f));
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof", "BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
+				Leave("BuildModel.GetShowBuildProduct", "StoreUI.GetBBFeaturedStoreItems");
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave(patterns.Concat(new[] { "BuildModel.GetAutoRoofProduct.IsPagodaRoof" }).ToArray());
+				Leave(patterns);
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace Sims3.UI.Tests
 			}
 			finally
 			{
-				Leave("BuildModel.GetAutoRoofProduct.IsPagodaRoof");
+				Leave();
 			}
 		}
 
