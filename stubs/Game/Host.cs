@@ -295,28 +295,24 @@ namespace Sims3.Game
 				case Responder.GameSubState.LiveMode:
 				case Responder.GameSubState.CareerSelectionMode:
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
-					HudController.Unload();
+					UnloadHud();
 					PieMenu.MenuItemSelected -= OnMenuItemSelected;
 					PieMenu.Unload();
-					NotificationManager.Unload();
 					Simulator.DestroyObject(sMapTags);
 					break;
 				case Responder.GameSubState.BuildMode:
 					BuildController.Unload();
-					HudController.Unload();
-					NotificationManager.Unload();
+					UnloadHud();
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BuyMode:
 					BuyController.Unload();
-					HudController.Unload();
-					NotificationManager.Unload();
+					UnloadHud();
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.BluePrint:
 					BlueprintController.Unload();
-					HudController.Unload();
-					NotificationManager.Unload();
+					UnloadHud();
 					UIManager.GetSceneWindow().StopForwardingAllEvents();
 					break;
 				case Responder.GameSubState.ShoppingMode:
@@ -348,6 +344,12 @@ namespace Sims3.Game
 			}
 			HudController.Load();
 			NotificationManager.Load();
+		}
+
+		private static void UnloadHud()
+		{
+			HudController.Unload();
+			NotificationManager.Unload();
 		}
 
 		// The live state: the HUD (its layer shown once it is up), the pie menu and the map tags (with the
