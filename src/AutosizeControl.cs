@@ -24,7 +24,10 @@ namespace Sims3.UI
                 if (Parent != null && Parent.Parent != null)
                 {
                     this.mWindowToChange = Parent.Parent.GetChildByID(ControlIDToUpdate, true);
-                    this.mOriginalDimensions = mWindowToChange.Area;
+                    if (mWindowToChange != null)
+                    {
+                        this.mOriginalDimensions = mWindowToChange.Area;
+                    }
                 }
             }
         }
