@@ -1629,6 +1629,7 @@ namespace Sims3.UI
         {
             // View counts of featured items are saved before the handlers are removed.
             UserToolUtils.SaveViewCountStoreFeaturedItem();
+            KillAllTimerTasks();
             ClearRandomPreset();
             mInfoAreaWindow = null;
             if (mPresetItemGrid != null)
@@ -2639,10 +2640,10 @@ namespace Sims3.UI
             if(mCollectionItem != null && preset != null)
             {
                 changingToSetObject = true;
+                ObjectCost = (int)preset.Product.Price;
                 int availableFunds = Responder.Instance.BuyModel.AvailableFunds;
                 mbCanAfford = (mCost <= availableFunds);
                 Responder.Instance.BuyModel.SelectBuyProduct(preset.Product, !mbCanAfford);
-                ObjectCost = (int)preset.Product.Price;
                 this.SetPresetToLoad(preset);
             }
             else if (preset != null)
