@@ -1750,12 +1750,12 @@ namespace Sims3.UI
 			{
 				if (Visible)
 				{
-					BuyController.Hide();
+					BlueprintController.Hide();
 				}
 			}
 			else if (!Visible)
 			{
-				BuyController.Show();
+				BlueprintController.Show();
 			}
 		}
 
