@@ -18,8 +18,8 @@ namespace Sims3.UI
 
 			// must do this very early, scene camera sets it as well to do its thing
 			InitBuyPuck();
-			// The hand tool is allowed to reset before any of the calls below use it.
-			mbHandtoolResetEnabled = true;
+			// The hand tool is not allowed to reset until InitTick has set up the catalogs.
+			mbHandtoolResetEnabled = false;
 
 			FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(OnFocusChange);
 			FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(OnFocusChange);
@@ -736,6 +736,7 @@ namespace Sims3.UI
             mMiddlePuckWin.Visible = true;
 
             // Start the hand tool after we have everything set up
+            mbHandtoolResetEnabled = true;
             SelectHandTool();
             // The hand tool is selected and reset again now that the catalogs and pucks exist,
             // which repeats the steps done in Init.
