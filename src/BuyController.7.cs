@@ -472,9 +472,12 @@ namespace Sims3.UI
 
                         ClearTools();
                         mHandButton.Selected = true;
-                        // This line dereferences mCatalogPreviewController before the null check
-                        // that follows.
-                        mCatalogPreviewController.LastSetSelected = collectionData;
+                        // This line records the collection on mCatalogPreviewController when one
+                        // exists.
+                        if( mCatalogPreviewController != null )
+                        {
+                            mCatalogPreviewController.LastSetSelected = collectionData;
+                        }
                         UserToolUtils.UserToolGeneric(4, ResourceKey.kInvalidResourceKey);
                         UIManager.GetSceneWindow().StartForwardingEventsToUserTools();
 
