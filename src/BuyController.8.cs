@@ -523,6 +523,7 @@ namespace Sims3.UI
                             eventArgs.Action = DragAction.Drop;
 
                             World.OnHandToolRotateToMoveCallback += new Sims3.SimIFace.World.HandToolEventHandler(HandToolPickupHandler);
+                            return;
                         }
                         else
                         {
