@@ -47,8 +47,8 @@ namespace Sims3.UI
 
 					/// <summary>
 					/// Returns 1 when this part's layer is lower, so sorting puts higher layers
-					/// first. Parts on equal layers with different keys both return -1, so their
-					/// relative order is not stable. obj must be a ComparableCASPart; anything else
+					/// first. Parts on equal layers are ordered by key, the higher group first, so
+					/// only parts with the same key compare as equal. obj must be a ComparableCASPart; anything else
 					/// yields null and the key access throws.
 					/// </summary>
 					public int CompareTo(object obj)
@@ -57,6 +57,19 @@ namespace Sims3.UI
 						if (CASPart.Key == comparableCASPart.CASPart.Key)
 						{
 							return 0;
+						}
+						if (CAPCCMAdvanced.GetCASPartLayer(CASPart) == CAPCCMAdvanced.GetCASPartLayer(comparableCASPart.CASPart))
+						{
+							int order = comparableCASPart.CASPart.Key.GroupId.CompareTo(CASPart.Key.GroupId);
+							if (order == 0)
+							{
+								order = comparableCASPart.CASPart.Key.InstanceId.CompareTo(CASPart.Key.InstanceId);
+							}
+							if (order == 0)
+							{
+								order = comparableCASPart.CASPart.Key.TypeId.CompareTo(CASPart.Key.TypeId);
+							}
+							return order;
 						}
 						if (CAPCCMAdvanced.GetCASPartLayer(CASPart) < CAPCCMAdvanced.GetCASPartLayer(comparableCASPart.CASPart))
 						{
