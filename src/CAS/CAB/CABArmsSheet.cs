@@ -153,9 +153,15 @@ namespace Sims3.UI.CAS.CAB
 				return;
 			}
 			Audio.StartSound("ui_hardwindow_close");
-			// The target state is kept for OnFadeFinished, although this path also unloads
-			// directly.
+			// The target state is kept for OnFadeFinished, which unloads after the fade-out.
+			// Without a fade effect, or when already hidden, no fade ends, so the sheet shuts
+			// down at once.
 			mTargetState = state;
+			if (mFadeEffect != null && Visible)
+			{
+				Visible = false;
+				return;
+			}
 			Responder.Instance.CASModel.UndoSelected -= OnUndo;
 			Responder.Instance.CASModel.RedoSelected -= OnRedo;
 			if (OnUINodeShutdown != null)
