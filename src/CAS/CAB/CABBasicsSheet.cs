@@ -41,6 +41,10 @@ namespace Sims3.UI.CAS.CAB
             model.OnSimLoaded -= new SimLoadedDelegate(gSingleton.OnSimLoaded);
             model.OnSimRandomized -= new SimRandomizedDelegate(gSingleton.OnSimRandomized);
             model.OnSimAgeGenderChanged -= new SimAgeGenderChanged(gSingleton.OnSimAgeGenderChanged);
+            model.UndoSelected -= new UndoRedoSelected(gSingleton.UndoVoiceVariation);
+            model.RedoSelected -= new UndoRedoSelected(gSingleton.RedoVoiceVariation);
+            model.UndoSelected -= new UndoRedoSelected(gSingleton.UndoPitchSliderChange);
+            model.RedoSelected -= new UndoRedoSelected(gSingleton.RedoPitchSliderChange);
 
             gSingleton = null;
             if (sBasicsLayout != null)
