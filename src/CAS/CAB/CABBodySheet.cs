@@ -144,12 +144,18 @@ namespace Sims3.UI.CAS.CAB
 			mActiveNode = null;
 			switch (state.mMidState)
 			{
-			// Any mid state other than CABBody closes the sheet at once: it keeps the state,
-			// notifies listeners, reactivates the controller and unloads.
+			// Any mid state other than CABBody closes the sheet: it keeps the state and hides the
+			// sheet; the end of the hide fade notifies listeners, reactivates the controller and unloads.
+			// Without a fade effect, or when already hidden, no fade ends, so this is done at once.
 			default:
 			{
 				Audio.StartSound("ui_hardwindow_close");
 				mTargetState = state;
+				if (mFadeEffect != null && base.Visible)
+				{
+					base.Visible = false;
+					break;
+				}
 				Responder.Instance.CASModel.UndoSelected -= OnUndo;
 				Responder.Instance.CASModel.RedoSelected -= OnRedo;
 				if (lm != null)
