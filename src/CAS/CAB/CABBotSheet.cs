@@ -198,7 +198,7 @@ namespace Sims3.UI.CAS.CAB
 			{
 				Responder.Instance.TutorialModel.TriggerTutorial(TutorialTriggers.ClickingOnTextureCompositor);
 				CASController singleton = CASController.Singleton;
-				singleton.SetCurrentState(new CASState(CASTopState.CreateASim, CASMidState.Summary, CASPhysicalState.None, CASClothingState.None));
+				singleton.SetCurrentState(new CASState(CASTopState.CreateABot, CASMidState.Summary, CASPhysicalState.None, CASClothingState.None));
 				singleton.SetFullbodyCam(true);
 			}
 			else if (mPrevNavigationButton != null)
