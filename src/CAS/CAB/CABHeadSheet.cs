@@ -164,16 +164,23 @@ namespace Sims3.UI.CAS.CAB
                 // the closing fade ends.
                 mTargetState = state;
 
-                Responder.Instance.CASModel.UndoSelected -= new UndoRedoSelected(OnUndo);
-                Responder.Instance.CASModel.RedoSelected -= new UndoRedoSelected(OnRedo);
-                if (UINodeShutdown != null)
+                if (mFadeEffect != null && Visible)
                 {
-                    UINodeShutdown(state);
+                    Visible = false;
                 }
-                 CASController.Singleton.Activate(false);
-                 // On this path Unload runs at once, which clears gSingleton and disposes the
-                 // layout holding this window.
-                 Unload();
+                else
+                {
+                    Responder.Instance.CASModel.UndoSelected -= new UndoRedoSelected(OnUndo);
+                    Responder.Instance.CASModel.RedoSelected -= new UndoRedoSelected(OnRedo);
+                    if (UINodeShutdown != null)
+                    {
+                        UINodeShutdown(state);
+                    }
+                    CASController.Singleton.Activate(false);
+                    // On this path Unload runs at once, which clears gSingleton and disposes the
+                    // layout holding this window.
+                    Unload();
+                }
             }
         }
 
