@@ -220,6 +220,14 @@ namespace Sims3.UI.CAS.CAB
                     // fade-out finishes.
                     mTargetState = state;
 
+                    // With a fade effect and the sheet showing, hiding it starts the fade-out, and
+                    // OnFadeFinished shuts the sheet down.
+                    if (mFadeEffect != null && Visible)
+                    {
+                        Visible = false;
+                        break;
+                    }
+
                     // Disconnect events.
                     Responder.Instance.CASModel.UndoSelected -= new UndoRedoSelected(OnUndo);
                     Responder.Instance.CASModel.RedoSelected -= new UndoRedoSelected(OnRedo);
