@@ -681,6 +681,7 @@ namespace Sims3.UI.CAS.CAB
                     if (flag)
                     {
                         Responder.Instance.CASModel.DeleteSimFromContent(mCurrSimDescKeyPair.Value.mSimDescKey);
+                        mAllRobots.Remove(mCurrSimDescKeyPair.Value.mSimDescKey);
                         // Cleared before repopulating, so the deleted key is never matched for
                         // reselection.
                         mCurrSimDescKeyPair = default(System.Nullable<SimDescriptionKeyPair>);
@@ -791,20 +792,20 @@ namespace Sims3.UI.CAS.CAB
                 if (itemClicked.mTag is SimDescriptionKeyPair)
                 {
                     SimDescriptionKeyPair simDescriptionKeyPair = (SimDescriptionKeyPair)itemClicked.mTag;
-                    // Invalid descriptions are not loaded, but the loading state below is still
-                    // entered. It is cleared on the next model notification handled by
-                    // WaitForSimLoad.
+                    // Invalid descriptions are not loaded, so the loading state is entered only
+                    // when a load is requested. It is cleared on the next model notification
+                    // handled by WaitForSimLoad.
                     if (simDescriptionKeyPair.mSimDesc.IsValid)
                     {
                         mCurrSimDescKeyPair = new SimDescriptionKeyPair?(simDescriptionKeyPair);
                         cASModel.RequestLoadSim(simDescriptionKeyPair.mSimDesc, true);
+                        mLoading = true;
+                        UIManager.SetOverrideCursor(4099u);
                         SetCustomButtonStates();
                         UpdateTooltips(simDescriptionKeyPair.mSimDesc.Species);
                     }
                 }
                 mPreviousSelection = sender.SelectedItem;
-                mLoading = true;
-                UIManager.SetOverrideCursor(4099u);
                 Audio.StartSound("ui_secondary_button");
             }
         }
