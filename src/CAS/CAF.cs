@@ -233,6 +233,7 @@ namespace Sims3.UI.CAS
 
         private void OnHouseholdNameTextEditChange(WindowBase sender, UITextChangeEventArgs eventArgs)
         {
+            Responder.Instance.CASModel.HouseholdName = sender.Caption;
             RefreshAcceptEnabled();
         }
 
@@ -514,6 +515,7 @@ namespace Sims3.UI.CAS
         public override void Dispose()
         {
             // Drops the cached household portrait along with the window.
+            Responder.Instance.CASModel.OnHouseholdSaved -= new HouseholdSavedDelegate(OnHouseholdSaved);
             ThumbnailManager.InvalidateThumbnail(mHouseholdKey);
             base.Dispose();
         }
