@@ -421,9 +421,11 @@ namespace Sims3.UI.CAS.CAP
                     }
                 }
             }
-            // Process is called even when the key is not in the dictionary; in that case complate
-            // is null.
-            complate.Process();
+            // Process is called only when the key is in the dictionary, so complate is not null.
+            if (complate != null)
+            {
+                complate.Process();
+            }
             return presetEntry;
         }
 
