@@ -520,7 +520,7 @@ namespace Sims3.UI.CAS.CAP
 							break;
 
 						case CASPhysicalState.Unicorn:
-							if (mUnicornButton == null)
+							if ((mUnicornButton == null) || (mUnicornButton.Visible == false))
 							{
 								replace = true;
 							}
