@@ -330,10 +330,11 @@ namespace Sims3.UI.CAS.CAP
                 if (deleteOutfit)
                 {
                     Audio.StartSound("ui_style_delete");
+                    bool undoAfterDelete = mUndoOnDeleteColor;
                     ColorInfo.DeletePreset(key);
                     PopulateColors(mSortButton.Selected);
                     // Perform an undo after a deletion because memory is invalid
-                    if (mUndoOnDeleteColor)
+                    if (undoAfterDelete)
                     {
                         Responder.Instance.CASModel.RequestUndo();
                     }
