@@ -291,8 +291,8 @@ namespace Sims3.UI.CAS.CAP
             {
                 Responder.Instance.TutorialModel.TriggerTutorial(TutorialTriggers.ClickingOnTextureCompositor);
                 CASController instance = CASController.Singleton;
-                // The design tool runs under the CreateASim top state, not CreateAPet.
-                instance.SetCurrentState(new CASState(CASTopState.CreateASim, CASMidState.Summary, CASPhysicalState.None, CASClothingState.None));
+                // The design tool runs under the CreateAPet top state, in the pet summary.
+                instance.SetCurrentState(new CASState(CASTopState.CreateAPet, CASMidState.Summary, CASPhysicalState.None, CASClothingState.None));
                 instance.SetFullbodyCam(true);
             }
             else
