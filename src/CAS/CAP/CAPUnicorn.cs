@@ -901,6 +901,7 @@ namespace Sims3.UI.CAS.CAP
 
         private void ReselectCurrentHornPresetItem()
         {
+            mHornColorsGrid.SelectedItem = -1;
             CASPart hornPart = GetWornHornPart();
             ObjectDesigner.SetCASPart(hornPart.Key);
             string currentPreset = Responder.Instance.CASModel.GetDesignPreset(hornPart);
@@ -1067,13 +1068,12 @@ namespace Sims3.UI.CAS.CAP
 
             foreach (ItemGridCellItem item in mBeardColorsGrid.Items)
             {
-                // An item counts as a duplicate until one of its colours differs. Only the saved
-                // preset's colour count is compared, so the incoming array needs at least that
-                // many entries.
+                // An item counts as a duplicate until one of its colours differs. Only colours
+                // present in both the saved preset and the incoming array are compared.
                 alreadyExists = true;
                 ResourceKey key = (ResourceKey)item.mTag;
                 ColorInfo info = ColorInfo.FromResourceKey(key);
-                for (int i = 0; i < info.Colors.Length; i++)
+                for (int i = 0; i < info.Colors.Length && i < colors.Length; i++)
                 {
                     Vector3 color = CompositorUtil.ColorToVector3(colors[i]);
                     Vector3 savedColor = CompositorUtil.ColorToVector3(info.Colors[i]);
