@@ -592,13 +592,14 @@ namespace Sims3.UI.CAS
             {
                 int val = wheelVelocity * mGhostDeathTypeItemGrid.VScrollbar.ArrowDelta;
                 // The step is clamped so the scroll value stays between MinValue and
-                // UpperBoundValue - VisibleRange. The grid is then moved by that amount, so it
-                // never scrolls past either end.
+                // UpperBoundValue - VisibleRange. The scrollbar value, and the grid's first visible
+                // row with it, are then moved by that amount, so it never scrolls past either end.
                 val = (mGhostDeathTypeItemGrid.VScrollbar.Value + val < mGhostDeathTypeItemGrid.VScrollbar.MinValue) ? 
                     mGhostDeathTypeItemGrid.VScrollbar.MinValue - mGhostDeathTypeItemGrid.VScrollbar.Value : val;
                 val = (mGhostDeathTypeItemGrid.VScrollbar.Value + val > mGhostDeathTypeItemGrid.VScrollbar.UpperBoundValue - mGhostDeathTypeItemGrid.VScrollbar.VisibleRange) ?
                     mGhostDeathTypeItemGrid.VScrollbar.UpperBoundValue - mGhostDeathTypeItemGrid.VScrollbar.VisibleRange - mGhostDeathTypeItemGrid.VScrollbar.Value : val;
-                mGhostDeathTypeItemGrid.Position = new Vector2(mGhostDeathTypeItemGrid.Position.x, mGhostDeathTypeItemGrid.Position.y - val);
+                mGhostDeathTypeItemGrid.VScrollbar.Value = mGhostDeathTypeItemGrid.VScrollbar.Value + val;
+                mGhostDeathTypeItemGrid.InternalGrid.SetFirstVisibleCell(0, mGhostDeathTypeItemGrid.VScrollbar.Value);
             }
         }
 
