@@ -1446,6 +1446,7 @@ namespace Sims3.UI.CAS
               if (mCurrentPickData.faceBlendRegion != previousRegion)
               {
                 UpdateCurrentBlendsList(FacialBlend.PresetFacialRegions.EYE_COLOR, GetLocalizedFacePickRegion(previousRegion));
+                UpdateCurrentPresetsList(mEyeballPart);
               }
               else
               {
