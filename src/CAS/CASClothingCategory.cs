@@ -675,7 +675,7 @@ namespace Sims3.UI.CAS
                   // Rebuilds the whole category so the store item that failed to be removed shows
                   // again.
                   OnNewCASPartAdded();
-                  break;
+                  return;
                }
             }
          }
