@@ -446,7 +446,7 @@ namespace Sims3.UI.CAS
 					}
 					Vector2 point = mClipWindow.ScreenToWindow(cursorPosition);
 					Rect area = mGridWindows[i].Area;
-					Rect rect = new Rect(area.TopLeft + childByID.Area.TopLeft, area.BottomRight + childByID.Area.BottomRight);
+					Rect rect = new Rect(area.TopLeft + childByID.Area.TopLeft, area.TopLeft + childByID.Area.BottomRight);
 					TriggerEffect(i, !rect.Contains(point), false);
 				}
 			}
@@ -552,7 +552,7 @@ namespace Sims3.UI.CAS
 				}
 				else if (mTargetWindowIndex == num2 && GetRightMostVisibleWindow().Position.x > mGridPositions[3])
 				{
-					mDirection = 1f;
+					mDirection = -1f;
 					mTargetWindow = GetRightMostVisibleWindow();
 				}
 				else if (mTargetWindow != null && mTargetWindow.Position.x < mGridPositions[1])
@@ -1032,8 +1032,11 @@ namespace Sims3.UI.CAS
 				Button button = window.GetChildByID(769u, true) as Button;
 				button.Caption = featuredStoreItem.PriceString;
 				button.Tag = window;
-				// These handlers are added each time the window is loaded with a store item, and
-				// nothing shown here removes them.
+				// These handlers are set each time the window is loaded with a store item, and
+				// any earlier ones are removed first so they are attached only once.
+				button.Click -= OnBuyButtonClick;
+				button.FocusAcquired -= OnBuyButtonFocusAcquired;
+				button.FocusLost -= OnBuyButtonFocusLost;
 				button.Click += OnBuyButtonClick;
 				button.FocusAcquired += OnBuyButtonFocusAcquired;
 				button.FocusLost += OnBuyButtonFocusLost;
@@ -1305,6 +1308,7 @@ namespace Sims3.UI.CAS
 				// Adds the empty entry only once. Calling again just selects the existing last
 				// entry.
 				AddPresetGridItem(null, mItems.Count, 0u);
+				mNumItems++;
 			}
 			mSelectedItem = mItems.Count - 1;
 			mTempWindowValid = true;
