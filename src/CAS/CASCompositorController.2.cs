@@ -441,7 +441,7 @@ namespace Sims3.UI.CAS
                 {
                     mCurrentDesignObject.RequestFinalize();
                 }
-                mPreTransferObject = mCurrentDesignObject.Clone();
+                mPreTransferObject = (mCurrentDesignObject != null) ? mCurrentDesignObject.Clone() : null;
                 // The snapshot and the re-entry flag let the transfer be carried out once the new
                 // design object is active.
                 mTriggerTransferOnReentry = true;
@@ -455,7 +455,10 @@ namespace Sims3.UI.CAS
                 else
                 {
                     mTriggerTransferOnReentry = false;
-                    mPreTransferObject.Dispose();
+                    if (mPreTransferObject != null)
+                    {
+                        mPreTransferObject.Dispose();
+                    }
                     mPreTransferObject = null;
                 }
             }

@@ -216,10 +216,15 @@ namespace Sims3.UI.CAS
 
             ApplyPresetToPreset(mSavedPreset, mCurrentPreset, false);
 
-            SetNewDesignObject(mPreTransferObject);
-            // SetNewDesignObject may keep the pre-transfer object; it is disposed only when it did
-            // not become the current object, so the object in use is never freed.
-            if (mCurrentDesignObject != mPreTransferObject) { mPreTransferObject.Dispose(); }
+            // With no pre-transfer object (nothing was being designed before the drop), the
+            // dropped-on object stays current.
+            if (mPreTransferObject != null)
+            {
+                SetNewDesignObject(mPreTransferObject);
+                // SetNewDesignObject may keep the pre-transfer object; it is disposed only when it
+                // did not become the current object, so the object in use is never freed.
+                if (mCurrentDesignObject != mPreTransferObject) { mPreTransferObject.Dispose(); }
+            }
             mPreTransferObject = null;
 
             mTransferCleanupInProgress = false;
@@ -251,8 +256,11 @@ namespace Sims3.UI.CAS
                     return;
             }
 
-            SetNewDesignObject(mPreTransferObject);
-            if (mCurrentDesignObject != mPreTransferObject) { mPreTransferObject.Dispose(); }
+            if (mPreTransferObject != null)
+            {
+                SetNewDesignObject(mPreTransferObject);
+                if (mCurrentDesignObject != mPreTransferObject) { mPreTransferObject.Dispose(); }
+            }
             mPreTransferObject = null;
 
             mTransferCleanupInProgress = false;
