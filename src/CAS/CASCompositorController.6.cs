@@ -592,10 +592,17 @@ namespace Sims3.UI.CAS
 					}
 					Complate complate;
 					// The swap is set up only when the preset's key names one of its own
-					// materials. Otherwise the method returns early, leaving Processing true and
-					// skipping any pending undo.
+					// materials. Otherwise the method returns early, after clearing Processing
+					// and running any pending undo.
 					if (!sl.TryGetValue(preset.Key, out complate))
 					{
+						Processing = false;
+						if (mUndoOnFinalize)
+						{
+							mUndoOnFinalize = false;
+							UndoCallback();
+						}
+						mController.UpdateUndoRedo();
 						return;
 					}
 					SortedList<string, bool> sortedList = new SortedList<string, bool>();
