@@ -171,11 +171,12 @@ namespace Sims3.UI.CAS
                             index = UIUtils.GetCustomContentType(this.mBuyModel.GetObjectProductKey(this.mObject));
                         }
                         string presetDefinition = this.mBuyModel.GetPresetString(thumbnailKey.mDescKey);
-                        // A null string passes this check and would reach the parse and cast
-                        // below.
-                        if (presetDefinition != string.Empty)
+                        // Null and empty strings are skipped; a string that does not parse to an
+                        // entry yields an empty entry below.
+                        if ((presetDefinition != null) && (presetDefinition != string.Empty))
                         {
-                            KeyValuePair<string, Dictionary<string, Complate>> presetEntry = (KeyValuePair<string, Dictionary<string, Complate>>) Sims3.SimIFace.CAS.SimBuilder.GetPresetEntryFromPresetString(presetDefinition);
+                            object parsedEntry = Sims3.SimIFace.CAS.SimBuilder.GetPresetEntryFromPresetString(presetDefinition);
+                            KeyValuePair<string, Dictionary<string, Complate>> presetEntry = (parsedEntry is KeyValuePair<string, Dictionary<string, Complate>>) ? (KeyValuePair<string, Dictionary<string, Complate>>)parsedEntry : new KeyValuePair<string, Dictionary<string, Complate>>();
                             // Presets that parse to no complates are skipped entirely, neither
                             // listed nor matched.
                             if ((presetEntry.Value != null) && (presetEntry.Value.Count > 0))
