@@ -156,10 +156,12 @@ namespace Sims3.UI.CAS
                         this.mDesignModeSwap.SetFlood(this.mFlood);
                     }
                     Complate modelGroup = null;
-                    // A preset whose key has no matching complate stops here, leaving Processing
-                    // set.
+                    // A preset whose key has no matching complate stops here, clearing Processing
+                    // first.
                     if (!modelGroups.TryGetValue(preset.Key, out modelGroup))
                     {
+                        this.Processing = false;
+                        this.mController.UpdateUndoRedo();
                         return;
                     }
                     SortedList<string, bool> stencils = new SortedList<string, bool>();
