@@ -398,7 +398,7 @@ namespace Sims3.UI.CAS
             {
                 // This keeps the current preset's string in step with whatever was last applied to
                 // the eyeball, so the colour picker's edits start from the colour actually worn.
-                this.mCurrentColorPreset.mPresetString = preset;
+                this.mCurrentColorPreset = new CASPartPreset(this.mCurrentColorPreset.mPart, this.mCurrentColorPreset.mPresetId, preset);
             }
         }
         private void OnFadeFinished(WindowBase sender, UIHandledEventArgs args)
