@@ -269,7 +269,7 @@ namespace Sims3.UI.CAS
                 desc.CASGenealogy.RestoreGeneology(mOldGenealogy[ndx++]);
             }
             
-            Unload();
+            this.Visible = false;
 
             // Indicate that we've handled this event. Other subscribers of this event will then
             // not get notified of it.
@@ -278,7 +278,7 @@ namespace Sims3.UI.CAS
 
         private void OnAcceptButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
         {
-            Unload();
+            this.Visible = false;
 
             // Indicate that we've handled this event. Other subscribers of this event will then
             // not get notified of it.
@@ -657,7 +657,7 @@ namespace Sims3.UI.CAS
             {
                 if(sim1Genealogy.ISpouse != null && sim1Genealogy.PartnerType == PartnerType.Marriage)
                 {
-                    sim1Genealogy.RemoveDirectRelation(sim1Genealogy.ISpouse);
+                    RemoveRelationship(sim2Genealogy, sim1Genealogy);
                 }
                 else
                 {
