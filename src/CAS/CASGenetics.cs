@@ -628,6 +628,11 @@ namespace Sims3.UI.CAS
                 mLastRandomSeed = (int)DateTime.Now.Ticks;
             }
 
+			if ((mSelectedParents[0] != mOldFather) || (mSelectedParents[1] != mOldMother))
+			{
+				mCachedSims.Clear();
+			}
+
 			mOldFather = mSelectedParents[0];
 			mOldMother = mSelectedParents[1];
 
