@@ -228,6 +228,7 @@ namespace Sims3.UI.CAS
 			model.OnSimAddedToHousehold -= new SimAddedToHouseholdDelegate(this.OnSimAddedToHousehold);
 			model.OnSimLoaded -= new SimLoadedDelegate(this.OnSimLoaded);
 			model.OnSimRandomized -= new SimRandomizedDelegate(this.OnSimRandomized);
+			model.OnSimOutfitCategoryChanged -= new SimOutfitCategoryChanged(this.UpdateCategoryIcon);
 			this.mContentTypeFilter.FiltersChanged -= new VoidEventHandler(this.RefreshHairGrid);
 			Responder.Instance.CASModel.OnCASContentAdded -= new NewCASContentInstalled(this.OnNewCASPartAdded);
 			Responder.Instance.StoreUI.OnFeaturedItemRemoveError -= new OnFeaturedItemRemoveErrorDelegate(this.OnFeaturedItemRemoveErrorHandler);
