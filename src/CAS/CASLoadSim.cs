@@ -1066,8 +1066,8 @@ namespace Sims3.UI.CAS
             if (itemClicked.mTag is SimDescriptionKeyPair)
             {
                 SimDescriptionKeyPair simDescriptionKeyPair = (SimDescriptionKeyPair)itemClicked.mTag;
-                // Only valid descriptions become current and are loaded. The busy state below is
-                // still entered for any click. It is cleared only by WaitForSimLoad, which runs
+                // Only valid descriptions become current and are loaded. An invalid one returns
+                // before the busy state below is entered. It is cleared only by WaitForSimLoad, which runs
                 // after the model raises a load, preview, or undo/redo event.
                 if (simDescriptionKeyPair.mSimDesc.IsValid)
                 {
@@ -1075,6 +1075,10 @@ namespace Sims3.UI.CAS
                     cASModel.RequestLoadSim(simDescriptionKeyPair.mSimDesc, inHousehold: true);
                     SetCustomButtonStates();
                     UpdateTooltips(simDescriptionKeyPair.mSimDesc.Species);
+                }
+                else
+                {
+                    return;
                 }
             }
             mPreviousSelection = sender.SelectedItem;
