@@ -987,6 +987,7 @@ namespace Sims3.UI.CAS
 
 						++index;
 					}
+					combinedSkinOverlayMultiTintable.Process();
 				}
 				else if (presetEntry.Value.ContainsKey("CasSkinOverlayTintable"))
 				{
@@ -998,8 +999,7 @@ namespace Sims3.UI.CAS
 
 					string vector = colorVec.x + "," + colorVec.y + "," + colorVec.z + ",1";
 					tintColorVar.Value = vector;
-					// Only the single-tint branch calls Process after writing; the multi-tint
-					// branch commits without it.
+					// Both branches call Process after writing, before the commit.
 					skinTorsoTintable.Process();
 				}
 
@@ -1994,8 +1994,8 @@ namespace Sims3.UI.CAS
 			{
 				mFadeEffect.Duration = mFadeTime;
 
-				// Checks CASCharacter.gSingleton but then uses CASCharacterSheet.gSingleton.
-				if (CASCharacter.gSingleton != null)
+				// Checks CASCharacterSheet.gSingleton before using it.
+				if (CASCharacterSheet.gSingleton != null)
 				{
 					Button button = CASCharacterSheet.gSingleton.RandomizeFaceButton;
 					button.Visible = true;
@@ -2016,9 +2016,9 @@ namespace Sims3.UI.CAS
                 return;
             }
 
-            // Finalized commit on every value change; the mouse-up handler below sends a commit
-            // that is not finalized.
-            SetMakeupOpacity(GetWornPart(sCategory), (float)slider.Value / (float)slider.MaxValue, true);
+            // Unfinalized commit on every value change; the mouse-up handler below sends a commit
+            // that is finalized.
+            SetMakeupOpacity(GetWornPart(sCategory), (float)slider.Value / (float)slider.MaxValue, false);
         }
 
 		void OnOpacitySliderMouseUp(WindowBase sender, UIMouseEventArgs args)
@@ -2030,7 +2030,7 @@ namespace Sims3.UI.CAS
 				return;
 			}
 
-			SetMakeupOpacity(GetWornPart(sCategory), (float)slider.Value / (float)slider.MaxValue, false);
+			SetMakeupOpacity(GetWornPart(sCategory), (float)slider.Value / (float)slider.MaxValue, true);
 		}
 
 		#endregion
