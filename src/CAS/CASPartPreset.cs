@@ -48,12 +48,11 @@ namespace Sims3.UI.CAS
 		}
 		
 		/// <summary>
-		/// Uses the reference hash, so two presets that compare equal can still hash differently in
-		/// hashed collections.
+		/// Hashes the part key and preset id, matching the fields used by Equals.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.mPart.Key.GetHashCode() ^ this.mPresetId.GetHashCode();
 		}
 		
 		// Properties
