@@ -167,12 +167,15 @@ namespace Sims3.UI.CAS
 
 		private void OnDoneButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
-			// The Dresser mode is not mapped here, so it returns to the Create-a-Sim summary.
-			// Navigation clicks do map it.
+			// Each mode returns to its own top state's summary, as navigation clicks do.
 			CASTopState topState = CASTopState.CreateASim;
 			if (Responder.Instance.CASModel.CASMode == CASMode.Mirror)
 			{
 				topState = CASTopState.Mirror;
+			}
+			else if (Responder.Instance.CASModel.CASMode == CASMode.Dresser)
+			{
+				topState = CASTopState.Dresser;
 			}
 			else if (Responder.Instance.CASModel.CASMode == CASMode.Stylist)
 			{
