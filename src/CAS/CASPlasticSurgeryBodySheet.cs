@@ -125,7 +125,7 @@ namespace Sims3.UI.CAS
 
 					// go back up a layer, changing screens
 					CASController.Singleton.SetCurrentState(new CASState(CASTopState.PlasticSurgeryBody,
-										CASMidState.PlasticSurgeryBody,
+										CASMidState.Summary,
 										CASPhysicalState.None,
 										CASClothingState.None));
 				}
