@@ -225,6 +225,7 @@ namespace Sims3.UI.CAS
         void Cleanup()
         {
             Responder.Instance.CASModel.TraitsUpdated -= OnLifetimeWishTraitsChanged;
+            Responder.Instance.CASModel.TraitsUpdated -= OnTraitsChanged;
         }
 
         protected override bool OnEnd(uint endId)
