@@ -333,6 +333,11 @@ namespace Sims3.UI.CAS
 
         void OnColorSelectionChanged(Vector3 color)
         {
+            if (mNumChannels == 0)
+            {
+                return;
+            }
+
             mColors[mCurrentIndex] = Vector3ToColor(color);
 
             WindowBase sampleColor = GetChildByID((uint)ControlIDs.FillWindow1 + (uint)mCurrentIndex, true);
@@ -600,7 +605,10 @@ namespace Sims3.UI.CAS
                 mCurrentIndex = 0;
             }
 
-            SelectColor(mCurrentIndex);
+            if (mNumChannels > 0)
+            {
+                SelectColor(mCurrentIndex);
+            }
         }
 
         void SelectColor(int index)
