@@ -167,8 +167,8 @@ namespace Sims3.UI
         }
 
         /// <summary>
-        /// Every row in the to-be-removed table adds all of its controller's items to Result, not
-        /// only the quantity it shows.
+        /// Every row in the to-be-removed table adds as many of its controller's items to Result as
+        /// the quantity it shows.
         /// </summary>
         private void OnRemoveItemsClicked(WindowBase sender, UIButtonClickEventArgs eventArgs)
         {
@@ -181,7 +181,16 @@ namespace Sims3.UI
                     ConsignInventoryItemRowController irc = row.RowController as ConsignInventoryItemRowController;
                     if (irc != null)
                     {
-                        Result.AddRange(irc.Items); 
+                        int added = 0;
+                        foreach (ICancelSellableUIItem item in irc.Items)
+                        {
+                            if (added >= irc.Quantity)
+                            {
+                                break;
+                            }
+                            Result.Add(item);
+                            added++;
+                        }
                     }
                 }
             }
@@ -356,8 +365,8 @@ namespace Sims3.UI
             // if we don't find the row add in a new row
 
             TableRow newRow = mToBeRemovedTable.CreateRow();
-            // The new row shares the source row's Items list, so removing the row later hands back
-            // the whole group.
+            // The new row shares the source row's Items list, and removing the row later hands back
+            // as many of them as its quantity.
             ConsignInventoryItemRowController itemRowController = new ConsignInventoryItemRowController(this, newRow, mToBeRemovedTable, itemController.IdentifierKey, itemController.Items, true);
 
             newRow.RowController = itemRowController;
