@@ -625,6 +625,7 @@ namespace Sims3.UI
             /// <returns>The enumerator used.</returns>
             public IEnumerator GetEnumerator()
             {
+                Reset();
                 return this;
             }
 
