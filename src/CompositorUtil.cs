@@ -526,11 +526,15 @@ namespace Sims3.UI
         /// </summary>
         public static uint GetPatternThumbnail(string category, ulong patternID, byte[] data)
         {
-            // The table is built only through InitSharedCompositors. If the shared compositors are
-            // already valid it stays null and the ContainsKey below throws.
+            // The table is built through InitSharedCompositors, or directly here when the shared
+            // compositors are already valid and that call skips it.
             if (mThumbnailCompositors == null)
             {
                 InitSharedCompositors();
+            }
+            if (mThumbnailCompositors == null)
+            {
+                InitThumbnailCompositors();
             }
 
             ulong categoryID = ResourceUtils.HashString64(category);
@@ -565,6 +569,10 @@ namespace Sims3.UI
             if (mThumbnailCompositors == null)
             {
                 InitSharedCompositors();
+            }
+            if (mThumbnailCompositors == null)
+            {
+                InitThumbnailCompositors();
             }
 
             Complate replacementComplate = ColorInfoToComplate(colorInfo);
