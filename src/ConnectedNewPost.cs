@@ -216,7 +216,7 @@ namespace Sims3.UI
 			// height; this runs after any growth so both adjustments add up.
 			if (mPostType == CROSSROADSWALLPOSTTYPE.NEED || mPostType == CROSSROADSWALLPOSTTYPE.NEED_PERFORMER || mPostType == CROSSROADSWALLPOSTTYPE.PASSPORT || mPostType == CROSSROADSWALLPOSTTYPE.GIFT)
 			{
-				Vector2 bgBottomRight = new Vector2(bg.Area.Width, bg.Area.BottomRight.y);
+				Vector2 bgBottomRight = new Vector2(bg.Area.Width, bg.Area.Height);
 				bgBottomRight.y -= editText.Parent.Area.Height;
 				bg.Area = new Rect(bg.Area.TopLeft, bg.Area.TopLeft + bgBottomRight);
 			}
@@ -285,6 +285,12 @@ namespace Sims3.UI
 		private void UpdateImage()
 		{
 			Sims3.SimIFace.OnlineFeatures.WaitForDownload(this.mImage.InstanceId);
+
+			// The notification may have been hidden while the download was pending.
+			if (mNotificationWindow == null)
+			{
+				return;
+			}
 
 			switch (mPostType)
 			{
