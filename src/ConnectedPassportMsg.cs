@@ -108,6 +108,7 @@ namespace Sims3.UI
 				// Sets the placeholder explicitly; the reply path resets it to this same string
 				// after sending.
 				textEdit.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Passport:ReplyBox", new object[0]);
+				textEdit.Enabled = false;
 				textEdit.Parent.Visible = true;
 				textEdit.MouseDown += OnTextEditFirstMouseDown;
 				textEdit.TextChange += OnTextEditFieldChange;
