@@ -149,10 +149,14 @@ namespace Sims3.UI.Controller
      {
          List<Sims3.SimIFace.Color> originalColors = new List<Sims3.SimIFace.Color>();
          Sims3.SimIFace.Color c = Sims3.SimIFace.Color.Black;
-         // All four hair colours are copied into a new list before the advanced dialog opens.
+         // The four hair colours are copied into a new list before the advanced dialog opens; a
+         // preset with fewer colours repeats its last one.
          for (uint i = 0; i < kNumHairColors; i++)
          {
-             c = mHairColor[i];
+             if (i < mHairColor.Length)
+             {
+                 c = mHairColor[i];
+             }
              originalColors.Add(c);
          }
 
@@ -521,9 +525,9 @@ namespace Sims3.UI.Controller
              }
          }
 
-         // mGender starts as Female whatever the buttons show, so the value sent on accept is
-         // Female until the player clicks Male.
-         mGender = CASAgeGenderFlags.Female;
+         // mGender starts from the gender the buttons show, Female when none is selected, so the
+         // value sent on accept matches the selected button until the player clicks another.
+         mGender = MaleGenderButton.Selected ? CASAgeGenderFlags.Male : CASAgeGenderFlags.Female;
 
          Button AddTraitsButton = this.mModalDialogWindow.GetChildByID((uint)ControlIDs.kAddTraitsButton, true) as Button;
          AddTraitsButton.Click += new UIEventHandler<UIButtonClickEventArgs>(OnShowTraitsButtonClick);
