@@ -1255,7 +1255,6 @@ namespace Sims3.UI.Controller.SocialFeatures
                         this.SetupBadgeData(earnedBadgeIDs[i], out badgeData, false);
                         badgeWindow.TooltipText = ChallengesController.SetupToolTipText(badgeData);
                         badgeWindow.SetImageThumbnail(badgeData.mBadgeIconKey, ThumbnailSize.Medium);
-                        badgeWindow.TooltipText = this.CreateRecentlyCompletedTooltip(earnedBadgeIDs[i]);
                     }
                     childIndex += 1u;
                 }
