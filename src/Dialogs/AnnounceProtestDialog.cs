@@ -200,9 +200,9 @@ namespace Sims3.UI.Dialogs
 			mImprovedProtestSituationTypePossible = protestsPossible;
 			mCausesPossible = causesPossible;
 			mResult = new ProtestData();
-			// Type and cause start at the first entries, so both lists must hold at least one item
-			// or this indexing throws.
-			mResult.mType = mImprovedProtestSituationTypePossible[0];
+			// Type starts at Peaceful, the combo's first entry. Cause starts at the first entry, so
+			// the cause list must hold at least one item or this indexing throws.
+			mResult.mType = ImprovedProtestSituationType.Peaceful;
 			mResult.mCause = mCausesPossible[0].mCause;
 			if (mModalDialogWindow != null)
 			{
@@ -344,7 +344,8 @@ namespace Sims3.UI.Dialogs
 			}
 			else
 			{
-				// -1 marks the entry as unusable. OnAmPmClick skips its toggle while this holds.
+				// -1 marks the entry as unusable. OnAmPmClick switches the mode but shifts no hour
+				// while this holds.
 				Result.mTime = -1;
 			}
 		}
@@ -379,9 +380,8 @@ namespace Sims3.UI.Dialogs
 
 		private void OnProtestChange(WindowBase sender, UISelectionChangeEventArgs eventArgs)
 		{
-			// The index is into the caller's list, while the combo is built in fixed order with
-			// Peaceful always first. The two line up only when that list matches the combo order.
-			ImprovedProtestSituationType improvedProtestSituationType = mImprovedProtestSituationTypePossible[(int)eventArgs.NewIndex];
+			// The index is into the combo, whose entries carry their protest type as tag.
+			ImprovedProtestSituationType improvedProtestSituationType = (ImprovedProtestSituationType)mProtestTypeCombo.EntryTags[(int)eventArgs.NewIndex];
 			mResult.mType = improvedProtestSituationType;
 		}
 
@@ -445,19 +445,19 @@ namespace Sims3.UI.Dialogs
 
 		private void OnAmPmClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
-			if (mResult.mTime >= 0)
+			// Only a switch to the other half of the day shifts the hour by 12. Clicking the
+			// already active button leaves the time unchanged.
+			if ((sender.ID == 100604569 && mModeIsAM) || (sender.ID == 100604568 && !mModeIsAM))
 			{
-				// Only a switch to the other half of the day shifts the hour by 12. Clicking the
-				// already active button leaves the time unchanged.
-				if ((sender.ID == 100604569 && mModeIsAM) || (sender.ID == 100604568 && !mModeIsAM))
+				if (mResult.mTime >= 0)
 				{
 					mResult.mTime = (mResult.mTime + 12) % 24;
-					mModeIsAM = !mModeIsAM;
 				}
-				// This re-derives mTime from the caption and the new AM/PM mode, replacing the
-				// shifted value above.
-				ValidateCaption();
+				mModeIsAM = !mModeIsAM;
 			}
+			// This re-derives mTime from the caption and the new AM/PM mode, replacing the
+			// shifted value above.
+			ValidateCaption();
 		}
 
 		/// <summary>
