@@ -508,9 +508,17 @@ namespace Sims3.UI.Dialogs
 				}
 				// Pending edits are saved before sharing so the shared memory carries the current
 				// name and description, even if the dialog is later closed without accepting.
-				UpdateNameAndDescription();
+				// Once the dialog has ended its edits were already committed by OnEnd and its
+				// windows are gone, so only the share itself is done.
+				if (mModalDialogWindow != null)
+				{
+					UpdateNameAndDescription();
+				}
 				mLifeEvent.Share(num, mActor);
-				UpdateSharedTrophy();
+				if (mModalDialogWindow != null)
+				{
+					UpdateSharedTrophy();
+				}
 				// Marks this instance as shared so the share prompt on accept is skipped.
 				mSharedMemoryAlready = true;
 				SimpleMessageDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("SocialFeaturesLogin:ShareFBTwitterSuccessTitle", new object[0]), Responder.Instance.LocalizationModel.LocalizeString("SocialFeaturesLogin:ShareFBTwitterSuccessMsg", new object[0]));
