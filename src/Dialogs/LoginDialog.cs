@@ -616,6 +616,7 @@ namespace Sims3.UI.Dialogs
                             focus == mButtonKeepLoggedIn)
                         {
                             mButtonKeepLoggedIn.Selected = !mButtonKeepLoggedIn.Selected;
+                            mbKeepLoggedIn = mButtonKeepLoggedIn.Selected;
                         }
                     }
                     break;
