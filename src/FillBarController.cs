@@ -308,7 +308,16 @@ namespace Sims3.UI
 		{
 			if (this.mHudModel.CheatsEnabled && this.mbCheatDragging && this.mCheatWindow != null)
 			{
-				this.mCurValue = this.ConvertRange(eventArgs.MousePosition.x, 0f, this.mFillBarWindow.Area.Width, this.mMinValue, this.mMaxValue);
+				float num = this.ConvertRange(eventArgs.MousePosition.x, 0f, this.mFillBarWindow.Area.Width, this.mMinValue, this.mMaxValue);
+				if (num < this.mMinValue)
+				{
+					num = this.mMinValue;
+				}
+				if (num > this.mMaxValue)
+				{
+					num = this.mMaxValue;
+				}
+				this.mCurValue = num;
 				this.RefreshBar();
 			}
 		}
