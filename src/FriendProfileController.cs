@@ -453,7 +453,9 @@ namespace Sims3.UI
             // The gift button only shows for posters who are not friends and are not the current
             // user.
             button2.Tag = wallPostNucleusID;
+            button2.Click -= OnPostGiftClicked;
             button2.Click += OnPostGiftClicked;
+            button2.Visible = true;
             if ((SocialFeatures.Friends.GetFriendStatusID(wallPostNucleusID) != CRFRIENDSTATUS.kRF_NOTFRIENDS) || (wallPostNucleusID == SocialFeatures.Accounts.GetID()))
             {
                 button2.Visible = false;
@@ -465,6 +467,7 @@ namespace Sims3.UI
                 if (button3 != null)
                 {
                     button3.Tag = wallPostNucleusID;
+                    button3.Click -= OnUserClick;
                     button3.Click += OnUserClick;
                 }
                 Text text = window2.GetChildByID(0xC219373, true) as Text;
@@ -967,7 +970,7 @@ namespace Sims3.UI
                     string wallUserName = SocialFeatures.Wall.GetCommentAuthor(mShownNucleusId, tag.Key, tag.Value);
                     // The report form gets the comment id alone, without its post id.
                     KeyValuePair<long, string> pair = new KeyValuePair<long, string>(tag.Value, wallUserName);
-                    Simulator.AddObject(new OneShotFunctionWithParams(ShowFlagPostFormInBrowser, pair));
+                    Simulator.AddObject(new OneShotFunctionWithParams(ShowFlagCommentFormInBrowser, pair));
                 }
             }
             else
@@ -1104,7 +1107,7 @@ namespace Sims3.UI
                 int num = -(eventArgs.MouseWheelDelta / 100);
                 if (num == 0)
                 {
-                    num = (eventArgs.MouseWheelDelta < 0) ? -1 : 1;
+                    num = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
                 }
                 // At the top, upward steps are ignored; at the bottom, downward steps are ignored.
                 // This keeps the container from drifting past its ends.
