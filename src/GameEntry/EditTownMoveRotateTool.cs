@@ -262,8 +262,8 @@ namespace Sims3.UI.GameEntry
 				{
 					mModel.EndMoveRotateLotContents();
 
-					// Destroy the old houseboat lot once its contents have moved.
-					if (mPlaceFromInfo.IsHouseboatLot)
+					// Destroy the old houseboat lot once its contents have moved to another lot.
+					if (mPlaceFromInfo.IsHouseboatLot && isNewWorld)
 					{
 						mModel.DestroyHouseboatLot(mPlaceFromInfo.LotId);
 					}
