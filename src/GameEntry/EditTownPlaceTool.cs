@@ -460,6 +460,7 @@ namespace Sims3.UI.GameEntry
                     mPlacing = false;
                     EditTownController.Instance.ShowUI(true);
                     UIManager.DarkenBackground(false);
+                    Responder.Instance.EnableQuit();
                     return;
                 }
                 
@@ -479,12 +480,18 @@ namespace Sims3.UI.GameEntry
                 if (mModel.BeginPlaceLotContents(mInfo, lotId, out bins))
                 {
                     // Payment applies only when the lot comes with a household. On failure the
-                    // warning is shown and the method returns early, so mPlacing, the UI and the
-                    // wizard are left as they are.
+                    // placement is cancelled, the warning is shown, the UI is restored and the
+                    // method returns early, so the wizard is left as it is.
                     if ((mInfo.HouseholdId != ulong.MaxValue) && !mModel.PayForLot(mInfo, lotId))
                     {
+                        mModel.CancelPlaceLotContents();
                         DestroyHouseboatLotIfNecessary(lotInfo);
                         WarnInsufficientFunds(lotInfo);
+                        mPlacing = false;
+                        EditTownController.Instance.ShowUI(true);
+                        EditTownLibraryPanel.Instance.Visible = false;
+                        UIManager.DarkenBackground(false);
+                        Responder.Instance.EnableQuit();
                         return;
                     }
                     mModel.UpdateRoutingData();
