@@ -171,7 +171,7 @@ namespace Sims3.UI.GameEntry
                 EditTownPuck.sInstance.mBuildButton.Enabled = !value;
                 EditTownPuck.sInstance.mMoveRotateButton.Enabled = !value;
                 EditTownPuck.sInstance.mEnterNeighborhoodPloppablesButton.Enabled = !value;
-                EditTownPuck.sInstance.mChangeSelectedHouseholdButton.Enabled = !value;
+                EditTownPuck.sInstance.mChangeSelectedHouseholdButton.Enabled = !value && !GameUtils.IsAnyTravelBasedWorld() && EditTownPuck.sInstance.mModel.IsCurrentWorldActive() && !World.IsEditInGameFromWBMode();
             }
         }
 
@@ -364,7 +364,9 @@ namespace Sims3.UI.GameEntry
                 mEnterNeighborhoodPloppablesButton.Enabled = true;
                 mPlacementText.Caption = captionString;
                 mPlacementText.Visible = false;
-                mChangeSelectedHouseholdButton.Enabled = true;
+                if (!GameUtils.IsAnyTravelBasedWorld() && mModel.IsCurrentWorldActive() && !World.IsEditInGameFromWBMode() && !mWizardLocationDialog.Visible) {
+                    mChangeSelectedHouseholdButton.Enabled = true;
+                }
             } else {
                 mBulldozeButton.Enabled = false;
                 mDefaultButton.Enabled = false;
