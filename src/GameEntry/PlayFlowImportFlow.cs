@@ -727,7 +727,7 @@ namespace Sims3.UI.GameEntry
                     UIBinInfo lotInfo = BinModel.GetLotInfo(lotId);
                     result = PlayFlowConfirmPurchaseLot.Show(lotId,
                                                              currentLotValue, transferLotValue,
-                                                             mChosenHouseholdInfo.HouseholdFunds,
+                                                             houseHoldFunds,
                                                              this.ConfirmPurchaseTask, confirmParamsParam);
 
                     // Zoom returns without cleanup so the selected lot is not torn down. Only the
