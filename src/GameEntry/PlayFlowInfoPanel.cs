@@ -721,7 +721,7 @@ namespace Sims3.UI.GameEntry
             // The edit background is kept while any of EditInfo, Delete or Hide is shown.
             // Otherwise only the lot panel drops, by the EditInfo button's height; the button
             // panel stays where it is.
-            if (mActionButtons[(int)ButtonArrayIndex.EditInfo].Visible || mActionButtons[(int)ButtonArrayIndex.Delete].Visible || mActionButtons[(int)ButtonArrayIndex.Hide].Visible)
+            if (mActionButtons[(int)ButtonArrayIndex.EditInfo].Visible || mActionButtons[(int)ButtonArrayIndex.Delete].Visible || (mActionButtons[(int)ButtonArrayIndex.Hide] != null && mActionButtons[(int)ButtonArrayIndex.Hide].Visible))
             {
                 mEditBg.Visible = true;
             }
