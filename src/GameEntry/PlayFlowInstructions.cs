@@ -732,6 +732,8 @@ namespace Sims3.UI.GameEntry
             mIconEmptyHouse.Visible = (iconFlags & (uint)Icons.EmptyHouse) != 0;
             mIconEmptyLot.Visible = (iconFlags & (uint)Icons.EmptyLot) != 0;
             mIconGrid.Visible = (iconFlags & (uint)Icons.Grid) != 0;
+            mIconFamily.Visible = (iconFlags & (uint)Icons.Family) != 0;
+            mIconFamilyLot.Visible = (iconFlags & (uint)Icons.FamilyLot) != 0;
             mIconError.Visible = (iconFlags & (uint)Icons.Error) != 0;
             mUniversityIcons.Visible = (iconFlags & (uint)Icons.UniversityStuff) != 0;
         }
