@@ -830,7 +830,7 @@ namespace Sims3.UI.Hud
                             drawable.Image = UIManager.LoadUIImage(ResourceKey.CreatePNGKey(responsibilitiesIcons[j], 0));
                             this.mResponsibilityWindows[j].Invalidate();
                         }
-                        Text shortText = (Text)child.GetChildByID(2, false);
+                        Text shortText = (Text)this.mResponsibilityWindows[j].GetChildByID(2, false);
                         if (shortText != null)
                         {
                             shortText.Caption = Responder.Instance.LocalizationModel.LocalizeString(responsibilitiesLocalizationShortKeys[j], new object[0]);
