@@ -577,7 +577,7 @@ namespace Sims3.UI.Hud
 				}
 
 				mAboutVisaLevelTitle.Caption	= info.VisaLevelText;
-				mAboutVisaLevelTitle.TooltipText= info.VisaText;
+				mAboutVisaText.Caption			= info.VisaText;
 				mAboutVisaText.CursorIndex		= 0;
 
 				PopulateStatsGrid(mAboutStats, info.Stats);
