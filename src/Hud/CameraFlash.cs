@@ -24,6 +24,7 @@ namespace Sims3.UI.Hud
                 
         private static Layout sLayout;
         private static CameraFlash sInstance;
+        private static bool sScreenshot = true;
 
         internal static CameraFlash Instance
         {
@@ -44,9 +45,10 @@ namespace Sims3.UI.Hud
             if (sLayout == null)
             {
                 ResourceKey key = ResourceKey.CreateUILayoutKey("HUDCameraFlash", 0);
+                sScreenshot = screenshot;
                 sLayout = UIManager.LoadLayoutAndAddToWindow(key, UICategory.TopLevel);
                 // This only has an effect if Init runs after this point. If Init runs inside
-                // LoadLayoutAndAddToWindow, it has already read mbScreenshot, which is still true.
+                // LoadLayoutAndAddToWindow, it has already taken the flag from sScreenshot.
                 if (null != sInstance)
                 {
                     sInstance.mbScreenshot = screenshot;
@@ -77,6 +79,7 @@ namespace Sims3.UI.Hud
         public override void Init()
         {
             sInstance = this;
+            mbScreenshot = sScreenshot;
 
             // The notification shows only once per snapshot because ShowLastSnapshotPath is
             // cleared after it is shown.
