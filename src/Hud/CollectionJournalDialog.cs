@@ -574,7 +574,7 @@ namespace Sims3.UI.Hud
                 {
                     // Small wheel deltas below 100 would round to zero, so they are forced to one
                     // step in the wheel's direction.
-                    num = ((eventArgs.MouseWheelDelta < 0) ? -1 : 1);
+                    num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
                 }
                 if ((num < 0 && !mScrollWindow.VerticalScrollBar.AtTop()) || (num > 0 && !mScrollWindow.VerticalScrollBar.AtBottom()))
                 {
