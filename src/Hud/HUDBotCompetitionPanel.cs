@@ -183,6 +183,8 @@ namespace Sims3.UI.Hud
         {
             mCurrentCompetition = null;
             mHudModel.SimChanged -= new SimChangedCallback(OnSimChanged);
+            mHudModel.ShowBotCompetitionPanelEvent -= new VoidEventHandler(OnShowPanel);
+            mHudModel.HideBotCompetitionPanelEvent -= new VoidEventHandler(OnHidePanel);
             mHudModel.BotCompetitionStandingEvent -= new BotCompetitionStandingsChanged(OnCompetitionStandingUpdated);
             mHudModel.TriggerBotCompetitionProgressBarGlowEvent -= new BotCompetitionStandingsChanged(OnTriggerProgressBarGlowEvent);
             mProgressBarGlowWindow.FadeTransitionFinished -= new UIEventHandler<UIHandledEventArgs>(OnFadeTransitionFinished);
