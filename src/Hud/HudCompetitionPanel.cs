@@ -170,6 +170,8 @@ namespace Sims3.UI.Hud
             // Removing a new delegate still unsubscribes, because delegates built from the same
             // instance method compare equal.
             mHudModel.SimChanged -= new SimChangedCallback(OnSimChanged);
+            mHudModel.ShowCompetitionPanelEvent -= OnShowPanel;
+            mHudModel.HideCompetitionPanelEvent -= OnHidePanel;
             mHudModel.CompetitionStandingEvent -= new CompetitionStandingsChanged(OnCompetitionStandingUpdated);
             mHudModel.TriggerCompetitionProgressBarGlowEvent -= new CompetitionStandingsChanged(OnTriggerProgressBarGlowEvent);
             mProgressBarGlowWindow.FadeTransitionFinished -= OnFadeTransitionFinished;
