@@ -50,7 +50,7 @@ namespace Sims3.UI.Hud
 
         /// <summary>
         /// When false, putting the slot in use forces the background draw state to exactly 1
-        /// instead of only clearing bit 0.
+        /// instead of only setting bit 0.
         /// </summary>
         private bool mbHasInteractions = true;
         private bool mbInUse;
@@ -122,10 +122,9 @@ namespace Sims3.UI.Hud
                 {
                     if (mbHasInteractions)
                     {
-                        // Bit 0 of the draw state is cleared here and in the not-in-use branch, so
-                        // both paths leave the background with that bit off while keeping the
-                        // other bits.
-                        ItemDrawState = ItemDrawState & ~0x1U;
+                        // Bit 0 of the draw state is set here and cleared in the not-in-use branch,
+                        // and both paths keep the other bits.
+                        ItemDrawState = ItemDrawState | 0x1U;
                     }
                     else
                     {
