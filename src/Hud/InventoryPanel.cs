@@ -592,7 +592,7 @@ namespace Sims3.UI.Hud
 		/// <summary>
 		/// Moves every container stack into the sim's inventory. The object list is copied first
 		/// because removing the stack may change its StackObjects. Stacks that cannot be removed
-		/// stay put. If adding to the sim fails after a removal, the result is not checked.
+		/// stay put. If adding to the sim fails after a removal, the objects go back to the container.
 		/// </summary>
 		private void OnTakeAllButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
@@ -601,7 +601,10 @@ namespace Sims3.UI.Hud
 				List<ObjectGuid> stackObjects = new List<ObjectGuid>(inventoryItemStack.StackObjects);
 				if (this.mSecondaryInventory.TryRemoveStackFromInventory(inventoryItemStack))
 				{
-					this.mCurrentSimInventory.TryAddNewStackToInventory(stackObjects);
+					if (!this.mCurrentSimInventory.TryAddNewStackToInventory(stackObjects))
+					{
+						this.mSecondaryInventory.TryAddNewStackToInventory(stackObjects);
+					}
 				}
 			}
 		}
@@ -2245,7 +2248,10 @@ namespace Sims3.UI.Hud
 
 		private void UpdateTimeAlmanacVisibility()
 		{
-			this.mTimeAlmanacButton.Visible = this.mHudModel.ShouldShowTimeAlmanacButton();
+			if (this.mTimeAlmanacButton != null)
+			{
+				this.mTimeAlmanacButton.Visible = this.mHudModel.ShouldShowTimeAlmanacButton();
+			}
 		}
 
 		/// <summary>
