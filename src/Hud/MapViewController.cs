@@ -60,9 +60,9 @@ namespace Sims3.UI.Hud
 			mSortName = (this.GetChildByID((uint)ControlIDs.SortName, true) as Text);
 			uint numVisibleRows = 5;
 
-			// Vacation never adds a Work entry, so a remembered Work choice would match no row and
-			// leave nothing selected; fall back to All first.
-			if (Sims3.SimIFace.GameUtils.IsOnVacation() && sLastFilterType == MapTagFilterType.Work)
+			// Vacation never adds a Work or RealEstate entry, so a remembered choice of either would
+			// match no row and leave nothing selected; fall back to All first.
+			if (Sims3.SimIFace.GameUtils.IsOnVacation() && (sLastFilterType == MapTagFilterType.Work || sLastFilterType == MapTagFilterType.RealEstate))
 			{
 				sLastFilterType = MapTagFilterType.All;
 			}
