@@ -376,7 +376,7 @@ namespace Sims3.UI.Hud
 			}
 			if (enableOccultVampire)
 			{
-				mScrollBorderOverlay.Visible = true;
+				mScrollBorderOverlay.Visible = enableOccultGenie;
 				mScrollBorderOverlayVampire.Visible = false;
 			}
 			if (enableOccultGenie)
@@ -387,7 +387,7 @@ namespace Sims3.UI.Hud
 				mSocialGenieSparkle.Visible = false;
 				mHygieneGenieSparkle.Visible = false;
 				mFunGenieSparkle.Visible = false;
-				mScrollBorderOverlay.Visible = true;
+				mScrollBorderOverlay.Visible = enableOccultVampire;
 				mScrollBorderOverlayGenie.Visible = false;
 			}
 			if (enableOccultUnicorn)
