@@ -433,7 +433,7 @@ namespace Sims3.UI.Hud
 				{
 					// Touchpads send deltas smaller than 100, which divide to 0. These are forced
 					// to a single step in the wheel's direction.
-					dir = (eventArgs.MouseWheelDelta < 0) ? -1 : 1;
+					dir = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
 				}
 
                 if ((dir < 0 && !mScrollWindow.VerticalScrollBar.AtTop()) || (dir > 0 && !mScrollWindow.VerticalScrollBar.AtBottom()))
