@@ -549,7 +549,7 @@ namespace Sims3.UI.Hud
 				// The ellipsis centre is converted into the container's space, which is the space
 				// the ring and return button are laid out in.
 				Vector2 vector = sender.Parent.Parent.ScreenToWindow(sender.Parent.WindowToScreen(sender.Area.Center()));
-				this.SetupReturnButton(this.mCurrent, vector);
+				this.SetupReturnButton(menuItem, vector);
 				this.SetupPieMenuButtons(this.mCurrent, vector, true);
 			}
 		}
