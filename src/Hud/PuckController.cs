@@ -426,16 +426,15 @@ namespace Sims3.UI.Hud
          mLoadAnimWindow = (window.GetChildByID(150559744u, true) as Window);
          DownloadDashboard.DashboardStateUpdate += OnDashboardStateUpdated;
          OnDashboardStateUpdated();
-         SelectBackgroundAndInGameStoreButtonVisibility();
          // The store icon is forced off when the online service is unreachable. This flag is
-         // assigned after SelectBackgroundAndInGameStoreButtonVisibility has already run once with
-         // the previous value.
+         // assigned before SelectBackgroundAndInGameStoreButtonVisibility runs.
          if (OnlineFeatures.IsSims3ServiceUnreachable())
          {
             bInGameStoreIconEnabled = false;
          }
 
          mInGameStoreIconEnabled = bInGameStoreIconEnabled;
+         SelectBackgroundAndInGameStoreButtonVisibility();
          Responder.Instance.OptionsModel.OptionsChanged += OnOptionsChanged;
          Button button = (window.GetChildByID(mControlIDStart + 2584, true) as Button);
          if (button != null)
@@ -1298,8 +1297,10 @@ namespace Sims3.UI.Hud
 
       private void OnVideoRecorderStatusChanged()
       {
-         // This handler assumes the record button was found in Init.
-         mRecordButton.Selected = (VideoRecorder.Status == Status.Recording);
+         if (mRecordButton != null)
+         {
+            mRecordButton.Selected = (VideoRecorder.Status == Status.Recording);
+         }
       }
 
       private void OnSnapshotClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
