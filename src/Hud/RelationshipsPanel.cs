@@ -1038,8 +1038,8 @@ namespace Sims3.UI.Hud
 				mCurrentFilter = RelationshipCategory.kRelative;
 				break;
 			case ControlIDs.CoworkersButton:
-				// The filter is a bit mask, so an entry passes if it has either category.
-				mCurrentFilter = (RelationshipCategory.kRelative | RelationshipCategory.kCoworker);
+				// The filter is a bit mask, so an entry passes if it has the coworker category.
+				mCurrentFilter = RelationshipCategory.kCoworker;
 				break;
 			case ControlIDs.VisitorsButton:
 				mCurrentFilter = (RelationshipCategory.kConcern | RelationshipCategory.kVisitors);
