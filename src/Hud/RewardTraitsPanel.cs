@@ -594,27 +594,26 @@ namespace Sims3.UI.Hud
         private void IncrementPointsOverTimeToTarget(object ratePerSecObj)
         {
             float ratePerSec = (float)ratePerSecObj;
-            float previousTimeSec = 0f;
             StopWatch timer = StopWatch.Create(StopWatch.TickStyles.Seconds);
             timer.Start();
+            int startCurrentPoints = mCurrentCurrentPoints;
+            int startTotalPoints = mCurrentTotalPoints;
 
             // Stops as soon as either counter reaches its target, so the two values can end before
             // their targets; step 5's UpdatePoints then sets the exact values.
             while (mCurrentCurrentPoints < mHudModel.CurrentLifetimePoints && mCurrentTotalPoints < mHudModel.TotalLifetimePoints)
             {
                 float currentTimeSec = timer.GetElapsedTimeFloat();
-                float deltaTimeSec = currentTimeSec - previousTimeSec;
-                previousTimeSec = currentTimeSec;
 
-                // Elapsed time is measured per frame, so the count follows real time, not the
+                // Elapsed time since the start drives the count, so it follows real time, not the
                 // frame rate, and Min keeps it from overshooting.
-                mCurrentCurrentPoints = (int)Math.Min(mCurrentCurrentPoints + ratePerSec * deltaTimeSec, mHudModel.CurrentLifetimePoints);
+                mCurrentCurrentPoints = (int)Math.Min(startCurrentPoints + ratePerSec * currentTimeSec, mHudModel.CurrentLifetimePoints);
          
                 mCurrentPoints.Caption = EAText.GetNumberString(mCurrentCurrentPoints);
                 mCurrentPoints.Tag = mCurrentCurrentPoints;
                 mCurrentPoints.AutoSize(false);
 
-                mCurrentTotalPoints = (int)Math.Min(mCurrentTotalPoints + ratePerSec * deltaTimeSec, mHudModel.TotalLifetimePoints);
+                mCurrentTotalPoints = (int)Math.Min(startTotalPoints + ratePerSec * currentTimeSec, mHudModel.TotalLifetimePoints);
                 
                 mTotalPoints.Caption = EAText.GetNumberString(mCurrentTotalPoints);
                 mTotalPoints.Tag = mCurrentTotalPoints;
