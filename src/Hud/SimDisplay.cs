@@ -570,7 +570,7 @@ namespace Sims3.UI.Hud
          Responder.Instance.SimMinuteChanged += OnSimMinuteChanged;
          HudController.Instance.InfoStateChange += OnInfoStateChange;
 
-         // The lunar handler is only subscribed when the moon icon is in use. It is not removed in
+         // The lunar handler is only subscribed when the moon icon is in use. It is removed in
          // Dispose.
          if (GameUtils.IsInstalled(ProductVersion.EP7))
          {
@@ -633,6 +633,9 @@ namespace Sims3.UI.Hud
          mHudModel.CareerUpdated -= UpdateJobTracker;
          mHudModel.JobTrackingUpdated -= UpdateJobTracker;
          mHudModel.SimLotChanged -= OnSimLotChanged;
+         mHudModel.OccultUpdated -= OnOccultChanged;
+         mHudModel.MagicMotiveChanged -= OnMagicMotiveChange;
+         mHudModel.LunarUpdate -= OnLunarCycleUpdate;
          Responder.Instance.SimMinuteChanged -= OnSimMinuteChanged;
          HudController.Instance.InfoStateChange -= OnInfoStateChange;
          mOppsModel.OpportunitiesChanged -= UpdateQuestTracker;
