@@ -448,7 +448,7 @@ namespace Sims3.UI
 				return;
 			}
 
-			if (!mShowingProgressDialog)
+			if (!mShowingProgressDialog && mInGameBrowserWin == null)
 			{
 				ILocalizationModel locale = Responder.Instance.LocalizationModel;
 				ProgressDialog.Show(locale.LocalizeString("Ui/Caption/Options:Loading"), false);
