@@ -495,7 +495,7 @@ namespace Sims3.UI
 				// 0 and is replaced by a single step.
 				dir = -(eventArgs.MouseWheelDelta / 100);
 				if (dir == 0)
-					dir = (eventArgs.MouseWheelDelta < 0) ? -1 : 1;
+					dir = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
 
 				// The view scrolls only while there is room in the wheel's direction, so repeated
 				// wheel events at an end do nothing.
@@ -532,7 +532,7 @@ namespace Sims3.UI
 				int dir;
 				dir = -(eventArgs.MouseWheelDelta / 100);
 				if (dir == 0)
-					dir = (eventArgs.MouseWheelDelta < 0) ? -1 : 1;
+					dir = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
 
 				if (dir < 0 && !container.VerticalScrollBar.AtTop() || dir > 0 && !container.VerticalScrollBar.AtBottom())
 				{
@@ -1966,6 +1966,7 @@ namespace Sims3.UI
 			// again so one click never fires twice.
 			Button sendGiftPost = mIndividualPostWindow.GetChildByID(kSinglePostGiftButtonID, true) as Button;
 			sendGiftPost.Tag = posterId;
+			sendGiftPost.Click -= OnPostGiftClicked;
 			sendGiftPost.Click += OnPostGiftClicked;
 
 			// Hide the button if it's our post OR we're not friends
@@ -1983,6 +1984,7 @@ namespace Sims3.UI
 				if (avatarButton != null)
 				{
 					avatarButton.Tag = posterId;
+					avatarButton.Click -= OnUserClick;
 					avatarButton.Click += OnUserClick;
 				}
 
