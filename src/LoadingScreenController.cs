@@ -337,7 +337,7 @@ namespace Sims3.UI
 					// If there are any available screens not displayed yet, take one of those.
 
 					// The first trip to the future always shows a future screen
-					while((sChosenLoadScreen == lastLoadScreen && sInteractiveLoadScreens.Count > 1) ||
+					while((sChosenLoadScreen == lastLoadScreen && (sInteractiveLoadScreens.Count > 1 || sChosenLoadScreen < 0)) ||
 						  (sFirstTimeTravelingToFuture && sInteractiveLoadScreens[sChosenLoadScreen].mProductVersion != ProductVersion.EP11))
 					{
 						int newLoadScreen = randGen.Next();
