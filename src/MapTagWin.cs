@@ -160,7 +160,7 @@ namespace Sims3.UI
 			case MapTagType.RabbitHole:
 			{
 				bool allowDeveloperAccess = false;
-				IPropertyData pdata = Responder.Instance.RealEstateModel.GetVenuePropertyData(this.mMapTag.LotId);
+				IPropertyData pdata = Responder.Instance.RealEstateModel.GetRabbitholePropertyData(this.mMapTag.ObjectGuid);
 				string hoursText = this.mMapTag.Hours;
 				// For rabbit holes, developer access also requires non-empty hours text.
 				if (pdata != null && !string.IsNullOrEmpty(hoursText))
