@@ -95,7 +95,7 @@ namespace Sims3.UI
             if (moodValue != kBadMoodValue)
             {
                 Rect moodClipRect = mMoodClip.Area;
-                float moodWidth = moodClipRect.Width;
+                float moodWidth = mMoodBar.Area.Width;
                 // For example, a mood of 25 gives (25 + 100) / 250 = 0.5, so half the width is
                 // clipped in. The value is not clamped, so anything outside -100..150 gives a
                 // width below zero or above the full width.
