@@ -242,6 +242,8 @@ namespace Sims3.UI
 
 		private void DialogTask()
 		{
+			ProgressDialog.Close();
+
 			// show a confirmation dialog
 			string target = mSideInfo[MoveDialogBase.Side.Source].mHouseholdText.Caption;
 			// The prompt names the source household when its active button is selected, and the
