@@ -111,8 +111,8 @@ namespace Sims3.UI
             // The null sender and args are passed because OnClose is written with a window-event
             // signature.
             OnClose(null, null);
-            // Dispose runs CloseEventAndTimer again, so Closed subscribers are invoked twice per
-            // CloseNow unless they unsubscribe in the handler.
+            // Dispose runs CloseEventAndTimer again, which finds the Closed handlers already
+            // cleared, so they are invoked once.
             this.Dispose();
         }
 
@@ -123,10 +123,12 @@ namespace Sims3.UI
         private void CloseEventAndTimer()
         {
             // Handlers run before the timer is destroyed, so they still see the pending task if
-            // one exists.
+            // one exists. They are cleared after they run, so they run once however many times
+            // this is reached.
             if (NotificationClosedEvent != null)
             {
                 NotificationClosedEvent();
+                NotificationClosedEvent = null;
             }
 
             if (mTimeoutTask != null)
