@@ -426,6 +426,7 @@ namespace Sims3.UI
 			}
 
 			// The notification is disposed even when no list held it.
+			mNewPostNotifications.Remove(notification);
 			notification.Dispose();
         }
 
@@ -544,7 +545,7 @@ namespace Sims3.UI
         public void ClearAllInCategory(TNSCategory category)
         {
             // The shown message is hidden only when it belongs to the category being cleared.
-            if (mCurrentCategory == category && mCurrentNotification >= 0)
+            if (mCurrentCategory == category && mCurrentNotification >= 0 && mNotifications[mCurrentCategory].Count > mCurrentNotification)
             {
                 mNotifications[mCurrentCategory][mCurrentNotification].Hide();
 
