@@ -663,9 +663,9 @@ namespace Sims3.UI
 		{
 			long id = SocialFeatures.Accounts.GetID();
 			// The profile is reloaded only when the account id changes, so repeated refreshes do
-			// not download the image again. After a logout and login to the same id, the old image
-			// and name stay.
-			if (id != mUserLoginId)
+			// not download the image again. A logout clears the stored id, so a login to the same id
+			// loads them again. Nothing is loaded while logged out.
+			if (mbIsLoggedIn && id != mUserLoginId)
 			{
 				mUserLoginId = id;
 				ResourceKey profileImage = SocialFeatures.Profile.GetProfileImage(mUserLoginId);
@@ -675,6 +675,7 @@ namespace Sims3.UI
 				OnlineFeatures.WaitForDownload(profileImage.InstanceId);
 				mAvatarWindow.SetImageThumbnail(profileImage, ThumbnailSize.Medium);
 				mAvatarWindow.Visible = true;
+				mAvatarEmptyWindow.Visible = false;
 				string profileName = SocialFeatures.Profile.GetProfileName(mUserLoginId);
 				// When the name is null, the caption shown earlier is kept.
 				if (profileName != null)
@@ -702,6 +703,7 @@ namespace Sims3.UI
 				mAvatarEmptyWindow.Visible = true;
 				mAvatarWindow.Visible = false;
 				mUsernameText.Visible = false;
+				mUserLoginId = 0L;
 			}
 			else
 			{
