@@ -1023,16 +1023,19 @@ namespace Sims3.UI
 		/// <summary>
 		/// Clicking the mode that is not current shifts a stored time by 12 hours, so 3 becomes 15
 		/// and 15 becomes 3. A click on the already-active button changes nothing. With no valid
-		/// time (-1) only the mode flag stays put, so it is not toggled either.
+		/// time (-1) only the mode flag is toggled.
 		/// </summary>
 		private void OnAmPmClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
-			if (this.mResult.Time >= 0 && ((sender.ID == 100604569u && this.mModeIsAM) || (sender.ID == 100604568u && !this.mModeIsAM)))
+			if ((sender.ID == 100604569u && this.mModeIsAM) || (sender.ID == 100604568u && !this.mModeIsAM))
 			{
-				// ValidateParty runs before mModeIsAM flips, but it reads only mResult.Time, which
-				// is already updated.
-				this.mResult.mTime = (this.mResult.mTime + 12) % 24;
-				this.ValidateParty();
+				if (this.mResult.Time >= 0)
+				{
+					// ValidateParty runs before mModeIsAM flips, but it reads only mResult.Time, which
+					// is already updated.
+					this.mResult.mTime = (this.mResult.mTime + 12) % 24;
+					this.ValidateParty();
+				}
 				this.mModeIsAM = !this.mModeIsAM;
 			}
 			if (!this.mPartyListPanel.Visible)
