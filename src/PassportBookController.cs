@@ -199,7 +199,7 @@ namespace Sims3.UI
 				// A delta under 100 in size rounds to zero, so it is forced to a single step so
 				// small wheel movements still scroll.
 				if (amountOfScrolling == 0) {
-					amountOfScrolling = eventArgs.MouseWheelDelta < 0 ? -1 : 1;
+					amountOfScrolling = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
 				}
 				// Scrolling is applied only while the bar can still move in that direction, which
 				// keeps the content from drifting past either end.
