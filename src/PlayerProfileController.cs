@@ -360,7 +360,7 @@ namespace Sims3.UI
 
                 if (num == 0)
                 {
-                    num = eventArgs.MouseWheelDelta < 0 ? -1 : 1;
+                    num = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
                 }
                 //check if the scroll bar is not already at the end(can't go any further)
                 if (((num < 0) && !scrollWindow.VerticalScrollBar.AtTop()) || ((num > 0) &&!scrollWindow.VerticalScrollBar.AtBottom()))
@@ -392,7 +392,7 @@ namespace Sims3.UI
 
                 if (num == 0)
                 {
-                    num = eventArgs.MouseWheelDelta < 0 ? -1 : 1;
+                    num = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
                 }
                 //check if the scroll bar is not already at the end(can't go any further)
                 if (((num < 0) && !scrollWindow.VerticalScrollBar.AtTop()) || ((num > 0) && !scrollWindow.VerticalScrollBar.AtBottom()))
@@ -1203,7 +1203,7 @@ namespace Sims3.UI
                                     AutosizeBaseController commentAutosize = tempCommentWindow.GetChildByID((uint)ControlIDs.CommentItemAutosize, true) as AutosizeBaseController;
                                     commentAutosize.AutosizeFields();
 
-                                    Button commentLike = tempPostWindow.GetChildByID((uint)ControlIDs.LikeComment, true) as Button;
+                                    Button commentLike = tempCommentWindow.GetChildByID((uint)ControlIDs.LikeComment, true) as Button;
                                     commentLike.Click += new UIEventHandler<UIButtonClickEventArgs>(OnLikeCommentClicked);
                                     // Comment buttons carry a (post id, comment id) pair. The like
                                     // and delete handlers unpack it.
