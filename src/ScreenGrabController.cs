@@ -223,6 +223,10 @@ namespace Sims3.UI
                     // outcome.
                     Simulator.Sleep(uint.MaxValue);
                 }
+                else
+                {
+                    Stop();
+                }
                 Responder.Instance.HudModel.EnableQuit();
             }
             // else init failed and we leave because mCaptured will be false and we've already done the cleanup
