@@ -147,6 +147,14 @@ namespace Sims3.UI
             mHorizontalScrollBarMini = (GetChildByID(0x05820683u, true) as Scrollbar);
             mVerticalScrollBarOverride = (GetChildByID(0x06000002u, true) as Scrollbar);
             mHorizontalScrollBarOverride = (GetChildByID(0x06000003u, true) as Scrollbar);
+            if (mUseMiniScrollbars)
+            {
+                InitMiniScrollbars();
+            }
+            if (mbOverrideScrollbars)
+            {
+                InitOverrideScrollbars();
+            }
             UpdateScrollBars(Area);
         }
 
@@ -156,6 +164,10 @@ namespace Sims3.UI
         /// </summary>
         private void InitMiniScrollbars()
         {
+            if (mVerticalScrollBar == null || mHorizontalScrollBar == null)
+            {
+                return;
+            }
             mVerticalScrollBar.Visible = false;
             mHorizontalScrollBar.Visible = false;
             mVerticalScrollBar.ID = 92407426u;
@@ -179,6 +191,10 @@ namespace Sims3.UI
         /// </summary>
         private void InitOverrideScrollbars()
         {
+            if (mVerticalScrollBar == null || mHorizontalScrollBar == null)
+            {
+                return;
+            }
             mVerticalScrollBar.Visible = false;
             mHorizontalScrollBar.Visible = false;
             if (mHorizontalScrollBarOverride != null)
@@ -199,6 +215,7 @@ namespace Sims3.UI
             mHorizontalScrollBar.MoveToFront();
             mVerticalScrollBar.Visible = true;
             mHorizontalScrollBar.Visible = true;
+            UpdateScrollBars(Area);
         }
         private void UpdateScrollBars(Rect area)
         {
