@@ -164,12 +164,12 @@ namespace Sims3.UI
         }
 
         /// <summary>
-        /// Any triggered control other than cancel is taken as accept, even while the accept button
-        /// is disabled.
+        /// Any triggered control other than cancel is taken as accept, but only while the accept
+        /// button is enabled.
         /// </summary>
         public override void OnTriggerControl(uint controlID)
         {
-            if (controlID != CancelID)
+            if (controlID != CancelID && mAcceptButton.Enabled)
             {
                 EndDialog(OkayID);
             }
