@@ -131,9 +131,8 @@ namespace Sims3.UI
 		private bool mForceShow = true;
 		public bool ForceShow
 		{
-			// Any assignment turns forcing off, whatever value is given, and nothing shown here
-			// turns it back on.
-			set { mForceShow = false; }
+			// The assigned value decides whether later targets are forced visible.
+			set { mForceShow = value; }
 			get { return mForceShow; }
 		}
 
