@@ -830,12 +830,13 @@ namespace Sims3.UI
 		}
 
 		/// <summary>
-		/// Wheel events coming from cell controllers are also scrolled here by one unit. The row
+		/// Wheel events coming from cell controllers are also scrolled here by one row, through the
+		/// scrollbar. The row
 		/// bound stops scrolling past the last full page.
 		/// </summary>
 		private void OnMouseWheelInternal(WindowBase sender, UIMouseEventArgs eventArgs)
 		{
-			OnMouseWheel(sender, eventArgs);
+			OnMouseWheelExternal(sender, eventArgs);
 			int num = 0;
 			int num2 = 0;
 			mGrid.GetFirstVisibleCell(ref num, ref num2);
@@ -843,12 +844,14 @@ namespace Sims3.UI
 			{
 				if (num2 < mRows.Count - mVisibleRows)
 				{
-					eventArgs.Handled = mGrid.ScrollUnits(Grid.Orientation.Vertical, 1);
+					mVScrollbar.Value = num2 + 1;
+					eventArgs.Handled = true;
 				}
 			}
 			else if (num2 > 0)
 			{
-				eventArgs.Handled = mGrid.ScrollUnits(Grid.Orientation.Vertical, -1);
+				mVScrollbar.Value = num2 - 1;
+				eventArgs.Handled = true;
 			}
 		}
 
