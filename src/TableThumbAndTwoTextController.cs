@@ -280,16 +280,15 @@ namespace Sims3.UI
         }
 
         /// <summary>
-        /// The two comparison results are added, so Entry2 can outweigh or cancel Entry1. If Entry1
-        /// compares -1 and Entry2 compares +1, the sum is 0 and the cells count as equal. The
-        /// result is a combined ordering, not a strict order by Entry1 then Entry2.
+        /// Orders by Entry1 first; Entry2 is compared only when Entry1 compares equal.
         /// </summary>
         public override int CompareTo(object obj)
         {
             TableThumbAndTwoTextController o = obj as TableThumbAndTwoTextController;
             if (o != null)
             {
-                return Sims3.SimIFace.EAText.Comparer.Compare(this.Entry1, o.Entry1) + Sims3.SimIFace.EAText.Comparer.Compare(this.Entry2, o.Entry2);
+                int result = Sims3.SimIFace.EAText.Comparer.Compare(this.Entry1, o.Entry1);
+                return (result != 0) ? result : Sims3.SimIFace.EAText.Comparer.Compare(this.Entry2, o.Entry2);
             }
             return 0;
         }
