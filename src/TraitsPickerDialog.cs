@@ -769,12 +769,12 @@ namespace Sims3.UI
 
             CASAGSAvailabilityFlags AGSFlags = CASUtils.CASAGSAvailabilityFlagsFromCASAgeGenderFlags(mAge | mSpecies);
 
-            // Conflicting or age-invalid picks are never removed from usableTraitList. If only
-            // such traits remain while slots are still free, this loop keeps drawing without an
-            // exit.
+            // Every drawn trait is removed from usableTraitList, whether it is picked or not, so
+            // the loop ends once the list runs out or the slots are full.
             while (usableTraitList.Count > 0 && ((mAddedTraits.Count + GetCurrentTraitsCount()) < mMaxTraits))
             {
                 ITraitEntryInfo traitInfo = Responder.Instance.GetRandomObjectFromList<ITraitEntryInfo>(usableTraitList);
+                usableTraitList.Remove(traitInfo);
                 if (traitInfo != null && !currentlyConflictingTraits.Contains(traitInfo) && traitInfo.TraitValidForAgeSpecies(AGSFlags))
                 {
                     if (!mbInCAS || TraitMatchesCategory(traitInfo, Sims3.UI.CAS.TraitGroup.All))
