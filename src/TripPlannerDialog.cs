@@ -640,10 +640,10 @@ namespace Sims3.UI
                     mDurationText[i].Visible = true;
 
                     float newX = mDurationText[0].Position.x;
-                    // With max 3 each label moves a third of the base gap, so the labels always
-                    // span one base gap. When max is 0 (a single duration) this divides by zero;
+                    // With max 3 each label moves three base gaps, so the labels always
+                    // span nine base gaps. When max is 0 (a single duration) this divides by zero;
                     // under float rules that is NaN for label 0.
-                    newX += i * mDurationSeparation / max;
+                    newX += i * mDurationSeparation * 9f / max;
 
                     mDurationText[i].Position = new Vector2(newX, mDurationText[i].Position.y);
                 }
