@@ -595,6 +595,7 @@ namespace Sims3.UI.View
                             checkControl.Checked = false;
                         }
                     }
+                    GrayOutSongs(-1);
                 }
             }
         }
