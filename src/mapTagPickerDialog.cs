@@ -431,9 +431,15 @@ namespace Sims3.UI
                 {
                     int currentFundsValue = Responder.Instance.HudModel.HouseholdFunds;
 
-                    // The affordability check here uses the base cost. The exclusive checkbox's
-                    // selected state is not re-applied until it is clicked again.
-                    mConfirmButton.Enabled = mResult.Cost <= currentFundsValue;
+                    // The affordability check here applies the exclusive checkbox's selected
+                    // state, so a new selection keeps the exclusive price.
+                    float selectedCost = cost;
+                    if (mExclusiveAccessButton.Selected == true)
+                    {
+                        selectedCost *= mExclusivityMultiplier;
+                        UpdatePriceCaption((int)selectedCost);
+                    }
+                    mConfirmButton.Enabled = selectedCost <= currentFundsValue;
                     mHouseholdFundsText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Shopping/Cart:AvailableFunds", UIUtils.FormatMoney(currentFundsValue));
                     mHouseholdFundsText.Visible = true;
 
