@@ -584,7 +584,7 @@ namespace Sims3.UI.CAS
             int wheelVelocity = -(eventArgs.MouseWheelDelta / 100);
             if (wheelVelocity == 0)
             {
-                wheelVelocity = (eventArgs.MouseWheelDelta < 0) ? -1 : 1;
+                wheelVelocity = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
             }
 
             if ((wheelVelocity < 0 && !mGhostDeathTypeItemGrid.VScrollbar.AtTop()) ||
