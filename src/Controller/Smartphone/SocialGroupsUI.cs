@@ -400,7 +400,7 @@ namespace Sims3.UI.Controller.Smartphone
                 int delta = -(eventArgs.MouseWheelDelta / 100);
                 if (delta == 0)
                 {
-                    delta = (eventArgs.MouseWheelDelta < 0) ? -1 : 1;
+                    delta = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
                 }
                 if ((delta < 0 && !theWin.VerticalScrollBar.AtTop()) || (delta > 0 && !theWin.VerticalScrollBar.AtBottom()))
                 {
