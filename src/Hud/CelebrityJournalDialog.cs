@@ -222,7 +222,7 @@ namespace Sims3.UI.Hud
                 int num = -(eventArgs.MouseWheelDelta / 100);
                 if (num == 0)
                 {
-                    num = ((eventArgs.MouseWheelDelta < 0) ? -1 : 1);
+                    num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
                 }
                 if ((num < 0 && !this.mScrollWindow.VerticalScrollBar.AtTop()) || (num > 0 && !this.mScrollWindow.VerticalScrollBar.AtBottom()))
                 {
