@@ -249,7 +249,7 @@ namespace Sims3.UI.Hud
 				int num = -(eventArgs.MouseWheelDelta / 100);
 				if (num == 0)
 				{
-					num = ((eventArgs.MouseWheelDelta < 0) ? -1 : 1);
+					num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
 				}
 				if (num < 0)
 				{
@@ -273,7 +273,7 @@ namespace Sims3.UI.Hud
 				int num = -(eventArgs.MouseWheelDelta / 100);
 				if (num == 0)
 				{
-					num = ((eventArgs.MouseWheelDelta < 0) ? -1 : 1);
+					num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
 				}
 				// Scrolls only if the bar can still move that way, so the content is not pushed
 				// past either end.
