@@ -265,7 +265,7 @@ namespace Sims3.UI.Hud
                 // single step.
                 if (scrollDelta == 0)
                 {
-                    scrollDelta = ((eventArgs.MouseWheelDelta >= 0) ? 1 : -1);
+                    scrollDelta = ((eventArgs.MouseWheelDelta >= 0) ? -1 : 1);
                 }
                 if (scrollDelta < 0 && 
                     !mScrollWindow.VerticalScrollBar.AtTop() || scrollDelta > 0 
