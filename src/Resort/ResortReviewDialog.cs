@@ -271,7 +271,7 @@ namespace Sims3.UI.Resort
 
                 if (numRows == 0)
                 {
-                    numRows = eventArgs.MouseWheelDelta < 0 ? -1 : 1;
+                    numRows = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
                 }
 
                 if ((numRows < 0 && !mScrollWindow.VerticalScrollBar.AtTop()) || (numRows > 0 && !mScrollWindow.VerticalScrollBar.AtBottom()))
