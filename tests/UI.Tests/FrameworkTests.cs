@@ -262,6 +262,8 @@ namespace Sims3.UI.Tests
 			SetServices();
 			string screen = Run("set ServicesModel.GetTotalFunds 60", "call Sims3.UI.ServicesController.Show 7", "pick 0x06D4DC01 2");
 			Assert.Contains("Button 0x6D4DC02 \"Accept\" [disabled]", screen);
+			// Enter does not accept it either.
+			Assert.DoesNotContain("ServicesController.Show =>", Run("trigger 0x042B0000"));
 			screen = Run("pick 0x06D4DC01 0");
 			Assert.Contains("Button 0x6D4DC02 \"Accept\"\n", screen);
 			screen = Run("click 0x06D4DC03");
