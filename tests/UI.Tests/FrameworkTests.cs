@@ -515,6 +515,23 @@ namespace Sims3.UI.Tests
 			});
 		}
 
+		// With exclusive access ticked, a lot picked again is offered at the exclusive price: beyond the funds it cannot be confirmed.
+		[Fact]
+		public void MapTagPickerKeepsTheExclusivePriceOfALotPickedAgain()
+		{
+			OverLiveMode(() =>
+			{
+				Run("set Infos 1", "set Infos.1.TagType CommunityLot", "set Infos.1.LotName Gym", "set Infos.1.Cost 100", "set Infos.1.AlwaysShow true",
+					"set Infos.1.ObjectGuid 42", "set HudModel.HouseholdFunds 150", "call Sims3.UI.MapTagPickerDialog.Show Infos Where? Here? true 2 false",
+					"set MapTagsModel.GetCurrentMapTags Sims3.UI.MapTagPickerDialog.Instance.GetCurrentMapTags()", "raise MapTagsModel.MapTagRefreshAll");
+				Assert.Contains("Button 0x6A1BA75 \"Confirm\" [disabled]", Run("mouse 0x10 up", "click 0x6A1BA7F"));
+				string screen = Run("click 0xAF202", "mouse 0x10 up");
+				Run("click 0xAF201");
+				Assert.Contains("Text 0x6A1BA78 \"Gameplay/Objects/Electronics/Phone/CallInviteToLot:CostToRent §200\"", screen);
+				Assert.Contains("Button 0x6A1BA75 \"Confirm\" [disabled]", screen);
+			});
+		}
+
 		// The combo box prompt starts on the entry whose value is the default and answers the value of the
 		// entry picked, the second here; cancel answers nothing.
 		[Fact]
