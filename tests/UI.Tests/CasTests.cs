@@ -156,6 +156,21 @@ namespace Sims3.UI.Tests
 			Assert.Equal(saves + 1, Count("CASModel.RequestSaveHousehold("));
 		}
 
+		// J10: the household name typed on the family screen is the one the household is saved under.
+		[Fact]
+		public void AcceptSavesTheHouseholdUnderTheNameTyped()
+		{
+			SetHousehold("Ann");
+			GameStandIn.Set("CASModel.IsValidHouseholdName", "true");
+			EnterCas();
+			Host.Execute("click 0x05DBA007");
+			Host.Execute("type 0x110 Smith");
+			Host.Execute("click 0x100");
+			List<string> calls = Calls().ToList();
+			int named = calls.LastIndexOf("CASModel.HouseholdName = \"Smith\"");
+			Assert.InRange(named, 0, calls.LastIndexOf("CASModel.RequestSaveHousehold()") - 1);
+		}
+
 		// The family screen's Accept saves nothing while the model refuses the household's name.
 		[Fact]
 		public void AcceptWithAnInvalidHouseholdNameSavesNothing()
