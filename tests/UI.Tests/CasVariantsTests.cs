@@ -215,6 +215,45 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J12: a robot whose description is not valid loads nothing and leaves the sheet free for the next
+		// choice; a robot deleted leaves the grid.
+		[Fact]
+		public void LoadRobotSkipsAnInvalidRobotAndDropsADeletedOne()
+		{
+			GameStandIn.Set("CASModel.CASMode", "CreateABot");
+			GameStandIn.Set("CASModel.SimDescriptions", "2");
+			GameStandIn.Set("CASModel.GetOccultTypeFromKey", "Robot");
+			GameStandIn.Set("CASModel.GetSimOutfitFromSimDescriptionKey.key.InstanceId", "0x21");
+			for (int i = 1; i <= 2; i++)
+			{
+				GameStandIn.Set("CASModel.SimDescriptions." + i + ".Type", typeof(ResourceKey).FullName);
+				GameStandIn.Set("CASModel.SimDescriptions." + i + ".InstanceId", (0x20 + i).ToString());
+				GameStandIn.Set("CASModel.GetSimDescription(" + new ResourceKey((ulong)(0x20 + i), 0, 0) + ", kInvalid)", "Bot" + i);
+				GameStandIn.Set("Bot" + i + ".Gender", "Male");
+			}
+			GameStandIn.Set("Bot2.IsValid", "true");
+			try
+			{
+				Host.Execute("state CASFullMode");
+				Host.Execute("click 0x05DBA006");
+				Host.Execute("pick 0x5DA9805 0");
+				int start = CallCount();
+				Host.Execute("pick 0x5DA9805 1");
+				Assert.Contains("CASModel.RequestLoadSim(Bot2, True)", CallsSince(start));
+				GameStandIn.Raise("CASModel.OnSimLoaded");
+				Host.Frames(2);
+				Host.Execute("click 0x5DA9802");
+				Assert.Equal(1, Host.Execute("click 2").Split("CustomContentIcon 0x23").Length - 1);
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith("Bot")).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
+		}
+
 		// J13: each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
 		[Theory]
 		[InlineData("CASMirrorMode", "CASMirrorSheet")]
