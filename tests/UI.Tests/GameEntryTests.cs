@@ -423,6 +423,11 @@ namespace Sims3.UI.Tests
 				{
 					GameStandIn.Set("EditTownModel." + answer.Split('=')[0], answer.Split('=')[1]);
 				}
+				// Unpaid, the warning shows and the tool takes the next pick.
+				GameStandIn.Set("EditTownModel.PayForLot", "false");
+				Assert.Contains("EditTown:FundsWarning", PickOnMap(401UL, MaptagTypes.AvailableEmptyLot));
+				Host.Execute("click 2");
+				GameStandIn.Set("EditTownModel.PayForLot", "true");
 				Assert.Contains("Button 0xC1014 [selected]", PickOnMap(401UL, MaptagTypes.AvailableEmptyLot));
 				Host.Execute("click 0xC1002");
 				Assert.Contains("EditTownModel.PlaceLotContents(Rotate90, Center, True)", Calls());
