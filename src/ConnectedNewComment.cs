@@ -101,6 +101,7 @@ namespace Sims3.UI
 				TextEdit textEdit = mNotificationWindow.GetChildByID(8u, true) as TextEdit;
 				// The reply box starts disabled; its first click clears the placeholder and
 				// enables it (see OnTextEditFirstMouseDown).
+				textEdit.Enabled = false;
 				textEdit.Parent.Visible = true;
 				textEdit.MouseDown += OnTextEditFirstMouseDown;
 				textEdit.TextChange += OnTextEditFieldChange;
