@@ -638,6 +638,32 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J33: a move declined at the confirmation leaves the moving dialog open, nothing over it.
+		[Fact]
+		public void MoveDialogStaysOpenWhenTheMoveIsDeclined()
+		{
+			try
+			{
+				SetSims(true, "Ann");
+				SetSims(false, "Cy");
+				Host.Execute("call Sims3.UI.MoveDialog.Show Mover");
+				Host.Execute("call Sims3.UI.MoveDialog.Run");
+				Host.Execute("click 3");
+				Host.Execute("click 3");
+				// A processing notice left open would show after half a second.
+				Thread.Sleep(600);
+				string screen = Host.Frames(2);
+				Assert.Contains("Mover.OnCanceled()", Calls());
+				Assert.DoesNotContain("Global:Processing", screen);
+				Assert.Contains("Button 0x3 \"OK\"", screen);
+			}
+			finally
+			{
+				MoveDialog.Shutdown();
+				RemoveAnswers("Mover.", "Ann", "Cy");
+			}
+		}
+
 		// J33: the real estate dialog lists two owned properties and sells the second one picked; of two
 		// properties for sale, one dearer than the household's funds can't be bought, the other can.
 		[Fact]
