@@ -808,6 +808,32 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J7: a first load with a single interactive screen shows that screen.
+		[Fact]
+		public void InteractiveLoaderShowsItsOnlyScreen()
+		{
+			const string screens = "LoadingScreenController.sInteractiveLoadScreens";
+			try
+			{
+				// A load with interactive loading off leaves no screen chosen, as at the game's start.
+				Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
+				LoadingScreenController.UnloadNow();
+				DeviceConfig.SetOption("EnableInteractiveLoading", 1);
+				Host.Execute("set " + screens + " 1");
+				Host.Execute("set " + screens + ".1.mLayoutName InteractiveLoadingScreen");
+				Host.Execute("set " + screens + ".1.mFindables 1");
+				Host.Execute("set " + screens + ".1.mFindables.1.mLocalizedFindText \"Find the lamp\"");
+				string screen = Host.Execute("call Sims3.UI.LoadingScreenController.LoadNewGameLoadingScreen Town");
+				Assert.Contains("Text 0xFDAE9B0 \"Find the lamp\"", screen);
+			}
+			finally
+			{
+				LoadingScreenController.UnloadNow();
+				RemoveAnswers(screens);
+				DeviceConfig.SetOption("EnableInteractiveLoading", 0);
+			}
+		}
+
 		// J8 import: of two households in the library bin, the second picked and placed, on a house picked on
 		// the map and bought unfurnished, is played there; where the game finds no lot it can afford, the
 		// flow says so and goes no further.
