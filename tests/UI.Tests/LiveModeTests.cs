@@ -361,6 +361,23 @@ namespace Sims3.UI.Tests
 				Assert.Matches("RelationshipsPanel 0x0\\n(.*\\n)*.*Text 0x3 \"Friend\"\\n(.*\\n)*.*Text 0x3 \"Enemy\"", screen);
 			});
 		}
+		// J20: the Coworkers filter lists the coworker and not the relative.
+		[Fact]
+		public void RelationshipsCoworkersFilterListsOnlyCoworkers()
+		{
+			InLiveMode(new[]
+			{
+				"HudModel.GetCurrentSimInfo.mName=Ann", "HudModel.CurrentRelationships=2",
+				"HudModel.CurrentRelationships.1.Key=Bob", "HudModel.CurrentRelationships.1.Type=kCoworker", "HudModel.CurrentRelationships.1.CurrentLTRNameLocalized=Colleague",
+				"HudModel.CurrentRelationships.2.Key=Cat", "HudModel.CurrentRelationships.2.Type=kRelative", "HudModel.CurrentRelationships.2.CurrentLTRNameLocalized=Sister"
+			}, screen =>
+			{
+				Host.Execute("click 0x1BA48C05");
+				screen = Host.Execute("click 0x968B4508");
+				Assert.Contains("Text 0x3 \"Colleague\"", screen);
+				Assert.DoesNotContain("Sister", screen);
+			});
+		}
 		// J21: the celebrity journal shows the sim's name and the two statistics the game tracks;
 		// OK closes it.
 		[Fact]
