@@ -468,14 +468,14 @@ namespace Sims3.UI.Tests
 		}
 
 		// J21: the adventure journal offers a page for each of the two places the game gives, and
-		// shows the sim's adventure there.
+		// shows the sim's adventure there; a place's button shows that place's page with its visa text.
 		[Fact]
 		public void AdventureJournalShowsThePlacesAndTheAdventure()
 		{
 			string pages = "HudModel.AdventureJournalAboutPages", opp = "OpportunityTrackerModel.GetOpportunity.opportunity";
 			InLiveMode(new[]
 			{
-				"HudModel.GetCurrentSimInfo.mName=Ann", pages + "=2", pages + ".1.ButtonText=Egypt", pages + ".2.ButtonText=China", pages + ".2.OpportunityIndex=1",
+				"HudModel.GetCurrentSimInfo.mName=Ann", pages + "=2", pages + ".1.ButtonText=Egypt", pages + ".1.VisaText=Visa", pages + ".2.ButtonText=China", pages + ".2.OpportunityIndex=1",
 				"OpportunityTrackerModel.GetOpportunity=true", opp + ".mName=Tomb", opp + ".mDescription=Dig", opp + ".mProgressText=1", opp + ".mProgressText.1=Half",
 				"HudModel.AdventureJournalRelicPageInfo.LifetimeOpportunities=2"
 			}, screen =>
@@ -483,6 +483,9 @@ namespace Sims3.UI.Tests
 				screen = Host.Execute("call Sims3.UI.Hud.AdventureJournalDialog.Show");
 				Assert.Matches("Button 0x8755A23 \"Egypt\"\n *Button 0x8755A24 \"China\"", screen);
 				Assert.Matches("Text 0x0 \"Tomb\"\n *Text 0x2 \"Dig\n\nHalf\"", screen);
+				Assert.Contains("TextEdit 0x8757A27 \"Visa\"", Host.Execute("click 0x8755A23"));
+				// The journal opens next time on the page left open: the adventures.
+				Host.Execute("click 141908512");
 				Assert.Contains("AdventureJournalDialog.Show => done", Host.Execute("click 141904416"));
 			});
 		}
