@@ -175,6 +175,28 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// J38: a photograph's camera flash does not tell the path that a snapshot left.
+		[Fact]
+		public void PhotographFlashTellsNoSnapshotPath()
+		{
+			EnterBuildMode();
+			try
+			{
+				Host.Execute("trigger 0x02551101");
+				string notice = "LocalizationModel.LocalizeString(\"Ui/Feedback/Video:SnapshotTaken\", [\"" + SimIFace.VideoRecording.VideoRecorder.LastSnapshotPath + "\"])";
+				Host.Execute("frames 20");
+				GameStandIn.Set("PhotographyModel.PhotographShotsRemaining", "5");
+				Host.Execute("call Sims3.UI.ScreenGrabController.Capture Photography 2 0 5 0 0 0 0 0 0 0");
+				Assert.Contains("ScreenGrabController.Capture => True", Host.Execute("trigger 0x959E1CB8"));
+				Host.Execute("frames 20");
+				Assert.Equal(0, Count(notice));
+			}
+			finally
+			{
+				Leave("PhotographyModel.PhotographShotsRemaining");
+			}
+		}
+
 		// The walls tool starts on the wall create tool; the room create button takes its place.
 		[Fact]
 		public void WallCreateButtonSetsTheWallTool()
