@@ -504,7 +504,7 @@ namespace Sims3.UI.CAS.CAP
 		// Only the current eye part's preset is tracked; presets on other parts are ignored.
 		if (part.Key == mCurrentEyeColorPart.Key)
 		{
-			mCurrentColorPreset.mPresetString = preset;
+			mCurrentColorPreset = new CASPartPreset(mCurrentColorPreset.mPart, mCurrentColorPreset.mPresetId, preset);
 		}
 	}
 
