@@ -835,7 +835,7 @@ namespace Sims3.UI.CAS.CAP
 			{
 				// This keeps the cached preset string in step with the model, so a later commit or
 				// delete uses the current value.
-				mCurrentEyeColorPreset.mPresetString = preset;
+				mCurrentEyeColorPreset = new CASPartPreset(mCurrentEyeColorPreset.mPart, mCurrentEyeColorPreset.mPresetId, preset);
 			}
 		}
 
