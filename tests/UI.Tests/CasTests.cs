@@ -270,6 +270,27 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CASLoadSim 0x0", Host.Execute("click 0x5DA97FF"));
 			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
 		}
+
+		// J10: picking a listed sim whose description is not valid loads nothing, and Close still closes the sheet.
+		[Fact]
+		public void LoadSimClosesAfterPickingAnInvalidSim()
+		{
+			SetHousehold("Ann");
+			GameStandIn.Set("CASModel.SimDescriptions", "1");
+			GameStandIn.Set("CASModel.SimDescriptions.1.Type", typeof(ResourceKey).FullName);
+			GameStandIn.Set("CASModel.SimDescriptions.1.InstanceId", "0x21");
+			GameStandIn.Set("CASModel.GetSimOutfitFromSimDescriptionKey.key.InstanceId", "0x21");
+			GameStandIn.Set("CASModel.GetSimDescription(" + new ResourceKey(0x21, 0, 0) + ", kInvalid)", "Bob");
+			GameStandIn.Set("Bob.IsHuman", "true");
+			GameStandIn.Set("Bob.Age", "Adult");
+			GameStandIn.Set("Bob.Gender", "Male");
+			GameStandIn.Set("Bob.Bodyshape", "Average");
+			GameStandIn.Set("Bob.IsValid", "false");
+			EnterCas();
+			Assert.Contains("CustomContentIcon 0x23", Host.Execute("click 0x05DBA006"));
+			Host.Execute("pick 0x5DA9805 0");
+			Assert.DoesNotContain("CASLoadSim 0x0", Host.Execute("click 0x5DA97FF"));
+		}
 	
 		// CAS on a human in everyday wear, the model's two tops listed, the first worn.
 		private static void EnterWithTops()
