@@ -680,5 +680,41 @@ namespace Sims3.UI.Tests
 				}
 			}
 		}
+
+		// J13: a tail whose first pattern is off has no colour channel: the scales editor comes up without an error,
+		// with none shown, and a colour typed on the wheel goes nowhere.
+		[Fact]
+		public void MermaidScalesWithoutChannelsTakeNoColour()
+		{
+			string entry = "SimBuilder.GetPresetEntryFromPresetString";
+			GameStandIn.Set("CASModel.CASMode", "Mermaid");
+			GameStandIn.Set("CASModel.GetWornParts(Tail)", "1");
+			GameStandIn.Set("CASModel.GetWornParts(Tail).1.BodyType", "Tail");
+			GameStandIn.Set(entry + ".key", "Scales");
+			GameStandIn.Set(entry + ".value", "1");
+			GameStandIn.Set(entry + ".value.1.Key", "Scales");
+			GameStandIn.Set(entry + ".value.1.Variables", "1");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Name", "Pattern A Enabled");
+			GameStandIn.Set(entry + ".value.1.Variables.1.Value", "false");
+			try
+			{
+				string screen = Host.Execute("state CASFullMode");
+				Assert.Contains("CASScales", screen);
+				Assert.DoesNotContain("Error: Index", screen);
+				Assert.DoesNotContain("Button 0xF506824", screen);
+				Host.Execute("click 0xF506823");
+				Host.Execute("type 0x72C62D11 255");
+				int start = CallCount();
+				Host.Execute("enter 0x72C62D11");
+				Assert.DoesNotContain(CallsSince(start), c => c.StartsWith("CASModel.RequestCommitPresetToPart("));
+			}
+			finally
+			{
+				foreach (string key in GameStandIn.Answers.Keys.Where(k => k.StartsWith(entry)).ToList())
+				{
+					GameStandIn.Answers.Remove(key);
+				}
+			}
+		}
 	}
 }
