@@ -38,7 +38,7 @@ namespace Sims3.UI.Tests
 			return new BuildBuyProduct { CatalogName = name, Price = price };
 		}
 
-		// J15: build mode comes up on the lot, its tools open their catalogs (a door barred from a home lot
+		// Build mode comes up on the lot, its tools open their catalogs (a door barred from a home lot
 		// greyed out), and leaving exits it.
 		[Fact]
 		public void BuildModeComesUpPicksAProductAndExits()
@@ -70,7 +70,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J15: with the pointer over the second door of the catalog, the tooltip names it and gives its price.
+		// With the pointer over the second door of the catalog, the tooltip names it and gives its price.
 		[Fact]
 		public void CatalogTooltipShowsTheProductUnderThePointer()
 		{
@@ -99,7 +99,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J15: the wall paint catalog lists the engine's two wall patterns with their prices; the second
+		// The wall paint catalog lists the engine's two wall patterns with their prices; the second
 		// picked is the one selected to paint with.
 		[Fact]
 		public void WallPaintSelectsThePatternPicked()
@@ -150,7 +150,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J38: the snapshot key in build mode flashes the camera and leaves the snapshot's path; the flash of the next
+		// The snapshot key in build mode flashes the camera and leaves the snapshot's path; the flash of the next
 		// snapshot tells where the first was left, once.
 		[Fact]
 		public void SnapshotKeyLeavesAPathTheNextFlashTellsOnce()
@@ -175,7 +175,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J38: a photograph's camera flash does not tell the path that a snapshot left.
+		// A photograph's camera flash does not tell the path that a snapshot left.
 		[Fact]
 		public void PhotographFlashTellsNoSnapshotPath()
 		{
@@ -263,7 +263,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 	
-		// J16: buy mode comes up with the rooms and categories of BuyCatalog; a product dearer than the
+		// Buy mode comes up with the rooms and categories of BuyCatalog; a product dearer than the
 		// funds is selected as unaffordable; once the hand tool picks it up, its preview comes up.
 		[Fact]
 		public void BuyModeShowsTheCatalogAndSelectsProductsAgainstTheFunds()
@@ -366,7 +366,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J16: the catalog's filters are what BuyModel remembers: a category's subcategory kept there comes
+		// The catalog's filters are what BuyModel remembers: a category's subcategory kept there comes
 		// back selected when the category opens, and narrows the grid to that subcategory's products (the
 		// engine's sofa, not its chair).
 		[Fact]
@@ -483,7 +483,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J17: blueprint mode shows the rooms of BlueprintCatalog, selects the blueprint picked, offers its
+		// Blueprint mode shows the rooms of BlueprintCatalog, selects the blueprint picked, offers its
 		// preview once the engine reports a blueprint on the lot, and exits through the model.
 		[Fact]
 		public void BlueprintModeSelectsABlueprintAndOffersItsPreview()
@@ -526,7 +526,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 	
-		// J14 in buy mode, as far as it goes here: buy mode brings the build/buy compositor up, its design
+		// The design tool in buy mode, as far as it goes here: buy mode brings the build/buy compositor up, its design
 		// button turns it on for the next object picked, and the hand tool turns it off.
 		[Fact]
 		public void DesignButtonTurnsTheCompositorOnAndTheHandToolOff()
@@ -583,7 +583,7 @@ namespace Sims3.UI.Tests
 			return Host.Frames(Host.kFramesPerCommand);
 		}
 
-		// J14 in buy mode: the design tool's click on a designable object brings the compositor up on it,
+		// In buy mode: the design tool's click on a designable object brings the compositor up on it,
 		// the engine's patterns of its fabric in the bin beside its current one; picking the second puts it
 		// on the object, and closing commits it to the object and ends the design.
 		[Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Sims3.UI.Tests
 {
-	// Create-a-Sim (J10) and its design tool (J14), each brought up from the start's CASFullMode state.
+	// Create-a-Sim and its design tool, each brought up from the start's CASFullMode state.
 	[Collection("UI")]
 	public class CasTests : IDisposable
 	{
@@ -118,7 +118,7 @@ namespace Sims3.UI.Tests
 			return Host.Frames(Host.kFramesPerCommand);
 		}
 
-		// J10: the basics sheet sets gender, names and age on the model.
+		// The basics sheet sets gender, names and age on the model.
 		[Fact]
 		public void BasicsSheetSetsGenderNamesAndAge()
 		{
@@ -137,7 +137,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.Age = Adult", calls);
 		}
 
-		// J10: accepting from the puck leads to the family screen, whose Accept saves the household;
+		// Accepting from the puck leads to the family screen, whose Accept saves the household;
 		// with two sims whose relationships were never visited it asks first.
 		[Fact]
 		public void AcceptSavesTheHousehold()
@@ -156,7 +156,7 @@ namespace Sims3.UI.Tests
 			Assert.Equal(saves + 1, Count("CASModel.RequestSaveHousehold("));
 		}
 
-		// J10: the household name typed on the family screen is the one the household is saved under.
+		// The household name typed on the family screen is the one the household is saved under.
 		[Fact]
 		public void AcceptSavesTheHouseholdUnderTheNameTyped()
 		{
@@ -201,7 +201,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CAF 0x0", screen);
 		}
 	
-		// J10: the hair sheet lists the model's two hair parts with the base designs the engine answers;
+		// The hair sheet lists the model's two hair parts with the base designs the engine answers;
 		// picking the worn one commits the design to it, picking the other adds that part.
 		[Fact]
 		public void HairSheetCommitsOrAddsThePickedHair()
@@ -221,7 +221,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestAddCASPart(") && c.Contains("part=\"HairShort\""));
 		}
 
-		// J10: personality: two traits picked go to the model; with the cap of two reached, Add
+		// Personality: two traits picked go to the model; with the cap of two reached, Add
 		// refuses a third.
 		[Fact]
 		public void TraitsPickerSetsTwoTraitsAndRefusesAThird()
@@ -247,7 +247,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSetTraits([11, 12], False)", Calls());
 		}
 	
-		// J10: the family screen's relationship editor lays out both members of the household.
+		// The family screen's relationship editor lays out both members of the household.
 		[Fact]
 		public void FamilyScreenShowsBothMembers()
 		{
@@ -258,7 +258,7 @@ namespace Sims3.UI.Tests
 			Assert.Matches("CASFamilyScreen 0x0\\n(.*\\n)*? *Window 0x5DA4904\\n *CAFThumb 0x0\\n *CAFThumb 0x0\\n", screen);
 		}
 
-		// J10: the puck opens the load-sim sheet, which closes back to the summary, and the genetics sheet.
+		// The puck opens the load-sim sheet, which closes back to the summary, and the genetics sheet.
 		[Fact]
 		public void PuckOpensLoadSimAndGenetics()
 		{
@@ -271,7 +271,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
 		}
 
-		// J10: picking a listed sim whose description is not valid loads nothing, and Close still closes the sheet.
+		// Picking a listed sim whose description is not valid loads nothing, and Close still closes the sheet.
 		[Fact]
 		public void LoadSimClosesAfterPickingAnInvalidSim()
 		{
@@ -311,7 +311,7 @@ namespace Sims3.UI.Tests
 			return Host.Execute("click 0x777005");
 		}
 
-		// J10: the tops category lists one row for each of the model's two tops.
+		// The tops category lists one row for each of the model's two tops.
 		[Fact]
 		public void ClothingCategoryListsARowForEachPart()
 		{
@@ -347,7 +347,7 @@ namespace Sims3.UI.Tests
 			return WaitFor(() => Sims3.UI.CAS.CASCompositorController.Instance.Enabled);
 		}
 
-		// J14: the design button brings up the design tool on the worn top, with the material categories
+		// The design button brings up the design tool on the worn top, with the material categories
 		// of src/Data and the two patterns of the worn fabric's category beside the unsaved current one;
 		// picking the second commits it to the part, and closing finalizes it.
 		[Fact]
@@ -371,7 +371,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASClothingCategory 0x0", screen);
 		}
 
-		// J14: cancelling a changed design asks first, then undoes the change on the model.
+		// Cancelling a changed design asks first, then undoes the change on the model.
 		[Fact]
 		public void DesignToolCancelAsksAndUndoes()
 		{
@@ -385,7 +385,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CASCompositorController 0x0", screen);
 		}
 	
-		// J10: the puck's add button asks the model for a new member with a blank name and no traits,
+		// The puck's add button asks the model for a new member with a blank name and no traits,
 		// and refuses while the household is full.
 		[Fact]
 		public void AddSimAddsAMemberUpToTheHouseholdCap()
@@ -402,7 +402,7 @@ namespace Sims3.UI.Tests
 			Assert.Equal(adds + 1, Count("CASModel.RequestAddSimToHousehold("));
 		}
 
-		// J10: when the game closes CAS down, the UI quits the model.
+		// When the game closes CAS down, the UI quits the model.
 		[Fact]
 		public void ClosingDownQuitsTheModel()
 		{
@@ -413,7 +413,7 @@ namespace Sims3.UI.Tests
 			Assert.True(Count("CASModel.Quit(") > quits);
 		}
 	
-		// J10: every face sub-editor and the facial hair sheets open from their buttons.
+		// Every face sub-editor and the facial hair sheets open from their buttons.
 		[Theory]
 		[InlineData("0x777002", "0x5DB9C02", "CASHeadEars")]
 		[InlineData("0x777002", "0x5DB9C04", "CASEyes")]
@@ -429,7 +429,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains(editor + " 0x0", Host.Execute("click " + editorButton));
 		}
 
-		// J10: the hair sheet's advanced button opens the colour dialog on the hair's four colours; OK closes it.
+		// The hair sheet's advanced button opens the colour dialog on the hair's four colours; OK closes it.
 		[Fact]
 		public void HairColourDialogOpensOnTheFourColours()
 		{
@@ -444,7 +444,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("Ui/Caption/CAS/Hair:HairColor", Host.Execute("click 49"));
 		}
 	
-		// J10: the make-up sheet opens on a sim wearing none.
+		// The make-up sheet opens on a sim wearing none.
 		[Fact]
 		public void MakeupSheetOpens()
 		{

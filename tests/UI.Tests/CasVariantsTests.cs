@@ -62,7 +62,7 @@ namespace Sims3.UI.Tests
 			return ResourceKey.CreateOutfitKey(name, ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
 		}
 
-		// J13: the dresser shows the outfits of the category picked; add and remove reach the model.
+		// The dresser shows the outfits of the category picked; add and remove reach the model.
 		[Fact]
 		public void DresserAddsAndRemovesOutfitsOfTheCategoryShown()
 		{
@@ -97,7 +97,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain(CallsSince(start), c => c.StartsWith(request));
 		}
 
-		// J12: Create-a-Bot comes up on the bot sheet; its random button asks the model for a random robot,
+		// Create-a-Bot comes up on the bot sheet; its random button asks the model for a random robot,
 		// and the head button opens the head sheet with its part selection.
 		[Fact]
 		public void CreateABotComesUpAndRandomizesTheRobot()
@@ -112,7 +112,7 @@ namespace Sims3.UI.Tests
 			Assert.Matches("CABHeadSheet 0x0\\n(.*\\n)*? *CABPartSelection", screen);
 		}
 
-		// J12: each part sheet of Create-a-Bot lists the model's two robot parts of its body type, one row each;
+		// Each part sheet of Create-a-Bot lists the model's two robot parts of its body type, one row each;
 		// a mouse press on the second row's design adds that part.
 		[Theory]
 		[InlineData("0x777001", "Hair")]
@@ -158,7 +158,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J12: the bot's basics sheet (shown for a male bot) sets the gender and voice picked.
+		// The bot's basics sheet (shown for a male bot) sets the gender and voice picked.
 		[Fact]
 		public void BotBasicsSetGenderAndVoice()
 		{
@@ -175,7 +175,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.VoiceVariation = " + VoiceVariationType.High, calls);
 		}
 
-		// J12: in Create-a-Bot the puck's load button opens the load-robot sheet, which lists the model's two
+		// In Create-a-Bot the puck's load button opens the load-robot sheet, which lists the model's two
 		// saved robots; choosing the second asks the model to load it.
 		[Fact]
 		public void LoadRobotLoadsTheSecondRobotChosen()
@@ -215,7 +215,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J12: a robot whose description is not valid loads nothing and leaves the sheet free for the next
+		// A robot whose description is not valid loads nothing and leaves the sheet free for the next
 		// choice; a robot deleted leaves the grid.
 		[Fact]
 		public void LoadRobotSkipsAnInvalidRobotAndDropsADeletedOne()
@@ -254,7 +254,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J13: each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
+		// Each in-world variant comes up on its own sheet, tattoo and face surgery through the facial details.
 		[Theory]
 		[InlineData("CASMirrorMode", "CASMirrorSheet")]
 		[InlineData("CASStylistMode", "CASStylistSheet")]
@@ -268,7 +268,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains(sheet, screen);
 		}
 
-		// J13: the stylist's clothing button hands over to the dresser once the stylist sheet has glided away.
+		// The stylist's clothing button hands over to the dresser once the stylist sheet has glided away.
 		[Fact]
 		public void StylistClothingOpensTheDresser()
 		{
@@ -278,7 +278,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CASStylistSheet", screen);
 		}
 
-		// J13: plastic surgery of the body: moving the thin/heavy slider left of centre asks the model for a thinner body.
+		// Plastic surgery of the body: moving the thin/heavy slider left of centre asks the model for a thinner body.
 		[Fact]
 		public void BodySurgerySliderReachesTheMorphRequest()
 		{
@@ -290,7 +290,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestMorphThinFat(0.5, 0, False)", CallsSince(start));
 		}
 
-		// J13: plastic surgery of the face: the chin lists the engine's two chin sliders; moving the two-way one
+		// Plastic surgery of the face: the chin lists the engine's two chin sliders; moving the two-way one
 		// left of centre asks the model for its second blend.
 		[Fact]
 		public void FaceSurgerySliderReachesTheBlendRequest()
@@ -328,7 +328,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J13: the save-uniform command opens the uniform dialog; Save hands the model the title and the components chosen.
+		// The save-uniform command opens the uniform dialog; Save hands the model the title and the components chosen.
 		[Fact]
 		public void UniformDialogSavesTheComponentsChosen()
 		{
@@ -346,7 +346,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Answers.Remove("UniformArgs.1");
 		}
 
-		// J11: Create-a-Pet comes up on the pet sheet for a cat; the breeds sheet lists the model's two breeds,
+		// Create-a-Pet comes up on the pet sheet for a cat; the breeds sheet lists the model's two breeds,
 		// and picking the second asks the model for that breed's outfit.
 		[Fact]
 		public void CreateAPetSetsTheBreedPicked()
@@ -358,7 +358,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSetBreed(" + BreedKey("Persian") + ")", CallsSince(start));
 		}
 
-		// J11: for a dog the breeds sheet offers little and big dogs; a breed picked from the other size asks the
+		// For a dog the breeds sheet offers little and big dogs; a breed picked from the other size asks the
 		// model for that species and breed together.
 		[Fact]
 		public void BreedOfTheOtherDogSizeChangesTheSpeciesToo()
@@ -373,7 +373,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSpeciesAndBreed(" + CASAgeGenderFlags.LittleDog + ", " + BreedKey("Pug") + ")", calls);
 		}
 
-		// J11: the coat sheet: the coat worn matches none listed, so Save coat is offered and saves the coat components.
+		// The coat sheet: the coat worn matches none listed, so Save coat is offered and saves the coat components.
 		[Fact]
 		public void CoatSheetSavesTheCoat()
 		{
@@ -386,7 +386,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSaveUserUniform(27021597764222976)", CallsSince(start));
 		}
 
-		// J11: the coat sheet lists the engine's two dog outfits whose components are a coat's; picking the second
+		// The coat sheet lists the engine's two dog outfits whose components are a coat's; picking the second
 		// sets that coat on the model.
 		[Fact]
 		public void CoatSheetSetsTheCoatPicked()
@@ -407,7 +407,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSetCoat(" + new ResourceKey(0x22, 0, 0x400) + ", True)", CallsSince(start));
 		}
 
-		// J11: the advanced coat painter lists the worn pelt layers; a colour preset picked is committed to the
+		// The advanced coat painter lists the worn pelt layers; a colour preset picked is committed to the
 		// selected layer, a copied layer is added, and a layer dragged onto an insertion mark is moved.
 		[Fact]
 		public void CoatPainterCommitsAddsAndMovesLayers()
@@ -449,7 +449,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains(calls, c => c.StartsWith("CASModel.RequestAddPeltLayer(" + layer));
 		}
 
-		// J11: a horse gets its own buttons on the pet sheet; in tack mode its accessories sheet shows the
+		// A horse gets its own buttons on the pet sheet; in tack mode its accessories sheet shows the
 		// horse's outfit tabs, and picking the second (Bridle) switches the outfit category.
 		[Fact]
 		public void HorseTackPicksTheBridleTab()
@@ -469,7 +469,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.OutfitCategory = " + OutfitCategories.Bridle, CallsSince(start));
 		}
 
-		// J11: a horse's coat sheet offers mane, tail and hooves; the mane opens its colouring sheet.
+		// A horse's coat sheet offers mane, tail and hooves; the mane opens its colouring sheet.
 		[Fact]
 		public void HorseCoatOpensTheManeSheet()
 		{
@@ -482,7 +482,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CAPColoringTMH", screen);
 		}
 
-		// J11: the pet face sheets (face and body, eyes, snout) list the model's two presets for their region;
+		// The pet face sheets (face and body, eyes, snout) list the model's two presets for their region;
 		// the second picked is set on the pet at full strength.
 		[Theory]
 		[InlineData("0x40F22210", "0x218491F2")]
@@ -508,7 +508,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.RequestSetBlendAmount(CASModel.GetPresetBlendsForRegion.2(), 1)", CallsSince(start));
 		}
 
-		// J11: the advanced face and body editor opened from the face sheet shows the eyes' two colour presets
+		// The advanced face and body editor opened from the face sheet shows the eyes' two colour presets
 		// when the eyes are picked on its map; the second picked is committed to the worn eye colour part.
 		[Fact]
 		public void AdvancedPetEditorCommitsTheSecondEyeColourPreset()
@@ -560,7 +560,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J11: a unicorn's beard colours open in the multi-colour picker, one channel each; the second swatch
+		// A unicorn's beard colours open in the multi-colour picker, one channel each; the second swatch
 		// picked for the second channel is the second colour the model is given, and OK commits it.
 		[Fact]
 		public void UnicornBeardPickerGivesTheSwatchPickedToItsChannel()
@@ -593,7 +593,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J11: the coat sheet's colour picker shifts the coat to the hue of the swatch picked, the second one
+		// The coat sheet's colour picker shifts the coat to the hue of the swatch picked, the second one
 		// (green) here, and OK commits the shift.
 		[Fact]
 		public void CoatColourPickerShiftsToTheSwatchPicked()
@@ -629,7 +629,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J13: the mermaid mode comes up on the mermaid sheet and opens the tail; with no tail worn, the scales
+		// The mermaid mode comes up on the mermaid sheet and opens the tail; with no tail worn, the scales
 		// editor closes again at once.
 		[Fact]
 		public void MermaidComesUpOnTheTail()
@@ -641,7 +641,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("CASScales", screen);
 		}
 
-		// J13: with a tail worn, the mermaid's scales editor shows one colour channel per enabled pattern of the
+		// With a tail worn, the mermaid's scales editor shows one colour channel per enabled pattern of the
 		// tail's preset; a colour typed on the wheel is committed to the tail.
 		[Fact]
 		public void MermaidScalesCommitTheColourTyped()
@@ -681,7 +681,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J13: a tail whose first pattern is off has no colour channel: the scales editor comes up without an error,
+		// A tail whose first pattern is off has no colour channel: the scales editor comes up without an error,
 		// with none shown, and a colour typed on the wheel goes nowhere.
 		[Fact]
 		public void MermaidScalesWithoutChannelsTakeNoColour()

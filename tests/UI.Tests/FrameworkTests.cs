@@ -49,7 +49,7 @@ namespace Sims3.UI.Tests
 			return screen;
 		}
 
-		// J4: the text prompt answers the text typed, its OK disabled while the text is empty.
+		// The text prompt answers the text typed, its OK disabled while the text is empty.
 		[Theory]
 		[InlineData("Ann")]
 		[InlineData("Bob")]
@@ -84,7 +84,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.StringInputDialog.Show => \n", screen);
 		}
 
-		// J4: the prompt of several lines answers the lines typed.
+		// The prompt of several lines answers the lines typed.
 		[Fact]
 		public void MultiLineInputAnswersTheLinesTyped()
 		{
@@ -94,7 +94,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.StringInputDialog.Show => Likes cats\\nand dogs\n", screen);
 		}
 
-		// J4: the two-text prompt answers both texts typed, its OK disabled while the first is empty.
+		// The two-text prompt answers both texts typed, its OK disabled while the first is empty.
 		[Fact]
 		public void TwoStringInputAnswersBothTextsTyped()
 		{
@@ -204,7 +204,7 @@ namespace Sims3.UI.Tests
 			Assert.Equal(1024f, UIManager.ScreenArea.Width);
 		}
 
-		// J5: the list picker lists the items and answers the object of the one picked; OK waits for a pick.
+		// The list picker lists the items and answers the object of the one picked; OK waits for a pick.
 		[Theory]
 		[InlineData(1, "Table")]
 		[InlineData(2, "Lamp")]
@@ -240,7 +240,7 @@ namespace Sims3.UI.Tests
 				"set ServicesModel.GetTotalFunds 1000", "set ServicesModel.CanRequestServiceFromPhone true", "set ServicesModel.MakeServiceRequest true");
 		}
 
-		// J34 with J2: the services table lists both services; Accept waits for a row; the second row picked is the one requested.
+		// The services table lists both services; Accept waits for a row; the second row picked is the one requested.
 		[Fact]
 		public void ServicesRequestTheServicePicked()
 		{
@@ -281,7 +281,7 @@ namespace Sims3.UI.Tests
 			Assert.Equal("ServicesModel.CanRequestServiceFromPhone(ServicesModel.GetServices.2) => false", Calls().Last(c => c.StartsWith("ServicesModel.")));
 		}
 
-		// J34: the shift dialog answers the shifts set on OK, and the starting shifts on cancel.
+		// The shift dialog answers the shifts set on OK, and the starting shifts on cancel.
 		[Theory]
 		[InlineData("click 6|click 2", "5")]
 		[InlineData("click 4|click 2", "None")]
@@ -296,7 +296,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.SetHoursDialog.Show => " + answer + "\n", screen);
 		}
 
-		// J5: the phone's sim picker lists both sims with their relationship and answers the sim picked.
+		// The phone's sim picker lists both sims with their relationship and answers the sim picked.
 		[Fact]
 		public void PhoneSimPickerAnswersTheSimPicked()
 		{
@@ -329,7 +329,7 @@ namespace Sims3.UI.Tests
 			return Host.Frames(2);
 		}
 
-		// J24: two notices of two categories are filed under their tabs; the newest of the first shows; the hidden one goes
+		// Two notices of two categories are filed under their tabs; the newest of the first shows; the hidden one goes
 		// when its own timeout passes (tuned short here, as the game's tuning may), and the close button removes the shown one.
 		[Fact]
 		public void NotificationsAreFiledShownClosedAndTimedOut()
@@ -395,7 +395,7 @@ namespace Sims3.UI.Tests
 				"set TutorialModel.Tutorialettes.2.mPages.1.mText MovePage1", "set TutorialModel.Tutorialettes.2.mPages.1.mImage move1");
 		}
 
-		// J26: the lesson browser lists the lessons by name; the second picked and a page turned tell the game name, page and count.
+		// The lesson browser lists the lessons by name; the second picked and a page turned tell the game name, page and count.
 		[Fact]
 		public void LessonBrowserPagesThroughTheLessonPicked()
 		{
@@ -476,7 +476,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J5: over live mode, the map location picker shows the two locations the game puts on the map as
+		// Over live mode, the map location picker shows the two locations the game puts on the map as
 		// its own tags; the second clicked shows its name and address, and confirmed is the one answered.
 		[Fact]
 		public void MapTagPickerAnswersTheLocationConfirmed()
@@ -544,7 +544,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("Sims3.UI.ComboSelectionDialog.Show => null\n", screen);
 		}
 
-		// J5: the colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.
+		// The colour picker answers the colour set by its red, green and blue values, or the old colour on cancel.
 		[Theory]
 		[InlineData("click 0x72C62D03", "True, color = (1, 0.24999945, 0.19999999)")]
 		[InlineData("click 0x72C62D04", "False, color = (0.5, 0.25, 0)")]

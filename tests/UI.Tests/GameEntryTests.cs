@@ -82,7 +82,7 @@ namespace Sims3.UI.Tests
 			Host.LeaveMainMenu();
 		}
 
-		// J6: behind the refused licence check, the menu lists the saves and towns of the folder,
+		// Behind the refused licence check, the menu lists the saves and towns of the folder,
 		// plays the save picked, deletes one, and starts a new game in the town picked.
 		[Fact]
 		public void MainMenuPlaysDeletesAndStartsTownsBehindTheRefusedCheck()
@@ -121,7 +121,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J6: Copy town copies the save picked under the name typed and lists the copy beside its source; a name
+		// Copy town copies the save picked under the name typed and lists the copy beside its source; a name
 		// already taken shows the warning and copies nothing.
 		[Fact]
 		public void MainMenuCopiesTheTownBesideItsSource()
@@ -210,7 +210,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Set("BinModel.GetLotInfo.HouseholdName", household);
 		}
 
-		// J8: play flow comes up and initializes the model; Create household goes to CAS; In world with two
+		// Play flow comes up and initializes the model; Create household goes to CAS; In world with two
 		// lots picked from the game's map tags plays the second; the puck's options save and edit the town.
 		[Fact]
 		public void PlayFlowCreatesPlaysInWorldSavesAndEditsTown()
@@ -300,7 +300,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J9: edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
+		// Edit town's bulldoze tool bulldozes an empty lot picked on the map once confirmed, and not when
 		// cancelled; an occupied lot goes through eviction first. The library lists two households; the second,
 		// selected and placed on an empty house picked on the map, its purchase confirmed, is placed from it; a
 		// household's new name given in the change-info dialog and an empty lot's new type reach the model.
@@ -397,7 +397,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J9: the library's second household, with its lot, placed on an empty lot picked on the map: the place
+		// The library's second household, with its lot, placed on an empty lot picked on the map: the place
 		// dialog turns it a quarter and, accepted, places it there.
 		[Fact]
 		public void EditTownPlaceDialogTurnsAndPlacesTheSecondHousehold()
@@ -444,7 +444,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J9: of two households in town, the second, exported to the library without its lot once the reset is
+		// Of two households in town, the second, exported to the library without its lot once the reset is
 		// accepted, is the one the game exports.
 		[Fact]
 		public void EditTownExportsTheSecondHouseholdWithoutItsLot()
@@ -476,7 +476,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J8: back from CAS with a household of pets only, the lot picked asks to merge them into its
+		// Back from CAS with a household of pets only, the lot picked asks to merge them into its
 		// household; cancel merges nothing, Merge places them there and plays the lot.
 		[Fact]
 		public void PlayFlowMergesThePetHouseholdIntoTheLotPicked()
@@ -510,7 +510,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J8: travelling to university, the rent panel of the first dorm (dearer than the funds) refuses to
+		// Travelling to university, the rent panel of the first dorm (dearer than the funds) refuses to
 		// rent; the second is rented and played.
 		[Fact]
 		public void UniversityRentPanelRentsTheAffordableDorm()
@@ -554,7 +554,7 @@ namespace Sims3.UI.Tests
 		private const string kTipPick = "Responder.GetRandomObjectFromList(";
 		private static readonly string[] kTips = { "Gameplay/GameTips:SaveOften", "Gameplay/GameTips:VisitNeighbours" };
 
-		// J7: the new-game loading screen welcomes to the town, shows a game tip and the next after the
+		// The new-game loading screen welcomes to the town, shows a game tip and the next after the
 		// tunable interval, fills its bar as frames pass, and once unloaded comes down and tells the game.
 		[Fact]
 		public void NewGameLoadingScreenShowsTipsFillsAndComesDown()
@@ -607,7 +607,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J33: the moving dialog with two sims on each side moves the one picked across, and OK, confirmed,
+		// The moving dialog with two sims on each side moves the one picked across, and OK, confirmed,
 		// has the moving model apply it.
 		[Fact]
 		public void MoveDialogMovesTheSimPickedAcrossAndApplies()
@@ -638,7 +638,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J33: a move declined at the confirmation leaves the moving dialog open, nothing over it.
+		// A move declined at the confirmation leaves the moving dialog open, nothing over it.
 		[Fact]
 		public void MoveDialogStaysOpenWhenTheMoveIsDeclined()
 		{
@@ -664,7 +664,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J33: the real estate dialog lists two owned properties and sells the second one picked; of two
+		// The real estate dialog lists two owned properties and sells the second one picked; of two
 		// properties for sale, one dearer than the household's funds can't be bought, the other can.
 		[Fact]
 		public void RealEstateSellsThePropertyPickedAndBuysOnlyWhatFundsAllow()
@@ -764,7 +764,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J7: with interactive loading on, the loader asks to find one of two objects; its object found scores
+		// With interactive loading on, the loader asks to find one of two objects; its object found scores
 		// its points and the loader asks for the other; the other, not yet asked for, can't be clicked.
 		[Fact]
 		public void InteractiveLoaderScoresTheObjectFound()
@@ -808,7 +808,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J7: a first load with a single interactive screen shows that screen.
+		// A first load with a single interactive screen shows that screen.
 		[Fact]
 		public void InteractiveLoaderShowsItsOnlyScreen()
 		{
@@ -834,7 +834,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J8 import: of two households in the library bin, the second picked and placed, on a house picked on
+		// Import: of two households in the library bin, the second picked and placed, on a house picked on
 		// the map and bought unfurnished, is played there; where the game finds no lot it can afford, the
 		// flow says so and goes no further.
 		[Fact]

@@ -65,7 +65,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J18: the HUD comes up; the puck's Build button asks the game for build mode, and the time
+		// The HUD comes up; the puck's Build button asks the game for build mode, and the time
 		// control's buttons set the game speed.
 		[Fact]
 		public void HudComesUpAndItsPuckAndTimeControlReachTheGame()
@@ -98,7 +98,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J18: the puck's options menu lists the game menu; picking Save saves the game.
+		// The puck's options menu lists the game menu; picking Save saves the game.
 		[Fact]
 		public void PuckOptionsMenuSavesTheGame()
 		{
@@ -113,7 +113,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J18: a household of two in the skewer: pressing the second selects it; an interaction queue
+		// A household of two in the skewer: pressing the second selects it; an interaction queue
 		// of two: releasing the second cancels it.
 		[Fact]
 		public void SkewerSelectsTheSimAndTheQueueCancelsTheInteractionClicked()
@@ -132,7 +132,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J18: the pie menu shows the two items of the tree it is given, and picking the second tells
+		// The pie menu shows the two items of the tree it is given, and picking the second tells
 		// the game which.
 		[Fact]
 		public void PieMenuShowsItsItemsAndReportsThePick()
@@ -148,7 +148,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J18: the clock speed strip comes up, shows itself for the model it is given, and its
+		// The clock speed strip comes up, shows itself for the model it is given, and its
 		// buttons set that model's speed.
 		[Fact]
 		public void ClockSpeedStripSetsTheSpeedOfItsModel()
@@ -168,7 +168,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J19: a click in the world asks the engine what lies under the cursor and hands the game
+		// A click in the world asks the engine what lies under the cursor and hands the game
 		// that pick; with the pie menu open, the click only closes it.
 		[Fact]
 		public void SceneClickHandsTheGameThePick()
@@ -189,7 +189,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J25: two map tags come up through the model's event, each in the map tag layer, on its
+		// Two map tags come up through the model's event, each in the map tag layer, on its
 		// object; a right click on the rabbit hole's tag focuses the camera on it, on the sim's on its
 		// place (the top middle of the bounds the engine gives); a tag removed through the model goes.
 		[Fact]
@@ -220,7 +220,7 @@ namespace Sims3.UI.Tests
 				Assert.Equal(clicks + 1, Count("Sim.ClickedOn("));
 			});
 		}
-		// J25: the puck's map view button asks the game's camera; once the camera is in map view, the
+		// The puck's map view button asks the game's camera; once the camera is in map view, the
 		// filter comes up, a sim's tag and a venue's show under the filter All, and choosing public
 		// spaces in the filter list hides the sim's; leaving map view takes the filter down.
 		[Fact]
@@ -257,7 +257,7 @@ namespace Sims3.UI.Tests
 				}
 			});
 		}
-		// J20, J21: the Skills tab shows the skills panel with a row for each of two skills; clicking
+		// The Skills tab shows the skills panel with a row for each of two skills; clicking
 		// the second opens the skill journal on it, with a tab for each; OK closes the journal.
 		[Fact]
 		public void SkillsTabOpensTheJournalOnTheSkillClicked()
@@ -277,7 +277,7 @@ namespace Sims3.UI.Tests
 				Assert.DoesNotContain("0x5EF6BD5", Host.Execute("click 99576785"));
 			});
 		}
-		// J20: the Opportunities tab shows the sim's two adventure opportunities; a right click on
+		// The Opportunities tab shows the sim's two adventure opportunities; a right click on
 		// the second asks first, and accepting the warning cancels that one.
 		[Fact]
 		public void OpportunityCancelledAfterTheWarning()
@@ -316,7 +316,7 @@ namespace Sims3.UI.Tests
 			"HudModel.SimTraits.1.TraitNameInfo=Brave", "HudModel.SimTraits.2.TraitNameInfo=Kind"
 		};
 
-		// J20, J21: the Simology tab shows the sim's name and two traits; its family tree button
+		// The Simology tab shows the sim's name and two traits; its family tree button
 		// shows the tree of the sim the game describes, parents and children; clicking a child
 		// re-centres the tree on that child; OK closes it.
 		[Fact]
@@ -345,7 +345,7 @@ namespace Sims3.UI.Tests
 				Assert.DoesNotContain("0x6930700", Host.Execute("click 0x6930702"));
 			});
 		}
-		// J20: the Relationships tab lists the sim's two relationships, each with its relationship
+		// The Relationships tab lists the sim's two relationships, each with its relationship
 		// name.
 		[Fact]
 		public void RelationshipsTabListsTheRelationships()
@@ -361,7 +361,7 @@ namespace Sims3.UI.Tests
 				Assert.Matches("RelationshipsPanel 0x0\\n(.*\\n)*.*Text 0x3 \"Friend\"\\n(.*\\n)*.*Text 0x3 \"Enemy\"", screen);
 			});
 		}
-		// J20: the Coworkers filter lists the coworker and not the relative.
+		// The Coworkers filter lists the coworker and not the relative.
 		[Fact]
 		public void RelationshipsCoworkersFilterListsOnlyCoworkers()
 		{
@@ -378,7 +378,7 @@ namespace Sims3.UI.Tests
 				Assert.DoesNotContain("Sister", screen);
 			});
 		}
-		// J21: the celebrity journal shows the sim's name and the two statistics the game tracks;
+		// The celebrity journal shows the sim's name and the two statistics the game tracks;
 		// OK closes it.
 		[Fact]
 		public void CelebrityJournalShowsTheTrackedStats()
@@ -396,7 +396,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J21: the life event snapshot shows the picture it is given until it is clicked.
+		// The life event snapshot shows the picture it is given until it is clicked.
 		[Fact]
 		public void LifeEventSnapshotClosesWhenClicked()
 		{
@@ -406,7 +406,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("LifeEventSnapshotDialog.Show => done", screen);
 			Assert.DoesNotContain("0xB344A50", screen);
 		}
-		// J20: the lifetime rewards tab shows the sim's points to spend and its total.
+		// The lifetime rewards tab shows the sim's points to spend and its total.
 		[Fact]
 		public void RewardsTabShowsTheLifetimePoints()
 		{
@@ -417,7 +417,7 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x2FA51C06 \"9,000\"", screen);
 			});
 		}
-		// J20: of two lifetime rewards, the one the points cover is bought through the model; the
+		// Of two lifetime rewards, the one the points cover is bought through the model; the
 		// one they don't cover is greyed and cannot be accepted.
 		[Fact]
 		public void RewardShopBuysOnlyWhatThePointsCover()
@@ -445,7 +445,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J21: the collection journal opens on its stats; a collection's tab lists the two
+		// The collection journal opens on its stats; a collection's tab lists the two
 		// collectables the game gives, with their rarity and count.
 		[Fact]
 		public void CollectionJournalListsTheCollectables()
@@ -467,7 +467,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J21: the adventure journal offers a page for each of the two places the game gives, and
+		// The adventure journal offers a page for each of the two places the game gives, and
 		// shows the sim's adventure there; a place's button shows that place's page with its visa text.
 		[Fact]
 		public void AdventureJournalShowsThePlacesAndTheAdventure()
@@ -490,7 +490,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J21: the time almanac opens on the town's futures; its statue tab lists the two time
+		// The time almanac opens on the town's futures; its statue tab lists the two time
 		// statues the game gives and describes the first listed; Close ends it.
 		[Fact]
 		public void TimeAlmanacListsTheStatues()
@@ -509,7 +509,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J19: the hand tool in the world: an object the game refuses to let go is not picked up; one
+		// The hand tool in the world: an object the game refuses to let go is not picked up; one
 		// it allows is picked up when dragged, and dropped on another object where the game allows it.
 		[Fact]
 		public void LiveDragPicksUpWhatTheGameAllowsAndDropsItOnAnObject()
@@ -554,7 +554,7 @@ namespace Sims3.UI.Tests
 			Assert.Equal(0u, Host.NativeUI.GetCaptureTarget(0));
 		}
 
-		// J19: the object picked up is offered to the game for placing only where the hand tool
+		// The object picked up is offered to the game for placing only where the hand tool
 		// reports a valid spot: where it reports none the drop is refused unasked, and the drag ends
 		// with the object put back; where it reports one the game is asked and the drop taken: the
 		// hand tool drops it and lets go, so it is picked up again after.
@@ -599,7 +599,7 @@ namespace Sims3.UI.Tests
 				}
 			});
 		}
-		// J21: a life event shows its name, description and age as the game words them for the sim;
+		// A life event shows its name, description and age as the game words them for the sim;
 		// OK keeps it.
 		[Fact]
 		public void LifeEventShowsTheMemory()
@@ -629,7 +629,7 @@ namespace Sims3.UI.Tests
 			return screen;
 		}
 
-		// J18: the sim display names the selected sim over its portrait, and its mood over the mood
+		// The sim display names the selected sim over its portrait, and its mood over the mood
 		// meter.
 		[Fact]
 		public void SimDisplayNamesTheSimAndItsMood()
@@ -640,7 +640,7 @@ namespace Sims3.UI.Tests
 				Assert.Matches("Window 0x372D508\\n(.*\\n)*? *Text 0x\\w+ \"Ui/Tooltip/HUD/SimDisplay:MoodFlavor3\"", Hover("116766784", "MoodFlavor3"));
 			});
 		}
-		// J20: the Motives tab shows the six motives; each bar fills as far as the game's value
+		// The Motives tab shows the six motives; each bar fills as far as the game's value
 		// lies between the motive's bounds.
 		[Fact]
 		public void MotivesTabFillsTheBarsFromTheValues()
@@ -659,7 +659,7 @@ namespace Sims3.UI.Tests
 				Assert.Matches("Window 0x6FDDE00\\n(.*\\n)*? *Window 0x6FDDF03 \\[filled 75%\\]\\n *Window 0x6FDDE01\\n(.*\\n)*? *Window 0x6FDDF03 \\[filled 25%\\]", screen);
 			});
 		}
-		// J20: the Career tab shows the sim's job and its pay; the school button there shows its school.
+		// The Career tab shows the sim's job and its pay; the school button there shows its school.
 		[Fact]
 		public void CareerTabShowsTheJobAndTheSchool()
 		{
@@ -675,7 +675,7 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x6525F03 \"Pupil\"", Host.Execute("click 0x6525F22"));
 			});
 		}
-		// J20: the Inventory tab shows the sim's two stacks, each with its count.
+		// The Inventory tab shows the sim's two stacks, each with its count.
 		[Fact]
 		public void InventoryTabShowsTheStacks()
 		{
@@ -689,7 +689,7 @@ namespace Sims3.UI.Tests
 				Assert.Matches("InventoryPanel 0x0\\n(.*\\n)*? *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"3\"\\n *InventoryItemWin 0x0\\n *Text 0x66B7E01 \"2\"", screen);
 			});
 		}
-		// J21: the scrapbook pages the sim's memories; clicking the second opens it in the life event
+		// The scrapbook pages the sim's memories; clicking the second opens it in the life event
 		// dialog.
 		[Fact]
 		public void ScrapbookOpensTheMemoryClicked()

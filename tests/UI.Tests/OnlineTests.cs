@@ -97,7 +97,7 @@ namespace Sims3.UI.Tests
 			return value.ToString();
 		}
 
-		// J27: edge scrolling turned on and OK keeps the option in the engine, tells the model, and reopening shows it on.
+		// Edge scrolling turned on and OK keeps the option in the engine, tells the model, and reopening shows it on.
 		[Fact]
 		public void OptionsKeepEdgeScrollingOnOk()
 		{
@@ -159,7 +159,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Answers.Remove("OptionsModel.AllowAgingOptions");
 		}
 
-		// J27: the music tab lists the two custom tracks the model gives; previewing one takes the model's music mode off.
+		// The music tab lists the two custom tracks the model gives; previewing one takes the model's music mode off.
 		[Fact]
 		public void OptionsMusicTabListsTheCustomTracks()
 		{
@@ -177,7 +177,7 @@ namespace Sims3.UI.Tests
 			Host.Execute("click " + kOptionsCancel);
 		}
 
-		// J27: of two songs, the second checked goes to the playlist; OK answers the playlist set, Cancel none.
+		// Of two songs, the second checked goes to the playlist; OK answers the playlist set, Cancel none.
 		[Theory]
 		[InlineData("0xA83F6208", "[Songs.2]")]
 		[InlineData("0xA83F6209", "[]")]
@@ -191,7 +191,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("SetPlayListDialog.Show => " + answer + "\n", Host.Execute("click " + button));
 		}
 
-		// J29: offline, the sign-in shows the code's not-connected message and calls nothing after it.
+		// Offline, the sign-in shows the code's not-connected message and calls nothing after it.
 		[Fact]
 		public void SignInOfflineShowsTheMessageAndCallsNothing()
 		{
@@ -235,7 +235,7 @@ namespace Sims3.UI.Tests
 			return Adds("ConnectedDialogModel.RequestWallPosts(", "pick 0x3960c001 " + wall);
 		}
 
-		// J29: signed in, the wall from the puck's menu shows the two posts its request handed back; a comment typed under the
+		// Signed in, the wall from the puck's menu shows the two posts its request handed back; a comment typed under the
 		// second and sent reaches the online service and shows under that post; an empty one can't be sent.
 		[Fact]
 		public void WallShowsThePostsAndSendsAComment()
@@ -264,7 +264,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J29: the wall's friends tab lists the two friends the online service holds once a filter is picked; the second
+		// The wall's friends tab lists the two friends the online service holds once a filter is picked; the second
 		// picked opens that friend's profile with the friend's name.
 		[Fact]
 		public void WallListsTheFriendsAndOpensTheOnePicked()
@@ -295,7 +295,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J29: the friend search takes no name of one to three letters; a longer one is searched for in the game picked.
+		// The friend search takes no name of one to three letters; a longer one is searched for in the game picked.
 		[Fact]
 		public void FriendSearchAsksTheModelForALongEnoughName()
 		{
@@ -318,7 +318,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("ShareToSocialNetwork.Show => 3\n", Host.Execute("click 2"));
 		}
 
-		// J29: the greeting card shows its title and text; signed in without a registered game, sharing says so and
+		// The greeting card shows its title and text; signed in without a registered game, sharing says so and
 		// leaves the card up; Cancel answers false.
 		[Fact]
 		public void GreetingCardNeedsARegisteredGameToShare()
@@ -359,7 +359,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J29: a new post comes up through the notification manager under the Connected tab, with the post's text and
+		// A new post comes up through the notification manager under the Connected tab, with the post's text and
 		// author that the online service holds; closing it goes back to the home notice.
 		[Fact]
 		public void NewPostComesUpAsAConnectedNotice()
@@ -416,7 +416,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J32: with no blog, making one calls the model; an empty name can't be created, a name can.
+		// With no blog, making one calls the model; an empty name can't be created, a name can.
 		[Fact]
 		public void BlogIsMadeWithANameOnly()
 		{
@@ -443,7 +443,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("BlogAppModel.CreateCustomBlogPost(0000000000000006, \"Hello\")", Calls());
 		}
 
-		// J32, dating: two messages show; accepting the second tells it and stamps it accepted.
+		// Dating: two messages show; accepting the second tells it and stamps it accepted.
 		[Fact]
 		public void DatingMessagesShowAndOneIsAccepted()
 		{
@@ -517,7 +517,7 @@ namespace Sims3.UI.Tests
 			Assert.Contains("SocialGroupsUI.Show => done, toCall = null\n", Host.Execute("click 4"));
 		}
 
-		// J28: the store browser runs modal, its music on, until the engine's close message comes through the store callback.
+		// The store browser runs modal, its music on, until the engine's close message comes through the store callback.
 		[Fact]
 		public void StoreBrowserRunsUntilTheEngineClosesIt()
 		{
@@ -529,7 +529,7 @@ namespace Sims3.UI.Tests
 			Assert.DoesNotContain("InGameStore:Title", screen);
 		}
 
-		// J30: signed in with two friends, the second is picked; a gift of a pack the friend lacks is disabled, the other
+		// Signed in with two friends, the second is picked; a gift of a pack the friend lacks is disabled, the other
 		// picked, a comment typed, and Finish confirmed saves the gift.
 		[Fact]
 		public void GiftGoesToTheFriendPicked()
@@ -608,7 +608,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J31: the passport book lists two eligible sims; the second picked is sent through the wizard.
+		// The passport book lists two eligible sims; the second picked is sent through the wizard.
 		[Fact]
 		public void PassportSendsTheSimPicked()
 		{
@@ -637,7 +637,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J31: signed in, the book lists the wall's challenge ad but not its plain post; accepting the ad asks the game
+		// Signed in, the book lists the wall's challenge ad but not its plain post; accepting the ad asks the game
 		// for an open travel slot; with none open, the ad's Accept and "send a sim" are disabled and say so on hover.
 		[Fact]
 		public void PassportChallengeAdNeedsAnOpenTravelSlot()
@@ -663,7 +663,7 @@ namespace Sims3.UI.Tests
 			});
 		}
 
-		// J28: signed in, the dashboard lists the two downloads of the store's manifest; restarting the second posts
+		// Signed in, the dashboard lists the two downloads of the store's manifest; restarting the second posts
 		// its address to the launcher and shows it downloading.
 		[Fact]
 		public void DownloadRestartPostsTheAddressToTheLauncher()
@@ -685,7 +685,7 @@ namespace Sims3.UI.Tests
 			DownloadDashboard.mObjectsQueuedForDownload.Remove("102");
 		}
 
-		// J28: in buy mode a featured store item picked shows its price on the preview's buy buttons; bought offline, the
+		// In buy mode a featured store item picked shows its price on the preview's buy buttons; bought offline, the
 		// sign-in says the network is not connected and nothing is bought; signed in, the game is asked to buy it, answers
 		// unpaid though the start set it paid, and the buy buttons stay up with the price.
 		[Fact]
@@ -773,7 +773,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J28: the content installer installs two package files, lists each, and OK exits through the model.
+		// The content installer installs two package files, lists each, and OK exits through the model.
 		[Fact]
 		public void ContentInstallerListsBothPackages()
 		{

@@ -26,7 +26,7 @@ namespace Sims3.UI.Tests
 			}
 		}
 
-		// J1: the main menu comes up, the installation check refuses, and the game quits.
+		// The main menu comes up, the installation check refuses, and the game quits.
 		[Fact]
 		public void MainMenuComesUpAndTheLicenceCheckQuitsTheGame()
 		{
@@ -58,7 +58,7 @@ namespace Sims3.UI.Tests
 			GameStandIn.Answers.Remove("LocalizationModel.LocalizeString");
 		}
 
-		// J4: the accept/cancel prompt shows its text, answers the button clicked, and locks the clock meanwhile.
+		// The accept/cancel prompt shows its text, answers the button clicked, and locks the clock meanwhile.
 		[Theory]
 		[InlineData(2, "True")]
 		[InlineData(3, "False")]
