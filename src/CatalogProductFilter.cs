@@ -65,9 +65,9 @@ namespace Sims3.UI
 			{
 				base.Init();
 
-				mCheckBox = (Button)GetChildByID((uint)1, true);
-				mTextBox = (TextEdit)GetChildByID((uint)2, true);
-				mLabel = (Text)GetChildByID((uint)3, false);
+				mCheckBox = (Button)GetChildByID(1, true);
+				mTextBox = (TextEdit)GetChildByID(2, true);
+				mLabel = (Text)GetChildByID(3, false);
 
 				mCheckBox.Click += new UIEventHandler<UIButtonClickEventArgs>(CheckBox_Click);
 				mTextBox.MouseDown += new UIEventHandler<UIMouseEventArgs>(TextBox_MouseDown);
@@ -459,7 +459,7 @@ namespace Sims3.UI
 				mCells.Add(Cell.CreateCell(productVersion, false));
 			}
 
-			ItemGrid gridCells = (ItemGrid)GetChildByID((uint)189775728, true);
+			ItemGrid gridCells = (ItemGrid)GetChildByID(189775728, true);
 
 			// By default the GridCell will cause it's content to be destroyed
 			// when the GridCell is detatched from the GridRow, this ensures
@@ -517,7 +517,7 @@ namespace Sims3.UI
 			// this task before it gets here.
 			for (int i = 0; i < 30; ++i)
 			{
-				Simulator.Sleep((uint)0);
+				Simulator.Sleep(0);
 			}
 
 			mTextFilterChangedTask = ObjectGuid.InvalidObjectGuid;

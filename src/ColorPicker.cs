@@ -377,23 +377,23 @@ namespace Sims3.UI
         #region Private
         enum ControlIDs : uint
         {
-            Swatch = (uint)0x00000002,
-            Layout = (uint)0x08337910,
-            NumRows = (uint)0x08337911,
-            NumColumns = (uint)0x08337912,
-            WheelPanel = (uint)0x72C62D10,
-            RedText = (uint)0x72C62D11,
-            GreenText = (uint)0x72C62D12,
-            BlueText = (uint)0x72C62D13,
-            LightnessSlider = (uint)0x72C62D14,
-            SelectorWindow = (uint)0x72C62D15,
-            WheelWindow = (uint)0x72C62D16,
-            SelectorFill = (uint)0x72C62D17,
-            WheelImage = (uint)0x72C62D18,
-            LightnessSliderBackground = (uint)0x72C62D19,
-            PresetsPanel = (uint)0x72C62D20,
-            PresetsGrid = (uint)0x72C62D21,
-            EditTextHolder = (uint)0x72C62D22,
+            Swatch = 0x00000002,
+            Layout = 0x08337910,
+            NumRows = 0x08337911,
+            NumColumns = 0x08337912,
+            WheelPanel = 0x72C62D10,
+            RedText = 0x72C62D11,
+            GreenText = 0x72C62D12,
+            BlueText = 0x72C62D13,
+            LightnessSlider = 0x72C62D14,
+            SelectorWindow = 0x72C62D15,
+            WheelWindow = 0x72C62D16,
+            SelectorFill = 0x72C62D17,
+            WheelImage = 0x72C62D18,
+            LightnessSliderBackground = 0x72C62D19,
+            PresetsPanel = 0x72C62D20,
+            PresetsGrid = 0x72C62D21,
+            EditTextHolder = 0x72C62D22,
         }
 
         private bool ColorsEqual(Vector3 c1, Vector3 c2)
@@ -883,7 +883,7 @@ namespace Sims3.UI
             // downward. Dividing by 2π maps it to (-0.5, 0.5], and the wrap below brings it to [0,
             // 1). For example, a point directly right of centre gives 0.25, which becomes 0.75
             // after "1 - angle", or 270 degrees.
-            float angle = (float)Math.Atan2(ColorWheelCenter.x, -ColorWheelCenter.y) / (float)6.2831855f; // TWO_PI
+            float angle = (float)Math.Atan2(ColorWheelCenter.x, -ColorWheelCenter.y) / 6.2831855f; // TWO_PI
             if (angle < 0)
             {
                 angle += 1;

@@ -343,7 +343,7 @@ namespace Sims3.UI
             Responder.Instance.ConnectedDialogModel.RequestSearchUsersList(Accounts.GetID(), searchName,
                                                                            friendsOnly,
                                                                            gamesType,
-                                                                           (uint)0, (uint)100, filter, sortOrder,
+                                                                           0, 100, filter, sortOrder,
                                                                            mCallback);
         }
 

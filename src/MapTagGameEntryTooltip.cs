@@ -31,7 +31,7 @@ namespace Sims3.UI
             Text lotAddress = mTooltipWindow.GetChildByID(2, true) as Text;
             Text rent1 = mTooltipWindow.GetChildByID(3, true) as Text;
             Text rent2 = mTooltipWindow.GetChildByID(4, true) as Text;
-            AutosizeBaseController border = mTooltipWindow.GetChildByID((uint)7, true) as AutosizeBaseController;
+            AutosizeBaseController border = mTooltipWindow.GetChildByID(7, true) as AutosizeBaseController;
 
             // Captured before any caption changes; the value is not used again here.
             float currentPos = rent1.Area.BottomRight.y;

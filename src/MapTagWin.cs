@@ -333,26 +333,26 @@ namespace Sims3.UI
             // previous mBackgroundWin, which is null on the first call.
             if (additionalIconKeys == null)
             {
-                this.mBackgroundWin = this.GetChildByID((uint)0x10, true);
+                this.mBackgroundWin = this.GetChildByID(0x10, true);
             }
             else if (additionalIconKeys.Length == 1)
             {
-                this.mBackgroundWin = this.GetChildByID((uint)0x20, true);
+                this.mBackgroundWin = this.GetChildByID(0x20, true);
             }
             else if (additionalIconKeys.Length == 2)
             {
-                this.mBackgroundWin = this.GetChildByID((uint)0x30, true);
+                this.mBackgroundWin = this.GetChildByID(0x30, true);
             }
             this.mBackgroundWin.Visible = true;
 			// colorWin, hotspotGlow and festivalBorder come from the chosen background; the other
 			// status windows are searched from the marker itself.
-			Window colorWin = this.mBackgroundWin.GetChildByID((uint)0x41, true) as Window;
-            WindowBase plumbobWin = this.GetChildByID((uint)0x42, true);
-            Window otherSimsWin = this.GetChildByID((uint)0x43, true) as Window;
-			Window propertyWin = this.GetChildByID((uint)0x44, true) as Window;
-            Window hotspotGlow = mBackgroundWin.GetChildByID((uint)0x40, true) as Window;
-            Window divingSpotGlow = GetChildByID((uint)0x47, true) as Window;
-            Window lotLinkGlow = GetChildByID((uint)0x45, true) as Window;
+			Window colorWin = this.mBackgroundWin.GetChildByID(0x41, true) as Window;
+            WindowBase plumbobWin = this.GetChildByID(0x42, true);
+            Window otherSimsWin = this.GetChildByID(0x43, true) as Window;
+			Window propertyWin = this.GetChildByID(0x44, true) as Window;
+            Window hotspotGlow = mBackgroundWin.GetChildByID(0x40, true) as Window;
+            Window divingSpotGlow = GetChildByID(0x47, true) as Window;
+            Window lotLinkGlow = GetChildByID(0x45, true) as Window;
             lotLinkGlow.Visible = this.mMapTag.ShowHotSpotGlow;
             Window festivalBorder = mBackgroundWin.GetChildByID(70u, true) as Window;
             divingSpotGlow.Visible = this.mMapTag.ShowDiveLotGlow;
@@ -439,7 +439,7 @@ namespace Sims3.UI
 				propertyWin.Visible = false;
 			}
 
-            Window iconWin = this.mBackgroundWin.GetChildByID((uint)0x2, true) as Window;
+            Window iconWin = this.mBackgroundWin.GetChildByID(0x2, true) as Window;
             ImageDrawable iconWinDrawable = iconWin.Drawable as ImageDrawable;
             // && binds tighter than ||, so every Venue qualifies, while HomeLot qualifies only as
             // a base camp, dorm or future base camp.

@@ -1257,7 +1257,7 @@ namespace Sims3.UI
 
                                 WindowBase tempCommentWindow = UIManager.LoadLayoutAndAddToWindow(tempCommentLayout, tempScroller).GetWindowByExportID((uint)1);
 
-                                long commentXroadsID = Wall.GetCommentXroadsID(mShownNucleusID, postXroadsID, (uint)0);
+                                long commentXroadsID = Wall.GetCommentXroadsID(mShownNucleusID, postXroadsID, 0);
 
                                 Text commentBodyText = tempCommentWindow.GetChildByID((uint)ControlIDs.CommentBodyText, true) as Text;
                                 commentBodyText.Caption = Wall.GetCommentText(mShownNucleusID, postXroadsID, commentXroadsID);

@@ -1675,7 +1675,7 @@ namespace Sims3.UI
 
 
                 // Show the mask so no buttons can be clicked.
-                UIManager.SetOverrideCursor((uint)0x00001003);
+                UIManager.SetOverrideCursor(0x00001003);
                 mShoppingModel.BuyMultipleItems(mToBuyList);
                 mBuyingMask.Visible = true;
                 Tick += new UIEventHandler<UIEventArgs>(BuyMaskTick);

@@ -18,7 +18,7 @@ namespace Sims3.UI
 	{
 		static bool mShowNetworkPrompt = true;
 		static bool mPlayOffline = false;
-		static long mLastUserLoginId = (long)0;
+		static long mLastUserLoginId = 0;
 
 		public static void SetShowNetworkPrompt(bool flag)
 		{

@@ -150,13 +150,13 @@ namespace Sims3.UI
                     }
                     if (schematic.mComponents[i].Available)
                     {
-                        tints[i] = new Color((uint)0xFFFFFFFF);
+                        tints[i] = new Color(0xFFFFFFFF);
                     }
                     else
                     {
                         // A missing component is drawn at half brightness, and one missing
                         // component makes the whole schematic uncraftable.
-                        tints[i] = new Color((uint)0xFF808080);
+                        tints[i] = new Color(0xFF808080);
                         isCraftable = false;
                     }
                     component.SetCount(i, schematic.mComponents[i].Count);

@@ -20,7 +20,7 @@ namespace Sims3.UI
         /// </summary>
         const int kVisibleAppliedTraits = 5;
 
-        Sims3.SimIFace.Color kTraitAvailableTextColor = new Sims3.SimIFace.Color((uint)0xFF163996);
+        Sims3.SimIFace.Color kTraitAvailableTextColor = new Sims3.SimIFace.Color(0xFF163996);
         Sims3.SimIFace.Color kTraitUnavailableTextColor = new Sims3.SimIFace.Color(150, 150, 150);
 
         /// <summary>
@@ -73,30 +73,30 @@ namespace Sims3.UI
         #region Resource IDs
         enum ControlIDs : uint
         {
-            TraitEntryIcon = (uint)32,
-            TraitEntryText = (uint)34,
+            TraitEntryIcon = 32,
+            TraitEntryText = 34,
 
-            TextSimNameID = (uint)2,
-            Unused = (uint)3,
-            AppliedTraitsItemGridID = (uint)4,
-            EraseTraitButtonID = (uint)5,
-            AddTraitButtonID = (uint)6,
-            AvailableTraitsItemGridID = (uint)7,
-            ButtonSortAll = (uint)8,
-            ButtonSortIntellect = (uint)9,
-            ButtonSortSocial = (uint)10,
-            ButtonSortPhysical = (uint)11,
-            ButtonCancelID = (uint)12,
-            ButtonOkID = (uint)13,
-            ButtonSortLifestyle = (uint)14,
-            WindowSimIcon = (uint)15,
-            ButtonRandomize = (uint)16,
-            TopPortionWindow = (uint)0x7000102,           
-            AvailableTraitsBGWindow = (uint)0x7000103,
-            AppliedTraitsBGWindow = (uint)0x7000104,
+            TextSimNameID = 2,
+            Unused = 3,
+            AppliedTraitsItemGridID = 4,
+            EraseTraitButtonID = 5,
+            AddTraitButtonID = 6,
+            AvailableTraitsItemGridID = 7,
+            ButtonSortAll = 8,
+            ButtonSortIntellect = 9,
+            ButtonSortSocial = 10,
+            ButtonSortPhysical = 11,
+            ButtonCancelID = 12,
+            ButtonOkID = 13,
+            ButtonSortLifestyle = 14,
+            WindowSimIcon = 15,
+            ButtonRandomize = 16,
+            TopPortionWindow = 0x7000102,           
+            AvailableTraitsBGWindow = 0x7000103,
+            AppliedTraitsBGWindow = 0x7000104,
 
-            AppliedTraitsBGWindowUniversityGraduate = (uint)0xE57AE60,
-            AppliedTraitsBGWindowSocialGroup = (uint)0xE57AE70,
+            AppliedTraitsBGWindowUniversityGraduate = 0xE57AE60,
+            AppliedTraitsBGWindowSocialGroup = 0xE57AE70,
         };       
         #endregion
         #endregion

@@ -76,7 +76,7 @@ public class CASBeard : Window, ICASUINode
     /// When false, colour changes do not refresh the sim thumbnail in the puck.
     /// </summary>
     private bool mUpdateThumbnail = true;
-    private readonly Rect kClipWhileScrolling = new Rect(0, -1, 10, (int)7);
+    private readonly Rect kClipWhileScrolling = new Rect(0, -1, 10, 7);
 	private readonly Rect kClipWhileGrowing = new Rect(0, 10, 10, 20);
 
 	// Methods

@@ -473,7 +473,7 @@ namespace Sims3.UI.CAS
         public static void DarkenBackgroundPanels(bool darken)
         {
             // Darkening uses a 120 gray; restoring uses the all-bits preset color cast from ~0.
-            Color c = darken ? new Color((int)120, (int)120, (int)120) : (Color.Preset)~0;
+            Color c = darken ? new Color(120, 120, 120) : (Color.Preset)~0;
 
             if (CASPuck.gSingleton != null)
                 CASPuck.gSingleton.ShadeColor = c;

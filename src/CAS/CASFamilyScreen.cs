@@ -2482,10 +2482,10 @@ namespace Sims3.UI.CAS
         {
             mAddRelationshipSimThumb1.SimDescription = sim1Thumb.SimDescription;
             mAddRelationshipSimThumb2.SimDescription = sim2Thumb.SimDescription;
-            Text txt1 = mAddRelationshipOther1Button.GetChildByID((uint)1, false) as Text;
-            Text txt2 = mAddRelationshipOther2Button.GetChildByID((uint)1, false) as Text;
-            Text txt3 = mAddRelationshipOther3Button.GetChildByID((uint)1, false) as Text;
-            Text txt4 = mAddRelationshipOther4Button.GetChildByID((uint)1, false) as Text;
+            Text txt1 = mAddRelationshipOther1Button.GetChildByID(1, false) as Text;
+            Text txt2 = mAddRelationshipOther2Button.GetChildByID(1, false) as Text;
+            Text txt3 = mAddRelationshipOther3Button.GetChildByID(1, false) as Text;
+            Text txt4 = mAddRelationshipOther4Button.GetChildByID(1, false) as Text;
             // The pair's current relationship preselects its button, so the dialog opens on the
             // existing state. Housemates is selected first and loses the selection if another
             // button matches.

@@ -304,24 +304,24 @@ namespace Sims3.UI.Controller
                 dragWindow.Visible = true;
                 // The drag and no-drag cursor windows differ by mode: exports 1 and 2 for
                 // collections, 3 and 4 for contents. Both use a hotspot of (20, 22).
-                mCursorDragWindow = dragWindow.GetChildByID((uint)0x00000001, true) as Window; // 1 is the export id for the icon
+                mCursorDragWindow = dragWindow.GetChildByID(0x00000001, true) as Window; // 1 is the export id for the icon
                 UIManager.RegisterWindowCursor((uint)CursorId.Drag, dragWindow, new Vector2(20, 22));
 
                 dragWindow = cursorLayout.GetWindowByExportID(0x00000002);
                 dragWindow.Visible = true;
-                mCursorNoDragWindow = dragWindow.GetChildByID((uint)0x00000001, true) as Window; // 1 is the export id for the icon
+                mCursorNoDragWindow = dragWindow.GetChildByID(0x00000001, true) as Window; // 1 is the export id for the icon
                 UIManager.RegisterWindowCursor((uint)CursorId.NoDrag, dragWindow, new Vector2(20, 22));
             }
             else
             {
                 dragWindow = cursorLayout.GetWindowByExportID(0x00000003);
                 dragWindow.Visible = true;
-                mCursorDragWindow = dragWindow.GetChildByID((uint)0x00000001, true) as Window; // 1 is the export id for the icon
+                mCursorDragWindow = dragWindow.GetChildByID(0x00000001, true) as Window; // 1 is the export id for the icon
                 UIManager.RegisterWindowCursor((uint)CursorId.Drag, dragWindow, new Vector2(20, 22));
 
                 dragWindow = cursorLayout.GetWindowByExportID(0x00000004);
                 dragWindow.Visible = true;
-                mCursorNoDragWindow = dragWindow.GetChildByID((uint)0x00000001, true) as Window; // 1 is the export id for the icon
+                mCursorNoDragWindow = dragWindow.GetChildByID(0x00000001, true) as Window; // 1 is the export id for the icon
                 UIManager.RegisterWindowCursor((uint)CursorId.NoDrag, dragWindow, new Vector2(20, 22));
             }
         }

@@ -71,7 +71,7 @@ namespace Sims3.UI.Dialogs
             mSortDirectionComboBox.ValueList.Add(LocalizeString("SortDescending", new object[0]));
             // Index 0 is ascending and 1 descending; OnSortDirectionSelectionChanged relies on
             // that order.
-            mSortDirectionComboBox.CurrentSelection = (uint)0;
+            mSortDirectionComboBox.CurrentSelection = 0;
             mSortDirectionComboBox.SelectionChange += new UIEventHandler<UISelectionChangeEventArgs>(OnSortDirectionSelectionChanged);
 
             mSearchTextEdit = GetChildByID((uint)ControlID.SearchTextEdit,true) as TextEdit;

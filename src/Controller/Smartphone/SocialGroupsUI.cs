@@ -341,11 +341,11 @@ namespace Sims3.UI.Controller.Smartphone
                         // five.
                         if (i < numUnlocks)
                         {
-                            sqDraw.Image = UIManager.LoadUIImage(Sims3.SimIFace.ResourceKey.CreatePNGKey("SocialGroupUnlockUnlocked", (uint)0));
+                            sqDraw.Image = UIManager.LoadUIImage(Sims3.SimIFace.ResourceKey.CreatePNGKey("SocialGroupUnlockUnlocked", 0));
                         }
                         else
                         {
-                            sqDraw.Image = UIManager.LoadUIImage(Sims3.SimIFace.ResourceKey.CreatePNGKey("SocialGroupUnlockLocked", (uint)0));
+                            sqDraw.Image = UIManager.LoadUIImage(Sims3.SimIFace.ResourceKey.CreatePNGKey("SocialGroupUnlockLocked", 0));
                         }
                         win.Invalidate();
                     }
