@@ -341,8 +341,8 @@ namespace Sims3.UI
 		}
 		public void ResizeCatalogGrid(ItemGrid catalogGrid, int numItems, Window currentCatalogWindow, Window middlePuckWindow)
 		{
-			bool flag = this.mCatalogProductFilter.Visible || this.mCatalogProductFilter.Filtered;
-			bool force = this.mbForceResizeCatalogGrid || !flag;
+			bool filterShown = this.mCatalogProductFilter.Visible || this.mCatalogProductFilter.Filtered;
+			bool force = this.mbForceResizeCatalogGrid || !filterShown;
 			this.mbForceResizeCatalogGrid = false;
 			BuildController.ResizeCatalogGrid(catalogGrid, numItems, currentCatalogWindow, middlePuckWindow, force);
 		}
@@ -353,52 +353,52 @@ namespace Sims3.UI
 				if (currentCatalogWindow != null)
 				{
 					float catalogWidthToDisplayAllItems = BuildController.GetCatalogWidthToDisplayAllItems(catalogGrid, numItems);
-					float num = (float)middlePuckWindow.Position.x + middlePuckWindow.Parent.Position.x;
+					float middlePuckLeft = (float)middlePuckWindow.Position.x + middlePuckWindow.Parent.Position.x;
 					Rect area = UIManager.GetSceneWindow().Area;
-					float num2 = area.Width - num;
-					float num3 = num2 - (float)currentCatalogWindow.Area.TopLeft.x;
-					float num4 = (float)catalogGrid.Area.TopLeft.x;
+					float spaceRightOfPuck = area.Width - middlePuckLeft;
+					float availableWidth = spaceRightOfPuck - (float)currentCatalogWindow.Area.TopLeft.x;
+					float gridLeft = (float)catalogGrid.Area.TopLeft.x;
 					for (WindowBase windowBase = catalogGrid.Parent; windowBase != null && windowBase != currentCatalogWindow.Parent; windowBase = windowBase.Parent)
 					{
-						num4 += (float)windowBase.Area.TopLeft.x;
+						gridLeft += (float)windowBase.Area.TopLeft.x;
 					}
-					float num5 = 100f;
+					float catalogWidth = 100f;
 					if (currentCatalogWindow != null)
 					{
-						num5 = (float)currentCatalogWindow.Area.Width;
+						catalogWidth = (float)currentCatalogWindow.Area.Width;
 					}
-					float num6 = 4f;
+					float rightGutter = 4f;
 					if (currentCatalogWindow.ID == 1040u)
 					{
-						num6 = 37f;
+						rightGutter = 37f;
 					}
-					float num7 = num3 + (float)currentCatalogWindow.Area.TopLeft.x - num4 - num6;
-					float num8 = (float)(catalogGrid.CellPadding.Width + catalogGrid.CellPadding.TopLeft.x * 2);
-					float num9 = (float)catalogGrid.CellArea.x + num8;
-					if (catalogWidthToDisplayAllItems > num7)
+					float maxGridWidth = availableWidth + (float)currentCatalogWindow.Area.TopLeft.x - gridLeft - rightGutter;
+					float cellSpacing = (float)(catalogGrid.CellPadding.Width + catalogGrid.CellPadding.TopLeft.x * 2);
+					float columnWidth = (float)catalogGrid.CellArea.x + cellSpacing;
+					if (catalogWidthToDisplayAllItems > maxGridWidth)
 					{
-						int num10 = (int)(catalogWidthToDisplayAllItems - num7);
-						int num11 = num10 / (int)num9 + 1;
-						catalogWidthToDisplayAllItems -= (float)num11 * num9;
+						int widthDifference = (int)(catalogWidthToDisplayAllItems - maxGridWidth);
+						int columnCount = widthDifference / (int)columnWidth + 1;
+						catalogWidthToDisplayAllItems -= (float)columnCount * columnWidth;
 						forceResize = true;
 					}
 					else
 					{
-						int num10 = (int)(num5 - catalogWidthToDisplayAllItems);
-						int num11 = num10 / (int)num9 + 1;
-						catalogWidthToDisplayAllItems += (float)num11 * num9;
-						if (catalogWidthToDisplayAllItems > num7)
+						int widthDifference = (int)(catalogWidth - catalogWidthToDisplayAllItems);
+						int columnCount = widthDifference / (int)columnWidth + 1;
+						catalogWidthToDisplayAllItems += (float)columnCount * columnWidth;
+						if (catalogWidthToDisplayAllItems > maxGridWidth)
 						{
-							num10 = (int)(catalogWidthToDisplayAllItems - num7);
-							num11 = num10 / (int)num9 + 1;
-							catalogWidthToDisplayAllItems -= (float)num11 * num9;
+							widthDifference = (int)(catalogWidthToDisplayAllItems - maxGridWidth);
+							columnCount = widthDifference / (int)columnWidth + 1;
+							catalogWidthToDisplayAllItems -= (float)columnCount * columnWidth;
 							forceResize = true;
 						}
 					}
 					if (forceResize || (float)catalogGrid.Area.Width <= catalogWidthToDisplayAllItems)
 					{
 						catalogGrid.Area = new Rect(catalogGrid.Area.TopLeft.x, (float)catalogGrid.Area.TopLeft.y, catalogGrid.Area.TopLeft.x + catalogWidthToDisplayAllItems, (float)catalogGrid.Area.BottomRight.y);
-						currentCatalogWindow.Area = new Rect(currentCatalogWindow.Area.TopLeft.x, (float)currentCatalogWindow.Area.TopLeft.y, num4 + catalogWidthToDisplayAllItems + num6, (float)currentCatalogWindow.Area.BottomRight.y);
+						currentCatalogWindow.Area = new Rect(currentCatalogWindow.Area.TopLeft.x, (float)currentCatalogWindow.Area.TopLeft.y, gridLeft + catalogWidthToDisplayAllItems + rightGutter, (float)currentCatalogWindow.Area.BottomRight.y);
 					}
 				}
 				int selectedItem = catalogGrid.SelectedItem;
@@ -449,13 +449,13 @@ namespace Sims3.UI
 						}
 						if (buildBuyProduct != null)
 						{
-							bool flag = buildBuyProduct.Price <= funds;
+							bool canAfford = buildBuyProduct.Price <= funds;
 							if ((buildBuyProduct.RoomTypeFlags & this.mRoomCategoryFlagsToExclude) != 0u)
 							{
 								itemGridCellItem.mWin.Enabled = false;
 								itemGridCellItem.mWin.ShadeColor = new Color(4288256409u);
 							}
-							else if (flag || this.mbNoCharge)
+							else if (canAfford || this.mbNoCharge)
 							{
 								itemGridCellItem.mWin.ShadeColor = new Color(uint.MaxValue);
 							}

@@ -797,10 +797,10 @@ namespace Sims3.UI
 		{
 			if (mColumnSizeText != null)
 			{
-				string text = Responder.Instance.LocalizationModel.LocalizeString("UI/Caption/BuildBuy/BuildCatalog:ColumnSize");
-				text += " ";
-				text += EAText.GetNumberString((double)columnSize);
-				mColumnSizeText.Caption = text;
+				string caption = Responder.Instance.LocalizationModel.LocalizeString("UI/Caption/BuildBuy/BuildCatalog:ColumnSize");
+				caption += " ";
+				caption += EAText.GetNumberString((double)columnSize);
+				mColumnSizeText.Caption = caption;
 			}
 		}
 

@@ -167,30 +167,30 @@ namespace Sims3.UI
 
 		private static uint GetNumColumnsToDisplay(ItemGrid grid)
 		{
-			float num = grid.CellPadding.Width + grid.CellPadding.TopLeft.x * 2f;
-			float num2 = grid.Area.Width - 16f;
-			num2 -= grid.GridPadding.TopLeft.x + grid.GridPadding.BottomRight.x;
+			float cellSpacing = grid.CellPadding.Width + grid.CellPadding.TopLeft.x * 2f;
+			float availableWidth = grid.Area.Width - 16f;
+			availableWidth -= grid.GridPadding.TopLeft.x + grid.GridPadding.BottomRight.x;
 			// The column count fits as many cells as the width allows, with a padding gap before
 			// each cell after the first. For example, with padding 2+2+2 = 8, a 400 wide area (a
 			// 16 allowance leaves 384, minus grid padding 8 gives 376) and a 60 wide cell: (376 -
 			// 60) / 68 + 1 = 5.6, which truncates to 5 columns.
-			uint num3 = (uint)((num2 - grid.CellArea.x) / (num + grid.CellArea.x) + 1f);
+			uint columnCount = (uint)((availableWidth - grid.CellArea.x) / (cellSpacing + grid.CellArea.x) + 1f);
 			// A grid never reports fewer than 2 columns, however narrow it is.
-			return Math.Max(2u, num3);
+			return Math.Max(2u, columnCount);
 		}
 
 		private static float GetCatalogWidthToDisplayAllItems(ItemGrid grid, int numItems)
 		{
-			float num = grid.CellPadding.Width + grid.CellPadding.TopLeft.x * 2f;
-			float num2 = grid.GridPadding.TopLeft.x + grid.GridPadding.BottomRight.x;
-			float num3 = grid.CellArea.x + num;
+			float cellSpacing = grid.CellPadding.Width + grid.CellPadding.TopLeft.x * 2f;
+			float gridPadding = grid.GridPadding.TopLeft.x + grid.GridPadding.BottomRight.x;
+			float columnWidth = grid.CellArea.x + cellSpacing;
 			// Items are laid out two per column, so the column count is the item count divided by
 			// two and rounded up. Zero items still count as one column. For example, 7 items give
 			// 1 + 6/2 = 4 columns.
-			int num4 = (numItems == 0) ? 1 : (1 + (numItems - 1) / 2);
+			int columnCount = (numItems == 0) ? 1 : (1 + (numItems - 1) / 2);
 			// One extra column is added to the item columns. With 4 columns, a 60 wide cell and
 			// padding 8, the width is 5 * 68 plus the grid padding.
-			return (1 + num4) * num3 + num2;
+			return (1 + columnCount) * columnWidth + gridPadding;
 		}
 
 		private string ProductCatalogName(BuildBuyProductType productType, uint category)
@@ -214,7 +214,7 @@ namespace Sims3.UI
 
 		private string WallPaperCatalogNameId(uint pattern)
 		{
-			string text = "Ui/Caption/Build/CatalogName/Wallpaper:";
+			string prefix = "Ui/Caption/Build/CatalogName/Wallpaper:";
 			// The pattern values are single-bit flags. Values 2 and 3, combined flags and unknown
 			// values all map to Misc.
 			switch (pattern)
@@ -223,38 +223,38 @@ namespace Sims3.UI
 			case 3u:
 				break;
 			case 4u:
-				return text + "Masonry";
+				return prefix + "Masonry";
 			case 8u:
-				return text + "Paint";
+				return prefix + "Paint";
 			default:
 				switch (pattern)
 				{
 				case 0x10u:
-					return text + "Paneling";
+					return prefix + "Paneling";
 				case 0x20u:
-					return text + "Rock_Stone";
+					return prefix + "Rock_Stone";
 				default:
 					switch (pattern)
 					{
 					case 0x40u:
-						return text + "Siding";
+						return prefix + "Siding";
 					case 0x80u:
-						return text + "Tile";
+						return prefix + "Tile";
 					case 0x100u:
-						return text + "Wallpaper";
+						return prefix + "Wallpaper";
 					case 0x200u:
-						return text + "WallSets";
+						return prefix + "WallSets";
 					}
 					break;
 				}
 				break;
 			}
-			return text + "Misc";
+			return prefix + "Misc";
 		}
 
 		private string FloorCatalogNameId(uint pattern)
 		{
-			string text = "Ui/Caption/Build/CatalogName/Floor:";
+			string prefix = "Ui/Caption/Build/CatalogName/Floor:";
 			// This uses the same single-bit scheme as wallpaper. Anything unmatched maps to Misc.
 			switch (pattern)
 			{
@@ -262,77 +262,77 @@ namespace Sims3.UI
 			case 3u:
 				break;
 			case 4u:
-				return text + "Carpet";
+				return prefix + "Carpet";
 			case 8u:
-				return text + "Linoleum";
+				return prefix + "Linoleum";
 			default:
 				switch (pattern)
 				{
 				case 0x10u:
-					return text + "Masonry";
+					return prefix + "Masonry";
 				case 0x20u:
-					return text + "Metal";
+					return prefix + "Metal";
 				default:
 					switch (pattern)
 					{
 					case 0x40u:
-						return text + "Rock_Stone";
+						return prefix + "Rock_Stone";
 					case 0x80u:
-						return text + "Tile";
+						return prefix + "Tile";
 					case 0x100u:
-						return text + "Wood";
+						return prefix + "Wood";
 					case 0x200u:
-						return text + "CeilingTile";
+						return prefix + "CeilingTile";
 					}
 					break;
 				}
 				break;
 			}
-			return text + "Misc";
+			return prefix + "Misc";
 		}
 
 		private string DeckCatalogNameId(uint deck)
 		{
-			string text = "Ui/Caption/Build/CatalogName/Deck:";
+			string prefix = "Ui/Caption/Build/CatalogName/Deck:";
 			// The raw category is read as a DeckType. Unknown values map to Misc.
 			switch ((DeckType)deck)
 			{
 			case DeckType.Deck:
-				return text + "Deck";
+				return prefix + "Deck";
 			case DeckType.Foundation:
-				return text + "Foundation";
+				return prefix + "Foundation";
 			case DeckType.Pool:
-				return text + "Pool";
+				return prefix + "Pool";
 			default:
-				return text + "Misc";
+				return prefix + "Misc";
 			}
 		}
 
 		private string ObjectCatalogNameId(uint filter)
 		{
-			string text = "Ui/Caption/Build/CatalogName/Object:";
+			string prefix = "Ui/Caption/Build/CatalogName/Object:";
 			// Only the listed single-bit filters have their own caption. Every other value maps to
 			// Misc.
 			switch (filter)
 			{
 			case 2u:
-				return text + "Door";
+				return prefix + "Door";
 			case 4u:
-				return text + "Window";
+				return prefix + "Window";
 			case 0x10u:
-				return text + "Column";
+				return prefix + "Column";
 			case 0x40u:
-				return text + "Fireplace";
+				return prefix + "Fireplace";
 			case 0x100u:
-				return text + "Arch";
+				return prefix + "Arch";
 			case 0x200u:
-				return text + "Flower";
+				return prefix + "Flower";
 			case 0x400u:
-				return text + "Shrub";
+				return prefix + "Shrub";
 			case 0x800u:
-				return text + "Tree";
+				return prefix + "Tree";
 			default:
-				return text + "Misc";
+				return prefix + "Misc";
 			}
 		}
 
@@ -407,8 +407,8 @@ namespace Sims3.UI
 			{
 				// When building is free, the available funds are treated as 0 for tinting the grid
 				// items.
-				int num = this.mbNoCharge ? 0 : Responder.Instance.BuildModel.AvailableFunds;
-				this.UpdateGridItemTint(this.mCurrCatalogGrid, num);
+				int funds = this.mbNoCharge ? 0 : Responder.Instance.BuildModel.AvailableFunds;
+				this.UpdateGridItemTint(this.mCurrCatalogGrid, funds);
 				// An active custom-content filter that leaves the grid empty is switched off
 				// instead of resizing to an empty grid.
 				if (this.mbFilter && this.mCurrCatalogGrid.Count == 0)
@@ -601,16 +601,16 @@ namespace Sims3.UI
 						}
 						else
 						{
-							string text = localizationModel.FillInTokens(false, buildBuyProduct.CatalogName, new object[0]);
+							string tooltipText = localizationModel.FillInTokens(false, buildBuyProduct.CatalogName, new object[0]);
 							// Floor and wallpaper items show no name text, only the price and any
 							// extra lines.
 							if (this.mToolAssociatedWithCatalog == ToolMessageID.FloorPattern || this.mToolAssociatedWithCatalog == ToolMessageID.Wallpaper)
 							{
-								text = string.Empty;
+								tooltipText = string.Empty;
 							}
 							if (buildBuyProduct.IsPagodaRoof && this.mbAutoRoofActive)
 							{
-								text = text + '\n' + localizationModel.LocalizeString("UI/Feedback/BuildBuy/Errors:NoAutoroofForPagodaRoofs", new object[0]);
+								tooltipText = tooltipText + '\n' + localizationModel.LocalizeString("UI/Feedback/BuildBuy/Errors:NoAutoroofForPagodaRoofs", new object[0]);
 							}
 							if (buildBuyProduct.IsAColumn)
 							{
@@ -618,7 +618,7 @@ namespace Sims3.UI
 								// comparison value is the same one used by the non-column case.
 								if (itemGridCellItem.mWin.ShadeColor.ARGB == 4294967295u)
 								{
-									tooltip = new BuildController.BuildItemTooltip(text, buildBuyProduct.Price, true);
+									tooltip = new BuildController.BuildItemTooltip(tooltipText, buildBuyProduct.Price, true);
 								}
 								else
 								{
@@ -627,18 +627,18 @@ namespace Sims3.UI
 									// is not available, and its tooltip shows no price.
 									if (color.ARGB == 4288256409u)
 									{
-										text = text + '\n' + localizationModel.LocalizeString("UI/Caption/BuildBuy/BuildCatalog:ColumnSizeNotAvailable", new object[0]);
-										tooltip = new BuildController.BuildItemTooltip(text);
+										tooltipText = tooltipText + '\n' + localizationModel.LocalizeString("UI/Caption/BuildBuy/BuildCatalog:ColumnSizeNotAvailable", new object[0]);
+										tooltip = new BuildController.BuildItemTooltip(tooltipText);
 									}
 									else
 									{
-										tooltip = new BuildController.BuildItemTooltip(text, buildBuyProduct.Price, false);
+										tooltip = new BuildController.BuildItemTooltip(tooltipText, buildBuyProduct.Price, false);
 									}
 								}
 							}
 							else
 							{
-								tooltip = new BuildController.BuildItemTooltip(text, buildBuyProduct.Price, itemGridCellItem.mWin.ShadeColor.ARGB == 4294967295u);
+								tooltip = new BuildController.BuildItemTooltip(tooltipText, buildBuyProduct.Price, itemGridCellItem.mWin.ShadeColor.ARGB == 4294967295u);
 							}
 						}
 					}

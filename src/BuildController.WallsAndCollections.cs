@@ -355,9 +355,9 @@ namespace Sims3.UI
             if (data != null)
             {
                 string localizedText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/BuildBuy/DeleteCollectionDialog:Title", new object[] { data.CollectionName });
-                string text2 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Yes", new object[0]);
-                string text3 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:No", new object[0]);
-                if (TwoButtonDialog.Show(localizedText, text2, text3))
+                string yes = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Yes", new object[0]);
+                string no = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:No", new object[0]);
+                if (TwoButtonDialog.Show(localizedText, yes, no))
                 {
                     // Deletes the collection first and then rebuilds the grid. The grid selection
                     // is gone afterwards, so edit and delete are disabled and the empty background

@@ -141,43 +141,43 @@ namespace Sims3.UI
                 return;
             }
             Vector2 vector = window.WindowToScreen(new Vector2(defaultWidth, 0f));
-            float num = sceneWindow.Area.Width - vector.x;
+            float spaceRight = sceneWindow.Area.Width - vector.x;
             float width = exGrid.CellArea.x + exGrid.CellPadding.Width;
             // This is the number of extra columns that fit between the window's right edge at its
             // default width and the right edge of the scene window. Example: 300 px left over with
             // 60 px cells (cell plus padding) allows 5 extra columns.
-            int num3 = (int) Math.Floor((double) (num / width));
+            int extraColumns = (int) Math.Floor((double) (spaceRight / width));
             // Each column shows two items, so half the item count (rounded up) minus the default
             // columns caps how many extra columns are added. Example: gridCount 9 gives 5 columns
             // needed; with 3 default columns at most 2 extra are added.
-            int num4 = (gridCount + 1) / 2 - ((int) defaultColumns);
-            num3 = Math.Min(num3, num4);
-            float num5 = num3 * width;
-            float newWidth = defaultWidth + num5;
+            int maxExtraColumns = (gridCount + 1) / 2 - ((int) defaultColumns);
+            extraColumns = Math.Min(extraColumns, maxExtraColumns);
+            float extraWidth = extraColumns * width;
+            float newWidth = defaultWidth + extraWidth;
             if ((this.mCurrCatalogType == CatalogType.ByCategory) && (this.mTabContainer != null))
             {
-                float num6 = (this.mTabContainer.Position.x + this.mTabContainer.Area.Width) + kTabContainerPadding;
-                float num7 = (this.mTabContainer.Position.x + (this.mTabContainer.Count * kTabWidth)) + kTabContainerPadding;
+                float tabStripRight = (this.mTabContainer.Position.x + this.mTabContainer.Area.Width) + kTabContainerPadding;
+                float tabsRight = (this.mTabContainer.Position.x + (this.mTabContainer.Count * kTabWidth)) + kTabContainerPadding;
                 // The tab strip's own width is the most the grid needs to cover, even if tab count
                 // times kTabWidth is larger.
-                if (num7 > num6)
+                if (tabsRight > tabStripRight)
                 {
-                    num7 = num6;
+                    tabsRight = tabStripRight;
                 }
                 // In the category catalog the grid is widened one column at a time until it covers
                 // the tab strip. This can add columns beyond both the screen fit and the item cap.
-                while (newWidth < num7)
+                while (newWidth < tabsRight)
                 {
-                    num3++;
-                    num5 = num3 * width;
-                    newWidth = defaultWidth + num5;
+                    extraColumns++;
+                    extraWidth = extraColumns * width;
+                    newWidth = defaultWidth + extraWidth;
                 }
             }
             Rect area = window.Area;
             // The window Tag holds a boxed bool that is true when the grid needs a scroll bar. A
             // null Tag counts as false.
-            bool flag = (window.Tag != null) && ((bool) window.Tag);
-            if (flag)
+            bool needsScrollBar = (window.Tag != null) && ((bool) window.Tag);
+            if (needsScrollBar)
             {
                 newWidth += (float) SCROLL_BAR_WIDTH;
             }
@@ -190,7 +190,7 @@ namespace Sims3.UI
                 window.Area = area;
                 // VisibleColumns is set only together with the area, so the column count and the
                 // window width stay in step.
-                exGrid.VisibleColumns = defaultColumns + ((uint) num3);
+                exGrid.VisibleColumns = defaultColumns + ((uint) extraColumns);
             }
         }
 
@@ -287,18 +287,18 @@ namespace Sims3.UI
                 Catalog catalog2 = sCatalogList[1];
                 if (catalog2.mCatalogType == CatalogType.ByCategory)
                 {
-                    uint num2 = 0x6e8e6d0;
+                    uint buttonId = 0x6e8e6d0;
                     // Category button IDs run from 0x6e8e6d0 to 0x6e8e6e3, one per entry in order.
                     // The ID still advances for a name with no matching category, so later
                     // categories keep their slots. Entries past the 20th slot are skipped.
-                    foreach (string str in catalog2.mCategoryList)
+                    foreach (string categoryName in catalog2.mCategoryList)
                     {
-                        Category categoryFromName = this.GetCategoryFromName(str);
+                        Category categoryFromName = this.GetCategoryFromName(categoryName);
                         if (categoryFromName.mName != string.Empty)
                         {
-                            if (num2 <= 0x6e8e6e3)
+                            if (buttonId <= 0x6e8e6e3)
                             {
-                                Button button2 = this.mCategorySelectionPanel.GetChildByID(num2, true) as Button;
+                                Button button2 = this.mCategorySelectionPanel.GetChildByID(buttonId, true) as Button;
                                 if (button2 != null)
                                 {
                                     button2.Tag = categoryFromName;
@@ -306,7 +306,7 @@ namespace Sims3.UI
                                 }
                             }
                         }
-                        num2++;
+                        buttonId++;
                     }
                 }
             }
@@ -417,10 +417,10 @@ namespace Sims3.UI
                     // flagBit is parsed as base-10 into a byte. A value outside 0..255 or text
                     // that is not a number throws, and the load stops partway.
                     item.mFlagBit = Convert.ToByte(element3.Attributes.GetNamedItem("flagBit").Value.Trim(), 10);
-                    string str = element3.Attributes.GetNamedItem("image").Value;
+                    string imageName = element3.Attributes.GetNamedItem("image").Value;
                     // An empty "image" attribute gives an all-zero key. InitCatalogs treats an
                     // instance id of zero as "no image".
-                    item.mImageKey = (str != string.Empty) ? ResourceKey.CreatePNGKey(str, 0) : new ResourceKey(0L, 0, 0);
+                    item.mImageKey = (imageName != string.Empty) ? ResourceKey.CreatePNGKey(imageName, 0) : new ResourceKey(0L, 0, 0);
                     item.mSubCategoryList = new List<SubCategory>();
                     foreach (XmlElement element4 in element3.GetElementsByTagName("SubCategory"))
                     {
@@ -428,8 +428,8 @@ namespace Sims3.UI
                         subCategory.mName = element4.Attributes.GetNamedItem("name").Value;
                         subCategory.mLocalizedName = Responder.Instance.LocalizationModel.LocalizeString(element4.Attributes.GetNamedItem("localizedName").Value, new object[0]);
                         subCategory.mFlagBit = Convert.ToByte(element4.Attributes.GetNamedItem("flagBit").Value.Trim(), 10);
-                        str = element4.Attributes.GetNamedItem("image").Value;
-                        subCategory.mImageKey = (str != string.Empty) ? ResourceKey.CreatePNGKey(str, 0) : new ResourceKey(0L, 0, 0);
+                        imageName = element4.Attributes.GetNamedItem("image").Value;
+                        subCategory.mImageKey = (imageName != string.Empty) ? ResourceKey.CreatePNGKey(imageName, 0) : new ResourceKey(0L, 0, 0);
                         XmlNode namedItem = element4.Attributes.GetNamedItem("showAllInCategory");
                         // showAllInCategory is optional and defaults to false. If present, it must
                         // parse as "true" or "false".
@@ -445,26 +445,26 @@ namespace Sims3.UI
                     Catalog item = new Catalog();
                     item.mName = element6.Attributes.GetNamedItem("name").Value;
                     item.mLocalizedName = Responder.Instance.LocalizationModel.LocalizeString(element6.Attributes.GetNamedItem("localizedName").Value, new object[0]);
-                    string text = element6.Attributes.GetNamedItem("type").Value;
-                    string text1 = element6.Attributes.GetNamedItem("image").Value;
-                    item.mImageKey = (text1 != string.Empty) ? ResourceKey.CreatePNGKey(text1, 0) : new ResourceKey(0L, 0, 0);
-                    if (text == "byCategory")
+                    string catalogType = element6.Attributes.GetNamedItem("type").Value;
+                    string imageName = element6.Attributes.GetNamedItem("image").Value;
+                    item.mImageKey = (imageName != string.Empty) ? ResourceKey.CreatePNGKey(imageName, 0) : new ResourceKey(0L, 0, 0);
+                    if (catalogType == "byCategory")
                     {
                         item.mCatalogType = CatalogType.ByCategory;
                     }
-                    else if (text == "byRoom")
+                    else if (catalogType == "byRoom")
                     {
                         item.mCatalogType = CatalogType.ByRoom;
                     }
-                    else if (text == "inventory")
+                    else if (catalogType == "inventory")
                     {
                         item.mCatalogType = CatalogType.Inventory;
                     }
-                    else if (text == "collections")
+                    else if (catalogType == "collections")
                     {
                         item.mCatalogType = CatalogType.Collections;
                     }
-                    else if (text == "storeNotable")
+                    else if (catalogType == "storeNotable")
                     {
                         item.mCatalogType = CatalogType.StoreNotable;
                     }
@@ -489,8 +489,8 @@ namespace Sims3.UI
                             room.mName = element8.Attributes.GetNamedItem("name").Value;
                             room.mLocalizedName = Responder.Instance.LocalizationModel.LocalizeString(element8.Attributes.GetNamedItem("localizedName").Value, new object[0]);
                             room.mFlagBit = Convert.ToByte(element8.Attributes.GetNamedItem("flagBit").Value.Trim(), 10);
-                            text1 = element8.Attributes.GetNamedItem("image").Value;
-                            room.mImageKey = (text1 != string.Empty) ? ResourceKey.CreatePNGKey(text1, 0) : new ResourceKey(0L, 0, 0);
+                            imageName = element8.Attributes.GetNamedItem("image").Value;
+                            room.mImageKey = (imageName != string.Empty) ? ResourceKey.CreatePNGKey(imageName, 0) : new ResourceKey(0L, 0, 0);
                             item.mRoomList.Add(room);
                             foreach (XmlElement element16 in element8.GetElementsByTagName("RoomButton"))
                             {
@@ -503,33 +503,33 @@ namespace Sims3.UI
                                 info.mButtonId = Convert.ToUInt32(element16.Attributes.GetNamedItem("buttonId").Value.Trim(), 0x10);
                                 info.mCombinedMask = 0L;
                                 info.mMaskParts = null;
-                                string str3 = element16.Attributes.GetNamedItem("flagBits").Value;
-                                if (str3.Length > 0)
+                                string flagBits = element16.Attributes.GetNamedItem("flagBits").Value;
+                                if (flagBits.Length > 0)
                                 {
-                                    uint num = 0;
-                                    foreach (string str4 in str3.Split(new char[] { ',' }))
+                                    uint bitCount = 0;
+                                    foreach (string bit in flagBits.Split(new char[] { ',' }))
                                     {
-                                        byte num2 = Convert.ToByte(str4.Trim(), 10);
+                                        byte bitIndex = Convert.ToByte(bit.Trim(), 10);
                                         // Bits of 64 or more cannot fit in a ulong mask and are
                                         // silently dropped.
-                                        if (num2 < 0x40)
+                                        if (bitIndex < 0x40)
                                         {
-                                            ulong num3 = 1UL << num2;
+                                            ulong bitMask = 1UL << bitIndex;
                                             // mMaskParts stays null for a button with a single
                                             // bit. From the second bit on it holds the first bit's
                                             // mask, then each later bit separately. Example: "3,5"
                                             // gives a combined mask of 0x28 and parts [0x8, 0x20].
-                                            if (num > 0)
+                                            if (bitCount > 0)
                                             {
                                                 if (info.mMaskParts == null)
                                                 {
                                                     info.mMaskParts = new List<ulong>();
                                                     info.mMaskParts.Add(info.mCombinedMask);
                                                 }
-                                                info.mMaskParts.Add(num3);
+                                                info.mMaskParts.Add(bitMask);
                                             }
-                                            info.mCombinedMask |= num3;
-                                            num++;
+                                            info.mCombinedMask |= bitMask;
+                                            bitCount++;
                                         }
                                     }
                                 }

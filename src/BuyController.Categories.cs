@@ -213,10 +213,10 @@ namespace Sims3.UI
 		}
 
 		/// <summary>
-		/// Selects the first tab whose bit is set in flag or flag2. A filter can carry several
+		/// Selects the first tab whose bit is set in subCategoryFlags or subCategory2Flags. A filter can carry several
 		/// bits, unlike SelectTabMatchingFilter, which needs an exact single-bit match.
 		/// </summary>
-		private bool SelectTab(ulong flag, ulong flag2)
+		private bool SelectTab(ulong subCategoryFlags, ulong subCategory2Flags)
 		{
 			uint index = 0;
 			WindowBase child = mTabContainer.GetChildByIndex(index);
@@ -230,7 +230,7 @@ namespace Sims3.UI
 						Room room = (Room)tab.Tag;
 
 						ulong shoppingRoomMask = (ulong)1 << room.mFlagBit;
-						if ((shoppingRoomMask & flag) == shoppingRoomMask)
+						if ((shoppingRoomMask & subCategoryFlags) == shoppingRoomMask)
 						{
 							mTabContainer.SelectTab(tab);
 							mTabContainer.Flush();
@@ -245,7 +245,7 @@ namespace Sims3.UI
 						if (shoppingSubCategory.mFlagBit <= BUY_SUBCATEGORY_HIGHEST_BIT)
 						{
 							shoppingSubCategoryMask = (ulong)1 << shoppingSubCategory.mFlagBit;
-							if ((shoppingSubCategoryMask & flag) == shoppingSubCategoryMask)
+							if ((shoppingSubCategoryMask & subCategoryFlags) == shoppingSubCategoryMask)
 							{
 								mTabContainer.SelectTab(tab);
 								mTabContainer.Flush();
@@ -255,7 +255,7 @@ namespace Sims3.UI
 						else
 						{
 							shoppingSubCategoryMask = (ulong)1 << (shoppingSubCategory.mFlagBit - BUY_SUBCATEGORY_HIGHEST_BIT);
-							if ((shoppingSubCategoryMask & flag2) == shoppingSubCategoryMask)
+							if ((shoppingSubCategoryMask & subCategory2Flags) == shoppingSubCategoryMask)
 							{
 								mTabContainer.SelectTab(tab);
 								mTabContainer.Flush();

@@ -97,8 +97,8 @@ namespace Sims3.UI
             uint nActualRows = nDesiredRows;
             // True only when the grid is as wide as the space allows. That is the case where room
             // for the scrollbar must be added to the width.
-            bool flag = nActualColumns == nRows;
-            uint nGridWidth = (uint)((nActualColumns * fCellSize) + fGridPadAmount + (flag ? SCROLL_BAR_WIDTH : 0));
+            bool needsScrollBar = nActualColumns == nRows;
+            uint nGridWidth = (uint)((nActualColumns * fCellSize) + fGridPadAmount + (needsScrollBar ? SCROLL_BAR_WIDTH : 0));
             // Right edge of the middle puck: where the grid starts, plus the grid's own width,
             // plus the mode-specific margin.
             uint nEnd = (uint)(fLeftStart + nGridWidth + fExtra);

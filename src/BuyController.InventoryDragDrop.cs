@@ -21,13 +21,13 @@ namespace Sims3.UI
             ProductID_CS productId = 0;
             if (arg != null)
             {
-                string str = arg as string;
-                if (str != null)
+                string productIdText = arg as string;
+                if (productIdText != null)
                 {
                     // The argument is lower-cased before parsing, so pack names can be typed in
                     // any case.
-                    str = str.ToLower();
-                    if (!ResourceUtils.TryConvertStringToProductId(str, out productId))
+                    productIdText = productIdText.ToLower();
+                    if (!ResourceUtils.TryConvertStringToProductId(productIdText, out productId))
                     {
                         // An unparsable argument stops here, before the progress dialog opens and
                         // before the failure list is reset.
