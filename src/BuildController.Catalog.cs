@@ -362,15 +362,15 @@ namespace Sims3.UI
 					{
 						gridLeft += (float)windowBase.Area.TopLeft.x;
 					}
-					float catalogWidth = 100f;
+					float catalogWidth = CATALOG_MIN_WINDOW_WIDTH;
 					if (currentCatalogWindow != null)
 					{
 						catalogWidth = (float)currentCatalogWindow.Area.Width;
 					}
-					float rightGutter = 4f;
+					float rightGutter = CATALOG_RIGHT_GUTTER_WIDTH;
 					if (currentCatalogWindow.ID == 1040u)
 					{
-						rightGutter = 37f;
+						rightGutter = CATALOG_RIGHT_GUTTER_COLLECTION_WIDTH;
 					}
 					float maxGridWidth = availableWidth + (float)currentCatalogWindow.Area.TopLeft.x - gridLeft - rightGutter;
 					float cellSpacing = (float)(catalogGrid.CellPadding.Width + catalogGrid.CellPadding.TopLeft.x * 2);
@@ -588,7 +588,7 @@ namespace Sims3.UI
 				Text text = windowByExportID.GetChildByID(33u, true) as Text;
 				if (text != null)
 				{
-					if (category == 4294967295u)
+					if (category == kInvalidCategory)
 					{
 						category = product.GetProductCategory(type);
 					}
