@@ -15,7 +15,7 @@ namespace Sims3.UI
 		/// </summary>
 		private void ApplyDemographicsChanges()
 		{
-			bool flag = false;
+			bool populationChanged = false;
 			if (this.mNewDemographicData.mEnableStoryProgression != this.mOldDemographicData.mEnableStoryProgression)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableStoryProgressionKey, (uint)(this.mNewDemographicData.mEnableStoryProgression ? 1 : 0));
@@ -28,49 +28,49 @@ namespace Sims3.UI
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableVampires, (uint)(this.mNewDemographicData.mVampires ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mWerewolves != this.mOldDemographicData.mWerewolves)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableWerewolves, (uint)(this.mNewDemographicData.mWerewolves ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mPets != this.mOldDemographicData.mPets)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnablePets, (uint)(this.mNewDemographicData.mPets ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mCelebrities != this.mOldDemographicData.mCelebrities)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableCelebrities, (uint)(this.mNewDemographicData.mCelebrities ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mFairies != this.mOldDemographicData.mFairies)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableFairies, (uint)(this.mNewDemographicData.mFairies ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mWitches != this.mOldDemographicData.mWitches)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableWitches, (uint)(this.mNewDemographicData.mWitches ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mHorses != this.mOldDemographicData.mHorses)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableHorses, (uint)(this.mNewDemographicData.mHorses ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			if (this.mNewDemographicData.mOptOutCeleb != this.mOldDemographicData.mOptOutCeleb)
 			{
 				DeviceConfig.SetOption(this.mOptionsModel.EnableCelebOpt, (uint)(this.mNewDemographicData.mOptOutCeleb ? 1 : 0));
 				this.mOptionsDirty = true;
-				flag = true;
+				populationChanged = true;
 			}
 			DeviceConfig.SaveOptions();
 			this.mOldDemographicData = this.mNewDemographicData;
@@ -253,7 +253,7 @@ namespace Sims3.UI
 				{
 					text.Caption = localizationModel.LocalizeString("Ui/Caption/Options:SeasonsEnvironment", new object[0]);
 				}
-				string text2 = localizationModel.LocalizeString("Ui/Tooltip/Options:SeasonsDisabledDuringTravel", new object[0]);
+				string travelTooltip = localizationModel.LocalizeString("Ui/Tooltip/Options:SeasonsDisabledDuringTravel", new object[0]);
 				Rect area = windowBase.Area;
 				Rect area2 = windowBase2.Area;
 				// Moves the moon group's top edge to the season group's bottom edge, keeping the
@@ -262,7 +262,7 @@ namespace Sims3.UI
 				windowBase2.Area = area2;
 				// While on vacation, every season, weather and temperature control is disabled and
 				// shows a tooltip saying they cannot be changed during travel.
-				bool flag = !GameUtils.IsOnVacation();
+				bool canChangeSeasons = !GameUtils.IsOnVacation();
 				foreach (Season season in Enum.GetValues(typeof(Season)))
 				{
 					Button button = null;
@@ -298,24 +298,24 @@ namespace Sims3.UI
 					slider.Tag = season;
 					slider.SliderValueChange += new UIEventHandler<UIValueChangedEventArgs>(this.OnSeasonSliderChanged);
 					this.mSeasonLengthSliders.Add(season, slider);
-					button.Enabled = flag;
-					slider.Enabled = flag;
-					if (!flag)
+					button.Enabled = canChangeSeasons;
+					slider.Enabled = canChangeSeasons;
+					if (!canChangeSeasons)
 					{
-						button.TooltipText = text2;
-						slider.TooltipText = text2;
+						button.TooltipText = travelTooltip;
+						slider.TooltipText = travelTooltip;
 					}
 				}
 				this.mFahrenheitRadio = (this.mSeasonWindow.GetChildByID(233060175u, true) as Button);
 				this.mFahrenheitRadio.Click += new UIEventHandler<UIButtonClickEventArgs>(this.OnTemperatureRadioClick);
-				this.mFahrenheitRadio.Enabled = flag;
+				this.mFahrenheitRadio.Enabled = canChangeSeasons;
 				this.mCelciusRadio = (this.mSeasonWindow.GetChildByID(233060188u, true) as Button);
 				this.mCelciusRadio.Click += new UIEventHandler<UIButtonClickEventArgs>(this.OnTemperatureRadioClick);
-				this.mCelciusRadio.Enabled = flag;
-				if (!flag)
+				this.mCelciusRadio.Enabled = canChangeSeasons;
+				if (!canChangeSeasons)
 				{
-					this.mCelciusRadio.TooltipText = text2;
-					this.mFahrenheitRadio.TooltipText = text2;
+					this.mCelciusRadio.TooltipText = travelTooltip;
+					this.mFahrenheitRadio.TooltipText = travelTooltip;
 				}
 				foreach (Weather weather in Enum.GetValues(typeof(Weather)))
 				{
@@ -341,10 +341,10 @@ namespace Sims3.UI
 					}
 					button2.Tag = weather;
 					button2.Click += new UIEventHandler<UIButtonClickEventArgs>(this.OnWeatherEnabledClick);
-					button2.Enabled = flag;
-					if (!flag)
+					button2.Enabled = canChangeSeasons;
+					if (!canChangeSeasons)
 					{
-						button2.TooltipText = text2;
+						button2.TooltipText = travelTooltip;
 					}
 					this.mEnabledWeatherButtons.Add(weather, button2);
 				}
@@ -456,24 +456,24 @@ namespace Sims3.UI
 			{
 				// The slider value is truncated to a whole number of days before it is stored and
 				// shown.
-				uint num = (uint)slider.Value;
+				uint days = (uint)slider.Value;
 				Season season = (Season)sender.Tag;
 				switch (season)
 				{
 				case Season.Summer:
-					this.mNewSeasonData.mSummerLength = num;
+					this.mNewSeasonData.mSummerLength = days;
 					break;
 				case Season.Fall:
-					this.mNewSeasonData.mFallLength = num;
+					this.mNewSeasonData.mFallLength = days;
 					break;
 				case Season.Winter:
-					this.mNewSeasonData.mWinterLength = num;
+					this.mNewSeasonData.mWinterLength = days;
 					break;
 				case Season.Spring:
-					this.mNewSeasonData.mSpringLength = num;
+					this.mNewSeasonData.mSpringLength = days;
 					break;
 				}
-				this.mSeasonLengthTexts[season].Caption = this.mOptionsModel.GetSliderDays((int)num);
+				this.mSeasonLengthTexts[season].Caption = this.mOptionsModel.GetSliderDays((int)days);
 				this.UpdateYearLengthText();
 			}
 		}
@@ -568,24 +568,24 @@ namespace Sims3.UI
 		/// </summary>
 		private void UpdateYearLengthText()
 		{
-			int num = 0;
+			int yearLength = 0;
 			if (this.mNewSeasonData.mSummerEnabled)
 			{
-				num += (int)this.mNewSeasonData.mSummerLength;
+				yearLength += (int)this.mNewSeasonData.mSummerLength;
 			}
 			if (this.mNewSeasonData.mFallEnabled)
 			{
-				num += (int)this.mNewSeasonData.mFallLength;
+				yearLength += (int)this.mNewSeasonData.mFallLength;
 			}
 			if (this.mNewSeasonData.mWinterEnabled)
 			{
-				num += (int)this.mNewSeasonData.mWinterLength;
+				yearLength += (int)this.mNewSeasonData.mWinterLength;
 			}
 			if (this.mNewSeasonData.mSpringEnabled)
 			{
-				num += (int)this.mNewSeasonData.mSpringLength;
+				yearLength += (int)this.mNewSeasonData.mSpringLength;
 			}
-			this.mYearLengthText.Caption = this.mOptionsModel.LocalizeYearLengthTextCaption(num);
+			this.mYearLengthText.Caption = this.mOptionsModel.LocalizeYearLengthTextCaption(yearLength);
 		}
 
 		private void RefreshSeasonLengthText()
@@ -604,78 +604,78 @@ namespace Sims3.UI
 		/// </summary>
 		private void SetupSeasonControls(bool fromDefault, ref OptionsDialog.SeasonData SeasonDataToChange)
 		{
-			uint num = 0u;
-			int num2 = 0;
+			uint settingValue = 0u;
+			int enabledSeasonCount = 0;
 			if (GameUtils.IsInstalled(ProductVersion.EP8))
 			{
 				foreach (Season season in Enum.GetValues(typeof(Season)))
 				{
-					bool flag = false;
+					bool seasonEnabled = false;
 					switch (season)
 					{
 					case Season.Summer:
 						if (fromDefault)
 						{
-							this.GetSettingValue(this.mOptionsModel.SummerEnabledKey, out num, true);
-							flag = (num != 0u);
-							SeasonDataToChange.mSummerEnabled = flag;
+							this.GetSettingValue(this.mOptionsModel.SummerEnabledKey, out settingValue, true);
+							seasonEnabled = (settingValue != 0u);
+							SeasonDataToChange.mSummerEnabled = seasonEnabled;
 						}
 						else
 						{
-							flag = this.mOptionsModel.SummerEnabled;
-							SeasonDataToChange.mSummerEnabled = flag;
+							seasonEnabled = this.mOptionsModel.SummerEnabled;
+							SeasonDataToChange.mSummerEnabled = seasonEnabled;
 						}
 						break;
 					case Season.Fall:
 						if (fromDefault)
 						{
-							this.GetSettingValue(this.mOptionsModel.FallEnabledKey, out num, true);
-							flag = (num != 0u);
-							SeasonDataToChange.mFallEnabled = flag;
+							this.GetSettingValue(this.mOptionsModel.FallEnabledKey, out settingValue, true);
+							seasonEnabled = (settingValue != 0u);
+							SeasonDataToChange.mFallEnabled = seasonEnabled;
 						}
 						else
 						{
-							flag = this.mOptionsModel.FallEnabled;
-							SeasonDataToChange.mFallEnabled = flag;
+							seasonEnabled = this.mOptionsModel.FallEnabled;
+							SeasonDataToChange.mFallEnabled = seasonEnabled;
 						}
 						break;
 					case Season.Winter:
 						if (fromDefault)
 						{
-							this.GetSettingValue(this.mOptionsModel.WinterEnabledKey, out num, true);
-							flag = (num != 0u);
-							SeasonDataToChange.mWinterEnabled = flag;
+							this.GetSettingValue(this.mOptionsModel.WinterEnabledKey, out settingValue, true);
+							seasonEnabled = (settingValue != 0u);
+							SeasonDataToChange.mWinterEnabled = seasonEnabled;
 						}
 						else
 						{
-							flag = this.mOptionsModel.WinterEnabled;
-							SeasonDataToChange.mWinterEnabled = flag;
+							seasonEnabled = this.mOptionsModel.WinterEnabled;
+							SeasonDataToChange.mWinterEnabled = seasonEnabled;
 						}
 						break;
 					case Season.Spring:
 						if (fromDefault)
 						{
-							this.GetSettingValue(this.mOptionsModel.SpringEnabledKey, out num, true);
-							flag = (num != 0u);
-							SeasonDataToChange.mSpringEnabled = flag;
+							this.GetSettingValue(this.mOptionsModel.SpringEnabledKey, out settingValue, true);
+							seasonEnabled = (settingValue != 0u);
+							SeasonDataToChange.mSpringEnabled = seasonEnabled;
 						}
 						else
 						{
-							flag = this.mOptionsModel.SpringEnabled;
-							SeasonDataToChange.mSpringEnabled = flag;
+							seasonEnabled = this.mOptionsModel.SpringEnabled;
+							SeasonDataToChange.mSpringEnabled = seasonEnabled;
 						}
 						break;
 					}
-					this.mEnabledSeasonButtons[season].Selected = flag;
+					this.mEnabledSeasonButtons[season].Selected = seasonEnabled;
 					if (!GameUtils.IsOnVacation())
 					{
-						this.mSeasonLengthSliders[season].Enabled = flag;
+						this.mSeasonLengthSliders[season].Enabled = seasonEnabled;
 					}
 					// Counts the enabled seasons, so the one-season rule used by the season click
 					// handler can be applied to the freshly loaded state.
-					if (flag)
+					if (seasonEnabled)
 					{
-						num2++;
+						enabledSeasonCount++;
 					}
 				}
 				if (fromDefault)
@@ -697,10 +697,10 @@ namespace Sims3.UI
 				}
 				else
 				{
-					bool flag2 = Responder.Instance.OptionsModel.IsCelcius;
-					SeasonDataToChange.mIsCelcius = flag2;
-					this.mCelciusRadio.Selected = flag2;
-					this.mFahrenheitRadio.Selected = !flag2;
+					bool isCelsius = Responder.Instance.OptionsModel.IsCelcius;
+					SeasonDataToChange.mIsCelcius = isCelsius;
+					this.mCelciusRadio.Selected = isCelsius;
+					this.mFahrenheitRadio.Selected = !isCelsius;
 				}
 				if (!GameUtils.IsOnVacation())
 				{
@@ -708,7 +708,7 @@ namespace Sims3.UI
 					// unselected ones stay enabled. The last season therefore cannot be turned
 					// off. On vacation, the buttons keep the disabled state set during
 					// initialisation.
-					if (num2 <= 1)
+					if (enabledSeasonCount <= 1)
 					{
 						foreach (KeyValuePair<Season, Button> current in this.mEnabledSeasonButtons)
 						{
@@ -731,75 +731,75 @@ namespace Sims3.UI
 				this.LoadSeasonLengthDefaults(fromDefault, ref SeasonDataToChange);
 				foreach (Weather weather in Enum.GetValues(typeof(Weather)))
 				{
-					bool flag3 = false;
-					string text = string.Empty;
+					bool weatherEnabled = false;
+					string settingKey = string.Empty;
 					switch (weather)
 					{
 					case Weather.Hail:
-						text = this.mOptionsModel.HailEnabledKey;
+						settingKey = this.mOptionsModel.HailEnabledKey;
 						if (fromDefault)
 						{
-							this.GetSettingValue(text, out num, true);
-							flag3 = (num != 0u);
+							this.GetSettingValue(settingKey, out settingValue, true);
+							weatherEnabled = (settingValue != 0u);
 						}
 						else
 						{
-							flag3 = this.mOptionsModel.IsWeatherEnabled(weather);
+							weatherEnabled = this.mOptionsModel.IsWeatherEnabled(weather);
 						}
-						SeasonDataToChange.mHailEnabled = flag3;
+						SeasonDataToChange.mHailEnabled = weatherEnabled;
 						break;
 					case Weather.Fog:
-						text = this.mOptionsModel.FogEnabledKey;
+						settingKey = this.mOptionsModel.FogEnabledKey;
 						if (fromDefault)
 						{
-							this.GetSettingValue(text, out num, true);
-							flag3 = (num != 0u);
+							this.GetSettingValue(settingKey, out settingValue, true);
+							weatherEnabled = (settingValue != 0u);
 						}
 						else
 						{
-							flag3 = this.mOptionsModel.IsWeatherEnabled(weather);
+							weatherEnabled = this.mOptionsModel.IsWeatherEnabled(weather);
 						}
-						SeasonDataToChange.mFogEnabled = flag3;
+						SeasonDataToChange.mFogEnabled = weatherEnabled;
 						break;
 					case Weather.Rain:
-						text = this.mOptionsModel.RainEnabledKey;
+						settingKey = this.mOptionsModel.RainEnabledKey;
 						if (fromDefault)
 						{
-							this.GetSettingValue(text, out num, true);
-							flag3 = (num != 0u);
+							this.GetSettingValue(settingKey, out settingValue, true);
+							weatherEnabled = (settingValue != 0u);
 						}
 						else
 						{
-							flag3 = this.mOptionsModel.IsWeatherEnabled(weather);
+							weatherEnabled = this.mOptionsModel.IsWeatherEnabled(weather);
 						}
-						SeasonDataToChange.mRainEnabled = flag3;
+						SeasonDataToChange.mRainEnabled = weatherEnabled;
 						break;
 					case Weather.Snow:
-						text = this.mOptionsModel.SnowEnabledKey;
+						settingKey = this.mOptionsModel.SnowEnabledKey;
 						if (fromDefault)
 						{
-							this.GetSettingValue(text, out num, true);
-							flag3 = (num != 0u);
+							this.GetSettingValue(settingKey, out settingValue, true);
+							weatherEnabled = (settingValue != 0u);
 						}
 						else
 						{
-							flag3 = this.mOptionsModel.IsWeatherEnabled(weather);
+							weatherEnabled = this.mOptionsModel.IsWeatherEnabled(weather);
 						}
-						SeasonDataToChange.mSnowEnabled = flag3;
+						SeasonDataToChange.mSnowEnabled = weatherEnabled;
 						break;
 					default:
 						continue;
 					}
-					this.mEnabledWeatherButtons[weather].Selected = flag3;
+					this.mEnabledWeatherButtons[weather].Selected = weatherEnabled;
 				}
 			}
 			if (GameUtils.IsInstalled(ProductVersion.EP7))
 			{
-				this.GetSettingValue(this.mOptionsModel.EnableLunarCycleKey, out num, fromDefault);
-				SeasonDataToChange.mLunarCycleEnabled = (num != 0u);
+				this.GetSettingValue(this.mOptionsModel.EnableLunarCycleKey, out settingValue, fromDefault);
+				SeasonDataToChange.mLunarCycleEnabled = (settingValue != 0u);
 				this.mLunarCycleRadioBtn.Selected = SeasonDataToChange.mLunarCycleEnabled;
-				this.GetSettingValue(this.mOptionsModel.LunarCycleLengthKey, out num, fromDefault);
-				SeasonDataToChange.mLunarCycleLength = (int)num;
+				this.GetSettingValue(this.mOptionsModel.LunarCycleLengthKey, out settingValue, fromDefault);
+				SeasonDataToChange.mLunarCycleLength = (int)settingValue;
 				this.mLunarCycleSldr.Value = SeasonDataToChange.mLunarCycleLength;
 				// The model's LunarCycle counts one lower than the slider and the stored length.
 				// When showing current values, the model wins over the setting. Example:
@@ -809,11 +809,11 @@ namespace Sims3.UI
 					SeasonDataToChange.mLunarCycleLength = this.mOptionsModel.LunarCycle + 1;
 					this.mLunarCycleSldr.Value = this.mOptionsModel.LunarCycle + 1;
 				}
-				this.GetSettingValue(this.mOptionsModel.EnableLunarPhaseKey, out num, fromDefault);
-				SeasonDataToChange.mLunarPhaseEnabled = (num != 0u);
+				this.GetSettingValue(this.mOptionsModel.EnableLunarPhaseKey, out settingValue, fromDefault);
+				SeasonDataToChange.mLunarPhaseEnabled = (settingValue != 0u);
 				this.mLunarPhaseRadioBtn.Selected = SeasonDataToChange.mLunarPhaseEnabled;
-				this.GetSettingValue(this.mOptionsModel.LunarPhaseLengthKey, out num, fromDefault);
-				SeasonDataToChange.mLunarPhaseVal = (int)num;
+				this.GetSettingValue(this.mOptionsModel.LunarPhaseLengthKey, out settingValue, fromDefault);
+				SeasonDataToChange.mLunarPhaseVal = (int)settingValue;
 				this.mLunarPhasesCbs.CurrentSelection = (uint)SeasonDataToChange.mLunarPhaseVal;
 			}
 			// After loading the current values into the old data, the pending data starts as an

@@ -234,23 +234,23 @@ namespace Sims3.UI
 			{
 				// One slider serves the child-equivalent stage of every species. The value goes to
 				// the field for mCurrentSpecies, and the default case covers Human.
-				uint num = (uint)slider.Value;
+				uint days = (uint)slider.Value;
 				switch (mCurrentSpecies)
 				{
 				case CASAgeGenderFlags.Cat:
-					mNewExtendedGamePlayData.mAgingStageLengthKitten = num;
+					mNewExtendedGamePlayData.mAgingStageLengthKitten = days;
 					break;
 				case CASAgeGenderFlags.Horse:
-					mNewExtendedGamePlayData.mAgingStageLengthFoal = num;
+					mNewExtendedGamePlayData.mAgingStageLengthFoal = days;
 					break;
 				default:
-					mNewExtendedGamePlayData.mAgingStageLengthChild = num;
+					mNewExtendedGamePlayData.mAgingStageLengthChild = days;
 					break;
 				case CASAgeGenderFlags.Dog:
-					mNewExtendedGamePlayData.mAgingStageLengthPuppy = num;
+					mNewExtendedGamePlayData.mAgingStageLengthPuppy = days;
 					break;
 				}
-				mAgingStageLengthChildText.Caption = mOptionsModel.GetSliderDays((int)num);
+				mAgingStageLengthChildText.Caption = mOptionsModel.GetSliderDays((int)days);
 				UpdateSimLifeSpanDesc();
 			}
 		}
@@ -284,23 +284,23 @@ namespace Sims3.UI
 			{
 				// Routed by species the same way as the child slider; Human falls to the default
 				// case.
-				uint num = (uint)slider.Value;
+				uint days = (uint)slider.Value;
 				switch (mCurrentSpecies)
 				{
 				case CASAgeGenderFlags.Cat:
-					mNewExtendedGamePlayData.mAgingStageLengthCatAdult = num;
+					mNewExtendedGamePlayData.mAgingStageLengthCatAdult = days;
 					break;
 				case CASAgeGenderFlags.Horse:
-					mNewExtendedGamePlayData.mAgingStageLengthHorseAdult = num;
+					mNewExtendedGamePlayData.mAgingStageLengthHorseAdult = days;
 					break;
 				default:
-					mNewExtendedGamePlayData.mAgingStageLengthAdult = num;
+					mNewExtendedGamePlayData.mAgingStageLengthAdult = days;
 					break;
 				case CASAgeGenderFlags.Dog:
-					mNewExtendedGamePlayData.mAgingStageLengthDogAdult = num;
+					mNewExtendedGamePlayData.mAgingStageLengthDogAdult = days;
 					break;
 				}
-				mAgingStageLengthAdultText.Caption = mOptionsModel.GetSliderDays((int)num);
+				mAgingStageLengthAdultText.Caption = mOptionsModel.GetSliderDays((int)days);
 				UpdateSimLifeSpanDesc();
 			}
 		}
@@ -312,23 +312,23 @@ namespace Sims3.UI
 			{
 				// Routed by species the same way as the child slider; Human falls to the default
 				// case.
-				uint num = (uint)slider.Value;
+				uint days = (uint)slider.Value;
 				switch (mCurrentSpecies)
 				{
 				case CASAgeGenderFlags.Cat:
-					mNewExtendedGamePlayData.mAgingStageLengthCatElderMinimum = num;
+					mNewExtendedGamePlayData.mAgingStageLengthCatElderMinimum = days;
 					break;
 				case CASAgeGenderFlags.Horse:
-					mNewExtendedGamePlayData.mAgingStageLengthHorseElderMinimum = num;
+					mNewExtendedGamePlayData.mAgingStageLengthHorseElderMinimum = days;
 					break;
 				default:
-					mNewExtendedGamePlayData.mAgingStageLengthElderMinimum = num;
+					mNewExtendedGamePlayData.mAgingStageLengthElderMinimum = days;
 					break;
 				case CASAgeGenderFlags.Dog:
-					mNewExtendedGamePlayData.mAgingStageLengthDogElderMinimum = num;
+					mNewExtendedGamePlayData.mAgingStageLengthDogElderMinimum = days;
 					break;
 				}
-				mAgingStageLengthElderMinimumText.Caption = mOptionsModel.GetSliderDays((int)num);
+				mAgingStageLengthElderMinimumText.Caption = mOptionsModel.GetSliderDays((int)days);
 				UpdateSimLifeSpanDesc();
 			}
 		}
@@ -367,78 +367,78 @@ namespace Sims3.UI
 		/// </summary>
 		private void UpdateSimLifeSpanDesc()
 		{
-			int num = 0;
+			int lifeSpan = 0;
 			switch (mCurrentSpecies)
 			{
 			case CASAgeGenderFlags.Cat:
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthKitten;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthCatAdult;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthCatElderMinimum;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthKitten;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthCatAdult;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthCatElderMinimum;
 				break;
 			case CASAgeGenderFlags.Horse:
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthFoal;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthHorseAdult;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthHorseElderMinimum;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthFoal;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthHorseAdult;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthHorseElderMinimum;
 				break;
 			case CASAgeGenderFlags.Dog:
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthPuppy;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthDogAdult;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthDogElderMinimum;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthPuppy;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthDogAdult;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthDogElderMinimum;
 				break;
 			default:
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthBaby;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthToddler;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthChild;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthTeen;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthYoungAdult;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthAdult;
-				num += (int)mNewExtendedGamePlayData.mAgingStageLengthElderMinimum;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthBaby;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthToddler;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthChild;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthTeen;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthYoungAdult;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthAdult;
+				lifeSpan += (int)mNewExtendedGamePlayData.mAgingStageLengthElderMinimum;
 				break;
 			}
-			mAgingIntervalDesc.Caption = mOptionsModel.LocalizeAgingIntervalDescCaption(num);
+			mAgingIntervalDesc.Caption = mOptionsModel.LocalizeAgingIntervalDescCaption(lifeSpan);
 		}
 
 		private void ReshreshAgeStageDescriptions()
 		{
 			// Human keeps this child caption. Each pet case replaces it with its own young-stage
 			// caption.
-			string text = "Ui/Caption/Options/ExtendedGameplay:AgingStageChild";
-			int num;
-			int num3;
-			int num5;
+			string childStageKey = "Ui/Caption/Options/ExtendedGameplay:AgingStageChild";
+			int childDays;
+			int adultDays;
+			int elderDays;
 			switch (mCurrentSpecies)
 			{
 			case CASAgeGenderFlags.Cat:
-				text = "Ui/Caption/Pets/Ages:Kitten";
-				num = (int)mNewExtendedGamePlayData.mAgingStageLengthKitten;
-				num3 = (int)mNewExtendedGamePlayData.mAgingStageLengthCatAdult;
-				num5 = (int)mNewExtendedGamePlayData.mAgingStageLengthCatElderMinimum;
+				childStageKey = "Ui/Caption/Pets/Ages:Kitten";
+				childDays = (int)mNewExtendedGamePlayData.mAgingStageLengthKitten;
+				adultDays = (int)mNewExtendedGamePlayData.mAgingStageLengthCatAdult;
+				elderDays = (int)mNewExtendedGamePlayData.mAgingStageLengthCatElderMinimum;
 				break;
 			case CASAgeGenderFlags.Horse:
-				text = "Ui/Caption/Pets/Ages:Foal";
-				num = (int)mNewExtendedGamePlayData.mAgingStageLengthFoal;
-				num3 = (int)mNewExtendedGamePlayData.mAgingStageLengthHorseAdult;
-				num5 = (int)mNewExtendedGamePlayData.mAgingStageLengthHorseElderMinimum;
+				childStageKey = "Ui/Caption/Pets/Ages:Foal";
+				childDays = (int)mNewExtendedGamePlayData.mAgingStageLengthFoal;
+				adultDays = (int)mNewExtendedGamePlayData.mAgingStageLengthHorseAdult;
+				elderDays = (int)mNewExtendedGamePlayData.mAgingStageLengthHorseElderMinimum;
 				break;
 			default:
-				num = (int)mNewExtendedGamePlayData.mAgingStageLengthChild;
-				num3 = (int)mNewExtendedGamePlayData.mAgingStageLengthAdult;
-				num5 = (int)mNewExtendedGamePlayData.mAgingStageLengthElderMinimum;
+				childDays = (int)mNewExtendedGamePlayData.mAgingStageLengthChild;
+				adultDays = (int)mNewExtendedGamePlayData.mAgingStageLengthAdult;
+				elderDays = (int)mNewExtendedGamePlayData.mAgingStageLengthElderMinimum;
 				break;
 			case CASAgeGenderFlags.Dog:
-				text = "Ui/Caption/Pets/Ages:Puppy";
-				num = (int)mNewExtendedGamePlayData.mAgingStageLengthPuppy;
-				num3 = (int)mNewExtendedGamePlayData.mAgingStageLengthDogAdult;
-				num5 = (int)mNewExtendedGamePlayData.mAgingStageLengthDogElderMinimum;
+				childStageKey = "Ui/Caption/Pets/Ages:Puppy";
+				childDays = (int)mNewExtendedGamePlayData.mAgingStageLengthPuppy;
+				adultDays = (int)mNewExtendedGamePlayData.mAgingStageLengthDogAdult;
+				elderDays = (int)mNewExtendedGamePlayData.mAgingStageLengthDogElderMinimum;
 				break;
 			}
-			mAgingStageLengthChildDesc.Caption = Responder.Instance.LocalizationModel.LocalizeString(text);
-			mAgingStageLengthChildText.Caption = mOptionsModel.GetSliderDays(num);
-			mAgingStageLengthAdultText.Caption = mOptionsModel.GetSliderDays(num3);
-			mAgingStageLengthElderMinimumText.Caption = mOptionsModel.GetSliderDays(num5);
-			mAgingStageLengthChildSlider.Value = num;
-			mAgingStageLengthAdultSlider.Value = num3;
-			mAgingStageLengthElderMinimumSlider.Value = num5;
+			mAgingStageLengthChildDesc.Caption = Responder.Instance.LocalizationModel.LocalizeString(childStageKey);
+			mAgingStageLengthChildText.Caption = mOptionsModel.GetSliderDays(childDays);
+			mAgingStageLengthAdultText.Caption = mOptionsModel.GetSliderDays(adultDays);
+			mAgingStageLengthElderMinimumText.Caption = mOptionsModel.GetSliderDays(elderDays);
+			mAgingStageLengthChildSlider.Value = childDays;
+			mAgingStageLengthAdultSlider.Value = adultDays;
+			mAgingStageLengthElderMinimumSlider.Value = elderDays;
 			if (mCurrentSpecies == CASAgeGenderFlags.Human)
 			{
 				mAgingStageLengthBabyText.Caption = mOptionsModel.GetSliderDays((int)mNewExtendedGamePlayData.mAgingStageLengthBaby);
@@ -456,11 +456,11 @@ namespace Sims3.UI
 				mAgingStageLengthToddlerText.Caption = string.Empty;
 				mAgingStageLengthTeenText.Caption = string.Empty;
 				mAgingStageLengthYoungAdultText.Caption = string.Empty;
-				int num7 = (int)mOptionsModel.MinAgingDays;
-				mAgingStageLengthBabySlider.Value = num7;
-				mAgingStageLengthToddlerSlider.Value = num7;
-				mAgingStageLengthTeenSlider.Value = num7;
-				mAgingStageLengthYoungAdultSlider.Value = num7;
+				int minDays = (int)mOptionsModel.MinAgingDays;
+				mAgingStageLengthBabySlider.Value = minDays;
+				mAgingStageLengthToddlerSlider.Value = minDays;
+				mAgingStageLengthTeenSlider.Value = minDays;
+				mAgingStageLengthYoungAdultSlider.Value = minDays;
 			}
 		}
 

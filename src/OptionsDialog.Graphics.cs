@@ -478,43 +478,43 @@ namespace Sims3.UI {
 					width = resolution.mWidth;
 					height = resolution.mHeight;
 					this.mResolutionMap[sizeCount] = listIndex;
-					string str = width.ToString() + " x " + height.ToString();
+					string resolutionText = width.ToString() + " x " + height.ToString();
 					float aspect = width / (float)height;
 					if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect4to3, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (4:3)";
+						resolutionText += " (4:3)";
 					}
 					else if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect5to3, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (5:3)";
+						resolutionText += " (5:3)";
 					}
 					else if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect5to4, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (5:4)";
+						resolutionText += " (5:4)";
 					}
 					else if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect16to9, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (16:9)";
+						resolutionText += " (16:9)";
 					}
 					else if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect16to10, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (16:10)";
+						resolutionText += " (16:10)";
 					}
 					else if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect25to16, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (25:16)";
+						resolutionText += " (25:16)";
 					}
 					else if (MathUtils.IsSimilar(aspect, OptionsDialog.kAspect85to48, OptionsDialog.kAspectRatioEpsilon))
 					{
-						str += " (85:48)";
+						resolutionText += " (85:48)";
 					}
 					// Sizes narrower than 1024 get an extra localized suffix appended after the
 					// aspect label.
 					if (width < 1024u)
 					{
-						str += this.Localize("Ui/Caption/Options:ResolutionStretched");
+						resolutionText += this.Localize("Ui/Caption/Options:ResolutionStretched");
 					}
-					this.mResolutionStrings[sizeCount] = str;
+					this.mResolutionStrings[sizeCount] = resolutionText;
 					this.mResolutionMenu.ValueList.Add(this.mResolutionStrings[sizeCount], null);
 					if (this.mResolution.mWidth == width && this.mResolution.mHeight == height)
 					{

@@ -696,7 +696,7 @@ namespace Sims3.UI
 			mKeepLoggedInButton.Selected = SocialFeaturesUIManager.IsAutoLoginSelected();
 			// An empty tooltip is written when the user is logged out or may log out, which clears
 			// any earlier reason text.
-			string text = "";
+			string logInTooltip = "";
 			if (!mbIsLoggedIn)
 			{
 				mLogInButton.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:LogIn", new object[0]);
@@ -708,25 +708,25 @@ namespace Sims3.UI
 			else
 			{
 				mUsernameText.Visible = true;
-				bool flag = Responder.Instance.OptionsModel.CanSaveGame();
-				bool flag2 = Responder.Instance.OptionsModel.IsInSaveGameState();
+				bool canSaveGame = Responder.Instance.OptionsModel.CanSaveGame();
+				bool inSaveGameState = Responder.Instance.OptionsModel.IsInSaveGameState();
 				mLogInButton.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:LogOut", new object[0]);
 				// While logged in, logging out is allowed only when the game can save. The tooltip
 				// says why it cannot: not in live mode, or busy while in a save-game state.
-				if (!flag)
+				if (!canSaveGame)
 				{
 					mLogInButton.Enabled = false;
-					if (!flag2)
+					if (!inSaveGameState)
 					{
-						text = Responder.Instance.LocalizationModel.LocalizeString("Ui/ToolTip/SocialFeatures:OnlyLogOutInLiveMode", new object[0]);
+						logInTooltip = Responder.Instance.LocalizationModel.LocalizeString("Ui/ToolTip/SocialFeatures:OnlyLogOutInLiveMode", new object[0]);
 					}
 					else
 					{
-						text = Responder.Instance.LocalizationModel.LocalizeString("Ui/ToolTip/SocialFeatures:OnlyLogOutWhenNotBusy", new object[0]);
+						logInTooltip = Responder.Instance.LocalizationModel.LocalizeString("Ui/ToolTip/SocialFeatures:OnlyLogOutWhenNotBusy", new object[0]);
 					}
 				}
 			}
-			mLogInButton.TooltipText = text;
+			mLogInButton.TooltipText = logInTooltip;
 			// Queued, so the avatar updates after this refresh returns and never before the button
 			// states are set.
 			Simulator.AddObject(new OneShotFunctionTask(UpdateAvatarNameAndImage));
@@ -772,21 +772,21 @@ namespace Sims3.UI
 		private void ShowPrivacyPolicy(object obj)
 		{
 			string locale = StringTable.GetLocale();
-			string[] array = locale.Split('-');
+			string[] localeParts = locale.Split('-');
 			// For Portuguese and Spanish the region part picks the page, and for other languages
 			// the language part does. Examples: "pt-BR" gives "BR", "es-MX" gives "MX", "en-US"
 			// gives "en". The locale needs both parts for pt and es.
-			bool flag = string.Compare(array[0], "pt") == 0 || 0 == string.Compare(array[0], "es");
-			string text;
-			if (flag)
+			bool usesRegion = string.Compare(localeParts[0], "pt") == 0 || 0 == string.Compare(localeParts[0], "es");
+			string pagePart;
+			if (usesRegion)
 			{
-				text = array[1];
+				pagePart = localeParts[1];
 			}
 			else
 			{
-				text = array[0];
+				pagePart = localeParts[0];
 			}
-			string url = "http://legal.example/legalapp/WEBPRIVACY/US/" + text + "/" + "PC" + "/";
+			string url = "http://legal.example/legalapp/WEBPRIVACY/US/" + pagePart + "/" + "PC" + "/";
 			OnlineFeatures.OverrideInGameBrowserUrl(url);
 			InGameBrowser.ShowWithoutNavigationButtons("SocialFeatures:PrivacyPolicy");
 		}
@@ -794,18 +794,18 @@ namespace Sims3.UI
 		private void TermsOfService(object obj)
 		{
 			string locale = StringTable.GetLocale();
-			string[] array = locale.Split('-');
-			bool flag = string.Compare(array[0], "pt") == 0 || 0 == string.Compare(array[0], "es");
-			string text;
-			if (flag)
+			string[] localeParts = locale.Split('-');
+			bool usesRegion = string.Compare(localeParts[0], "pt") == 0 || 0 == string.Compare(localeParts[0], "es");
+			string pagePart;
+			if (usesRegion)
 			{
-				text = array[1];
+				pagePart = localeParts[1];
 			}
 			else
 			{
-				text = array[0];
+				pagePart = localeParts[0];
 			}
-			string url = "http://legal.example/legalapp/WEBTERMS/US/" + text + "/" + "PC" + "/";
+			string url = "http://legal.example/legalapp/WEBTERMS/US/" + pagePart + "/" + "PC" + "/";
 			OnlineFeatures.OverrideInGameBrowserUrl(url);
 			InGameBrowser.ShowWithoutNavigationButtons("SocialFeatures:TermsOfService");
 		}
@@ -822,8 +822,8 @@ namespace Sims3.UI
 				locale = array[0] + "_" + array[1].ToUpper();
 				// The login token goes into the query string, so this page only opens while logged
 				// in. Otherwise a prompt to log in appears.
-				string text = "igPrivacySettings.html?locale=" + locale + "&encryptedLoginToken=" + loginToken;
-				OnlineFeatures.OverrideInGameBrowserUrlXroads(text);
+				string url = "igPrivacySettings.html?locale=" + locale + "&encryptedLoginToken=" + loginToken;
+				OnlineFeatures.OverrideInGameBrowserUrlXroads(url);
 				InGameBrowser.ShowWithoutNavigationButtons("SocialFeatures:PrivacySettings");
 			}
 			else
@@ -840,8 +840,8 @@ namespace Sims3.UI
 				string locale = StringTable.GetLocale();
 				string[] array = locale.Split('-');
 				locale = array[0] + "_" + array[1].ToUpper();
-				string text = "igFacebookLogin.html?locale=" + locale + "&encryptedLoginToken=" + loginToken;
-				OnlineFeatures.OverrideInGameBrowserUrlXroads(text);
+				string url = "igFacebookLogin.html?locale=" + locale + "&encryptedLoginToken=" + loginToken;
+				OnlineFeatures.OverrideInGameBrowserUrlXroads(url);
 				InGameBrowser.ShowWithoutNavigationButtons("SocialFeatures:FacebookSettings");
 			}
 			else
@@ -858,8 +858,8 @@ namespace Sims3.UI
 				string locale = StringTable.GetLocale();
 				string[] array = locale.Split('-');
 				locale = array[0] + "_" + array[1].ToUpper();
-				string text = "igTwitterLogin.html?locale=" + locale + "&encryptedLoginToken=" + loginToken;
-				OnlineFeatures.OverrideInGameBrowserUrlXroads(text);
+				string url = "igTwitterLogin.html?locale=" + locale + "&encryptedLoginToken=" + loginToken;
+				OnlineFeatures.OverrideInGameBrowserUrlXroads(url);
 				InGameBrowser.ShowWithoutNavigationButtons("SocialFeatures:TwitterSettings");
 			}
 			else
