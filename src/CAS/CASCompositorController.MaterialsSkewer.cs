@@ -183,39 +183,39 @@ namespace Sims3.UI.CAS
                 return;
             }
 
-            bool flag = false;
+            bool resetColorSelection = false;
             if (args.Data is Complate)
             {
                 Complate complate = args.Data as Complate;
-                int num = (int)(sender.ID - 77834u);
+                int slotIndex = (int)(sender.ID - 77834u);
                 // No sound plays when a material is dropped back onto the slot it was dragged
                 // from.
-                if (num != this.mDraggedPatternIndex)
+                if (slotIndex != this.mDraggedPatternIndex)
                 {
                     Audio.StartSound("ui_style_plop");
                 }
 
-                this.ApplyMaterial(complate, num, true, true);
+                this.ApplyMaterial(complate, slotIndex, true, true);
                 this.mDragType = CASCompositorController.DragType.Material;
                 // Only a material drop resets the colour selection. Colour drops keep the selected
                 // colour index.
-                flag = true;
+                resetColorSelection = true;
             }
             else if (args.Data is Color)
             {
                 Audio.StartSound("ui_style_plop");
-                int num2 = (int)(sender.ID - 77834u);
-                this.ApplyMaterial((Color)args.Data, num2, true, true);
+                int slotIndex = (int)(sender.ID - 77834u);
+                this.ApplyMaterial((Color)args.Data, slotIndex, true, true);
             }
             else if (args.Data is Color[])
             {
                 Audio.StartSound("ui_style_plop");
-                int num3 = (int)(sender.ID - 77834u);
-                this.ApplyMaterial((Color[])args.Data, num3, true, true);
+                int slotIndex = (int)(sender.ID - 77834u);
+                this.ApplyMaterial((Color[])args.Data, slotIndex, true, true);
             }
 
             this.SelectCurrentMaterialInBin();
-            this.RepopulateColors(flag);
+            this.RepopulateColors(resetColorSelection);
             return;
         }
 
@@ -292,16 +292,16 @@ namespace Sims3.UI.CAS
                 return;
             }
 
-            uint num = this.mClickedWin.ID - 77834u;
-            List<string> list = this.mMaterialsRedirector[(int)num];
+            uint slotIndex = this.mClickedWin.ID - 77834u;
+            List<string> slotKeys = this.mMaterialsRedirector[(int)slotIndex];
             // The first key in the redirector list stands for the slot. Every key in the list
             // holds an equal material.
-            string key = list[0];
+            string key = slotKeys[0];
             Complate complate = this.mCurrentPreset.Value[key];
             if (complate != null)
             {
                 Audio.StartSound("ui_style_pickup");
-                Window window = this.mMaterialsSkewerPatternWindow[(int)num];
+                Window window = this.mMaterialsSkewerPatternWindow[(int)slotIndex];
                 uint id = 0u;
                 // A material that has not been processed has no parts to composite yet, so it is
                 // processed before the cursor texture is built.
@@ -329,17 +329,17 @@ namespace Sims3.UI.CAS
                 // The slot index is recorded together with the owning object. Later, a drop onto
                 // an insertion mark checks that the object is still current before it treats the
                 // drop as a reorder.
-                int num2 = 0;
-                while (num2 < this.mMaterialsSkewerPatternWindow.Length)
+                int patternIndex = 0;
+                while (patternIndex < this.mMaterialsSkewerPatternWindow.Length)
                 {
-                    if (this.mMaterialsSkewerPatternWindow[num2] == window)
+                    if (this.mMaterialsSkewerPatternWindow[patternIndex] == window)
                     {
-                        this.mDraggedPatternIndex = num2;
+                        this.mDraggedPatternIndex = patternIndex;
                         this.mDraggedPatternObject = this.mCurrentDesignObject;
                         break;
                     }
 
-                    num2++;
+                    patternIndex++;
                 }
             }
 
@@ -501,28 +501,28 @@ namespace Sims3.UI.CAS
         }
 
         /// <summary>
-        /// True when any two non-empty slots hold the same material by SameComplate. num counts the
+        /// True when any two non-empty slots hold the same material by SameComplate. filledSlotCount counts the
         /// non-empty slots already seen and is compared against redirector indices, so empty slots
         /// are assumed to come after the filled ones.
         /// </summary>
         private bool IsCollapseable()
         {
-            int num = 0;
-            List<string>[] array = this.mMaterialsRedirector;
-            for (int i = 0; i < array.Length; i++)
+            int filledSlotCount = 0;
+            List<string>[] redirectors = this.mMaterialsRedirector;
+            for (int i = 0; i < redirectors.Length; i++)
             {
-                List<string> list = array[i];
-                if (list.Count != 0)
+                List<string> slotKeys = redirectors[i];
+                if (slotKeys.Count != 0)
                 {
-                    string key = list[0];
+                    string key = slotKeys[0];
                     Complate complate = this.mCurrentPreset.Value[key];
-                    int num2 = 0;
-                    while (num2 < num)
+                    int earlierSlot = 0;
+                    while (earlierSlot < filledSlotCount)
                     {
-                        List<string> list2 = this.mMaterialsRedirector[num2];
-                        if (list2.Count > 0)
+                        List<string> earlierSlotKeys = this.mMaterialsRedirector[earlierSlot];
+                        if (earlierSlotKeys.Count > 0)
                         {
-                            key = list2[0];
+                            key = earlierSlotKeys[0];
                             Complate complate2 = this.mCurrentPreset.Value[key];
                             if (CASCompositorController.SameComplate(complate, complate2))
                             {
@@ -530,10 +530,10 @@ namespace Sims3.UI.CAS
                             }
                         }
 
-                        num2++;
+                        earlierSlot++;
                     }
 
-                    num++;
+                    filledSlotCount++;
                 }
             }
 
@@ -548,26 +548,26 @@ namespace Sims3.UI.CAS
         private bool SetFilter(string newCategory)
         {
             int count = this.mMaterialComboBox.ValueList.Count;
-            int num = -1;
+            int selection = -1;
             for (int i = 0; i < count; i++)
             {
-                string text = this.mMaterialComboBox.EntryTags[i] as string;
-                if (newCategory == text)
+                string entryTag = this.mMaterialComboBox.EntryTags[i] as string;
+                if (newCategory == entryTag)
                 {
-                    num = i;
-                    this.mCurrentFilter = text;
+                    selection = i;
+                    this.mCurrentFilter = entryTag;
                 }
 
-                if (text == "Miscellaneous" && num == -1)
+                if (entryTag == "Miscellaneous" && selection == -1)
                 {
-                    num = i;
-                    this.mCurrentFilter = text;
+                    selection = i;
+                    this.mCurrentFilter = entryTag;
                 }
             }
 
-            if (num != -1)
+            if (selection != -1)
             {
-                this.mMaterialComboBox.CurrentSelection = (uint)num;
+                this.mMaterialComboBox.CurrentSelection = (uint)selection;
                 return true;
             }
 
@@ -582,10 +582,10 @@ namespace Sims3.UI.CAS
         private bool UpdateFilter()
         {
             bool result = false;
-            List<string> list = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern].Tag as List<string>;
-            if (list != null)
+            List<string> slotKeys = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern].Tag as List<string>;
+            if (slotKeys != null)
             {
-                if (list.Count > 0)
+                if (slotKeys.Count > 0)
                 {
                     if (this.mFilterButton.Selected)
                     {
@@ -593,7 +593,7 @@ namespace Sims3.UI.CAS
                         result = true;
                     }
 
-                    string key = list[0];
+                    string key = slotKeys[0];
                     Complate complate = this.mCurrentPreset.Value[key];
                     if (!this.PatternFitsFilter(complate.Category, false) && complate.Category != "Old" && this.SetFilter(complate.Category))
                     {
@@ -607,12 +607,12 @@ namespace Sims3.UI.CAS
 
         private void RepopulateColors(bool resetSelection)
         {
-            List<string> list = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern].Tag as List<string>;
-            if (list != null)
+            List<string> slotKeys = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern].Tag as List<string>;
+            if (slotKeys != null)
             {
-                if (list.Count > 0)
+                if (slotKeys.Count > 0)
                 {
-                    string key = list[0];
+                    string key = slotKeys[0];
                     Complate complate = this.mCurrentPreset.Value[key];
                     // mSavedColors keeps one entry for each pattern colour. Entry 0 is zeroed
                     // first, so a pattern with no colours still gives the picker black.
@@ -625,58 +625,58 @@ namespace Sims3.UI.CAS
 
                     ResourceKey.CreateUILayoutKey("ColorsGridItem", 0u);
                     this.mNumPatternColors = patternColors.Length;
-                    uint num = 0u;
+                    uint colorIndex = 0u;
                     if (this.mNumPatternColors > 0)
                     {
                         this.mColorsDragButton.Visible = true;
                         this.mTab3Button.Enabled = true;
                         this.mTab4Button.Enabled = true;
-                        while (num < 4u)
+                        while (colorIndex < 4u)
                         {
-                            this.mColorsPopupButton[(int)num].Enabled = true;
-                            Window window = this.mColorsPopupWindow[(int)num];
+                            this.mColorsPopupButton[(int)colorIndex].Enabled = true;
+                            Window window = this.mColorsPopupWindow[(int)colorIndex];
                             // Single-colour patterns use no popup swatches or brackets. Their one
                             // colour is shown only in thumbnail 0, in the else branch.
-                            if (num < this.mNumPatternColors && this.mNumPatternColors > 1)
+                            if (colorIndex < this.mNumPatternColors && this.mNumPatternColors > 1)
                             {
-                                this.mMultiColorsThumb[(int)num].ShadeColor = patternColors[(int)num];
-                                window.ShadeColor = patternColors[(int)num];
+                                this.mMultiColorsThumb[(int)colorIndex].ShadeColor = patternColors[(int)colorIndex];
+                                window.ShadeColor = patternColors[(int)colorIndex];
                                 if (this.mNumPatternColors > 1)
                                 {
-                                    this.mColorInsertionBrackets[(int)num].Visible = true;
+                                    this.mColorInsertionBrackets[(int)colorIndex].Visible = true;
                                 }
                                 else
                                 {
-                                    this.mColorInsertionBrackets[(int)num].Visible = false;
+                                    this.mColorInsertionBrackets[(int)colorIndex].Visible = false;
                                 }
                             }
                             else
                             {
                                 window.ShadeColor = new Color(0u);
-                                this.mColorsPopupButton[(int)num].Enabled = false;
+                                this.mColorsPopupButton[(int)colorIndex].Enabled = false;
                                 // The bracket just past the last colour marks where a new colour
                                 // could be inserted. Bracket 4 does the same job when all four
                                 // colours are used.
-                                if (num == this.mNumPatternColors && this.mNumPatternColors > 1)
+                                if (colorIndex == this.mNumPatternColors && this.mNumPatternColors > 1)
                                 {
-                                    this.mColorInsertionBrackets[(int)num].Visible = true;
+                                    this.mColorInsertionBrackets[(int)colorIndex].Visible = true;
                                 }
                                 else
                                 {
-                                    this.mColorInsertionBrackets[(int)num].Visible = false;
+                                    this.mColorInsertionBrackets[(int)colorIndex].Visible = false;
                                 }
 
-                                if (num == 0u)
+                                if (colorIndex == 0u)
                                 {
-                                    this.mMultiColorsThumb[(int)num].ShadeColor = patternColors[(int)num];
+                                    this.mMultiColorsThumb[(int)colorIndex].ShadeColor = patternColors[(int)colorIndex];
                                 }
                                 else
                                 {
-                                    this.mMultiColorsThumb[(int)num].ShadeColor = new Color(0u);
+                                    this.mMultiColorsThumb[(int)colorIndex].ShadeColor = new Color(0u);
                                 }
                             }
 
-                            num += 1u;
+                            colorIndex += 1u;
                         }
 
                         if (4 == this.mNumPatternColors)
@@ -695,15 +695,15 @@ namespace Sims3.UI.CAS
                     }
 
                     // With no colour selected, the picker shows the first colour.
-                    int num2 = this.SelectedColorIndex;
-                    if (num2 == -1)
+                    int pickerColorIndex = this.SelectedColorIndex;
+                    if (pickerColorIndex == -1)
                     {
-                        num2 = 0;
+                        pickerColorIndex = 0;
                     }
 
-                    this.mColorPickerColor = this.mSavedColors[num2];
-                    this.mMaterialsColorPicker.StartingColor = this.mSavedColors[num2];
-                    this.mMaterialsColorPicker.Color = this.mSavedColors[num2];
+                    this.mColorPickerColor = this.mSavedColors[pickerColorIndex];
+                    this.mMaterialsColorPicker.StartingColor = this.mSavedColors[pickerColorIndex];
+                    this.mMaterialsColorPicker.Color = this.mSavedColors[pickerColorIndex];
                     // Components run from 0 to 1 and are truncated after scaling, so 0.5 gives
                     // 127, shown as 7f in hex.
                     this.mMaterialsColorHex.Caption = string.Format("{0:x2}{1:x2}{2:x2}", (int)(this.mColorPickerColor.x * 255f), (int)(this.mColorPickerColor.y * 255f), (int)(this.mColorPickerColor.z * 255f));
@@ -715,13 +715,13 @@ namespace Sims3.UI.CAS
             }
 
             // Reached when the slot has no material. All colour swatches are cleared and disabled.
-            uint num3;
-            for (num3 = 0u; num3 < 4u; num3 += 1u)
+            uint swatchIndex;
+            for (swatchIndex = 0u; swatchIndex < 4u; swatchIndex += 1u)
             {
-                this.mColorsPopupButton[(int)num3].Enabled = false;
-                this.mColorsPopupWindow[(int)num3].ShadeColor = new Color(0u);
-                this.mColorInsertionBrackets[(int)num3].Visible = false;
-                this.mMultiColorsThumb[(int)num3].ShadeColor = new Color(0u);
+                this.mColorsPopupButton[(int)swatchIndex].Enabled = false;
+                this.mColorsPopupWindow[(int)swatchIndex].ShadeColor = new Color(0u);
+                this.mColorInsertionBrackets[(int)swatchIndex].Visible = false;
+                this.mMultiColorsThumb[(int)swatchIndex].ShadeColor = new Color(0u);
             }
 
             this.SelectedColorIndex = -1;
@@ -740,12 +740,12 @@ namespace Sims3.UI.CAS
         /// </summary>
         private void SelectCurrentMaterialInBin(bool changeTemp)
         {
-            List<string> list = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern].Tag as List<string>;
-            if (list != null)
+            List<string> slotKeys = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern].Tag as List<string>;
+            if (slotKeys != null)
             {
-                if (list.Count > 0)
+                if (slotKeys.Count > 0)
                 {
-                    string key = list[0];
+                    string key = slotKeys[0];
                     Complate complate = this.mCurrentPreset.Value[key];
                     if (complate != null)
                     {
@@ -753,24 +753,24 @@ namespace Sims3.UI.CAS
                         {
                             int columnCount = this.mMaterialsWindowGrid.InternalGrid.ColumnCount;
                             int rowCount = this.mMaterialsWindowGrid.InternalGrid.RowCount;
-                            int num = 0;
-                            while (num < columnCount)
+                            int column = 0;
+                            while (column < columnCount)
                             {
-                                int num2 = 0;
-                                while (num2 < rowCount)
+                                int row = 0;
+                                while (row < rowCount)
                                 {
-                                    object obj = this.mMaterialsWindowGrid.InternalGrid.CellTags[num, num2];
-                                    Complate complate2 = obj as Complate;
+                                    object cellTag = this.mMaterialsWindowGrid.InternalGrid.CellTags[column, row];
+                                    Complate complate2 = cellTag as Complate;
                                     // Cells may hold a color preset key instead of a material.
                                     // Such cells are converted for comparison. Trash and share
                                     // apply only to user presets, and in Favorites sharing is
                                     // further limited by content type.
-                                    if (complate2 == null && obj is ResourceKey)
+                                    if (complate2 == null && cellTag is ResourceKey)
                                     {
-                                        ResourceKey key2 = (ResourceKey)obj;
+                                        ResourceKey key2 = (ResourceKey)cellTag;
                                         ColorInfo key3 = ColorInfo.FromResourceKey(key2);
                                         complate2 = CompositorUtil.ColorInfoToComplate(key3);
-                                        this.mMaterialsTrashButton.Enabled = ObjectDesigner.IsUserColorInfoPreset((ResourceKey)obj);
+                                        this.mMaterialsTrashButton.Enabled = ObjectDesigner.IsUserColorInfoPreset((ResourceKey)cellTag);
                                         this.mMaterialsShareButton.Enabled = this.mMaterialsTrashButton.Enabled;
                                         if (this.mMaterialsShareButton.Enabled && this.mCurrentFilter == "Favorite" && key3.FavoriteContentType != 4u)
                                         {
@@ -785,7 +785,7 @@ namespace Sims3.UI.CAS
 
                                     if (complate2 != null && CASCompositorController.SameComplate(complate2, complate))
                                     {
-                                        this.mMaterialsWindowGrid.InternalGrid.SetSelection(num, num2);
+                                        this.mMaterialsWindowGrid.InternalGrid.SetSelection(column, row);
                                         this.mMaterialsWindowGrid.RemoveTempItem();
                                         // Scrolling to the item happens only when the bin window
                                         // is hidden.
@@ -796,7 +796,7 @@ namespace Sims3.UI.CAS
                                             this.mMaterialsFavoriteButton.Enabled = false;
                                         }
 
-                                        WindowBase cellWindow = this.mMaterialsWindowGrid.InternalGrid.GetCellWindow(num, num2);
+                                        WindowBase cellWindow = this.mMaterialsWindowGrid.InternalGrid.GetCellWindow(column, row);
                                         if (cellWindow != null)
                                         {
                                             CustomContentIcon customContentIcon = cellWindow.GetChildByID(34u, false) as CustomContentIcon;
@@ -809,10 +809,10 @@ namespace Sims3.UI.CAS
                                         return;
                                     }
 
-                                    num2++;
+                                    row++;
                                 }
 
-                                num++;
+                                column++;
                             }
 
                             if (changeTemp)
@@ -859,13 +859,13 @@ namespace Sims3.UI.CAS
                 WindowBase windowByExportID = UIManager.LoadLayout(resourceKey).GetWindowByExportID(1);
                 WindowBase childByID = windowByExportID.GetChildByID(35u, false);
                 childByID.Visible = true;
-                Window window = windowByExportID.GetChildByID(32u, false) as Window;
-                window.ShadeColor = new Color(2164260863u);
-                ImageDrawable imageDrawable = window.Drawable as ImageDrawable;
-                Window window2 = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern];
-                ImageDrawable imageDrawable2 = window2.Drawable as ImageDrawable;
+                Window thumbWindow = windowByExportID.GetChildByID(32u, false) as Window;
+                thumbWindow.ShadeColor = new Color(2164260863u);
+                ImageDrawable imageDrawable = thumbWindow.Drawable as ImageDrawable;
+                Window slotWindow = this.mMaterialsSkewerPatternWindow[this.MaterialSkewerSelectedPattern];
+                ImageDrawable imageDrawable2 = slotWindow.Drawable as ImageDrawable;
                 imageDrawable.Image = imageDrawable2.Image;
-                window.Invalidate();
+                thumbWindow.Invalidate();
                 this.mMaterialsNoContentText.Visible = false;
                 this.mMaterialsWindowGrid.AddTempItem(new ItemGridCellItem(windowByExportID, null));
             }
@@ -893,11 +893,11 @@ namespace Sims3.UI.CAS
             }
             else
             {
-                int num = complateA.Variables.Length;
-                result = num == complateB.Variables.Length;
+                int variableCount = complateA.Variables.Length;
+                result = variableCount == complateB.Variables.Length;
                 if (result)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < variableCount; i++)
                     {
                         if (complateA.Variables[i].Type != complateB.Variables[i].Type)
                         {
@@ -911,47 +911,47 @@ namespace Sims3.UI.CAS
 
                         if (complateA.Variables[i].Type == "float")
                         {
-                            float num2 = float.Parse(complateA.Variables[i].Value);
-                            if (num2 < 0f)
+                            float valueA = float.Parse(complateA.Variables[i].Value);
+                            if (valueA < 0f)
                             {
-                                num2 = 1f + num2;
+                                valueA = 1f + valueA;
                             }
 
-                            float num3 = float.Parse(complateB.Variables[i].Value);
-                            if (num3 < 0f)
+                            float valueB = float.Parse(complateB.Variables[i].Value);
+                            if (valueB < 0f)
                             {
-                                num3 = 1f + num3;
+                                valueB = 1f + valueB;
                             }
 
-                            float num4 = num2 - num3;
-                            if (Math.Abs(num4) > 0.005)
+                            float difference = valueA - valueB;
+                            if (Math.Abs(difference) > 0.005)
                             {
                                 return false;
                             }
                         }
                         else if (complateA.Variables[i].Type == "color")
                         {
-                            string[] array = complateA.Variables[i].Value.Split(new char[]
+                            string[] components = complateA.Variables[i].Value.Split(new char[]
                             {
                                 ','
                             });
-                            Vector3 vector = new Vector3(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
-                            array = complateB.Variables[i].Value.Split(new char[]
+                            Vector3 colorA = new Vector3(float.Parse(components[0]), float.Parse(components[1]), float.Parse(components[2]));
+                            components = complateB.Variables[i].Value.Split(new char[]
                             {
                                 ','
                             });
-                            Vector3 vector2 = new Vector3(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
-                            if (Math.Abs(vector.x - vector2.x) > 0.005)
+                            Vector3 colorB = new Vector3(float.Parse(components[0]), float.Parse(components[1]), float.Parse(components[2]));
+                            if (Math.Abs(colorA.x - colorB.x) > 0.005)
                             {
                                 return false;
                             }
 
-                            if (Math.Abs(vector.y - vector2.y) > 0.005)
+                            if (Math.Abs(colorA.y - colorB.y) > 0.005)
                             {
                                 return false;
                             }
 
-                            if (Math.Abs(vector.z - vector2.z) > 0.005)
+                            if (Math.Abs(colorA.z - colorB.z) > 0.005)
                             {
                                 return false;
                             }
@@ -1001,11 +1001,11 @@ namespace Sims3.UI.CAS
 
         private bool ValidVariable(string testString)
         {
-            string[] array = this.kMaterialVariableNames;
-            for (int i = 0; i < array.Length; i++)
+            string[] variableNames = this.kMaterialVariableNames;
+            for (int i = 0; i < variableNames.Length; i++)
             {
-                string text = array[i];
-                if (testString == text)
+                string variableName = variableNames[i];
+                if (testString == variableName)
                 {
                     return true;
                 }
@@ -1062,18 +1062,18 @@ namespace Sims3.UI.CAS
 
             Audio.StartSound("ui_style_plop");
             // Insertion marks have their own ID base. Mark n sits before slot n.
-            int num = (int)(sender.ID - 78081u);
+            int insertionIndex = (int)(sender.ID - 78081u);
             // This is a reorder only when the drag came from a slot of the current object. Slots
             // between the source and the mark shift by one toward the source, and the dragged
             // material fills the freed slot. Moving slot 0 to mark 3 gives slots 1 and 2 moving
             // into 0 and 1, and the material landing in 2.
             if (this.mDraggedPatternIndex != -1 && this.mDraggedPatternObject.MatchesCurrent())
             {
-                if (this.mDraggedPatternIndex < num)
+                if (this.mDraggedPatternIndex < insertionIndex)
                 {
-                    for (int i = this.mDraggedPatternIndex; i < num; i++)
+                    for (int i = this.mDraggedPatternIndex; i < insertionIndex; i++)
                     {
-                        if (i == num - 1)
+                        if (i == insertionIndex - 1)
                         {
                             foreach (string key in this.mMaterialsRedirector[i])
                             {
@@ -1097,11 +1097,11 @@ namespace Sims3.UI.CAS
                     this.mCurrentDesignObject.CommitPreset(this.mCurrentPreset, true);
                     this.UpdateMaterialSkewerThumbnails();
                 }
-                else if (this.mDraggedPatternIndex > num)
+                else if (this.mDraggedPatternIndex > insertionIndex)
                 {
-                    for (int j = this.mDraggedPatternIndex; j >= num; j--)
+                    for (int j = this.mDraggedPatternIndex; j >= insertionIndex; j--)
                     {
-                        if (j == num)
+                        if (j == insertionIndex)
                         {
                             foreach (string key3 in this.mMaterialsRedirector[j])
                             {
@@ -1131,9 +1131,9 @@ namespace Sims3.UI.CAS
                 // redirector.
                 int numPatternsInPart = CompositorUtil.GetNumPatternsInPart(this.mCurrentPreset);
                 numPatternsInPart = Math.Min(numPatternsInPart, this.kMaterialVariableNames.Length);
-                for (int k = numPatternsInPart - 1; k >= num; k--)
+                for (int k = numPatternsInPart - 1; k >= insertionIndex; k--)
                 {
-                    if (k == num)
+                    if (k == insertionIndex)
                     {
                         foreach (string key5 in this.mMaterialsRedirector[k])
                         {
