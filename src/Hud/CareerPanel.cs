@@ -321,8 +321,8 @@ namespace Sims3.UI.Hud
              // The start-time text uses the wage text's colour as its normal colour and its own
              // layout colour as the alert colour for missed work.
              mStartTimeRegularColor = mHourWagesText.TextColor;
-             Text text = mCareerInfoWindow.GetChildByID((uint)ControlIDs.TextTimeTillWork, true) as Text;
-             mStartTimeAlertColor = text.TextColor;
+             Text timeTillWorkText = mCareerInfoWindow.GetChildByID((uint)ControlIDs.TextTimeTillWork, true) as Text;
+             mStartTimeAlertColor = timeTillWorkText.TextColor;
              mDaysOfTheWeekTooltipMask = mCareerInfoWindow.GetChildByID((uint)ControlIDs.DaysToWorkTooltipMask, true);
              mActiveCareerPanel = GetChildByID((uint)ControlIDs.ActiveCareerPanel, false) as ActiveCareerPanel;
              mJobTrackerButton = GetChildByID((uint)ControlIDs.ButtonJobTracker, true) as Button;
@@ -392,13 +392,13 @@ namespace Sims3.UI.Hud
             Window window = layout.GetWindowByExportID(1) as Window;
             if (window != null)
             {
-                for (uint num = 0u; num < 7u; num++)
+                for (uint factorIndex = 0u; factorIndex < 7u; factorIndex++)
                 {
                     // Child IDs 2 through 8 of the tooltip layout hold the seven factor images in
                     // order, matching FactorTooltipImageStart and FactorTooltipImageEnd.
-                    Window window2 = window.GetChildByID(2u + num, true) as Window;
-                    ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
-                    mFactorImages[num] = imageDrawable.Image;
+                    Window factorWindow = window.GetChildByID(2u + factorIndex, true) as Window;
+                    ImageDrawable imageDrawable = factorWindow.Drawable as ImageDrawable;
+                    mFactorImages[factorIndex] = imageDrawable.Image;
                 }
             }
             // The layout is only read for its images, so it is shut down and disposed right after
@@ -545,21 +545,21 @@ namespace Sims3.UI.Hud
             // OnArrowFade signals by clearing mbArrowAnimationStarted.
             if (!mbArrowAnimationStarted)
             {
-                uint num = 0u;
+                uint arrowId = 0u;
                 if (performanceValue > mPreviousPerformancValue)
                 {
-                    num = (uint)ControlIDs.LevelUpArrow;
+                    arrowId = (uint)ControlIDs.LevelUpArrow;
                 }
                 else if (performanceValue < mPreviousPerformancValue)
                 {
-                    num = (uint)ControlIDs.LevelDownArrow;
+                    arrowId = (uint)ControlIDs.LevelDownArrow;
                 }
                 // Arrows are shown only for a real change and only when animation is allowed;
                 // callers turn it off while repainting the panel so a redraw does not look like a
                 // performance change.
-                if (num != 0u && mbShowArrowAnimation)
+                if (arrowId != 0u && mbShowArrowAnimation)
                 {
-                    if (num == (uint)ControlIDs.LevelUpArrow)
+                    if (arrowId == (uint)ControlIDs.LevelUpArrow)
                     {
                         mProgressUpArrowFadeEffect.Duration = mArrowFadeDuration;
                         mProgressUpArrow.Visible = true;
@@ -684,7 +684,7 @@ namespace Sims3.UI.Hud
         {
             // Career history is enabled when there are past careers or the sim has graduated,
             // since graduation adds its own history row.
-            int num = mHudModel.CareerHistoryEntries.Count + (GraduationTypeUtils.IsTypeGraduated(mHudModel.GraduationType) ? 1 : 0);
+            int historyEntryCount = mHudModel.CareerHistoryEntries.Count + (GraduationTypeUtils.IsTypeGraduated(mHudModel.GraduationType) ? 1 : 0);
             ISimDescription simDescription = mHudModel.GetSimDescription();
             // Child and teen sims get the school tab even when no school is set.
             if (mHudModel.CurrentSchool != null || (simDescription != null && (simDescription.Child || simDescription.Teen)))
@@ -776,7 +776,7 @@ namespace Sims3.UI.Hud
             // Degree history is enabled only when EP9 is installed and there is at least one
             // degree entry.
             mButtonDegreeHistory.Enabled = (GameUtils.IsInstalled(ProductVersion.EP9) ? (mHudModel.DegreeHistoryEntries.Count != 0) : false);
-            if (num > 0)
+            if (historyEntryCount > 0)
             {
                 mButtonCareerHistoryInfo.Enabled = true;
             }
@@ -909,24 +909,24 @@ namespace Sims3.UI.Hud
                 if (showRetiredCareerUI)
                 {
                     mHourWagesText.Visible = true;
-                    int num = occupationEntry.PensionAmount();
-                    int num2 = occupationEntry.PensionPayDaysInAWeek();
+                    int pension = occupationEntry.PensionAmount();
+                    int payDaysPerWeek = occupationEntry.PensionPayDaysInAWeek();
                     // A pension paid every day shows the daily amount; otherwise the amount is
                     // multiplied by the pay days to show a weekly total, for example 50 paid on 3
                     // days shows 150 a week.
-                    if (num2 == 7)
+                    if (payDaysPerWeek == 7)
                     {
                         mHourWagesText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Services/Price:Recurring", new object[]
 					{
-						num
+						pension
 					});
                     }
                     else
                     {
-                        num *= num2;
+                        pension *= payDaysPerWeek;
                         mHourWagesText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Services/Price:WeeklyRecurring", new object[]
 					{
-						num
+						pension
 					});
                     }
                     mButtonGoToWork.Visible = false;
@@ -941,10 +941,10 @@ namespace Sims3.UI.Hud
                     mButtonGoToWork.Visible = false;
                     mWorkHoursText.Visible = false;
                     EmptyDaysOfWeek();
-                    Text text = mCareerInfoWindow.GetChildByID((uint)ControlIDs.TextTimeTillWork, true) as Text;
-                    if (text != null)
+                    Text timeTillWorkText = mCareerInfoWindow.GetChildByID((uint)ControlIDs.TextTimeTillWork, true) as Text;
+                    if (timeTillWorkText != null)
                     {
-                        text.Visible = false;
+                        timeTillWorkText.Visible = false;
                     }
                 }
                 else
@@ -1016,25 +1016,25 @@ namespace Sims3.UI.Hud
                     if (GameUtils.IsUniversityWorld())
                     {
                         mUnemployedText.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:TermOverAcademicCareer", new object[0]);
-                        Text text2 = mUnemployedText.GetChildByID((uint)ControlIDs.TextUnemployedDescription, true) as Text;
-                        if (text2 != null)
+                        Text descriptionText = mUnemployedText.GetChildByID((uint)ControlIDs.TextUnemployedDescription, true) as Text;
+                        if (descriptionText != null)
                         {
-                            text2.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:TermOverDescription", new object[0]);
+                            descriptionText.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:TermOverDescription", new object[0]);
                         }
                     }
                     else
                     {
                         mUnemployedText.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:Unemployed", new object[0]);
-                        Text text2 = mUnemployedText.GetChildByID((uint)ControlIDs.TextUnemployedDescription, true) as Text;
-                        if (text2 != null)
+                        Text descriptionText = mUnemployedText.GetChildByID((uint)ControlIDs.TextUnemployedDescription, true) as Text;
+                        if (descriptionText != null)
                         {
                             if (GameUtils.IsFutureWorld())
                             {
-                                text2.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:UnemployedDescription_Future", new object[0]);
+                                descriptionText.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:UnemployedDescription_Future", new object[0]);
                             }
                             else
                             {
-                                text2.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:UnemployedDescription", new object[0]);
+                                descriptionText.Caption = Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HUD/CareerPanel:UnemployedDescription", new object[0]);
                             }
                         }
                     }
@@ -1168,13 +1168,13 @@ namespace Sims3.UI.Hud
                         if (window != null)
                         {
                             mDegreeItemGrid.AddItem(new ItemGridCellItem(window, null));
-                            Window window2 = window.GetChildByID(2u, true) as Window;
-                            ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                            Window iconWindow = window.GetChildByID(2u, true) as Window;
+                            ImageDrawable imageDrawable = iconWindow.Drawable as ImageDrawable;
                             ResourceKey resourceKey2 = ResourceKey.CreatePNGKey(current.DegreeIcon, 0u);
                             imageDrawable.Image = UIManager.LoadUIImage(resourceKey2);
-                            window2.Invalidate();
-                            Text text = window.GetChildByID(3u, true) as Text;
-                            text.Caption = current.DegreeName;
+                            iconWindow.Invalidate();
+                            Text captionText = window.GetChildByID(3u, true) as Text;
+                            captionText.Caption = current.DegreeName;
                             FillBarController fillBarController = window.GetChildByID(152636179u, true) as FillBarController;
                             // The degree bar runs from 0 to 1, so Progress is a fraction of the
                             // degree.
@@ -1183,12 +1183,12 @@ namespace Sims3.UI.Hud
                             if (current.IsDegreeCompleted)
                             {
                                 fillBarController.MainColor = kFinishedDegreeProgressBarColor;
-                                Window window3 = window.GetChildByID(242308608u, true) as Window;
-                                window3.ShadeColor = kFinishedDegreeBackgroundColor;
-                                window3 = (window.GetChildByID(242308832u, true) as Window);
-                                window3.ShadeColor = kFinishedDegreeHeaderColor;
-                                window3 = (window.GetChildByID(7u, true) as Window);
-                                window3.ShadeColor = kFinishedDegreeForgroundColor;
+                                Window shadedWindow = window.GetChildByID(242308608u, true) as Window;
+                                shadedWindow.ShadeColor = kFinishedDegreeBackgroundColor;
+                                shadedWindow = (window.GetChildByID(242308832u, true) as Window);
+                                shadedWindow.ShadeColor = kFinishedDegreeHeaderColor;
+                                shadedWindow = (window.GetChildByID(7u, true) as Window);
+                                shadedWindow.ShadeColor = kFinishedDegreeForgroundColor;
                             }
                             fillBarController.Value = progress;
                             WindowBase childByID = fillBarController.GetChildByID(245939296u, true);
@@ -1214,8 +1214,8 @@ namespace Sims3.UI.Hud
 								});
                                 }
                             }
-                            text = (window.GetChildByID(4u, true) as Text);
-                            text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/School:Grade" + current.CurrentGpaAsString, new object[0]);
+                            captionText = (window.GetChildByID(4u, true) as Text);
+                            captionText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/School:Grade" + current.CurrentGpaAsString, new object[0]);
                             window.CreateTooltipCallbackFunction = CreateDegreeTooltip;
                             // The tag carries the degree entry for CreateDegreeTooltip, which
                             // reads it back from the grid cell under the mouse.
@@ -1249,26 +1249,26 @@ namespace Sims3.UI.Hud
                     {
                         ISimDescription simDescription = mHudModel.GetSimDescription();
                         string careerPanelIconName;
-                        string text;
+                        string historyCaption;
                         if (simDescription.HasGraduatedBoardingSchool)
                         {
                             careerPanelIconName = simDescription.BoardingSchoolCareerPanelIconName;
-                            text = simDescription.BoardingSchoolCareerPanelText;
+                            historyCaption = simDescription.BoardingSchoolCareerPanelText;
                         }
                         else
                         {
                             careerPanelIconName = "w_simple_school_career_s";
-                            text = simDescription.AlmaMaterName + "\n" + Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HudCareer/CareerHistory:" + graduationType.ToString(), new object[0]);
+                            historyCaption = simDescription.AlmaMaterName + "\n" + Responder.Instance.LocalizationModel.LocalizeString(simDescription.IsFemale, "Ui/Caption/HudCareer/CareerHistory:" + graduationType.ToString(), new object[0]);
                         }
-                        Window window2 = window.GetChildByID(2u, true) as Window;
-                        ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                        Window iconWindow = window.GetChildByID(2u, true) as Window;
+                        ImageDrawable imageDrawable = iconWindow.Drawable as ImageDrawable;
                         ResourceKey resourceKey2 = ResourceKey.CreatePNGKey(careerPanelIconName, 0u);
                         imageDrawable.Image = UIManager.LoadUIImage(resourceKey2);
-                        window2.Invalidate();
-                        Text text2 = window.GetChildByID(3u, true) as Text;
-                        text2.Caption = text;
-                        window2 = (window.GetChildByID(7u, true) as Window);
-                        window2.Visible = false;
+                        iconWindow.Invalidate();
+                        Text captionText = window.GetChildByID(3u, true) as Text;
+                        captionText.Caption = historyCaption;
+                        iconWindow = (window.GetChildByID(7u, true) as Window);
+                        iconWindow.Visible = false;
                         mHistoryItemGrid.AddItem(new ItemGridCellItem(window, null));
                     }
                 }
@@ -1286,14 +1286,14 @@ namespace Sims3.UI.Hud
                         Window window = layout.GetWindowByExportID(1) as Window;
                         if (window != null)
                         {
-                            Window window3 = window.GetChildByID(2u, true) as Window;
-                            ImageDrawable imageDrawable2 = window3.Drawable as ImageDrawable;
+                            Window iconWindow = window.GetChildByID(2u, true) as Window;
+                            ImageDrawable imageDrawable2 = iconWindow.Drawable as ImageDrawable;
                             ResourceKey resourceKey4 = ResourceKey.CreatePNGKey(current.CareerIcon, 0u);
                             imageDrawable2.Image = UIManager.LoadUIImage(resourceKey4);
-                            window3.Invalidate();
-                            Text text3 = window.GetChildByID(3u, true) as Text;
-                            text3.Caption = current.CurLevelJobTitle;
-                            text3 = (window.GetChildByID(4u, true) as Text);
+                            iconWindow.Invalidate();
+                            Text fieldText = window.GetChildByID(3u, true) as Text;
+                            fieldText.Caption = current.CurLevelJobTitle;
+                            fieldText = (window.GetChildByID(4u, true) as Text);
                             string localizeKey = "Ui/Caption/CareerSelection:Pay";
                             if (current.IsActive)
                             {
@@ -1303,24 +1303,24 @@ namespace Sims3.UI.Hud
                             }
                             if (!string.IsNullOrEmpty(localizeKey))
                             {
-                                text3.Caption = Responder.Instance.LocalizationModel.LocalizeString(localizeKey, new object[]
+                                fieldText.Caption = Responder.Instance.LocalizationModel.LocalizeString(localizeKey, new object[]
 						{
 							current.PayPerHourOrStipend
 						});
                             }
-                            text3 = (window.GetChildByID(6u, true) as Text);
-                            text3.Caption = current.CareerLevel.ToString();
-                            text3 = (window.GetChildByID(5u, true) as Text);
+                            fieldText = (window.GetChildByID(6u, true) as Text);
+                            fieldText.Caption = current.CareerLevel.ToString();
+                            fieldText = (window.GetChildByID(5u, true) as Text);
                             // A null or "Base" branch has no branch name, so the branch background
                             // is hidden instead.
                             if (current.CurLevelBranchName != null && !current.CurLevelBranchName.Equals("Base"))
                             {
-                                text3.Caption = Responder.Instance.LocalizationModel.LocalizeString("Gameplay/Excel/Careers/CareerList:" + current.CurLevelBranchName, new object[0]);
+                                fieldText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Gameplay/Excel/Careers/CareerList:" + current.CurLevelBranchName, new object[0]);
                             }
                             else
                             {
-                                window3 = (window.GetChildByID(7u, true) as Window);
-                                window3.Visible = false;
+                                iconWindow = (window.GetChildByID(7u, true) as Window);
+                                iconWindow.Visible = false;
                             }
                             mHistoryItemGrid.AddItem(new ItemGridCellItem(window, null));
                         }
@@ -1341,16 +1341,16 @@ namespace Sims3.UI.Hud
                     Window window = layout.GetWindowByExportID(1) as Window;
                     if (window != null)
                     {
-                        Text text = window.GetChildByID(2u, true) as Text;
-                        if (text != null)
+                        Text factorText = window.GetChildByID(2u, true) as Text;
+                        if (factorText != null)
                         {
-                            text.TooltipText = factors[i].PerformanceDescription;
-                            text.Caption = factors[i].PerformanceName;
-                            text.Tag = factors[i].PerformanceValue;
+                            factorText.TooltipText = factors[i].PerformanceDescription;
+                            factorText.Caption = factors[i].PerformanceName;
+                            factorText.Tag = factors[i].PerformanceValue;
                         }
-                        Window window2 = window.GetChildByID(3u, true) as Window;
-                        text.Tag = factors[i].PerformanceValue;
-                        ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                        Window factorImageWindow = window.GetChildByID(3u, true) as Window;
+                        factorText.Tag = factors[i].PerformanceValue;
+                        ImageDrawable imageDrawable = factorImageWindow.Drawable as ImageDrawable;
                         // Factor images are indexed by PerformanceValue + 3, so values must lie in
                         // -3..3 to hit the seven slots loaded by LoadFactorImages; for example a
                         // value of -3 picks slot 0 and 3 picks slot 6.
@@ -1424,16 +1424,16 @@ namespace Sims3.UI.Hud
         {
             // Day text IDs run from Sunday to Saturday as consecutive values after
             // DaysToWorkTooltipMask.
-            for (uint num = 106061633u; num <= 106061639u; num += 1u)
+            for (uint dayTextId = 106061633u; dayTextId <= 106061639u; dayTextId += 1u)
             {
-                Text text = mCareerInfoWindow.GetChildByID(num, true) as Text;
-                text.Visible = false;
+                Text dayText = mCareerInfoWindow.GetChildByID(dayTextId, true) as Text;
+                dayText.Visible = false;
             }
             // Holiday image IDs run from Sunday to Saturday as consecutive values after
             // HolidayImageStart.
-            for (uint num2 = 106061681u; num2 <= 106061687u; num2 += 1u)
+            for (uint holidayImageId = 106061681u; holidayImageId <= 106061687u; holidayImageId += 1u)
             {
-                WindowBase childByID = mCareerInfoWindow.GetChildByID(num2, true);
+                WindowBase childByID = mCareerInfoWindow.GetChildByID(holidayImageId, true);
                 childByID.Visible = false;
             }
         }
@@ -1442,28 +1442,28 @@ namespace Sims3.UI.Hud
         {
             // Every day is reset to the regular colour first, so only the days named in the
             // strings below end up highlighted.
-            for (uint num = 106061633u; num <= 106061639u; num += 1u)
+            for (uint dayTextId = 106061633u; dayTextId <= 106061639u; dayTextId += 1u)
             {
-                Text text = mCareerInfoWindow.GetChildByID(num, true) as Text;
-                text.TextColor = kTextRegularColor;
-                text.AutoSize(false);
-                text.Visible = true;
+                Text dayText = mCareerInfoWindow.GetChildByID(dayTextId, true) as Text;
+                dayText.TextColor = kTextRegularColor;
+                dayText.AutoSize(false);
+                dayText.Visible = true;
             }
             // Each character of workDays marks one day: U Sunday, M Monday, T Tuesday, W
             // Wednesday, R Thursday, F Friday, S Saturday; any other letter is ignored.
-            char[] array = workDays.ToCharArray();
-            for (int i = 0; i < array.Length; i++)
+            char[] days = workDays.ToCharArray();
+            for (int i = 0; i < days.Length; i++)
             {
-                char c = array[i];
-                uint num2 = 0u;
+                char c = days[i];
+                uint workDayTextId = 0u;
                 char c2 = c;
                 switch (c2)
                 {
                     case 'U':
-                        num2 = 106061633u;
+                        workDayTextId = 106061633u;
                         break;
                     case 'M':
-                        num2 = 106061634u;
+                        workDayTextId = 106061634u;
                         break;
                     case 'N':
                     case 'O':
@@ -1472,45 +1472,45 @@ namespace Sims3.UI.Hud
                     case 'V':
                         break;
                     case 'R':
-                        num2 = 106061637u;
+                        workDayTextId = 106061637u;
                         break;
                     case 'S':
-                        num2 = 106061639u;
+                        workDayTextId = 106061639u;
                         break;
                     case 'T':
-                        num2 = 106061635u;
+                        workDayTextId = 106061635u;
                         break;
                     case 'W':
-                        num2 = 106061636u;
+                        workDayTextId = 106061636u;
                         break;
                     case 'F':
-                        num2 = 106061638u;
+                        workDayTextId = 106061638u;
                         break;
                 }
-                if (num2 > 0u)
+                if (workDayTextId > 0u)
                 {
-                    Text text = mCareerInfoWindow.GetChildByID(num2, true) as Text;
-                    if (text != null)
+                    Text dayText = mCareerInfoWindow.GetChildByID(workDayTextId, true) as Text;
+                    if (dayText != null)
                     {
-                        text.TextColor = kTextHighLightColor;
+                        dayText.TextColor = kTextHighLightColor;
                     }
                 }
             }
             // highlightDays uses the same letter code and runs after workDays, so a day in both
             // strings ends in the special colour.
-            array = highlightDays.ToCharArray();
-            for (int j = 0; j < array.Length; j++)
+            days = highlightDays.ToCharArray();
+            for (int j = 0; j < days.Length; j++)
             {
-                char c = array[j];
-                uint num3 = 0u;
+                char c = days[j];
+                uint highlightDayTextId = 0u;
                 char c3 = c;
                 switch (c3)
                 {
                     case 'U':
-                        num3 = 106061633u;
+                        highlightDayTextId = 106061633u;
                         break;
                     case 'M':
-                        num3 = 106061634u;
+                        highlightDayTextId = 106061634u;
                         break;
                     case 'N':
                     case 'O':
@@ -1519,27 +1519,27 @@ namespace Sims3.UI.Hud
                     case 'V':
                         break;
                     case 'R':
-                        num3 = 106061637u;
+                        highlightDayTextId = 106061637u;
                         break;
                     case 'S':
-                        num3 = 106061639u;
+                        highlightDayTextId = 106061639u;
                         break;
                     case 'T':
-                        num3 = 106061635u;
+                        highlightDayTextId = 106061635u;
                         break;
                     case 'W':
-                        num3 = 106061636u;
+                        highlightDayTextId = 106061636u;
                         break;
                     case 'F':
-                        num3 = 106061638u;
+                        highlightDayTextId = 106061638u;
                         break;
                 }
-                if (num3 > 0u)
+                if (highlightDayTextId > 0u)
                 {
-                    Text text = mCareerInfoWindow.GetChildByID(num3, true) as Text;
-                    if (text != null)
+                    Text dayText = mCareerInfoWindow.GetChildByID(highlightDayTextId, true) as Text;
+                    if (dayText != null)
                     {
-                        text.TextColor = kTextSpecialColor;
+                        dayText.TextColor = kTextSpecialColor;
                     }
                 }
             }
@@ -1547,19 +1547,19 @@ namespace Sims3.UI.Hud
 
         private void UpdateCurrentDayofWeek(int currentDay)
         {
-            Window window = mCareerInfoWindow.GetChildByID(106061649u, true) as Window;
+            Window arrowWindow = mCareerInfoWindow.GetChildByID(106061649u, true) as Window;
             // Hide all seven day arrows first so only the current day's arrow is left visible
             // after the next step.
-            for (uint num = 106061649u; num <= 106061655u; num += 1u)
+            for (uint arrowId = 106061649u; arrowId <= 106061655u; arrowId += 1u)
             {
-                window = (mCareerInfoWindow.GetChildByID(num, true) as Window);
-                window.Visible = false;
+                arrowWindow = (mCareerInfoWindow.GetChildByID(arrowId, true) as Window);
+                arrowWindow.Visible = false;
             }
             // The current-day arrows are consecutive IDs starting at ArrowDaysStart, so currentDay
             // must be 0..6; for example day 3 shows arrow 106061652.
-            uint num2 = (uint)(106061649 + currentDay);
-            window = (mCareerInfoWindow.GetChildByID(num2, true) as Window);
-            window.Visible = true;
+            uint currentDayArrowId = (uint)(106061649 + currentDay);
+            arrowWindow = (mCareerInfoWindow.GetChildByID(currentDayArrowId, true) as Window);
+            arrowWindow.Visible = true;
             // The base IDs passed here are HolidayImageStart and DaysToWorkTooltipMask, whose
             // consecutive children are the holiday images and the day texts.
             UpdateHolidays(106061680u, 106061632u, mDaysOfTheWeekTooltipMask, 106061632u, mWidthDelta);
@@ -1570,60 +1570,60 @@ namespace Sims3.UI.Hud
             Dictionary<int, Season> thisWeeksHolidays = Responder.Instance.HudModel.ThisWeeksHolidays;
             // Holiday slots are numbered 1..7 and sit one ID above each base, which is why the
             // loop starts at 1 and the lookup into ThisWeeksHolidays uses the same 1-based key.
-            for (uint num = 1u; num <= 7u; num += 1u)
+            for (uint day = 1u; day <= 7u; day += 1u)
             {
-                Window window = parentWindow.GetChildByID(baseHolidayID + num, true) as Window;
-                WindowBase childByID = parentWindow.GetChildByID(baseWeekTooltipSource + num, true);
-                WindowBase childByID2 = parentWindow.GetChildByID(baseWeekText + num, true);
+                Window holidayImage = parentWindow.GetChildByID(baseHolidayID + day, true) as Window;
+                WindowBase childByID = parentWindow.GetChildByID(baseWeekTooltipSource + day, true);
+                WindowBase childByID2 = parentWindow.GetChildByID(baseWeekText + day, true);
                 // The holiday icon is sized from the width of the day text plus the width
                 // difference measured in Init between the Sunday holiday image and the Sunday
                 // text.
-                float num2 = childByID2.Area.Width + widthDelta;
-                SimIFace.Vector2 vector = window.Parent.ScreenToWindow(childByID2.WindowToScreen(new SimIFace.Vector2(0f, 0f)));
+                float iconSize = childByID2.Area.Width + widthDelta;
+                SimIFace.Vector2 dayTextPosition = holidayImage.Parent.ScreenToWindow(childByID2.WindowToScreen(new SimIFace.Vector2(0f, 0f)));
                 SimIFace.Rect area = default(SimIFace.Rect);
                 // Icons narrower than 22 are widened to 22 and shifted left by half the shortfall
                 // so they stay centred on the day; for example a width of 18 moves left by 2.
-                if (num2 < 22f)
+                if (iconSize < 22f)
                 {
-                    float num3 = vector.x + (num2 - 22f) / 2f;
-                    num2 = 22f;
+                    float iconLeft = dayTextPosition.x + (iconSize - 22f) / 2f;
+                    iconSize = 22f;
                     // The icon is square and lifted by half its height, rounded down, so it sits
                     // above the day text; a size of 22 gives a y of -11.
-                    area.SetPosition(num3, (float)(-(float)Math.Floor((double)(num2 / 2f))));
+                    area.SetPosition(iconLeft, (float)(-(float)Math.Floor((double)(iconSize / 2f))));
                 }
                 else
                 {
-                    area.SetPosition(vector.x, (float)(-(float)Math.Floor((double)(num2 / 2f))));
+                    area.SetPosition(dayTextPosition.x, (float)(-(float)Math.Floor((double)(iconSize / 2f))));
                 }
-                area.Width = num2;
-                area.Height = num2;
-                window.Area = area;
+                area.Width = iconSize;
+                area.Height = iconSize;
+                holidayImage.Area = area;
                 Season season;
-                if (thisWeeksHolidays.TryGetValue((int)num, out season))
+                if (thisWeeksHolidays.TryGetValue((int)day, out season))
                 {
                     // The Season tag on the tooltip source is what ShouldShowTooltip and
                     // CreateTooltip test to offer a holiday tooltip; clearing it removes that
                     // tooltip on days without a holiday.
                     childByID.Tag = season;
-                    window.SetImage("glb_i_" + season.ToString() + "Holiday", ProductVersion.EP8);
-                    window.Visible = true;
+                    holidayImage.SetImage("glb_i_" + season.ToString() + "Holiday", ProductVersion.EP8);
+                    holidayImage.Visible = true;
                 }
                 else
                 {
                     childByID.Tag = null;
-                    window.Visible = false;
+                    holidayImage.Visible = false;
                 }
             }
         }
 
         private void FillStartTimeString(string startTime, bool bHighlighted)
         {
-            Text text = mCareerInfoWindow.GetChildByID((uint)ControlIDs.TextTimeTillWork, true) as Text;
-            if (text != null)
+            Text timeTillWorkText = mCareerInfoWindow.GetChildByID((uint)ControlIDs.TextTimeTillWork, true) as Text;
+            if (timeTillWorkText != null)
             {
-                text.Caption = startTime;
-                text.TextColor = (bHighlighted ? mStartTimeAlertColor : mStartTimeRegularColor);
-                text.Visible = true;
+                timeTillWorkText.Caption = startTime;
+                timeTillWorkText.TextColor = (bHighlighted ? mStartTimeAlertColor : mStartTimeRegularColor);
+                timeTillWorkText.Visible = true;
             }
         }
 
@@ -1685,13 +1685,13 @@ namespace Sims3.UI.Hud
                             // cell.
                             if (mFactorsItemGrid.GetItemAtPosition(mFactorsItemGrid.ScreenToWindow(Parent.WindowToScreen(mousePosition)), ref itemGridCellItem))
                             {
-                                Text text = itemGridCellItem.mWin.GetChildByID(2u, true) as Text;
+                                Text factorText = itemGridCellItem.mWin.GetChildByID(2u, true) as Text;
                                 // Only cells whose name text carries an integer factor value get a
                                 // tooltip; the key is the factor name so each row has its own
                                 // tooltip.
-                                if (text != null && text.Tag is int)
+                                if (factorText != null && factorText.Tag is int)
                                 {
-                                    return (ulong)text.Caption.GetHashCode();
+                                    return (ulong)factorText.Caption.GetHashCode();
                                 }
                             }
                             return 0ul;
@@ -1710,7 +1710,7 @@ namespace Sims3.UI.Hud
                 if (afterschoolActivities != null && afterschoolActivities.Count > 0)
                 {
                     List<string> activityNamesByDay = afterschoolActivities[0].GetActivityNamesByDay(simDescription);
-                    string text2 = string.Empty;
+                    string activityName = string.Empty;
                     switch (mousedOverWindow.ID)
                     {
                         case (uint)ControlIDs.TextWorkHours:
@@ -1718,30 +1718,30 @@ namespace Sims3.UI.Hud
                         // The names-by-day list starts on Monday, so Sunday is the last entry at
                         // index 6.
                         case (uint)ControlIDs.TextDayMonday:
-                            text2 = activityNamesByDay[0];
+                            activityName = activityNamesByDay[0];
                             break;
                         case (uint)ControlIDs.TextDayTuesday:
-                            text2 = activityNamesByDay[1];
+                            activityName = activityNamesByDay[1];
                             break;
                         case (uint)ControlIDs.TextDayWednesday:
-                            text2 = activityNamesByDay[2];
+                            activityName = activityNamesByDay[2];
                             break;
                         case (uint)ControlIDs.TextDayThursday:
-                            text2 = activityNamesByDay[3];
+                            activityName = activityNamesByDay[3];
                             break;
                         case (uint)ControlIDs.TextDayFriday:
-                            text2 = activityNamesByDay[4];
+                            activityName = activityNamesByDay[4];
                             break;
                         case (uint)ControlIDs.TextDaySaturday:
-                            text2 = activityNamesByDay[5];
+                            activityName = activityNamesByDay[5];
                             break;
                         case (uint)ControlIDs.TextDaySunday:
-                            text2 = activityNamesByDay[6];
+                            activityName = activityNamesByDay[6];
                             break;
                     }
-                    if (text2 != string.Empty)
+                    if (activityName != string.Empty)
                     {
-                        return (ulong)text2.GetHashCode();
+                        return (ulong)activityName.GetHashCode();
                     }
                 }
             }
@@ -1764,8 +1764,8 @@ namespace Sims3.UI.Hud
 
         public override Tooltip CreateTooltip(SimIFace.Vector2 mousePosition, WindowBase mousedOverWindow, ref SimIFace.Vector2 tooltipPosition)
         {
-            string text = string.Empty;
-            string text2 = string.Empty;
+            string title = string.Empty;
+            string description = string.Empty;
             IOccupationEntry occupationEntry = mHudModel.CurrentOccupation;
             if (mHudModel.CurrentSchool != null && mPanelCategory == CareerPanelCategory.kSchool)
             {
@@ -1778,89 +1778,89 @@ namespace Sims3.UI.Hud
                     {
                         // The occupation used here comes from the current occupation or the school
                         // and is read without a null check.
-                        text = mousedOverWindow.Caption;
+                        title = mousedOverWindow.Caption;
                         ISimDescription simDescription = Responder.Instance.HudModel.GetSimDescription();
-                        text2 = Responder.Instance.LocalizationModel.LocalizeString(occupationEntry.IsOwnerFemale, occupationEntry.CurLevelDescription, new object[]
+                        description = Responder.Instance.LocalizationModel.LocalizeString(occupationEntry.IsOwnerFemale, occupationEntry.CurLevelDescription, new object[]
 					{
 						simDescription
 					});
-                        mTooltip = new TitleDescriptionTooltip(text, text2, 300);
+                        mTooltip = new TitleDescriptionTooltip(title, description, 300);
                         break;
                     }
                 case (uint)ControlIDs.TextHourWages:
                     if (occupationEntry.ShowRetiredCareerUI)
                     {
-                        text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:RetiredWageTitle", new object[0]);
+                        title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:RetiredWageTitle", new object[0]);
                         int payDays = occupationEntry.PensionPayDaysInAWeek();
                         if (payDays == 7)
                         {
-                            text2 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:RetiredWageDescription", new object[0]);
+                            description = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:RetiredWageDescription", new object[0]);
                         }
                         else
                         {
-                            text2 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:WeeklyRetiredWageDescription", new object[0]);
+                            description = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:WeeklyRetiredWageDescription", new object[0]);
                         }
                     }
                     else
                     {
-                        text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:HourWageTitle", new object[0]);
-                        text2 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:HourWageDescription", new object[0]);
+                        title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:HourWageTitle", new object[0]);
+                        description = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:HourWageDescription", new object[0]);
                     }
-                    mTooltip = new TitleDescriptionTooltip(text, text2, 300);
+                    mTooltip = new TitleDescriptionTooltip(title, description, 300);
                     break;
                 case (uint)ControlIDs.TextWorkHours:
                     if (mPanelCategory == CareerPanelCategory.kJob)
                     {
-                        text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:ScheduleTitle", new object[0]);
-                        text2 = mousedOverWindow.Caption + "\n" + Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Hud/Career:CarpoolArrives", new object[]
+                        title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:ScheduleTitle", new object[0]);
+                        description = mousedOverWindow.Caption + "\n" + Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Hud/Career:CarpoolArrives", new object[]
 					{
 						occupationEntry.CarpoolTime
 					});
                     }
                     else if (mPanelCategory == CareerPanelCategory.kAfterschoolActivity)
                     {
-                        text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/CareerPanel:AfterschoolActivitiesHoursCaption", new object[0]);
-                        text2 = mousedOverWindow.Caption + "\n" + Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/CareerPanel:AfterschoolActivitiesHoursDescription", new object[0]);
+                        title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/CareerPanel:AfterschoolActivitiesHoursCaption", new object[0]);
+                        description = mousedOverWindow.Caption + "\n" + Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/CareerPanel:AfterschoolActivitiesHoursDescription", new object[0]);
                     }
                     else
                     {
-                        text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/School:ScheduleTitle", new object[0]);
-                        text2 = mousedOverWindow.Caption + "\n" + Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Hud/School:SchoolBusArrives", new object[]
+                        title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/School:ScheduleTitle", new object[0]);
+                        description = mousedOverWindow.Caption + "\n" + Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Hud/School:SchoolBusArrives", new object[]
 					{
 						occupationEntry.CarpoolTime
 					});
                     }
-                    mTooltip = new TitleDescriptionTooltip(text, text2, 300);
+                    mTooltip = new TitleDescriptionTooltip(title, description, 300);
                     break;
                 case (uint)ControlIDs.DaysToWorkTooltipMask:
                     if (mPanelCategory == CareerPanelCategory.kJob)
                     {
-                        text = occupationEntry.DaysToWorkTootlipHeader;
-                        text2 = occupationEntry.DaysToWorkTooltip;
-                        mTooltip = new TitleDescriptionTooltip(text, text2, 300);
+                        title = occupationEntry.DaysToWorkTootlipHeader;
+                        description = occupationEntry.DaysToWorkTooltip;
+                        mTooltip = new TitleDescriptionTooltip(title, description, 300);
                     }
                     break;
                 case (uint)ControlIDs.PerformanceTooltipMask:
-                    text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:PerformanceTitle", new object[0]);
+                    title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:PerformanceTitle", new object[0]);
                     if (mPanelCategory == CareerPanelCategory.kJob)
                     {
-                        text2 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:PerformanceDescription", new object[0]);
+                        description = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/Career:PerformanceDescription", new object[0]);
                     }
                     else
                     {
-                        text2 = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/School:PerformanceDescription", new object[0]);
+                        description = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/HUD/School:PerformanceDescription", new object[0]);
                     }
-                    mTooltip = new TitleDescriptionTooltip(text, text2, 300);
+                    mTooltip = new TitleDescriptionTooltip(title, description, 300);
                     break;
                 case (uint)ControlIDs.PerfFactTooltipMask:
                     {
                         ItemGridCellItem itemGridCellItem = default(ItemGridCellItem);
                         if (mFactorsItemGrid.GetItemAtPosition(mFactorsItemGrid.ScreenToWindow(Parent.WindowToScreen(mousePosition)), ref itemGridCellItem))
                         {
-                            Text text3 = itemGridCellItem.mWin.GetChildByID(2u, true) as Text;
-                            if (text3 != null && text3.Tag is int)
+                            Text factorText = itemGridCellItem.mWin.GetChildByID(2u, true) as Text;
+                            if (factorText != null && factorText.Tag is int)
                             {
-                                mTooltip = new CareerFactorTooltip(text3.Caption, text3.TooltipText, (int)text3.Tag);
+                                mTooltip = new CareerFactorTooltip(factorText.Caption, factorText.TooltipText, (int)factorText.Tag);
                             }
                         }
                         break;
@@ -1874,16 +1874,16 @@ namespace Sims3.UI.Hud
                 // The day offset is the hovered day text's ID minus the Sunday ID minus today,
                 // wrapped into 0..6; for example hovering Tuesday (offset 2) on day 5 gives 2 - 5
                 // = -3, then 4 days away.
-                int num = (int)id - 106061633 - mHudModel.CurrentDay;
-                if (num < 0)
+                int daysAway = (int)id - 106061633 - mHudModel.CurrentDay;
+                if (daysAway < 0)
                 {
-                    num += 7;
+                    daysAway += 7;
                 }
                 ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
                 string arg = localizationModel.LocalizeString("Ui/Tooltips/CareerPanel:" + ((Season)mousedOverWindow.Tag).ToString() + "Holiday", new object[0]);
                 // An offset of zero means the holiday falls today and uses the "today" wording
                 // with no day count.
-                if (num == 0)
+                if (daysAway == 0)
                 {
                     simpleText = localizationModel.LocalizeString("Ui/Tooltips/CareerPanel:FestivalTodayString", new object[]
 				{
@@ -1894,7 +1894,7 @@ namespace Sims3.UI.Hud
                 {
                     simpleText = localizationModel.LocalizeString("Ui/Tooltips/CareerPanel:FestivalString", new object[]
 				{
-					num,
+					daysAway,
 					arg
 				});
                 }
