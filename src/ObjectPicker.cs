@@ -584,7 +584,7 @@ public class ObjectPicker : Window
             List<CellController> cellControllers = mRow.CellControllers;
             List<WindowBase> cellWindows = mRow.CellWindows;
             int count = rowInfo.ColumnInfo.Count;
-            bool flag = false;
+            bool watchRowChanges = false;
             for (int i = 0; i < count; i++)
             {
                 ColumnInfo columnInfo = rowInfo.ColumnInfo[i];
@@ -798,7 +798,7 @@ public class ObjectPicker : Window
                                     cellWindows[i].CreateTooltipCallbackFunction = ShowRelationshipTooltip;
                                     tableRelationshipController.SetRelationshipImage(relationshipColumn.LtrType, relationshipColumn.IsPetToPetRelType);
                                     tableRelationshipController.ImageSize = 32f;
-                                    flag = true;
+                                    watchRowChanges = true;
                                 }
                             }
                             else
@@ -817,7 +817,7 @@ public class ObjectPicker : Window
                     cellControllers[count2].SortValue = columnInfo.SortValue;
                 }
             }
-            if (flag)
+            if (watchRowChanges)
             {
                 mRow.RowChanged += OnRowChanged;
             }
@@ -1046,7 +1046,7 @@ public class ObjectPicker : Window
         get
         {
             int numberRows = mTable.NumberRows;
-            List<RowInfo> list = null;
+            List<RowInfo> selected = null;
             for (int i = 0; i < numberRows; i++)
             {
                 if (!mTable.IsRowSelected(i))
@@ -1059,15 +1059,15 @@ public class ObjectPicker : Window
                     PickerRowController pickerRowController = row.RowController as PickerRowController;
                     if (pickerRowController != null)
                     {
-                        if (list == null)
+                        if (selected == null)
                         {
-                            list = new List<RowInfo>();
+                            selected = new List<RowInfo>();
                         }
-                        list.Add(pickerRowController.Item);
+                        selected.Add(pickerRowController.Item);
                     }
                 }
             }
-            return list;
+            return selected;
         }
         set
         {
@@ -1292,8 +1292,8 @@ public class ObjectPicker : Window
         // Row height starts at the tab's MinRowHeight and only grows to the tallest need of any
         // column. Example: a MinRowHeight of 30 with a thumb column (50) and a text column (20)
         // gives 50.
-        float num = mItems[mSortedTab].MinRowHeight;
-        int num2 = 0;
+        float rowHeight = mItems[mSortedTab].MinRowHeight;
+        int usedWidth = 0;
         for (int i = 0; i < mHeaders.Count; i++)
         {
             ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("ColumnControlInstance", 0u);
@@ -1313,7 +1313,7 @@ public class ObjectPicker : Window
                 columnControl.HeaderCaptionId = "none";
             }
             columnControl.HeaderTooltipTextId = mHeaders[i].HeaderTooltipId;
-            int num3 = 0;
+            int columnWidth = 0;
             // Column types and widths are taken from the first row of the current tab, so every
             // row in a tab must have the same column layout, with at least mHeaders.Count columns.
             // An empty tab gets plain 200-wide columns with a row height of 20.
@@ -1323,72 +1323,72 @@ public class ObjectPicker : Window
                 switch (columnInfo.ColumnType)
                 {
                     case ColumnType.kThumb:
-                        num3 = 50;
+                        columnWidth = 50;
                         columnControl.LayoutName = "TableThumb";
-                        num = Math.Max(num, 50f);
+                        rowHeight = Math.Max(rowHeight, 50f);
                         break;
                     case ColumnType.kImage:
-                        num3 = 50;
+                        columnWidth = 50;
                         columnControl.LayoutName = "TableThumbNoFrame";
-                        num = Math.Max(num, 50f);
+                        rowHeight = Math.Max(rowHeight, 50f);
                         break;
                     case ColumnType.kImageAndText:
                     case ColumnType.kThumbAndText:
-                        num3 = 150;
+                        columnWidth = 150;
                         switch (mView)
                         {
                             case ViewType.kLarge:
                                 columnControl.LayoutName = "TableBorderThumbAndText";
-                                num = Math.Max(num, 50f);
+                                rowHeight = Math.Max(rowHeight, 50f);
                                 break;
                             case ViewType.kMedium:
                                 columnControl.LayoutName = "TableThumb";
-                                num = Math.Max(num, 50f);
+                                rowHeight = Math.Max(rowHeight, 50f);
                                 break;
                             case ViewType.kSmall:
                                 columnControl.LayoutName = "TableText";
-                                num = Math.Max(num, 20f);
+                                rowHeight = Math.Max(rowHeight, 20f);
                                 break;
                         }
                         break;
                     case ColumnType.kThumbAndTextWithButton:
-                        num3 = 150;
+                        columnWidth = 150;
                         columnControl.LayoutName = "TableBorderThumbAndTextWithButton";
-                        num = Math.Max(num, 50f);
+                        rowHeight = Math.Max(rowHeight, 50f);
                         break;
                     case ColumnType.kFourThumbs:
-                        num3 = 65;
+                        columnWidth = 65;
                         columnControl.LayoutName = "TableFourThumb";
-                        num = Math.Max(num, 60f);
+                        rowHeight = Math.Max(rowHeight, 60f);
                         break;
                     case ColumnType.kFiveImage:
-                        num3 = 160;
+                        columnWidth = 160;
                         columnControl.LayoutName = "TableFiveThumb";
-                        num = Math.Max(num, 40f);
+                        rowHeight = Math.Max(rowHeight, 40f);
                         break;
                     case ColumnType.kThreeThumbs:
-                        num3 = 92;
+                        columnWidth = 92;
                         columnControl.LayoutName = "TableThreeThumb";
-                        num = Math.Max(num, 40f);
+                        rowHeight = Math.Max(rowHeight, 40f);
                         break;
                     case ColumnType.kThreeThumbWithCount:
-                        num3 = 92;
+                        columnWidth = 92;
                         columnControl.LayoutName = "TableThreeThumbWithCounts";
-                        num = Math.Max(num, 40f);
+                        rowHeight = Math.Max(rowHeight, 40f);
                         break;
                     case ColumnType.kText:
-                        num3 = 100;
-                        num = Math.Max(num, 20f);
+                        columnWidth = 100;
+                        rowHeight = Math.Max(rowHeight, 20f);
                         columnControl.LayoutName = "TableTextCenter";
                         break;
                     case ColumnType.kMoney:
-                        num3 = 65;
-                        num = Math.Max(num, 20f);
+                        columnWidth = 65;
+                        rowHeight = Math.Max(rowHeight, 20f);
                         columnControl.LayoutName = "TableTextCenter";
                         break;
                     case ColumnType.kNumber:
-                        num3 = 65;
-                        num = Math.Max(num, 20f);
+                        columnWidth = 65;
+                        rowHeight = Math.Max(rowHeight, 20f);
                         columnControl.LayoutName = "TableTextCenter";
                         break;
                     case ColumnType.kRelationship:
@@ -1399,14 +1399,14 @@ public class ObjectPicker : Window
                             // PickerRowController, so both checks must stay in step.
                             if (relationshipColumn.LtrType == LongTermRelationshipTypes.Undefined && relationshipColumn.bFillInfo)
                             {
-                                num3 = 125;
-                                num = Math.Max(num, 30f);
+                                columnWidth = 125;
+                                rowHeight = Math.Max(rowHeight, 30f);
                                 columnControl.LayoutName = "TableRelationship";
                             }
                             else
                             {
-                                num3 = 40;
-                                num = Math.Max(num, 32f);
+                                columnWidth = 40;
+                                rowHeight = Math.Max(rowHeight, 32f);
                                 columnControl.LayoutName = "TableThumbNoFrame";
                             }
                             break;
@@ -1417,51 +1417,51 @@ public class ObjectPicker : Window
             {
                 // For an empty tab, this replaces the row height outright, including the tab's
                 // MinRowHeight.
-                num = 20f;
-                num3 = 200;
+                rowHeight = 20f;
+                columnWidth = 200;
             }
             // A positive header width always beats the width chosen by column type. The default of
             // -1 keeps the type-based width.
             if (mHeaders[i].Width > 0)
             {
-                num3 = mHeaders[i].Width;
+                columnWidth = mHeaders[i].Width;
             }
             // The last column is widened so the columns fill the picker width, less the scrollbar
             // and its padding. Example: with a width of 500, a scrollbar of 20, padding of 5 and
             // earlier columns of 300, a last column of 100 becomes 175. It is never shrunk when
             // the columns already overflow.
-            float num4 = base.Area.Width - mTable.ScrollBarWidth - (float)mTable.ScrollbarPadding;
-            if (i == mHeaders.Count - 1 && (float)(num2 + num3) < num4)
+            float availableWidth = base.Area.Width - mTable.ScrollBarWidth - (float)mTable.ScrollbarPadding;
+            if (i == mHeaders.Count - 1 && (float)(usedWidth + columnWidth) < availableWidth)
             {
-                num3 = (int)num4 - num2;
+                columnWidth = (int)availableWidth - usedWidth;
             }
-            num2 += num3;
-            columnControl.Area = new Rect(0f, mTable.Gutter.TopLeft.y, num3, 20f);
+            usedWidth += columnWidth;
+            columnControl.Area = new Rect(0f, mTable.Gutter.TopLeft.y, columnWidth, 20f);
         }
-        mTable.RowHeight = (uint)num;
+        mTable.RowHeight = (uint)rowHeight;
         Rect gutter = mTable.Gutter;
-        uint num5 = mTotalRowHeight - (uint)gutter.TopLeft.y - (uint)gutter.BottomRight.y;
+        uint tableHeight = mTotalRowHeight - (uint)gutter.TopLeft.y - (uint)gutter.BottomRight.y;
         // Visible rows are the usable height after the gutter, divided by row height plus one
         // pixel per row. Example: usable height 420 with row height 20 gives 420 / 21 = 20 rows.
         // This uses unsigned integer division, so any remainder is dropped, and the subtraction
         // before it wraps around if the gutter is taller than mTotalRowHeight.
-        mTable.VisibleRows = num5 / ((uint)num + 1u);
+        mTable.VisibleRows = tableHeight / ((uint)rowHeight + 1u);
         mTable.Flush();
     }
 
     private bool RepopulateTable()
     {
-        bool flag = true;
+        bool populating = true;
         if (mSortedTab >= 0)
         {
             if (mGetHeaderInfo != null)
             {
                 // Header pages are numbered from 1, so tab n asks for page n + 1. A null answer
                 // keeps the headers already in use.
-                List<HeaderInfo> list = mGetHeaderInfo(mSortedTab + 1);
-                if (list != null)
+                List<HeaderInfo> headers = mGetHeaderInfo(mSortedTab + 1);
+                if (headers != null)
                 {
-                    mHeaders = list;
+                    mHeaders = headers;
                 }
             }
             RepopulateHeaders();
@@ -1477,9 +1477,9 @@ public class ObjectPicker : Window
             // The call returns true when the table was filled at once. Callers then run
             // OnPopulationComplete themselves. Otherwise the table's completion callback runs it
             // later.
-            flag = mTable.BeginPopulating(CreateRow, tabInfo.RowInfo, 15);
+            populating = mTable.BeginPopulating(CreateRow, tabInfo.RowInfo, 15);
         }
-        return flag;
+        return populating;
     }
 
     private bool CreateRow(TableContainer table, TableRow newRow, object context)
@@ -1498,20 +1498,20 @@ public class ObjectPicker : Window
         mTable.ClearSelection();
         if (mResizePickerToFitTable)
         {
-            float num = 20f;
+            float tableHeight = 20f;
             if (mTable.NumberRows > 0)
             {
                 // The fitted height is all visible rows plus 20 for the column header. With no
                 // rows, the height is just the header.
-                num = (float)(mTable.RowHeight * mTable.VisibleRows) + 20f;
+                tableHeight = (float)(mTable.RowHeight * mTable.VisibleRows) + 20f;
             }
             Rect area = mTable.Area;
-            area.Height = num;
+            area.Height = tableHeight;
             mTable.Area = area;
             area = base.Area;
             // The picker grows by the same amount, on top of the fixed header height measured in
             // Init.
-            area.Height = mHeaderHeight + num;
+            area.Height = mHeaderHeight + tableHeight;
             base.Area = area;
         }
         return false;
@@ -1520,10 +1520,10 @@ public class ObjectPicker : Window
     private void OnTabSelect(TabControl oldTab, TabControl newTab)
     {
         // A tab without an int tag throws here.
-        int num = (int)newTab.Tag;
-        if (mSortedTab != num)
+        int tabIndex = (int)newTab.Tag;
+        if (mSortedTab != tabIndex)
         {
-            mSortedTab = num;
+            mSortedTab = tabIndex;
             mSortText.Caption = mItems[mSortedTab].TabText;
             // The handler is added on each tab change and view change. The table's handling of
             // this callback list is what keeps it from running more than once.
