@@ -257,8 +257,8 @@ namespace Sims3.UI.CAS.CAP
 			if (this.mColorsGrid.SelectedItem != -1)
 			{
 				ResourceKey key = (ResourceKey)this.mColorsGrid.SelectedTag;
-				bool flag = this.IsCustomColor(key);
-				if (flag)
+				bool isCustom = this.IsCustomColor(key);
+				if (isCustom)
 				{
 					Audio.StartSound("ui_style_delete");
 					ColorInfo.DeletePreset(key);
@@ -407,7 +407,7 @@ namespace Sims3.UI.CAS.CAP
 		public void SetBodyType(BodyTypes type)
 		{
 			this.mCurrentBodyType = type;
-			Text text = this.GetChildByID(98291457u, true) as Text;
+			Text titleText = this.GetChildByID(98291457u, true) as Text;
 			switch (type)
 			{
 				// Cases match on the const body types; any other value, in practice hooves, falls
@@ -415,16 +415,16 @@ namespace Sims3.UI.CAS.CAP
 				case kManeBodyType:
 					CASController.Singleton.SetFaceCam(true);
 					CASPuck.TryRotateSimTowards(-1.256637f);
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/CAP/Mane:Title", new object[0]);
+					titleText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/CAP/Mane:Title", new object[0]);
 					break;
 				case kTailBodyType:
 					CASController.Singleton.SetFullbodyCam(true);
 					CASPuck.TryRotateSimTowards(3.14159274f);
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/CAP/Tail:Title", new object[0]);
+					titleText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/CAP/Tail:Title", new object[0]);
 					break;
 				default:
 					CASController.Singleton.SetLegsCam(true);
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/CAP/Hooves:Title", new object[0]);
+					titleText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/CAP/Hooves:Title", new object[0]);
 					break;
 			}
 			// Parts must be reloaded before the grid is rebuilt, and selection is matched
@@ -440,34 +440,34 @@ namespace Sims3.UI.CAS.CAP
 			// missing from Colors stays opaque black.
 			if (hairColorInfo != null)
 			{
-				string text = string.Empty;
-				int num = hairColorInfo.Colors.Length;
-				Color[] array = new Color[4];
+				string swatchKey = string.Empty;
+				int colorCount = hairColorInfo.Colors.Length;
+				Color[] swatchColors = new Color[4];
 				for (int i = 0; i < 4; i++)
 				{
 					Color preset = new Color(0xFF000000u);
-					if (num > i)
+					if (colorCount > i)
 					{
 						preset = hairColorInfo.Colors[i];
 						// Colors may carry a second bank of four at indices 4 to 7. A
 						// non-transparent entry there replaces the matching base entry; for
 						// example, a non-zero Alpha on Colors[5] takes the place of Colors[1].
-						int num2 = i + 4;
-						if (num > num2)
+						int overrideIndex = i + 4;
+						if (colorCount > overrideIndex)
 						{
-							Color color = hairColorInfo.Colors[num2];
-							if (color.Alpha > 0)
+							Color overrideColor = hairColorInfo.Colors[overrideIndex];
+							if (overrideColor.Alpha > 0)
 							{
-								preset = color;
+								preset = overrideColor;
 							}
 						}
 					}
-					array[i] = preset;
-					text += preset.ARGB.ToString("X8");
+					swatchColors[i] = preset;
+					swatchKey += preset.ARGB.ToString("X8");
 				}
 				// Argument order is base, root, tip, highlight, which maps to indices 0, 2, 3, 1
 				// (see kBaseIndex and related constants), not array order.
-				ObjectDesigner.GetHairSwatchThumbnail(text, array[0], array[2], array[3], array[1]);
+				ObjectDesigner.GetHairSwatchThumbnail(swatchKey, swatchColors[0], swatchColors[2], swatchColors[3], swatchColors[1]);
 				// The thumbnail is produced asynchronously. This spins the simulator until it is
 				// done, so callers must run on a simulator task; ShareColorInfoDialogTask does.
 				while (ObjectDesigner.IsProcessing)
@@ -479,20 +479,20 @@ namespace Sims3.UI.CAS.CAP
 
 		private void ShareColorInfoDialogTask()
 		{
-			List<string> list = CASController.ShareDialogResponse("Hair Color");
-			if (list != null)
+			List<string> shareInfo = CASController.ShareDialogResponse("Hair Color");
+			if (shareInfo != null)
 			{
 				if (this.mColorsGrid.SelectedItem != -1)
 				{
 					ResourceKey key = (ResourceKey)this.mColorsGrid.SelectedTag;
-					bool flag = this.IsCustomColor(key);
-					if (flag)
+					bool isCustom = this.IsCustomColor(key);
+					if (isCustom)
 					{
 						ColorInfo hairColorInfo = ColorInfo.FromResourceKey(key);
 						ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Sharing", new object[0]));
 						CAPColoringTMH.GetHairColorInfoThumbnail(hairColorInfo);
-						bool flag2 = ColorInfo.ShareColorInfo(list[0], list[1], key, (ResourceTypes)979742505u);
-						if (flag2)
+						bool shared = ColorInfo.ShareColorInfo(shareInfo[0], shareInfo[1], key, (ResourceTypes)979742505u);
+						if (shared)
 						{
 							ProgressDialog.Close();
 							CASController.Singleton.ErrorMsg(CASErrorCode.ExportSuccess);
@@ -676,12 +676,12 @@ namespace Sims3.UI.CAS.CAP
 			// Scrollbars are needed only when there are more presets than visible cells. For
 			// example, a 3x4 grid holds 12 swatches, so a 13th preset keeps the full height and 12
 			// or fewer trims 21 from both panels.
-			bool flag = this.mColorsGrid.Count > (long)((ulong)this.mColorsGrid.VisibleRows * (ulong)this.mColorsGrid.VisibleColumns);
+			bool needsScrollbars = this.mColorsGrid.Count > (long)((ulong)this.mColorsGrid.VisibleRows * (ulong)this.mColorsGrid.VisibleColumns);
 			Rect area = this.mColorPanel.Area;
-			area.Height = (flag ? this.mColorPanelHeightWithScrollbars : (this.mColorPanelHeightWithScrollbars - 21f));
+			area.Height = (needsScrollbars ? this.mColorPanelHeightWithScrollbars : (this.mColorPanelHeightWithScrollbars - 21f));
 			this.mColorPanel.Area = area;
 			area = this.mPeltOutfitsWindow.Area;
-			area.Height = (flag ? this.mPanelHeightWithScrollbars : (this.mPanelHeightWithScrollbars - 21f));
+			area.Height = (needsScrollbars ? this.mPanelHeightWithScrollbars : (this.mPanelHeightWithScrollbars - 21f));
 			this.mPeltOutfitsWindow.Area = area;
 			// The parent panel is resized to match, so it has to run after the pelt-outfits window
 			// has taken its new height.
@@ -723,7 +723,7 @@ namespace Sims3.UI.CAS.CAP
 
 		private void PopulateTypesGrid()
 		{
-			Color[] array = new Color[]
+			Color[] hairColors = new Color[]
 			{
 				new Color(0u),
 				new Color(0u),
@@ -734,9 +734,9 @@ namespace Sims3.UI.CAS.CAP
 			this.mCoatsGrid.Clear();
 			CASPart wornPart = this.GetWornPart();
 			ResourceKey layoutKey = ResourceKey.CreateUILayoutKey(this.mCoatsGrid.DefaultLayout, 0u);
-			int num = 0;
+			int cellIndex = 0;
 			// Hooves can be bare. The first cell is an empty "none" entry with a null tag, and it
-			// is selected when nothing is worn. num is the index of the next cell, so it advances
+			// is selected when nothing is worn. cellIndex is the index of the next cell, so it advances
 			// past that entry.
 			if (this.mCurrentBodyType == kHoovesBodyType)
 			{
@@ -745,59 +745,59 @@ namespace Sims3.UI.CAS.CAP
 				{
 					this.mCoatsGrid.SelectedItem = 0;
 				}
-				num++;
+				cellIndex++;
 			}
-			int num2 = 0;
+			int customCount = 0;
 			IEnumerator enumerator = this.mPartsList.GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{
 					object current = enumerator.Current;
 					CASPart part = (CASPart)current;
-					bool flag = Responder.Instance.CASModel.ActiveWardrobeContains(part);
-					uint num3 = CASUtils.PartDataNumPresets(part.Key);
+					bool inWardrobe = Responder.Instance.CASModel.ActiveWardrobeContains(part);
+					uint presetCount = CASUtils.PartDataNumPresets(part.Key);
 					ResourceKeyContentCategory customContentType = UIUtils.GetCustomContentType(part.Key);
 					if (!UIUtils.IsContentTypeDisabled(customContentType))
 					{
 						// With Sort selected, only custom-filtered parts or parts that have
 						// presets are listed.
-						if (!this.mSortButton.Selected || UIUtils.IsCustomFiltered(customContentType) || num3 != 0u)
+						if (!this.mSortButton.Selected || UIUtils.IsCustomFiltered(customContentType) || presetCount != 0u)
 						{
 							ObjectDesigner.SetCASPart(part.Key);
 							uint defaultPresetId = ObjectDesigner.DefaultPresetId;
 							uint designPresetIndexFromId = ObjectDesigner.GetDesignPresetIndexFromId(defaultPresetId);
-							string text = ObjectDesigner.GetDesignPreset(designPresetIndexFromId);
+							string presetXml = ObjectDesigner.GetDesignPreset(designPresetIndexFromId);
 							// If the part's design data gives no default preset, the preset XML is
 							// loaded directly from a resource with the part's instance and group.
-							if (string.IsNullOrEmpty(text))
+							if (string.IsNullOrEmpty(presetXml))
 							{
 								ResourceKey groupKey = new ResourceKey(part.Key.InstanceId, 53690476u, part.Key.GroupId);
-								text = Simulator.LoadXMLString(groupKey);
+								presetXml = Simulator.LoadXMLString(groupKey);
 							}
-							CASPartPreset cASPartPreset = new CASPartPreset(part, text);
-							string text2 = "";
+							CASPartPreset cASPartPreset = new CASPartPreset(part, presetXml);
+							string wornPreset = "";
 							if (wornPart.Key == cASPartPreset.mPart.Key)
 							{
-								text2 = Responder.Instance.CASModel.GetDesignPreset(wornPart);
-								CASUtils.ReplaceHairColors(text2, array);
+								wornPreset = Responder.Instance.CASModel.GetDesignPreset(wornPart);
+								CASUtils.ReplaceHairColors(wornPreset, hairColors);
 							}
 							if (cASPartPreset.Valid)
 							{
-								bool flag2 = this.AddHairTypeGridItem(this.mCoatsGrid, layoutKey, cASPartPreset, flag);
-								// Selection uses num before it is incremented, so it points at the
+								bool added = this.AddHairTypeGridItem(this.mCoatsGrid, layoutKey, cASPartPreset, inWardrobe);
+								// Selection uses cellIndex before it is incremented, so it points at the
 								// cell just added. It is set even when adding failed, and in that
 								// case the index can land on a different cell.
 								if (cASPartPreset.mPart.Key == wornPart.Key)
 								{
-									this.mCoatsGrid.SelectedItem = num;
+									this.mCoatsGrid.SelectedItem = cellIndex;
 								}
-								if (flag2)
+								if (added)
 								{
 									if (UIUtils.IsCustomFiltered(customContentType))
 									{
-										num2++;
+										customCount++;
 									}
-									num++;
+									cellIndex++;
 								}
 							}
 						}
@@ -807,7 +807,7 @@ namespace Sims3.UI.CAS.CAP
 			this.mColorPickerButton.Enabled = (wornPart.Key != this.kInvalidCASPart.Key);
 			// Counts only custom-filtered parts that were actually added, so the Sort button
 			// reflects what the grid can filter.
-			this.mCoatsGrid.Tag = num2;
+			this.mCoatsGrid.Tag = customCount;
 			// Tag may still be unset if PopulateColors has not run yet; the (int) cast below needs
 			// a boxed int, and a null Tag would throw there.
 			if (this.mColorsGrid.Tag == null)
@@ -856,13 +856,13 @@ namespace Sims3.UI.CAS.CAP
 							return result;
 						}
 					}
-					foreach (string text in presetEntry.Value.Keys)
+					foreach (string patternKey in presetEntry.Value.Keys)
 					{
-						if (!(text == "HairUniversal"))
+						if (!(patternKey == "HairUniversal"))
 						{
-							Complate first = presetEntry.Value[text];
-							Complate obj = presetEntry2.Value[text];
-							if (!first.Equals(obj))
+							Complate first = presetEntry.Value[patternKey];
+							Complate second = presetEntry2.Value[patternKey];
+							if (!first.Equals(second))
 							{
 								result = false;
 								return result;
@@ -936,7 +936,7 @@ namespace Sims3.UI.CAS.CAP
 			if (Responder.Instance.CASModel.Species == CASAgeGenderFlags.Horse)
 			{
 				this.mColorsGrid.SelectedItem = -1;
-				int num = 0;
+				int index = 0;
 				List<ItemGridCellItem> items = this.mColorsGrid.Items;
 				CASPart wornPart = this.GetWornPart();
 				if (wornPart.Key == this.kInvalidCASPart.Key)
@@ -946,46 +946,46 @@ namespace Sims3.UI.CAS.CAP
 				}
 				else
 				{
-					Color[] array = new Color[4];
+					Color[] hairColors = new Color[4];
 					Color col;
-					for (uint num2 = 0u; num2 < 4u; num2 += 1u)
+					for (uint colorIndex = 0u; colorIndex < 4u; colorIndex += 1u)
 					{
-						col = Responder.Instance.CASModel.GetHairColor(this.mCurrentBodyType, (int)num2);
+						col = Responder.Instance.CASModel.GetHairColor(this.mCurrentBodyType, (int)colorIndex);
 						// Alpha is forced to opaque so the comparison with presets considers RGB
 						// only.
 						col.Alpha = 255;
-						array[num2] = col;
+						hairColors[colorIndex] = col;
 					}
-					Vector3[] array2 = new Vector3[array.Length];
-					Color[] array3 = array;
-					for (int i = 0; i < array3.Length; i++)
+					Vector3[] colorVectors = new Vector3[hairColors.Length];
+					Color[] colors = hairColors;
+					for (int i = 0; i < colors.Length; i++)
 					{
-						Color c = array3[i];
-						array2[num] = CompositorUtil.ColorToVector3(c);
-						num++;
+						Color c = colors[i];
+						colorVectors[index] = CompositorUtil.ColorToVector3(c);
+						index++;
 					}
-					num = 0;
-					bool flag = false;
+					index = 0;
+					bool isUserPreset = false;
 					// The first preset whose colors match is selected. Delete and share are
 					// enabled only when that preset is user-created.
 					foreach (ItemGridCellItem current in items)
 					{
 						ResourceKey key = (ResourceKey)current.mTag;
 						ColorInfo colorInfo = ColorInfo.FromResourceKey(key);
-						if (CASMakeup.CompareColors(array2, colorInfo))
+						if (CASMakeup.CompareColors(colorVectors, colorInfo))
 						{
-							this.mColorsGrid.SelectedItem = num;
-							flag = ObjectDesigner.IsUserColorInfoPreset(key);
+							this.mColorsGrid.SelectedItem = index;
+							isUserPreset = ObjectDesigner.IsUserColorInfoPreset(key);
 							break;
 						}
-						num++;
+						index++;
 					}
 					if (this.mColorsGrid.SelectedItem == -1)
 					{
 						this.mColorDeleteButton.Enabled = false;
 						this.mColorShareButton.Enabled = false;
 					}
-					else if (flag)
+					else if (isUserPreset)
 					{
 						this.mColorDeleteButton.Enabled = true;
 						this.mColorShareButton.Enabled = true;
@@ -1002,8 +1002,8 @@ namespace Sims3.UI.CAS.CAP
 		private Vector3 ColorToVector3(Color c)
 		{
 			// 0.00392156886 is 1/255, so channel 255 maps to 1.0.
-			float num = 0.00392156886f;
-			return new Vector3((float)c.Red * num, (float)c.Green * num, (float)c.Blue * num);
+			float byteToUnit = 0.00392156886f;
+			return new Vector3((float)c.Red * byteToUnit, (float)c.Green * byteToUnit, (float)c.Blue * byteToUnit);
 		}
 
 		private Color Vector3ToColor(Vector3 v)
@@ -1017,14 +1017,14 @@ namespace Sims3.UI.CAS.CAP
 			CASPart wornPart = this.GetWornPart();
 			if (wornPart.Key != this.mInvalidCASPart.Key)
 			{
-				List<Color> list = new List<Color>(4);
-				for (uint num = 0u; num < 4u; num += 1u)
+				List<Color> hairColors = new List<Color>(4);
+				for (uint colorIndex = 0u; colorIndex < 4u; colorIndex += 1u)
 				{
-					Color hairColor = Responder.Instance.CASModel.GetHairColor(this.mCurrentBodyType, (int)num);
+					Color hairColor = Responder.Instance.CASModel.GetHairColor(this.mCurrentBodyType, (int)colorIndex);
 					hairColor.Alpha = 255;
-					list.Add(hairColor);
+					hairColors.Add(hairColor);
 				}
-				CASHairAdvancedDialog.Show(this.mCurrentBodyType, list, Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Hair:HairColor", new object[0]));
+				CASHairAdvancedDialog.Show(this.mCurrentBodyType, hairColors, Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Hair:HairColor", new object[0]));
 			}
 		}
 
@@ -1096,7 +1096,7 @@ namespace Sims3.UI.CAS.CAP
 						{
 							this.mUINodeShutdown(state);
 						}
-						bool flag = true;
+						bool fadeOut = true;
 						switch (state.mPhysicalState)
 						{
 							case CASPhysicalState.Coat:
@@ -1104,13 +1104,13 @@ namespace Sims3.UI.CAS.CAP
 							case CASPhysicalState.Tail:
 							case CASPhysicalState.Hooves:
 							case CASPhysicalState.FurShape:
-								flag = false;
+								fadeOut = false;
 								break;
 						}
 						// Fades out only when moving to a state other than the coat or hair
 						// editors and a fade effect exists. Otherwise the panel unloads at once; a
 						// hidden window would never get a fade-finished event.
-						if (this.mFadeEffect == null || !flag || !this.Visible)
+						if (this.mFadeEffect == null || !fadeOut || !this.Visible)
 						{
 							CAPColoringTMH.Unload();
 						}
