@@ -219,7 +219,7 @@ namespace Sims3.UI.CAS
 				mLineShadeColor = childByID.ShadeColor;
 				// The first channel starts selected, so its line is drawn white.
 				childByID.ShadeColor = (Color)Color.Preset.White;
-				bool flag = false;
+				bool usesSubPanels = false;
 				PickerType pickerType = type;
 				if (pickerType != PickerType.Makeup)
 				{
@@ -231,7 +231,7 @@ namespace Sims3.UI.CAS
 							{
 								if (pickerType == PickerType.EyeColor)
 								{
-									flag = true;
+									usesSubPanels = true;
 									mTypePanelParent = mModalDialogWindow.GetChildByID(83u, true);
 									SetupColorSubPanels(parts, currentPart, numChannels, colors);
 								}
@@ -257,7 +257,7 @@ namespace Sims3.UI.CAS
 				}
 				// Eye colour sets mTypePanel in SetupColorSubPanels; every other type shows one
 				// fixed panel here.
-				if (!flag)
+				if (!usesSubPanels)
 				{
 					mTypePanel.Visible = true;
 					InitColorPanel(mTypePanel, numChannels, colors);
@@ -392,17 +392,17 @@ namespace Sims3.UI.CAS
 				Button button = args.Data as Button;
 				// sender is the drop target and the dragged Button is the source; both map to
 				// channel indices by subtracting ButtonChannel1 (36).
-				int num = (int)(sender.ID - 36u);
-				int num2 = (int)(button.ID - 36u);
+				int targetChannel = (int)(sender.ID - 36u);
+				int sourceChannel = (int)(button.ID - 36u);
 				// Dropping copies the source colour onto the target channel; the source keeps its
 				// colour.
-				mColors[num] = mColors[num2];
+				mColors[targetChannel] = mColors[sourceChannel];
 				// FillWindow (68+n) and WindowRegion (64+n) both show a channel's colour and must
 				// be updated together with mColors.
-				WindowBase childByID = mTypePanel.GetChildByID(68u + (uint)num, true);
-				childByID.ShadeColor = mColors[num];
-				WindowBase childByID2 = mTypePanel.GetChildByID(64u + (uint)num, true);
-				childByID2.ShadeColor = mColors[num];
+				WindowBase childByID = mTypePanel.GetChildByID(68u + (uint)targetChannel, true);
+				childByID.ShadeColor = mColors[targetChannel];
+				WindowBase childByID2 = mTypePanel.GetChildByID(64u + (uint)targetChannel, true);
+				childByID2.ShadeColor = mColors[targetChannel];
 				if (OnColorsChanged != null)
 				{
 					OnColorsChanged(mColors);
@@ -445,13 +445,13 @@ namespace Sims3.UI.CAS
 		private void OnCASPartBtnClick(WindowBase sender, UIButtonClickEventArgs args)
 		{
 			// Tag holds the part index set in SetupColorSubPanels, so it is 0 or 1.
-			int num = (int)Convert.ToUInt32(sender.Tag);
-			if (num == mCurrentCASPartIndex)
+			int partIndex = (int)Convert.ToUInt32(sender.Tag);
+			if (partIndex == mCurrentCASPartIndex)
 			{
 				return;
 			}
 			mTypePanel.Visible = false;
-			mCurrentCASPartIndex = num;
+			mCurrentCASPartIndex = partIndex;
 			// Each part has its own sub-panel at CASPartPanelFirst + index (112 or 113).
 			mTypePanel = mTypePanelParent.GetChildByID(112u + (uint)mCurrentCASPartIndex, true);
 			mTypePanel.Visible = true;
@@ -476,9 +476,9 @@ namespace Sims3.UI.CAS
 		{
 			// Always walks all four channel slots so unused ones are hidden; only the first
 			// numChannels indices of colors are read.
-			for (uint num = 0u; num < 4u; num += 1u)
+			for (uint channel = 0u; channel < 4u; channel += 1u)
 			{
-				Button button = colorPanel.GetChildByID(36u + num, true) as Button;
+				Button button = colorPanel.GetChildByID(36u + channel, true) as Button;
 				// With a single channel there is nothing to drag between, so drag handlers are
 				// attached only for two or more channels.
 				if (numChannels > 1)
@@ -489,14 +489,14 @@ namespace Sims3.UI.CAS
 					button.DragEnter += OnButtonChannelDragEnter;
 					button.DragDrop += OnButtonChannelDragDrop;
 				}
-				button.Visible = (num < (uint)numChannels);
+				button.Visible = (channel < (uint)numChannels);
 				if (button.Visible)
 				{
-					WindowBase childByID = colorPanel.GetChildByID(68u + num, true);
+					WindowBase childByID = colorPanel.GetChildByID(68u + channel, true);
 					childByID.Visible = true;
-					childByID.ShadeColor = colors[(int)((int)num)];
-					WindowBase childByID2 = colorPanel.GetChildByID(64u + num, true);
-					childByID2.ShadeColor = colors[(int)((int)num)];
+					childByID.ShadeColor = colors[(int)((int)channel)];
+					WindowBase childByID2 = colorPanel.GetChildByID(64u + channel, true);
+					childByID2.ShadeColor = colors[(int)((int)channel)];
 				}
 				else
 				{
@@ -509,14 +509,14 @@ namespace Sims3.UI.CAS
 
 		private void SelectColor(int index)
 		{
-			for (uint num = 0u; num < 4u; num += 1u)
+			for (uint channel = 0u; channel < 4u; channel += 1u)
 			{
-				Button button = mTypePanel.GetChildByID(36u + num, true) as Button;
+				Button button = mTypePanel.GetChildByID(36u + channel, true) as Button;
 				Window window = button.GetChildByID(21u, false) as Window;
-				button.Selected = (num == index);
+				button.Selected = (channel == index);
 				// The selected channel's line is drawn white; others get back the shade captured
 				// from the layout in the constructor.
-				window.ShadeColor = ((num == index) ? (Color)Color.Preset.White : mLineShadeColor);
+				window.ShadeColor = ((channel == index) ? (Color)Color.Preset.White : mLineShadeColor);
 			}
 			mCurrentIndex = index;
 			// Setting the picker colour moves its selection to this channel without treating it as
@@ -526,9 +526,9 @@ namespace Sims3.UI.CAS
 
 		private void StartColorDrag()
 		{
-			int num = (int)(mDragWindow.ID - 36u);
-			mCursorColorWindow[0].ShadeColor = mColors[num];
-			mCursorColorWindow[1].ShadeColor = mColors[num];
+			int channel = (int)(mDragWindow.ID - 36u);
+			mCursorColorWindow[0].ShadeColor = mColors[channel];
+			mCursorColorWindow[1].ShadeColor = mColors[channel];
 			// 95343113 and 95343114 are CursorColorDrag and CursorColorNoDrag, the cursors tinted
 			// just above.
 			mDragWindow.StartDragDrop(mDragWindow, 95343113u, 95343114u, true);
@@ -578,8 +578,8 @@ namespace Sims3.UI.CAS
 		private Vector3 ColorToVector3(Color c)
 		{
 			// 0.003921569 is 1/255, so 255 maps back to 1.0 and 128 to about 0.502.
-			float num = 0.003921569f;
-			return new Vector3((float)c.Red * num, (float)c.Green * num, (float)c.Blue * num);
+			float byteToUnit = 0.003921569f;
+			return new Vector3((float)c.Red * byteToUnit, (float)c.Green * byteToUnit, (float)c.Blue * byteToUnit);
 		}
 
 		private void SetupColorSubPanels(CASPart[] casPartList, CASPart currentCASPart, int numChannels, Color[] colors)
@@ -589,22 +589,22 @@ namespace Sims3.UI.CAS
 			{
 				// At most two parts get buttons and panels (CASPartBtnFirst..Last,
 				// CASPartPanelFirst..Last); extra parts are ignored.
-				uint num = 2u;
-				if (num >= casPartList.Length)
+				uint partCount = 2u;
+				if (partCount >= casPartList.Length)
 				{
-					num = (uint)casPartList.Length;
+					partCount = (uint)casPartList.Length;
 				}
-				for (uint num2 = 0u; num2 < num; num2 += 1u)
+				for (uint partIndex = 0u; partIndex < partCount; partIndex += 1u)
 				{
-					Button button = mTypePanelParent.GetChildByID(96u + num2, true) as Button;
+					Button button = mTypePanelParent.GetChildByID(96u + partIndex, true) as Button;
 					button.Visible = true;
-					button.Tag = num2;
+					button.Tag = partIndex;
 					button.Click += OnCASPartBtnClick;
-					WindowBase childByID = mTypePanelParent.GetChildByID(112u + num2, true);
+					WindowBase childByID = mTypePanelParent.GetChildByID(112u + partIndex, true);
 					InitColorPanel(childByID, numChannels, colors);
 					// The panel whose part key matches currentPart becomes the shown, editable
 					// one; if none matches, mTypePanel stays unset.
-					if (currentCASPart.Key == casPartList[(int)((int)num2)].Key)
+					if (currentCASPart.Key == casPartList[(int)((int)partIndex)].Key)
 					{
 						button.Selected = true;
 						mTypePanel = childByID;
