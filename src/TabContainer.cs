@@ -139,10 +139,10 @@ namespace Sims3.UI
 		public void RemoveAllTabs()
 		{
 			this.mTabs = null;
-			int num = 0;
-			while (num <= this.mWindowMax)
+			int childIndex = 0;
+			while (childIndex <= this.mWindowMax)
 			{
-				TabControl tabControl = this.GetChildByIndex((uint)num) as TabControl;
+				TabControl tabControl = this.GetChildByIndex((uint)childIndex) as TabControl;
 				if (tabControl != null)
 				{
 					this.mWindowMax--;
@@ -150,7 +150,7 @@ namespace Sims3.UI
 				}
 				else
 				{
-					num++;
+					childIndex++;
 				}
 			}
 			this.mSelectedTab = null;
@@ -287,7 +287,7 @@ namespace Sims3.UI
 
 		private float ComputeTotalTabSize()
 		{
-			float num = 0f;
+			float totalSize = 0f;
 			for (int i = 0; i <= this.mWindowMax; i++)
 			{
 				TabControl tabControl = this.GetChildByIndex((uint)i) as TabControl;
@@ -295,15 +295,15 @@ namespace Sims3.UI
 				{
 					if (this.Vertical)
 					{
-						num += tabControl.ButtonArea.Height;
+						totalSize += tabControl.ButtonArea.Height;
 					}
 					else
 					{
-						num += tabControl.ButtonArea.Width;
+						totalSize += tabControl.ButtonArea.Width;
 					}
 				}
 			}
-			return num;
+			return totalSize;
 		}
 
 		/// <summary>
@@ -348,77 +348,77 @@ namespace Sims3.UI
 		/// </summary>
 		public void Flush()
 		{
-			float num = this.ComputeTotalTabSize();
-			float num2 = 0f;
-			float num3;
+			float totalTabSize = this.ComputeTotalTabSize();
+			float overlap = 0f;
+			float available;
 			if (this.Vertical)
 			{
-				num3 = base.Area.Height;
+				available = base.Area.Height;
 			}
 			else
 			{
-				num3 = base.Area.Width;
+				available = base.Area.Width;
 			}
-			if (num > num3)
+			if (totalTabSize > available)
 			{
 				// With a single visible tab that is too large this divides by zero, which gives
 				// infinity for floats and does not throw.
-				num2 = (num - num3) / (float)(this.mTabCount - 1);
+				overlap = (totalTabSize - available) / (float)(this.mTabCount - 1);
 			}
-			float num4 = 0f;
-			if (this.Centered && num2 == 0f)
+			float centerOffset = 0f;
+			if (this.Centered && overlap == 0f)
 			{
-				num4 = (num3 - num) / 2f;
+				centerOffset = (available - totalTabSize) / 2f;
 			}
 			if (!this.mLeftToRight)
 			{
 				// Horizontal right-to-left layout works back from the right edge; vertical layout
 				// stacks downwards from the top.
-				float num5 = base.Area.Width;
-				float num6 = 0f;
+				float right = base.Area.Width;
+				float top = 0f;
 				foreach (TabControl tabControl in this.mTabs)
 				{
 					if (tabControl != null && tabControl.Visible)
 					{
 						if (this.Vertical)
 						{
-							Vector2 vector = new Vector2(tabControl.ButtonArea.TopLeft.x, num6 + num4);
-							Vector2 p = vector + tabControl.ButtonArea.BottomRight;
-							num6 += tabControl.ButtonArea.Height - num2;
-							tabControl.Area = new Rect(vector, p);
+							Vector2 topLeft = new Vector2(tabControl.ButtonArea.TopLeft.x, top + centerOffset);
+							Vector2 bottomRight = topLeft + tabControl.ButtonArea.BottomRight;
+							top += tabControl.ButtonArea.Height - overlap;
+							tabControl.Area = new Rect(topLeft, bottomRight);
 						}
 						else
 						{
-							num5 -= tabControl.ButtonArea.Width - num2;
-							Vector2 vector2 = new Vector2(num5 - num4, tabControl.ButtonArea.TopLeft.y);
-							Vector2 p2 = vector2 + tabControl.ButtonArea.BottomRight;
-							tabControl.Area = new Rect(vector2, p2);
+							right -= tabControl.ButtonArea.Width - overlap;
+							Vector2 topLeft = new Vector2(right - centerOffset, tabControl.ButtonArea.TopLeft.y);
+							Vector2 bottomRight = topLeft + tabControl.ButtonArea.BottomRight;
+							tabControl.Area = new Rect(topLeft, bottomRight);
 						}
 					}
 				}
 			}
 			else
 			{
-				float num7 = 0f;
+				float left = 0f;
 				// Vertical layout for this flag stacks upwards from the bottom edge.
-				float num8 = base.Area.Height;
+				float bottom = base.Area.Height;
 				foreach (TabControl tabControl2 in this.mTabs)
 				{
 					if (tabControl2 != null && tabControl2.Visible)
 					{
 						if (this.Vertical)
 						{
-							num8 -= tabControl2.ButtonArea.Height - num2;
-							Vector2 vector3 = new Vector2(tabControl2.ButtonArea.TopLeft.x, num8 - num4);
-							Vector2 p3 = vector3 + tabControl2.ButtonArea.BottomRight;
-							tabControl2.Area = new Rect(vector3, p3);
+							bottom -= tabControl2.ButtonArea.Height - overlap;
+							Vector2 topLeft = new Vector2(tabControl2.ButtonArea.TopLeft.x, bottom - centerOffset);
+							Vector2 bottomRight = topLeft + tabControl2.ButtonArea.BottomRight;
+							tabControl2.Area = new Rect(topLeft, bottomRight);
 						}
 						else
 						{
-							Vector2 vector4 = new Vector2(num7 + num4, tabControl2.ButtonArea.TopLeft.y);
-							Vector2 p4 = vector4 + tabControl2.ButtonArea.BottomRight;
-							num7 += tabControl2.ButtonArea.Width - num2;
-							tabControl2.Area = new Rect(vector4, p4);
+							Vector2 topLeft = new Vector2(left + centerOffset, tabControl2.ButtonArea.TopLeft.y);
+							Vector2 bottomRight = topLeft + tabControl2.ButtonArea.BottomRight;
+							left += tabControl2.ButtonArea.Width - overlap;
+							tabControl2.Area = new Rect(topLeft, bottomRight);
 						}
 					}
 				}
@@ -443,15 +443,15 @@ namespace Sims3.UI
 		private void CountTabs(bool reinit)
 		{
 			this.mTabCount = 0;
-			int num = 0;
+			int childIndex = 0;
 			for (;;)
 			{
-				WindowBase childByIndex = this.GetChildByIndex((uint)num);
+				WindowBase childByIndex = this.GetChildByIndex((uint)childIndex);
 				if (childByIndex == null)
 				{
 					break;
 				}
-				this.mWindowMax = num;
+				this.mWindowMax = childIndex;
 				TabControl tabControl = childByIndex as TabControl;
 				if (tabControl != null && tabControl.Visible)
 				{
@@ -475,7 +475,7 @@ namespace Sims3.UI
 				{
 					childByIndex.Visible = false;
 				}
-				num++;
+				childIndex++;
 			}
 		}
 
