@@ -40,8 +40,8 @@ namespace Sims3.UI.CAS.CAP
 					Responder.Instance.HudModel.ShowGreyedOutTooltip("Ui/Tooltip/CAS/CAP/CAPCCMAdvanced:BaseLayerEditError", itemClicked.mWin.WindowToScreen(new Vector2(0f, 0f)));
 					return;
 				}
-				string text = cASPartPreset.mPresetString;
-				object presetEntryFromPresetString = SimBuilder.GetPresetEntryFromPresetString(text);
+				string presetString = cASPartPreset.mPresetString;
+				object presetEntryFromPresetString = SimBuilder.GetPresetEntryFromPresetString(presetString);
 				KeyValuePair<string, Dictionary<string, Complate>> keyValuePair = new KeyValuePair<string, Dictionary<string, Complate>>(null, null);
 				if (presetEntryFromPresetString is KeyValuePair<string, Dictionary<string, Complate>>)
 				{
@@ -52,7 +52,7 @@ namespace Sims3.UI.CAS.CAP
 						Complate.Variable variable = presetCopy.FindVariable("BorderKiller");
 						if (variable != null)
 						{
-							string str = "";
+							string speciesLetter = "";
 							CASAgeGenderFlags species = Responder.Instance.CASModel.Species;
 							// Maps species to the one-letter prefix of the border texture name:
 							// cat "c", horse "h", dog and little dog "d". Any other species leaves
@@ -63,34 +63,34 @@ namespace Sims3.UI.CAS.CAP
 								{
 									if (species == CASAgeGenderFlags.Cat)
 									{
-										str = "c";
+										speciesLetter = "c";
 									}
 								}
 								else
 								{
-									str = "h";
+									speciesLetter = "h";
 								}
 							}
 							else if (species != CASAgeGenderFlags.LittleDog)
 							{
 								if (species == CASAgeGenderFlags.Dog)
 								{
-									str = "d";
+									speciesLetter = "d";
 								}
 							}
 							else
 							{
-								str = "d";
+								speciesLetter = "d";
 							}
 							// Worked example: for a cat the name is "acAlpha_borderKiller", looked
 							// up in the EP5 product group.
-							string text2 = "a" + str + "Alpha_borderKiller";
-							ResourceKey resourceKey = ResourceKey.CreateTextureKey(text2, ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
+							string borderTextureName = "a" + speciesLetter + "Alpha_borderKiller";
+							ResourceKey resourceKey = ResourceKey.CreateTextureKey(borderTextureName, ResourceUtils.ProductVersionToGroupId(ProductVersion.EP5));
 							variable.Value = "key:" + resourceKey.ToString();
 							// The preset string is rebuilt after processing so that the new border
 							// texture is carried into what is sent to the model.
 							presetCopy.Process();
-							text = CompositorUtil.GetPresetString(keyValuePair);
+							presetString = CompositorUtil.GetPresetString(keyValuePair);
 						}
 						Complate complate = null;
 						// A blank layer has no patterns of its own, so complate stays null and the
@@ -136,37 +136,37 @@ namespace Sims3.UI.CAS.CAP
 						{
 							// Worked example: 300 becomes 390, wrapped to 30, which keeps the
 							// value in the range 0 to under 360.
-							float num = float.Parse(variable.Value);
-							num += 90f;
-							if (num >= 360f)
+							float rotation = float.Parse(variable.Value);
+							rotation += 90f;
+							if (rotation >= 360f)
 							{
-								num -= 360f;
+								rotation -= 360f;
 							}
-							variable.Value = num.ToString();
+							variable.Value = rotation.ToString();
 						}
 						// Process and rebuild the string again so the scale, opacity, translation
 						// and rotation values reach the model.
 						presetCopy.Process();
-						text = CompositorUtil.GetPresetString(keyValuePair);
+						presetString = CompositorUtil.GetPresetString(keyValuePair);
 					}
 				}
 				// The invalid-key part marks the temporary "new layer" row, so this branch adds a
 				// layer instead of changing one.
 				if (comparableCASPart.CASPart.Key == CAPCCMAdvanced.kInvalidCASPart.Key)
 				{
-					uint num2 = 0u;
+					uint layer = 0u;
 					// Item 1 is used as the topmost real layer after sorting; with only one row
 					// the temporary part itself is read, giving a base layer number from it.
 					if (items.Count > 1)
 					{
 						comparableCASPart = (items[1].mTag as CAPCCMAdvanced.ComparableCASPart);
 					}
-					num2 = CAPCCMAdvanced.GetCASPartLayer(comparableCASPart.CASPart);
+					layer = CAPCCMAdvanced.GetCASPartLayer(comparableCASPart.CASPart);
 					CASPart cASPart = cASPartPreset.mPart;
 					// The new layer goes one above the layer read above, so it is drawn on top.
-					// num2 is incremented before it is passed.
-					CAPCCMAdvanced.SetCASPartLayer(ref cASPart, num2 += 1u);
-					Responder.Instance.CASModel.RequestAddPeltLayer(cASPart, text);
+					// layer is incremented before it is passed.
+					CAPCCMAdvanced.SetCASPartLayer(ref cASPart, layer += 1u);
+					Responder.Instance.CASModel.RequestAddPeltLayer(cASPart, presetString);
 					// Reuses a cached row window when one is free, otherwise loads a new layout.
 					WindowBase draggableCopy;
 					this.GetLayerWindow(out draggableCopy);
@@ -182,12 +182,12 @@ namespace Sims3.UI.CAS.CAP
 				}
 				else if (comparableCASPart.CASPart.BodyType == BodyTypes.PeltLayer)
 				{
-					uint num3 = CAPCCMAdvanced.GetCASPartLayer(comparableCASPart.CASPart);
+					uint layer = CAPCCMAdvanced.GetCASPartLayer(comparableCASPart.CASPart);
 					CASPart cASPart2 = cASPartPreset.mPart;
 					// Keeps the layer number of the part being replaced so the stacking order does
 					// not change.
-					CAPCCMAdvanced.SetCASPartLayer(ref cASPart2, num3);
-					Responder.Instance.CASModel.RequestChangePeltLayerPart(cASPart2, comparableCASPart.CASPart, text);
+					CAPCCMAdvanced.SetCASPartLayer(ref cASPart2, layer);
+					Responder.Instance.CASModel.RequestChangePeltLayerPart(cASPart2, comparableCASPart.CASPart, presetString);
 					// The row's tag is updated in place, so the grid item now refers to the new
 					// part without being rebuilt.
 					comparableCASPart.CASPart = cASPart2;
@@ -229,26 +229,26 @@ namespace Sims3.UI.CAS.CAP
 			this.mBinGrid.Clear();
 			ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("GenericCasItem", 0u);
 			ArrayList visibleCASParts = Responder.Instance.CASModel.GetVisibleCASParts(BodyTypes.PeltLayer);
-			foreach (object obj in visibleCASParts)
+			foreach (object part in visibleCASParts)
 			{
-				CASPart cASPart = (CASPart)obj;
+				CASPart cASPart = (CASPart)part;
 				bool isWardrobePart = Responder.Instance.CASModel.ActiveWardrobeContains(cASPart);
-				uint num = CASUtils.PartDataNumPresets(cASPart.Key);
+				uint presetCount = CASUtils.PartDataNumPresets(cASPart.Key);
 				ResourceKeyContentCategory customContentType = UIUtils.GetCustomContentType(cASPart.Key);
 				if ((sIsMarking ? cASPart.PeltRegion == eCASPeltLayerRegionFlags.NONE : sRegion == cASPart.PeltRegion) && !UIUtils.IsContentTypeDisabled(customContentType))
 				{
 					ObjectDesigner.SetCASPart(cASPart.Key);
-					uint num2 = ObjectDesigner.DefaultPresetId;
-					uint designPresetIndexFromId = ObjectDesigner.GetDesignPresetIndexFromId(num2);
-					string text = ObjectDesigner.GetDesignPreset(designPresetIndexFromId);
+					uint defaultPresetId = ObjectDesigner.DefaultPresetId;
+					uint designPresetIndexFromId = ObjectDesigner.GetDesignPresetIndexFromId(defaultPresetId);
+					string presetXml = ObjectDesigner.GetDesignPreset(designPresetIndexFromId);
 					// With no designer preset, the preset XML is loaded from a resource that
 					// shares the part's instance and group ids but has another type id.
-					if (string.IsNullOrEmpty(text))
+					if (string.IsNullOrEmpty(presetXml))
 					{
 						ResourceKey key = new ResourceKey(cASPart.Key.InstanceId, 53690476u, cASPart.Key.GroupId);
-						text = Simulator.LoadXMLString(key);
+						presetXml = Simulator.LoadXMLString(key);
 					}
-					CASPartPreset item = new CASPartPreset(cASPart, text);
+					CASPartPreset item = new CASPartPreset(cASPart, presetXml);
 					// The blank preset is taken from the first player-created part seen, and only
 					// once.
 					if (this.mBlankPartPreset == null && UIUtils.ExtractCustomContentType(customContentType) == ResourceKeyContentCategory.PlayerCreated)
@@ -281,24 +281,24 @@ namespace Sims3.UI.CAS.CAP
 				CustomContentIcon customContentIcon = windowByExportID.GetChildByID(35u, true) as CustomContentIcon;
 				customContentIcon.Ep5AsBase = true;
 				customContentIcon.ContentType = contentType;
-				Window window2 = windowByExportID.GetChildByID(32u, true) as Window;
-				if (window2 != null)
+				Window childWindow = windowByExportID.GetChildByID(32u, true) as Window;
+				if (childWindow != null)
 				{
-					ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+					ImageDrawable imageDrawable = childWindow.Drawable as ImageDrawable;
 					if (imageDrawable != null)
 					{
 						imageDrawable.Image = this.GetThumbnailImage(preset.mPart);
-						window2.Invalidate();
+						childWindow.Invalidate();
 					}
 				}
 				if (isWardrobePart)
 				{
 					// Child 41 is the wardrobe marker, shown only for parts already in the active
 					// wardrobe.
-					window2 = (windowByExportID.GetChildByID(41u, true) as Window);
-					if (window2 != null)
+					childWindow = (windowByExportID.GetChildByID(41u, true) as Window);
+					if (childWindow != null)
 					{
-						window2.Visible = true;
+						childWindow.Visible = true;
 					}
 				}
 				windowByExportID.TooltipText = this.GetPartName(preset.mPart);
@@ -380,14 +380,14 @@ namespace Sims3.UI.CAS.CAP
 			childByID2.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnDragScrollFocusAcquire);
 			childByID2.FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnDragScrollFocusLost);
 			// Four insertion brackets are taken from consecutive ids starting at 0xBDFA123.
-			for (uint num = 0u; num < 4u; num += 1u)
+			for (uint bracketIndex = 0u; bracketIndex < 4u; bracketIndex += 1u)
 			{
-				this.mLayerDragInsertionBrackets[num] = (this.GetChildByID(0xBDFA123u + num, true) as Window);
-				this.mLayerDragInsertionBrackets[num].FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnLayerDragInsertionMarkFocusAcquired);
-				this.mLayerDragInsertionBrackets[num].FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnLayerDragInsertionMarkFocusLost);
-				this.mLayerDragInsertionBrackets[num].DragOver += new UIEventHandler<UIDragEventArgs>(this.OnLayerDragInsertionMarkDragOver);
-				this.mLayerDragInsertionBrackets[num].DragEnter += new UIEventHandler<UIDragEventArgs>(this.OnLayerDragInsertionMarkDragOver);
-				this.mLayerDragInsertionBrackets[num].DragDrop += new UIEventHandler<UIDragEventArgs>(this.OnLayerDragInsertionMarkDragDrop);
+				this.mLayerDragInsertionBrackets[bracketIndex] = (this.GetChildByID(0xBDFA123u + bracketIndex, true) as Window);
+				this.mLayerDragInsertionBrackets[bracketIndex].FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnLayerDragInsertionMarkFocusAcquired);
+				this.mLayerDragInsertionBrackets[bracketIndex].FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnLayerDragInsertionMarkFocusLost);
+				this.mLayerDragInsertionBrackets[bracketIndex].DragOver += new UIEventHandler<UIDragEventArgs>(this.OnLayerDragInsertionMarkDragOver);
+				this.mLayerDragInsertionBrackets[bracketIndex].DragEnter += new UIEventHandler<UIDragEventArgs>(this.OnLayerDragInsertionMarkDragOver);
+				this.mLayerDragInsertionBrackets[bracketIndex].DragDrop += new UIEventHandler<UIDragEventArgs>(this.OnLayerDragInsertionMarkDragDrop);
 			}
 			this.mCopyLayerButton = (this.GetChildByID(0xBDFA102u, true) as Button);
 			this.mCopyLayerButton.Click += new UIEventHandler<UIButtonClickEventArgs>(this.OnLayerCopy);
@@ -563,15 +563,15 @@ namespace Sims3.UI.CAS.CAP
 			// The grid is hidden while it is rebuilt so partial states are not drawn.
 			this.mLayerGrid.Visible = false;
 			CAPCCMAdvanced.ComparableCASPart comparableCASPart2 = this.mLayerGrid.SelectedTag as CAPCCMAdvanced.ComparableCASPart;
-			int num = this.mLayerGrid.SelectedItem;
+			int selectedItem = this.mLayerGrid.SelectedItem;
 			this.mLayerGrid.SelectedItem = -1;
 			this.mLayerGrid.Clear();
 			this.mLinkedCompParts.Clear();
 			WindowBase window;
-			int num2 = 0;
+			int newWindowCount = 0;
 			if (this.GetLayerWindow(out window))
 			{
-				num2++;
+				newWindowCount++;
 			}
 			List<CASPart> wornParts = cASModel.GetWornParts(BodyTypes.PeltLayer);
 			foreach (CASPart cASPart in wornParts)
@@ -585,7 +585,7 @@ namespace Sims3.UI.CAS.CAP
 					{
 						if (this.GetLayerWindow(out window))
 						{
-							num2++;
+							newWindowCount++;
 						}
 						CAPCCMAdvanced.ComparableCASPart comparableCASPart3 = new CAPCCMAdvanced.ComparableCASPart(cASPart);
 						KeyValuePair<string, Dictionary<string, Complate>> patternsFromCASPart = CompositorUtil.GetPatternsFromCASPart(cASPart);
@@ -593,9 +593,9 @@ namespace Sims3.UI.CAS.CAP
 						this.mLayerGrid.AddItem(new ItemGridCellItem(window, comparableCASPart3));
 						// Yields to the simulator about every ten newly loaded windows, so a long
 						// list does not stall a frame. Reused windows do not count.
-						if (num2 > 10 && isTask)
+						if (newWindowCount > 10 && isTask)
 						{
-							num2 = 0;
+							newWindowCount = 0;
 							Simulator.Sleep(0u);
 						}
 					}
@@ -614,13 +614,13 @@ namespace Sims3.UI.CAS.CAP
 					ObjectDesigner.SetCASPart(cASPart2.Key);
 					uint defaultPresetId = ObjectDesigner.DefaultPresetId;
 					uint designPresetIndexFromId = ObjectDesigner.GetDesignPresetIndexFromId(defaultPresetId);
-					string text = ObjectDesigner.GetDesignPreset(designPresetIndexFromId);
-					if (string.IsNullOrEmpty(text))
+					string presetXml = ObjectDesigner.GetDesignPreset(designPresetIndexFromId);
+					if (string.IsNullOrEmpty(presetXml))
 					{
 						ResourceKey key = new ResourceKey(cASPart2.Key.InstanceId, 53690476u, cASPart2.Key.GroupId);
-						text = Simulator.LoadXMLString(key);
+						presetXml = Simulator.LoadXMLString(key);
 					}
-					object presetEntryFromPresetString = SimBuilder.GetPresetEntryFromPresetString(text);
+					object presetEntryFromPresetString = SimBuilder.GetPresetEntryFromPresetString(presetXml);
 					KeyValuePair<string, Dictionary<string, Complate>> item = new KeyValuePair<string, Dictionary<string, Complate>>(null, null);
 					if (presetEntryFromPresetString is KeyValuePair<string, Dictionary<string, Complate>>)
 					{
@@ -642,9 +642,9 @@ namespace Sims3.UI.CAS.CAP
 				if (comparableCASPart2 == null || !this.mLayerGrid.SelectByComparableTag(comparableCASPart2, true))
 				{
 					this.mLayerGrid.SelectedItem = 0;
-					if (num != -1)
+					if (selectedItem != -1)
 					{
-						this.mLayerGrid.SelectedItem = num;
+						this.mLayerGrid.SelectedItem = selectedItem;
 					}
 					this.mLayerGrid.ShowSelectedItem(true);
 				}
@@ -666,11 +666,11 @@ namespace Sims3.UI.CAS.CAP
 			this.mLayerGridHolder.Area = rect;
 			if (this.mLayerGrid.ItemRows < this.mLayerGrid.VisibleRows)
 			{
-				uint num = this.mLayerGrid.VisibleRows - this.mLayerGrid.ItemRows;
-				float num2 = (float)num * (this.mLayerGrid.CellArea.y + this.mLayerGrid.CellPadding.Height);
-				rect.Height -= num2;
+				uint emptyRows = this.mLayerGrid.VisibleRows - this.mLayerGrid.ItemRows;
+				float heightDelta = (float)emptyRows * (this.mLayerGrid.CellArea.y + this.mLayerGrid.CellPadding.Height);
+				rect.Height -= heightDelta;
 				this.mLayerGridHolder.Area = rect;
-				this.mLayerGridHolder.Position = rect.TopLeft + new Vector2(0f, num2);
+				this.mLayerGridHolder.Position = rect.TopLeft + new Vector2(0f, heightDelta);
 			}
 		}
 
