@@ -116,14 +116,14 @@ namespace Sims3.UI.CAS
             }
             ResourceKey resourceKey = ResourceKey.CreateUILayoutKey("MaterialsGridItem", 0u);
             string[] patternCategories = Pattern.GetPatternCategories();
-            string[] array = patternCategories;
-            foreach (string text in array)
+            string[] categories = patternCategories;
+            foreach (string category in categories)
             {
-                if (!PatternFitsFilter(text, false))
+                if (!PatternFitsFilter(category, false))
                 {
                     continue;
                 }
-                ResourceKey[] patternsForCategory = Pattern.GetPatternsForCategory(text);
+                ResourceKey[] patternsForCategory = Pattern.GetPatternsForCategory(category);
                 foreach (ResourceKey resourceKey2 in patternsForCategory)
                 {
                     ResourceKeyContentCategory customContentType = UIUtils.GetCustomContentType(resourceKey2);
@@ -132,12 +132,12 @@ namespace Sims3.UI.CAS
                         // A zero thumbnail handle means none was found without compositor data.
                         // The second call builds the thumbnail from the pattern's compositor
                         // instead.
-                        uint num = CompositorUtil.GetPatternThumbnail(text, resourceKey2.InstanceId, null);
-                        if (num == 0)
+                        uint thumbnailId = CompositorUtil.GetPatternThumbnail(category, resourceKey2.InstanceId, null);
+                        if (thumbnailId == 0)
                         {
-                            num = CompositorUtil.GetPatternThumbnail(text, resourceKey2.InstanceId, Pattern.GetCompositor(resourceKey2));
+                            thumbnailId = CompositorUtil.GetPatternThumbnail(category, resourceKey2.InstanceId, Pattern.GetCompositor(resourceKey2));
                         }
-                        AddMaterialBinGridItem(resourceKey, Pattern.GetComplate(resourceKey2), new UIImage(num), Pattern.GetComplateName(resourceKey2), customContentType);
+                        AddMaterialBinGridItem(resourceKey, Pattern.GetComplate(resourceKey2), new UIImage(thumbnailId), Pattern.GetComplateName(resourceKey2), customContentType);
                         // Yielding per item keeps a large pattern list from stalling the frame.
                         // Every yield must be followed by the Instance check below.
                         Simulator.Sleep(0u);
@@ -173,7 +173,7 @@ namespace Sims3.UI.CAS
                         continue;
                     }
                     TextureCompositor textureCompositor = complate.CreateTextureCompositor(null, null, 0u);
-                    uint num2 = 0u;
+                    uint thumbnailId = 0u;
                     if (textureCompositor != null)
                     {
                         // The exported bytes are handed to ObjectDesigner and reused for the
@@ -192,21 +192,21 @@ namespace Sims3.UI.CAS
                         {
                             return;
                         }
-                        num2 = CompositorUtil.GetPatternThumbnail(complate.Category, item.InstanceId, bytes);
+                        thumbnailId = CompositorUtil.GetPatternThumbnail(complate.Category, item.InstanceId, bytes);
                     }
                     else
                     {
-                        num2 = CompositorUtil.GetPatternThumbnail(complate.Category, item.InstanceId, null);
+                        thumbnailId = CompositorUtil.GetPatternThumbnail(complate.Category, item.InstanceId, null);
                     }
                     // Under the favorite filter, the badge comes from the content type stored with
                     // the favorite instead of from the preset's key.
                     if (mCurrentFilter != kFavoriteFilter)
                     {
-                        AddMaterialBinGridItem(resourceKey, item, new UIImage(num2), complate.Name, UIUtils.GetCustomContentType(item));
+                        AddMaterialBinGridItem(resourceKey, item, new UIImage(thumbnailId), complate.Name, UIUtils.GetCustomContentType(item));
                     }
                     else
                     {
-                        AddMaterialBinGridItem(resourceKey, item, new UIImage(num2), complate.Name, (ResourceKeyContentCategory)colorInfo.FavoriteContentType);
+                        AddMaterialBinGridItem(resourceKey, item, new UIImage(thumbnailId), complate.Name, (ResourceKeyContentCategory)colorInfo.FavoriteContentType);
                     }
                     Simulator.Sleep(0u);
                     if (Instance == null)
@@ -258,19 +258,19 @@ namespace Sims3.UI.CAS
             windowByExportID = layout.GetWindowByExportID(3);
             windowByExportID.Visible = true;
             // Child ids 32 to 35 map to slots 0 to 3. For example, id 34 goes to slot 2.
-            for (uint num = 32u; num <= 35u; num++)
+            for (uint childId = 32u; childId <= 35u; childId++)
             {
-                uint key = num - 32;
-                mCursorPresetWindows[0u, key] = (windowByExportID.GetChildByID(num, true) as Window);
+                uint key = childId - 32;
+                mCursorPresetWindows[0u, key] = (windowByExportID.GetChildByID(childId, true) as Window);
                 mCursorPresetImages[0u, key] = (mCursorPresetWindows[0u, key].Drawable as ImageDrawable);
             }
             UIManager.RegisterWindowCursor(95343106u, windowByExportID, new Vector2(22f, 35f));
             windowByExportID = layout.GetWindowByExportID(4);
             windowByExportID.Visible = true;
-            for (uint num2 = 32u; num2 <= 35u; num2++)
+            for (uint childId = 32u; childId <= 35u; childId++)
             {
-                uint key2 = num2 - 32;
-                mCursorPresetWindows[1u, key2] = (windowByExportID.GetChildByID(num2, true) as Window);
+                uint key2 = childId - 32;
+                mCursorPresetWindows[1u, key2] = (windowByExportID.GetChildByID(childId, true) as Window);
                 mCursorPresetImages[1u, key2] = (mCursorPresetWindows[1u, key2].Drawable as ImageDrawable);
             }
             UIManager.RegisterWindowCursor(95343107u, windowByExportID, new Vector2(22f, 35f));
@@ -285,16 +285,16 @@ namespace Sims3.UI.CAS
             windowByExportID = layout.GetWindowByExportID(7);
             windowByExportID.Visible = true;
             // The multi-color children are numbered from 81930, so slot n reads child 81930 + n.
-            for (uint num3 = 0u; num3 < 4; num3++)
+            for (uint colorIndex = 0u; colorIndex < 4; colorIndex++)
             {
-                mCursorMultiColorWindow[0u, num3] = (windowByExportID.GetChildByID(81930u + num3, true) as Window);
+                mCursorMultiColorWindow[0u, colorIndex] = (windowByExportID.GetChildByID(81930u + colorIndex, true) as Window);
             }
             UIManager.RegisterWindowCursor(95343115u, windowByExportID, new Vector2(18f, 18f));
             windowByExportID = layout.GetWindowByExportID(8);
             windowByExportID.Visible = true;
-            for (uint num4 = 0u; num4 < 4; num4++)
+            for (uint colorIndex = 0u; colorIndex < 4; colorIndex++)
             {
-                mCursorMultiColorWindow[1u, num4] = (windowByExportID.GetChildByID(81930u + num4, true) as Window);
+                mCursorMultiColorWindow[1u, colorIndex] = (windowByExportID.GetChildByID(81930u + colorIndex, true) as Window);
             }
             UIManager.RegisterWindowCursor(95343116u, windowByExportID, new Vector2(18f, 18f));
             // The build/buy cursor layout is optional. If it is missing, only that cursor is
@@ -324,32 +324,32 @@ namespace Sims3.UI.CAS
         /// </summary>
         private void ApplyPresetToPreset(KeyValuePair<string, Dictionary<string, Complate>> source, KeyValuePair<string, Dictionary<string, Complate>> target, bool enabledOnly)
         {
-            List<string> list = new List<string>();
+            List<string> keys = new List<string>();
             if (enabledOnly)
             {
                 Dictionary<string, Complate> value = source.Value;
-                string text = source.Key;
+                string presetKey = source.Key;
                 Complate value2 = null;
-                if (value != null && value.TryGetValue(text, out value2))
+                if (value != null && value.TryGetValue(presetKey, out value2))
                 {
                     foreach (Complate.Variable variable in value2.Variables)
                     {
                         if (variable.Type == Complate.Variable.Types.Pattern)
                         {
                             string name = variable.Name;
-                            string text2 = variable[Complate.kEnabledAttribute];
-                            if (text2 != string.Empty)
+                            string enabledValue = variable[Complate.kEnabledAttribute];
+                            if (enabledValue != string.Empty)
                             {
-                                text2 = value2[text2];
+                                enabledValue = value2[enabledValue];
                                 bool result = false;
                                 // TryParse fails on null as well, so a missing value also skips
                                 // the variable.
-                                if (!bool.TryParse(text2, out result) || !result)
+                                if (!bool.TryParse(enabledValue, out result) || !result)
                                 {
                                     continue;
                                 }
                             }
-                            list.Add(name);
+                            keys.Add(name);
                         }
                     }
                 }
@@ -358,12 +358,12 @@ namespace Sims3.UI.CAS
             {
                 foreach (string key2 in source.Value.Keys)
                 {
-                    list.Add(key2);
+                    keys.Add(key2);
                 }
             }
             // Only keys the target already has are overwritten, and each one gets a clone, so
             // source and target never share a complate.
-            foreach (string item in list)
+            foreach (string item in keys)
             {
                 if (ValidVariable(item) && target.Value.ContainsKey(item))
                 {
@@ -378,12 +378,12 @@ namespace Sims3.UI.CAS
         /// </summary>
         private void ApplyPresetToPreset(Dictionary<string, Complate> patterns, KeyValuePair<string, Dictionary<string, Complate>> target)
         {
-            List<string> list = new List<string>();
+            List<string> keys = new List<string>();
             foreach (string key in patterns.Keys)
             {
-                list.Add(key);
+                keys.Add(key);
             }
-            foreach (string item in list)
+            foreach (string item in keys)
             {
                 if (ValidVariable(item))
                 {
@@ -403,13 +403,13 @@ namespace Sims3.UI.CAS
         private void CopyPreset(KeyValuePair<string, Dictionary<string, Complate>> source, KeyValuePair<string, Dictionary<string, Complate>> target)
         {
             // The keys are gathered before the target is cleared.
-            List<string> list = new List<string>();
+            List<string> keys = new List<string>();
             foreach (string key in source.Value.Keys)
             {
-                list.Add(key);
+                keys.Add(key);
             }
             target.Value.Clear();
-            foreach (string item in list)
+            foreach (string item in keys)
             {
                 if (ValidVariable(item))
                 {
@@ -488,10 +488,10 @@ namespace Sims3.UI.CAS
                 return;
             }
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-            string text = localizationModel.LocalizeString("Ui/Tooltip/CreateAStyle:DeleteConfirmation");
-            string text2 = localizationModel.LocalizeString("Ui/Caption/Global:Yes");
-            string text3 = localizationModel.LocalizeString("Ui/Caption/Global:No");
-            if (TwoButtonDialog.Show(text, text2, text3))
+            string prompt = localizationModel.LocalizeString("Ui/Tooltip/CreateAStyle:DeleteConfirmation");
+            string yesCaption = localizationModel.LocalizeString("Ui/Caption/Global:Yes");
+            string noCaption = localizationModel.LocalizeString("Ui/Caption/Global:No");
+            if (TwoButtonDialog.Show(prompt, yesCaption, noCaption))
             {
                 mCurrentDesignObject.TrashPreset();
             }
@@ -509,14 +509,14 @@ namespace Sims3.UI.CAS
                 CollapseButtonsEnabled = true;
                 return;
             }
-            int num = MaterialSkewerSelectedPattern;
+            int selectedPattern = MaterialSkewerSelectedPattern;
             Complate value = null;
-            if (mCollapseClicked && num >= 0)
+            if (mCollapseClicked && selectedPattern >= 0)
             {
-                List<string> list = mMaterialsSkewerPatternWindow[num].Tag as List<string>;
-                if (list != null && list.Count > 0)
+                List<string> slotKeys = mMaterialsSkewerPatternWindow[selectedPattern].Tag as List<string>;
+                if (slotKeys != null && slotKeys.Count > 0)
                 {
-                    string key = list[0];
+                    string key = slotKeys[0];
                     value = mCurrentPreset.Value[key];
                 }
             }
@@ -527,26 +527,26 @@ namespace Sims3.UI.CAS
                 return;
             }
             ShowMaterialSkewer();
-            if (value != null && num >= 0)
+            if (value != null && selectedPattern >= 0)
             {
                 // Only the first variable name of each of the four slots is compared.
                 for (int i = 0; i < 4; i++)
                 {
-                    List<string> list2 = mMaterialsSkewerPatternWindow[i].Tag as List<string>;
-                    if (list2 != null && list2.Count > 0)
+                    List<string> otherSlotKeys = mMaterialsSkewerPatternWindow[i].Tag as List<string>;
+                    if (otherSlotKeys != null && otherSlotKeys.Count > 0)
                     {
-                        string key2 = list2[0];
+                        string key2 = otherSlotKeys[0];
                         if (SameComplate(value, mCurrentPreset.Value[key2]))
                         {
-                            num = i;
+                            selectedPattern = i;
                             break;
                         }
                     }
                 }
             }
-            if (num >= 0)
+            if (selectedPattern >= 0)
             {
-                MaterialSkewerSelectedPattern = num;
+                MaterialSkewerSelectedPattern = selectedPattern;
                 RepopulateColors(true);
                 if (mTransferDialogWindow.Visible)
                 {
@@ -562,7 +562,7 @@ namespace Sims3.UI.CAS
             }
             else
             {
-                if (num >= 0)
+                if (selectedPattern >= 0)
                 {
                     SelectCurrentMaterialInBin();
                 }
@@ -697,14 +697,14 @@ namespace Sims3.UI.CAS
             string cancelButtonCaption = localizationModel.LocalizeString("Ui/Caption/Global:Cancel");
             // Returns null when cancelled. Otherwise list[0] and list[1] are the two strings
             // entered.
-            List<string> list = TwoStringInputDialog.Show(caption, promptText, promptText2, "", "", okButtonCaption, cancelButtonCaption, true);
-            if (list != null)
+            List<string> shareInfo = TwoStringInputDialog.Show(caption, promptText, promptText2, "", "", okButtonCaption, cancelButtonCaption, true);
+            if (shareInfo != null)
             {
                 ProgressDialog.Show(localizationModel.LocalizeString("Ui/Caption/Global:Sharing"));
                 // The large thumbnail is created before sharing, so the shared data can include
                 // it.
                 CompositorUtil.CreateLargePatternThumbnail(colorInfo);
-                if (colorInfo.ShareColorInfo(list[0], list[1], ResourceUtils.PatternListingTypes))
+                if (colorInfo.ShareColorInfo(shareInfo[0], shareInfo[1], ResourceUtils.PatternListingTypes))
                 {
                     ProgressDialog.Close();
                     SimpleMessageDialog.Show(localizationModel.LocalizeString("Ui/Tooltip/CreateAStyle:CreateAStyle"), localizationModel.LocalizeString("Ui/Tooltip/CreateAStyle:PatternShared"), ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_cas_save_success", "ui_hardwindow_close");

@@ -359,10 +359,10 @@ namespace Sims3.UI.CAS
                     mClothingGridIsPopulating = true;
                     // The controller is activated only when going from no selection to a
                     // selection, not when switching between categories.
-                    bool flag = mPrevNavigationButton == null;
+                    bool wasUnselected = mPrevNavigationButton == null;
                     mPrevNavigationButton = button;
                     SetStateFromID((ControlIDs)sender.ID);
-                    if (flag)
+                    if (wasUnselected)
                     {
                         CASController.Singleton.Activate(false);
                     }
@@ -389,21 +389,21 @@ namespace Sims3.UI.CAS
         {
             if (eventArgs.FocusChangeWindow == sender)
             {
-                Text text = null;
+                Text buttonText = null;
                 // The subtraction is unsigned, so an ID below Button1 wraps to a huge value and
                 // fails the check.
-                uint num = sender.ID - 7827456u;
+                uint buttonIndex = sender.ID - 7827456u;
 
-                if (num <= 8u && num < mNumButtons)
+                if (buttonIndex <= 8u && buttonIndex < mNumButtons)
                 {
-                    text = mButtonText[num];
+                    buttonText = mButtonText[buttonIndex];
                 }
 
-                if (text != null)
+                if (buttonText != null)
                 {
                     // The label turns to the highlight colour while its button has focus.
-                    text.TextColor = new Color(4294967295u);
-                    text.Invalidate();
+                    buttonText.TextColor = new Color(4294967295u);
+                    buttonText.Invalidate();
                 }
             }
         }
@@ -412,18 +412,18 @@ namespace Sims3.UI.CAS
         {
             if (eventArgs.FocusChangeWindow == sender)
             {
-                Text text = null;
-                uint num = sender.ID - 7827456u;
+                Text buttonText = null;
+                uint buttonIndex = sender.ID - 7827456u;
 
-                if (num <= 8u && num < mNumButtons)
+                if (buttonIndex <= 8u && buttonIndex < mNumButtons)
                 {
-                    text = mButtonText[num];
+                    buttonText = mButtonText[buttonIndex];
                 }
 
-                if (text != null)
+                if (buttonText != null)
                 {
-                    text.TextColor = new Color(mBaseColor);
-                    text.Invalidate();
+                    buttonText.TextColor = new Color(mBaseColor);
+                    buttonText.Invalidate();
                 }
             }
         }
@@ -680,33 +680,33 @@ namespace Sims3.UI.CAS
                             ActivateButton(null);
                             break;
                         case CASMidState.Clothing:
-                            int num = -1;
+                            int buttonIndex = -1;
 
                             switch (state.mClothingState)
                             {
                                 case CASClothingState.Outerwear:
-                                    num = 6;
+                                    buttonIndex = 6;
                                     break;
                                 case CASClothingState.Everyday:
-                                    num = 0;
+                                    buttonIndex = 0;
                                     break;
                                 case CASClothingState.Formal:
-                                    num = 1;
+                                    buttonIndex = 1;
                                     break;
                                 case CASClothingState.Sleepwear:
-                                    num = 2;
+                                    buttonIndex = 2;
                                     break;
                                 case CASClothingState.Exercise:
-                                    num = 3;
+                                    buttonIndex = 3;
                                     break;
                                 case CASClothingState.Swimwear:
-                                    num = 4;
+                                    buttonIndex = 4;
                                     break;
                                 case CASClothingState.Career:
-                                    num = 5;
+                                    buttonIndex = 5;
                                     break;
                                 case CASClothingState.Naked:
-                                    num = 7;
+                                    buttonIndex = 7;
                                     break;
                                 default:
                                     // An unmapped clothing state is replaced by one derived from
@@ -717,9 +717,9 @@ namespace Sims3.UI.CAS
                                     break;
                             }
 
-                            if (num != -1)
+                            if (buttonIndex != -1)
                             {
-                                ActivateButton(mButtons[num]);
+                                ActivateButton(mButtons[buttonIndex]);
                                 // The clothing editor is loaded lazily, once. Its shutdown feeds
                                 // back into SetState only on first load, so the handler is not
                                 // added twice.
@@ -775,36 +775,36 @@ namespace Sims3.UI.CAS
             if (gSingleton != null)
             {
                 // Categories not listed fall through with index 0, which selects Everyday.
-                int num = 0;
+                int buttonIndex = 0;
 
                 switch (category)
                 {
                     case OutfitCategories.Naked:
-                        num = 7;
+                        buttonIndex = 7;
                         break;
                     case OutfitCategories.Everyday:
-                        num = 0;
+                        buttonIndex = 0;
                         break;
                     case OutfitCategories.Formalwear:
-                        num = 1;
+                        buttonIndex = 1;
                         break;
                     case OutfitCategories.Sleepwear:
-                        num = 2;
+                        buttonIndex = 2;
                         break;
                     case OutfitCategories.Athletic:
-                        num = 3;
+                        buttonIndex = 3;
                         break;
                     case OutfitCategories.Swimwear:
-                        num = 4;
+                        buttonIndex = 4;
                         break;
                     case OutfitCategories.Career:
-                        num = 5;
+                        buttonIndex = 5;
                         break;
                     case OutfitCategories.Outerwear:
-                        num = 6;
+                        buttonIndex = 6;
                         break;
                 }
-                gSingleton.ActivateButton(gSingleton.mButtons[num]);
+                gSingleton.ActivateButton(gSingleton.mButtons[buttonIndex]);
             }
         }
 
