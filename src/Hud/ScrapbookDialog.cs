@@ -188,14 +188,14 @@ namespace Sims3.UI.Hud
 				this.PopulateStatsGrid();
 				this.mMemoryPages = new List<WindowBase>();
 				this.mMemoryThumbs = new List<List<WindowBase>>();
-				uint[] array = ScrapbookDialog.kMemoryPageIds;
-				for (int i = 0; i < array.Length; i++)
+				uint[] memoryPageIds = ScrapbookDialog.kMemoryPageIds;
+				for (int i = 0; i < memoryPageIds.Length; i++)
 				{
-					uint num = array[i];
-					WindowBase windowBase = this.mModalDialogWindow.GetChildByID(num, true);
+					uint pageId = memoryPageIds[i];
+					WindowBase windowBase = this.mModalDialogWindow.GetChildByID(pageId, true);
 					this.mMemoryPages.Add(windowBase);
 					windowBase.MouseWheel += new UIEventHandler<UIMouseEventArgs>(this.OnMemoriesScrollWheel);
-					List<WindowBase> list = new List<WindowBase>();
+					List<WindowBase> pageThumbs = new List<WindowBase>();
 					// Only children that exist are kept. ShowMemoryPage indexes 0..11 of each
 					// list, so every page window must have 12 children.
 					for (int j = 0; j < 12; j++)
@@ -206,10 +206,10 @@ namespace Sims3.UI.Hud
 							childByIndex.MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnMemoryThumbClick);
 							childByIndex.MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnMemoryThumbClick);
 							childByIndex.MouseWheel += new UIEventHandler<UIMouseEventArgs>(this.OnMemoriesScrollWheel);
-							list.Add(childByIndex);
+							pageThumbs.Add(childByIndex);
 						}
 					}
-					this.mMemoryThumbs.Add(list);
+					this.mMemoryThumbs.Add(pageThumbs);
 				}
 				foreach (WindowBase current in this.mMemoryPages)
 				{
@@ -246,12 +246,12 @@ namespace Sims3.UI.Hud
 				// A wheel notch is taken as 100 units, and wheel-up (a positive delta) means
 				// previous. A delta smaller than 100 divides to 0, so it is forced to one step in
 				// its own direction.
-				int num = -(eventArgs.MouseWheelDelta / 100);
-				if (num == 0)
+				int scrollSteps = -(eventArgs.MouseWheelDelta / 100);
+				if (scrollSteps == 0)
 				{
-					num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
+					scrollSteps = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
 				}
-				if (num < 0)
+				if (scrollSteps < 0)
 				{
 					// Paging goes through the scrollbar, so page changes always follow
 					// OnScrollbarValueChange.
@@ -259,7 +259,7 @@ namespace Sims3.UI.Hud
 				}
 				else
 				{
-					if (num > 0)
+					if (scrollSteps > 0)
 					{
 						this.OnScrollbarNext(sender, new UIButtonClickEventArgs());
 					}
@@ -270,25 +270,25 @@ namespace Sims3.UI.Hud
 		{
 			if (this.mStatsGrid.Visible)
 			{
-				int num = -(eventArgs.MouseWheelDelta / 100);
-				if (num == 0)
+				int scrollSteps = -(eventArgs.MouseWheelDelta / 100);
+				if (scrollSteps == 0)
 				{
-					num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
+					scrollSteps = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
 				}
 				// Scrolls only if the bar can still move that way, so the content is not pushed
 				// past either end.
-				if ((num < 0 && !this.mStatsGrid.VerticalScrollBar.AtTop()) || (num > 0 && !this.mStatsGrid.VerticalScrollBar.AtBottom()))
+				if ((scrollSteps < 0 && !this.mStatsGrid.VerticalScrollBar.AtTop()) || (scrollSteps > 0 && !this.mStatsGrid.VerticalScrollBar.AtBottom()))
 				{
-					int num2 = num * this.mStatsGrid.VerticalScrollBar.ArrowDelta;
+					int scrollDelta = scrollSteps * this.mStatsGrid.VerticalScrollBar.ArrowDelta;
 					// Clamps the step so Value never goes below MinValue. For example, Value 5,
 					// MinValue 0 and a step of -20 become -5.
-					num2 = ((this.mStatsGrid.VerticalScrollBar.Value + num2 < this.mStatsGrid.VerticalScrollBar.MinValue) ? (this.mStatsGrid.VerticalScrollBar.MinValue - this.mStatsGrid.VerticalScrollBar.Value) : num2);
+					scrollDelta = ((this.mStatsGrid.VerticalScrollBar.Value + scrollDelta < this.mStatsGrid.VerticalScrollBar.MinValue) ? (this.mStatsGrid.VerticalScrollBar.MinValue - this.mStatsGrid.VerticalScrollBar.Value) : scrollDelta);
 					// Clamps at the top end, UpperBoundValue - VisibleRange, the largest value
 					// that still fills the view.
-					num2 = ((this.mStatsGrid.VerticalScrollBar.Value + num2 > this.mStatsGrid.VerticalScrollBar.UpperBoundValue - this.mStatsGrid.VerticalScrollBar.VisibleRange) ? (this.mStatsGrid.VerticalScrollBar.UpperBoundValue - this.mStatsGrid.VerticalScrollBar.VisibleRange - this.mStatsGrid.VerticalScrollBar.Value) : num2);
+					scrollDelta = ((this.mStatsGrid.VerticalScrollBar.Value + scrollDelta > this.mStatsGrid.VerticalScrollBar.UpperBoundValue - this.mStatsGrid.VerticalScrollBar.VisibleRange) ? (this.mStatsGrid.VerticalScrollBar.UpperBoundValue - this.mStatsGrid.VerticalScrollBar.VisibleRange - this.mStatsGrid.VerticalScrollBar.Value) : scrollDelta);
 					// The content window is moved opposite to the scroll step, then the scroll
 					// window re-syncs its bar.
-					this.mStatScrollingWindow.Position = new global::Sims3.SimIFace.Vector2(this.mStatScrollingWindow.Position.x, this.mStatScrollingWindow.Position.y - (float)num2);
+					this.mStatScrollingWindow.Position = new global::Sims3.SimIFace.Vector2(this.mStatScrollingWindow.Position.x, this.mStatScrollingWindow.Position.y - (float)scrollDelta);
 					this.mStatsGrid.Update();
 				}
 			}
@@ -297,10 +297,10 @@ namespace Sims3.UI.Hud
 		{
 			if (this.mFillBarTargetCount.HasValue)
 			{
-				int num = this.mFillBarCurrentCount;
-				int? num2 = this.mFillBarTargetCount;
+				int currentCount = this.mFillBarCurrentCount;
+				int? targetCount = this.mFillBarTargetCount;
 				// Advances one memory per tick until the target is reached, then unsubscribes.
-				if (num < num2.GetValueOrDefault() && num2.HasValue)
+				if (currentCount < targetCount.GetValueOrDefault() && targetCount.HasValue)
 				{
 					// For a count of 0 or more this returns at least 1, since thresholds[0] is 0,
 					// so the index - 1 below stays in range. It returns -1 once the count reaches
@@ -313,11 +313,11 @@ namespace Sims3.UI.Hud
 					}
 					// Width of one segment. With 8 thresholds and max 100 this is 100 / 7, about
 					// 14.29.
-					float num3 = (float)this.mFillBar.MaxValue / (float)(ScrapbookDialog.kSharedMemoriesThresholds.Length - 1);
+					float segmentSize = (float)this.mFillBar.MaxValue / (float)(ScrapbookDialog.kSharedMemoriesThresholds.Length - 1);
 					// The segment is shared out evenly over its memories. For example, between
 					// thresholds 4 and 10 each memory adds 14.29 / 6, about 2.38.
-					float num4 = 1f / (float)(ScrapbookDialog.kSharedMemoriesThresholds[thermometerThresholdIndex] - ScrapbookDialog.kSharedMemoriesThresholds[thermometerThresholdIndex - 1]);
-					this.mFillBar.Value += num3 * num4;
+					float perMemoryShare = 1f / (float)(ScrapbookDialog.kSharedMemoriesThresholds[thermometerThresholdIndex] - ScrapbookDialog.kSharedMemoriesThresholds[thermometerThresholdIndex - 1]);
+					this.mFillBar.Value += segmentSize * perMemoryShare;
 					// Crossing a threshold updates the badge. The sting plays only when the stats
 					// tab, whose button has this ID, was the last one selected.
 					if (++this.mFillBarCurrentCount == ScrapbookDialog.kSharedMemoriesThresholds[thermometerThresholdIndex])
@@ -344,10 +344,10 @@ namespace Sims3.UI.Hud
 			{
 				this.mFillBar.Value = 0f;
 				this.mFillBar.Tick -= new UIEventHandler<UIEventArgs>(this.OnFillBarTick);
-				string text = StringInputDialog.Show("Thermometer Test", "Enter the desired number of shared memories", string.Empty, true);
-				if (!string.IsNullOrEmpty(text))
+				string input = StringInputDialog.Show("Thermometer Test", "Enter the desired number of shared memories", string.Empty, true);
+				if (!string.IsNullOrEmpty(input))
 				{
-					this.UpdateOnlineInformation(int.Parse(text), 0);
+					this.UpdateOnlineInformation(int.Parse(input), 0);
 					this.mFillBar.Tick += new UIEventHandler<UIEventArgs>(this.OnFillBarTick);
 				}
 			}));
@@ -503,7 +503,7 @@ namespace Sims3.UI.Hud
 		}
 		private void PopulateStatsGrid()
 		{
-			float num = 0f;
+			float nextTop = 0f;
 			ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("HUDScrapbookStatEntry", 0u);
 			foreach (ISimDescription current in this.mHudModel.GetSimDescription().GetAllHouseholdPetAndHumanSimDescriptions())
 			{
@@ -517,91 +517,91 @@ namespace Sims3.UI.Hud
 					this.mStatScrollingWindow.AddChild(windowByExportID);
 					Window window = windowByExportID.GetChildByID(192987616u, true) as Window;
 					window.MouseWheel += new UIEventHandler<UIMouseEventArgs>(this.OnStatsScrollWheel);
-					Window window2 = windowByExportID.GetChildByID(183749600u, true) as Window;
-					ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+					Window thumbWindow = windowByExportID.GetChildByID(183749600u, true) as Window;
+					ImageDrawable imageDrawable = thumbWindow.Drawable as ImageDrawable;
 					if (imageDrawable != null)
 					{
 						ThumbnailKey thumbnailKey = current.GetThumbnailKey(ThumbnailSize.Large, 0);
 						thumbnailKey.mCamera = ThumbnailCamera.Default;
 						imageDrawable.Image = UIManager.GetThumbnailImage(thumbnailKey);
-						window2.Invalidate();
+						thumbWindow.Invalidate();
 					}
 					List<ILifeEvent> visibleLifeEvents = lifeEventManager.GetVisibleLifeEvents();
 					// Keyed by event Id, so repeated events count once toward the unique total.
-					Dictionary<uint, bool> dictionary = new Dictionary<uint, bool>();
+					Dictionary<uint, bool> uniqueEventIds = new Dictionary<uint, bool>();
 					foreach (ILifeEvent current2 in visibleLifeEvents)
 					{
-						dictionary[current2.Id] = true;
+						uniqueEventIds[current2.Id] = true;
 					}
 					int count = visibleLifeEvents.Count;
-					int count2 = dictionary.Count;
-					Text text = windowByExportID.GetChildByID(183749680u, true) as Text;
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatMemories", new object[]
+					int count2 = uniqueEventIds.Count;
+					Text statText = windowByExportID.GetChildByID(183749680u, true) as Text;
+					statText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatMemories", new object[]
 					{
 						count
 					});
-					text.AutoSize(true);
-					text = (windowByExportID.GetChildByID(183749696u, true) as Text);
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatMemoriesUnique", new object[]
+					statText.AutoSize(true);
+					statText = (windowByExportID.GetChildByID(183749696u, true) as Text);
+					statText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatMemoriesUnique", new object[]
 					{
 						count2
 					});
-					text.AutoSize(true);
-					Window window3 = windowByExportID.GetChildByID(183749632u, true) as Window;
-					imageDrawable = (window3.Drawable as ImageDrawable);
+					statText.AutoSize(true);
+					Window iconWindow = windowByExportID.GetChildByID(183749632u, true) as Window;
+					imageDrawable = (iconWindow.Drawable as ImageDrawable);
 					if (imageDrawable != null)
 					{
 						imageDrawable.Image = UIManager.LoadUIImage(ResourceKey.CreatePNGKey(lifeEventManager.GetIconNameForTotalMemories(count), 0u));
-						window3.Invalidate();
+						iconWindow.Invalidate();
 					}
-					window3 = (windowByExportID.GetChildByID(183749648u, true) as Window);
-					imageDrawable = (window3.Drawable as ImageDrawable);
+					iconWindow = (windowByExportID.GetChildByID(183749648u, true) as Window);
+					imageDrawable = (iconWindow.Drawable as ImageDrawable);
 					if (imageDrawable != null)
 					{
 						imageDrawable.Image = UIManager.LoadUIImage(ResourceKey.CreatePNGKey(lifeEventManager.GetIconNameForUniqueMemories(count2), 0u));
-						window3.Invalidate();
+						iconWindow.Invalidate();
 					}
-					window3 = (windowByExportID.GetChildByID(183749664u, true) as Window);
+					iconWindow = (windowByExportID.GetChildByID(183749664u, true) as Window);
 					string reputationIconName = current.GetReputationIconName();
 					if (!string.IsNullOrEmpty(reputationIconName))
 					{
-						imageDrawable = (window3.Drawable as ImageDrawable);
+						imageDrawable = (iconWindow.Drawable as ImageDrawable);
 						if (imageDrawable != null)
 						{
 							imageDrawable.Image = UIManager.LoadUIImage(ResourceKey.CreatePNGKey(current.GetReputationIconName(), 0u));
-							window3.Invalidate();
+							iconWindow.Invalidate();
 						}
-						window3.Visible = true;
+						iconWindow.Visible = true;
 					}
 					else
 					{
-						window3.Visible = false;
+						iconWindow.Visible = false;
 					}
-					text = (windowByExportID.GetChildByID(183749712u, true) as Text);
+					statText = (windowByExportID.GetChildByID(183749712u, true) as Text);
 					if (current.IsHuman)
 					{
 						string reputationStatistics = current.GetReputationStatistics();
 						if (!string.IsNullOrEmpty(reputationStatistics))
 						{
-							text.Caption = reputationStatistics;
+							statText.Caption = reputationStatistics;
 						}
 					}
 					else
 					{
 						// Pets have no reputation line. The entry is shortened by that text's
 						// height so the next entry stacks without a gap.
-						text.Visible = false;
+						statText.Visible = false;
 						Rect area = windowByExportID.Area;
 						Rect area2 = new Rect(area.TopLeft, windowByExportID.Area.BottomRight);
-						area2.Height = area2.Height - text.Area.Height;
+						area2.Height = area2.Height - statText.Area.Height;
 						windowByExportID.Area = area2;
 					}
 					AutosizeBaseController autosizeBaseController = windowByExportID.GetChildByID(192987856u, true) as AutosizeBaseController;
 					autosizeBaseController.AutosizeFields();
 					// Entries are stacked top to bottom. Each one starts where the previous one's
 					// bottom edge ended.
-					windowByExportID.Position = new global::Sims3.SimIFace.Vector2(0f, num);
-					num = windowByExportID.Area.BottomRight.y;
+					windowByExportID.Position = new global::Sims3.SimIFace.Vector2(0f, nextTop);
+					nextTop = windowByExportID.Area.BottomRight.y;
 				}
 			}
 			Rect area3 = this.mStatScrollingWindow.Area;
@@ -609,7 +609,7 @@ namespace Sims3.UI.Hud
 			// clamping depends on.
 			Rect area4 = new Rect(area3.TopLeft, this.mStatScrollingWindow.Area.BottomRight)
 			{
-				Height = num
+				Height = nextTop
 			};
 			this.mStatScrollingWindow.Area = area4;
 			this.mStatsGrid.Update();
@@ -641,8 +641,8 @@ namespace Sims3.UI.Hud
 				Window childByIndex = window.GetChildByIndex(0u) as Window;
 				if (childByIndex != null)
 				{
-					Window window2 = childByIndex.GetChildByIndex(0u) as Window;
-					if (window2 != null)
+					Window thumbWindow = childByIndex.GetChildByIndex(0u) as Window;
+					if (thumbWindow != null)
 					{
 						int memoryIndexFromThumb = this.GetMemoryIndexFromThumb(i);
 						if (memoryIndexFromThumb < this.mMemories.Count)
@@ -671,17 +671,17 @@ namespace Sims3.UI.Hud
 							window.TooltipText = this.mMemories[memoryIndexFromThumb].GetLocalizedName(this.mHudModel.GetSimDescription());
 							((ImageDrawable)childByIndex.Drawable).Image = UIManager.LoadUIImage(image2);
 							childByIndex.Invalidate();
-							((ImageDrawable)window2.Drawable).Image = UIManager.LoadUIImage(image);
-							window2.Invalidate();
+							((ImageDrawable)thumbWindow.Drawable).Image = UIManager.LoadUIImage(image);
+							thumbWindow.Invalidate();
 							window.Visible = true;
 							childByIndex.Visible = true;
-							window2.Visible = true;
+							thumbWindow.Visible = true;
 						}
 						else
 						{
 							window.Visible = false;
 							childByIndex.Visible = false;
-							window2.Visible = false;
+							thumbWindow.Visible = false;
 						}
 					}
 				}
@@ -758,39 +758,39 @@ namespace Sims3.UI.Hud
 				});
 			}
 			this.mFillBar.Visible = true;
-			Text text = this.mModalDialogWindow.GetChildByID(184080816u, true) as Text;
-			text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatMemoriesShared", new object[]
+			Text statText = this.mModalDialogWindow.GetChildByID(184080816u, true) as Text;
+			statText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatMemoriesShared", new object[]
 			{
 				numberOfMemoriesShared
 			});
-			text.Visible = true;
-			text = (this.mModalDialogWindow.GetChildByID(184080800u, true) as Text);
-			text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatCustomMemoriesShared", new object[]
+			statText.Visible = true;
+			statText = (this.mModalDialogWindow.GetChildByID(184080800u, true) as Text);
+			statText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:StatCustomMemoriesShared", new object[]
 			{
 				numberOfCustomMemoriesShared
 			});
-			text.Visible = true;
+			statText.Visible = true;
 			this.mLoginText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:LoggedIn", new object[0]);
 			this.mLoginText.Visible = true;
 			this.UpdateStoreEntitlements();
 		}
 		private void UpdateStoreEntitlements()
 		{
-			Text text = this.mModalDialogWindow.GetChildByID(184080864u, true) as Text;
-			if (text != null)
+			Text entitlementText = this.mModalDialogWindow.GetChildByID(184080864u, true) as Text;
+			if (entitlementText != null)
 			{
 				uint availableEntitlements = OnlineFeatures.GetAvailableEntitlements(EntitlementSource.Store);
 				// Both sides are widened to long before comparing the unsigned count with the int.
 				if ((long)availableEntitlements > (long)this.GetNumberOfAlreadyDisplayedEntitlements())
 				{
-					text.Visible = true;
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:EntitlementMessage", new object[]
+					entitlementText.Visible = true;
+					entitlementText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/Scrapbook:EntitlementMessage", new object[]
 					{
 						availableEntitlements
 					});
 					return;
 				}
-				text.Visible = false;
+				entitlementText.Visible = false;
 			}
 		}
 		private void UpdateSharedMemoriesBadge(int threshold)
