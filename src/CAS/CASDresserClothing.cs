@@ -100,17 +100,17 @@ namespace Sims3.UI.CAS
 			{
 				mDefaultText.Visible = false;
 			}
-			for (uint num = 0u; num < 3u; num++)
+			for (uint outfitIndex = 0u; outfitIndex < 3u; outfitIndex++)
 			{
-				this.mOutfitButtons[(int)num] = (GetChildByID(98288898u + num, true) as Button);
-				mOutfitButtons[(int)num].Click += new UIEventHandler<UIButtonClickEventArgs>(OnOutfitButtonClick);
-				this.mDeleteOutfitButtons[(int)num] = (GetChildByID(98288914u + num, true) as Button);
-				mDeleteOutfitButtons[(int)num].Click += new UIEventHandler<UIButtonClickEventArgs>(OnOutfitDeleteButtonClick);
+				this.mOutfitButtons[(int)outfitIndex] = (GetChildByID(98288898u + outfitIndex, true) as Button);
+				mOutfitButtons[(int)outfitIndex].Click += new UIEventHandler<UIButtonClickEventArgs>(OnOutfitButtonClick);
+				this.mDeleteOutfitButtons[(int)outfitIndex] = (GetChildByID(98288914u + outfitIndex, true) as Button);
+				mDeleteOutfitButtons[(int)outfitIndex].Click += new UIEventHandler<UIButtonClickEventArgs>(OnOutfitDeleteButtonClick);
 				// Marks the model's current outfit index as selected when the panel is first
 				// built.
-				if ((long)((ulong)num) == Responder.Instance.CASModel.OutfitIndex)
+				if ((long)((ulong)outfitIndex) == Responder.Instance.CASModel.OutfitIndex)
 				{
-					this.mOutfitButtons[(int)num].Selected = true;
+					this.mOutfitButtons[(int)outfitIndex].Selected = true;
 				}
 			}
 			mAddOutfitButton = (GetChildByID(98192648u, true) as Button);
@@ -152,10 +152,10 @@ namespace Sims3.UI.CAS
 		private void OnSimOutfitCategoryChanged(OutfitCategories outfitCategory)
 		{
 			UpdateOutfitButtons(outfitCategory);
-			Button[] array = mOutfitButtons;
-			for (int i = 0; i < array.Length; i++)
+			Button[] outfitButtons = mOutfitButtons;
+			for (int i = 0; i < outfitButtons.Length; i++)
 			{
-				Button button = array[i];
+				Button button = outfitButtons[i];
 				button.Selected = false;
 			}
 			// Indexes the array with the model's index directly. This assumes the index is always
@@ -181,10 +181,10 @@ namespace Sims3.UI.CAS
 			{
 				return;
 			}
-			Button[] array = mOutfitButtons;
-			for (int i = 0; i < array.Length; i++)
+			Button[] outfitButtons = mOutfitButtons;
+			for (int i = 0; i < outfitButtons.Length; i++)
 			{
-				Button button = array[i];
+				Button button = outfitButtons[i];
 				button.Selected = false;
 			}
 			ICASModel cASModel = Responder.Instance.CASModel;
@@ -224,22 +224,22 @@ namespace Sims3.UI.CAS
 		private void OnOutfitButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
 			ICASModel cASModel = Responder.Instance.CASModel;
-			int num = (int)(sender.ID - 98288898u);
-			cASModel.OutfitIndex = num;
-			UpdateOutfitDeleteButtons(num);
+			int outfitIndex = (int)(sender.ID - 98288898u);
+			cASModel.OutfitIndex = outfitIndex;
+			UpdateOutfitDeleteButtons(outfitIndex);
 			eventArgs.Handled = true;
 		}
 
 		private void OnOutfitDeleteButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
 			ICASModel cASModel = Responder.Instance.CASModel;
-			int num = (int)(sender.ID - 98288914u);
-			int num2 = 0;
+			int outfitIndex = (int)(sender.ID - 98288914u);
+			int firstOutfit = 0;
 			// The delete button's position is taken as the outfit index to remove. The buttons are
 			// then rebuilt, with the delete button moved to the first outfit.
-			cASModel.RequestRemoveOutfit(cASModel.OutfitCategory, num, true);
+			cASModel.RequestRemoveOutfit(cASModel.OutfitCategory, outfitIndex, true);
 			UpdateOutfitButtons(cASModel.OutfitCategory);
-			UpdateOutfitDeleteButtons(num2);
+			UpdateOutfitDeleteButtons(firstOutfit);
 			eventArgs.Handled = true;
 		}
 
@@ -287,23 +287,23 @@ namespace Sims3.UI.CAS
 				outfits = cASModel.GetOutfits(outfitCategory);
 				this.mNumOutfits = outfits.Count;
 			}
-			float num = 0f;
-			for (uint num2 = 0u; num2 < 3u; num2 += 1u)
+			float lastButtonTop = 0f;
+			for (uint outfitIndex = 0u; outfitIndex < 3u; outfitIndex += 1u)
 			{
-				if ((long)((ulong)num2) < this.mNumOutfits)
+				if ((long)((ulong)outfitIndex) < this.mNumOutfits)
 				{
-					SimOutfit simOutfit = outfits[(int)num2] as SimOutfit;
-					mOutfitButtons[(int)num2].Visible = true;
-					mOutfitButtons[(int)num2].Tag = simOutfit;
-					num = mOutfitButtons[(int)num2].Position.y;
+					SimOutfit simOutfit = outfits[(int)outfitIndex] as SimOutfit;
+					mOutfitButtons[(int)outfitIndex].Visible = true;
+					mOutfitButtons[(int)outfitIndex].Tag = simOutfit;
+					lastButtonTop = mOutfitButtons[(int)outfitIndex].Position.y;
 				}
 				else
 				{
-					mOutfitButtons[(int)num2].Visible = false;
+					mOutfitButtons[(int)outfitIndex].Visible = false;
 				}
 			}
 			mAddOutfitButton.Enabled = (outfits.Count < 3);
-			mAddOutfitButton.Position = new Vector2(mAddOutfitButton.Position.x, num + mAddOutfitButtonOffset);
+			mAddOutfitButton.Position = new Vector2(mAddOutfitButton.Position.x, lastButtonTop + mAddOutfitButtonOffset);
 		}
 
 		private void UpdateOutfitDeleteButtons(int index)

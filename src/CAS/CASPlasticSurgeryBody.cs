@@ -411,33 +411,33 @@ namespace Sims3.UI.CAS
             {
                 return; 
             }
-            int num = slider.Value;
-            float num3;
-            float num2;
-            if (num < kSliderHalfValue)
+            int sliderValue = slider.Value;
+            float thin;
+            float fat;
+            if (sliderValue < kSliderHalfValue)
             {
-                num2 = 0.0f;
+                fat = 0.0f;
                 // Left of centre maps to thin only, and right of centre to fat only, so the two
                 // morphs are never both non-zero. For example, slider 64 gives thin (128-64)/128 =
                 // 0.5, and slider 192 gives fat 0.5.
-                num3 = (kSliderHalfValue - num) / kSliderHalfFloat;
+                thin = (kSliderHalfValue - sliderValue) / kSliderHalfFloat;
             }
             else
             {
-                num3 = 0.0f;
-                num2 = (num - kSliderHalfValue) / kSliderHalfFloat;
+                thin = 0.0f;
+                fat = (sliderValue - kSliderHalfValue) / kSliderHalfFloat;
             }
             ICASModel model = Responder.Instance.CASModel;
-            float num4 = model.GetMorphThin();
-            float num5 = model.GetMorphFat();
+            float currentThin = model.GetMorphThin();
+            float currentFat = model.GetMorphFat();
             // The request goes out only when the value differs from the model. This stops the echo
             // from SetupControlValues writing the slider back into the model as a new edit.
-            if (num3 != num4 || num2 != num5)
+            if (thin != currentThin || fat != currentFat)
             {
                 // mFirstSliderChange is true only for the first change after a mouse-down.
                 // Clearing it after that first request means the rest of the drag is sent with the
                 // flag false.
-                model.RequestMorphThinFat(num3, num2, mFirstSliderChange);
+                model.RequestMorphThinFat(thin, fat, mFirstSliderChange);
                 mFirstSliderChange = false;
             }
         }
@@ -450,10 +450,10 @@ namespace Sims3.UI.CAS
                 return; 
             }
             ICASModel model = Responder.Instance.CASModel;
-            float num = slider.Value / kSliderMaxFloat;
-            if (num != model.GetMorphFit())
+            float fit = slider.Value / kSliderMaxFloat;
+            if (fit != model.GetMorphFit())
             {
-                model.RequestMorphFit(num, mFirstSliderChange);
+                model.RequestMorphFit(fit, mFirstSliderChange);
                 mFirstSliderChange = false;
             }
         }
@@ -466,8 +466,8 @@ namespace Sims3.UI.CAS
                 return; 
             }
             ICASModel model = Responder.Instance.CASModel;
-            float num = slider.Value / kSliderMaxFloat;
-            model.RequestSecondaryNormalMapWeight(0U, num, false);
+            float weight = slider.Value / kSliderMaxFloat;
+            model.RequestSecondaryNormalMapWeight(0U, weight, false);
         }
 
         private void OnBreastSizeSliderChanged(WindowBase sender, UIValueChangedEventArgs eventArgs)
@@ -480,11 +480,11 @@ namespace Sims3.UI.CAS
             ICASModel model = Responder.Instance.CASModel;
             if (model.Gender == CASAgeGenderFlags.Female)
             {
-                float num = slider.Value / kSliderMaxFloat;
+                float breastSize = slider.Value / kSliderMaxFloat;
                 // The blend keeps the raw 0..1 fraction, while the secondary normal map gets the
                 // reshaped weight computed below.
-                mBreastSizeBlendData.Value = num;
-                float normalMapWeight = num;
+                mBreastSizeBlendData.Value = breastSize;
+                float normalMapWeight = breastSize;
                 // The slider value divided by 256 is never negative, so this clamp only guards the
                 // ramp below against an out-of-range value.
                 if (normalMapWeight < 0f)
@@ -839,18 +839,18 @@ namespace Sims3.UI.CAS
         {
             if (eventArgs.FocusChangeWindow == sender)
             {
-                Text text = null;
+                Text buttonText = null;
                 uint buttonID = sender.ID - (uint)ControlIDs.Button1;
                 // buttonID is unsigned, so an ID below Button1 wraps to a large value and fails
                 // the upper bound. The 0 <= test is always true.
                 if (0 <= buttonID && buttonID < kNumButtons)
                 {
-                    text = mButtonText[buttonID];
+                    buttonText = mButtonText[buttonID];
                 }
-                if (text != null)
+                if (buttonText != null)
                 {
-                    text.TextColor = new Color(kHighlightColor);
-                    text.Invalidate();
+                    buttonText.TextColor = new Color(kHighlightColor);
+                    buttonText.Invalidate();
                 }
             }
         }
@@ -859,16 +859,16 @@ namespace Sims3.UI.CAS
         {
             if (eventArgs.FocusChangeWindow == sender)
             {
-                Text text = null;
+                Text buttonText = null;
                 uint buttonID = sender.ID - (uint)ControlIDs.Button1;
                 if (0 <= buttonID && buttonID < kNumButtons)
                 {
-                    text = mButtonText[buttonID];
+                    buttonText = mButtonText[buttonID];
                 }
-                if (text != null)
+                if (buttonText != null)
                 {
-                    text.TextColor = new Color(mBaseColor);
-                    text.Invalidate();
+                    buttonText.TextColor = new Color(mBaseColor);
+                    buttonText.Invalidate();
                 }
             }
         }
