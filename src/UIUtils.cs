@@ -201,8 +201,8 @@ namespace Sims3.UI
 			string nativePath = GameUtils.GetNativePath(VideoRecorder.LastPath);
 			if (VideoRecorder.ShowLastVideoPath && !string.IsNullOrEmpty(nativePath))
 			{
-				string text = "Ui/Feedback/Video:VideoStopped";
-				string data = Responder.Instance.LocalizationModel.LocalizeString(text, new object[]
+				string messageKey = "Ui/Feedback/Video:VideoStopped";
+				string data = Responder.Instance.LocalizationModel.LocalizeString(messageKey, new object[]
 				{
 					nativePath
 				});
@@ -280,12 +280,12 @@ namespace Sims3.UI
 			if (product.HasUserPreset)
 			{
 				uint[] objectProductPresetIdList = UserToolUtils.GetObjectProductPresetIdList(product.ProductResourceKey);
-				uint num = 0u;
+				uint presetIndex = 0u;
 				// Each index in the preset list is tested. Only the custom flags are kept, and the
 				// lowest nonzero flag value found wins.
-				while ((ulong)num < (ulong)((long)objectProductPresetIdList.Length))
+				while ((ulong)presetIndex < (ulong)((long)objectProductPresetIdList.Length))
 				{
-					ResourceKeyContentCategory customContentTypeFromKeyAndPresetIndex = UIUtils.GetCustomContentTypeFromKeyAndPresetIndex(product.ProductResourceKey, num);
+					ResourceKeyContentCategory customContentTypeFromKeyAndPresetIndex = UIUtils.GetCustomContentTypeFromKeyAndPresetIndex(product.ProductResourceKey, presetIndex);
 					customContentTypeFromKeyAndPresetIndex &= (ResourceKeyContentCategory.kModded | ResourceKeyContentCategory.kVerifiedStore | ResourceKeyContentCategory.kUserContent);
 					if (customContentTypeFromKeyAndPresetIndex != ResourceKeyContentCategory.kInvalid)
 					{
@@ -298,7 +298,7 @@ namespace Sims3.UI
 							resourceKeyContentCategory = customContentTypeFromKeyAndPresetIndex;
 						}
 					}
-					num += 1u;
+					presetIndex += 1u;
 				}
 			}
 			// Without a user preset the custom part stays kInvalid, so only the product bits
@@ -334,8 +334,8 @@ namespace Sims3.UI
 		}
 		public static ProductVersion ExtractProductVersion(ResourceKeyContentCategory contentType)
 		{
-			int num = (int)UIUtils.ExtractEPContentType(contentType) - 7;
-			return (ProductVersion)(1 << num);
+			int versionBit = (int)UIUtils.ExtractEPContentType(contentType) - 7;
+			return (ProductVersion)(1 << versionBit);
 		}
 		public static ProductVersion GetProductVersion(BuildBuyPreset preset)
 		{
@@ -375,8 +375,8 @@ namespace Sims3.UI
 		}
 		public static ResourceKey GetModelResourceKey(string inModelName, ProductVersion version)
 		{
-			uint num;
-			return UIUtils.GetModelResourceKeyAndMaterialHash(inModelName, version, out num);
+			uint materialHash;
+			return UIUtils.GetModelResourceKeyAndMaterialHash(inModelName, version, out materialHash);
 		}
 		/// <summary>
 		/// Accepted forms are "name", "name:material", "name#state" and "name#state:material". The
@@ -386,33 +386,33 @@ namespace Sims3.UI
 		public static ResourceKey GetModelResourceKeyAndMaterialHash(string inModelName, ProductVersion version, out uint matHash)
 		{
 			matHash = 0u;
-			string text;
+			string modelName;
 			if (inModelName.Contains("#") && inModelName.Contains(":"))
 			{
-				string[] array = inModelName.Split(UIUtils.kDelimiterArray);
-				text = array[0];
-				matHash = ResourceUtils.HashString32(array[2]);
+				string[] parts = inModelName.Split(UIUtils.kDelimiterArray);
+				modelName = parts[0];
+				matHash = ResourceUtils.HashString32(parts[2]);
 			}
 			else if (inModelName.Contains(":"))
 			{
-				string[] array2 = inModelName.Split(UIUtils.kDelimiterArray);
-				text = array2[0];
-				matHash = ResourceUtils.HashString32(array2[1]);
+				string[] parts = inModelName.Split(UIUtils.kDelimiterArray);
+				modelName = parts[0];
+				matHash = ResourceUtils.HashString32(parts[1]);
 			}
 			else if (inModelName.Contains("#"))
 			{
-				string[] array3 = inModelName.Split(UIUtils.kDelimiterArray);
-				text = array3[0];
+				string[] parts = inModelName.Split(UIUtils.kDelimiterArray);
+				modelName = parts[0];
 			}
 			else
 			{
-				text = inModelName;
+				modelName = inModelName;
 			}
-			uint num = ResourceUtils.ProductVersionToGroupId(version);
+			uint groupId = ResourceUtils.ProductVersionToGroupId(version);
 			// The product group id goes into the group and is also ORed into the instance, so the
 			// same name gives different keys per product.
-			ResourceKey resourceKey = new ResourceKey((ulong)ResourceUtils.XorFoldHashString32(text), 23466547u, 1u | num);
-			resourceKey.InstanceId = resourceKey.InstanceId | num;
+			ResourceKey resourceKey = new ResourceKey((ulong)ResourceUtils.XorFoldHashString32(modelName), 23466547u, 1u | groupId);
+			resourceKey.InstanceId = resourceKey.InstanceId | groupId;
 			return resourceKey;
 		}
 		public static void SortListAlphabetically<T>(ref List<T> list, UIUtils.GetSortName<T> f)
@@ -420,16 +420,16 @@ namespace Sims3.UI
 			SortedList<string, T> sortedList = new SortedList<string, T>(EAText.Comparer);
 			foreach (T current in list)
 			{
-				string text = f(current);
-				string text2 = text;
+				string name = f(current);
+				string uniqueName = name;
 				// Duplicate names get " 2", " 3" and so on appended until unique, because
 				// SortedList rejects duplicate keys. For example, three items named "Chair" sort
 				// as "Chair", "Chair 2", "Chair 3".
-				for (int i = 2; sortedList.ContainsKey(text2); i++)
+				for (int i = 2; sortedList.ContainsKey(uniqueName); i++)
 				{
-					text2 = text + ' ' + i;
+					uniqueName = name + ' ' + i;
 				}
-				sortedList.Add(text2, current);
+				sortedList.Add(uniqueName, current);
 			}
 			// The caller's reference is replaced with a new list, not reordered in place.
 			list = new List<T>(sortedList.Values);
