@@ -21,21 +21,21 @@ namespace Sims3.UI
 		{
 			this.mThumbCount = thumbCount;
 			this.mThumbnails = new Window[this.mThumbCount];
-			for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+			for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 			{
-				Window window2 = window.GetChildByID(TableMultiThumbController.kStartIndex + num, true) as Window;
-				this.mThumbnails[(int)num] = window2;
+				Window thumbnail = window.GetChildByID(TableMultiThumbController.kStartIndex + thumbIndex, true) as Window;
+				this.mThumbnails[(int)thumbIndex] = thumbnail;
 			}
 		}
 
 		public override void InitHandlers()
 		{
-			for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+			for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 			{
 				// Removing before adding keeps InitHandlers safe to call repeatedly without
 				// stacking duplicate handlers.
-				this.mThumbnails[(int)num].MouseWheel -= this.OnMouseWheel;
-				this.mThumbnails[(int)num].MouseWheel += this.OnMouseWheel;
+				this.mThumbnails[(int)thumbIndex].MouseWheel -= this.OnMouseWheel;
+				this.mThumbnails[(int)thumbIndex].MouseWheel += this.OnMouseWheel;
 			}
 		}
 
@@ -45,15 +45,15 @@ namespace Sims3.UI
 			// reset, so every assignment adds to it.
 			set
 			{
-				for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+				for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 				{
-					ImageDrawable imageDrawable = this.mThumbnails[(int)num].Drawable as ImageDrawable;
+					ImageDrawable imageDrawable = this.mThumbnails[(int)thumbIndex].Drawable as ImageDrawable;
 					if (imageDrawable != null)
 					{
-						UIImage uiimageFromThumbnailKey = UIUtils.GetUIImageFromThumbnailKey(value[(int)num]);
+						UIImage uiimageFromThumbnailKey = UIUtils.GetUIImageFromThumbnailKey(value[(int)thumbIndex]);
 
 						imageDrawable.Image = uiimageFromThumbnailKey;
-						this.mThumbnails[(int)num].Invalidate();
+						this.mThumbnails[(int)thumbIndex].Invalidate();
 						if (uiimageFromThumbnailKey != null)
 						{
 							this.mVisibleThumbCount++;
@@ -67,18 +67,18 @@ namespace Sims3.UI
 		{
 			get
 			{
-				string[] array = new string[this.mThumbCount];
-				for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+				string[] tooltips = new string[this.mThumbCount];
+				for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 				{
-					array[(int)num] = this.mThumbnails[(int)num].TooltipText;
+					tooltips[(int)thumbIndex] = this.mThumbnails[(int)thumbIndex].TooltipText;
 				}
-				return array;
+				return tooltips;
 			}
 			set
 			{
-				for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+				for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 				{
-					this.mThumbnails[(int)num].TooltipText = value[(int)num];
+					this.mThumbnails[(int)thumbIndex].TooltipText = value[(int)thumbIndex];
 				}
 			}
 		}

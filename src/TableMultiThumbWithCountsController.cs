@@ -18,25 +18,25 @@ namespace Sims3.UI
 		{
 			set
 			{
-				uint num = 0U;
-				while (num < mThumbCount)
+				uint thumbIndex = 0U;
+				while (thumbIndex < mThumbCount)
 				{
-					if (value[num] > 1)
+					if (value[thumbIndex] > 1)
 					{
 						// Count label IDs step by 16 per slot starting from a base ID; slot 2 uses
 						// base + 32.
-						Text text = mThumbnails[num].Parent.GetChildByID(256921600U + num * 16U, true) as Text;
-						if (text != null)
+						Text countText = mThumbnails[thumbIndex].Parent.GetChildByID(256921600U + thumbIndex * 16U, true) as Text;
+						if (countText != null)
 						{
-							text.Caption = value[num].ToString();
-							text.Visible = true;
+							countText.Caption = value[thumbIndex].ToString();
+							countText.Visible = true;
 						}
 					}
-					else if (value[num] <= 0)
+					else if (value[thumbIndex] <= 0)
 					{
-						mThumbnails[num].Parent.Visible = false;
+						mThumbnails[thumbIndex].Parent.Visible = false;
 					}
-					num += 1U;
+					thumbIndex += 1U;
 				}
 			}
 		}
@@ -44,11 +44,11 @@ namespace Sims3.UI
 		{
 			set
 			{
-				uint num = 0U;
-				while (num < mThumbCount)
+				uint thumbIndex = 0U;
+				while (thumbIndex < mThumbCount)
 				{
-					mThumbnails[num].Parent.ShadeColor = value[num];
-					num += 1U;
+					mThumbnails[thumbIndex].Parent.ShadeColor = value[thumbIndex];
+					thumbIndex += 1U;
 				}
 			}
 		}
@@ -56,11 +56,11 @@ namespace Sims3.UI
 		{
 			set
 			{
-				uint num = 0U;
-				while (num < mThumbCount)
+				uint thumbIndex = 0U;
+				while (thumbIndex < mThumbCount)
 				{
-					mThumbnails[num].Parent.Visible = value[num];
-					num += 1U;
+					mThumbnails[thumbIndex].Parent.Visible = value[thumbIndex];
+					thumbIndex += 1U;
 				}
 			}
 		}
@@ -106,11 +106,11 @@ namespace Sims3.UI
 		{
 			if (count > 1U)
 			{
-				Text text = mThumbnails[index].Parent.GetChildByID(256921600U + index * 16U, true) as Text;
-				if (text != null)
+				Text countText = mThumbnails[index].Parent.GetChildByID(256921600U + index * 16U, true) as Text;
+				if (countText != null)
 				{
-					text.Caption = count.ToString();
-					text.Visible = true;
+					countText.Caption = count.ToString();
+					countText.Visible = true;
 				}
 			}
 		}
