@@ -98,14 +98,14 @@ namespace Sims3.UI
 				this.mNullOnCancel = nullOnCancel;
 				float height = 0f;
 				Rect area = base.mModalDialogWindow.Area;
-				Text text = base.mModalDialogWindow.GetChildByID(5U, true) as Text;
-				if (text != null)
+				Text titleControl = base.mModalDialogWindow.GetChildByID(5U, true) as Text;
+				if (titleControl != null)
 				{
-					Rect area2 = text.Area;
+					Rect area2 = titleControl.Area;
 					height = area2.Height;
-					text.Caption = titleText;
-					text.AutoSize(true);
-					Rect area3 = text.Area;
+					titleControl.Caption = titleText;
+					titleControl.AutoSize(true);
+					Rect area3 = titleControl.Area;
 					// The title text wrapped taller than its layout slot, so the control with ID 7
 					// is pushed down and the window grows by the same delta. For example, a 20 to
 					// 36 height change moves both by 16.
@@ -115,10 +115,10 @@ namespace Sims3.UI
 						if (childByID != null)
 						{
 							Rect area4 = childByID.Area;
-							Rect area5 = new Rect(new Vector2(area4.TopLeft.x, childByID.Area.TopLeft.y + (text.Area.Height - height)), childByID.Area.BottomRight);
+							Rect area5 = new Rect(new Vector2(area4.TopLeft.x, childByID.Area.TopLeft.y + (titleControl.Area.Height - height)), childByID.Area.BottomRight);
 							childByID.Area = area5;
 						}
-						area.Height += text.Area.Height - height;
+						area.Height += titleControl.Area.Height - height;
 						base.mModalDialogWindow.Area = area;
 					}
 				}
@@ -240,11 +240,11 @@ namespace Sims3.UI
 				}
 				else
 				{
-					float x = area.BottomRight.x - area.TopLeft.x;
-					float num = area.BottomRight.y - area.TopLeft.y;
-					float x2 = position.x;
-					float num2 = position.y;
-					area.Set(x2, num2, x2 + x, num2 + num);
+					float dialogWidth = area.BottomRight.x - area.TopLeft.x;
+					float dialogHeight = area.BottomRight.y - area.TopLeft.y;
+					float left = position.x;
+					float top = position.y;
+					area.Set(left, top, left + dialogWidth, top + dialogHeight);
 					base.mModalDialogWindow.Area = area;
 				}
 				this.mOkButton = (base.mModalDialogWindow.GetChildByID(3U, false) as Button);
@@ -344,10 +344,10 @@ namespace Sims3.UI
 
 		private void TextValidateNumeric(WindowBase sender, UITextValidateEventArgs eventArgs)
 		{
-			int num;
+			int value;
 			// Empty text is accepted so the field can be cleared, but OK is disabled while it is
 			// empty. int.TryParse also rejects values beyond the int range.
-			if (eventArgs.TextChange.Length != 0 && !int.TryParse(eventArgs.TextChange, out num))
+			if (eventArgs.TextChange.Length != 0 && !int.TryParse(eventArgs.TextChange, out value))
 			{
 				eventArgs.TextValidated = false;
 			}
@@ -356,8 +356,8 @@ namespace Sims3.UI
 
 		private void TextValidateFloat(WindowBase sender, UITextValidateEventArgs eventArgs)
 		{
-			float num;
-			if (eventArgs.TextChange.Length != 0 && !float.TryParse(eventArgs.TextChange, out num))
+			float value;
+			if (eventArgs.TextChange.Length != 0 && !float.TryParse(eventArgs.TextChange, out value))
 			{
 				eventArgs.TextValidated = false;
 			}
@@ -372,11 +372,11 @@ namespace Sims3.UI
 		{
 			if (eventArgs.TextChange.Length > 0)
 			{
-				bool flag = GameUtils.IsValidFilename(eventArgs.TextChange);
-				this.mOkButton.Enabled = flag;
-				if (flag != this.mWasValid)
+				bool isValid = GameUtils.IsValidFilename(eventArgs.TextChange);
+				this.mOkButton.Enabled = isValid;
+				if (isValid != this.mWasValid)
 				{
-					if (flag)
+					if (isValid)
 					{
 						this.mOkButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Accept", new object[0]);
 					}
@@ -384,7 +384,7 @@ namespace Sims3.UI
 					{
 						this.mOkButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Global:InvalidFilename", new object[0]);
 					}
-					this.mWasValid = flag;
+					this.mWasValid = isValid;
 				}
 			}
 			else
@@ -406,16 +406,16 @@ namespace Sims3.UI
 
 		private void TextValidateSimNameText(WindowBase sender, UITextValidateEventArgs eventArgs)
 		{
-			int num = eventArgs.TextChange.Length;
-			if (num > 0)
+			int length = eventArgs.TextChange.Length;
+			if (length > 0)
 			{
-				string text = eventArgs.TextChange;
+				string name = eventArgs.TextChange;
 				// Trimming makes names made only of spaces count as empty, which shows the
 				// NeedName tooltip.
-				text = text.Trim();
-				if (text.Length > 0)
+				name = name.Trim();
+				if (name.Length > 0)
 				{
-					if (CASController.IsNameValid(text))
+					if (CASController.IsNameValid(name))
 					{
 						this.mOkButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Accept", new object[0]);
 						this.mOkButton.Enabled = true;
@@ -440,12 +440,12 @@ namespace Sims3.UI
 
 		private void TextValidateObjectRequireName(WindowBase sender, UITextValidateEventArgs eventArgs)
 		{
-			int num = eventArgs.TextChange.Length;
-			if (num > 0)
+			int length = eventArgs.TextChange.Length;
+			if (length > 0)
 			{
-				string text = eventArgs.TextChange;
-				text = text.Trim();
-				if (text.Length > 0)
+				string name = eventArgs.TextChange;
+				name = name.Trim();
+				if (name.Length > 0)
 				{
 					this.mOkButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Accept", new object[0]);
 					this.mOkButton.Enabled = true;

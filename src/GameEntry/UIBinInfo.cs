@@ -283,25 +283,25 @@ namespace Sims3.UI.GameEntry
         /// </summary>
         public bool CanMerge(UIBinInfo other)
         {
-            int num;
-            int num2;
-            int num3 = 0;
-            int num4 = 0;
-            CountSimsAndPets(out num, out num2);
-            num3 += num;
-            num4 += num2;
-            // num and num2 are overwritten by this call, which is why the first bin's counts were
+            int simCount;
+            int petCount;
+            int totalSims = 0;
+            int totalPets = 0;
+            CountSimsAndPets(out simCount, out petCount);
+            totalSims += simCount;
+            totalPets += petCount;
+            // simCount and petCount are overwritten by this call, which is why the first bin's counts were
             // added to the running totals before it.
-            other.CountSimsAndPets(out num, out num2);
-            num3 += num;
-            num4 += num2;
-            if ((num3 + num4) > kHouesholdMembersMax)
+            other.CountSimsAndPets(out simCount, out petCount);
+            totalSims += simCount;
+            totalPets += petCount;
+            if ((totalSims + totalPets) > kHouesholdMembersMax)
             {
                 return false;
             }
             // Passing the total check is not enough: 9 sims and no pets stay within 10 but exceed
             // the sim cap of 8.
-            if ((num3 > kHouseholdMaxSimMembers) || (num4 > kHouseholdMaxPetMembers))
+            if ((totalSims > kHouseholdMaxSimMembers) || (totalPets > kHouseholdMaxPetMembers))
             {
                 return false;
             }
