@@ -94,19 +94,19 @@ namespace Sims3.UI
 					// centres the window in its parent, rounding to whole pixels; e.g. parent 800
 					// wide, dialog 300 gives x = 250.
 					Vector2 mousePosition = new Vector2(-1f, -1f);
-					float num = area.BottomRight.x - area.TopLeft.x;
-					float num2 = area.BottomRight.y - area.TopLeft.y;
-					float num3 = mousePosition.x;
-					float num4 = mousePosition.y;
-					if (num3 < 0f && num4 < 0f)
+					float dialogWidth = area.BottomRight.x - area.TopLeft.x;
+					float dialogHeight = area.BottomRight.y - area.TopLeft.y;
+					float left = mousePosition.x;
+					float top = mousePosition.y;
+					if (left < 0f && top < 0f)
 					{
 						Rect area2 = mModalDialogWindow.Parent.Area;
-						float num5 = area2.BottomRight.x - area2.TopLeft.x;
-						float num6 = area2.BottomRight.y - area2.TopLeft.y;
-						num3 = (float)Math.Round((num5 - num) / 2f);
-						num4 = (float)Math.Round((num6 - num2) / 2f);
+						float parentWidth = area2.BottomRight.x - area2.TopLeft.x;
+						float parentHeight = area2.BottomRight.y - area2.TopLeft.y;
+						left = (float)Math.Round((parentWidth - dialogWidth) / 2f);
+						top = (float)Math.Round((parentHeight - dialogHeight) / 2f);
 					}
-					area.Set(num3, num4, num3 + num, num4 + num2);
+					area.Set(left, top, left + dialogWidth, top + dialogHeight);
 				}
 				mModalDialogWindow.Area = area;
 				if (center)
@@ -125,8 +125,8 @@ namespace Sims3.UI
 					key.mCamera = ThumbnailCamera.Normal;
 					imageDrawable.Image = UIManager.GetThumbnailImage(key);
 					window.Invalidate();
-					Text text = mModalDialogWindow.GetChildByID(2u) as Text;
-					text.Caption = simDesc.FullName;
+					Text nameText = mModalDialogWindow.GetChildByID(2u) as Text;
+					nameText.Caption = simDesc.FullName;
 				}
 				Button button = mModalDialogWindow.GetChildByID(13u) as Button;
 				if (button != null)
@@ -202,11 +202,11 @@ namespace Sims3.UI
 			stdDrawable[DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage(resourceKey);
 			if (window != null)
 			{
-				Text text = window.GetChildByID(34u) as Text;
-				text.Caption = wish.GetMajorWishName(mCurrentSimDesc);
-				text.TextColor = kWishAvailableTextColor;
-				Window window2 = window.GetChildByID(32u) as Window;
-				ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+				Text wishNameText = window.GetChildByID(34u) as Text;
+				wishNameText.Caption = wish.GetMajorWishName(mCurrentSimDesc);
+				wishNameText.TextColor = kWishAvailableTextColor;
+				Window iconWindow = window.GetChildByID(32u) as Window;
+				ImageDrawable imageDrawable = iconWindow.Drawable as ImageDrawable;
 				// Wishes without a primary icon get no image rather than a failed load.
 				imageDrawable.Image = ((wish.PrimaryIconKey != ResourceKey.kInvalidResourceKey) ? UIManager.LoadUIImage(wish.PrimaryIconKey) : null);
 				window.ToolTipUseDefault = false;

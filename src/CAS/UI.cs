@@ -74,25 +74,25 @@ public abstract class CASFacialBlendPanel : Window {
     {
         // A MultiDrawable button keeps its state images in component 0. If that component is not a
         // StdDrawable, the images are left unchanged.
-        StdDrawable obj = tab.Button.Drawable as StdDrawable;
-        if (obj == null) {
+        StdDrawable drawable = tab.Button.Drawable as StdDrawable;
+        if (drawable == null) {
             MultiDrawable multiDrawable = tab.Button.Drawable as MultiDrawable;
             if (multiDrawable != null) {
-                obj = multiDrawable [0u] as StdDrawable;
-                if (obj == null) {
+                drawable = multiDrawable [0u] as StdDrawable;
+                if (drawable == null) {
                     return;
                 }
             }
         }
-        obj [DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn", 0u));
-        obj [DrawableBase.ControlStates.kDisabled] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_di", 0u));
-        obj [DrawableBase.ControlStates.kHighlighted] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_hl", 0u));
-        obj [DrawableBase.ControlStates.kActive] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
-        obj [DrawableBase.ControlStates.kCheckedActive] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
-        obj [DrawableBase.ControlStates.kCheckedDisabled] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
-        obj [DrawableBase.ControlStates.kCheckedNormal] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
-        obj [DrawableBase.ControlStates.kCheckedHighlighted] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
-        obj.HitMask = UIManager.LoadUIHitMask (ResourceKey.CreatePNGKey ("cas_glb_nav_btn", 0u));
+        drawable [DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn", 0u));
+        drawable [DrawableBase.ControlStates.kDisabled] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_di", 0u));
+        drawable [DrawableBase.ControlStates.kHighlighted] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_hl", 0u));
+        drawable [DrawableBase.ControlStates.kActive] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
+        drawable [DrawableBase.ControlStates.kCheckedActive] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
+        drawable [DrawableBase.ControlStates.kCheckedDisabled] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
+        drawable [DrawableBase.ControlStates.kCheckedNormal] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
+        drawable [DrawableBase.ControlStates.kCheckedHighlighted] = UIManager.LoadUIImage (ResourceKey.CreatePNGKey ("cas_glb_nav_btn_ac", 0u));
+        drawable.HitMask = UIManager.LoadUIHitMask (ResourceKey.CreatePNGKey ("cas_glb_nav_btn", 0u));
         tab.Button.AutoSize ();
         tab.Padding = new Vector2 (10f, 0f);
     }
@@ -161,9 +161,9 @@ public abstract class CASFacialBlendPanel : Window {
     {
         WindowBase windowByExportID = UIManager.LoadLayout (itemKey).GetWindowByExportID (1);
         if (windowByExportID != null) {
-            Text text = windowByExportID.GetChildByID (2u, true) as Text;
-            if (text != null) {
-                text.Caption = StringTable.GetLocalizedString (sliderData.mLocalizationKey);
+            Text labelText = windowByExportID.GetChildByID (2u, true) as Text;
+            if (labelText != null) {
+                labelText.Caption = StringTable.GetLocalizedString (sliderData.mLocalizationKey);
             }
             Slider slider = windowByExportID.GetChildByID (4u, true) as Slider;
             if (slider != null) {
@@ -204,9 +204,9 @@ public abstract class CASFacialBlendPanel : Window {
                 foreach (CompoundBlend item in presetBlendsForRegion) {
                     Window window = UIManager.LoadLayout (itemKey).GetWindowByExportID (1) as Window;
                     if (window != null) {
-                        Window window2 = window.GetChildByID (32u, true) as Window;
-                        if (window2 != null) {
-                            ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                        Window thumbWindow = window.GetChildByID (32u, true) as Window;
+                        if (thumbWindow != null) {
+                            ImageDrawable imageDrawable = thumbWindow.Drawable as ImageDrawable;
                             if (imageDrawable != null) {
                                 ProductVersion productVersion = ResourceUtils.GroupIdToProductVersion (item.GetKey ().GroupId);
                                 ThumbnailKey key;
@@ -237,9 +237,9 @@ public abstract class CASFacialBlendPanel : Window {
     /// </summary>
     private FacialBlendData GetFacialBlendData (BlendUnit unit)
     {
-        SliderData[] array = mSliderData;
-        for (int i = 0; i < array.Length; i++) {
-            SliderData sliderData = array [i];
+        SliderData[] sliders = mSliderData;
+        for (int i = 0; i < sliders.Length; i++) {
+            SliderData sliderData = sliders [i];
             if (sliderData.mData != null && sliderData.mData.mLocalizationKey == unit.LocalizationKey) {
                 return sliderData.mData;
             }
@@ -253,9 +253,9 @@ public abstract class CASFacialBlendPanel : Window {
     /// </summary>
     private SliderData FindSliderData (Slider slider)
     {
-        SliderData[] array = mSliderData;
-        for (int i = 0; i < array.Length; i++) {
-            SliderData result = array [i];
+        SliderData[] sliders = mSliderData;
+        for (int i = 0; i < sliders.Length; i++) {
+            SliderData result = sliders [i];
             if (result.mSlider == slider) {
                 return result;
             }
@@ -323,9 +323,9 @@ public abstract class CASFacialBlendPanel : Window {
     /// </summary>
     protected void UpdateSlidersFromData ()
     {
-        SliderData[] array = mSliderData;
-        for (int i = 0; i < array.Length; i++) {
-            SliderData sliderData = array [i];
+        SliderData[] sliders = mSliderData;
+        for (int i = 0; i < sliders.Length; i++) {
+            SliderData sliderData = sliders [i];
             if (sliderData.mSlider != null && sliderData.mData != null) {
                 sliderData.mSlider.Value = (int)Math.Round (sliderData.mData.Value * kSliderMaxFloat);
             }
@@ -339,8 +339,8 @@ public abstract class CASFacialBlendPanel : Window {
         if (itemClicked.mButton == MouseKeys.kMouseRight) {
             // A right click moves the amount halfway toward 1. Example: 0.2 becomes 0.6, and
             // repeated clicks get closer to 1 without reaching it.
-            float num = (cASModel.GetBlendAmount (compoundBlend) + 1f) / 2f;
-            cASModel.RequestSetBlendAmount (compoundBlend, num);
+            float amount = (cASModel.GetBlendAmount (compoundBlend) + 1f) / 2f;
+            cASModel.RequestSetBlendAmount (compoundBlend, amount);
         } else {
             cASModel.RequestSetBlendAmount (compoundBlend, 1f);
         }
@@ -506,18 +506,18 @@ public class FacialBlendData {
     public float Value {
         get {
             ICASModel cASModel = Responder.Instance.CASModel;
-            float num = 0f;
-            float num2 = 0f;
+            float blend1Amount = 0f;
+            float blend2Amount = 0f;
             if (mBlend1 != null) {
-                num = cASModel.GetBlendAmount (mBlend1);
+                blend1Amount = cASModel.GetBlendAmount (mBlend1);
             }
             if (mBlend2 != null) {
-                num2 = cASModel.GetBlendAmount (mBlend2);
+                blend2Amount = cASModel.GetBlendAmount (mBlend2);
             }
             // Positive values drive mBlend1 and negative values drive mBlend2. Example: mBlend2 at
             // 0.3 reads as -0.3, and if mBlend2 is 0 the result is mBlend1's amount. With no
             // mBlend2 the result is never negative.
-            return (mBlend2 != null && num2 > 0f) ? (0f - num2) : num;
+            return (mBlend2 != null && blend2Amount > 0f) ? (0f - blend2Amount) : blend1Amount;
         }
         // Setting 0.5 with both blends sets mBlend1 to 0.5 and mBlend2 to 0, and -0.5 does the
         // opposite. With no mBlend2 the value goes to mBlend1 as given, even when it is negative.

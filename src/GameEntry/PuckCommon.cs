@@ -202,7 +202,7 @@ namespace Sims3.UI.GameEntry
             // Each case below sets just one of these. The other two are passed to
             // RequestLerpToZoomAndRotation still at -100.
             float zoom = -100, pitch = -100, yaw = -100;
-            int num = 0, numPitch = 0;
+            int increments = 0, numPitch = 0;
 
             float curValue;
             // The start value is read before the lerp request, right after motion stops, so the
@@ -226,7 +226,7 @@ namespace Sims3.UI.GameEntry
                         // The int cast truncates. Example with kYawIncrement 45: yaw 100 gives 2,
                         // the increment below makes it 3, so the target is 135. With inverted
                         // rotation it stays 2, giving 90.
-                        num = (int)(curValue / kYawIncrement);
+                        increments = (int)(curValue / kYawIncrement);
 
                         // Add +1 to the computed value to rotate in the specified direction.  Example:  When we
                         // can't be too precise and start at something like 93 degrees and press clockwise, yaw 
@@ -234,36 +234,36 @@ namespace Sims3.UI.GameEntry
                         // up being exactly 135 degrees clockwise.
                         if (CameraController.IsHorizontalRotationInverted() == false)
                         {
-                            num++;
+                            increments++;
                         }
 
-                        yaw = num * kYawIncrement;
+                        yaw = increments * kYawIncrement;
                         break;
                     case ControlIDs.CameraRotateRight:
                     case ControlIDs.CamaraRotateRight2:
                         // This mirrors the left case: here the step is rounded up only when
                         // horizontal rotation is inverted. Yaw 100 gives 90 normally and 135 when
                         // inverted.
-                        num = (int)(curValue / kYawIncrement);
+                        increments = (int)(curValue / kYawIncrement);
 
                         if (CameraController.IsHorizontalRotationInverted() == true)
                         {
-                            num++;
+                            increments++;
                         }
 
-                        yaw = num * kYawIncrement;
+                        yaw = increments * kYawIncrement;
                         break;
                     case ControlIDs.CameraZoomOut:
                         // The +1 always moves to the next step up. Zoom 37 with kZoomIncrement 10
                         // gives 40, and zoom 40 gives 50.
-                        num = (int)(curValue / kZoomIncrement) + 1;
-                        zoom = num * kZoomIncrement;
+                        increments = (int)(curValue / kZoomIncrement) + 1;
+                        zoom = increments * kZoomIncrement;
                         break;
                     case ControlIDs.CameraZoomIn:
                         // Truncation rounds down to the step at or below. Zoom 37 gives 30, and
                         // zoom 40 stays at 40.
-                        num = (int)(curValue / kZoomIncrement);
-                        zoom = num * kZoomIncrement;
+                        increments = (int)(curValue / kZoomIncrement);
+                        zoom = increments * kZoomIncrement;
                         break;
                     case ControlIDs.CameraPitchUp:
                         int pitchSign = Math.Sign(curValue);
