@@ -55,13 +55,13 @@ namespace Sims3.UI
 		}
 		private void ValidateCaption()
 		{
-			int num = mDefaultValue;
+			int defaultValue = mDefaultValue;
 			if (ValidateNumber != null)
 			{
-				int num2 = num;
-				if (ValidateNumber(mTextEdit.Caption, Number, out num2))
+				int value = defaultValue;
+				if (ValidateNumber(mTextEdit.Caption, Number, out value))
 				{
-					mNumber = num2;
+					mNumber = value;
 					return;
 				}
 				if (mTextEdit.Caption.Length != 1)
@@ -71,7 +71,7 @@ namespace Sims3.UI
 					Number = Number;
 					return;
 				}
-				mNumber = num2;
+				mNumber = value;
 				mTextEdit.Caption = string.Empty;
 				return;
 			}
@@ -79,13 +79,13 @@ namespace Sims3.UI
 			{
 				if (mTextEdit.Caption.Length < 1)
 				{
-					mNumber = num;
+					mNumber = defaultValue;
 					return;
 				}
-				int num2;
-				if (int.TryParse(mTextEdit.Caption, out num2))
+				int value;
+				if (int.TryParse(mTextEdit.Caption, out value))
 				{
-					mNumber = num2;
+					mNumber = value;
 					return;
 				}
 				Number = Number;

@@ -183,8 +183,8 @@ namespace Sims3.UI
                 string caption = localizationModel.LocalizeString("Ui/Caption/CAS/Favorites:Food") + ": ";
                 // Vegetarian sims see the recipe's vegetarian name, matching the names shown in
                 // the grid.
-                string text = (!mSim.IsVegetarian) ? recipe.GenericName : recipe.GenericVegetarianName;
-                mButtonFavoriteFood.TooltipText = caption + text;
+                string foodName = (!mSim.IsVegetarian) ? recipe.GenericName : recipe.GenericVegetarianName;
+                mButtonFavoriteFood.TooltipText = caption + foodName;
                 // Slot 1 of the button's MultiDrawable holds the favourite's icon.
                 IconDrawable iconDrawable = (mButtonFavoriteFood.Drawable as MultiDrawable)[1] as IconDrawable;
                 iconDrawable.Image = CASCharacter.GetFavoriteFoodIcon(mResult.mFavoriteFood);
@@ -211,8 +211,8 @@ namespace Sims3.UI
             if (colorName != null)
             {
                 string caption3 = localizationModel.LocalizeString("Ui/Caption/CAS/Favorites:Color") + ": ";
-                string text2 = colorName;
-                mButtonFavoriteColor.TooltipText = caption3 + text2;
+                string colorText = colorName;
+                mButtonFavoriteColor.TooltipText = caption3 + colorText;
                 IconDrawable iconDrawable3 = (mButtonFavoriteColor.Drawable as MultiDrawable)[1] as IconDrawable;
                 iconDrawable3.Image = CASCharacter.GetFavoriteColorIcon(mResult.mFavoriteColor);
             }
@@ -246,7 +246,7 @@ namespace Sims3.UI
                 ImageDrawable imageDrawable = childByID.Drawable as ImageDrawable;
                 // Set when this entry equals the current favourite, so that its cell becomes the
                 // selected one.
-                bool flag = false;
+                bool isFavorite = false;
                 if (value is FavoriteFoodType)
                 {
                     FavoriteFoodType favoriteFoodType = (FavoriteFoodType)value;
@@ -271,7 +271,7 @@ namespace Sims3.UI
                             window.TooltipText = recipe.GenericVegetarianName;
                         }
                         imageDrawable.Image = CASCharacter.GetFavoriteFoodIcon(favoriteFoodType);
-                        flag = (favoriteFoodType == favoriteFood);
+                        isFavorite = (favoriteFoodType == favoriteFood);
                     }
                 }
                 else if (value is FavoriteMusicType)
@@ -279,7 +279,7 @@ namespace Sims3.UI
                     FavoriteMusicType favoriteMusicType = (FavoriteMusicType)value;
                     window.TooltipText = CASCharacter.GetFavoriteMusicName(favoriteMusicType);
                     imageDrawable.Image = CASCharacter.GetFavoriteMusicIcon(favoriteMusicType);
-                    flag = (favoriteMusicType == favoriteMusic);
+                    isFavorite = (favoriteMusicType == favoriteMusic);
                 }
                 else if (value is CASCharacter.NameColorPair)
                 {
@@ -288,10 +288,10 @@ namespace Sims3.UI
                     // The colour icon is looked up by list index i, so icons follow the order of
                     // kColors.
                     imageDrawable.Image = CASCharacter.GetFavoriteColorIcon(i);
-                    flag = (nameColorPair.mColor.ARGB == favoriteColor.ARGB);
+                    isFavorite = (nameColorPair.mColor.ARGB == favoriteColor.ARGB);
                 }
                 grid.AddItem(new ItemGridCellItem(window, value));
-                if (flag)
+                if (isFavorite)
                 {
                     // Count - 1 is used instead of i because skipped vegetarian entries make grid
                     // positions differ from list indices.
@@ -492,45 +492,45 @@ namespace Sims3.UI.Hud
             {
                 // The title is looked up only among direct children, while the description is
                 // searched recursively.
-                Text text = base.TooltipWindow.GetChildByID(118321920u, false) as Text;
-                Text text2 = base.TooltipWindow.GetChildByID(118321921u, true) as Text;
+                Text titleText = base.TooltipWindow.GetChildByID(118321920u, false) as Text;
+                Text descriptionText = base.TooltipWindow.GetChildByID(118321921u, true) as Text;
                 // If either text control is missing, the tooltip keeps its layout size and shows
                 // no text.
-                if (text != null && text2 != null)
+                if (titleText != null && descriptionText != null)
                 {
-                    float num = 0f;
+                    float heightGrowth = 0f;
                     float height;
                     Rect area;
                     // An empty or null title leaves the layout's default caption and height in
                     // place.
                     if (!string.IsNullOrEmpty(title))
                     {
-                        height = text.Area.Height;
-                        text.Caption = title;
-                        text.AutoSize(true);
+                        height = titleText.Area.Height;
+                        titleText.Caption = title;
+                        titleText.AutoSize(true);
                         // Only growth is added, never shrinkage, so the tooltip never gets shorter
                         // than its layout. For example, a title going from 20 to 44 adds 24.
-                        if (text.Area.Height > height)
+                        if (titleText.Area.Height > height)
                         {
-                            num += text.Area.Height - height;
+                            heightGrowth += titleText.Area.Height - height;
                         }
                     }
                     if (!string.IsNullOrEmpty(description))
                     {
-                        height = text2.Area.Height;
-                        text2.Caption = description;
-                        text2.AutoSize(true);
-                        if (text2.Area.Height > height)
+                        height = descriptionText.Area.Height;
+                        descriptionText.Caption = description;
+                        descriptionText.AutoSize(true);
+                        if (descriptionText.Area.Height > height)
                         {
                             // Growth from both texts adds up. For example, 24 from the title plus
                             // 30 from a description going from 40 to 70 makes the window 54
                             // taller.
-                            num += text2.Area.Height - height;
+                            heightGrowth += descriptionText.Area.Height - height;
                         }
                     }
                     // Area is a struct, so it is copied, changed and assigned back to take effect.
                     area = mTooltipWindow.Area;
-                    area.Height += num;
+                    area.Height += heightGrowth;
                     mTooltipWindow.Area = area;
                 }
             }

@@ -431,13 +431,13 @@ namespace Sims3.UI.CAS.CAP
             // The mask 4294959103 (0xFFFFDFFF) clears only the 8192 (0x2000) bit of the
             // age/gender/species flags. The bit is set again below for fur parts that have no pelt
             // region, so base-fur thumbnails and region-layer thumbnails use different keys.
-            uint num = (uint)((uint)part.AgeGenderSpecies & 4294959103u);
+            uint ageGenderSpecies = (uint)((uint)part.AgeGenderSpecies & 4294959103u);
             if (part.BodyType == BodyTypes.Fur && part.PeltRegion == eCASPeltLayerRegionFlags.None)
             {
-                num |= 8192u;
+                ageGenderSpecies |= 8192u;
             }
             ResourceKey part2 = BaseKeyFromResourceKey(part.Key);
-            ThumbnailKey key = new ThumbnailKey(part2, -1, (uint)part.BodyType, num, ThumbnailSize.Large);
+            ThumbnailKey key = new ThumbnailKey(part2, -1, (uint)part.BodyType, ageGenderSpecies, ThumbnailSize.Large);
             return UIManager.GetCASThumbnailImage(key);
         }
 
@@ -742,11 +742,11 @@ namespace Sims3.UI.CAS.CAP
             mRegionsButtons[0].Click += OnGridCategoryClick;
             // mRegionsButtons[0] is set above. Slots 1 to 3 take the three consecutive IDs
             // 199204886 to 199204888, which fills the four-element array exactly.
-            int num = 1;
-            for (uint num2 = 199204886u; num2 <= 199204888u; num2 += 1u)
+            int buttonIndex = 1;
+            for (uint buttonId = 199204886u; buttonId <= 199204888u; buttonId += 1u)
             {
-                mRegionsButtons[num] = (GetChildByID(num2, true) as Button);
-                mRegionsButtons[num++].Click += OnGridCategoryClick;
+                mRegionsButtons[buttonIndex] = (GetChildByID(buttonId, true) as Button);
+                mRegionsButtons[buttonIndex++].Click += OnGridCategoryClick;
             }
             model.OnCASContentAdded += OnNewCASPartAdded;
         }
