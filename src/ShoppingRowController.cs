@@ -412,11 +412,11 @@ namespace Sims3.UI
                 {
                     // The first character is parsed by itself so that a leading zero such as "05"
                     // is rejected even though the whole string parses to 5; a leading '-' leaves
-                    // num at 0 and is rejected as well.
-                    string str = string.Empty;
-                    str = str + newValue[0];
-                    int num = 0;
-                    int.TryParse(str, out num);
+                    // firstDigitValue at 0 and is rejected as well.
+                    string firstDigit = string.Empty;
+                    firstDigit = firstDigit + newValue[0];
+                    int firstDigitValue = 0;
+                    int.TryParse(firstDigit, out firstDigitValue);
                     if (newNumber <= 0)
                     {
                         success = false;
@@ -425,7 +425,7 @@ namespace Sims3.UI
                     {
                         success = false;
                     }
-                    else if (num == 0)
+                    else if (firstDigitValue == 0)
                     {
                         success = false;
                     }

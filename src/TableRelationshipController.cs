@@ -76,24 +76,24 @@ namespace Sims3.UI
 			else
 			{
 				mText = (window as Text);
-				for (uint num = 0U; ; num += 1U)
+				for (uint childIndex = 0U; ; childIndex += 1U)
 				{
-					WindowBase childByIndex = window.GetChildByIndex(num);
+					WindowBase childByIndex = window.GetChildByIndex(childIndex);
 					if (childByIndex == null)
 					{
 						break;
 					}
-					Text text = childByIndex as Text;
-					if (text != null)
+					Text childText = childByIndex as Text;
+					if (childText != null)
 					{
-						mText = text;
+						mText = childText;
 					}
 					else
 					{
-						Window window2 = childByIndex.GetChildByIndex(0U) as Window;
-						if (window2 != null)
+						Window thumbnail = childByIndex.GetChildByIndex(0U) as Window;
+						if (thumbnail != null)
 						{
-							mThumbnail = window2;
+							mThumbnail = thumbnail;
 							mHolder = (childByIndex as Window);
 						}
 						else
@@ -291,16 +291,16 @@ namespace Sims3.UI
 		}
 		private float ComputeDragValue(float x)
 		{
-			float num = x / mCheatClickWindow.Area.Width;
-			if (num < 0f)
+			float fraction = x / mCheatClickWindow.Area.Width;
+			if (fraction < 0f)
 			{
-				num = 0f;
+				fraction = 0f;
 			}
-			if (num > 1f)
+			if (fraction > 1f)
 			{
-				num = 1f;
+				fraction = 1f;
 			}
-			return num * 200f - 100f;
+			return fraction * 200f - 100f;
 		}
 	}
 }

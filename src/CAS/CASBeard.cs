@@ -409,10 +409,10 @@ public class CASBeard : Window, ICASUINode
             uint presetId = CASUtils.PartDataGetPresetId(part.Key, 0);
             CustomContentIcon child = win.GetChildByID(0x23U, true) as CustomContentIcon;
             child.ContentType = UIUtils.GetCASCustomContentType(part.Key, presetId);
-            Window window2 = win.GetChildByID(0x20U, true) as Window;
-            if (window2 != null)
+            Window thumbWindow = win.GetChildByID(0x20U, true) as Window;
+            if (thumbWindow != null)
             {
-                ImageDrawable drawable = window2.Drawable as ImageDrawable;
+                ImageDrawable drawable = thumbWindow.Drawable as ImageDrawable;
                 if (drawable != null)
                 {
                     // The "none" cell gets no thumbnail and keeps the layout's default image.
@@ -421,7 +421,7 @@ public class CASBeard : Window, ICASUINode
                         ThumbnailKey key2 = new ThumbnailKey(part.Key, (uint) part.BodyType, (uint) ((int) part.AgeGenderSpecies), ThumbnailSize.Medium);
                         drawable.Image = UIManager.GetCASThumbnailImage(key2);
                     }
-                    window2.Invalidate();
+                    thumbWindow.Invalidate();
                 }
             }
             win.TooltipText = this.GetPartName(part);
@@ -431,7 +431,7 @@ public class CASBeard : Window, ICASUINode
 
     /// <summary>
     /// With filter true, only presets whose content type counts as custom are listed. Disabled
-    /// content types are always skipped. num counts the custom presets either way and decides
+    /// content types are always skipped. customCount counts the custom presets either way and decides
     /// whether sorting is offered.
     /// </summary>
     private void PopulateBeardPresets(bool filter)
@@ -439,7 +439,7 @@ public class CASBeard : Window, ICASUINode
         ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("HairColorPresetGridItem", 0);
         this.mBeardStylesGrid.Clear();
         List<object> hairColorPresets = Responder.Instance.CASModel.GetHairColorPresets();
-        int num = 0;
+        int customCount = 0;
         foreach (object o in hairColorPresets)
         {
             ResourceKey key = (ResourceKey)o;
@@ -448,7 +448,7 @@ public class CASBeard : Window, ICASUINode
             {
                 if (UIUtils.IsCustomFiltered(customContentType))
                 {
-                    num++;
+                    customCount++;
                 }
                 if (!filter || UIUtils.IsCustomFiltered(customContentType))
                 {
@@ -466,13 +466,13 @@ public class CASBeard : Window, ICASUINode
         else
         {
             this.ReselectCurrentHairPresetItem();
-            this.mSortButton.Enabled = (this.mSortButton.Selected || num > 0);
+            this.mSortButton.Enabled = (this.mSortButton.Selected || customCount > 0);
             // A scrollbar appears once the items exceed the visible cells. For example, 3 rows by
             // 4 columns gives 12 cells, so 13 presets make the panel 182 tall instead of 165. The
             // parent's short panel is then that height plus the 447 window height.
-            bool flag = ((long) this.mBeardStylesGrid.Count) > (this.mBeardStylesGrid.VisibleRows * this.mBeardStylesGrid.VisibleColumns);
+            bool needsScrollbars = ((long) this.mBeardStylesGrid.Count) > (this.mBeardStylesGrid.VisibleRows * this.mBeardStylesGrid.VisibleColumns);
             Rect area = this.mBeardColorPanel.Area;
-            area.Height = flag ? 182f : 165f;
+            area.Height = needsScrollbars ? 182f : 165f;
             this.mBeardColorPanel.Area = area;
             CASPhysical.gSingleton.SetShortPanelHeight(area.Height + 447f);
         }
@@ -480,8 +480,8 @@ public class CASBeard : Window, ICASUINode
 
     private bool IsCustomHairColor(ResourceKey hairColorPreset)
     {
-        bool flag = DownloadContent.IsCustomContent(hairColorPreset);
-        return (flag);
+        bool isCustom = DownloadContent.IsCustomContent(hairColorPreset);
+        return (isCustom);
     }
 
     private void AddBeardColorGridItem(ItemGrid grid, ResourceKey layoutKey, ResourceKey preset, ResourceKeyContentCategory contentType)
@@ -489,13 +489,13 @@ public class CASBeard : Window, ICASUINode
         WindowBase win = UIManager.LoadLayout(layoutKey).GetWindowByExportID(1);
         if (win != null)
         {
-            WindowBase window2 = win.GetChildByID(0x20U, true);
+            WindowBase swatchWindow = win.GetChildByID(0x20U, true);
             ColorInfo info = ColorInfo.FromResourceKey(preset);
             // There are always four swatch windows. Swatches beyond the preset's colour count are
             // hidden, so a two-colour preset shows swatches 0 and 1 only.
             for (int i = 0; i < 4; i++)
             {
-                WindowBase base3 = window2.GetChildByID((uint) (0x30 + i), false);
+                WindowBase base3 = swatchWindow.GetChildByID((uint) (0x30 + i), false);
                 if (i < info.Colors.Length)
                 {
                     base3.Visible = true;

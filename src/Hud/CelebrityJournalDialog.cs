@@ -219,17 +219,17 @@ namespace Sims3.UI.Hud
         {
             if (mScrollWindow.VerticalScrollBar.Visible)
             {
-                int num = -(eventArgs.MouseWheelDelta / 100);
-                if (num == 0)
+                int scrollSteps = -(eventArgs.MouseWheelDelta / 100);
+                if (scrollSteps == 0)
                 {
-                    num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
+                    scrollSteps = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
                 }
-                if ((num < 0 && !this.mScrollWindow.VerticalScrollBar.AtTop()) || (num > 0 && !this.mScrollWindow.VerticalScrollBar.AtBottom()))
+                if ((scrollSteps < 0 && !this.mScrollWindow.VerticalScrollBar.AtTop()) || (scrollSteps > 0 && !this.mScrollWindow.VerticalScrollBar.AtBottom()))
                 {
-                    int num2 = num * mScrollWindow.VerticalScrollBar.ArrowDelta;
-                    num2 = ((mScrollWindow.VerticalScrollBar.Value + num2 < mScrollWindow.VerticalScrollBar.MinValue) ? (mScrollWindow.VerticalScrollBar.MinValue - mScrollWindow.VerticalScrollBar.Value) : num2);
-                    num2 = ((mScrollWindow.VerticalScrollBar.Value + num2 > mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange) ? (mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange - mScrollWindow.VerticalScrollBar.Value) : num2);
-                    mScrollingWindow.Position = new Vector2(mScrollingWindow.Position.x, mScrollingWindow.Position.y - (float)num2);
+                    int scrollDelta = scrollSteps * mScrollWindow.VerticalScrollBar.ArrowDelta;
+                    scrollDelta = ((mScrollWindow.VerticalScrollBar.Value + scrollDelta < mScrollWindow.VerticalScrollBar.MinValue) ? (mScrollWindow.VerticalScrollBar.MinValue - mScrollWindow.VerticalScrollBar.Value) : scrollDelta);
+                    scrollDelta = ((mScrollWindow.VerticalScrollBar.Value + scrollDelta > mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange) ? (mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange - mScrollWindow.VerticalScrollBar.Value) : scrollDelta);
+                    mScrollingWindow.Position = new Vector2(mScrollingWindow.Position.x, mScrollingWindow.Position.y - (float)scrollDelta);
                     mScrollWindow.Update();
                 }
             }
