@@ -471,8 +471,8 @@ namespace Sims3.UI
 			uint windowHandle = window.WinHandle;
 			// The native call takes the stretch choice as a float, where 1.0 means stretch and 0.0
 			// means do not stretch. The public overload without this argument always stretches.
-			float flag = (stretchCellWindows ? 1.0f : 0.0f);
-			return UIManager.GridGeneric(this, Grid.GridGenericID.kGridSetCellWindow, ref column, ref row, ref windowHandle, ref flag);
+			float stretch = (stretchCellWindows ? 1.0f : 0.0f);
+			return UIManager.GridGeneric(this, Grid.GridGenericID.kGridSetCellWindow, ref column, ref row, ref windowHandle, ref stretch);
 		}
 
 		public UIImage GetCellImage(int column, int row)

@@ -61,7 +61,7 @@ namespace Sims3.UI.CAS
 			}
 
 
-			uint num = 0;
+			uint buttonIndex = 0;
 
 			// Body types 0 to 59 map to mask bits 0 to 59; bits 60 to 63 are the four non-part
 			// components.
@@ -78,7 +78,7 @@ namespace Sims3.UI.CAS
 				{
 					// Part buttons are numbered in order for worn body types only, so button k
 					// maps to mBodyTypes[k] and not to body type k.
-					Button partButton = GetChildByID(num + 2880151808u, true) as Button;
+					Button partButton = GetChildByID(buttonIndex + 2880151808u, true) as Button;
 					partButton.Click += new UIEventHandler<UIButtonClickEventArgs>(BodyType_Click);
 					Text parent = partButton.Parent as Text;
 					parent.Visible = true;
@@ -86,7 +86,7 @@ namespace Sims3.UI.CAS
 					mPartButtons.Add(partButton);
 					body_types.Add(bodyType);
 
-					num++;
+					buttonIndex++;
 					switch (bodyType)
 					{
 						// Ear tips and ponytail pieces are shown but start unselected; every other
@@ -111,15 +111,15 @@ namespace Sims3.UI.CAS
 		private void SetFlag(int index, bool value)
 		{
 			// Example: index 61 sets bit 61, the second non-part component.
-			ulong num = (ulong)(0x1L << index);
+			ulong bit = (ulong)(0x1L << index);
 
 			if (value)
 			{
-				mComponents |= num;
+				mComponents |= bit;
 			}
 			else
 			{
-				mComponents &= ~num;
+				mComponents &= ~bit;
 			}
 		}
 

@@ -114,14 +114,14 @@ namespace Sims3.UI.Controller
 				// Two click handlers run: one enables OK on a left click, and one remembers the
 				// clicked collection.
 				mItemGrid.ItemClicked += ItemGrid_ItemClicked;
-				ulong num = BuyController.CollectionID();
-				if (num == 0)
+				ulong collectionId = BuyController.CollectionID();
+				if (collectionId == 0)
 				{
-					num = BuildController.CollectionID();
+					collectionId = BuildController.CollectionID();
 				}
-				if (num != 0)
+				if (collectionId != 0)
 				{
-					sPreviousSelectedId = num;
+					sPreviousSelectedId = collectionId;
 				}
 				PopulateItemGrid();
 				mCloseButton.Visible = showCancelButton;

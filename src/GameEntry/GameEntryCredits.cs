@@ -128,22 +128,22 @@ namespace Sims3.UI.GameEntry
                 layout.Dispose();
             }
             mScrollingLayouts.Clear();
-            List<string> list = new List<string>();
+            List<string> creditsFiles = new List<string>();
             foreach (ProductVersion productVersion in Enum.GetValues(typeof(ProductVersion)))
             {
                 if (GameUtils.IsInstalled(productVersion))
                 {
                     string name = Enum.GetName(typeof(ProductVersion), productVersion);
                     string item = "Credits" + name;
-                    list.Add(item);
+                    creditsFiles.Add(item);
                 }
             }
             // Installed packs are loaded in reverse enum order and stack top to bottom, with the
             // base credits file always last. A missing file adds nothing, because LoadCredits
             // returns early.
-            for (int index = list.Count - 1; index >= 0; index--)
+            for (int index = creditsFiles.Count - 1; index >= 0; index--)
             {
-                LoadCredits(list[index], ref currentHeight);
+                LoadCredits(creditsFiles[index], ref currentHeight);
             }
             LoadCredits("Credits", ref currentHeight);
         }
@@ -159,48 +159,48 @@ namespace Sims3.UI.GameEntry
             XmlNodeList elementsByTagName = xmlElement.GetElementsByTagName("Entry");
             foreach (XmlElement xmlElement1 in elementsByTagName)
             {
-                string str = xmlElement1.Attributes.GetNamedItem("type").Value;
-                if (str == "Text")
+                string entryType = xmlElement1.Attributes.GetNamedItem("type").Value;
+                if (entryType == "Text")
                 {
                     ResourceKey resourceKey = ResourceKey.CreateUILayoutKey(xmlElement1.Attributes.GetNamedItem("layout").Value, 0u);
                     Layout newLayout = UIManager.LoadLayoutAndAddToWindow(resourceKey, (WindowBase)mScrollWindow);
                     if (newLayout != null)
                     {
                         mScrollingLayouts.Add(newLayout);
-                        Text text = (newLayout.GetWindowByExportID(1) as Text);
+                        Text creditText = (newLayout.GetWindowByExportID(1) as Text);
                         // Entries start hidden and UpdateVisibility reveals them as they scroll
                         // into the clip area.
-                        text.Visible = false;
+                        creditText.Visible = false;
                         // ToBeLocalized is parsed as a decimal byte. Zero uses the string
                         // literally and anything else treats it as a localization key. A missing
                         // attribute or a value outside 0–255 throws.
                         if (Convert.ToByte(xmlElement1.Attributes.GetNamedItem("ToBeLocalized").Value.Trim(), 10) == 0)
                         {
-                            text.Caption = xmlElement1.Attributes.GetNamedItem("string").Value;
+                            creditText.Caption = xmlElement1.Attributes.GetNamedItem("string").Value;
                         }
                         else
                         {
-                            text.Caption = Responder.Instance.LocalizationModel.LocalizeString(xmlElement1.Attributes.GetNamedItem("string").Value, new object[0]);
+                            creditText.Caption = Responder.Instance.LocalizationModel.LocalizeString(xmlElement1.Attributes.GetNamedItem("string").Value, new object[0]);
                         }
                         XmlNode namedItem = xmlElement1.Attributes.GetNamedItem("TextStyle");
                         if (namedItem != null)
                         {
                             // TextStyle is optional and given in hexadecimal.
-                            text.TextStyle = Convert.ToUInt32(namedItem.Value.Trim(), 16);
+                            creditText.TextStyle = Convert.ToUInt32(namedItem.Value.Trim(), 16);
                         }
-                        text.Position = new Vector2(0f, currentHeight);
-                        text.AutoSize(true);
+                        creditText.Position = new Vector2(0f, currentHeight);
+                        creditText.AutoSize(true);
                         // Text advances by its bottom edge after AutoSize, so wrapped lines push
                         // later entries down.
-                        currentHeight = text.Area.BottomRight.y;
+                        currentHeight = creditText.Area.BottomRight.y;
                     }
                 }
-                else if (str == "Space")
+                else if (entryType == "Space")
                 {
                     // Space adds a gap of 0–255 pixels, since it is parsed as a byte.
                     currentHeight = (currentHeight + Convert.ToByte(xmlElement1.Attributes.GetNamedItem("size").Value.Trim(), 10));
                 }
-                else if (str == "Image")
+                else if (entryType == "Image")
                 {
                     ResourceKey resourceKey = ResourceKey.CreateUILayoutKey("GameEntryCreditsImage", 0u);
                     Layout newLayout = UIManager.LoadLayoutAndAddToWindow(resourceKey, (WindowBase)mScrollWindow);
@@ -218,7 +218,7 @@ namespace Sims3.UI.GameEntry
                         currentHeight = (currentHeight + button.Area.Height);
                     }
                 }
-                else if (str == "Layout")
+                else if (entryType == "Layout")
                 {
                     ResourceKey resourceKey = ResourceKey.CreateUILayoutKey(xmlElement1.Attributes.GetNamedItem("layout").Value, 0u);
                     Layout newLayout = UIManager.LoadLayoutAndAddToWindow(resourceKey, (WindowBase)mScrollWindow);
@@ -420,17 +420,17 @@ namespace Sims3.UI.GameEntry
             // Wheel deltas are scaled by 100 per notch. A partial notch still moves one step in
             // its direction, so small deltas are never ignored. A delta of 250 gives 2 steps and
             // -40 gives -1.
-            int num = eventArgs.MouseWheelDelta / 100;
-            if (num == 0)
+            int scrollSteps = eventArgs.MouseWheelDelta / 100;
+            if (scrollSteps == 0)
             {
-                num = ((eventArgs.MouseWheelDelta < 0) ? -1 : 1);
+                scrollSteps = ((eventArgs.MouseWheelDelta < 0) ? -1 : 1);
             }
             // Wheel up (positive) lowers the scrollbar value and is handled as a rewind. The
             // content window is moved to minus the value, so value 300 shows content starting 300
             // pixels down.
-            mScrollbar.Value = mScrollbar.Value - num * mScrollbar.ArrowDelta;
+            mScrollbar.Value = mScrollbar.Value - scrollSteps * mScrollbar.ArrowDelta;
             mScrollWindow.Position = new Vector2(0f, (float)(-mScrollbar.Value));
-            if (num < 0)
+            if (scrollSteps < 0)
             {
                 mLastTrigger = Triggers.kNOP;
             }

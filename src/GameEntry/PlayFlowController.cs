@@ -650,11 +650,11 @@ namespace Sims3.UI.GameEntry
             }
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
             string caption = localizationModel.LocalizeString("Ui/Caption/Global:Share", new object[0]);
-            string text = localizationModel.LocalizeString("Ui/Caption/Global:ShareDialogPrompt", new object[0]);
+            string prompt = localizationModel.LocalizeString("Ui/Caption/Global:ShareDialogPrompt", new object[0]);
             string help = localizationModel.LocalizeString("Ui/Caption/Global:ShareSecondDialogPrompt", new object[0]);
             // A null result means the player cancelled. Otherwise the code reads result[0] and
             // result[1] as the two entered strings.
-            List<string> result = TwoStringInputDialog.Show(caption, text, help, "", "", "", "", true);
+            List<string> result = TwoStringInputDialog.Show(caption, prompt, help, "", "", "", "", true);
             if (result != null)
             {
                 
@@ -662,23 +662,23 @@ namespace Sims3.UI.GameEntry
                 // while. Both are closed before the result dialog is shown.
                 ScreenCaptureOverlay.Display(true);
                 ProgressDialog.Show(localizationModel.LocalizeString("Ui/Caption/Global:Processing", new object[0]), false);
-                bool flag = Responder.Instance.EditTownModel.ShareFromExportBin(info, result[0], result[1]);
+                bool shared = Responder.Instance.EditTownModel.ShareFromExportBin(info, result[0], result[1]);
                 ProgressDialog.Close();
                 ScreenCaptureOverlay.Display(false);
 
                 string caption2 = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:ItemShare", new object[0]);
-                string text2 = localizationModel.LocalizeString(flag ? "Ui/Caption/GameEntry/EditTown:ShareSuccess" : "Ui/Caption/GameEntry/EditTown:ShareFailed", new object[]{result[0]});
+                string message = localizationModel.LocalizeString(shared ? "Ui/Caption/GameEntry/EditTown:ShareSuccess" : "Ui/Caption/GameEntry/EditTown:ShareFailed", new object[]{result[0]});
                 
-                if (flag)
+                if (shared)
                 {
-                    SimpleMessageDialog.Show(caption2, text2, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_cas_save_success", "ui_hardwindow_close");
+                    SimpleMessageDialog.Show(caption2, message, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_cas_save_success", "ui_hardwindow_close");
                     // The bin panel is refreshed only on success, because only a successful share
                     // changes the bin.
                     PlayFlowBinPanel.Singleton.BinNeedsUpdate();
                 }
                 else
                 {
-                    SimpleMessageDialog.Show(caption2, text2, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_error", "ui_hardwindow_close");
+                    SimpleMessageDialog.Show(caption2, message, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_error", "ui_hardwindow_close");
                 }
             }
            
@@ -706,9 +706,9 @@ namespace Sims3.UI.GameEntry
 
 
             string caption = localizationModel.LocalizeString("Ui/Caption/Global:Share", new object[0]);
-            string text = localizationModel.LocalizeString("Ui/Caption/Global:ShareDialogPrompt", new object[0]);
+            string prompt = localizationModel.LocalizeString("Ui/Caption/Global:ShareDialogPrompt", new object[0]);
             string help = localizationModel.LocalizeString("Ui/Caption/Global:ShareSecondDialogPrompt", new object[0]);
-            List<string> result = TwoStringInputDialog.Show(caption, text, help, "", "", "", "", true);
+            List<string> result = TwoStringInputDialog.Show(caption, prompt, help, "", "", "", "", true);
             if (result != null)
             {
                 bool shareFlag = false;
@@ -730,16 +730,16 @@ namespace Sims3.UI.GameEntry
                 ScreenCaptureOverlay.Display(false);
 
                 string caption2 = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:ItemShare", new object[0]);
-                string text2 = localizationModel.LocalizeString(shareFlag ? "Ui/Caption/GameEntry/EditTown:ShareSuccess" : "Ui/Caption/GameEntry/EditTown:ShareFailed", new object[]{result[0]});
+                string message = localizationModel.LocalizeString(shareFlag ? "Ui/Caption/GameEntry/EditTown:ShareSuccess" : "Ui/Caption/GameEntry/EditTown:ShareFailed", new object[]{result[0]});
                 
                 if (shareFlag)
                 {
-                    SimpleMessageDialog.Show(caption2, text2, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_cas_save_success", "ui_hardwindow_close");
+                    SimpleMessageDialog.Show(caption2, message, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_cas_save_success", "ui_hardwindow_close");
                     PlayFlowBinPanel.Singleton.BinNeedsUpdate();
                 }
                 else
                 {
-                    SimpleMessageDialog.Show(caption2, text2, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_error", "ui_hardwindow_close");
+                    SimpleMessageDialog.Show(caption2, message, ModalDialog.PauseMode.PauseSimulator, new Vector2 (-1, -1), "ui_error", "ui_hardwindow_close");
                 }
             }
         }
