@@ -101,8 +101,8 @@ namespace Sims3.UI
 		{
 			for (int i = 0; i < BubbleMeter.kMaxBubbles; i++)
 			{
-				int num = (i + 1) * this.mStepValue;
-				bool visible = (float)num >= neutralSkill && (float)num <= positiveSkill;
+				int stepValue = (i + 1) * this.mStepValue;
+				bool visible = (float)stepValue >= neutralSkill && (float)stepValue <= positiveSkill;
 				Window window = this.mBubbles[i].GetChildByID(5u, false) as Window;
 				window.Visible = visible;
 			}
@@ -143,11 +143,11 @@ namespace Sims3.UI
 			{
 				// The bubble's offset from the first bubble ID times the step gives the raw value.
 				// The third bubble with step 2 gives 4.
-				int num = (int)((ulong)(sender.Parent.ID - 721153u) * (ulong)((long)this.mStepValue));
-				this.FillValue = num;
+				int fillValue = (int)((ulong)(sender.Parent.ID - 721153u) * (ulong)((long)this.mStepValue));
+				this.FillValue = fillValue;
 				if (this.CheatMeterFill != null)
 				{
-					this.CheatMeterFill(this.mCheatObject, num);
+					this.CheatMeterFill(this.mCheatObject, fillValue);
 				}
 			}
 		}

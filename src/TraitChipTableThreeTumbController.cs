@@ -24,9 +24,9 @@ namespace Sims3.UI
 		{
 			set
 			{
-				for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+				for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 				{
-					this.mThumbnails[(int)num].Parent.ShadeColor = value[(int)num];
+					this.mThumbnails[(int)thumbIndex].Parent.ShadeColor = value[(int)thumbIndex];
 				}
 			}
 		}
@@ -35,9 +35,9 @@ namespace Sims3.UI
 		{
 			set
 			{
-				for (uint num = 0U; (ulong)num < (ulong)((long)this.mThumbCount); num += 1U)
+				for (uint thumbIndex = 0U; (ulong)thumbIndex < (ulong)((long)this.mThumbCount); thumbIndex += 1U)
 				{
-					this.mThumbnails[(int)num].Parent.Visible = value[(int)num];
+					this.mThumbnails[(int)thumbIndex].Parent.Visible = value[(int)thumbIndex];
 				}
 			}
 		}
@@ -97,11 +97,11 @@ namespace Sims3.UI
 		{
 			if (count > 1U)
 			{
-				Text text = this.mThumbnails[(int)index].Parent.GetChildByID(256921600U + index * 16U, true) as Text;
-				if (text != null)
+				Text countText = this.mThumbnails[(int)index].Parent.GetChildByID(256921600U + index * 16U, true) as Text;
+				if (countText != null)
 				{
-					text.Caption = count.ToString();
-					text.Visible = true;
+					countText.Caption = count.ToString();
+					countText.Visible = true;
 				}
 			}
 		}

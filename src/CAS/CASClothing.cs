@@ -166,10 +166,10 @@ namespace Sims3.UI.CAS
 			// Career visibility is applied before the toddler and expansion checks. Those checks
 			// only touch other buttons, so the order has no effect on them.
 			SetCareerVisibility(CASController.Singleton.AccessCareer);
-			bool flag = Responder.Instance.CASModel.Age == CASAgeGenderFlags.Toddler;
+			bool isToddler = Responder.Instance.CASModel.Age == CASAgeGenderFlags.Toddler;
 			// Toddlers cannot pick athletic, swimwear or naked. SetState also moves a toddler off
 			// those categories onto everyday.
-			if (flag)
+			if (isToddler)
 			{
 				mExerciseButton.Visible = false;
 				mSwimwearButton.Visible = false;
@@ -182,7 +182,7 @@ namespace Sims3.UI.CAS
 			if (GameUtils.IsInstalled(ProductVersion.EP8))
 			{
 				mOuterwearButton.Visible = true;
-				if (flag)
+				if (isToddler)
 				{
 					// Toddlers have the exercise button hidden, so outerwear takes its place to
 					// avoid leaving a gap in the list.
@@ -416,9 +416,9 @@ namespace Sims3.UI.CAS
 			{
 				CASController.Singleton.mCurrUINode = this;
 				CASController.Singleton.SetTopCam(true);
-				bool flag = Responder.Instance.CASModel.Age == CASAgeGenderFlags.Toddler;
+				bool isToddler = Responder.Instance.CASModel.Age == CASAgeGenderFlags.Toddler;
 				CASClothingState cASClothingState = CASClothing.CASClothingStateFromOutfitCategory(Responder.Instance.CASModel.OutfitCategory);
-				if (flag)
+				if (isToddler)
 				{
 					// A toddler left on a category whose button is hidden is moved to everyday, so
 					// the selected state always has a visible button.

@@ -1944,47 +1944,47 @@ namespace Sims3.UI.Hud
                 mAlertTask = null;
             }
 
-            string str = string.Empty;
+            string caption = string.Empty;
             switch (info.mType)
             {
                 case KnownInfoType.Trait:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Trait");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Trait");
                     break;
                 case KnownInfoType.Career:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Career");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Career");
                     break;
                 case KnownInfoType.Partner:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Partner");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Partner");
                     break;
                 case KnownInfoType.Rich:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Rich");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Rich");
                     break;
                 case KnownInfoType.Zodiac:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Zodiac");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Zodiac");
                     break;
                 case KnownInfoType.FavoriteColor:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:FavoriteColor");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:FavoriteColor");
                     break;
                 case KnownInfoType.FavoriteFood:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:FavoriteFood");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:FavoriteFood");
                     break;
                 case KnownInfoType.FavoriteMusic:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:FavoriteMusic");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:FavoriteMusic");
                     break;
                 case KnownInfoType.AlmaMater:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:AlmaMater");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:AlmaMater");
                     break;
                 case KnownInfoType.SocialGroup:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:SocialGroup");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:SocialGroup");
                     break;
                 case KnownInfoType.Degree:
-                    str = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Degree");
+                    caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InteractionQueue/KnownInfoLearned:Degree");
                     break;
             }
 
             float extraDiscoveryHeight = 0f;
 
-            mDiscoveredText.Caption = str;
+            mDiscoveredText.Caption = caption;
             mDiscoveredText.AutoSize(true);
             Rect currArea = mDiscoveredText.Area;
             if (currArea.Height > mDiscoveredTextOrigHeight)

@@ -15,9 +15,9 @@ namespace Sims3.UI.Hud
     {
         public int Compare(KnownInfo x, KnownInfo y)
         {
-            int num = (int)x.mType;
-            int num2 = (int)y.mType;
-            if (num == num2)
+            int typeX = (int)x.mType;
+            int typeY = (int)y.mType;
+            if (typeX == typeY)
             {
                 if (x.mType == KnownInfoType.Degree)
                 {
@@ -33,7 +33,7 @@ namespace Sims3.UI.Hud
             }
             else
             {
-                if (num <= num2)
+                if (typeX <= typeY)
                 {
                     return -1;
                 }
