@@ -63,8 +63,8 @@ namespace Sims3.UI
             if (tns != null)
             {
                 mNotificationWindow = tns.GetBackground(NotificationManager.Backgrounds.LessonBackground);
-                Text text = mNotificationWindow.GetChildByID(6, true) as Text;
-                text.Caption = Responder.Instance.LocalizationModel.LocalizeString(mText);
+                Text messageText = mNotificationWindow.GetChildByID(6, true) as Text;
+                messageText.Caption = Responder.Instance.LocalizationModel.LocalizeString(mText);
 
                 Button closeMe = mNotificationWindow.GetChildByID((uint)ControlDs.kCloseButton, true) as Button;
                 if (closeMe != null)
@@ -83,27 +83,27 @@ namespace Sims3.UI
 
                 WindowBase notWin = mNotificationWindow;
                 // Saved so Hide can restore the shared background, which later lessons use again.
-                mOriginalTextArea = text.Area;
+                mOriginalTextArea = messageText.Area;
                 mOriginalBGArea = mNotificationWindow.Area;
 
                 // Distance between the text's bottom-right corner and the background's, in screen
                 // space; kept so the margin below the text stays the same after growing.
-                Vector2 sizeDiff = text.Parent.WindowToScreen(text.Area.BottomRight) - notWin.Parent.WindowToScreen(notWin.Area.BottomRight);
+                Vector2 sizeDiff = messageText.Parent.WindowToScreen(messageText.Area.BottomRight) - notWin.Parent.WindowToScreen(notWin.Area.BottomRight);
 
-                text.AutoSize(true);
+                messageText.AutoSize(true);
                 // Short text is centred vertically in its old box; for example an old height of
                 // 100 and a new height of 40 moves it down by 30.
-                if (text.Area.Height < this.mOriginalTextArea.Height)
+                if (messageText.Area.Height < this.mOriginalTextArea.Height)
 				{
-					int num = (int)(this.mOriginalTextArea.Height / 2f - text.Area.Height / 2f);
-					Vector2 v = new Vector2(0f, (float)num);
-					text.Area = new Rect(text.Area.TopLeft + v, text.Area.BottomRight + v);
+					int offset = (int)(this.mOriginalTextArea.Height / 2f - messageText.Area.Height / 2f);
+					Vector2 v = new Vector2(0f, (float)offset);
+					messageText.Area = new Rect(messageText.Area.TopLeft + v, messageText.Area.BottomRight + v);
 				}
 				// Long text makes the background taller so the margin measured in sizeDiff is
 				// kept.
-				if (text.Area.Height > this.mOriginalTextArea.Height)
+				if (messageText.Area.Height > this.mOriginalTextArea.Height)
 				{
-					Vector2 v2 = new Vector2(notWin.Area.Width, text.Area.BottomRight.y);
+					Vector2 v2 = new Vector2(notWin.Area.Width, messageText.Area.BottomRight.y);
 					v2.y -= sizeDiff.y;
 					notWin.Area = new Rect(notWin.Area.TopLeft, notWin.Area.TopLeft + v2);
 				}
@@ -173,8 +173,8 @@ namespace Sims3.UI
                 closeMe = mNotificationWindow.GetChildByID(5, true) as Button;
                 closeMe.Click -= new UIEventHandler<UIButtonClickEventArgs>(OnNeverClicked);
 
-                Text text = mNotificationWindow.GetChildByID(6, true) as Text;
-                text.Area = mOriginalTextArea;
+                Text messageText = mNotificationWindow.GetChildByID(6, true) as Text;
+                messageText.Area = mOriginalTextArea;
 
                 mNotificationWindow.Area = mOriginalBGArea;
 

@@ -154,16 +154,16 @@ namespace Sims3.UI.Dialogs
             // 5 is always sent. A confirmed Facebook share adds 2 and a confirmed Twitter share
             // adds 8, so confirming both gives 15. Declining a confirmation or a credentials
             // prompt leaves its bit clear, but the share still happens.
-            uint num = 5u;
+            uint shareFlags = 5u;
             if (FacebookButtonChecked && AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/ShareGreetingCard:FacebookShareConfirmation")) && InGameBrowser.PromptForFacebookCredentialsIfNeeded())
             {
-                num |= 2u;
+                shareFlags |= 2u;
             }
             if (TwitterButtonChecked && AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/ShareGreetingCard:TwitterShareConfirmation")) && InGameBrowser.PromptForTwitterCredentialsIfNeeded())
             {
-                num |= 8u;
+                shareFlags |= 8u;
             }
-            OnlineFeatures.ShareHolidayGreetingCard(num, mGreetingCard.GetShareableItem(null));
+            OnlineFeatures.ShareHolidayGreetingCard(shareFlags, mGreetingCard.GetShareableItem(null));
             EndDialog(ControlIdButtonAccept);
         }
 

@@ -94,10 +94,10 @@ namespace Sims3.UI.GameEntry
                 if ((x < 0) && (y < 0))
                 {
                     Rect rect2 = mModalDialogWindow.Parent.Area;
-                    float num5 = rect2.BottomRight.x - rect2.TopLeft.x;
-                    float num6 = rect2.BottomRight.y - rect2.TopLeft.y;
-                    x = (float)Math.Round((double)((num5 - width) / 2f));
-                    y = (float)Math.Round((double)((num6 - height) / 2f));
+                    float parentWidth = rect2.BottomRight.x - rect2.TopLeft.x;
+                    float parentHeight = rect2.BottomRight.y - rect2.TopLeft.y;
+                    x = (float)Math.Round((double)((parentWidth - width) / 2f));
+                    y = (float)Math.Round((double)((parentHeight - height) / 2f));
                 }
                 rect.Set(x, y, x + width, y + height);
                 mModalDialogWindow.Area = rect;

@@ -1436,8 +1436,8 @@ namespace Sims3.UI.GameEntry
             if ((newType == LotType.Commercial) && (commercialSubType == CommercialLotSubType.kBasecamp) && mModel.IsAnyLotBaseCamp())
             {
                 string caption = loc.LocalizeString("Ui/Caption/Global:Failed");
-                string text = loc.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:BaseCampExists");
-                SimpleMessageDialog.Show(caption, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1.0f, -1.0f), "ui_error",
+                string errorMessage = loc.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:BaseCampExists");
+                SimpleMessageDialog.Show(caption, errorMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1.0f, -1.0f), "ui_error",
                     "ui_hardwindow_close");
                 return;
             }
@@ -1446,8 +1446,8 @@ namespace Sims3.UI.GameEntry
                 if (mModel.IsAnyLotBaseCamp())
                 {
                     string caption = loc.LocalizeString("Ui/Caption/Global:Failed");
-                    string text = loc.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:BaseCampFutureExists");
-                    SimpleMessageDialog.Show(caption, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1.0f, -1.0f), "ui_error",
+                    string errorMessage = loc.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:BaseCampFutureExists");
+                    SimpleMessageDialog.Show(caption, errorMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1.0f, -1.0f), "ui_error",
                         "ui_hardwindow_close");
                     return;
                 }
@@ -1497,8 +1497,8 @@ namespace Sims3.UI.GameEntry
                     else
                     {
                         string caption = loc.LocalizeString("Ui/Caption/Global:Failed");
-                        string text = loc.LocalizeString("Ui/Caption/GameEntry/EditTown:LotTypeChangeFailed");
-                        SimpleMessageDialog.Show(caption, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1.0f, -1.0f), "ui_error",
+                        string errorMessage = loc.LocalizeString("Ui/Caption/GameEntry/EditTown:LotTypeChangeFailed");
+                        SimpleMessageDialog.Show(caption, errorMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1.0f, -1.0f), "ui_error",
                             "ui_hardwindow_close");
                     }
                 }

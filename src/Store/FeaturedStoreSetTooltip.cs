@@ -35,22 +35,22 @@ namespace Sims3.UI.Store
 		// Methods
 		public FeaturedStoreSetTooltip(IFeaturedStoreItem storeItem) : base("CASFeaturedSetTooltip", 1)
 		{
-			Text text1 = (this.mTooltipWindow.GetChildByID(0x05DB9911, true) as Text);
-			Color color = text1.TextColor;
-			text1.Caption = storeItem.Name;
-			text1 = (this.mTooltipWindow.GetChildByID(0x05DB9912, true) as Text);
-			text1.Caption = storeItem.PriceString;
-			text1 = (this.mTooltipWindow.GetChildByID(0x05DB9914, true) as Text);
-			text1.Caption = storeItem.Description;
-			text1 = (this.mTooltipWindow.GetChildByID(0x05DB9913, true) as Text);
-			text1.Caption = storeItem.SaleInfo;
-			text1.TextColor = color;
+			Text fieldText = (this.mTooltipWindow.GetChildByID(0x05DB9911, true) as Text);
+			Color color = fieldText.TextColor;
+			fieldText.Caption = storeItem.Name;
+			fieldText = (this.mTooltipWindow.GetChildByID(0x05DB9912, true) as Text);
+			fieldText.Caption = storeItem.PriceString;
+			fieldText = (this.mTooltipWindow.GetChildByID(0x05DB9914, true) as Text);
+			fieldText.Caption = storeItem.Description;
+			fieldText = (this.mTooltipWindow.GetChildByID(0x05DB9913, true) as Text);
+			fieldText.Caption = storeItem.SaleInfo;
+			fieldText.TextColor = color;
 			// An empty sale note is collapsed to zero height so it takes no room.
-			if (string.IsNullOrEmpty(text1.Caption))
+			if (string.IsNullOrEmpty(fieldText.Caption))
 			{
-				Rect area = text1.Area;
+				Rect area = fieldText.Area;
 				area.Height = 0f;
-				text1.Area = area;
+				fieldText.Area = area;
 			}
 			Window window1 = (this.mTooltipWindow.GetChildByID(0x0F7E4F40, true) as Window);
 			ImageDrawable drawable1 = (window1.Drawable as ImageDrawable);
@@ -58,14 +58,14 @@ namespace Sims3.UI.Store
 			{
 				drawable1.Image = UIUtils.GetUIImageFromThumbnailKey(storeItem.ThumbKey);
 			}
-			List<ulong> list1 = storeItem.SetItems;
+			List<ulong> setItems = storeItem.SetItems;
 			// With more than 40 items, e.g. 55, the note reports that 40 of 55 are shown.
-			if (list1.Count > 40)
+			if (setItems.Count > 40)
 			{
-				text1 = (this.mTooltipWindow.GetChildByID(0x0F7E4F42, true) as Text);
-				text1.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS:MoreItemsAvailable", new object[] {
+				fieldText = (this.mTooltipWindow.GetChildByID(0x0F7E4F42, true) as Text);
+				fieldText.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS:MoreItemsAvailable", new object[] {
 					40,
-					list1.Count});
+					setItems.Count});
 			}
 			AutosizeBaseController controller1 = (this.mTooltipWindow.GetChildByID(0x05DB9915, true) as AutosizeBaseController);
 			controller1.AutosizeFields();
@@ -74,13 +74,13 @@ namespace Sims3.UI.Store
 			float single1 = grid1.Area.Height;
 			// The grid is filled only for sets of two or more items, otherwise it stays cleared at
 			// its layout height.
-			if (list1.Count > 1)
+			if (setItems.Count > 1)
 			{
 				ResourceKey key1 = ResourceKey.CreateUILayoutKey("CatalogPreviewPresetItem", 0);
-				foreach (ulong num1 in list1)
+				foreach (ulong setItemId in setItems)
 				{
-					UIImage image1 = UIUtils.GetUIImageFromThumbnailKey(new ThumbnailKey(UserToolUtils.GetFeatureItemProductPresetKey(num1, 0), ThumbnailSize.Large));
-					this.AddPresetsGridItem(grid1, key1, num1, image1, ResourceKeyContentCategory.kInstalled);
+					UIImage image1 = UIUtils.GetUIImageFromThumbnailKey(new ThumbnailKey(UserToolUtils.GetFeatureItemProductPresetKey(setItemId, 0), ThumbnailSize.Large));
+					this.AddPresetsGridItem(grid1, key1, setItemId, image1, ResourceKeyContentCategory.kInstalled);
 				}
 				// Rows are rounded up: 10 items over 4 columns gives 2 rows plus 1 for the
 				// remainder, so 3.
