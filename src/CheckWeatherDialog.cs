@@ -38,23 +38,23 @@ namespace Sims3.UI
 				{
 					button.Click += this.OnButtonClick;
 				}
-				Text text = this.mModalDialogWindow.GetChildByID(231268354U, true) as Text;
+				Text titleText = this.mModalDialogWindow.GetChildByID(231268354U, true) as Text;
 				ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
 				string worldNameKey = World.GetWorldNameKey();
-				string text2;
+				string worldName;
 				// When the world has no localisation key, the title falls back to the world's file
 				// name with ".world" stripped.
 				if (!string.IsNullOrEmpty(worldNameKey))
 				{
-					text2 = localizationModel.LocalizeString(worldNameKey, new object[0]);
+					worldName = localizationModel.LocalizeString(worldNameKey, new object[0]);
 				}
 				else
 				{
-					text2 = World.GetWorldFileName().Replace(".world", "");
+					worldName = World.GetWorldFileName().Replace(".world", "");
 				}
-				text.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:Title", new object[]
+				titleText.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:Title", new object[]
 				{
-					text2
+					worldName
 				});
 				if (weatherInfos.Count > 0)
 				{
@@ -65,9 +65,9 @@ namespace Sims3.UI
 					// Adds no more days than the grid shows: one for today plus VisibleColumns.
 					// For example, 7 days and 4 columns gives 5 entries, of which 4 are grid
 					// items.
-					int num = (int)Math.Min((long)weatherInfos.Count, (long)((ulong)(itemGrid.VisibleColumns + 1U)));
+					int entryCount = (int)Math.Min((long)weatherInfos.Count, (long)((ulong)(itemGrid.VisibleColumns + 1U)));
 					// Starts at 1 because index 0 was already placed in the today window.
-					for (int i = 1; i < num; i++)
+					for (int i = 1; i < entryCount; i++)
 					{
 						WindowBase windowByExportID = UIManager.LoadLayout(key).GetWindowByExportID(1U);
 						if (windowByExportID != null)
@@ -86,37 +86,37 @@ namespace Sims3.UI
 
 		private void PopulateWeatherWindow(WindowBase baseWindow, CheckWeatherDialog.CheckWeatherDayInfo dayInfo)
 		{
-			Text text = baseWindow.GetChildByID(231268608U, true) as Text;
-			text.Caption = dayInfo.LocalizedDayName;
-			text = (baseWindow.GetChildByID(231268614U, true) as Text);
-			text.Caption = dayInfo.LocalizedWeatherDescription;
-			Window window = baseWindow.GetChildByID(231268609U, true) as Window;
-			StdDrawable stdDrawable = window.Drawable as StdDrawable;
+			Text fieldText = baseWindow.GetChildByID(231268608U, true) as Text;
+			fieldText.Caption = dayInfo.LocalizedDayName;
+			fieldText = (baseWindow.GetChildByID(231268614U, true) as Text);
+			fieldText.Caption = dayInfo.LocalizedWeatherDescription;
+			Window weatherIcon = baseWindow.GetChildByID(231268609U, true) as Window;
+			StdDrawable stdDrawable = weatherIcon.Drawable as StdDrawable;
 			if (stdDrawable != null)
 			{
 				UIImage image = UIManager.LoadUIImage(dayInfo.ImageKey);
 				stdDrawable[DrawableBase.ControlStates.kNormal] = image;
 			}
 			ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-			text = (baseWindow.GetChildByID(231268610U, true) as Text);
-			text.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:Temperature", new object[]
+			fieldText = (baseWindow.GetChildByID(231268610U, true) as Text);
+			fieldText.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:Temperature", new object[]
 			{
 				dayInfo.HighTemp
 			});
-			text.AutoSize(false);
-			text = (baseWindow.GetChildByID(231268612U, true) as Text);
-			text.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:Temperature", new object[]
+			fieldText.AutoSize(false);
+			fieldText = (baseWindow.GetChildByID(231268612U, true) as Text);
+			fieldText.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:Temperature", new object[]
 			{
 				dayInfo.LowTemp
 			});
-			text.AutoSize(false);
+			fieldText.AutoSize(false);
 			// When Celsius is not set, the degree labels keep whatever the layout defines.
 			if (Responder.Instance.OptionsModel.IsCelcius)
 			{
-				text = (baseWindow.GetChildByID(231268611U, true) as Text);
-				text.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:DegreesC", new object[0]);
-				text = (baseWindow.GetChildByID(231268613U, true) as Text);
-				text.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:DegreesC", new object[0]);
+				fieldText = (baseWindow.GetChildByID(231268611U, true) as Text);
+				fieldText.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:DegreesC", new object[0]);
+				fieldText = (baseWindow.GetChildByID(231268613U, true) as Text);
+				fieldText.Caption = localizationModel.LocalizeString("Ui/Caption/CheckWeatherDialog:DegreesC", new object[0]);
 			}
 		}
 

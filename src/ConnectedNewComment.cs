@@ -78,25 +78,25 @@ namespace Sims3.UI
 			if (instance != null)
 			{
 				mNotificationWindow = instance.GetBackground(NotificationManager.Backgrounds.NewPost);
-				Text text = mNotificationWindow.GetChildByID(12u, true) as Text;
+				Text captionText = mNotificationWindow.GetChildByID(12u, true) as Text;
 				// When the signed-in account owns the wall post, the caption says the comment was
 				// on your post; otherwise it uses the general wording.
 				if (mNucleusID == SocialFeatures.Wall.GetWallPostNucleusID(mNucleusID, mPostID))
 				{
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("UI/Wall/TNS:NewCommentYourPost", new object[]
+					captionText.Caption = Responder.Instance.LocalizationModel.LocalizeString("UI/Wall/TNS:NewCommentYourPost", new object[]
 					{
 						mAuthor
 					});
 				}
 				else
 				{
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("UI/Wall/TNS:NewComment", new object[]
+					captionText.Caption = Responder.Instance.LocalizationModel.LocalizeString("UI/Wall/TNS:NewComment", new object[]
 					{
 						mAuthor
 					});
 				}
-				text = (mNotificationWindow.GetChildByID(10u, true) as Text);
-				text.Caption = mText;
+				captionText = (mNotificationWindow.GetChildByID(10u, true) as Text);
+				captionText.Caption = mText;
 				WindowBase windowBase = mNotificationWindow;
 				TextEdit textEdit = mNotificationWindow.GetChildByID(8u, true) as TextEdit;
 				// The reply box starts disabled; its first click clears the placeholder and
@@ -107,27 +107,27 @@ namespace Sims3.UI
 				textEdit.TextChange += OnTextEditFieldChange;
 				// Both areas are saved before any resizing so Hide can put the shared background
 				// back for the next notification.
-				mOriginalTextArea = text.Area;
+				mOriginalTextArea = captionText.Area;
 				mOriginalBGArea = mNotificationWindow.Area;
 				// Gap between the text's bottom-right and the window's bottom-right in screen
 				// space, taken before AutoSize so the same bottom margin can be kept when the
 				// window grows.
-				Vector2 vector = text.Parent.WindowToScreen(text.Area.BottomRight) - windowBase.Parent.WindowToScreen(windowBase.Area.BottomRight);
-				text.AutoSize(true);
-				if (text.Area.Height < mOriginalTextArea.Height)
+				Vector2 bottomMargin = captionText.Parent.WindowToScreen(captionText.Area.BottomRight) - windowBase.Parent.WindowToScreen(windowBase.Area.BottomRight);
+				captionText.AutoSize(true);
+				if (captionText.Area.Height < mOriginalTextArea.Height)
 				{
 					// Centres short text vertically in the original slot, e.g. a 60 high slot with
 					// 20 high text moves the text down by 20.
-					int num = (int)(mOriginalTextArea.Height / 2f - text.Area.Height / 2f);
-					Vector2 v = new Vector2(0f, (float)num);
-					text.Area = new Rect(text.Area.TopLeft + v, text.Area.BottomRight + v);
+					int offset = (int)(mOriginalTextArea.Height / 2f - captionText.Area.Height / 2f);
+					Vector2 v = new Vector2(0f, (float)offset);
+					captionText.Area = new Rect(captionText.Area.TopLeft + v, captionText.Area.BottomRight + v);
 				}
 				// Long text stretches the window downward, keeping the measured bottom margin;
 				// width and top-left are unchanged.
-				if (text.Area.Height > mOriginalTextArea.Height)
+				if (captionText.Area.Height > mOriginalTextArea.Height)
 				{
-					Vector2 v2 = new Vector2(windowBase.Area.Width, text.Area.BottomRight.y);
-					v2.y -= vector.y;
+					Vector2 v2 = new Vector2(windowBase.Area.Width, captionText.Area.BottomRight.y);
+					v2.y -= bottomMargin.y;
 					windowBase.Area = new Rect(windowBase.Area.TopLeft, windowBase.Area.TopLeft + v2);
 				}
 				// The memory thumbnail is hidden and the author image is shown in its place.
@@ -206,8 +206,8 @@ namespace Sims3.UI
 				TextEdit textEdit = mNotificationWindow.GetChildByID(8u, true) as TextEdit;
 				textEdit.MouseDown -= OnTextEditFirstMouseDown;
 				textEdit.TextChange -= OnTextEditFieldChange;
-				Text text = mNotificationWindow.GetChildByID(10u, true) as Text;
-				text.Area = mOriginalTextArea;
+				Text captionText = mNotificationWindow.GetChildByID(10u, true) as Text;
+				captionText.Area = mOriginalTextArea;
 				mNotificationWindow.Area = mOriginalBGArea;
 				mNotificationWindow = null;
 			}

@@ -17,24 +17,24 @@ namespace Sims3.UI
 			mText = (window as Text);
 			// Each non-Text child becomes the thumbnail; its first child, when it is a Window,
 			// becomes the mini thumbnail. A later child overwrites an earlier one.
-			for (uint num = 0U; ; num += 1U)
+			for (uint childIndex = 0U; ; childIndex += 1U)
 			{
-				WindowBase childByIndex = window.GetChildByIndex(num);
+				WindowBase childByIndex = window.GetChildByIndex(childIndex);
 				if (childByIndex == null)
 				{
 					break;
 				}
-				Text text = childByIndex as Text;
-				if (text != null)
+				Text childText = childByIndex as Text;
+				if (childText != null)
 				{
-					mText = text;
+					mText = childText;
 				}
 				else
 				{
-					Window window2 = childByIndex.GetChildByIndex(0U) as Window;
-					if (window2 != null)
+					Window miniThumb = childByIndex.GetChildByIndex(0U) as Window;
+					if (miniThumb != null)
 					{
-						mMiniThumb = window2;
+						mMiniThumb = miniThumb;
 						mThumbnail = (childByIndex as Window);
 						mHolder = mThumbnail;
 					}

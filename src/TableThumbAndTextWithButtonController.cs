@@ -9,9 +9,9 @@ namespace Sims3.UI
 		private UIEventHandler<UIButtonClickEventArgs> mButtonHandler;
 		public TableThumbAndTextWithButtonController(WindowBase window) : base(window)
 		{
-			for (uint num = 0U; ; num += 1U)
+			for (uint childIndex = 0U; ; childIndex += 1U)
 			{
-				WindowBase childByIndex = window.GetChildByIndex(num);
+				WindowBase childByIndex = window.GetChildByIndex(childIndex);
 				if (childByIndex == null)
 				{
 					break;

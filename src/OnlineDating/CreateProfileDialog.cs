@@ -360,11 +360,11 @@ using Sims3.UI.CAS;
             }
 
             List<ITraitEntryInfo> availableTraits = new List<ITraitEntryInfo>();
-            CASAGSAvailabilityFlags flag = CASUtils.CASAGSAvailabilityFlagsFromCASAgeGenderFlags(mProfile.Age | CASAgeGenderFlags.Human);
+            CASAGSAvailabilityFlags availability = CASUtils.CASAGSAvailabilityFlagsFromCASAgeGenderFlags(mProfile.Age | CASAgeGenderFlags.Human);
 
             foreach (ITraitEntryInfo aTrait in casModel.GetDictionaryTraits())
             {
-                if (aTrait.TraitValidForAgeSpecies(flag))
+                if (aTrait.TraitValidForAgeSpecies(availability))
                 {
                     availableTraits.Add(aTrait);
                 }
