@@ -140,8 +140,8 @@ namespace Sims3.UI
             {
                 return;
             }
-            Vector2 vector = window.WindowToScreen(new Vector2(defaultWidth, 0f));
-            float spaceRight = sceneWindow.Area.Width - vector.x;
+            Vector2 defaultRightOnScreen = window.WindowToScreen(new Vector2(defaultWidth, 0f));
+            float spaceRight = sceneWindow.Area.Width - defaultRightOnScreen.x;
             float width = exGrid.CellArea.x + exGrid.CellPadding.Width;
             // This is the number of extra columns that fit between the window's right edge at its
             // default width and the right edge of the scene window. Example: 300 px left over with

@@ -139,26 +139,26 @@ namespace Sims3.UI
             {
                 float heightDelta = 0.0f;
 
-                Text text = mModalDialogWindow.GetChildByID((uint)ControlID.kPromptTextID) as Text;
+                Text promptLabel = mModalDialogWindow.GetChildByID((uint)ControlID.kPromptTextID) as Text;
                 
-                if (text != null)
+                if (promptLabel != null)
                 {
-                    float oldHeight = text.Area.Height;
-                    text.Caption = promptText;
-                    text.AutoSize(true);
+                    float oldHeight = promptLabel.Area.Height;
+                    promptLabel.Caption = promptText;
+                    promptLabel.AutoSize(true);
 
                     // heightDelta stays zero unless the text grew, so the dialog can grow but
                     // never shrinks below its layout height.
-                    if (text.Area.Height > oldHeight)
+                    if (promptLabel.Area.Height > oldHeight)
                     {
-                        heightDelta = text.Area.Height - oldHeight;
+                        heightDelta = promptLabel.Area.Height - oldHeight;
                     }
                     else
                     {
                         // new text is same size or smaller, force text height
                         // to be unchanged, otherwise, text will float vertically
                         // from previous set position, which may not be desirable.
-                        text.Area = new Rect(text.Area.TopLeft, new Vector2(text.Area.BottomRight.x, text.Area.TopLeft.y + oldHeight));
+                        promptLabel.Area = new Rect(promptLabel.Area.TopLeft, new Vector2(promptLabel.Area.BottomRight.x, promptLabel.Area.TopLeft.y + oldHeight));
                     }
                 }
 

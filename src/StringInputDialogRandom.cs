@@ -135,15 +135,15 @@ namespace Sims3.UI
             eventArgs.Handled = true;
             // The delegate must be non-null whenever the layout has the button, or a click throws
             // here.
-            string str = mRandomDelegate.Invoke();
+            string randomText = mRandomDelegate.Invoke();
 
             // A null or empty result leaves the current entry text unchanged.
-            if ((str != null) && (str.Length > 0))
+            if ((randomText != null) && (randomText.Length > 0))
             {
                 // The input field must exist in the layout, since the lookup result is used
                 // without a null check.
                 TextEdit inputText = mModalDialogWindow.GetChildByID((uint)ControlID.kInputTextEditID, true) as TextEdit;
-                inputText.Caption = str;
+                inputText.Caption = randomText;
             }
         }
 

@@ -77,13 +77,13 @@ namespace Sims3.UI
         {
             if (!WindowToolTipTimings.ContainsKey(key))
             {
-                List<float> list = new List<float>(3)
+                List<float> timings = new List<float>(3)
                 {
                     TOOLTIP_DEFAULT_START_TIME,
                     TOOLTIP_DEFAULT_TIMEOUT_TIME,
                     TOOLTIP_DEFAULT_TRANSITION_TIME
                 };
-                WindowToolTipTimings.Add(key, list);
+                WindowToolTipTimings.Add(key, timings);
             }
         }
 

@@ -2565,72 +2565,72 @@ namespace Sims3.UI.CAS
 			
 			ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
 
-			string text = null;
+			string messageKey = null;
 			switch (mErrorCode)
 			{
 				case CASErrorCode.NotYetSupported:
-					text = "UI/Feedback/CAS:ErrorMsg1";
+					messageKey = "UI/Feedback/CAS:ErrorMsg1";
 					break;
 
 				case CASErrorCode.AlreadyEditing:
-					text = "UI/Feedback/CAS:ErrorMsg2";
+					messageKey = "UI/Feedback/CAS:ErrorMsg2";
 					break;
 
 				case CASErrorCode.SimNeedsName:
-					text = "UI/Feedback/CAS:ErrorMsg3";
+					messageKey = "UI/Feedback/CAS:ErrorMsg3";
 					break;
 
 				case CASErrorCode.TooMany:
-					text = "UI/Feedback/CAS:ErrorMsg4";
+					messageKey = "UI/Feedback/CAS:ErrorMsg4";
 					break;
 
 				case CASErrorCode.TooManySims:
-					text = "UI/Feedback/CAS:ErrorTooManySims";
+					messageKey = "UI/Feedback/CAS:ErrorTooManySims";
 					break;
 
 				case CASErrorCode.TooManyPets:
-					text = "UI/Feedback/CAS:ErrorTooManyPets";
+					messageKey = "UI/Feedback/CAS:ErrorTooManyPets";
 					break;
 
 				case CASErrorCode.AllSimsNeedName:
-					text = "UI/Feedback/CAS:ErrorMsg5";
+					messageKey = "UI/Feedback/CAS:ErrorMsg5";
 					break;
 
                 case CASErrorCode.AllSimsNeedFavorites:
-                    text = "UI/Feedback/CAS:ErrorMsgFavorites";
+                    messageKey = "UI/Feedback/CAS:ErrorMsgFavorites";
                     break;
 
 				case CASErrorCode.ExportSuccess:
-					text = "UI/Feedback/CAS:ExportSuccessMsg";
+					messageKey = "UI/Feedback/CAS:ExportSuccessMsg";
 					audioSound = "ui_cas_save_success";
                     closeButtonAudioSound = "ui_hardwindow_close";
 					break;
 
 				case CASErrorCode.ExportFailed:
-					text = "UI/Feedback/CAS:ExportFailedMsg";
+					messageKey = "UI/Feedback/CAS:ExportFailedMsg";
 					break;
 
 				case CASErrorCode.SaveToBinSuccess:
-					text = "UI/Feedback/CAS:ErrorMsg7";
+					messageKey = "UI/Feedback/CAS:ErrorMsg7";
 					break;
 
 				case CASErrorCode.InvalidSimIndex:
-					text = "UI/Feedback/CAS:ErrorMsg8";
+					messageKey = "UI/Feedback/CAS:ErrorMsg8";
 					break;
 
 				case CASErrorCode.SaveSuccess:
-					text = "UI/Feedback/CAS:SaveSuccessMsg";
+					messageKey = "UI/Feedback/CAS:SaveSuccessMsg";
 					audioSound = "ui_style_save";
 					break;
 				
 				case CASErrorCode.SaveFailed:
-					text = "UI/Feedback/CAS:SaveFailedMsg";
+					messageKey = "UI/Feedback/CAS:SaveFailedMsg";
 					break;
 			}
 
-			if (text != null)
+			if (messageKey != null)
 			{
-				string msg = localizationModel.LocalizeString(text);
+				string msg = localizationModel.LocalizeString(messageKey);
 
 				// A position of -1,-1 leaves the dialog where it would be placed by default; codes
 				// with no text set show nothing.
