@@ -140,10 +140,10 @@ namespace Sims3.UI
 				int count = 0;
 				// Current traits that appear among the traits of the hovered trait's sets are
 				// reported as conflicts; the hovered trait itself is skipped by its guid.
-				List<ITraitEntryInfo> list = Responder.Instance.CASModel.GetTraitsOfSets(new ITraitEntryInfo[] { trait });
+				List<ITraitEntryInfo> setTraits = Responder.Instance.CASModel.GetTraitsOfSets(new ITraitEntryInfo[] { trait });
 				foreach (ITraitEntryInfo current in mCurrentTraits)
 				{
-					if (current.TraitGuid != trait.TraitGuid && list.Contains(current))
+					if (current.TraitGuid != trait.TraitGuid && setTraits.Contains(current))
 					{
 						// The first conflict writes the heading lines, and later ones only add a
 						// comma, giving a line such as "Conflicts With: A, B".

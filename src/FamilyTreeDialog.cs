@@ -334,11 +334,11 @@ namespace Sims3.UI
 
 			if(spouseTreeInfo != null)
 			{
-				List<IMiniSimDescription> list = new List<IMiniSimDescription>();
+				List<IMiniSimDescription> children = new List<IMiniSimDescription>();
 				// Checks only whether the sim has children not shared with the spouse. If so, the
 				// partner bar starts off-centre on the sim's side, so the line to those children
 				// can leave from the middle.
-				hasFirstBornChild = GetChildren(mCurrentSim, spouseTreeInfo.mSimDescription, ref list, true);
+				hasFirstBornChild = GetChildren(mCurrentSim, spouseTreeInfo.mSimDescription, ref children, true);
 			}
 
 			Rect parentBounds = GenericLayoutParents(x, y, GetSimTreeInfo(mCurrentSim), spouseTreeInfo, !hasFirstBornChild, true);

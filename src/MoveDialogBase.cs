@@ -903,11 +903,11 @@ namespace Sims3.UI
                 // that household its last name.
                 if ((otherSide.mSims.Count == 1) && otherSide.mNameEdit.Enabled == false)
                 {
-                    string str = simDesc.LastName;
+                    string lastName = simDesc.LastName;
 
-                    otherSide.mNameEdit.Caption = str;
-                    mModel.SetHouseholdName(IsSource(otherSide.mSide), str);
-                    UpdateName(otherSide.mSide, str);
+                    otherSide.mNameEdit.Caption = lastName;
+                    mModel.SetHouseholdName(IsSource(otherSide.mSide), lastName);
+                    UpdateName(otherSide.mSide, lastName);
                     OnTextEditFirstMouseDown(otherSide.mNameEdit, null);
                 }
 
@@ -1219,11 +1219,11 @@ namespace Sims3.UI
                 // unactivated household.
                 if (toSide.mSims.Count == 1 && toSide.mNameEdit.Enabled == false)
                 {
-                    string str = simDesc.LastName;
+                    string lastName = simDesc.LastName;
 
-                    toSide.mNameEdit.Caption = str;
-                    mModel.SetHouseholdName(IsSource(toSide.mSide), str);
-                    UpdateName(toSide.mSide, str);
+                    toSide.mNameEdit.Caption = lastName;
+                    mModel.SetHouseholdName(IsSource(toSide.mSide), lastName);
+                    UpdateName(toSide.mSide, lastName);
                     OnTextEditFirstMouseDown(toSide.mNameEdit, null);
                 }
 

@@ -235,7 +235,7 @@ namespace Sims3.UI.Controller
             }
 
             int i = 0;
-            foreach (object obj in mListOfStuff)
+            foreach (object entry in mListOfStuff)
             {
                 // A fresh layout is loaded for every entry. If it fails, the entry is skipped and
                 // i does not advance, so tags stay equal to grid indices.
@@ -244,7 +244,7 @@ namespace Sims3.UI.Controller
                 {
                     Window icon = win.GetChildByID((uint)CollectionGridControlIDs.ICON_ID, false) as Window;
 
-                    IBBCollectionData data = obj as IBBCollectionData;
+                    IBBCollectionData data = entry as IBBCollectionData;
                     if (data != null)
                     {
                         // Set Image
@@ -254,7 +254,7 @@ namespace Sims3.UI.Controller
                     }
                     else
                     {
-                        BuildBuyPreset preset = obj as BuildBuyPreset;
+                        BuildBuyPreset preset = entry as BuildBuyPreset;
                         if (preset != null)
                         {
                             ResourceKeyContentCategory contentCategory = preset.ContentCategory;
@@ -505,7 +505,7 @@ namespace Sims3.UI.Controller
 
             // Update data source
             int objectToMove = (int)eventArgs.Data;
-            object obj = mListOfStuff[objectToMove];
+            object movedEntry = mListOfStuff[objectToMove];
             mListOfStuff.RemoveAt(objectToMove);
 
             // Removing the item first shifts every later index down by one. Example: moving item 1
@@ -515,7 +515,7 @@ namespace Sims3.UI.Controller
                 --insertionIndex;
             }
 
-            mListOfStuff.Insert(insertionIndex, obj);
+            mListOfStuff.Insert(insertionIndex, movedEntry);
 
             // Rebuild dialog
             PopulateItemGrid();
