@@ -115,20 +115,20 @@ namespace Sims3.UI
 				windowByUITypeID.Visible = true;
 				windowByUITypeID.ContentType = resourceKeyContentCategory;
 
-				Text text = windowBase.GetChildByID(33u, true) as Text;
-				if (text != null)
+				Text captionText = windowBase.GetChildByID(33u, true) as Text;
+				if (captionText != null)
 				{
 					if (category == 0xFFFFFFFFu)
 					{
 						category = preset.Product.GetProductCategory(type);
 					}
-					text.Caption = Responder.Instance.LocalizationModel.FillInTokens(false, preset.Product.CatalogName, new object[0]);
+					captionText.Caption = Responder.Instance.LocalizationModel.FillInTokens(false, preset.Product.CatalogName, new object[0]);
 				}
 
-				text = (windowBase.GetChildByID(34u, true) as Text);
-				if (text != null)
+				captionText = (windowBase.GetChildByID(34u, true) as Text);
+				if (captionText != null)
 				{
-					text.Caption = EAText.GetMoneyString((long)preset.Product.Price);
+					captionText.Caption = EAText.GetMoneyString((long)preset.Product.Price);
 				}
 
 				Window window = windowBase.GetChildByID(32u, true) as Window;
@@ -659,13 +659,13 @@ namespace Sims3.UI
 						// that point, and then moved to stay inside the top window above the
 						// catalog grid. The valid region's bottom is the grid's top edge, so the
 						// tooltip never covers the catalog.
-						Sims3.SimIFace.Vector2 vector = tooltip.TooltipWindow.Parent.ScreenToWindow(tooltipPosition + TooltipManager.TOOLTIP_OFFSET) - new Sims3.SimIFace.Vector2(0f, tooltip.TooltipWindow.Area.Height);
+						Sims3.SimIFace.Vector2 tooltipTopLeft = tooltip.TooltipWindow.Parent.ScreenToWindow(tooltipPosition + TooltipManager.TOOLTIP_OFFSET) - new Sims3.SimIFace.Vector2(0f, tooltip.TooltipWindow.Area.Height);
 						Sims3.SimIFace.Vector2 topLeft = UIManager.GetUITopWindow().Parent.WindowToScreen(UIManager.GetUITopWindow().Area.TopLeft);
 						Sims3.SimIFace.Vector2 bottomRight = UIManager.GetUITopWindow().Parent.WindowToScreen(UIManager.GetUITopWindow().Area.BottomRight);
 						bottomRight.y = y;
 						Sims3.SimIFace.Rect valid_REGION = new Sims3.SimIFace.Rect(topLeft, bottomRight);
-						Sims3.SimIFace.Vector2 topLeft2 = tooltip.TooltipWindow.Parent.WindowToScreen(vector);
-						Sims3.SimIFace.Vector2 bottomRight2 = tooltip.TooltipWindow.Parent.WindowToScreen(vector + new Sims3.SimIFace.Vector2(tooltip.TooltipWindow.Area.Width, tooltip.TooltipWindow.Area.Height));
+						Sims3.SimIFace.Vector2 topLeft2 = tooltip.TooltipWindow.Parent.WindowToScreen(tooltipTopLeft);
+						Sims3.SimIFace.Vector2 bottomRight2 = tooltip.TooltipWindow.Parent.WindowToScreen(tooltipTopLeft + new Sims3.SimIFace.Vector2(tooltip.TooltipWindow.Area.Width, tooltip.TooltipWindow.Area.Height));
 						Sims3.SimIFace.Rect rect = new Sims3.SimIFace.Rect(topLeft2, bottomRight2);
 						Sims3.SimIFace.Vector2 topLeft3 = rect.TopLeft;
 						// If the right edge runs past the region, the tooltip moves left by

@@ -377,18 +377,18 @@ namespace Sims3.UI
             if (mCurrCatalogType == CatalogType.StoreNotable)
             {
                 ResourceKey key = kBuyCatalogItemKey;
-                List<object> list = new List<object>();
+                List<object> catalogItems = new List<object>();
                 IStoreUIModel storeModel = Responder.Instance.StoreUI;
-                list = storeModel.GetBBFeaturedStoreItems(BUY_CATEGORY_ALL, BUILD_CATEGORY_ALL, BUY_SUBCATEGORY_ALL, 0, BUY_ROOM_SUBCATEGORY_ALL, 0, ROOM_CATEGORY_ALL, 0, 0);
+                catalogItems = storeModel.GetBBFeaturedStoreItems(BUY_CATEGORY_ALL, BUILD_CATEGORY_ALL, BUY_SUBCATEGORY_ALL, 0, BUY_ROOM_SUBCATEGORY_ALL, 0, ROOM_CATEGORY_ALL, 0, 0);
 
-                if (list.Count > kNumberNotableItemsToShow)
+                if (catalogItems.Count > kNumberNotableItemsToShow)
                 {
-                    list.Sort(FSIComparer);
-                    list.RemoveRange(kNumberNotableItemsToShow, (list.Count - kNumberNotableItemsToShow));
+                    catalogItems.Sort(FSIComparer);
+                    catalogItems.RemoveRange(kNumberNotableItemsToShow, (catalogItems.Count - kNumberNotableItemsToShow));
                 }
 
-                ResizeCatalogGrid(mCatalogGrid, list.Count);
-                PopulateGrid(list, key);
+                ResizeCatalogGrid(mCatalogGrid, catalogItems.Count);
+                PopulateGrid(catalogItems, key);
                 return;
             }
             else if (mCurrCatalogType != CatalogType.Collections)
@@ -402,7 +402,7 @@ namespace Sims3.UI
                 {
                     flags = GetCatFlagForShowAllItemsSubCat(mCurrCategoryFilter, mCurrSubCategoryFilter, mCurrSubCategory2Filter);
                 }
-                List<object> list = new List<object>();
+                List<object> catalogItems = new List<object>();
                 IStoreUIModel storeModel = Responder.Instance.StoreUI;
 
                 // A room subcategory made of several parts is queried one part at a time.
@@ -414,9 +414,9 @@ namespace Sims3.UI
 
                     foreach (ulong part in mCurrRoomSubCategoryFilterParts)
                     {
-                        List<object> list2 = storeModel.GetBBFeaturedStoreItems(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, part
+                        List<object> moreItems = storeModel.GetBBFeaturedStoreItems(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, part
                             , filterFlags, mCurrRoomFilter, mRoomCategoryFlagsToExclude, flags);
-                        list.AddRange(list2);
+                        catalogItems.AddRange(moreItems);
                         filterFlags |= part;
                     }
 
@@ -425,23 +425,23 @@ namespace Sims3.UI
                     // A MaxFSI of zero or less means no cap. When there is a cap, the sorted
                     // featured list is trimmed before the regular products are appended, so the
                     // cap counts featured items only.
-                    if (maxFSI > 0 && list.Count > maxFSI)
+                    if (maxFSI > 0 && catalogItems.Count > maxFSI)
                     {
-                        list.Sort(FSIComparer);
-                        list.RemoveRange(maxFSI, (list.Count - maxFSI));
+                        catalogItems.Sort(FSIComparer);
+                        catalogItems.RemoveRange(maxFSI, (catalogItems.Count - maxFSI));
                     }
 
                     // Telemetry is sent before regular products are added, so only featured items
                     // are reported as viewed.
-                    SendFeaturedItemTelemetry(list);
+                    SendFeaturedItemTelemetry(catalogItems);
 
                     filterFlags = 0UL;
 
                     foreach (ulong part in mCurrRoomSubCategoryFilterParts)
                     {
-                        List<object> list2 = UserToolUtils.GetObjectProductListFiltered(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, part,
+                        List<object> moreItems = UserToolUtils.GetObjectProductListFiltered(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, part,
                             filterFlags, mCurrRoomFilter, mRoomCategoryFlagsToExclude, flags);
-                        list.AddRange(list2);
+                        catalogItems.AddRange(moreItems);
                         filterFlags |= part;
                     }
                 }
@@ -451,7 +451,7 @@ namespace Sims3.UI
                     // each tab's own subcategory bit. For example, mFlagBit 3 gives a mask of 8.
                     if ((mCurrSubCategoryFilter == BUY_SUBCATEGORY_ALL) && (mCurrRoomSubCategoryFilter == BUY_ROOM_SUBCATEGORY_ALL))
                     {
-                        list = new List<object>();
+                        catalogItems = new List<object>();
                         uint idx = 0;
                         WindowBase child = mTabContainerSortByFunction.GetChildByIndex(idx);
 
@@ -475,7 +475,7 @@ namespace Sims3.UI
                                         // An item that appears under several tabs is kept once,
                                         // matched by InstanceID. The check is a linear scan, so
                                         // the cost grows with the square of the list length.
-                                        foreach (object listFSIObj in list)
+                                        foreach (object listFSIObj in catalogItems)
                                         {
                                             IFeaturedStoreItem listFSI = listFSIObj as IFeaturedStoreItem;
                                             if ((listFSI != null) && (listFSI.InstanceID == fsi.InstanceID))
@@ -487,7 +487,7 @@ namespace Sims3.UI
 
                                         if (!bFound)
                                         {
-                                            list.Add(fsiObj);
+                                            catalogItems.Add(fsiObj);
                                         }
                                     }
                                 }
@@ -498,11 +498,11 @@ namespace Sims3.UI
                     }
                     else
                     {
-                        list = storeModel.GetBBFeaturedStoreItems(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, mCurrRoomSubCategoryFilter
+                        catalogItems = storeModel.GetBBFeaturedStoreItems(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, mCurrRoomSubCategoryFilter
                             , 0UL, mCurrRoomFilter, mRoomCategoryFlagsToExclude, flags);
                     }
 
-                    SendFeaturedItemTelemetry(list);
+                    SendFeaturedItemTelemetry(catalogItems);
 
                     // This room subcategory also lists collections whose RoomTypeFlag contains
                     // every bit of the current room filter.
@@ -514,15 +514,15 @@ namespace Sims3.UI
                         {
                             if ((data.RoomTypeFlag & mCurrRoomFilter) == mCurrRoomFilter)
                             {
-                                list.Add(data);
+                                catalogItems.Add(data);
                             }
                         }
                     }
 
-                    List<object> list2 = new List<object>();
-                    list2 = UserToolUtils.GetObjectProductListFiltered(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, mCurrRoomSubCategoryFilter,
+                    List<object> moreItems = new List<object>();
+                    moreItems = UserToolUtils.GetObjectProductListFiltered(mCurrCategoryFilter, BUILD_CATEGORY_ALL, mCurrSubCategoryFilter, mCurrSubCategory2Filter, mCurrRoomSubCategoryFilter,
                         0, mCurrRoomFilter, mRoomCategoryFlagsToExclude, flags);
-                    list.AddRange(list2);
+                    catalogItems.AddRange(moreItems);
                 }
 
                 // The grid is kept at one or more visible columns before it is resized.
@@ -534,7 +534,7 @@ namespace Sims3.UI
                 bool bListFiltered;
                 // The filter edits the list in place. bListFiltered records whether it removed
                 // anything, and that result is stored on the buy button's Tag.
-                mCatalogProductFilter.FilterObjects(list, out bListFiltered);
+                mCatalogProductFilter.FilterObjects(catalogItems, out bListFiltered);
 
                 Button buyButton = mCatalogGrid.Tag as Button;
                 if (buyButton != null)
@@ -545,8 +545,8 @@ namespace Sims3.UI
                     buyButton.Tag = bListFiltered;
                 }
 
-                ResizeCatalogGrid(mCatalogGrid, list.Count);
-                PopulateGrid(list, key);
+                ResizeCatalogGrid(mCatalogGrid, catalogItems.Count);
+                PopulateGrid(catalogItems, key);
                 return;
             }
             else
@@ -555,11 +555,11 @@ namespace Sims3.UI
                 // so the explicit -1 test only makes the intent plain.
                 if ((mBuyModel.CollectionInfo.CollectionData.Count > (uint)CollectionIndex) && (CollectionIndex != -1))
                 {
-                    List<object> list = UserToolUtils.GetCollectionPresetList(mBuyModel.CollectionInfo.CollectionData[CollectionIndex].CollectionId);
-                    if (list != null)
+                    List<object> catalogItems = UserToolUtils.GetCollectionPresetList(mBuyModel.CollectionInfo.CollectionData[CollectionIndex].CollectionId);
+                    if (catalogItems != null)
                     {
                         bool bListFiltered;
-                        mCatalogProductFilter.FilterObjects(list, out bListFiltered);
+                        mCatalogProductFilter.FilterObjects(catalogItems, out bListFiltered);
                         Button buyButton = mCatalogGrid.Tag as Button;
 
                         if (buyButton != null)
@@ -569,11 +569,11 @@ namespace Sims3.UI
                         }
 
                         ResourceKey key2 = kBuildCatalogPatternItemKey;
-                        ResizeCatalogGrid(mCatalogGrid, list.Count);
-                        PopulateGrid(list, key2);
+                        ResizeCatalogGrid(mCatalogGrid, catalogItems.Count);
+                        PopulateGrid(catalogItems, key2);
 
                         // Organizing items needs at least two entries.
-                        mOrganizeCollectionItemsButton.Enabled = list.Count > 1;
+                        mOrganizeCollectionItemsButton.Enabled = catalogItems.Count > 1;
                     }
                 }
             }

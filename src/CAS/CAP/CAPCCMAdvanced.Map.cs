@@ -88,8 +88,8 @@ namespace Sims3.UI.CAS.CAP
 			{
 				Simulator.AddObject(new OneShotFunctionTask(delegate
 				{
-					string text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Hair:SaveDuplicate", new object[0]);
-					SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+					string message = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Hair:SaveDuplicate", new object[0]);
+					SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
 				}));
 				return;
 			}
@@ -205,8 +205,8 @@ namespace Sims3.UI.CAS.CAP
 			{
 				Simulator.AddObject(new OneShotFunctionTask(delegate
 				{
-					string text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Hair:SaveDuplicate", new object[0]);
-					SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+					string message = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Hair:SaveDuplicate", new object[0]);
+					SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
 				}));
 				return;
 			}
@@ -293,52 +293,52 @@ namespace Sims3.UI.CAS.CAP
 				case CAPCCMAdvanced.ControlIDs.MapMarkingTopEdge:
 				case CAPCCMAdvanced.ControlIDs.MapMarkingBottomEdge:
 				{
-					List<Window> list;
-					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.NS, out list))
+					List<Window> grabs;
+					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.NS, out grabs))
 					{
-						list = new List<Window>();
-						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.NS, list);
+						grabs = new List<Window>();
+						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.NS, grabs);
 					}
-					list.Add(window);
+					grabs.Add(window);
 					window.CursorID = 4104U;
 					break;
 				}
 				case CAPCCMAdvanced.ControlIDs.MapMarkingLeftEdge:
 				case CAPCCMAdvanced.ControlIDs.MapMarkingRightEdge:
 				{
-					List<Window> list2;
-					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.WE, out list2))
+					List<Window> grabs;
+					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.WE, out grabs))
 					{
-						list2 = new List<Window>();
-						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.WE, list2);
+						grabs = new List<Window>();
+						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.WE, grabs);
 					}
-					list2.Add(window);
+					grabs.Add(window);
 					window.CursorID = 4105U;
 					break;
 				}
 				case CAPCCMAdvanced.ControlIDs.MapMarkingTLCorner:
 				case CAPCCMAdvanced.ControlIDs.MapMarkingBRCorner:
 				{
-					List<Window> list3;
-					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.NWSE, out list3))
+					List<Window> grabs;
+					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.NWSE, out grabs))
 					{
-						list3 = new List<Window>();
-						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.NWSE, list3);
+						grabs = new List<Window>();
+						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.NWSE, grabs);
 					}
-					list3.Add(window);
+					grabs.Add(window);
 					window.CursorID = 4106U;
 					break;
 				}
 				case CAPCCMAdvanced.ControlIDs.MapMarkingBLCorner:
 				case CAPCCMAdvanced.ControlIDs.MapMarkingTRCorner:
 				{
-					List<Window> list4;
-					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.NESW, out list4))
+					List<Window> grabs;
+					if (!this.mMarkingSquareScaleGrabs.TryGetValue(CAPCCMAdvanced.CursorDirs.NESW, out grabs))
 					{
-						list4 = new List<Window>();
-						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.NESW, list4);
+						grabs = new List<Window>();
+						this.mMarkingSquareScaleGrabs.Add(CAPCCMAdvanced.CursorDirs.NESW, grabs);
 					}
-					list4.Add(window);
+					grabs.Add(window);
 					window.CursorID = 4107U;
 					break;
 				}
@@ -349,11 +349,11 @@ namespace Sims3.UI.CAS.CAP
 			}
 			for (CAPCCMAdvanced.ControlIDs controlIDs = CAPCCMAdvanced.ControlIDs.MapMarkingRotateTL; (uint)controlIDs <= 199205425U; controlIDs++)
 			{
-				Window window2 = base.GetChildByID((uint)controlIDs, true) as Window;
-				window2.CursorID = 95342851U;
-				window2.MouseDown += this.OnMapSquareRotateMouseDown;
-				window2.MouseUp += this.OnMapSquareRotateMouseUp;
-				window2.MouseMove += this.OnMapSquareRotateMouseMove;
+				Window rotateHandle = base.GetChildByID((uint)controlIDs, true) as Window;
+				rotateHandle.CursorID = 95342851U;
+				rotateHandle.MouseDown += this.OnMapSquareRotateMouseDown;
+				rotateHandle.MouseUp += this.OnMapSquareRotateMouseUp;
+				rotateHandle.MouseMove += this.OnMapSquareRotateMouseMove;
 			}
 		}
 
@@ -502,9 +502,9 @@ namespace Sims3.UI.CAS.CAP
 			{
 				window.IgnoreMouse = this.mLayersAreLinked;
 			}
-			foreach (Window window2 in this.mMarkingSquareScaleGrabs[CAPCCMAdvanced.CursorDirs.WE])
+			foreach (Window grab in this.mMarkingSquareScaleGrabs[CAPCCMAdvanced.CursorDirs.WE])
 			{
-				window2.IgnoreMouse = this.mLayersAreLinked;
+				grab.IgnoreMouse = this.mLayersAreLinked;
 			}
 			// Only pelt layers without a fixed region have a movable marking square.
 			if (part.BodyType == BodyTypes.Pelt && part.PeltRegion == eCASPeltLayerRegionFlags.None)
@@ -609,8 +609,8 @@ namespace Sims3.UI.CAS.CAP
 				}
 				for (int i = 0; i < 4; i++)
 				{
-					List<Window> list = this.mMarkingSquareScaleGrabs[(CAPCCMAdvanced.CursorDirs)i];
-					foreach (Window window in list)
+					List<Window> grabs = this.mMarkingSquareScaleGrabs[(CAPCCMAdvanced.CursorDirs)i];
+					foreach (Window window in grabs)
 					{
 						window.CursorID = (uint)CAPCCMAdvanced.kCursors[(i + cursorOffset) % 4];
 					}
