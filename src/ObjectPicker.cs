@@ -596,7 +596,7 @@ public class ObjectPicker : Window
                 // no controller, and its sort override is then skipped instead of being applied to
                 // a different cell.
                 int count2 = cellControllers.Count;
-                Color color2;
+                Color buttonTextColor;
                 switch (columnInfo.ColumnType)
                 {
                     case ColumnType.kThumb:
@@ -663,9 +663,9 @@ public class ObjectPicker : Window
                             {
                                 tableThumbAndTextWithButtonController.ImageSize = thumbAndTextWithButtonColumn.ImageSize;
                             }
-                            if (CheckForTextColorChange(thumbAndTextWithButtonColumn, rowInfo, out color2))
+                            if (CheckForTextColorChange(thumbAndTextWithButtonColumn, rowInfo, out buttonTextColor))
                             {
-                                tableThumbAndTextWithButtonController.Color = color2;
+                                tableThumbAndTextWithButtonController.Color = buttonTextColor;
                             }
                             if (CheckForTextStyleChange(thumbAndTextWithButtonColumn, rowInfo, out var textStyle2))
                             {
@@ -731,9 +731,9 @@ public class ObjectPicker : Window
                             TextColumn textColumn = columnInfo as TextColumn;
                             TableTextController tableTextController = new TableTextController(cellWindows[i]);
                             tableTextController.Entry = textColumn.BodyText;
-                            if (CheckForTextColorChange(textColumn, rowInfo, out var color3))
+                            if (CheckForTextColorChange(textColumn, rowInfo, out var plainTextColor))
                             {
-                                tableTextController.Color = color3;
+                                tableTextController.Color = plainTextColor;
                             }
                             if (CheckForTextStyleChange(textColumn, rowInfo, out var textStyle3))
                             {
@@ -747,9 +747,9 @@ public class ObjectPicker : Window
                             MoneyColumn moneyColumn = columnInfo as MoneyColumn;
                             TableMoneyController tableMoneyController = new TableMoneyController(cellWindows[i]);
                             tableMoneyController.Number = moneyColumn.Value;
-                            if (CheckForTextColorChange(moneyColumn, rowInfo, out var color4))
+                            if (CheckForTextColorChange(moneyColumn, rowInfo, out var moneyTextColor))
                             {
-                                tableMoneyController.Color = color4;
+                                tableMoneyController.Color = moneyTextColor;
                             }
                             if (CheckForTextStyleChange(moneyColumn, rowInfo, out var textStyle4))
                             {
@@ -763,9 +763,9 @@ public class ObjectPicker : Window
                             NumberColumn numberColumn = columnInfo as NumberColumn;
                             TableNumberController tableNumberController = new TableNumberController(cellWindows[i]);
                             tableNumberController.Number = numberColumn.Value;
-                            if (CheckForTextColorChange(numberColumn, rowInfo, out var color5))
+                            if (CheckForTextColorChange(numberColumn, rowInfo, out var numberTextColor))
                             {
-                                tableNumberController.Color = color5;
+                                tableNumberController.Color = numberTextColor;
                             }
                             if (CheckForTextStyleChange(numberColumn, rowInfo, out var textStyle5))
                             {

@@ -253,8 +253,8 @@ namespace Sims3.UI.CAS
                 // The back button and child window 1 are only wired and shown in Stylist mode.
                 Button button = window.GetChildByID((uint)ControlIDs.BackButton, true) as Button;
                 button.Click += OnBackButtonClick;
-                Window window2 = window.GetChildByID(1u, false) as Window;
-                window2.Visible = true;
+                Window stylistWindow = window.GetChildByID(1u, false) as Window;
+                stylistWindow.Visible = true;
             }
 
             foreach (object o in window.EffectList)

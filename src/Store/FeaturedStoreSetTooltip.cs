@@ -52,11 +52,11 @@ namespace Sims3.UI.Store
 				area.Height = 0f;
 				fieldText.Area = area;
 			}
-			Window window1 = (this.mTooltipWindow.GetChildByID(0x0F7E4F40, true) as Window);
-			ImageDrawable drawable1 = (window1.Drawable as ImageDrawable);
-			if (drawable1 != null)
+			Window setImageWindow = (this.mTooltipWindow.GetChildByID(0x0F7E4F40, true) as Window);
+			ImageDrawable setImage = (setImageWindow.Drawable as ImageDrawable);
+			if (setImage != null)
 			{
-				drawable1.Image = UIUtils.GetUIImageFromThumbnailKey(storeItem.ThumbKey);
+				setImage.Image = UIUtils.GetUIImageFromThumbnailKey(storeItem.ThumbKey);
 			}
 			List<ulong> setItems = storeItem.SetItems;
 			// With more than 40 items, e.g. 55, the note reports that 40 of 55 are shown.
@@ -67,40 +67,40 @@ namespace Sims3.UI.Store
 					40,
 					setItems.Count});
 			}
-			AutosizeBaseController controller1 = (this.mTooltipWindow.GetChildByID(0x05DB9915, true) as AutosizeBaseController);
-			controller1.AutosizeFields();
-			ItemGrid grid1 = (this.mTooltipWindow.GetChildByID(0x0F7E4F41, true) as ItemGrid);
-			grid1.Clear();
-			float single1 = grid1.Area.Height;
+			AutosizeBaseController autosizeController = (this.mTooltipWindow.GetChildByID(0x05DB9915, true) as AutosizeBaseController);
+			autosizeController.AutosizeFields();
+			ItemGrid setItemsGrid = (this.mTooltipWindow.GetChildByID(0x0F7E4F41, true) as ItemGrid);
+			setItemsGrid.Clear();
+			float originalGridHeight = setItemsGrid.Area.Height;
 			// The grid is filled only for sets of two or more items, otherwise it stays cleared at
 			// its layout height.
 			if (setItems.Count > 1)
 			{
-				ResourceKey key1 = ResourceKey.CreateUILayoutKey("CatalogPreviewPresetItem", 0);
+				ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("CatalogPreviewPresetItem", 0);
 				foreach (ulong setItemId in setItems)
 				{
-					UIImage image1 = UIUtils.GetUIImageFromThumbnailKey(new ThumbnailKey(UserToolUtils.GetFeatureItemProductPresetKey(setItemId, 0), ThumbnailSize.Large));
-					this.AddPresetsGridItem(grid1, key1, setItemId, image1, ResourceKeyContentCategory.kInstalled);
+					UIImage thumbnail = UIUtils.GetUIImageFromThumbnailKey(new ThumbnailKey(UserToolUtils.GetFeatureItemProductPresetKey(setItemId, 0), ThumbnailSize.Large));
+					this.AddPresetsGridItem(setItemsGrid, layoutKey, setItemId, thumbnail, ResourceKeyContentCategory.kInstalled);
 				}
 				// Rows are rounded up: 10 items over 4 columns gives 2 rows plus 1 for the
 				// remainder, so 3.
-				grid1.VisibleRows = (uint)grid1.Count / grid1.VisibleColumns;
-				if ((uint)grid1.Count % grid1.VisibleColumns != 0)
+				setItemsGrid.VisibleRows = (uint)setItemsGrid.Count / setItemsGrid.VisibleColumns;
+				if ((uint)setItemsGrid.Count % setItemsGrid.VisibleColumns != 0)
 				{
-					grid1.VisibleRows++;
+					setItemsGrid.VisibleRows++;
 				}
-				float single2 = (grid1.CellArea.y + grid1.CellPadding.Height) * (float) grid1.VisibleRows;
-				Rect area = grid1.Area;
-				area.Height = single2;
-				grid1.Area = area;
+				float gridHeight = (setItemsGrid.CellArea.y + setItemsGrid.CellPadding.Height) * (float) setItemsGrid.VisibleRows;
+				Rect area = setItemsGrid.Area;
+				area.Height = gridHeight;
+				setItemsGrid.Area = area;
 			}
-			float single3 = grid1.Area.Height;
+			float newGridHeight = setItemsGrid.Area.Height;
 			// The tooltip grows or shrinks by exactly the change in grid height.
-			if (single1 != single3)
+			if (originalGridHeight != newGridHeight)
 			{
-				Rect area1 = this.mTooltipWindow.Area;
-				area1.Height += single3 - single1;
-				this.mTooltipWindow.Area = area1;
+				Rect tooltipArea = this.mTooltipWindow.Area;
+				tooltipArea.Height += newGridHeight - originalGridHeight;
+				this.mTooltipWindow.Area = tooltipArea;
 			}
 		}
 		
@@ -115,29 +115,29 @@ namespace Sims3.UI.Store
 			{
 				return;
 			}
-			WindowBase window1 = UIManager.LoadLayout(layoutKey).GetWindowByExportID(1);
-			if (window1 != null)
+			WindowBase cellWindow = UIManager.LoadLayout(layoutKey).GetWindowByExportID(1);
+			if (cellWindow != null)
 			{
-				CustomContentIcon icon1 = (window1.GetChildByID(0x05AC1600, true) as CustomContentIcon);
-				if (icon1 != null)
+				CustomContentIcon icon = (cellWindow.GetChildByID(0x05AC1600, true) as CustomContentIcon);
+				if (icon != null)
 				{
-					icon1.Visible = true;
+					icon.Visible = true;
 					if (data is ResourceKey)
 					{
-						icon1.ContentType = contentType;
+						icon.ContentType = contentType;
 					}
 				}
 				// The same child id is looked up as a Window to set the thumbnail drawable.
-				Window window2 = (window1.GetChildByID(0x05AC1600, true) as Window);
-				if (window2 != null)
+				Window thumbWindow = (cellWindow.GetChildByID(0x05AC1600, true) as Window);
+				if (thumbWindow != null)
 				{
-					ImageDrawable drawable1 = (window2.Drawable as ImageDrawable);
-					if (drawable1 != null)
+					ImageDrawable thumbDrawable = (thumbWindow.Drawable as ImageDrawable);
+					if (thumbDrawable != null)
 					{
-						drawable1.Image = thumbnailA;
+						thumbDrawable.Image = thumbnailA;
 					}
 				}
-				grid.AddItem(new ItemGridCellItem(window1, data));
+				grid.AddItem(new ItemGridCellItem(cellWindow, data));
 			}
 		}
 	}

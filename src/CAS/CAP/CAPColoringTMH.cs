@@ -889,24 +889,24 @@ namespace Sims3.UI.CAS.CAP
 				customContentIcon.Ep5AsBase = true;
 				if (preset != null)
 				{
-					Window window2 = window.GetChildByID(32u, true) as Window;
-					if (window2 != null)
+					Window childWindow = window.GetChildByID(32u, true) as Window;
+					if (childWindow != null)
 					{
-						ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+						ImageDrawable imageDrawable = childWindow.Drawable as ImageDrawable;
 						if (imageDrawable != null)
 						{
 							// uint.MaxValue as a preset id maps to -1 in the thumbnail key.
 							ThumbnailKey key = new ThumbnailKey(preset.mPart.Key, (preset.mPresetId != uint.MaxValue) ? ((int)preset.mPresetId) : -1, (uint)preset.mPart.BodyType, (uint)preset.mPart.AgeGenderSpecies, ThumbnailSize.Large);
 							imageDrawable.Image = UIManager.GetCASThumbnailImage(key);
-							window2.Invalidate();
+							childWindow.Invalidate();
 						}
 					}
 					if (isWardrobePart)
 					{
-						window2 = (window.GetChildByID(41u, true) as Window);
-						if (window2 != null)
+						childWindow = (window.GetChildByID(41u, true) as Window);
+						if (childWindow != null)
 						{
-							window2.Visible = true;
+							childWindow.Visible = true;
 						}
 					}
 					window.TooltipText = this.GetPartName(preset.mPart);
