@@ -314,7 +314,7 @@ namespace Sims3.UI.Hud
 			}
 			// The first visible index is saved before Clear so the view can be scrolled back to
 			// the same place afterwards.
-			int num = itemGrid.GetFirstVisibleItem();
+			int scrollIndex = itemGrid.GetFirstVisibleItem();
 			itemGrid.Clear(!dispose);
 			if (itemGrid == this.mSecondaryItemGrid)
 			{
@@ -323,52 +323,52 @@ namespace Sims3.UI.Hud
 				this.mTakeAllButton.Enabled = false;
 			}
 			List<IInventoryItemStack> inventoryItems = inventory.InventoryItems;
-			int num2 = 0;
-			InventoryItemWin inventoryItemWin = null;
+			int cellIndex = 0;
+			InventoryItemWin pulsedItemWin = null;
 			foreach (IInventoryItemStack inventoryItemStack in inventoryItems)
 			{
 				int count = inventoryItemStack.Count;
-				// Stacks with a count of zero get no cell and do not advance num2, so num2 matches
+				// Stacks with a count of zero get no cell and do not advance cellIndex, so cellIndex matches
 				// the index of the cell in the grid.
 				if (count > 0)
 				{
 					ObjectGuid topObject = inventoryItemStack.TopObject;
 					if (topObject != ObjectGuid.InvalidObjectGuid)
 					{
-						InventoryItemWin inventoryItemWin2 = InventoryItemWin.MakeEmptySlot();
-						inventoryItemWin2.Thumbnail = topObject;
-						inventoryItemWin2.StackItemCount = count;
-						inventoryItemWin2.InUse = inventoryItemStack.InUse;
-						inventoryItemWin2.ObjectToCheckForInteractions = topObject;
-						inventoryItemWin2.DisposeOnDetach = dispose;
-						inventoryItemWin2.Shareable = Responder.Instance.HudModel.GetIsShareableFromObjectGuid(topObject);
+						InventoryItemWin itemWin = InventoryItemWin.MakeEmptySlot();
+						itemWin.Thumbnail = topObject;
+						itemWin.StackItemCount = count;
+						itemWin.InUse = inventoryItemStack.InUse;
+						itemWin.ObjectToCheckForInteractions = topObject;
+						itemWin.DisposeOnDetach = dispose;
+						itemWin.Shareable = Responder.Instance.HudModel.GetIsShareableFromObjectGuid(topObject);
 						// Only stacks of two or more show a grab-all handle, so only those need
 						// its drag and expand handlers.
-						if (inventoryItemWin2.StackItemCount > 1)
+						if (itemWin.StackItemCount > 1)
 						{
-							this.AttachGrabAllHandleEvents(inventoryItemWin2);
+							this.AttachGrabAllHandleEvents(itemWin);
 						}
-						inventoryItemWin2.Tag = inventoryItemStack;
-						itemGrid.AddItem(new ItemGridCellItem(inventoryItemWin2, inventoryItemStack));
+						itemWin.Tag = inventoryItemStack;
+						itemGrid.AddItem(new ItemGridCellItem(itemWin, inventoryItemStack));
 						// When a pulse is pending for an object in this stack, scrolling targets
 						// the row above it. The ColumnCount added back below then makes that
 						// cell's own row visible. The pending pulse is used up so it fires only
 						// once.
 						if (this.mItemToPulse != ObjectGuid.InvalidObjectGuid && inventoryItemStack.StackObjects.Contains(this.mItemToPulse))
 						{
-							// Example: with 5 columns and the item at index 12, num becomes 7.
+							// Example: with 5 columns and the item at index 12, scrollIndex becomes 7.
 							// Adding 5 later gives 12, which is then made visible. Values below
 							// zero are clamped to 0.
-							num = num2 - itemGrid.InternalGrid.ColumnCount;
-							if (num < 0)
+							scrollIndex = cellIndex - itemGrid.InternalGrid.ColumnCount;
+							if (scrollIndex < 0)
 							{
-								num = 0;
+								scrollIndex = 0;
 							}
 							this.mItemToPulse = ObjectGuid.InvalidObjectGuid;
-							inventoryItemWin = inventoryItemWin2;
+							pulsedItemWin = itemWin;
 						}
 					}
-					num2++;
+					cellIndex++;
 				}
 			}
 			// If this inventory owns the expanded stack, that view is rebuilt too. ExpandStack
@@ -377,25 +377,25 @@ namespace Sims3.UI.Hud
 			{
 				this.ExpandStack(this.mCurrentExpandedStack, this.mCurrentExpandedStackOwnerInventory);
 			}
-			// num is shifted forward by one row because MakeItemVisible brings the target into
+			// scrollIndex is shifted forward by one row because MakeItemVisible brings the target into
 			// view. Aiming one row past the old first visible item keeps the old top row on
 			// screen. Indices past the end are clamped to the last item.
-			if (!this.mbInventoryOwnerChanged && num >= 0)
+			if (!this.mbInventoryOwnerChanged && scrollIndex >= 0)
 			{
-				num += itemGrid.InternalGrid.ColumnCount;
-				if (num < itemGrid.Count)
+				scrollIndex += itemGrid.InternalGrid.ColumnCount;
+				if (scrollIndex < itemGrid.Count)
 				{
-					itemGrid.MakeItemVisible(num);
+					itemGrid.MakeItemVisible(scrollIndex);
 				}
 				else
 				{
 					itemGrid.MakeItemVisible(itemGrid.Count - 1);
 				}
 			}
-			if (inventoryItemWin != null)
+			if (pulsedItemWin != null)
 			{
-				inventoryItemWin.Visible = true;
-				inventoryItemWin.FlashIt();
+				pulsedItemWin.Visible = true;
+				pulsedItemWin.FlashIt();
 			}
 			if (itemGrid.Count > 0 && itemGrid == this.mSecondaryItemGrid)
 			{
@@ -624,13 +624,13 @@ namespace Sims3.UI.Hud
 			if (eventArgs.Data is LiveDragData)
 			{
 				List<ObjectGuid> draggedObjects = this.mLiveDragHelper.DraggedObjects;
-				int num;
-				if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out num))
+				int sellValue;
+				if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out sellValue))
 				{
-					this.mPrimarySellText.Caption = UIUtils.FormatMoney(num);
+					this.mPrimarySellText.Caption = UIUtils.FormatMoney(sellValue);
 					this.mPrimaryDragToSellWin.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InventoryPanel:DragAreaActive", new object[]
 					{
-						UIUtils.FormatMoney(num)
+						UIUtils.FormatMoney(sellValue)
 					});
 					this.mPrimaryDragToSellWin.DrawState |= 2u;
 					eventArgs.Result = true;
@@ -643,13 +643,13 @@ namespace Sims3.UI.Hud
 			if (eventArgs.Data is LiveDragData)
 			{
 				List<ObjectGuid> draggedObjects = this.mLiveDragHelper.DraggedObjects;
-				int num;
-				if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out num))
+				int sellValue;
+				if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out sellValue))
 				{
-					this.mPrimarySellText.Caption = UIUtils.FormatMoney(num);
+					this.mPrimarySellText.Caption = UIUtils.FormatMoney(sellValue);
 					this.mPrimaryDragToSellWin.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InventoryPanel:DragAreaActive", new object[]
 					{
-						UIUtils.FormatMoney(num)
+						UIUtils.FormatMoney(sellValue)
 					});
 					this.mPrimaryDragToSellWin.DrawState &= 4294967293u;
 				}
@@ -801,13 +801,13 @@ namespace Sims3.UI.Hud
 				{
 					this.mInsertionType = InventoryItemWin.InsertionType.None;
 				}
-				Window window = (sender == this.mPrimaryItemGrid.InternalGrid || sender.Parent.Parent.Parent == this.mPrimaryItemGrid.InternalGrid) ? this.mPrimaryGridBG : this.mSecondaryGridBG;
+				Window gridBG = (sender == this.mPrimaryItemGrid.InternalGrid || sender.Parent.Parent.Parent == this.mPrimaryItemGrid.InternalGrid) ? this.mPrimaryGridBG : this.mSecondaryGridBG;
 				if (this.mInsertionType == InventoryItemWin.InsertionType.None)
 				{
-					window.DrawState |= 2u;
+					gridBG.DrawState |= 2u;
 					return;
 				}
-				window.DrawState &= 4294967293u;
+				gridBG.DrawState &= 4294967293u;
 			}
 		}
 
@@ -824,8 +824,8 @@ namespace Sims3.UI.Hud
 				{
 					return;
 				}
-				Window window = (sender == this.mPrimaryItemGrid.InternalGrid || sender.Parent.Parent.Parent == this.mPrimaryItemGrid.InternalGrid) ? this.mPrimaryGridBG : this.mSecondaryGridBG;
-				window.DrawState &= 4294967293u;
+				Window gridBG = (sender == this.mPrimaryItemGrid.InternalGrid || sender.Parent.Parent.Parent == this.mPrimaryItemGrid.InternalGrid) ? this.mPrimaryGridBG : this.mSecondaryGridBG;
+				gridBG.DrawState &= 4294967293u;
 				if (this.mLastDragHighlightedWin != null)
 				{
 					this.mInsertionType = this.mLastDragHighlightedWin.UpdateHighlight(this.mLastDragHighlightedWin.ScreenToWindow(sender.WindowToScreen(eventArgs.MousePosition)), this.mbLastDragCanStack);
@@ -846,14 +846,14 @@ namespace Sims3.UI.Hud
 			{
 				this.mbDragging = false;
 				IInventory inventory = (sender == this.mPrimaryItemGrid.InternalGrid || sender.Parent.Parent.Parent == this.mPrimaryItemGrid.InternalGrid) ? this.mCurrentSimInventory : this.mSecondaryInventory;
-				bool flag = false;
+				bool handled = false;
 				ItemGrid itemGrid = (sender == this.mPrimaryItemGrid.InternalGrid || sender.Parent.Parent.Parent == this.mPrimaryItemGrid.InternalGrid) ? this.mPrimaryItemGrid : this.mSecondaryItemGrid;
-				int num = itemGrid.GetItemIndexAtPosition(itemGrid.ScreenToWindow(sender.WindowToScreen(eventArgs.MousePosition)));
+				int dropIndex = itemGrid.GetItemIndexAtPosition(itemGrid.ScreenToWindow(sender.WindowToScreen(eventArgs.MousePosition)));
 				// A drop on the right half of a cell inserts after it, so the index is shifted by
 				// one.
 				if (this.mInsertionType == InventoryItemWin.InsertionType.After)
 				{
-					num++;
+					dropIndex++;
 				}
 				bool mbDragDestinationInsert = this.mInsertionType != InventoryItemWin.InsertionType.None;
 				if (this.mDragInfo != null && this.mDragInfo.mDragOriginatingInventory != null)
@@ -864,22 +864,22 @@ namespace Sims3.UI.Hud
 					// cell.
 					if (this.mDragInfo.mDragOriginatingInventory == this.mDragInfo.mDragDestinationInventory && (this.mDragInfo.mbDragOriginIsStack || this.mDragInfo.mDragOriginStack.Count == 1))
 					{
-						int num2 = this.mDragInfo.mDragOriginatingInventory.InventoryItems.IndexOf(this.mDragInfo.mDragOriginStack);
-						if (num2 == num && this.mInsertionType == InventoryItemWin.InsertionType.Stack)
+						int originIndex = this.mDragInfo.mDragOriginatingInventory.InventoryItems.IndexOf(this.mDragInfo.mDragOriginStack);
+						if (originIndex == dropIndex && this.mInsertionType == InventoryItemWin.InsertionType.Stack)
 						{
 							this.mInsertionType = InventoryItemWin.InsertionType.Before;
 						}
 					}
-					this.mDragInfo.mDragDestinationIndex = num;
+					this.mDragInfo.mDragDestinationIndex = dropIndex;
 					this.mDragInfo.mbDragDestinationInsert = mbDragDestinationInsert;
-					flag = true;
+					handled = true;
 				}
 				else
 				{
 					this.UnregisterInventoryEvents(inventory);
 					if (mbDragDestinationInsert)
 					{
-						eventArgs.Result = inventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, num, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+						eventArgs.Result = inventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, dropIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
 						this.mLiveDragHelper.PurgeHandToolObjects();
 						if (eventArgs.Result)
 						{
@@ -892,9 +892,9 @@ namespace Sims3.UI.Hud
 					}
 					this.RegisterInventoryEvents(inventory);
 					this.RepopulateInventory(inventory);
-					flag = true;
+					handled = true;
 				}
-				eventArgs.Result = flag;
+				eventArgs.Result = handled;
 			}
 		}
 
@@ -925,26 +925,26 @@ namespace Sims3.UI.Hud
 		/// </summary>
 		private void DoPartialDrop(int count, IInventory inventory, ItemGrid grid)
 		{
-			int num = 0;
-			bool flag = true;
-			List<ObjectGuid> list = new List<ObjectGuid>();
-			while (num < count && flag)
+			int objectIndex = 0;
+			bool succeeded = true;
+			List<ObjectGuid> movedObjects = new List<ObjectGuid>();
+			while (objectIndex < count && succeeded)
 			{
-				flag &= this.mDragInfo.mDragOriginatingInventory.TryRemoveObjectFromInventory(this.mLiveDragHelper.DraggedObjects[num]);
-				if (flag)
+				succeeded &= this.mDragInfo.mDragOriginatingInventory.TryRemoveObjectFromInventory(this.mLiveDragHelper.DraggedObjects[objectIndex]);
+				if (succeeded)
 				{
-					list.Add(this.mLiveDragHelper.DraggedObjects[num]);
+					movedObjects.Add(this.mLiveDragHelper.DraggedObjects[objectIndex]);
 				}
-				num++;
+				objectIndex++;
 			}
-			if (flag)
+			if (succeeded)
 			{
 				if (this.mDragInfo.mbDragDestinationInsert)
 				{
-					if (list.Count > 0)
+					if (movedObjects.Count > 0)
 					{
-						flag &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(list, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
-						if (flag)
+						succeeded &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(movedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+						if (succeeded)
 						{
 							Audio.StartSound("ui_object_plop");
 						}
@@ -955,29 +955,29 @@ namespace Sims3.UI.Hud
 					// Objects already in the destination are skipped and detached from the hand
 					// tool. The rest are added as one stack if the destination can take them all.
 					// Otherwise the move fails.
-					while (list.Count > 0 && flag)
+					while (movedObjects.Count > 0 && succeeded)
 					{
-						if (this.mDragInfo.mDragDestinationInventory.Contains(list[0]))
+						if (this.mDragInfo.mDragDestinationInventory.Contains(movedObjects[0]))
 						{
-							list.RemoveAt(0);
+							movedObjects.RemoveAt(0);
 							World.HandToolDetach();
 						}
 						else
 						{
-							if (this.mDragInfo.mDragDestinationInventory.CanAddNewStackToInventory(list))
+							if (this.mDragInfo.mDragDestinationInventory.CanAddNewStackToInventory(movedObjects))
 							{
 								Audio.StartSound("ui_object_plop");
-								this.mDragInfo.mDragDestinationInventory.TryAddNewStackToInventory(list);
+								this.mDragInfo.mDragDestinationInventory.TryAddNewStackToInventory(movedObjects);
 								break;
 							}
-							flag = false;
+							succeeded = false;
 						}
 					}
 				}
 				this.mLiveDragHelper.PurgeHandToolObjects();
 			}
 			this.RegisterInventoryEvents(inventory);
-			if (flag && this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null)
+			if (succeeded && this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null)
 			{
 				grid.Items.FindIndex((ItemGridCellItem item) => item.mWin == this.mDragInfo.mDragOriginWin);
 			}
@@ -995,12 +995,12 @@ namespace Sims3.UI.Hud
 			WindowBase windowBase = InObject as WindowBase;
 			if (windowBase != null)
 			{
-				string text = StringInputDialog.Show("", Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/InventoryPanel/Drag:HowMany", new object[0]), "0", true);
-				int num = 0;
+				string countText = StringInputDialog.Show("", Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Hud/InventoryPanel/Drag:HowMany", new object[0]), "0", true);
+				int requestedCount = 0;
 				IInventory inventory = (windowBase == this.mPrimaryItemGrid.InternalGrid) ? this.mCurrentSimInventory : this.mSecondaryInventory;
 				ItemGrid itemGrid = (windowBase == this.mPrimaryItemGrid.InternalGrid) ? this.mPrimaryItemGrid : this.mSecondaryItemGrid;
-				int num2 = this.mDragInfo.mDragDestinationInventory.MaxInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
-				if (string.IsNullOrEmpty(text) || !int.TryParse(text, out num) || num2 == 0 || num == 0)
+				int maxInsertCount = this.mDragInfo.mDragDestinationInventory.MaxInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+				if (string.IsNullOrEmpty(countText) || !int.TryParse(countText, out requestedCount) || maxInsertCount == 0 || requestedCount == 0)
 				{
 					this.mLiveDragHelper.PurgeHandToolObjects();
 					this.RegisterInventoryEvents(inventory);
@@ -1011,41 +1011,41 @@ namespace Sims3.UI.Hud
 				}
 				// A negative result from MaxInsertNewStackAt sets no limit. Otherwise the
 				// requested count is capped by what fits.
-				if (num2 >= 0 && num2 < num)
+				if (maxInsertCount >= 0 && maxInsertCount < requestedCount)
 				{
-					num = num2;
+					requestedCount = maxInsertCount;
 				}
-				int num3 = this.mDragInfo.mDragOriginatingInventory.InventoryItems.IndexOf(this.mDragInfo.mDragOriginStack);
+				int originIndex = this.mDragInfo.mDragOriginatingInventory.InventoryItems.IndexOf(this.mDragInfo.mDragOriginStack);
 				int count = this.mDragInfo.mDragOriginatingInventory.InventoryItems.Count;
-				bool flag = true;
+				bool succeeded = true;
 				// Asking for the whole stack or more moves the stack as a unit. Asking for less
 				// goes through DoPartialDrop.
-				if (num >= this.mDragInfo.mDragOriginStack.Count)
+				if (requestedCount >= this.mDragInfo.mDragOriginStack.Count)
 				{
-					flag &= this.mDragInfo.mDragOriginatingInventory.TryRemoveStackFromInventory(this.mDragInfo.mDragOriginStack);
+					succeeded &= this.mDragInfo.mDragOriginatingInventory.TryRemoveStackFromInventory(this.mDragInfo.mDragOriginStack);
 					// Removing the source stack from earlier in the same inventory shifts later
 					// indices down. The destination index is reduced by however many entries
 					// disappeared. For example, source at 2 and destination at 6 with the count
 					// going from 10 to 9 gives 5.
-					if (flag && this.mDragInfo.mDragDestinationInventory == this.mDragInfo.mDragOriginatingInventory && this.mDragInfo.mbDragDestinationInsert && num3 < this.mDragInfo.mDragDestinationIndex)
+					if (succeeded && this.mDragInfo.mDragDestinationInventory == this.mDragInfo.mDragOriginatingInventory && this.mDragInfo.mbDragDestinationInsert && originIndex < this.mDragInfo.mDragDestinationIndex)
 					{
 						this.mDragInfo.mDragDestinationIndex -= count - this.mDragInfo.mDragOriginatingInventory.InventoryItems.Count;
 					}
 					if (this.mDragInfo.mbDragDestinationInsert)
 					{
-						flag &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+						succeeded &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
 						this.mLiveDragHelper.PurgeHandToolObjects();
-						if (flag)
+						if (succeeded)
 						{
 							Audio.StartSound("ui_object_plop");
 						}
 					}
 					else
 					{
-						flag &= this.mLiveDragHelper.TryAddHandToolObjectsToInventory(this.mDragInfo.mDragDestinationInventory);
+						succeeded &= this.mLiveDragHelper.TryAddHandToolObjectsToInventory(this.mDragInfo.mDragDestinationInventory);
 					}
 					this.RegisterInventoryEvents(inventory);
-					if (flag && this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null)
+					if (succeeded && this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null)
 					{
 						itemGrid.Items.FindIndex((ItemGridCellItem item) => item.mWin == this.mDragInfo.mDragOriginWin);
 					}
@@ -1054,7 +1054,7 @@ namespace Sims3.UI.Hud
 				}
 				else
 				{
-					this.DoPartialDrop(num, inventory, itemGrid);
+					this.DoPartialDrop(requestedCount, inventory, itemGrid);
 				}
 				this.mLiveDragHelper.ShiftedDrop = false;
 			}
@@ -1082,8 +1082,8 @@ namespace Sims3.UI.Hud
 					inventory = this.mSecondaryInventory;
 					itemGrid = this.mSecondaryItemGrid;
 				}
-				int num = -1;
-				bool flag = true;
+				int originCellIndex = -1;
+				bool succeeded = true;
 				if (eventArgs.Result)
 				{
 					this.UnregisterInventoryEvents(inventory);
@@ -1092,7 +1092,7 @@ namespace Sims3.UI.Hud
 					{
 						if (this.mDragInfo.mDragOriginStack != null && this.mDragInfo.mDragOriginatingInventory != null)
 						{
-							int num2 = this.mDragInfo.mDragOriginatingInventory.InventoryItems.IndexOf(this.mDragInfo.mDragOriginStack);
+							int originIndex = this.mDragInfo.mDragOriginatingInventory.InventoryItems.IndexOf(this.mDragInfo.mDragOriginStack);
 							int count = this.mDragInfo.mDragOriginatingInventory.InventoryItems.Count;
 							if (this.mDragInfo.mbDragOriginIsStack && this.mDragInfo.mDragDestinationInventory != null)
 							{
@@ -1106,28 +1106,28 @@ namespace Sims3.UI.Hud
 									Simulator.AddObject(new OneShotFunctionWithParams(new FunctionWithParam(this.ShiftDragHelper), sender));
 									return;
 								}
-								int num3 = this.mDragInfo.mDragDestinationInventory.MaxInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+								int maxInsertCount = this.mDragInfo.mDragDestinationInventory.MaxInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
 								// A stack that fits only partly at the destination moves just the
 								// part that fits, and the rest stays in the source.
-								if (num3 > 0 && num3 < this.mDragInfo.mDragOriginStack.Count)
+								if (maxInsertCount > 0 && maxInsertCount < this.mDragInfo.mDragOriginStack.Count)
 								{
-									this.DoPartialDrop(num3, inventory, itemGrid);
+									this.DoPartialDrop(maxInsertCount, inventory, itemGrid);
 									return;
 								}
-								flag &= this.mDragInfo.mDragOriginatingInventory.TryRemoveStackFromInventory(this.mDragInfo.mDragOriginStack);
+								succeeded &= this.mDragInfo.mDragOriginatingInventory.TryRemoveStackFromInventory(this.mDragInfo.mDragOriginStack);
 							}
 							else
 							{
-								flag &= this.mDragInfo.mDragOriginatingInventory.TryRemoveObjectFromInventory(this.mDragInfo.mDragOriginTopObject);
+								succeeded &= this.mDragInfo.mDragOriginatingInventory.TryRemoveObjectFromInventory(this.mDragInfo.mDragOriginTopObject);
 								// Dragging to the world leaves no destination inventory, so a
 								// single object is taken and the next held object becomes the new
 								// top.
-								if (flag && this.mLiveDragHelper.DraggedObjects.Count > 0 && this.mDragInfo.mDragDestinationInventory == null)
+								if (succeeded && this.mLiveDragHelper.DraggedObjects.Count > 0 && this.mDragInfo.mDragDestinationInventory == null)
 								{
 									this.mDragInfo.mDragOriginTopObject = this.mLiveDragHelper.DraggedObjects[0];
 								}
 							}
-							if (flag && this.mDragInfo.mDragDestinationInventory == this.mDragInfo.mDragOriginatingInventory && this.mDragInfo.mbDragDestinationInsert && num2 < this.mDragInfo.mDragDestinationIndex)
+							if (succeeded && this.mDragInfo.mDragDestinationInventory == this.mDragInfo.mDragOriginatingInventory && this.mDragInfo.mbDragDestinationInsert && originIndex < this.mDragInfo.mDragDestinationIndex)
 							{
 								this.mDragInfo.mDragDestinationIndex -= count - this.mDragInfo.mDragOriginatingInventory.InventoryItems.Count;
 							}
@@ -1136,25 +1136,25 @@ namespace Sims3.UI.Hud
 						{
 							if (this.mDragInfo.mbDragDestinationInsert)
 							{
-								flag &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+								succeeded &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
 								this.mLiveDragHelper.PurgeHandToolObjects();
-								if (flag)
+								if (succeeded)
 								{
 									Audio.StartSound("ui_object_plop");
 								}
 							}
 							else
 							{
-								flag &= this.mLiveDragHelper.TryAddHandToolObjectsToInventory(this.mDragInfo.mDragDestinationInventory);
+								succeeded &= this.mLiveDragHelper.TryAddHandToolObjectsToInventory(this.mDragInfo.mDragDestinationInventory);
 							}
 						}
 					}
 					this.RegisterInventoryEvents(inventory);
-					if (flag)
+					if (succeeded)
 					{
 						if (this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null)
 						{
-							num = itemGrid.Items.FindIndex((ItemGridCellItem item) => item.mWin == this.mDragInfo.mDragOriginWin);
+							originCellIndex = itemGrid.Items.FindIndex((ItemGridCellItem item) => item.mWin == this.mDragInfo.mDragOriginWin);
 						}
 						this.RepopulateInventory(inventory);
 					}
@@ -1167,7 +1167,7 @@ namespace Sims3.UI.Hud
 					this.mLiveDragHelper.PurgeHandToolObjects();
 					if (this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null)
 					{
-						num = itemGrid.Items.FindIndex((ItemGridCellItem item) => item.mWin == this.mDragInfo.mDragOriginWin);
+						originCellIndex = itemGrid.Items.FindIndex((ItemGridCellItem item) => item.mWin == this.mDragInfo.mDragOriginWin);
 						if (this.mDragInfo.mDragOriginStack.Count > 0)
 						{
 							WindowBase parent = this.mDragInfo.mDragOriginWin.Parent;
@@ -1189,9 +1189,9 @@ namespace Sims3.UI.Hud
 					this.mDragInfo = null;
 					return;
 				}
-				if (this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null && num != -1)
+				if (this.mDragInfo != null && this.mDragInfo.mDragOriginWin != null && originCellIndex != -1)
 				{
-					InventoryItemWin inventoryItemWin = itemGrid.Items[num].mWin as InventoryItemWin;
+					InventoryItemWin inventoryItemWin = itemGrid.Items[originCellIndex].mWin as InventoryItemWin;
 					if (inventoryItemWin != null)
 					{
 						this.mDragInfo.mDragOriginWin = inventoryItemWin;
@@ -1255,20 +1255,20 @@ namespace Sims3.UI.Hud
 								ObjectGuid topObject = inventoryItemStack.TopObject;
 								if (topObject != ObjectGuid.InvalidObjectGuid)
 								{
-									bool flag = Responder.Instance.LiveDragHelperModel.HandToolCanPickupObject(topObject, false) && !this.mLastHighlightedItemWin.InUse && !CameraController.IsMapViewModeEnabled();
-									bool flag2 = this.mLastHighlightedItemWin.HasInteractions(inventoryItemStack.Count > 1);
+									bool canPickUp = Responder.Instance.LiveDragHelperModel.HandToolCanPickupObject(topObject, false) && !this.mLastHighlightedItemWin.InUse && !CameraController.IsMapViewModeEnabled();
+									bool hasInteractions = this.mLastHighlightedItemWin.HasInteractions(inventoryItemStack.Count > 1);
 									// The cursor shows whether the item can be picked up, has
 									// interactions, or both. Pickup is ruled out for items in use
 									// and in map view.
-									if (flag && flag2)
+									if (canPickUp && hasInteractions)
 									{
 										UIManager.SetOverrideCursor(106160389u);
 									}
-									else if (flag)
+									else if (canPickUp)
 									{
 										UIManager.SetOverrideCursor(95342849u);
 									}
-									else if (flag2)
+									else if (hasInteractions)
 									{
 										UIManager.SetOverrideCursor(106160384u);
 									}
@@ -1300,18 +1300,18 @@ namespace Sims3.UI.Hud
 				{
 					return;
 				}
-				IInventoryItemStack inventoryItemStack2 = this.mClickedItemWin.Tag as IInventoryItemStack;
-				if (inventoryItemStack2 != null)
+				IInventoryItemStack clickedStack = this.mClickedItemWin.Tag as IInventoryItemStack;
+				if (clickedStack != null)
 				{
 					UserToolUtils.OnClose();
-					ObjectGuid topObject2 = inventoryItemStack2.TopObject;
-					if (!this.mClickedItemWin.InUse && inventory.Contains(topObject2) && this.mLiveDragHelper.TryAttachToHandTool(topObject2, false))
+					ObjectGuid clickedTopObject = clickedStack.TopObject;
+					if (!this.mClickedItemWin.InUse && inventory.Contains(clickedTopObject) && this.mLiveDragHelper.TryAttachToHandTool(clickedTopObject, false))
 					{
 						this.mDragInfo = new InventoryPanel.InventoryDragInfo();
 						this.mDragInfo.mDragOriginatingInventory = inventory;
 						this.mDragInfo.mbDragOriginIsStack = false;
-						this.mDragInfo.mDragOriginTopObject = topObject2;
-						this.mDragInfo.mDragOriginStack = inventoryItemStack2;
+						this.mDragInfo.mDragOriginTopObject = clickedTopObject;
+						this.mDragInfo.mDragOriginStack = clickedStack;
 						this.mDragInfo.mDragOriginWin = this.mClickedItemWin;
 						this.mDragInfo.mDragOriginPosition = this.mClickedItemWin.Parent.WindowToScreen(this.mClickedItemWin.Position);
 						UIManager.ReleaseCapture(InputContext.kICMouse, sender);
@@ -1521,13 +1521,13 @@ namespace Sims3.UI.Hud
 		private void OnLiveDragStarted()
 		{
 			List<ObjectGuid> draggedObjects = this.mLiveDragHelper.DraggedObjects;
-			int num;
-			if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out num))
+			int sellValue;
+			if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out sellValue))
 			{
-				this.mPrimarySellText.Caption = UIUtils.FormatMoney(num);
+				this.mPrimarySellText.Caption = UIUtils.FormatMoney(sellValue);
 				this.mPrimaryDragToSellWin.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InventoryPanel:DragAreaActive", new object[]
 				{
-					UIUtils.FormatMoney(num)
+					UIUtils.FormatMoney(sellValue)
 				});
 				this.mPrimaryDragToSellWin.DrawState &= 4294967294u;
 				this.mPrimaryDragToSellWin.ShadeColor = new Color(4294967295u);
@@ -1544,13 +1544,13 @@ namespace Sims3.UI.Hud
 			if (this.mLiveDragHelper.DraggedObjectsCount > 0)
 			{
 				List<ObjectGuid> draggedObjects = this.mLiveDragHelper.DraggedObjects;
-				int num;
-				if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out num))
+				int sellValue;
+				if (draggedObjects.Count > 0 && this.mHudModel.CanSellObjs(draggedObjects, out sellValue))
 				{
-					this.mPrimarySellText.Caption = UIUtils.FormatMoney(num);
+					this.mPrimarySellText.Caption = UIUtils.FormatMoney(sellValue);
 					this.mPrimaryDragToSellWin.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/HUD/InventoryPanel:DragAreaActive", new object[]
 					{
-						UIUtils.FormatMoney(num)
+						UIUtils.FormatMoney(sellValue)
 					});
 					return;
 				}
@@ -1677,19 +1677,19 @@ namespace Sims3.UI.Hud
 					this.mExpandedCapacityText.Caption = "";
 				}
 				this.mExpandedItemGrid.Clear();
-				List<ExpandedStackItem> list;
-				stack.GetExpandedStackInfo(out list);
-				this.mExpandedItemGrid.BeginPopulating(new ItemGridPopulateCallback(this.PopulateStack), list, 10, ResourceKey.kInvalidResourceKey, null);
+				List<ExpandedStackItem> stackItems;
+				stack.GetExpandedStackInfo(out stackItems);
+				this.mExpandedItemGrid.BeginPopulating(new ItemGridPopulateCallback(this.PopulateStack), stackItems, 10, ResourceKey.kInvalidResourceKey, null);
 				if (index >= 0)
 				{
-					this.mExpandedItemGrid.SelectByComparableTag(list[index].Guid, false);
+					this.mExpandedItemGrid.SelectByComparableTag(stackItems[index].Guid, false);
 				}
 				// The expanded window and the container window swap slots. The one tied to the
 				// sim's inventory sits at the bottom and the other on top, so the two never
 				// overlap.
-				bool flag = owner == this.mCurrentSimInventory;
-				this.mExpandedInventoryWin.Position = (flag ? this.mInventoryPositionBottom : this.mInventoryPositionTop);
-				this.mSecondaryInventoryWin.Position = (flag ? this.mInventoryPositionTop : this.mInventoryPositionBottom);
+				bool ownedBySim = owner == this.mCurrentSimInventory;
+				this.mExpandedInventoryWin.Position = (ownedBySim ? this.mInventoryPositionBottom : this.mInventoryPositionTop);
+				this.mSecondaryInventoryWin.Position = (ownedBySim ? this.mInventoryPositionTop : this.mInventoryPositionBottom);
 				this.mExpandedInventoryWin.Visible = true;
 				return;
 			}
@@ -1745,17 +1745,17 @@ namespace Sims3.UI.Hud
 							ObjectGuid objectGuid = (ObjectGuid)this.mLastHighlightedItemWin.Tag;
 							if (objectGuid != ObjectGuid.InvalidObjectGuid)
 							{
-								bool flag = Responder.Instance.LiveDragHelperModel.HandToolCanPickupObject(objectGuid, false) && !this.mLastHighlightedItemWin.InUse && !CameraController.IsMapViewModeEnabled();
-								bool flag2 = this.mLastHighlightedItemWin.HasInteractions(false);
-								if (flag && flag2)
+								bool canPickUp = Responder.Instance.LiveDragHelperModel.HandToolCanPickupObject(objectGuid, false) && !this.mLastHighlightedItemWin.InUse && !CameraController.IsMapViewModeEnabled();
+								bool hasInteractions = this.mLastHighlightedItemWin.HasInteractions(false);
+								if (canPickUp && hasInteractions)
 								{
 									UIManager.SetOverrideCursor(106160389u);
 								}
-								else if (flag)
+								else if (canPickUp)
 								{
 									UIManager.SetOverrideCursor(95342849u);
 								}
-								else if (flag2)
+								else if (hasInteractions)
 								{
 									UIManager.SetOverrideCursor(106160384u);
 								}
@@ -1767,19 +1767,19 @@ namespace Sims3.UI.Hud
 			}
 			if (this.mMouseClickPos != this.kInvalidMousePos && this.mClickedItemWin != null && this.mLiveDragHelper.DraggedObjectsCount == 0 && (sender.WindowToScreen(eventArgs.MousePosition) - this.mMouseClickPos).LengthSqr() > UIManager.kMouseDragDistanceSquared && this.mClickedItemWin.Tag is ObjectGuid)
 			{
-				ObjectGuid objectGuid2 = (ObjectGuid)this.mClickedItemWin.Tag;
-				if (objectGuid2 != ObjectGuid.InvalidObjectGuid)
+				ObjectGuid clickedObject = (ObjectGuid)this.mClickedItemWin.Tag;
+				if (clickedObject != ObjectGuid.InvalidObjectGuid)
 				{
 					UserToolUtils.OnClose();
-					if (!this.mClickedItemWin.InUse && this.mLiveDragHelper.TryAttachToHandTool(objectGuid2, false))
+					if (!this.mClickedItemWin.InUse && this.mLiveDragHelper.TryAttachToHandTool(clickedObject, false))
 					{
 						this.mDragInfo = new InventoryPanel.InventoryDragInfo();
 						this.mDragInfo.mDragOriginatingInventory = this.mCurrentExpandedStackOwnerInventory;
-						this.mDragInfo.mDragOriginTopObject = objectGuid2;
+						this.mDragInfo.mDragOriginTopObject = clickedObject;
 						this.mDragInfo.mbDragOriginIsStack = false;
 						this.mDragInfo.mDragOriginStack = this.mCurrentExpandedStack;
 						this.mDragInfo.mDragOriginWin = this.mClickedItemWin;
-						this.mDragInfo.mDragOriginObject = objectGuid2;
+						this.mDragInfo.mDragOriginObject = clickedObject;
 						UIManager.ReleaseCapture(InputContext.kICMouse, sender);
 						if (this.mLastHighlightedItemWin != null)
 						{
@@ -1876,7 +1876,7 @@ namespace Sims3.UI.Hud
 			if (eventArgs.Data is LiveDragData)
 			{
 				this.mbDragging = false;
-				bool flag = false;
+				bool handled = false;
 				if (this.mDragInfo != null && this.mDragInfo.mDragOriginatingInventory != null)
 				{
 					if (this.mDragInfo.mDragOriginStack != this.mCurrentExpandedStack)
@@ -1885,7 +1885,7 @@ namespace Sims3.UI.Hud
 						this.mDragInfo.mbDragDestinationInsert = true;
 						this.mDragInfo.mDragDestinationIndex = this.mCurrentExpandedStackOwnerInventory.InventoryItems.IndexOf(this.mCurrentExpandedStack);
 						this.mInsertionType = InventoryItemWin.InsertionType.Stack;
-						flag = true;
+						handled = true;
 					}
 				}
 				else
@@ -1895,13 +1895,13 @@ namespace Sims3.UI.Hud
 					this.mLiveDragHelper.PurgeHandToolObjects();
 					this.RegisterInventoryEvents(this.mCurrentExpandedStackOwnerInventory);
 					this.RepopulateInventory(this.mCurrentExpandedStackOwnerInventory);
-					flag = true;
+					handled = true;
 				}
-				if (flag)
+				if (handled)
 				{
 					Audio.StartSound("ui_object_plop");
 				}
-				eventArgs.Result = flag;
+				eventArgs.Result = handled;
 			}
 		}
 
@@ -1915,7 +1915,7 @@ namespace Sims3.UI.Hud
 			if (eventArgs.Data is LiveDragData)
 			{
 				this.mbDragging = false;
-				bool flag = true;
+				bool succeeded = true;
 				if (eventArgs.Result)
 				{
 					this.UnregisterInventoryEvents(this.mCurrentExpandedStackOwnerInventory);
@@ -1924,23 +1924,23 @@ namespace Sims3.UI.Hud
 					{
 						if (this.mCurrentExpandedStack != null && this.mCurrentExpandedStackOwnerInventory != null && this.mDragInfo.mDragOriginObject != ObjectGuid.InvalidObjectGuid)
 						{
-							flag &= this.mCurrentExpandedStackOwnerInventory.TryRemoveObjectFromInventory(this.mDragInfo.mDragOriginObject);
+							succeeded &= this.mCurrentExpandedStackOwnerInventory.TryRemoveObjectFromInventory(this.mDragInfo.mDragOriginObject);
 						}
 						if (this.mDragInfo.mDragDestinationInventory != null)
 						{
 							if (this.mDragInfo.mbDragDestinationInsert)
 							{
-								flag &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
+								succeeded &= this.mDragInfo.mDragDestinationInventory.TryInsertNewStackAt(this.mLiveDragHelper.DraggedObjects, this.mDragInfo.mDragDestinationIndex, this.mInsertionType == InventoryItemWin.InsertionType.Stack);
 								this.mLiveDragHelper.PurgeHandToolObjects();
 							}
 							else
 							{
-								flag &= this.mLiveDragHelper.TryAddHandToolObjectsToInventory(this.mDragInfo.mDragDestinationInventory);
+								succeeded &= this.mLiveDragHelper.TryAddHandToolObjectsToInventory(this.mDragInfo.mDragDestinationInventory);
 							}
 						}
 					}
 					this.RegisterInventoryEvents(this.mCurrentExpandedStackOwnerInventory);
-					if (flag)
+					if (succeeded)
 					{
 						this.RepopulateInventory(this.mCurrentExpandedStackOwnerInventory);
 					}
@@ -2194,14 +2194,14 @@ namespace Sims3.UI.Hud
 			this.mCellPhoneButton.Click -= this.OnCellPhoneClick;
 			this.mCellPhoneButton.Click += this.OnCellPhoneClick;
 			this.UpdateCellPhoneButtonVisibility();
-			Window window = base.GetChildByID(239888544u, true) as Window;
+			Window brokenPhoneWin = base.GetChildByID(239888544u, true) as Window;
 			if (isBroken && controlIDs != InventoryPanel.ControlIDs.CellPhoneButton && this.mCellPhoneButton.Visible)
 			{
-				window.Visible = true;
+				brokenPhoneWin.Visible = true;
 			}
 			else
 			{
-				window.Visible = false;
+				brokenPhoneWin.Visible = false;
 			}
 			GlideEffect glideEffect = this.mCellPhoneButton.EffectList[0] as GlideEffect;
 			// The first effect's glide offset is saved here because RingCellPhone sets it to zero
@@ -2379,15 +2379,15 @@ namespace Sims3.UI.Hud
 			float x = this.mResizingWindow.Parent.WindowToScreen(area.BottomRight).x;
 			if (x > bottomRight.x)
 			{
-				float num = this.mInitialWidth - area.Width;
-				Rect area2 = this.mPrimaryItemGrid.Area;
-				area2.Width += num;
-				this.mPrimaryItemGrid.Area = area2;
+				float widthDelta = this.mInitialWidth - area.Width;
+				Rect gridArea = this.mPrimaryItemGrid.Area;
+				gridArea.Width += widthDelta;
+				this.mPrimaryItemGrid.Area = gridArea;
 				// The column count is the number of whole cells that fit. For example, a width of
 				// 250 with 48-wide cells and 2 of padding gives floor(250 / 50) = 5 columns. This
 				// formula uses CellPadding.Width and ignores grid padding. OnMouseMoveEvent and
 				// UpdateWidth instead add GridPadding and use CellPadding.BottomRight.x.
-				this.mPrimaryItemGrid.VisibleColumns = (uint)Math.Floor((double)(area2.Width / (this.mPrimaryItemGrid.CellArea.x + this.mPrimaryItemGrid.CellPadding.Width)));
+				this.mPrimaryItemGrid.VisibleColumns = (uint)Math.Floor((double)(gridArea.Width / (this.mPrimaryItemGrid.CellArea.x + this.mPrimaryItemGrid.CellPadding.Width)));
 				List<ItemGridCellItem> items = this.mPrimaryItemGrid.Items;
 				foreach (ItemGridCellItem itemGridCellItem in items)
 				{
@@ -2397,7 +2397,7 @@ namespace Sims3.UI.Hud
 						this.AttachGrabAllHandleEvents(inventoryItemWin);
 					}
 				}
-				area.Width += num;
+				area.Width += widthDelta;
 				this.mResizingWindow.Area = area;
 			}
 		}
@@ -2478,40 +2478,40 @@ namespace Sims3.UI.Hud
 			{
 				Rect area = this.mResizingWindow.Area;
 				float x = sender.WindowToScreen(eventArgs.MousePosition).x;
-				float num = x - this.mResizingWindow.Parent.WindowToScreen(area.BottomRight).x;
+				float widthDelta = x - this.mResizingWindow.Parent.WindowToScreen(area.BottomRight).x;
 				Rect area2 = this.mResizingWindow.Area;
-				float num2 = area2.Width + num;
+				float requestedWidth = area2.Width + widthDelta;
 				Vector2 bottomRight = UIManager.GetUITopWindow().PhysicalArea.BottomRight;
-				if (num2 >= this.mInitialWidth && x < bottomRight.x)
+				if (requestedWidth >= this.mInitialWidth && x < bottomRight.x)
 				{
-					Rect area3 = this.mPrimaryItemGrid.Area;
-					area3.Width += num;
-					float num3 = this.mPrimaryItemGrid.CellArea.x + this.mPrimaryItemGrid.CellPadding.BottomRight.x;
-					uint num4 = (uint)Math.Floor((double)((area3.Width + this.mPrimaryItemGrid.GridPadding.Width) / num3));
+					Rect gridArea = this.mPrimaryItemGrid.Area;
+					gridArea.Width += widthDelta;
+					float cellStep = this.mPrimaryItemGrid.CellArea.x + this.mPrimaryItemGrid.CellPadding.BottomRight.x;
+					uint columnCount = (uint)Math.Floor((double)((gridArea.Width + this.mPrimaryItemGrid.GridPadding.Width) / cellStep));
 					// If the column count would not change, nothing happens. This keeps the frame
 					// from creeping by fractions of a cell as the pointer moves.
-					if (num4 == this.mPrimaryItemGrid.VisibleColumns)
+					if (columnCount == this.mPrimaryItemGrid.VisibleColumns)
 					{
 						return;
 					}
 					// The raw pointer delta is replaced by one full cell step in the direction of
-					// travel. Every resize therefore moves by exactly num3, which is the cell
+					// travel. Every resize therefore moves by exactly cellStep, which is the cell
 					// width plus its right padding.
-					num = ((num > 0f) ? num3 : (-num3));
-					if (num4 > this.mPrimaryItemGrid.VisibleColumns)
+					widthDelta = ((widthDelta > 0f) ? cellStep : (-cellStep));
+					if (columnCount > this.mPrimaryItemGrid.VisibleColumns)
 					{
 						Rect area4 = this.mResizingWindow.Area;
-						float num5 = area4.Width + num;
-						float num6 = Math.Abs(num2 - num5);
+						float steppedWidth = area4.Width + widthDelta;
+						float widthGap = Math.Abs(requestedWidth - steppedWidth);
 						// A column is only added once the pointer has passed roughly half a cell
 						// into the new column. If the gap between the requested width and the
 						// stepped width is still larger than that, the step waits for more
 						// movement.
-						if (num6 > num5 - num3 / 2f)
+						if (widthGap > steppedWidth - cellStep / 2f)
 						{
 							return;
 						}
-						area.Width += num;
+						area.Width += widthDelta;
 						// The extra column is refused if it would push the frame's right edge past
 						// the screen.
 						if (this.mResizingWindow.Parent.WindowToScreen(area.BottomRight).x > bottomRight.x)
@@ -2521,20 +2521,20 @@ namespace Sims3.UI.Hud
 					}
 					else
 					{
-						num2 = area.Width + num;
+						requestedWidth = area.Width + widthDelta;
 						// When shrinking, the step is cut short so the frame never ends up
 						// narrower than mInitialWidth. For example, with mInitialWidth 300, a
-						// width of 320 and a step of -50, num becomes -50 + (270 - 300) = -20,
+						// width of 320 and a step of -50, widthDelta becomes -50 + (270 - 300) = -20,
 						// which lands exactly on 300.
-						if (num2 < this.mInitialWidth)
+						if (requestedWidth < this.mInitialWidth)
 						{
-							num += num2 - this.mInitialWidth;
+							widthDelta += requestedWidth - this.mInitialWidth;
 						}
 					}
 					// sSavedWidth is static, so the chosen width outlives this panel. Init
 					// reapplies it the next time the panel is built.
-					InventoryPanel.sSavedWidth = this.mResizingWindow.Area.Width + num;
-					this.UpdateWidth(num);
+					InventoryPanel.sSavedWidth = this.mResizingWindow.Area.Width + widthDelta;
+					this.UpdateWidth(widthDelta);
 				}
 			}
 		}
@@ -2547,13 +2547,13 @@ namespace Sims3.UI.Hud
 		private void UpdateWidth(float diffBetweenPoints)
 		{
 			Rect area = this.mPrimaryItemGrid.Area;
-			float num = this.mPrimaryItemGrid.CellArea.x + this.mPrimaryItemGrid.CellPadding.BottomRight.x;
+			float cellStep = this.mPrimaryItemGrid.CellArea.x + this.mPrimaryItemGrid.CellPadding.BottomRight.x;
 			area.Width += diffBetweenPoints;
 			this.mPrimaryItemGrid.Area = area;
-			this.mPrimaryItemGrid.VisibleColumns = (uint)Math.Floor((double)((area.Width + this.mPrimaryItemGrid.GridPadding.Width) / num));
-			Rect area2 = this.mResizingWindow.Area;
-			area2.Width += diffBetweenPoints;
-			this.mResizingWindow.Area = area2;
+			this.mPrimaryItemGrid.VisibleColumns = (uint)Math.Floor((double)((area.Width + this.mPrimaryItemGrid.GridPadding.Width) / cellStep));
+			Rect frameArea = this.mResizingWindow.Area;
+			frameArea.Width += diffBetweenPoints;
+			this.mResizingWindow.Area = frameArea;
 		}
 
 		private const float kMinScreenWidthForDrag = 1024f;
