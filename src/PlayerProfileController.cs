@@ -329,14 +329,14 @@ namespace Sims3.UI
 
         private void ShowEditBioDialog()
         {
-            string text = StringInputDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures/Profile:EditBio"), string.Empty, Profile.GetProfileCrossroadsDesc(mShownNucleusID), 255, ThumbnailKey.kInvalidThumbnailKey, new Vector2(-1, -1), StringInputDialog.Validation.None, true, ModalDialog.PauseMode.PauseSimulator, false, false);
+            string bio = StringInputDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures/Profile:EditBio"), string.Empty, Profile.GetProfileCrossroadsDesc(mShownNucleusID), 255, ThumbnailKey.kInvalidThumbnailKey, new Vector2(-1, -1), StringInputDialog.Validation.None, true, ModalDialog.PauseMode.PauseSimulator, false, false);
             // An empty result is ignored. Text of 256 or more characters shows an error. Only 1 to
             // 255 characters are saved, and the profile is then re-requested to redraw.
-            if (text.Length > 0)
+            if (bio.Length > 0)
             {
-                if (text.Length < 256)
+                if (bio.Length < 256)
                 {
-                    Responder.Instance.ConnectedDialogModel.SetCrossroadsDesc(mShownNucleusID, text, SetBioCallback);
+                    Responder.Instance.ConnectedDialogModel.SetCrossroadsDesc(mShownNucleusID, bio, SetBioCallback);
                     Responder.Instance.ConnectedDialogModel.RequestProfile(mShownNucleusID, CRREQTYPE.kRequestTypeBasic, CRREQTYPE.kRequestTypeBasic, Update);
                 }
                 else
@@ -356,26 +356,26 @@ namespace Sims3.UI
                 // Wheel deltas are divided into 100-unit steps and negated. For example, a delta
                 // of 240 gives -2 steps of ArrowDelta. A delta under 100 in size truncates to 0,
                 // so the next lines force a single step.
-                int num = -(eventArgs.MouseWheelDelta / 100);
+                int wheelSteps = -(eventArgs.MouseWheelDelta / 100);
 
-                if (num == 0)
+                if (wheelSteps == 0)
                 {
-                    num = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
+                    wheelSteps = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
                 }
                 //check if the scroll bar is not already at the end(can't go any further)
-                if (((num < 0) && !scrollWindow.VerticalScrollBar.AtTop()) || ((num > 0) &&!scrollWindow.VerticalScrollBar.AtBottom()))
+                if (((wheelSteps < 0) && !scrollWindow.VerticalScrollBar.AtTop()) || ((wheelSteps > 0) &&!scrollWindow.VerticalScrollBar.AtBottom()))
                 {
-                    int num1 = num * scrollWindow.VerticalScrollBar.ArrowDelta;
-                    // The first clamp keeps Value + num1 from dropping below MinValue. For
-                    // example, with Value 30, Min 0 and a step of -75, num1 becomes -30.
-                    num1 = ((scrollWindow.VerticalScrollBar.Value + num1 < scrollWindow.VerticalScrollBar.MinValue) ? scrollWindow.VerticalScrollBar.MinValue - scrollWindow.VerticalScrollBar.Value : num1);
+                    int scrollAmount = wheelSteps * scrollWindow.VerticalScrollBar.ArrowDelta;
+                    // The first clamp keeps Value + scrollAmount from dropping below MinValue. For
+                    // example, with Value 30, Min 0 and a step of -75, scrollAmount becomes -30.
+                    scrollAmount = ((scrollWindow.VerticalScrollBar.Value + scrollAmount < scrollWindow.VerticalScrollBar.MinValue) ? scrollWindow.VerticalScrollBar.MinValue - scrollWindow.VerticalScrollBar.Value : scrollAmount);
                     // The second clamp stops the bar at UpperBoundValue - VisibleRange. For
-                    // example, with Value 780, Upper 1000, VisibleRange 200 and a step of 75, num1
+                    // example, with Value 780, Upper 1000, VisibleRange 200 and a step of 75, scrollAmount
                     // becomes 20.
-                    num1 = ((scrollWindow.VerticalScrollBar.Value + num1 > (scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange)) ? scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange - scrollWindow.VerticalScrollBar.Value : num1);
+                    scrollAmount = ((scrollWindow.VerticalScrollBar.Value + scrollAmount > (scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange)) ? scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange - scrollWindow.VerticalScrollBar.Value : scrollAmount);
                     // The inner window moves opposite to the scroll amount. Update() then lets the
                     // scroll bar re-read the new offset.
-                    scrollHeight.Position = new Vector2(scrollHeight.Position.x, scrollHeight.Position.y - num1);
+                    scrollHeight.Position = new Vector2(scrollHeight.Position.x, scrollHeight.Position.y - scrollAmount);
                     scrollWindow.Update();
                 }   
             }
@@ -388,21 +388,21 @@ namespace Sims3.UI
             WindowBase scrollHeight = sender.GetChildByID((uint)ControlIDs.ProfileBio, true);
             if (scrollWindow.VerticalScrollBar.Visible)
             {
-                int num = -(eventArgs.MouseWheelDelta / 100);
+                int wheelSteps = -(eventArgs.MouseWheelDelta / 100);
 
-                if (num == 0)
+                if (wheelSteps == 0)
                 {
-                    num = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
+                    wheelSteps = eventArgs.MouseWheelDelta < 0 ? 1 : -1;
                 }
                 //check if the scroll bar is not already at the end(can't go any further)
-                if (((num < 0) && !scrollWindow.VerticalScrollBar.AtTop()) || ((num > 0) && !scrollWindow.VerticalScrollBar.AtBottom()))
+                if (((wheelSteps < 0) && !scrollWindow.VerticalScrollBar.AtTop()) || ((wheelSteps > 0) && !scrollWindow.VerticalScrollBar.AtBottom()))
                 {
-                    int num1 = num * scrollWindow.VerticalScrollBar.ArrowDelta;
+                    int scrollAmount = wheelSteps * scrollWindow.VerticalScrollBar.ArrowDelta;
                     // This is the same clamping as the wall scroll. Here it is applied to the bio
                     // text, with a 20-unit ArrowDelta.
-                    num1 = ((scrollWindow.VerticalScrollBar.Value + num1 < scrollWindow.VerticalScrollBar.MinValue) ? scrollWindow.VerticalScrollBar.MinValue - scrollWindow.VerticalScrollBar.Value : num1);
-                    num1 = ((scrollWindow.VerticalScrollBar.Value + num1 > (scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange)) ? scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange - scrollWindow.VerticalScrollBar.Value : num1);
-                    scrollHeight.Position = new Vector2(scrollHeight.Position.x, scrollHeight.Position.y - num1);
+                    scrollAmount = ((scrollWindow.VerticalScrollBar.Value + scrollAmount < scrollWindow.VerticalScrollBar.MinValue) ? scrollWindow.VerticalScrollBar.MinValue - scrollWindow.VerticalScrollBar.Value : scrollAmount);
+                    scrollAmount = ((scrollWindow.VerticalScrollBar.Value + scrollAmount > (scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange)) ? scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange - scrollWindow.VerticalScrollBar.Value : scrollAmount);
+                    scrollHeight.Position = new Vector2(scrollHeight.Position.x, scrollHeight.Position.y - scrollAmount);
                     scrollWindow.Update();
                 }
             }
@@ -1008,17 +1008,17 @@ namespace Sims3.UI
                             if (haReturnMessageParts.Length > 1)
                             {
                                 string test7 = Responder.Instance.LocalizationModel.LocalizeString("UI/Caption/OnlineGifting/ReturnPost:PackagePostText");
-                                foreach (string str in haReturnMessageParts)
+                                foreach (string messagePart in haReturnMessageParts)
                                 {
                                     test7 += "\n  ";
 
-                                    if (ulong.TryParse(str, out id))
+                                    if (ulong.TryParse(messagePart, out id))
                                     {
                                         test7 += Responder.Instance.LocalizationModel.LocalizeString(id);
                                     }
                                     else
                                     {
-                                        test7 += Responder.Instance.LocalizationModel.LocalizeString(str);
+                                        test7 += Responder.Instance.LocalizationModel.LocalizeString(messagePart);
                                     }
                                 }
 
@@ -2006,10 +2006,10 @@ namespace Sims3.UI
         {
             if (OnlineFeatures.IsConnectedToInternet() == true)
             {
-                Text window = sender.Parent.GetChildByID((uint)ControlIDs.NumLikesText, true) as Text;
+                Text numLikesText = sender.Parent.GetChildByID((uint)ControlIDs.NumLikesText, true) as Text;
                 // The like count is raised by one on screen before the like is sent. The button is
                 // then disabled to stop repeat likes.
-                window.Caption = InGameWallController.LocalizeLikeText(Wall.GetNumberOfLikes(mShownNucleusID, (long)sender.Tag) + 1);
+                numLikesText.Caption = InGameWallController.LocalizeLikeText(Wall.GetNumberOfLikes(mShownNucleusID, (long)sender.Tag) + 1);
 
                 Wall.LikePost(mShownNucleusID, (long)sender.Tag);
                 sender.Enabled = false;
@@ -2029,9 +2029,9 @@ namespace Sims3.UI
             {
                 KeyValuePair<long, long> keys = (KeyValuePair<long, long>)sender.Tag;
 
-                Text window = sender.Parent.GetChildByID((uint)ControlIDs.NumLikesText, true) as Text;
+                Text numLikesText = sender.Parent.GetChildByID((uint)ControlIDs.NumLikesText, true) as Text;
                 // This is the same early +1 as for posts, but applied to the comment's count.
-                window.Caption = InGameWallController.LocalizeLikeText(Wall.GetNumberOfCommentLikes(mShownNucleusID, keys.Key, keys.Value) + 1);
+                numLikesText.Caption = InGameWallController.LocalizeLikeText(Wall.GetNumberOfCommentLikes(mShownNucleusID, keys.Key, keys.Value) + 1);
 
                 Wall.LikeComment(mShownNucleusID, keys.Key, keys.Value);
                 sender.Enabled = false;
