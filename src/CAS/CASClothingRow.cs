@@ -294,8 +294,8 @@ namespace Sims3.UI.CAS
 				mGridWindows[i].MouseDown += OnClothingSelect;
 				mGridWindows[i].MouseWheel += OnMouseWheel;
 				mGridWindows[i].FadeTransitionFinished += OnFadeTransitionFinishedEater;
-				Window window = mGridWindows[i].GetChildByID(33u, false) as Window;
-				mThumbnailWindows[i] = window;
+				Window thumbnailWindow = mGridWindows[i].GetChildByID(33u, false) as Window;
+				mThumbnailWindows[i] = thumbnailWindow;
 			}
 			// Spacing between neighbouring grid windows. Used to place a recycled window exactly
 			// one step past the far end of the row.
@@ -365,10 +365,10 @@ namespace Sims3.UI.CAS
 					mGridWindows[i].Position = position;
 				}
 				mOffset = 0;
-				// Slot 0 is the off-screen left spare, so items fill slots 1 to num. With 2 items
-				// num is 2 and slots 1 and 2 get items 0 and 1.
-				int num = Math.Min(mNumItems, kNumVisibleWindows + 1);
-				for (int i = 0; i <= num; i++)
+				// Slot 0 is the off-screen left spare, so items fill slots 1 to lastSlot. With 2 items
+				// lastSlot is 2 and slots 1 and 2 get items 0 and 1.
+				int lastSlot = Math.Min(mNumItems, kNumVisibleWindows + 1);
+				for (int i = 0; i <= lastSlot; i++)
 				{
 					if (i - 1 >= 0)
 					{
@@ -376,48 +376,48 @@ namespace Sims3.UI.CAS
 					}
 				}
 				mLeftmostWindow = mGridWindows[1];
-				mRightmostWindow = mGridWindows[num];
+				mRightmostWindow = mGridWindows[lastSlot];
 				mLeftEdge = true;
 				mRightEdge = (mNumItems <= kNumVisibleWindows);
 			}
 			else
 			{
-				int num = -1;
+				int nextItemIndex = -1;
 				for (int i = 0; i < kNumGridWindows; i++)
 				{
 					// Walks the ring starting at the leftmost window so indices can be carried
 					// forward: a window with no tag takes the index after the previous tagged one.
-					int num2 = (i + mOffset) % kNumGridWindows;
-					mGridWindows[num2].Visible = false;
-					ClothingThumbnail clothingThumbnail = mGridWindows[num2].Tag as ClothingThumbnail;
+					int slot = (i + mOffset) % kNumGridWindows;
+					mGridWindows[slot].Visible = false;
+					ClothingThumbnail clothingThumbnail = mGridWindows[slot].Tag as ClothingThumbnail;
 					if (clothingThumbnail != null)
 					{
 						if (clothingThumbnail.mIndex < mItems.Count)
 						{
-							SetWindowData(mGridWindows[num2], mItems[clothingThumbnail.mIndex], false);
+							SetWindowData(mGridWindows[slot], mItems[clothingThumbnail.mIndex], false);
 						}
 						else if (clothingThumbnail.mIndex == mItems.Count && !mTempWindowValid)
 						{
 							if (!mTempWindowValid)
 							{
-								mTempWindow = mGridWindows[num2];
+								mTempWindow = mGridWindows[slot];
 							}
-							mGridWindows[num2].Tag = null;
+							mGridWindows[slot].Tag = null;
 						}
-						num = clothingThumbnail.mIndex;
-						num++;
+						nextItemIndex = clothingThumbnail.mIndex;
+						nextItemIndex++;
 					}
-					else if (num >= 0)
+					else if (nextItemIndex >= 0)
 					{
-						if (num < mItems.Count)
+						if (nextItemIndex < mItems.Count)
 						{
-							SetWindowData(mGridWindows[num2], mItems[num], false);
+							SetWindowData(mGridWindows[slot], mItems[nextItemIndex], false);
 						}
-						else if (num == mItems.Count && !mTempWindowValid)
+						else if (nextItemIndex == mItems.Count && !mTempWindowValid)
 						{
-							mGridWindows[num2].Tag = null;
+							mGridWindows[slot].Tag = null;
 						}
-						num++;
+						nextItemIndex++;
 					}
 				}
 				mTargetWindowIndex = mSelectedItem;
@@ -465,16 +465,16 @@ namespace Sims3.UI.CAS
 					return;
 				}
 			}
-			Vector2 point2 = mMainWindow.ScreenToWindow(UIManager.GetCursorPosition());
-			Rect area2 = mRightArrow.Area;
-			Rect area3 = mLeftArrow.Area;
-			if (area2.Contains(point2))
+			Vector2 cursorPoint = mMainWindow.ScreenToWindow(UIManager.GetCursorPosition());
+			Rect rightArrowArea = mRightArrow.Area;
+			Rect leftArrowArea = mLeftArrow.Area;
+			if (rightArrowArea.Contains(cursorPoint))
 			{
 				mDirection = -1f;
 				mTargetWindowIndex = -1;
 				mTargetWindow = null;
 			}
-			else if (area3.Contains(point2))
+			else if (leftArrowArea.Contains(cursorPoint))
 			{
 				mDirection = 1f;
 				mTargetWindowIndex = -1;
@@ -503,54 +503,54 @@ namespace Sims3.UI.CAS
 			{
 				// Defaults that lie past either end, so an untagged window at the edge never
 				// matches the target index.
-				int num = mItems.Count + 1;
-				int num2 = mItems.Count + 1;
-				int num3 = -1;
-				int num4 = -1;
+				int rightmostIndex = mItems.Count + 1;
+				int rightmostVisibleIndex = mItems.Count + 1;
+				int leftmostIndex = -1;
+				int leftmostVisibleIndex = -1;
 				ClothingThumbnail clothingThumbnail2 = GetRightMostWindow().Tag as ClothingThumbnail;
 				if (clothingThumbnail2 != null)
 				{
-					num = clothingThumbnail2.mIndex;
+					rightmostIndex = clothingThumbnail2.mIndex;
 				}
 				clothingThumbnail2 = (GetRightMostVisibleWindow().Tag as ClothingThumbnail);
 				if (clothingThumbnail2 != null)
 				{
-					num2 = clothingThumbnail2.mIndex;
+					rightmostVisibleIndex = clothingThumbnail2.mIndex;
 				}
 				clothingThumbnail2 = (GetLeftMostWindow().Tag as ClothingThumbnail);
 				if (clothingThumbnail2 != null)
 				{
-					num3 = clothingThumbnail2.mIndex;
+					leftmostIndex = clothingThumbnail2.mIndex;
 				}
 				clothingThumbnail2 = (GetLeftMostVisibleWindow().Tag as ClothingThumbnail);
 				if (clothingThumbnail2 != null)
 				{
-					num4 = clothingThumbnail2.mIndex;
+					leftmostVisibleIndex = clothingThumbnail2.mIndex;
 				}
 				// The target is at or left of the leftmost loaded item and more items lie to the
 				// left, so scroll right to bring it in.
-				if (mTargetWindowIndex <= num3 && !mLeftEdge)
+				if (mTargetWindowIndex <= leftmostIndex && !mLeftEdge)
 				{
 					mDirection = 1f;
-					if (mTargetWindowIndex == num3)
+					if (mTargetWindowIndex == leftmostIndex)
 					{
 						mTargetWindow = GetLeftMostWindow();
 					}
 				}
-				else if (mTargetWindowIndex >= num && !mRightEdge)
+				else if (mTargetWindowIndex >= rightmostIndex && !mRightEdge)
 				{
 					mDirection = -1f;
-					if (mTargetWindowIndex == num)
+					if (mTargetWindowIndex == rightmostIndex)
 					{
 						mTargetWindow = GetRightMostWindow();
 					}
 				}
-				else if (mTargetWindowIndex == num4 && GetLeftMostVisibleWindow().Position.x < mGridPositions[1])
+				else if (mTargetWindowIndex == leftmostVisibleIndex && GetLeftMostVisibleWindow().Position.x < mGridPositions[1])
 				{
 					mDirection = 1f;
 					mTargetWindow = GetLeftMostVisibleWindow();
 				}
-				else if (mTargetWindowIndex == num2 && GetRightMostVisibleWindow().Position.x > mGridPositions[3])
+				else if (mTargetWindowIndex == rightmostVisibleIndex && GetRightMostVisibleWindow().Position.x > mGridPositions[3])
 				{
 					mDirection = -1f;
 					mTargetWindow = GetRightMostVisibleWindow();
@@ -580,10 +580,10 @@ namespace Sims3.UI.CAS
 			}
 			mLeftEdge = false;
 			mRightEdge = false;
-			float num5 = 0f;
+			float stopDistance = 0f;
 			// This frame's step in pixels, signed by direction. For example, dt 0.05 at speed 200
 			// moving left gives -10.
-			float num6 = dt * kScrollSpeed * mDirection;
+			float scrollStep = dt * kScrollSpeed * mDirection;
 			if (mDirection > 0f)
 			{
 				ClothingThumbnail clothingThumbnail3 = mLeftmostWindow.Tag as ClothingThumbnail;
@@ -591,10 +591,10 @@ namespace Sims3.UI.CAS
 				// on slot 1, and the left edge is set.
 				if (clothingThumbnail3.mIndex == 0)
 				{
-					num5 = mGridPositions[1] - mLeftmostWindow.Position.x;
-					if (num6 >= num5)
+					stopDistance = mGridPositions[1] - mLeftmostWindow.Position.x;
+					if (scrollStep >= stopDistance)
 					{
-						num6 = num5;
+						scrollStep = stopDistance;
 						mLeftEdge = true;
 					}
 				}
@@ -603,10 +603,10 @@ namespace Sims3.UI.CAS
 					// A temp window that is no longer valid may slide no further right than slot
 					// 4. Once it gets there, the rightmost pointer moves back to its left
 					// neighbour and the temp window is released.
-					float num7 = mGridPositions[4] - mTempWindow.Position.x;
-					if (!mTempWindowValid && (num6 >= num7 || mLeftEdge))
+					float tempWindowRoom = mGridPositions[4] - mTempWindow.Position.x;
+					if (!mTempWindowValid && (scrollStep >= tempWindowRoom || mLeftEdge))
 					{
-						num6 = Math.Min(num6, num7);
+						scrollStep = Math.Min(scrollStep, tempWindowRoom);
 						mRightEdge = true;
 						for (int i = 0; i < kNumGridWindows; i++)
 						{
@@ -626,10 +626,10 @@ namespace Sims3.UI.CAS
 				}
 				else if (mTargetWindow != null)
 				{
-					num5 = mGridPositions[1] - mTargetWindow.Position.x;
-					if (num6 >= num5)
+					stopDistance = mGridPositions[1] - mTargetWindow.Position.x;
+					if (scrollStep >= stopDistance)
 					{
-						num6 = num5;
+						scrollStep = stopDistance;
 						mTargetWindow = null;
 					}
 				}
@@ -641,26 +641,26 @@ namespace Sims3.UI.CAS
 				// slot, and the right edge is set.
 				if (clothingThumbnail3.mIndex == mNumItems - 1)
 				{
-					num5 = mGridPositions[kNumVisibleWindows] - mRightmostWindow.Position.x;
-					if (num6 <= num5)
+					stopDistance = mGridPositions[kNumVisibleWindows] - mRightmostWindow.Position.x;
+					if (scrollStep <= stopDistance)
 					{
-						num6 = num5;
+						scrollStep = stopDistance;
 						mRightEdge = true;
 					}
 				}
 				if (mTargetWindow != null)
 				{
-					num5 = mGridPositions[3] - mTargetWindow.Position.x;
-					if (num6 <= num5)
+					stopDistance = mGridPositions[3] - mTargetWindow.Position.x;
+					if (scrollStep <= stopDistance)
 					{
-						num6 = num5;
+						scrollStep = stopDistance;
 						mTargetWindow = null;
 					}
 				}
 			}
 			for (int i = 0; i < kNumGridWindows; i++)
 			{
-				float x = mGridWindows[i].Position.x + num6;
+				float x = mGridWindows[i].Position.x + scrollStep;
 				Vector2 val = new Vector2(x, mGridWindows[i].Position.y);
 				mGridWindows[i].Position = val;
 			}
@@ -716,13 +716,13 @@ namespace Sims3.UI.CAS
 				// The highlight applies only while the worn part in this body slot is this row's
 				// part. A matching design then selects that preset, and an unmatched design gets a
 				// temp entry.
-				CASPart cASPart2 = GetWornPart(cASPart.BodyType);
-				if (cASPart2.BodyType == cASPart.BodyType && cASPart2.Key == cASPart.Key)
+				CASPart wornPart = GetWornPart(cASPart.BodyType);
+				if (wornPart.BodyType == cASPart.BodyType && wornPart.Key == cASPart.Key)
 				{
 					for (int i = 0; i < mItems.Count; i++)
 					{
 						ClothingThumbnail clothingThumbnail = mItems[i] as ClothingThumbnail;
-						string designPreset = Responder.Instance.CASModel.GetDesignPreset(cASPart2);
+						string designPreset = Responder.Instance.CASModel.GetDesignPreset(wornPart);
 						CASPartPreset cASPartPreset = clothingThumbnail.mData as CASPartPreset;
 						if (cASPartPreset != null && CASUtils.DesignPresetCompare(designPreset, cASPartPreset.mPresetString))
 						{
@@ -761,14 +761,14 @@ namespace Sims3.UI.CAS
 
 		private void OnMainWindowFocusAcquired(WindowBase sender, UIFocusChangeEventArgs args)
 		{
-			CASClothingRow cASClothingRow = mRowController.CurrentFocusedRow;
-			if (cASClothingRow != null)
+			CASClothingRow focusedRow = mRowController.CurrentFocusedRow;
+			if (focusedRow != null)
 			{
 				for (int i = 0; i < kNumGridWindows; i++)
 				{
-					cASClothingRow.TriggerEffect(i, true, true);
+					focusedRow.TriggerEffect(i, true, true);
 				}
-				cASClothingRow.SetArrowGlow(false);
+				focusedRow.SetArrowGlow(false);
 			}
 			mRowController.CurrentFocusedRow = this;
 			SetArrowGlow(true);
@@ -946,16 +946,16 @@ namespace Sims3.UI.CAS
 
 		private WindowBase GetRightMostWindow()
 		{
-			int num = (mOffset + kNumGridWindows - 1) % kNumGridWindows;
-			return mGridWindows[num];
+			int slot = (mOffset + kNumGridWindows - 1) % kNumGridWindows;
+			return mGridWindows[slot];
 		}
 
 		private WindowBase GetRightMostVisibleWindow()
 		{
 			// Adding kNumGridWindows - 2 steps back two places in the ring without going negative.
 			// With mOffset 0 this gives window 3.
-			int num = (mOffset + kNumGridWindows - 2) % kNumGridWindows;
-			return mGridWindows[num];
+			int slot = (mOffset + kNumGridWindows - 2) % kNumGridWindows;
+			return mGridWindows[slot];
 		}
 
 		private void TriggerEffect(int index, bool reverse, bool force)
@@ -974,17 +974,17 @@ namespace Sims3.UI.CAS
 			// mEffectPlaying is true while the window is highlighted. reverse means the effect is
 			// un-highlighting.
 			mEffectPlaying[index] = !reverse;
-			Window window = mGridWindows[index] as Window;
-			StdDrawable stdDrawable = window.Drawable as StdDrawable;
-			ClothingThumbnail clothingThumbnail = window.Tag as ClothingThumbnail;
-			bool flag = clothingThumbnail != null && (clothingThumbnail.mState & WindowState.Active) != 0;
-			string text = flag ? kActiveImage : kNormalImage;
-			string text2 = reverse ? text : kHighlightImage;
-			ResourceKey key = ResourceKey.CreatePNGKey(text2, 0u);
+			Window gridWindow = mGridWindows[index] as Window;
+			StdDrawable stdDrawable = gridWindow.Drawable as StdDrawable;
+			ClothingThumbnail clothingThumbnail = gridWindow.Tag as ClothingThumbnail;
+			bool isActive = clothingThumbnail != null && (clothingThumbnail.mState & WindowState.Active) != 0;
+			string restImage = isActive ? kActiveImage : kNormalImage;
+			string imageName = reverse ? restImage : kHighlightImage;
+			ResourceKey key = ResourceKey.CreatePNGKey(imageName, 0u);
 			stdDrawable[DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage(key);
 			if (!reverse)
 			{
-				window.MoveToFront();
+				gridWindow.MoveToFront();
 				if (clothingThumbnail != null)
 				{
 					clothingThumbnail.mState |= WindowState.Highlighted;
@@ -1010,25 +1010,25 @@ namespace Sims3.UI.CAS
 				mTempWindow = window;
 				mTempWindow.Tag = null;
 			}
-			Window window2 = window.GetChildByID(33u, false) as Window;
-			ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
-			Window window3 = window.GetChildByID(40u, false) as Window;
-			window3.Visible = false;
+			Window thumbnailWindow = window.GetChildByID(33u, false) as Window;
+			ImageDrawable imageDrawable = thumbnailWindow.Drawable as ImageDrawable;
+			Window unsavedMarker = window.GetChildByID(40u, false) as Window;
+			unsavedMarker.Visible = false;
 			IFeaturedStoreItem featuredStoreItem = clothingThumbnail.mData as IFeaturedStoreItem;
 			if (featuredStoreItem != null)
 			{
 				if (imageDrawable != null)
 				{
 					imageDrawable.Image = clothingThumbnail.mThumbnail;
-					window2.Visible = true;
-					window2.Invalidate();
+					thumbnailWindow.Visible = true;
+					thumbnailWindow.Invalidate();
 				}
 				CustomContentIcon customContentIcon = window.GetChildByID(35u, true) as CustomContentIcon;
 				customContentIcon.Ep5AsBase = mIsEp5Base;
 				window.GetChildByID(768u, true).Visible = true;
 				window.CreateTooltipCallbackFunction = StoreItemCreateTooltip;
-				Window window4 = window.GetChildByID(771u, true) as Window;
-				window4.Visible = featuredStoreItem.IsSale;
+				Window saleBadge = window.GetChildByID(771u, true) as Window;
+				saleBadge.Visible = featuredStoreItem.IsSale;
 				Button button = window.GetChildByID(769u, true) as Button;
 				button.Caption = featuredStoreItem.PriceString;
 				button.Tag = window;
@@ -1051,8 +1051,8 @@ namespace Sims3.UI.CAS
 					if (imageDrawable != null)
 					{
 						imageDrawable.Image = clothingThumbnail.mThumbnail;
-						window2.Visible = true;
-						window2.Invalidate();
+						thumbnailWindow.Visible = true;
+						thumbnailWindow.Invalidate();
 					}
 					if (CASController.Singleton.DebugTooltips)
 					{
@@ -1074,14 +1074,14 @@ namespace Sims3.UI.CAS
 					{
 						ResourceKey key = ResourceKey.CreatePNGKey("cas_clothing_none_selected", 0u);
 						imageDrawable.Image = UIManager.LoadUIImage(key);
-						window2.Visible = true;
+						thumbnailWindow.Visible = true;
 					}
 					else
 					{
-						window3.Visible = true;
-						window2.Visible = false;
+						unsavedMarker.Visible = true;
+						thumbnailWindow.Visible = false;
 					}
-					window2.Invalidate();
+					thumbnailWindow.Invalidate();
 				}
 				if (mIsWardrobePart)
 				{
@@ -1098,8 +1098,8 @@ namespace Sims3.UI.CAS
 						clothingThumbnail.mState |= WindowState.Active;
 						if ((clothingThumbnail.mState & WindowState.Highlighted) == 0)
 						{
-							Window window5 = window as Window;
-							StdDrawable stdDrawable = window5.Drawable as StdDrawable;
+							Window gridWindow = window as Window;
+							StdDrawable stdDrawable = gridWindow.Drawable as StdDrawable;
 							ResourceKey key2 = ResourceKey.CreatePNGKey(kActiveImage, 0u);
 							stdDrawable[DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage(key2);
 							window.Invalidate();
@@ -1148,7 +1148,7 @@ namespace Sims3.UI.CAS
 			if (objectOfInterest is CASPart)
 			{
 				CASPart cASPart = (CASPart)objectOfInterest;
-				int num = 0;
+				int orderIndex = 0;
 				ObjectDesigner.SetCASPart(cASPart.Key);
 				CASPart wornPart = GetWornPart(cASPart.BodyType);
 				mHasFilterableContent = false;
@@ -1156,46 +1156,46 @@ namespace Sims3.UI.CAS
 				// Loads the part's own XML design by swapping the resource type, keeping instance
 				// and group, so the base design can be shown as an entry of its own.
 				ResourceKey key = new ResourceKey(cASPart.Key.InstanceId, 53690476u, cASPart.Key.GroupId);
-				string text = Simulator.LoadXMLString(key);
-				CASPartPreset cASPartPreset = new CASPartPreset(cASPart, text);
-				string text2 = string.Empty;
-				// flag records whether the worn design already matches an entry. If none matches,
+				string baseDesign = Simulator.LoadXMLString(key);
+				CASPartPreset cASPartPreset = new CASPartPreset(cASPart, baseDesign);
+				string wornDesign = string.Empty;
+				// wornDesignListed records whether the worn design already matches an entry. If none matches,
 				// a temp entry is added so the worn look is still shown.
-				bool flag = true;
+				bool wornDesignListed = true;
 				if (wornPart.Key == cASPartPreset.mPart.Key)
 				{
-					text2 = Responder.Instance.CASModel.GetDesignPreset(wornPart);
-					flag = false;
+					wornDesign = Responder.Instance.CASModel.GetDesignPreset(wornPart);
+					wornDesignListed = false;
 				}
 				// The base design is only listed when the designer has no default preset, and it
 				// is given preset ID uint.MaxValue.
 				if (cASPartPreset.Valid && ObjectDesigner.DefaultPresetId == uint.MaxValue)
 				{
-					if (cASPartPreset.mPart.Key == wornPart.Key && text2 != string.Empty && CASUtils.DesignPresetCompare(text2, text))
+					if (cASPartPreset.mPart.Key == wornPart.Key && wornDesign != string.Empty && CASUtils.DesignPresetCompare(wornDesign, baseDesign))
 					{
 						mSelectedItem = mItems.Count;
-						flag = true;
+						wornDesignListed = true;
 					}
-					if (AddPresetGridItem(cASPartPreset, num, uint.MaxValue))
+					if (AddPresetGridItem(cASPartPreset, orderIndex, uint.MaxValue))
 					{
-						num++;
+						orderIndex++;
 					}
 				}
-				uint num2 = CASUtils.PartDataNumPresets(cASPart.Key);
-				for (int i = 0; i < num2; i++)
+				uint presetCount = CASUtils.PartDataNumPresets(cASPart.Key);
+				for (int i = 0; i < presetCount; i++)
 				{
 					cASPartPreset = new CASPartPreset(cASPart, CASUtils.PartDataGetPresetId(cASPart.Key, (uint)i), CASUtils.PartDataGetPreset(cASPart.Key, (uint)i));
-					if (cASPartPreset.Valid && AddPresetGridItem(cASPartPreset, num, (uint)i))
+					if (cASPartPreset.Valid && AddPresetGridItem(cASPartPreset, orderIndex, (uint)i))
 					{
-						if (text2 != string.Empty && CASUtils.DesignPresetCompare(text2, cASPartPreset.mPresetString))
+						if (wornDesign != string.Empty && CASUtils.DesignPresetCompare(wornDesign, cASPartPreset.mPresetString))
 						{
 							mSelectedItem = mItems.Count - 1;
-							flag = true;
+							wornDesignListed = true;
 						}
-						num++;
+						orderIndex++;
 					}
 				}
-				if (mItems.Count > 0 && !flag && allowTemp)
+				if (mItems.Count > 0 && !wornDesignListed && allowTemp)
 				{
 					AddTempItem();
 				}
@@ -1204,15 +1204,15 @@ namespace Sims3.UI.CAS
 			{
 				// Works on a copy, because filtering removes items and the caller's list has to
 				// stay as it was.
-				List<object> list = new List<object>((List<object>)objectOfInterest);
-				CASPuck.GetContentTypeFilter().FilterObjects(list, out mHasFilterableContent);
-				int num3 = 0;
-				foreach (object item in list)
+				List<object> storeItems = new List<object>((List<object>)objectOfInterest);
+				CASPuck.GetContentTypeFilter().FilterObjects(storeItems, out mHasFilterableContent);
+				int itemIndex = 0;
+				foreach (object item in storeItems)
 				{
 					IFeaturedStoreItem featuredStoreItem = item as IFeaturedStoreItem;
 					ClothingThumbnail clothingThumbnail = new ClothingThumbnail();
 					clothingThumbnail.mData = featuredStoreItem;
-					clothingThumbnail.mIndex = num3++;
+					clothingThumbnail.mIndex = itemIndex++;
 					clothingThumbnail.mThumbnail = UIUtils.GetUIImageFromThumbnailKey(featuredStoreItem.ThumbKey);
 					mItems.Add(clothingThumbnail);
 				}
@@ -1257,20 +1257,20 @@ namespace Sims3.UI.CAS
 		{
 			for (int i = 0; i < kNumGridWindows; i++)
 			{
-				Window window = mGridWindows[i] as Window;
-				ClothingThumbnail clothingThumbnail = window.Tag as ClothingThumbnail;
-				StdDrawable stdDrawable = window.Drawable as StdDrawable;
-				string text = null;
+				Window gridWindow = mGridWindows[i] as Window;
+				ClothingThumbnail clothingThumbnail = gridWindow.Tag as ClothingThumbnail;
+				StdDrawable stdDrawable = gridWindow.Drawable as StdDrawable;
+				string imageName = null;
 				if (clothingThumbnail != null)
 				{
-					WindowBase childByID = window.GetChildByID(39u, true);
+					WindowBase childByID = gridWindow.GetChildByID(39u, true);
 					CASPart cASPart = CASPart;
 					if (clothingThumbnail.mIndex == mSelectedItem)
 					{
 						clothingThumbnail.mState |= WindowState.Active;
 						if ((clothingThumbnail.mState & WindowState.Highlighted) == 0)
 						{
-							text = kActiveImage;
+							imageName = kActiveImage;
 						}
 						if (cASPart.Key != kInvalidCASPart.Key && childByID != null && mRowController.IsAccessoryType(cASPart.BodyType))
 						{
@@ -1284,7 +1284,7 @@ namespace Sims3.UI.CAS
 						// so a hovered window keeps its hover image.
 						if (clothingThumbnail.mState == WindowState.Normal)
 						{
-							text = kNormalImage;
+							imageName = kNormalImage;
 						}
 						if (cASPart.Key != kInvalidCASPart.Key && childByID != null && mRowController.IsAccessoryType(cASPart.BodyType))
 						{
@@ -1292,11 +1292,11 @@ namespace Sims3.UI.CAS
 						}
 					}
 				}
-				if (text != null)
+				if (imageName != null)
 				{
-					ResourceKey key = ResourceKey.CreatePNGKey(text, 0u);
+					ResourceKey key = ResourceKey.CreatePNGKey(imageName, 0u);
 					stdDrawable[DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage(key);
-					window.Invalidate();
+					gridWindow.Invalidate();
 				}
 			}
 		}
