@@ -115,13 +115,13 @@ namespace Sims3.UI
             {
                 UIManager.BeginModal(mModalDialogWindow);
                 Rect area = mModalDialogWindow.Area;
-                float num = 125f;
-                float num2 = 25f;
+                float offsetX = 125f;
+                float offsetY = 25f;
                 DeviceConfig.GetOption("PostFilterFlags", out mPostFilterFlags);
                 // Moves the dialog 125 pixels right and 25 pixels down from its layout position.
                 // Both corners shift, so the size stays the same.
-                Rect rect2 = new Rect(area.TopLeft.x + num, area.TopLeft.y + num2, area.BottomRight.x + num, area.BottomRight.y + num2);
-                mModalDialogWindow.Area = rect2;
+                Rect movedArea = new Rect(area.TopLeft.x + offsetX, area.TopLeft.y + offsetY, area.BottomRight.x + offsetX, area.BottomRight.y + offsetY);
+                mModalDialogWindow.Area = movedArea;
                 mShownNucleusId = nucleusID;
                 mNucleusId = SocialFeatures.Accounts.GetID();
                 // The wall, news and gift tabs are always hidden in this dialog.
@@ -191,9 +191,9 @@ namespace Sims3.UI
             {
                 mChallengesController = new ChallengesController(mBadgeWindow.WinHandle, AvatarClicked, mShownNucleusId, BadgeTabFinishedSetup);
             }
-            ScrollWindow window2 = mIndividualPostWindow.GetChildByID(0xC217872, true) as ScrollWindow;
-            window2.MouseWheel += OnIndividualViewMouseWheel;
-            window2.VerticalScrollBar.ArrowDelta = 0x4b;
+            ScrollWindow individualPostScroll = mIndividualPostWindow.GetChildByID(0xC217872, true) as ScrollWindow;
+            individualPostScroll.MouseWheel += OnIndividualViewMouseWheel;
+            individualPostScroll.VerticalScrollBar.ArrowDelta = 0x4b;
             button = mProfileWindow.GetChildByID(0xD7EFC00, true) as Button;
             button.Click += OnProfileFilterButtonClicked;
             // Sets the close button as the cancel result, so EndDialog(CancelID) and the cancel
@@ -265,10 +265,10 @@ namespace Sims3.UI
         {
             mCurState = FriendProfileState.IndividualPosts;
             mCurrentPostId = (long) sender.Tag;
-            WindowBase base2 = mIndividualPostWindow.GetChildByID(0xC217872, true);
-            if (base2 != null)
+            WindowBase individualPostScroll = mIndividualPostWindow.GetChildByID(0xC217872, true);
+            if (individualPostScroll != null)
             {
-                base2.Visible = false;
+                individualPostScroll.Visible = false;
             }
             TextEdit edit = mIndividualPostWindow.GetChildByID(0xC219A91, true) as TextEdit;
             if (edit.Enabled)
@@ -407,11 +407,11 @@ namespace Sims3.UI
         private void ShowIndividualPost(object unused)
         {
             long uniqueID = mCurrentPostId;
-            ScrollWindow window = mIndividualPostWindow.GetChildByID(0xC217872, true) as ScrollWindow;
+            ScrollWindow scrollWindow = mIndividualPostWindow.GetChildByID(0xC217872, true) as ScrollWindow;
             ResourceKey layoutKey = ResourceKey.CreateUILayoutKey(kCommentItemLayoutName, 0x0);
-            window.Visible = true;
-            Window window2 = mIndividualPostWindow.GetChildByID(0xC219A90, true) as Window;
-            Window window3 = window2.GetChildByID(0xC219371, true) as Window;
+            scrollWindow.Visible = true;
+            Window postWindow = mIndividualPostWindow.GetChildByID(0xC219A90, true) as Window;
+            Window threadWindow = postWindow.GetChildByID(0xC219371, true) as Window;
             Button button = mIndividualPostWindow.GetChildByID(0xC219A92, true) as Button;
             if (button != null)
             {
@@ -421,99 +421,99 @@ namespace Sims3.UI
             uint numberOfComments = SocialFeatures.Wall.GetNumberOfComments(mShownNucleusId, uniqueID);
             CROSSROADSWALLPOSTTYPE wallPostType = (CROSSROADSWALLPOSTTYPE) SocialFeatures.Wall.GetWallPostType(mShownNucleusId, uniqueID);
             long wallPostNucleusID = SocialFeatures.Wall.GetWallPostNucleusID(mShownNucleusId, uniqueID);
-            bool flag = ((wallPostType == CROSSROADSWALLPOSTTYPE.kCROSSROADSWALLPOST_ANNOUNCEMENTNEW) || (wallPostType == CROSSROADSWALLPOSTTYPE.kCROSSROADSWALLPOST_ANNOUNCEMENTGENERIC)) || (wallPostType == CROSSROADSWALLPOSTTYPE.kCROSSROADSWALLPOST_ANNOUNCEMENTNOURL);
+            bool isAnnouncement = ((wallPostType == CROSSROADSWALLPOSTTYPE.kCROSSROADSWALLPOST_ANNOUNCEMENTNEW) || (wallPostType == CROSSROADSWALLPOSTTYPE.kCROSSROADSWALLPOST_ANNOUNCEMENTGENERIC)) || (wallPostType == CROSSROADSWALLPOSTTYPE.kCROSSROADSWALLPOST_ANNOUNCEMENTNOURL);
             Text child;
             // Clears comment items left by an earlier build. The loop removes the parent of each
             // comment body text it finds until none remain, which removes the whole item.
-            while ((child = window3.GetChildByID(0xC229631, true) as Text) != null)
+            while ((child = threadWindow.GetChildByID(0xC229631, true) as Text) != null)
             {
-                window3.DestroyChild(child.Parent);
+                threadWindow.DestroyChild(child.Parent);
             }
             // Resets the thread area to zero height and the post item to 111 pixels. The comment
             // loop below grows the thread height from zero, so skipping this would add new heights
             // on top of stale ones.
-            float num2 = 0f;
-            Rect area = window3.Area;
-            area.Height = num2;
-            window3.Area = area;
-            float num3 = 111f;
-            Rect rect2 = window2.Parent.Area;
-            rect2.Height = num3;
-            window2.Parent.Area = rect2;
+            float threadHeight = 0f;
+            Rect area = threadWindow.Area;
+            area.Height = threadHeight;
+            threadWindow.Area = area;
+            float postItemHeight = 111f;
+            Rect postItemArea = postWindow.Parent.Area;
+            postItemArea.Height = postItemHeight;
+            postWindow.Parent.Area = postItemArea;
             TextEdit edit = mIndividualPostWindow.GetChildByID(0xC219A91, true) as TextEdit;
             if (edit != null)
             {
                 edit.Tag = uniqueID;
             }
-            Window window4 = mIndividualPostWindow.GetChildByID(0xC219370, true) as Window;
+            Window authorImageWindow = mIndividualPostWindow.GetChildByID(0xC219370, true) as Window;
             ResourceKey authorImageID = SocialFeatures.Wall.GetWallPostAuthorImage(mShownNucleusId, uniqueID);
-            window4.SetImageThumbnail(authorImageID, ThumbnailSize.Large);
+            authorImageWindow.SetImageThumbnail(authorImageID, ThumbnailSize.Large);
             uint crossroadsTime = SocialFeatures.Accounts.GetCrossroadsTime();
-            Button button2 = mIndividualPostWindow.GetChildByID(0xD76C550, true) as Button;
+            Button giftButton = mIndividualPostWindow.GetChildByID(0xD76C550, true) as Button;
             // The gift button only shows for posters who are not friends and are not the current
             // user.
-            button2.Tag = wallPostNucleusID;
-            button2.Click -= OnPostGiftClicked;
-            button2.Click += OnPostGiftClicked;
-            button2.Visible = true;
+            giftButton.Tag = wallPostNucleusID;
+            giftButton.Click -= OnPostGiftClicked;
+            giftButton.Click += OnPostGiftClicked;
+            giftButton.Visible = true;
             if ((SocialFeatures.Friends.GetFriendStatusID(wallPostNucleusID) != CRFRIENDSTATUS.kRF_NOTFRIENDS) || (wallPostNucleusID == SocialFeatures.Accounts.GetID()))
             {
-                button2.Visible = false;
+                giftButton.Visible = false;
             }
-            if (window != null)
+            if (scrollWindow != null)
             {
-                float num4 = 0f;
-                Button button3 = window.GetChildByID(0xCBFD150, true) as Button;
-                if (button3 != null)
+                float nextCommentY = 0f;
+                Button userButton = scrollWindow.GetChildByID(0xCBFD150, true) as Button;
+                if (userButton != null)
                 {
-                    button3.Tag = wallPostNucleusID;
-                    button3.Click -= OnUserClick;
-                    button3.Click += OnUserClick;
+                    userButton.Tag = wallPostNucleusID;
+                    userButton.Click -= OnUserClick;
+                    userButton.Click += OnUserClick;
                 }
-                Text text = window2.GetChildByID(0xC219373, true) as Text;
-                if (text != null)
+                Text postText = postWindow.GetChildByID(0xC219373, true) as Text;
+                if (postText != null)
                 {
-                    text.Caption = SocialFeatures.Wall.GetWallPostText(mShownNucleusId, uniqueID);
+                    postText.Caption = SocialFeatures.Wall.GetWallPostText(mShownNucleusId, uniqueID);
                 }
-                Text text2 = window2.GetChildByID(0xC219372, true) as Text;
-                if (text2 != null)
+                Text authorText = postWindow.GetChildByID(0xC219372, true) as Text;
+                if (authorText != null)
                 {
-                    text2.Caption = SocialFeatures.Wall.GetWallPostAuthor(mShownNucleusId, uniqueID);
+                    authorText.Caption = SocialFeatures.Wall.GetWallPostAuthor(mShownNucleusId, uniqueID);
                 }
-                button3 = window.GetChildByID(0xCB416B0, true) as Button;
-                if (button3 != null)
+                userButton = scrollWindow.GetChildByID(0xCB416B0, true) as Button;
+                if (userButton != null)
                 {
-                    button3.Tag = wallPostNucleusID;
-                    if (text2 != null)
+                    userButton.Tag = wallPostNucleusID;
+                    if (authorText != null)
                     {
-                        text2.AutoSize(false);
-                        text2.AutoSize(true);
-                        button3.Area = text2.Area;
-                        button3.Position = new Vector2(0f, 0f);
+                        authorText.AutoSize(false);
+                        authorText.AutoSize(true);
+                        userButton.Area = authorText.Area;
+                        userButton.Position = new Vector2(0f, 0f);
                     }
                     // Removing the handler before adding it keeps one subscription per button,
                     // even though this view is rebuilt many times on the same layout.
-                    button3.Click -= OnUserClick;
-                    button3.Click += OnUserClick;
+                    userButton.Click -= OnUserClick;
+                    userButton.Click += OnUserClick;
                 }
-                Text text3 = window2.GetChildByID(0xCE1D8F0, true) as Text;
+                Text timeText = postWindow.GetChildByID(0xCE1D8F0, true) as Text;
                 uint wallPostTime = SocialFeatures.Wall.GetWallPostTime(mShownNucleusId, uniqueID);
-                if (text3 != null)
+                if (timeText != null)
                 {
                     string timeString = InGameWallController.GetTimeString(crossroadsTime, wallPostTime);
-                    text3.Caption = timeString;
+                    timeText.Caption = timeString;
                 }
-                Text text4 = window2.GetChildByID(0xCBCEDB2, true) as Text;
-                if (text4 != null)
+                Text likesText = postWindow.GetChildByID(0xCBCEDB2, true) as Text;
+                if (likesText != null)
                 {
-                    text4.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfLikes(mShownNucleusId, uniqueID));
-                    text4.Visible = !flag;
+                    likesText.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfLikes(mShownNucleusId, uniqueID));
+                    likesText.Visible = !isAnnouncement;
                 }
-                button = window2.GetChildByID(0xC219A97, true) as Button;
+                button = postWindow.GetChildByID(0xC219A97, true) as Button;
                 if (button != null)
                 {
                     button.Tag = uniqueID;
-                    button.Visible = !flag;
+                    button.Visible = !isAnnouncement;
                     // Only the post's author gets the delete art. Anyone else gets the report
                     // images from SetFlagDeleteImage, and OnDeletePostClicked branches on the same
                     // test.
@@ -522,7 +522,7 @@ namespace Sims3.UI
                     button.Click -= OnDeletePostClicked;
                     button.Click += OnDeletePostClicked;
                 }
-                button = window2.GetChildByID(0xCBCEDB0, true) as Button;
+                button = postWindow.GetChildByID(0xCBCEDB0, true) as Button;
                 if (button != null)
                 {
                     button.Click -= ShareClicked;
@@ -530,15 +530,15 @@ namespace Sims3.UI
                     button.Tag = uniqueID;
                     // Sharing is offered only on the current user's own posts, and never on
                     // announcements.
-                    button.Visible = !flag && (wallPostNucleusID == mNucleusId);
+                    button.Visible = !isAnnouncement && (wallPostNucleusID == mNucleusId);
                 }
-                button = window2.GetChildByID(0xC7F2510, true) as Button;
+                button = postWindow.GetChildByID(0xC7F2510, true) as Button;
                 if (button != null)
                 {
                     button.Click -= OnLikePostClicked;
                     button.Click += OnLikePostClicked;
                     button.Tag = uniqueID;
-                    button.Visible = !flag;
+                    button.Visible = !isAnnouncement;
                     // The like button stays disabled once the user has liked the post. This blocks
                     // a second like from this view.
                     button.Enabled = !SocialFeatures.Wall.GetWallPostUserLiked(mNucleusId, uniqueID);
@@ -552,38 +552,38 @@ namespace Sims3.UI
                     long commentNucleusID = SocialFeatures.Wall.GetCommentNucleusID(mShownNucleusId, uniqueID, xroadsCommentID);
                     // Each comment gets a fresh copy of the CommentPostItem layout, so the
                     // handlers added below with += are attached only once per item.
-                    WindowBase window5 = UIManager.LoadLayoutAndAddToWindow(layoutKey, window3).GetWindowByExportID(1);
-                    if (window5 != null)
+                    WindowBase commentItem = UIManager.LoadLayoutAndAddToWindow(layoutKey, threadWindow).GetWindowByExportID(1);
+                    if (commentItem != null)
                     {
-                        Text text5 = window5.GetChildByID(0xC229631, true) as Text;
-                        if (text5 != null)
+                        Text commentText = commentItem.GetChildByID(0xC229631, true) as Text;
+                        if (commentText != null)
                         {
-                            text5.Caption = SocialFeatures.Wall.GetCommentText(mShownNucleusId, uniqueID, xroadsCommentID);
+                            commentText.Caption = SocialFeatures.Wall.GetCommentText(mShownNucleusId, uniqueID, xroadsCommentID);
                         }
-                        Text text6 = window5.GetChildByID(0xC229630, true) as Text;
-                        if (text6 != null)
+                        Text commentAuthorText = commentItem.GetChildByID(0xC229630, true) as Text;
+                        if (commentAuthorText != null)
                         {
-                            text6.Caption = SocialFeatures.Wall.GetCommentAuthor(mShownNucleusId, uniqueID, xroadsCommentID);
+                            commentAuthorText.Caption = SocialFeatures.Wall.GetCommentAuthor(mShownNucleusId, uniqueID, xroadsCommentID);
                         }
-                        button3 = window5.GetChildByID(0xCB40B50, true) as Button;
-                        if (button3 != null)
+                        userButton = commentItem.GetChildByID(0xCB40B50, true) as Button;
+                        if (userButton != null)
                         {
-                            button3.Tag = commentNucleusID;
-                            if (text6 != null)
+                            userButton.Tag = commentNucleusID;
+                            if (commentAuthorText != null)
                             {
-                                text6.AutoSize(false);
-                                text6.AutoSize(true);
-                                button3.Area = text6.Area;
-                                button3.Position = new Vector2(0f, 0f);
+                                commentAuthorText.AutoSize(false);
+                                commentAuthorText.AutoSize(true);
+                                userButton.Area = commentAuthorText.Area;
+                                userButton.Position = new Vector2(0f, 0f);
                             }
-                            button3.Click += OnUserClick;
+                            userButton.Click += OnUserClick;
                         }
-                        AutosizeBaseController controller = window5.GetChildByID(0xC2544D0, true) as AutosizeBaseController;
+                        AutosizeBaseController controller = commentItem.GetChildByID(0xC2544D0, true) as AutosizeBaseController;
                         if (controller != null)
                         {
                             controller.AutosizeFields();
                         }
-                        button = window5.GetChildByID(0xC219A93, true) as Button;
+                        button = commentItem.GetChildByID(0xC219A93, true) as Button;
                         if (button != null)
                         {
                             button.Click += OnLikeCommentClicked;
@@ -592,61 +592,61 @@ namespace Sims3.UI
                             button.Tag = new KeyValuePair<long, long>(uniqueID, xroadsCommentID);
                             button.Enabled = !SocialFeatures.Wall.GetCommentUserLiked(mShownNucleusId, uniqueID, xroadsCommentID);
                         }
-                        button = window5.GetChildByID(0xC229632, true) as Button;
+                        button = commentItem.GetChildByID(0xC229632, true) as Button;
                         if (button != null)
                         {
                             button.Click += OnDeleteCommentClicked;
                             button.Tag = new KeyValuePair<long, long>(uniqueID, xroadsCommentID);
-                            bool flag4 = SocialFeatures.Wall.GetCommentNucleusID(mShownNucleusId, uniqueID, xroadsCommentID) == mNucleusId;
-                            SetFlagDeleteImage(button, flag4);
+                            bool isCommentAuthor = SocialFeatures.Wall.GetCommentNucleusID(mShownNucleusId, uniqueID, xroadsCommentID) == mNucleusId;
+                            SetFlagDeleteImage(button, isCommentAuthor);
                         }
-                        text4 = window5.GetChildByID(0xCBCEDB2, true) as Text;
-                        if (text4 != null)
+                        likesText = commentItem.GetChildByID(0xCBCEDB2, true) as Text;
+                        if (likesText != null)
                         {
-                            text4.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfCommentLikes(mShownNucleusId, uniqueID, xroadsCommentID));
+                            likesText.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfCommentLikes(mShownNucleusId, uniqueID, xroadsCommentID));
                         }
-                        Text text7 = window5.GetChildByID(0xC229633, true) as Text;
-                        if (text7 != null)
+                        Text commentTimeText = commentItem.GetChildByID(0xC229633, true) as Text;
+                        if (commentTimeText != null)
                         {
                             uint timeStamp = SocialFeatures.Wall.GetWallCommentTime(mShownNucleusId, uniqueID, xroadsCommentID);
-                            string str4 = InGameWallController.GetTimeString(crossroadsTime, timeStamp);
-                            text7.Caption = str4;
+                            string commentTime = InGameWallController.GetTimeString(crossroadsTime, timeStamp);
+                            commentTimeText.Caption = commentTime;
                         }
-                        Window window6 = window5.GetChildByID(0xC219370, true) as Window;
-                        if (window6 != null)
+                        Window commentAuthorImage = commentItem.GetChildByID(0xC219370, true) as Window;
+                        if (commentAuthorImage != null)
                         {
                             ResourceKey key2 = SocialFeatures.Wall.GetCommentAuthorImage(mShownNucleusId, uniqueID, xroadsCommentID);
-                            window6.SetImageThumbnail(key2, ThumbnailSize.Large);
+                            commentAuthorImage.SetImageThumbnail(key2, ThumbnailSize.Large);
                         }
-                        button3 = window5.GetChildByID(0xCBFD510, true) as Button;
-                        if (button3 != null)
+                        userButton = commentItem.GetChildByID(0xCBFD510, true) as Button;
+                        if (userButton != null)
                         {
-                            button3.Tag = commentNucleusID;
-                            button3.Click += OnUserClick;
+                            userButton.Tag = commentNucleusID;
+                            userButton.Click += OnUserClick;
                         }
                         // Stacks the items. For example, items 40 and 60 pixels tall land at y 0
                         // and y 40, and the thread height grows from 0 to 40 to 100.
-                        window5.Position = new Vector2(0f, num4);
-                        Rect rect4 = window5.Area;
-                        num4 = rect4.BottomRight.y;
-                        Rect rect5 = window5.Area;
+                        commentItem.Position = new Vector2(0f, nextCommentY);
+                        Rect rect4 = commentItem.Area;
+                        nextCommentY = rect4.BottomRight.y;
+                        Rect rect5 = commentItem.Area;
                         float height = rect5.Height;
-                        height += window3.Area.Height;
-                        Rect rect6 = window3.Area;
+                        height += threadWindow.Area.Height;
+                        Rect rect6 = threadWindow.Area;
                         rect6.Height = height;
-                        window3.Area = rect6;
+                        threadWindow.Area = rect6;
                     }
                 }
                 // Autosizing the thread item last lets it take in the full grown comment area
                 // before the scroll window updates.
-                AutosizeBaseController controller2 = window2.Parent.GetChildByID(0xC253A80, true) as AutosizeBaseController;
-                if (controller2 != null)
+                AutosizeBaseController threadAutosizer = postWindow.Parent.GetChildByID(0xC253A80, true) as AutosizeBaseController;
+                if (threadAutosizer != null)
                 {
-                    controller2.AutosizeFields();
+                    threadAutosizer.AutosizeFields();
                 }
-                if (window != null)
+                if (scrollWindow != null)
                 {
-                    window.Update();
+                    scrollWindow.Update();
                 }
             }
         }
@@ -850,10 +850,10 @@ namespace Sims3.UI
                     }
                     return;
                 }
-                bool flag = false;
-                flag |= InGameBrowser.PromptForFacebookCredentialsIfNeeded();
-                flag |= InGameBrowser.PromptForTwitterCredentialsIfNeeded();
-                if (flag)
+                bool anyNetworkReady = false;
+                anyNetworkReady |= InGameBrowser.PromptForFacebookCredentialsIfNeeded();
+                anyNetworkReady |= InGameBrowser.PromptForTwitterCredentialsIfNeeded();
+                if (anyNetworkReady)
                 {
                     Responder.Instance.ConnectedDialogModel.SharePostToBothNetworks((long) param, ShareComplete);
                 }
@@ -870,20 +870,20 @@ namespace Sims3.UI
             KeyValuePair<uint, long> pair = (KeyValuePair<uint, long>) param;
             if (pair.Key == 0)
             {
-                string str = "";
+                string networkNames = "";
                 if ((pair.Value & 1L) != 0L)
                 {
-                    str = str + Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall/SocialNetwork:Facebook", new object[0]);
+                    networkNames = networkNames + Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall/SocialNetwork:Facebook", new object[0]);
                     if ((pair.Value & 2L) != 0L)
                     {
-                        str = str + "\n";
+                        networkNames = networkNames + "\n";
                     }
                 }
                 if ((pair.Value & 2L) != 0L)
                 {
-                    str = str + Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall/SocialNetwork:Twitter", new object[0]);
+                    networkNames = networkNames + Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall/SocialNetwork:Twitter", new object[0]);
                 }
-                SimpleMessageDialog.Show("", Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall/SocialNetwork:ShareSuccess", new object[] { str }), PauseMode.PauseTask);
+                SimpleMessageDialog.Show("", Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall/SocialNetwork:ShareSuccess", new object[] { networkNames }), PauseMode.PauseTask);
             }
             else
             {
@@ -899,8 +899,8 @@ namespace Sims3.UI
         {
             if (OnlineFeatures.IsConnectedToInternet())
             {
-                Text text = sender.Parent.GetChildByID(0xCBCEDB2, true) as Text;
-                text.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfLikes(mShownNucleusId, (long) sender.Tag) + 1);
+                Text numLikesText = sender.Parent.GetChildByID(0xCBCEDB2, true) as Text;
+                numLikesText.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfLikes(mShownNucleusId, (long) sender.Tag) + 1);
                 SocialFeatures.Wall.LikePost(mShownNucleusId, (long) sender.Tag);
                 sender.Enabled = false;
             }
@@ -915,8 +915,8 @@ namespace Sims3.UI
             if (OnlineFeatures.IsConnectedToInternet())
             {
                 KeyValuePair<long, long> tag = (KeyValuePair<long, long>) sender.Tag;
-                Text text = sender.Parent.GetChildByID(0xCBCEDB2, true) as Text;
-                text.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfCommentLikes(mShownNucleusId, tag.Key, tag.Value) + 1);
+                Text numLikesText = sender.Parent.GetChildByID(0xCBCEDB2, true) as Text;
+                numLikesText.Caption = InGameWallController.LocalizeLikeText(SocialFeatures.Wall.GetNumberOfCommentLikes(mShownNucleusId, tag.Key, tag.Value) + 1);
                 SocialFeatures.Wall.LikeComment(mShownNucleusId, tag.Key, tag.Value);
                 if (mCurState == FriendProfileState.IndividualPosts)
                 {
@@ -984,8 +984,8 @@ namespace Sims3.UI
             KeyValuePair<long, string> pair = (KeyValuePair<long, string>) param;
             if (TwoButtonDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall:FlagPostConfirm", new object[0]), Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:Yes", new object[0]), Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:No", new object[0])))
             {
-                string str = BuildFlagMessageString(false, pair.Key, pair.Value);
-                OnlineFeatures.OverrideInGameBrowserUrlXroads(str);
+                string reportUrl = BuildFlagMessageString(false, pair.Key, pair.Value);
+                OnlineFeatures.OverrideInGameBrowserUrlXroads(reportUrl);
                 InGameBrowser.Show("SocialFeatures:FlagPost");
             }
         }
@@ -995,8 +995,8 @@ namespace Sims3.UI
             KeyValuePair<long, string> pair = (KeyValuePair<long, string>) param;
             if (TwoButtonDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/InGameWall:FlagCommentConfirm", new object[0]), Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:Yes", new object[0]), Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/SocialFeatures:No", new object[0])))
             {
-                string str = BuildFlagMessageString(true, pair.Key, pair.Value);
-                OnlineFeatures.OverrideInGameBrowserUrlXroads(str);
+                string reportUrl = BuildFlagMessageString(true, pair.Key, pair.Value);
+                OnlineFeatures.OverrideInGameBrowserUrlXroads(reportUrl);
                 InGameBrowser.Show("SocialFeatures:FlagPost");
             }
         }
@@ -1007,23 +1007,23 @@ namespace Sims3.UI
         /// </summary>
         private static string BuildFlagMessageString(bool isComment, long messageID, string wallUserName)
         {
-            string str = "igReport.html?";
-            str = str + "platform=PC";
+            string url = "igReport.html?";
+            url = url + "platform=PC";
             string locale = StringTable.GetLocale();
-            string[] strArray = locale.Split(new char[] { '-' });
-            locale = strArray[0] + "_" + strArray[1].ToUpper();
-            str = str + "&locale=" + locale;
+            string[] localeParts = locale.Split(new char[] { '-' });
+            locale = localeParts[0] + "_" + localeParts[1].ToUpper();
+            url = url + "&locale=" + locale;
             if (!isComment)
             {
-                str = str + "&type=Post";
+                url = url + "&type=Post";
             }
             else
             {
-                str = str + "&type=Comment";
+                url = url + "&type=Comment";
             }
-            str = str + "&id=" + messageID.ToString();
-            str = str + "&wallUserScreenName=" + wallUserName;
-            return (str + "&encryptedLoginToken=" + SocialFeatures.Accounts.GetLoginToken());
+            url = url + "&id=" + messageID.ToString();
+            url = url + "&wallUserScreenName=" + wallUserName;
+            return (url + "&encryptedLoginToken=" + SocialFeatures.Accounts.GetLoginToken());
         }
 
         /// <summary>
@@ -1099,27 +1099,27 @@ namespace Sims3.UI
         private void OnIndividualViewMouseWheel(WindowBase sender, UIMouseEventArgs eventArgs)
         {
             WindowBase parent = mIndividualPostWindow.GetChildByID(0xC219A90, true).Parent;
-            ScrollWindow window2 = sender as ScrollWindow;
-            if (window2.VerticalScrollBar.Visible)
+            ScrollWindow scrollWindow = sender as ScrollWindow;
+            if (scrollWindow.VerticalScrollBar.Visible)
             {
                 // Integer division drops partial notches, so a delta under 100 in size gives zero.
                 // The branch below then forces a step of one notch.
-                int num = -(eventArgs.MouseWheelDelta / 100);
-                if (num == 0)
+                int wheelSteps = -(eventArgs.MouseWheelDelta / 100);
+                if (wheelSteps == 0)
                 {
-                    num = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
+                    wheelSteps = (eventArgs.MouseWheelDelta < 0) ? 1 : -1;
                 }
                 // At the top, upward steps are ignored; at the bottom, downward steps are ignored.
                 // This keeps the container from drifting past its ends.
-                if (((num >= 0) || !window2.VerticalScrollBar.AtTop()) && ((num <= 0) || !window2.VerticalScrollBar.AtBottom()))
+                if (((wheelSteps >= 0) || !scrollWindow.VerticalScrollBar.AtTop()) && ((wheelSteps <= 0) || !scrollWindow.VerticalScrollBar.AtBottom()))
                 {
-                    int num2 = num * window2.VerticalScrollBar.ArrowDelta;
-                    num2 = ((window2.VerticalScrollBar.Value + num2) < window2.VerticalScrollBar.MinValue) ? (window2.VerticalScrollBar.MinValue - window2.VerticalScrollBar.Value) : num2;
-                    num2 = ((window2.VerticalScrollBar.Value + num2) > (window2.VerticalScrollBar.UpperBoundValue - window2.VerticalScrollBar.VisibleRange)) ? ((window2.VerticalScrollBar.UpperBoundValue - window2.VerticalScrollBar.VisibleRange) - window2.VerticalScrollBar.Value) : num2;
+                    int scrollAmount = wheelSteps * scrollWindow.VerticalScrollBar.ArrowDelta;
+                    scrollAmount = ((scrollWindow.VerticalScrollBar.Value + scrollAmount) < scrollWindow.VerticalScrollBar.MinValue) ? (scrollWindow.VerticalScrollBar.MinValue - scrollWindow.VerticalScrollBar.Value) : scrollAmount;
+                    scrollAmount = ((scrollWindow.VerticalScrollBar.Value + scrollAmount) > (scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange)) ? ((scrollWindow.VerticalScrollBar.UpperBoundValue - scrollWindow.VerticalScrollBar.VisibleRange) - scrollWindow.VerticalScrollBar.Value) : scrollAmount;
                     // The container moves opposite to the scroll value, so a positive step shifts
                     // content upward.
-                    parent.Position = new Vector2(parent.Position.x, parent.Position.y - num2);
-                    window2.Update();
+                    parent.Position = new Vector2(parent.Position.x, parent.Position.y - scrollAmount);
+                    scrollWindow.Update();
                 }
             }
         }
