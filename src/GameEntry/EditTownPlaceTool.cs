@@ -260,12 +260,12 @@ namespace Sims3.UI.GameEntry
                 {
                     EditTownLibraryPanel.Instance.Visible = false;
                     List<UIBinInfo> exportBinInfoList = mModel.GetExportBinInfoList();
-                    int num = 0;
+                    int promptIndex = 0;
                     // A dictionary has no index, so the entry at mPlacingLot is found by counting;
                     // this relies on the enumeration order staying the same between calls.
                     foreach (KeyValuePair<CommercialLotSubType, string> pair in mLotTypesToPrompt)
                     {
-                        if (num++ == mPlacingLot)
+                        if (promptIndex++ == mPlacingLot)
                         {
                             ForcedPlaceLotInfo info;
                             if ((mLotTypesToForcePlace != null) && mLotTypesToForcePlace.TryGetValue(pair.Key, out info))
@@ -317,11 +317,11 @@ namespace Sims3.UI.GameEntry
                                 // With no lot chosen, the first commercial export entry of this
                                 // subtype is used. If none exists the loop ends and false is
                                 // returned, which ends the wizard even if later types remain.
-                                foreach (UIBinInfo info2 in exportBinInfoList)
+                                foreach (UIBinInfo binInfo in exportBinInfoList)
                                 {
-                                    if ((info2.LotType == LotType.Commercial) && (info2.CommercialLotSubType == pair.Key))
+                                    if ((binInfo.LotType == LotType.Commercial) && (binInfo.CommercialLotSubType == pair.Key))
                                     {
-                                        lotToPlace = info2;
+                                        lotToPlace = binInfo;
                                         break;
                                     }
                                 }
@@ -420,8 +420,8 @@ namespace Sims3.UI.GameEntry
         private void AutoPlaceLotTask(object obj)
         {
             ForcedPlaceLotInfo info = (ForcedPlaceLotInfo)obj;
-            int num;
-            mModel.BeginPlaceLotContents(info.LotToPlace, info.TargetLot.LotId, out num);
+            int rotationCount;
+            mModel.BeginPlaceLotContents(info.LotToPlace, info.TargetLot.LotId, out rotationCount);
             mModel.UpdateRoutingData();
             LotRotationAngle angle = info.LotAngle;
             LotPosition position = LotPosition.Center;
@@ -624,37 +624,37 @@ namespace Sims3.UI.GameEntry
         {
             UIBinInfo householdInfo = obj as UIBinInfo;
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-            string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:BuildWarning", new object[] { householdInfo.HouseholdName });
-            SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+            string message = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:BuildWarning", new object[] { householdInfo.HouseholdName });
+            SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
         }
 
         private void WarnInsufficientFunds(object obj)
         {
             UIBinInfo householdInfo = obj as UIBinInfo;
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-            string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:FundsWarning", new object[] { householdInfo.HouseholdName });
-            SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+            string message = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:FundsWarning", new object[] { householdInfo.HouseholdName });
+            SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
         }
 
         private void WarnTooBig(object obj)
         {
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-            string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:LotTooBigWarning", new object[0]);
-            SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+            string message = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:LotTooBigWarning", new object[0]);
+            SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
         }
 
         private void WarnLotGeneric(object obj)
         {
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-            string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:LotGenericWarning", new object[0]);
-            SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+            string message = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:LotGenericWarning", new object[0]);
+            SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
         }
 
         private void WarnHouseholdGeneric(object obj)
         {
             ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-            string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:HouseholdWarningGeneric", new object[0]);
-            SimpleMessageDialog.Show(null, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+            string message = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:HouseholdWarningGeneric", new object[0]);
+            SimpleMessageDialog.Show(null, message, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
         }
 
         private void SetupMapTags()
