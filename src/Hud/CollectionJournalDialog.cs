@@ -278,10 +278,10 @@ namespace Sims3.UI.Hud
         /// </summary>
         private void BuildStatsList()
         {
-            List<ISkillJournalEntry> list = Responder.Instance.HudModel.SkillJournalEntries;
+            List<ISkillJournalEntry> skillEntries = Responder.Instance.HudModel.SkillJournalEntries;
             Text desc;
             int kCollectionSkillGuid = Responder.Instance.HudModel.GetCollectionSkillGuid();
-            foreach (ISkillJournalEntry entry in list)
+            foreach (ISkillJournalEntry entry in skillEntries)
             {
                 if (entry.SkillGuid == kCollectionSkillGuid)
                 {
@@ -294,7 +294,7 @@ namespace Sims3.UI.Hud
                     desc.Caption = "";
                     if (entry.TrackedStats != null)
                     {
-                        foreach (ITrackedStat current in entry.TrackedStats)
+                        foreach (ITrackedStat trackedStat in entry.TrackedStats)
                         {
                             // Puts a newline before every stat except the first one, so the list
                             // has no leading blank line.
@@ -303,7 +303,7 @@ namespace Sims3.UI.Hud
                                 desc.Caption += "\n";
                             }
                             Text statsText = desc; 
-                            statsText.Caption = statsText.Caption + current.Description;
+                            statsText.Caption = statsText.Caption + trackedStat.Description;
                         }
                     }
                     desc.AutoSize(true);
@@ -569,20 +569,20 @@ namespace Sims3.UI.Hud
         {
             if (mScrollWindow.VerticalScrollBar.Visible)
             {
-                int num = -(eventArgs.MouseWheelDelta / 100);
-                if (num == 0)
+                int wheelSteps = -(eventArgs.MouseWheelDelta / 100);
+                if (wheelSteps == 0)
                 {
                     // Small wheel deltas below 100 would round to zero, so they are forced to one
                     // step in the wheel's direction.
-                    num = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
+                    wheelSteps = ((eventArgs.MouseWheelDelta < 0) ? 1 : -1);
                 }
-                if ((num < 0 && !mScrollWindow.VerticalScrollBar.AtTop()) || (num > 0 && !mScrollWindow.VerticalScrollBar.AtBottom()))
+                if ((wheelSteps < 0 && !mScrollWindow.VerticalScrollBar.AtTop()) || (wheelSteps > 0 && !mScrollWindow.VerticalScrollBar.AtBottom()))
                 {
-                    int num2 = num * mScrollWindow.VerticalScrollBar.ArrowDelta;
-                    num2 = ((mScrollWindow.VerticalScrollBar.Value + num2 < mScrollWindow.VerticalScrollBar.MinValue) ? (mScrollWindow.VerticalScrollBar.MinValue - mScrollWindow.VerticalScrollBar.Value) : num2);
-                    num2 = ((mScrollWindow.VerticalScrollBar.Value + num2 > mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange) ? (mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange - mScrollWindow.VerticalScrollBar.Value) : num2);
-                    // Content is moved up by the clamped step; positive num2 means scrolling down.
-                    mScrollingWindow.Position = new Vector2(mScrollingWindow.Position.x, mScrollingWindow.Position.y - num2);
+                    int scrollAmount = wheelSteps * mScrollWindow.VerticalScrollBar.ArrowDelta;
+                    scrollAmount = ((mScrollWindow.VerticalScrollBar.Value + scrollAmount < mScrollWindow.VerticalScrollBar.MinValue) ? (mScrollWindow.VerticalScrollBar.MinValue - mScrollWindow.VerticalScrollBar.Value) : scrollAmount);
+                    scrollAmount = ((mScrollWindow.VerticalScrollBar.Value + scrollAmount > mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange) ? (mScrollWindow.VerticalScrollBar.UpperBoundValue - mScrollWindow.VerticalScrollBar.VisibleRange - mScrollWindow.VerticalScrollBar.Value) : scrollAmount);
+                    // Content is moved up by the clamped step; positive scrollAmount means scrolling down.
+                    mScrollingWindow.Position = new Vector2(mScrollingWindow.Position.x, mScrollingWindow.Position.y - scrollAmount);
                     mScrollWindow.Update();
                 }
             }
