@@ -66,21 +66,21 @@ namespace Sims3.UI.Dialogs
 				mData = data;
 				List<CellController> cellControllers = mRow.CellControllers;
 				List<WindowBase> cellWindows = mRow.CellWindows;
-				TableThumbAndTextController item = new TableThumbAndTextController(cellWindows[0]);
+				TableThumbAndTextController causeCell = new TableThumbAndTextController(cellWindows[0]);
 				ResourceKey key = ResourceKey.CreatePNGKey(data.mCauseIconName, ResourceUtils.ProductVersionToGroupId(ProductVersion.EP9));
-				cellControllers.Add(item);
-				item.ImageSize = 40f;
-				item.Entry = LocalizeString("ProtestCause_" + data.mCause + "_Name");
-				item.Thumbnail = new ThumbnailKey(key, ThumbnailSize.Small);
-				TableTextController item2 = new TableTextController(cellWindows[1])
+				cellControllers.Add(causeCell);
+				causeCell.ImageSize = 40f;
+				causeCell.Entry = LocalizeString("ProtestCause_" + data.mCause + "_Name");
+				causeCell.Thumbnail = new ThumbnailKey(key, ThumbnailSize.Small);
+				TableTextController descriptionCell = new TableTextController(cellWindows[1])
 				{
 					Entry = LocalizeString("ProtestCause_" + data.mCause)
 				};
-				cellControllers.Add(item2);
+				cellControllers.Add(descriptionCell);
 				TableMultiThumbController tableMultiThumbController = new TableMultiThumbController(cellWindows[2], 3);
 				ThumbnailKey defaultThumbnailKey = new ThumbnailKey(ResourceKey.CreatePNGKey("hud_protest_star_empty", ResourceUtils.ProductVersionToGroupId(ProductVersion.BaseGame)), ThumbnailSize.Small);
 				ThumbnailKey thumbnailKey = new ThumbnailKey(ResourceKey.CreatePNGKey("hud_protest_star", ResourceUtils.ProductVersionToGroupId(ProductVersion.BaseGame)), ThumbnailSize.Small);
-				ThumbnailKey[] array = new ThumbnailKey[3]
+				ThumbnailKey[] starThumbnails = new ThumbnailKey[3]
 				{
 					defaultThumbnailKey,
 					defaultThumbnailKey,
@@ -92,22 +92,22 @@ namespace Sims3.UI.Dialogs
 				{
 				case 0u:
 				default:
-					array[0] = thumbnailKey;
+					starThumbnails[0] = thumbnailKey;
 					break;
 				case 1u:
-					array[1] = thumbnailKey;
-					array[0] = thumbnailKey;
+					starThumbnails[1] = thumbnailKey;
+					starThumbnails[0] = thumbnailKey;
 					break;
 				case 2u:
-					array[2] = thumbnailKey;
-					array[1] = thumbnailKey;
-					array[0] = thumbnailKey;
+					starThumbnails[2] = thumbnailKey;
+					starThumbnails[1] = thumbnailKey;
+					starThumbnails[0] = thumbnailKey;
 					break;
 				}
 				// The raw difficulty is the sort key, so sorting by this column orders rows by
 				// difficulty rather than by star images.
 				tableMultiThumbController.SortValue = (int)data.mDifficulty;
-				tableMultiThumbController.Thumbnails = array;
+				tableMultiThumbController.Thumbnails = starThumbnails;
 				cellControllers.Add(tableMultiThumbController);
 			}
 		}
@@ -227,10 +227,10 @@ namespace Sims3.UI.Dialogs
 				mMinHour = 1;
 				mMaxHour = 12;
 				mTextEdit = (mModalDialogWindow.GetChildByID(100604560u, true) as TextEdit);
-				int num = (int)Responder.Instance.HudModel.CurrentTime;
+				int currentHour = (int)Responder.Instance.HudModel.CurrentTime;
 				// The default start hour is two hours past the current hour, wrapping past
 				// midnight. For example, 22:30 truncates to 22 and becomes 0.
-				int num2 = (num + 2) % 24;
+				int startHour = (currentHour + 2) % 24;
 				mbIsTwelveHourClock = Responder.Instance.OptionsModel.TwelveHourClock;
 				if (!mbIsTwelveHourClock)
 				{
@@ -239,25 +239,25 @@ namespace Sims3.UI.Dialogs
 					mStartTimeAm.Visible = false;
 					mStartTimePm.Visible = false;
 				}
-				else if (num2 == 0)
+				else if (startHour == 0)
 				{
-					num2 = 12;
+					startHour = 12;
 				}
-				else if (num2 == 12)
+				else if (startHour == 12)
 				{
 					mStartTimePm.Selected = true;
 					mModeIsAM = false;
 				}
-				else if (13 <= num2 && num2 <= 23)
+				else if (13 <= startHour && startHour <= 23)
 				{
-					num2 -= 12;
+					startHour -= 12;
 					mStartTimePm.Selected = true;
 					mModeIsAM = false;
 				}
 				// While this is set the displayed hour may still be 12-hour. ValidateCaption below
 				// rewrites it as a 24-hour value.
-				mResult.mTime = num2;
-				mTextEdit.Caption = EAText.GetTimeString(num2);
+				mResult.mTime = startHour;
+				mTextEdit.Caption = EAText.GetTimeString(startHour);
 				// Runs before the handlers are attached. Since no cause row is selected yet, this
 				// leaves OK disabled with the "select a cause" tooltip.
 				ValidateCaption();
@@ -466,15 +466,15 @@ namespace Sims3.UI.Dialogs
 		/// </summary>
 		private int Convert12HourTo24Hour(int number)
 		{
-			int num = number;
+			int hour24 = number;
 			if (mbIsTwelveHourClock)
 			{
 				if ((!mModeIsAM && number < 12) || (mModeIsAM && number == 12))
 				{
-					num += 12;
+					hour24 += 12;
 				}
 			}
-			return num % 24;
+			return hour24 % 24;
 		}
 
 		private void UpdateOkButton(int time)
@@ -482,12 +482,12 @@ namespace Sims3.UI.Dialogs
 			if (mSelectedTableItem)
 			{
 				float currentTime = Responder.Instance.HudModel.CurrentTime;
-				float num = 0f;
+				float hoursUntilProtest = 0f;
 				// This is the notice in hours until the next occurrence of the chosen hour. An
 				// earlier hour wraps to the next day: at 14.5 choosing 10 gives 24 - 4.5 = 19.5,
 				// while at 9.5 choosing 10 gives 0.5.
-				num = ((!(currentTime > (float)time)) ? ((float)time - currentTime) : (24f - (currentTime - (float)time)));
-				if (num > kMinTimeUntilProtest)
+				hoursUntilProtest = ((!(currentTime > (float)time)) ? ((float)time - currentTime) : (24f - (currentTime - (float)time)));
+				if (hoursUntilProtest > kMinTimeUntilProtest)
 				{
 					mOkayButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Accept");
 					mOkayButton.Enabled = true;
