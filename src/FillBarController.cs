@@ -170,64 +170,64 @@ namespace Sims3.UI
 			if (this.mbVertical)
 			{
 				float height = this.Area.Height;
-				float num = this.ConvertRange(this.mCurValue, this.mMinValue, this.mMaxValue, 0f, height);
+				float fillHeight = this.ConvertRange(this.mCurValue, this.mMinValue, this.mMaxValue, 0f, height);
 				if (this.mFillBarDirection == 0u)
 				{
 					this.mFillBarWindow.ShadeColor = this.MainColor;
-					area.Height = num;
+					area.Height = fillHeight;
 				}
 				else if (this.mFillBarDirection == 2u)
 				{
 					this.mFillBarWindow.ShadeColor = this.MainColor;
-					position.y = height - num;
-					area.Height = num;
+					position.y = height - fillHeight;
+					area.Height = fillHeight;
 				}
 				else
 				{
-					float num2 = height / 2f;
-					if (num > num2)
+					float midHeight = height / 2f;
+					if (fillHeight > midHeight)
 					{
 						this.mFillBarWindow.ShadeColor = this.MainColor;
-						area.Height = num - num2;
-						position.y = num2;
+						area.Height = fillHeight - midHeight;
+						position.y = midHeight;
 					}
 					else
 					{
 						this.mFillBarWindow.ShadeColor = this.SecondaryColor;
-						area.Height = num2 - num;
-						position.y = num;
+						area.Height = midHeight - fillHeight;
+						position.y = fillHeight;
 					}
 				}
 			}
 			else
 			{
 				float width = this.Area.Width;
-				float num3 = this.ConvertRange(this.mCurValue, this.mMinValue, this.mMaxValue, 0f, width);
+				float fillWidth = this.ConvertRange(this.mCurValue, this.mMinValue, this.mMaxValue, 0f, width);
 				if (this.mFillBarDirection == 0u)
 				{
 					this.mFillBarWindow.ShadeColor = this.MainColor;
-					area.Width = num3;
+					area.Width = fillWidth;
 				}
 				else if (this.mFillBarDirection == 2u)
 				{
 					this.mFillBarWindow.ShadeColor = this.MainColor;
-					position.x = width - num3;
-					area.Width = num3;
+					position.x = width - fillWidth;
+					area.Width = fillWidth;
 				}
 				else
 				{
-					float num4 = width / 2f;
-					if (num3 > num4)
+					float midWidth = width / 2f;
+					if (fillWidth > midWidth)
 					{
 						this.mFillBarWindow.ShadeColor = this.MainColor;
-						area.Width = num3 - num4;
-						position.x = num4;
+						area.Width = fillWidth - midWidth;
+						position.x = midWidth;
 					}
 					else
 					{
 						this.mFillBarWindow.ShadeColor = this.SecondaryColor;
-						area.Width = num4 - num3;
-						position.x = num3;
+						area.Width = midWidth - fillWidth;
+						position.x = fillWidth;
 					}
 				}
 			}
@@ -308,16 +308,16 @@ namespace Sims3.UI
 		{
 			if (this.mHudModel.CheatsEnabled && this.mbCheatDragging && this.mCheatWindow != null)
 			{
-				float num = this.ConvertRange(eventArgs.MousePosition.x, 0f, this.mFillBarWindow.Area.Width, this.mMinValue, this.mMaxValue);
-				if (num < this.mMinValue)
+				float draggedValue = this.ConvertRange(eventArgs.MousePosition.x, 0f, this.mFillBarWindow.Area.Width, this.mMinValue, this.mMaxValue);
+				if (draggedValue < this.mMinValue)
 				{
-					num = this.mMinValue;
+					draggedValue = this.mMinValue;
 				}
-				if (num > this.mMaxValue)
+				if (draggedValue > this.mMaxValue)
 				{
-					num = this.mMaxValue;
+					draggedValue = this.mMaxValue;
 				}
-				this.mCurValue = num;
+				this.mCurValue = draggedValue;
 				this.RefreshBar();
 			}
 		}
