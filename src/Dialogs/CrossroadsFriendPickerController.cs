@@ -209,16 +209,16 @@ namespace Sims3.UI.Dialogs
 
         protected override void OnSearchFriendsClicked(WindowBase sender, UIButtonClickEventArgs eventArgs)
         {
-            string text = mSearchTextEdit.Caption;
+            string searchText = mSearchTextEdit.Caption;
             // An empty search box sends no request and leaves the grid unchanged.
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(searchText))
             {
                 return;
             }
 
             // A search asks for at most MaxFriendsPerSearch (100) results starting at 0 and always
             // sorts by name ascending, whatever the sort combo shows.
-            Responder.Instance.ConnectedDialogModel.RequestSearchUsersList(mNucleusId, text, true, CRGAMES.CRGAMES_BASEGAME, 0u, MaxFriendsPerSearch, CRFRIENDSEARCH_SORT_FILTER.CRFRIENDSEARCH_SORT_CROSSROADSNAME, CRFRIENDSEARCH_SORT_TYPE.CRFRIENDSEARCH_SORT_ALPHA_ASC, new FunctionWithParam(FriendSearchResultsReady));
+            Responder.Instance.ConnectedDialogModel.RequestSearchUsersList(mNucleusId, searchText, true, CRGAMES.CRGAMES_BASEGAME, 0u, MaxFriendsPerSearch, CRFRIENDSEARCH_SORT_FILTER.CRFRIENDSEARCH_SORT_CROSSROADSNAME, CRFRIENDSEARCH_SORT_TYPE.CRFRIENDSEARCH_SORT_ALPHA_ASC, new FunctionWithParam(FriendSearchResultsReady));
         }
 
         /// <summary>
