@@ -116,18 +116,18 @@ namespace Sims3.UI
 				mOriginalBGArea = mNotificationWindow.Area;
 				// Screen-space bottom margin measured before AutoSize; the sizing steps below
 				// match ConnectedNewComment.
-				Vector2 vector = text.Parent.WindowToScreen(text.Area.BottomRight) - windowBase.Parent.WindowToScreen(windowBase.Area.BottomRight);
+				Vector2 bottomMargin = text.Parent.WindowToScreen(text.Area.BottomRight) - windowBase.Parent.WindowToScreen(windowBase.Area.BottomRight);
 				text.AutoSize(true);
 				if (text.Area.Height < mOriginalTextArea.Height)
 				{
-					int num = (int)(mOriginalTextArea.Height / 2f - text.Area.Height / 2f);
-					Vector2 v = new Vector2(0f, (float)num);
+					int centerOffset = (int)(mOriginalTextArea.Height / 2f - text.Area.Height / 2f);
+					Vector2 v = new Vector2(0f, (float)centerOffset);
 					text.Area = new Rect(text.Area.TopLeft + v, text.Area.BottomRight + v);
 				}
 				if (text.Area.Height > mOriginalTextArea.Height)
 				{
 					Vector2 v2 = new Vector2(windowBase.Area.Width, text.Area.BottomRight.y);
-					v2.y -= vector.y;
+					v2.y -= bottomMargin.y;
 					windowBase.Area = new Rect(windowBase.Area.TopLeft, windowBase.Area.TopLeft + v2);
 				}
 				Window windowBase2 = mNotificationWindow.GetChildByID(14u, true) as Window;
@@ -198,8 +198,8 @@ namespace Sims3.UI
 				TextEdit textEdit = mNotificationWindow.GetChildByID(8u, true) as TextEdit;
 				textEdit.MouseDown -= OnTextEditFirstMouseDown;
 				textEdit.TextChange -= OnTextEditFieldChange;
-				Text text = mNotificationWindow.GetChildByID(10u, true) as Text;
-				text.Area = mOriginalTextArea;
+				Text messageText = mNotificationWindow.GetChildByID(10u, true) as Text;
+				messageText.Area = mOriginalTextArea;
 				mNotificationWindow.Area = mOriginalBGArea;
 				mNotificationWindow = null;
 			}
