@@ -205,54 +205,54 @@ namespace Sims3.UI.CAS
 
       public static bool SetBodyType(Sims3.SimIFace.CAS.BodyTypes type)
       {
-         bool flag = false;
+         bool moveCamera = false;
          // Cameras only move while the screen is loaded and shown. The category is still recorded
          // when the screen is hidden.
          if (gSingleton != null && gSingleton.Visible)
          {
-            flag = true;
+            moveCamera = true;
          }
          Category category;
          switch (type)
          {
             case Sims3.SimIFace.CAS.BodyTypes.UpperBody:
                category = Category.Tops;
-               if (flag)
+               if (moveCamera)
                {
                   CASController.Singleton.SetTopCam(true);
                }
                break;
             case Sims3.SimIFace.CAS.BodyTypes.LowerBody:
                category = Category.Bottoms;
-               if (flag)
+               if (moveCamera)
                {
                   CASController.Singleton.SetFeetCam(true);
                }
                break;
             case Sims3.SimIFace.CAS.BodyTypes.Shoes:
                category = Category.Shoes;
-               if (flag)
+               if (moveCamera)
                {
                   CASController.Singleton.SetFeetCam(true);
                }
                break;
             case Sims3.SimIFace.CAS.BodyTypes.FullBody:
                category = Category.Outfits;
-               if (flag)
+               if (moveCamera)
                {
                   CASController.Singleton.SetTopCam(true);
                }
                break;
             case Sims3.SimIFace.CAS.BodyTypes.Accessories:
                category = Category.Accessories;
-               if (flag)
+               if (moveCamera)
                {
                   CASController.Singleton.SetTopCam(true);
                }
                break;
             case Sims3.SimIFace.CAS.BodyTypes.Collar:
                category = Category.CollarBridle;
-               if (flag)
+               if (moveCamera)
                {
                   if (Responder.Instance.CASModel.Species == Sims3.SimIFace.CAS.CASAgeGenderFlags.Horse)
                   {
@@ -268,7 +268,7 @@ namespace Sims3.UI.CAS
             case Sims3.SimIFace.CAS.BodyTypes.RidingCrop:
             case Sims3.SimIFace.CAS.BodyTypes.SaddleBags:
                category = Category.Saddles;
-               if (flag)
+               if (moveCamera)
                {
                   CASController.Singleton.SetAccessoryCam(Sims3.SimIFace.CAS.BodyTypes.Saddle, true);
                }
@@ -280,7 +280,7 @@ namespace Sims3.UI.CAS
                   // alone cannot tell them apart.
                   sAccessoriesSelection = (int)type;
                   category = Category.Accessories;
-                  if (flag)
+                  if (moveCamera)
                   {
                      Sims3.SimIFace.CAS.CASAgeGenderFlags species = Responder.Instance.CASModel.Species;
                      if (species == Sims3.SimIFace.CAS.CASAgeGenderFlags.Human || species == Sims3.SimIFace.CAS.CASAgeGenderFlags.None)
@@ -303,11 +303,11 @@ namespace Sims3.UI.CAS
          }
          // Records whether the category is unchanged before overwriting it. That flag is then
          // passed as activateDesigner, so choosing a body type twice opens the pattern designer.
-         bool flag2 = sCurrentTypeCategory == category;
+         bool sameCategory = sCurrentTypeCategory == category;
          CurrentTypeCategory = category;
          if (gSingleton != null && gSingleton.Visible)
          {
-            gSingleton.SetTypeCategory(CurrentTypeCategory, flag2);
+            gSingleton.SetTypeCategory(CurrentTypeCategory, sameCategory);
             return true;
          }
          return false;
@@ -339,9 +339,9 @@ namespace Sims3.UI.CAS
          // Combined species, age and gender flags, used to filter featured store items for this
          // sim.
          mAgeGenderFlags = (mModel.Species | mModel.Age | mModel.Gender);
-         foreach (object current in EffectList)
+         foreach (object effect in EffectList)
          {
-            mFadeEffect = (current as FadeEffect);
+            mFadeEffect = (effect as FadeEffect);
             if (mFadeEffect != null)
             {
                mFadeTime = mFadeEffect.Duration;
@@ -549,7 +549,7 @@ namespace Sims3.UI.CAS
       public void HideUnusedIcons()
       {
          mCategoryButtonHolder.Visible = false;
-         Button[] array = new Button[]
+         Button[] categoryButtons = new Button[]
          {
             mTopsButton,
             mBottomsButton,
@@ -559,7 +559,7 @@ namespace Sims3.UI.CAS
             mHorseSaddleButton,
             mAccessoriesButton
          };
-         System.Collections.Generic.List<Button> list = new System.Collections.Generic.List<Button>();
+         System.Collections.Generic.List<Button> visibleButtons = new System.Collections.Generic.List<Button>();
          Button button = null;
          // Walks Category values 0..6 in enum order, while the button array is in a different
          // order (Outfits before Shoes). Each button's visibility is therefore tested against the
@@ -593,11 +593,11 @@ namespace Sims3.UI.CAS
                   }
                }
             }
-            Button button2 = array[i];
+            Button button2 = categoryButtons[i];
             if (visibleCASParts.Count > 0 && this.IsValidClothingCategory((Category)i))
             {
                button2.Visible = true;
-               list.Add(button2);
+               visibleButtons.Add(button2);
             }
             else
             {
@@ -608,16 +608,16 @@ namespace Sims3.UI.CAS
                }
             }
          }
-         float num = (float)list.Count;
+         float buttonCount = (float)visibleButtons.Count;
          // Centres the visible category buttons around x = 159, assuming a 42-unit button width
          // and a -3 gap, so each step is 39. For 3 buttons: 159 - 63 + 3 = 99, then 99, 138, 177.
-         float num2 = 159f - num * 0.5f * 42f - (num - 1f) * 0.5f * -3f;
-         foreach (Button button3 in list)
+         float buttonX = 159f - buttonCount * 0.5f * 42f - (buttonCount - 1f) * 0.5f * -3f;
+         foreach (Button button3 in visibleButtons)
          {
-            button3.Position = new Sims3.SimIFace.Vector2(num2, button3.Position.y);
+            button3.Position = new Sims3.SimIFace.Vector2(buttonX, button3.Position.y);
             // The step of 39 must stay equal to 42 + (-3), the width and gap used to compute the
             // start, or the row drifts off centre.
-            num2 += 39f;
+            buttonX += 39f;
          }
          // If the selected category's button just got hidden, switch to a default category. For
          // non-humans the CollarBridle check stops SetTypeCategory, which calls back into this
@@ -635,7 +635,7 @@ namespace Sims3.UI.CAS
          }
          // The holder stays hidden when only one category is available, because a single button
          // offers no choice.
-         mCategoryButtonHolder.Visible = (list.Count > 1);
+         mCategoryButtonHolder.Visible = (visibleButtons.Count > 1);
       }
 
       private bool IsValidClothingCategory(Category cat)
@@ -662,15 +662,15 @@ namespace Sims3.UI.CAS
          foreach (ItemGridCellItem item in mClothingTypesGrid.Items)
          {
             CASClothingRow cASClothingRow = (CASClothingRow)item.mWin;
-            System.Collections.Generic.List<Sims3.UI.Store.IFeaturedStoreItem> list = cASClothingRow.ObjectOfInterest as System.Collections.Generic.List<Sims3.UI.Store.IFeaturedStoreItem>;
+            System.Collections.Generic.List<Sims3.UI.Store.IFeaturedStoreItem> storeItems = cASClothingRow.ObjectOfInterest as System.Collections.Generic.List<Sims3.UI.Store.IFeaturedStoreItem>;
             // Stops scanning at the first row that is not a featured-store row.
-            if (list == null)
+            if (storeItems == null)
             {
                break;
             }
-            foreach (Sims3.UI.Store.IFeaturedStoreItem current in list)
+            foreach (Sims3.UI.Store.IFeaturedStoreItem storeItem in storeItems)
             {
-               if (current.InstanceID == instanceID)
+               if (storeItem.InstanceID == instanceID)
                {
                   // Rebuilds the whole category so the store item that failed to be removed shows
                   // again.
@@ -690,18 +690,18 @@ namespace Sims3.UI.CAS
             mStopWatch.Reset();
             return;
          }
-         float num = mStopWatch.GetElapsedTimeFloat();
+         float elapsed = mStopWatch.GetElapsedTimeFloat();
          mStopWatch.Restart();
          // Caps the frame delta at 0.2 s, so a long stall does not make the focused rows jump in
          // one big update step.
-         num = System.Math.Min(num, 0.2f);
+         elapsed = System.Math.Min(elapsed, 0.2f);
          if (mCurrentFocusedRow != null)
          {
-            mCurrentFocusedRow.Update(num);
+            mCurrentFocusedRow.Update(elapsed);
          }
          if (mTempFocusedRow != null)
          {
-            mTempFocusedRow.Update(num);
+            mTempFocusedRow.Update(elapsed);
          }
       }
 
@@ -728,9 +728,9 @@ namespace Sims3.UI.CAS
             bool tag = false;
             ItemGrid clothingTypesGrid = mClothingTypesGrid;
             System.Collections.Generic.List<ItemGridCellItem> items = clothingTypesGrid.Items;
-            foreach (ItemGridCellItem current in items)
+            foreach (ItemGridCellItem cellItem in items)
             {
-               CASClothingRow cASClothingRow2 = (CASClothingRow)current.mWin;
+               CASClothingRow cASClothingRow2 = (CASClothingRow)cellItem.mWin;
                if (cASClothingRow2.HasFilterableContent)
                {
                   tag = true;
@@ -790,9 +790,9 @@ namespace Sims3.UI.CAS
             // that has some.
             if (wornPart.Key == mInvalidCASPart.Key || CompositorUtil.GetNumPatternsInPart(CompositorUtil.GetPatternsFromCASPart(wornPart)) == 0)
             {
-               foreach (Sims3.SimIFace.CAS.BodyTypes current in mAccessoryCategories)
+               foreach (Sims3.SimIFace.CAS.BodyTypes accessoryType in mAccessoryCategories)
                {
-                  wornPart = GetWornPart(current);
+                  wornPart = GetWornPart(accessoryType);
                   if (wornPart.Key != mInvalidCASPart.Key && CompositorUtil.GetNumPatternsInPart(CompositorUtil.GetPatternsFromCASPart(wornPart)) != 0)
                   {
                      break;
@@ -837,11 +837,11 @@ namespace Sims3.UI.CAS
          string designPreset = Responder.Instance.CASModel.GetDesignPreset(wornPart);
          // On success the response is indexed at [0] and [1], so it is expected to hold at least
          // two entries.
-         System.Collections.Generic.List<string> list = CASController.ShareDialogResponse("Clothing Design");
-         if (list != null)
+         System.Collections.Generic.List<string> shareResponse = CASController.ShareDialogResponse("Clothing Design");
+         if (shareResponse != null)
          {
             ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Sharing", new object[0]));
-            if (gSingleton.mCurrentPreset != null && Sims3.SimIFace.ObjectDesigner.ShareDesignPreset(list[0], designPreset, list[1], gSingleton.mCurrentPreset.mPresetId))
+            if (gSingleton.mCurrentPreset != null && Sims3.SimIFace.ObjectDesigner.ShareDesignPreset(shareResponse[0], designPreset, shareResponse[1], gSingleton.mCurrentPreset.mPresetId))
             {
                // On success the progress dialog stays open. Only the failure path closes it here.
                return;
@@ -1009,7 +1009,7 @@ namespace Sims3.UI.CAS
          mClothingTypesGrid.SelectedItem = -1;
          ItemGrid clothingTypesGrid = mClothingTypesGrid;
          System.Collections.Generic.List<ItemGridCellItem> items = clothingTypesGrid.Items;
-         int num = 0;
+         int rowIndex = 0;
          if (mCurrentFocusedRow != null)
          {
             mCurrentFocusedRow.SetArrowGlow(false);
@@ -1017,10 +1017,10 @@ namespace Sims3.UI.CAS
          mCurrentFocusedRow = null;
          // The accessory subtype is captured before the loop, because the loop may overwrite
          // sAccessoriesSelection.
-         int num2 = sAccessoriesSelection;
-         foreach (ItemGridCellItem current in items)
+         int accessorySelection = sAccessoriesSelection;
+         foreach (ItemGridCellItem cellItem in items)
          {
-            CASClothingRow cASClothingRow = current.mWin as CASClothingRow;
+            CASClothingRow cASClothingRow = cellItem.mWin as CASClothingRow;
             if (cASClothingRow != null)
             {
                if (cASClothingRow.SelectedItem != -1)
@@ -1029,13 +1029,13 @@ namespace Sims3.UI.CAS
                   cASClothingRow.PopulateGrid(true);
                   // Focus goes to the first selected row, and is replaced by a later one whose
                   // body type matches the remembered accessory subtype.
-                  if (mCurrentFocusedRow == null || num2 == (int)cASClothingRow.CASPart.BodyType)
+                  if (mCurrentFocusedRow == null || accessorySelection == (int)cASClothingRow.CASPart.BodyType)
                   {
                      if (mCurrentFocusedRow != null)
                      {
                         mCurrentFocusedRow.SetArrowGlow(false);
                      }
-                     mClothingTypesGrid.SelectedItem = num;
+                     mClothingTypesGrid.SelectedItem = rowIndex;
                      mCurrentFocusedRow = cASClothingRow;
                      mCurrentFocusedRow.SetArrowGlow(true);
                      UpdateButtons(cASClothingRow.SelectedType);
@@ -1046,9 +1046,9 @@ namespace Sims3.UI.CAS
                      mCurrentPreset = (cASClothingRow.Selection as CASPartPreset);
                   }
                }
-               // Only rows that are CASClothingRow are counted, so num matches the grid index only
+               // Only rows that are CASClothingRow are counted, so rowIndex matches the grid index only
                // when every item is a row.
-               num++;
+               rowIndex++;
             }
          }
       }
@@ -1122,9 +1122,9 @@ namespace Sims3.UI.CAS
       private void RemoveAllPartsOfType(Sims3.SimIFace.CAS.BodyTypes type)
       {
          System.Collections.Generic.List<Sims3.SimIFace.CAS.CASPart> wornParts = mModel.GetWornParts(type);
-         foreach (Sims3.SimIFace.CAS.CASPart current in wornParts)
+         foreach (Sims3.SimIFace.CAS.CASPart wornPart in wornParts)
          {
-            mModel.RequestRemoveCASPart(current);
+            mModel.RequestRemoveCASPart(wornPart);
          }
       }
 
@@ -1183,48 +1183,48 @@ namespace Sims3.UI.CAS
       private void LoadParts()
       {
          mPartsList.Clear();
-         System.Collections.ArrayList list = null;
+         System.Collections.ArrayList visibleParts = null;
          if (mCurrentPart != Sims3.SimIFace.CAS.BodyTypes.Accessories)
          {
             if (CASController.Singleton.DisableClothingFilter)
             {
                // With the clothing filter off, uint.MaxValue passes every style bit, so parts from
                // all outfit categories are listed.
-               list = mModel.GetVisibleCASParts(mCurrentPart, uint.MaxValue);
+               visibleParts = mModel.GetVisibleCASParts(mCurrentPart, uint.MaxValue);
             }
             else
             {
                // The featured store items go in as a single List entry at the head of mPartsList.
                // AddGridItem turns that entry into one store row.
                mPartsList.Add(Responder.Instance.StoreUI.GetCASFeaturedStoreItems(mCurrentPart, mCurrentStyleCategory, mAgeGenderFlags, false));
-               list = mModel.GetVisibleCASParts(mCurrentPart, (uint)mCurrentStyleCategory);
+               visibleParts = mModel.GetVisibleCASParts(mCurrentPart, (uint)mCurrentStyleCategory);
             }
          }
          else
          {
-            list = new System.Collections.ArrayList();
-            System.Collections.Generic.List<object> list2 = new System.Collections.Generic.List<object>();
+            visibleParts = new System.Collections.ArrayList();
+            System.Collections.Generic.List<object> storeItems = new System.Collections.Generic.List<object>();
             foreach (Sims3.SimIFace.CAS.BodyTypes type in mAccessoryCategories)
             {
-               list2.AddRange(Responder.Instance.StoreUI.GetCASFeaturedStoreItems(type, mCurrentStyleCategory, mAgeGenderFlags, false));
+               storeItems.AddRange(Responder.Instance.StoreUI.GetCASFeaturedStoreItems(type, mCurrentStyleCategory, mAgeGenderFlags, false));
                if (CASController.Singleton.DisableClothingFilter)
                {
-                  list.AddRange(mModel.GetVisibleCASParts(type, uint.MaxValue));
+                  visibleParts.AddRange(mModel.GetVisibleCASParts(type, uint.MaxValue));
                }
                else
                {
-                  list.AddRange(mModel.GetVisibleCASParts(type, (uint)mCurrentStyleCategory));
+                  visibleParts.AddRange(mModel.GetVisibleCASParts(type, (uint)mCurrentStyleCategory));
                }
             }
             // An empty store list is not added, so no empty store row is created for accessories.
-            if (list2.Count > 0)
+            if (storeItems.Count > 0)
             {
-               mPartsList.Add(list2);
+               mPartsList.Add(storeItems);
             }
          }
-         foreach (Sims3.SimIFace.CAS.CASPart current in list)
+         foreach (Sims3.SimIFace.CAS.CASPart part in visibleParts)
          {
-            mPartsList.Add(current);
+            mPartsList.Add(part);
          }
       }
 
@@ -1246,25 +1246,25 @@ namespace Sims3.UI.CAS
             enabled = true;
          }
          mDesignButton.Enabled = enabled;
-         string text;
+         string tooltipId;
          if (enabled)
          {
-            text = "Ui/Caption/CAS/Global:Design";
+            tooltipId = "Ui/Caption/CAS/Global:Design";
          }
          else
          {
-            text = "Ui/Caption/CAS/Clothing:NoCollar";
+            tooltipId = "Ui/Caption/CAS/Clothing:NoCollar";
          }
-         mDesignButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString(text, new object[0]);
+         mDesignButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString(tooltipId, new object[0]);
       }
 
       public void OnRowInItemSelected(CASClothingRow row, Sims3.SimIFace.CAS.BodyTypes bodyType)
       {
          ItemGrid clothingTypesGrid = mClothingTypesGrid;
          System.Collections.Generic.List<ItemGridCellItem> items = clothingTypesGrid.Items;
-         foreach (ItemGridCellItem current in items)
+         foreach (ItemGridCellItem cellItem in items)
          {
-            CASClothingRow cASClothingRow = (CASClothingRow)current.mWin;
+            CASClothingRow cASClothingRow = (CASClothingRow)cellItem.mWin;
             if (cASClothingRow != row)
             {
                // Glasses and earrings exclude each other, so selecting one also clears the
@@ -1280,7 +1280,7 @@ namespace Sims3.UI.CAS
 
       public void SelectItem(Sims3.SimIFace.CAS.CASPart part, CASPartPreset preset)
       {
-         bool flag = false;
+         bool addPart = false;
          if (IsAccessoryType(mCurrentPart))
          {
             if (part.Key == mInvalidCASPart.Key)
@@ -1290,7 +1290,7 @@ namespace Sims3.UI.CAS
             }
             else
             {
-               flag = true;
+               addPart = true;
                sAccessoriesSelection = (int)part.BodyType;
                CASController.Singleton.SetAccessoryCam(part.BodyType, true);
                // Glasses and earrings cannot be worn together. Adding one removes the other,
@@ -1312,7 +1312,7 @@ namespace Sims3.UI.CAS
             // Otherwise a preset is committed to it.
             if (part.Key != GetWornPart(mCurrentPart).Key)
             {
-               flag = true;
+               addPart = true;
             }
          }
          // A preset with a null string does nothing here except become the current preset.
@@ -1321,7 +1321,7 @@ namespace Sims3.UI.CAS
             mCurrentPreset = preset;
             if (preset.mPresetString != null)
             {
-               if (flag)
+               if (addPart)
                {
                   mModel.RequestAddCASPart(part, preset.mPresetString);
                }
@@ -1331,7 +1331,7 @@ namespace Sims3.UI.CAS
                }
             }
          }
-         else if (flag)
+         else if (addPart)
          {
             mModel.RequestAddCASPart(part, false);
             CASSelectionGrid.SetSelectionIndex((uint)part.BodyType);
@@ -1349,9 +1349,9 @@ namespace Sims3.UI.CAS
       {
          ItemGrid clothingTypesGrid = mClothingTypesGrid;
          System.Collections.Generic.List<ItemGridCellItem> items = clothingTypesGrid.Items;
-         foreach (ItemGridCellItem current in items)
+         foreach (ItemGridCellItem cellItem in items)
          {
-            CASClothingRow cASClothingRow = (CASClothingRow)current.mWin;
+            CASClothingRow cASClothingRow = (CASClothingRow)cellItem.mWin;
             // Matches on key only, so the first row for that part wins. Store rows have no CASPart
             // of their own.
             if (cASClothingRow.CASPart.Key == part.Key)
@@ -1497,12 +1497,12 @@ namespace Sims3.UI.CAS
             }
             else
             {
-               System.Collections.Generic.List<object> list = current as System.Collections.Generic.List<object>;
-               if (list != null)
+               System.Collections.Generic.List<object> storeItems = current as System.Collections.Generic.List<object>;
+               if (storeItems != null)
                {
                   Layout layout2 = UIManager.LoadLayout(layoutKey);
                   CASClothingRow cASClothingRow2 = layout2.GetWindowByExportID(1u) as CASClothingRow;
-                  cASClothingRow2.ObjectOfInterest = list;
+                  cASClothingRow2.ObjectOfInterest = storeItems;
                   cASClothingRow2.RowController = this;
                   System.Collections.ArrayList arrayList2 = cASClothingRow2.CreateGridItems(true);
                   mSortButton.Tag = ((bool)mSortButton.Tag | cASClothingRow2.HasFilterableContent);
