@@ -138,18 +138,18 @@ namespace Sims3.UI.Hud
 			// Button windows have consecutive IDs from MenuButton0. Number 12 is MenuButtonReturn.
 			// The template offsets and widths recorded here are the base for every later
 			// SetupButton.
-			for (uint num = 0u; num <= 12u; num++)
+			for (uint buttonIndex = 0u; buttonIndex <= 12u; buttonIndex++)
 			{
-				this.mItemButtons[(int)((UIntPtr)num)] = (base.GetChildByID(2396050960u + num, true) as Window);
-				this.mItemButtons[(int)((UIntPtr)num)].FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnMenuButtonFocusAcquired);
-				this.mItemButtons[(int)((UIntPtr)num)].FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnMenuButtonFocusLost);
-				this.mItemButtons[(int)((UIntPtr)num)].MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnMenuButtonMouseDown);
-				this.mItemButtons[(int)((UIntPtr)num)].MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnMenuButtonMouseUp);
-				this.mButtonOffsets[(int)((UIntPtr)num)] = this.mItemButtons[(int)((UIntPtr)num)].Area.TopLeft;
-				this.mButtonWidths[(int)((UIntPtr)num)] = this.mItemButtons[(int)((UIntPtr)num)].Area.Width;
-				this.mItemText[(int)((UIntPtr)num)] = (this.mItemButtons[(int)((UIntPtr)num)].GetChildByID(1u, false) as Text);
-				this.mItemIcons[(int)((UIntPtr)num)] = (this.mItemButtons[(int)((UIntPtr)num)].GetChildByID(2u, false) as Window);
-				Button button = this.mItemButtons[(int)((UIntPtr)num)].GetChildByID(4u, false) as Button;
+				this.mItemButtons[(int)((UIntPtr)buttonIndex)] = (base.GetChildByID(2396050960u + buttonIndex, true) as Window);
+				this.mItemButtons[(int)((UIntPtr)buttonIndex)].FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnMenuButtonFocusAcquired);
+				this.mItemButtons[(int)((UIntPtr)buttonIndex)].FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnMenuButtonFocusLost);
+				this.mItemButtons[(int)((UIntPtr)buttonIndex)].MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnMenuButtonMouseDown);
+				this.mItemButtons[(int)((UIntPtr)buttonIndex)].MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnMenuButtonMouseUp);
+				this.mButtonOffsets[(int)((UIntPtr)buttonIndex)] = this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area.TopLeft;
+				this.mButtonWidths[(int)((UIntPtr)buttonIndex)] = this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area.Width;
+				this.mItemText[(int)((UIntPtr)buttonIndex)] = (this.mItemButtons[(int)((UIntPtr)buttonIndex)].GetChildByID(1u, false) as Text);
+				this.mItemIcons[(int)((UIntPtr)buttonIndex)] = (this.mItemButtons[(int)((UIntPtr)buttonIndex)].GetChildByID(2u, false) as Window);
+				Button button = this.mItemButtons[(int)((UIntPtr)buttonIndex)].GetChildByID(4u, false) as Button;
 				if (button != null)
 				{
 					button.Click += new UIEventHandler<UIButtonClickEventArgs>(this.OnEllipsisButtonClick);
@@ -157,16 +157,16 @@ namespace Sims3.UI.Hud
 			}
 			// Only slots 0 and 6 have a split piece (child 3). Its events are forwarded to the
 			// parent button so the piece behaves as part of the button.
-			Window window = this.mItemButtons[0].GetChildByID(3u, false) as Window;
-			window.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusAcquired);
-			window.FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusLost);
-			window.MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseDown);
-			window.MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseUp);
-			Window window2 = this.mItemButtons[6].GetChildByID(3u, false) as Window;
-			window2.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusAcquired);
-			window2.FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusLost);
-			window2.MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseDown);
-			window2.MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseUp);
+			Window splitPiece0 = this.mItemButtons[0].GetChildByID(3u, false) as Window;
+			splitPiece0.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusAcquired);
+			splitPiece0.FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusLost);
+			splitPiece0.MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseDown);
+			splitPiece0.MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseUp);
+			Window splitPiece6 = this.mItemButtons[6].GetChildByID(3u, false) as Window;
+			splitPiece6.FocusAcquired += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusAcquired);
+			splitPiece6.FocusLost += new UIEventHandler<UIFocusChangeEventArgs>(this.OnPieMenuSplitPieceFocusLost);
+			splitPiece6.MouseDown += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseDown);
+			splitPiece6.MouseUp += new UIEventHandler<UIMouseEventArgs>(this.OnPieMenuSplitPieceMouseUp);
 			this.mTextWidth = this.mItemText[0].Area.Width;
 			this.mIconWidth = this.mItemIcons[0].Area.Width;
 			this.mObjectPicker = (base.GetChildByID(2396051217u, true) as ObjectPicker);
@@ -189,10 +189,10 @@ namespace Sims3.UI.Hud
 			Text text = base.GetChildByID(2396051221u, true) as Text;
 			// The back button keeps its original margin around its text after the text is sized to
 			// the localized caption.
-			float num2 = this.mObjectPickerBackButton.Area.Width - text.Area.Width;
+			float textMargin = this.mObjectPickerBackButton.Area.Width - text.Area.Width;
 			text.AutoSize(false);
 			Rect area = this.mObjectPickerBackButton.Area;
-			area.Width = text.Area.Width + num2;
+			area.Width = text.Area.Width + textMargin;
 			this.mObjectPickerBackButton.Area = area;
 			this.mObjectPickerPanelInset = (base.GetChildByID(2396051229u, true) as Window);
 			this.mDefaultObjectPickerPanelInsetArea = this.mObjectPickerPanelInset.Area;
@@ -293,9 +293,9 @@ namespace Sims3.UI.Hud
 			{
 				this.mHeadObjectGuid = objId;
 				this.mHeadSceneWindow.Visible = true;
-				float num = 128f;
-				Vector2 topLeft = new Vector2(vector.x - num, vector.y - num);
-				Vector2 bottomRight = new Vector2(vector.x + num, vector.y + num);
+				float halfSize = 128f;
+				Vector2 topLeft = new Vector2(vector.x - halfSize, vector.y - halfSize);
+				Vector2 bottomRight = new Vector2(vector.x + halfSize, vector.y + halfSize);
 				this.mHeadSceneWindow.Area = new Rect(topLeft, bottomRight);
 				this.mHeadSceneWindow.AddObject(this.mHeadObjectGuid);
 				SimHeadUpdater task = new SimHeadUpdater(this.mHeadSceneWindow, vector);
@@ -356,73 +356,73 @@ namespace Sims3.UI.Hud
 						{
 							PieMenu.sPieMenuHitMasks = new UIHitMask[12, 3];
 						}
-						Window window2 = window.GetChildByID(64u, true) as Window;
-						StdDrawable stdDrawable = window2.Drawable as StdDrawable;
+						Window iconWindow = window.GetChildByID(64u, true) as Window;
+						StdDrawable stdDrawable = iconWindow.Drawable as StdDrawable;
 						if (stdDrawable != null)
 						{
 							PieMenu.sIconImages[0] = stdDrawable[DrawableBase.ControlStates.kNormal];
 							PieMenu.sIconImages[1] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 							PieMenu.sIconImages[2] = stdDrawable[DrawableBase.ControlStates.kActive];
 						}
-						window2 = (window.GetChildByID(65u, true) as Window);
-						stdDrawable = (window2.Drawable as StdDrawable);
+						iconWindow = (window.GetChildByID(65u, true) as Window);
+						stdDrawable = (iconWindow.Drawable as StdDrawable);
 						if (stdDrawable != null)
 						{
 							PieMenu.sIconImages[3] = stdDrawable[DrawableBase.ControlStates.kNormal];
 							PieMenu.sIconImages[4] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 							PieMenu.sIconImages[5] = stdDrawable[DrawableBase.ControlStates.kActive];
 						}
-						window2 = (window.GetChildByID(66u, true) as Window);
-						stdDrawable = (window2.Drawable as StdDrawable);
+						iconWindow = (window.GetChildByID(66u, true) as Window);
+						stdDrawable = (iconWindow.Drawable as StdDrawable);
 						if (stdDrawable != null)
 						{
 							PieMenu.sIconImages[6] = stdDrawable[DrawableBase.ControlStates.kNormal];
 							PieMenu.sIconImages[7] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 							PieMenu.sIconImages[8] = stdDrawable[DrawableBase.ControlStates.kActive];
 						}
-						window2 = (window.GetChildByID(83u, true) as Window);
-						stdDrawable = (window2.Drawable as StdDrawable);
+						iconWindow = (window.GetChildByID(83u, true) as Window);
+						stdDrawable = (iconWindow.Drawable as StdDrawable);
 						if (stdDrawable != null)
 						{
 							PieMenu.sIconImages[9] = stdDrawable[DrawableBase.ControlStates.kNormal];
 							PieMenu.sIconImages[10] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 							PieMenu.sIconImages[11] = stdDrawable[DrawableBase.ControlStates.kActive];
 						}
-						Window window3 = window.GetChildByID(2u, true) as Window;
-						stdDrawable = (window3.Drawable as StdDrawable);
+						Window imageWindow = window.GetChildByID(2u, true) as Window;
+						stdDrawable = (imageWindow.Drawable as StdDrawable);
 						PieMenu.sPieMenuBGImages[0, 0] = stdDrawable[DrawableBase.ControlStates.kNormal];
 						PieMenu.sPieMenuBGImages[0, 1] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 						PieMenu.sPieMenuBGImages[0, 2] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 						PieMenu.sPieMenuBGImages[0, 3] = stdDrawable[DrawableBase.ControlStates.kActive];
 						PieMenu.sPieMenuHitMasks[0, 0] = stdDrawable.HitMask;
-						window3 = (window3.GetChildByID(82u, true) as Window);
-						stdDrawable = (window3.Drawable as StdDrawable);
+						imageWindow = (imageWindow.GetChildByID(82u, true) as Window);
+						stdDrawable = (imageWindow.Drawable as StdDrawable);
 						PieMenu.sPieMenuBGImages[12, 0] = stdDrawable[DrawableBase.ControlStates.kNormal];
 						PieMenu.sPieMenuBGImages[12, 1] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 						PieMenu.sPieMenuBGImages[12, 2] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 						PieMenu.sPieMenuBGImages[12, 3] = stdDrawable[DrawableBase.ControlStates.kActive];
-						window3 = (window.GetChildByID(17u, true) as Window);
-						stdDrawable = (window3.Drawable as StdDrawable);
+						imageWindow = (window.GetChildByID(17u, true) as Window);
+						stdDrawable = (imageWindow.Drawable as StdDrawable);
 						PieMenu.sPieMenuBGImages[0, 4] = stdDrawable[DrawableBase.ControlStates.kNormal];
 						PieMenu.sPieMenuBGImages[0, 5] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 						PieMenu.sPieMenuBGImages[0, 6] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 						PieMenu.sPieMenuBGImages[0, 7] = stdDrawable[DrawableBase.ControlStates.kActive];
 						PieMenu.sPieMenuHitMasks[0, 1] = stdDrawable.HitMask;
-						window3 = (window3.GetChildByID(82u, true) as Window);
-						stdDrawable = (window3.Drawable as StdDrawable);
+						imageWindow = (imageWindow.GetChildByID(82u, true) as Window);
+						stdDrawable = (imageWindow.Drawable as StdDrawable);
 						PieMenu.sPieMenuBGImages[12, 4] = stdDrawable[DrawableBase.ControlStates.kNormal];
 						PieMenu.sPieMenuBGImages[12, 5] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 						PieMenu.sPieMenuBGImages[12, 6] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 						PieMenu.sPieMenuBGImages[12, 7] = stdDrawable[DrawableBase.ControlStates.kActive];
-						window3 = (window.GetChildByID(67u, true) as Window);
-						stdDrawable = (window3.Drawable as StdDrawable);
+						imageWindow = (window.GetChildByID(67u, true) as Window);
+						stdDrawable = (imageWindow.Drawable as StdDrawable);
 						PieMenu.sPieMenuBGImages[0, 8] = stdDrawable[DrawableBase.ControlStates.kNormal];
 						PieMenu.sPieMenuBGImages[0, 9] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 						PieMenu.sPieMenuBGImages[0, 10] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 						PieMenu.sPieMenuBGImages[0, 11] = stdDrawable[DrawableBase.ControlStates.kActive];
 						PieMenu.sPieMenuHitMasks[0, 2] = stdDrawable.HitMask;
-						window3 = (window3.GetChildByID(82u, true) as Window);
-						stdDrawable = (window3.Drawable as StdDrawable);
+						imageWindow = (imageWindow.GetChildByID(82u, true) as Window);
+						stdDrawable = (imageWindow.Drawable as StdDrawable);
 						PieMenu.sPieMenuBGImages[12, 8] = stdDrawable[DrawableBase.ControlStates.kNormal];
 						PieMenu.sPieMenuBGImages[12, 9] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 						PieMenu.sPieMenuBGImages[12, 10] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
@@ -430,51 +430,51 @@ namespace Sims3.UI.Hud
 						// Slot i reads reference IDs 2+i, 17+i and 67+i for its plain, split and
 						// opportunity artwork. Slot 0 was filled above together with its split
 						// piece.
-						for (uint num = 1u; num < 12u; num++)
+						for (uint slot = 1u; slot < 12u; slot++)
 						{
-							window3 = (window.GetChildByID(2u + num, true) as Window);
-							stdDrawable = (window3.Drawable as StdDrawable);
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 0] = stdDrawable[DrawableBase.ControlStates.kNormal];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 1] = stdDrawable[DrawableBase.ControlStates.kDisabled];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 2] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 3] = stdDrawable[DrawableBase.ControlStates.kActive];
-							PieMenu.sPieMenuHitMasks[(int)((UIntPtr)num), 0] = stdDrawable.HitMask;
-							if (num == 6u)
+							imageWindow = (window.GetChildByID(2u + slot, true) as Window);
+							stdDrawable = (imageWindow.Drawable as StdDrawable);
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 0] = stdDrawable[DrawableBase.ControlStates.kNormal];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 1] = stdDrawable[DrawableBase.ControlStates.kDisabled];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 2] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 3] = stdDrawable[DrawableBase.ControlStates.kActive];
+							PieMenu.sPieMenuHitMasks[(int)((UIntPtr)slot), 0] = stdDrawable.HitMask;
+							if (slot == 6u)
 							{
-								window3 = (window3.GetChildByID(82u, false) as Window);
-								stdDrawable = (window3.Drawable as StdDrawable);
+								imageWindow = (imageWindow.GetChildByID(82u, false) as Window);
+								stdDrawable = (imageWindow.Drawable as StdDrawable);
 								PieMenu.sPieMenuBGImages[13, 0] = stdDrawable[DrawableBase.ControlStates.kNormal];
 								PieMenu.sPieMenuBGImages[13, 1] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 								PieMenu.sPieMenuBGImages[13, 2] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 								PieMenu.sPieMenuBGImages[13, 3] = stdDrawable[DrawableBase.ControlStates.kActive];
 							}
-							window3 = (window.GetChildByID(17u + num, true) as Window);
-							stdDrawable = (window3.Drawable as StdDrawable);
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 4] = stdDrawable[DrawableBase.ControlStates.kNormal];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 5] = stdDrawable[DrawableBase.ControlStates.kDisabled];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 6] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 7] = stdDrawable[DrawableBase.ControlStates.kActive];
-							PieMenu.sPieMenuHitMasks[(int)((UIntPtr)num), 1] = stdDrawable.HitMask;
-							if (num == 6u)
+							imageWindow = (window.GetChildByID(17u + slot, true) as Window);
+							stdDrawable = (imageWindow.Drawable as StdDrawable);
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 4] = stdDrawable[DrawableBase.ControlStates.kNormal];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 5] = stdDrawable[DrawableBase.ControlStates.kDisabled];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 6] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 7] = stdDrawable[DrawableBase.ControlStates.kActive];
+							PieMenu.sPieMenuHitMasks[(int)((UIntPtr)slot), 1] = stdDrawable.HitMask;
+							if (slot == 6u)
 							{
-								window3 = (window3.GetChildByID(82u, false) as Window);
-								stdDrawable = (window3.Drawable as StdDrawable);
+								imageWindow = (imageWindow.GetChildByID(82u, false) as Window);
+								stdDrawable = (imageWindow.Drawable as StdDrawable);
 								PieMenu.sPieMenuBGImages[13, 4] = stdDrawable[DrawableBase.ControlStates.kNormal];
 								PieMenu.sPieMenuBGImages[13, 5] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 								PieMenu.sPieMenuBGImages[13, 6] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
 								PieMenu.sPieMenuBGImages[13, 7] = stdDrawable[DrawableBase.ControlStates.kActive];
 							}
-							window3 = (window.GetChildByID(67u + num, true) as Window);
-							stdDrawable = (window3.Drawable as StdDrawable);
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 8] = stdDrawable[DrawableBase.ControlStates.kNormal];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 9] = stdDrawable[DrawableBase.ControlStates.kDisabled];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 10] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
-							PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 11] = stdDrawable[DrawableBase.ControlStates.kActive];
-							PieMenu.sPieMenuHitMasks[(int)((UIntPtr)num), 2] = stdDrawable.HitMask;
-							if (num == 6u)
+							imageWindow = (window.GetChildByID(67u + slot, true) as Window);
+							stdDrawable = (imageWindow.Drawable as StdDrawable);
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 8] = stdDrawable[DrawableBase.ControlStates.kNormal];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 9] = stdDrawable[DrawableBase.ControlStates.kDisabled];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 10] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
+							PieMenu.sPieMenuBGImages[(int)((UIntPtr)slot), 11] = stdDrawable[DrawableBase.ControlStates.kActive];
+							PieMenu.sPieMenuHitMasks[(int)((UIntPtr)slot), 2] = stdDrawable.HitMask;
+							if (slot == 6u)
 							{
-								window3 = (window3.GetChildByID(82u, true) as Window);
-								stdDrawable = (window3.Drawable as StdDrawable);
+								imageWindow = (imageWindow.GetChildByID(82u, true) as Window);
+								stdDrawable = (imageWindow.Drawable as StdDrawable);
 								PieMenu.sPieMenuBGImages[13, 8] = stdDrawable[DrawableBase.ControlStates.kNormal];
 								PieMenu.sPieMenuBGImages[13, 9] = stdDrawable[DrawableBase.ControlStates.kDisabled];
 								PieMenu.sPieMenuBGImages[13, 10] = stdDrawable[DrawableBase.ControlStates.kHighlighted];
@@ -557,15 +557,15 @@ namespace Sims3.UI.Hud
 		{
 			// The slot number is the ID offset from MenuButton0. Ids outside 0–12 leave no
 			// selection.
-			int num = (int)(sender.ID - 2396050960u);
-			if (num != this.mCurrentButtonSelected)
+			int slot = (int)(sender.ID - 2396050960u);
+			if (slot != this.mCurrentButtonSelected)
 			{
 				if (this.mCurrentButtonSelected >= 0)
 				{
 					this.MenuButtonFocusChange(this.mItemButtons[this.mCurrentButtonSelected], false);
 					this.mCurrentButtonSelected = -1;
 				}
-				this.mCurrentButtonSelected = num;
+				this.mCurrentButtonSelected = slot;
 				if (this.mCurrentButtonSelected >= 0 && this.mCurrentButtonSelected <= 12)
 				{
 					this.MenuButtonFocusChange(sender, true);
@@ -710,11 +710,11 @@ namespace Sims3.UI.Hud
 				this.mPickingSender = sender;
 				if (menuItem.mTitleDelegate != null)
 				{
-					string text = string.Empty;
-					string text2 = string.Empty;
-					menuItem.mTitleDelegate(null, ref text, ref text2);
-					this.mObjectPickerText.Caption = text;
-					this.mObjectPickerText.TooltipText = text2;
+					string title = string.Empty;
+					string tooltip = string.Empty;
+					menuItem.mTitleDelegate(null, ref title, ref tooltip);
+					this.mObjectPickerText.Caption = title;
+					this.mObjectPickerText.TooltipText = tooltip;
 				}
 				else
 				{
@@ -745,13 +745,13 @@ namespace Sims3.UI.Hud
 				// plus 4. The button starts disabled until a row is selected.
 				if (this.mPickingItem.mNumSelectableRows != 1)
 				{
-					float num = (float)this.mPickerButton.Area.Height + 4f;
-					area.Height += num;
+					float buttonRowHeight = (float)this.mPickerButton.Area.Height + 4f;
+					area.Height += buttonRowHeight;
 					Rect area2 = this.mObjectPickerBackgroundWin.Area;
-					area2.Height -= num;
+					area2.Height -= buttonRowHeight;
 					this.mObjectPickerBackgroundWin.Area = area2;
 					area2 = this.mObjectPickerOutlineWin.Area;
-					area2.Height -= num;
+					area2.Height -= buttonRowHeight;
 					this.mObjectPickerOutlineWin.Area = area2;
 					this.mPickerButton.Visible = true;
 					this.mPickerButton.Enabled = false;
@@ -764,11 +764,11 @@ namespace Sims3.UI.Hud
 				// background and outline move down by it.
 				if (this.mPickingItem.mListObjs.Count > 1)
 				{
-					float num2 = (float)this.mObjectPicker.TabArea.Height;
-					area.Height += num2;
-					this.mObjectPicker.Position = new Vector2(this.mObjectPicker.Area.TopLeft.x, (float)Math.Round((double)(this.mObjectPicker.Area.TopLeft.y + num2)));
-					this.mObjectPickerBackgroundWin.Area = new Rect(this.mObjectPickerBackgroundWin.Area.TopLeft.x, this.mObjectPickerBackgroundWin.Area.TopLeft.y + num2, this.mObjectPickerBackgroundWin.Area.BottomRight.x, this.mObjectPickerBackgroundWin.Area.BottomRight.y);
-					this.mObjectPickerOutlineWin.Area = new Rect(this.mObjectPickerOutlineWin.Area.TopLeft.x, this.mObjectPickerOutlineWin.Area.TopLeft.y + num2, this.mObjectPickerOutlineWin.Area.BottomRight.x, this.mObjectPickerOutlineWin.Area.BottomRight.y);
+					float tabHeight = (float)this.mObjectPicker.TabArea.Height;
+					area.Height += tabHeight;
+					this.mObjectPicker.Position = new Vector2(this.mObjectPicker.Area.TopLeft.x, (float)Math.Round((double)(this.mObjectPicker.Area.TopLeft.y + tabHeight)));
+					this.mObjectPickerBackgroundWin.Area = new Rect(this.mObjectPickerBackgroundWin.Area.TopLeft.x, this.mObjectPickerBackgroundWin.Area.TopLeft.y + tabHeight, this.mObjectPickerBackgroundWin.Area.BottomRight.x, this.mObjectPickerBackgroundWin.Area.BottomRight.y);
+					this.mObjectPickerOutlineWin.Area = new Rect(this.mObjectPickerOutlineWin.Area.TopLeft.x, this.mObjectPickerOutlineWin.Area.TopLeft.y + tabHeight, this.mObjectPickerOutlineWin.Area.BottomRight.x, this.mObjectPickerOutlineWin.Area.BottomRight.y);
 				}
 				this.mObjectPickerPanel.Area = area;
 				// The panel goes next to the sender's left, right or centre hotspot, whichever the
@@ -811,31 +811,31 @@ namespace Sims3.UI.Hud
 				}
 				Rect area3 = this.mObjectPickerPanel.Area;
 				Rect area4 = UIManager.GetMainWindow().Area;
-				float num3 = 0f;
-				float num4 = 0f;
+				float shiftX = 0f;
+				float shiftY = 0f;
 				if (area3.TopLeft.x < area4.TopLeft.x)
 				{
-					num3 = area4.TopLeft.x - area3.TopLeft.x;
+					shiftX = area4.TopLeft.x - area3.TopLeft.x;
 				}
 				else if (area3.BottomRight.x > area4.BottomRight.x)
 				{
-					num3 = area4.BottomRight.x - area3.BottomRight.x;
+					shiftX = area4.BottomRight.x - area3.BottomRight.x;
 				}
 				if (area3.TopLeft.y < area4.TopLeft.y)
 				{
-					num4 = area4.TopLeft.y - area3.TopLeft.y;
+					shiftY = area4.TopLeft.y - area3.TopLeft.y;
 				}
 				else if (area3.BottomRight.y > area4.BottomRight.y)
 				{
-					num4 = area4.BottomRight.y - area3.BottomRight.y;
+					shiftY = area4.BottomRight.y - area3.BottomRight.y;
 				}
 				// After keeping the panel on screen, the cursor moves to the back button so that
 				// it stays next to the panel.
-				if (num3 != 0f || num4 != 0f)
+				if (shiftX != 0f || shiftY != 0f)
 				{
 					Vector2 position2 = this.mObjectPickerPanel.Position;
-					position2.x += num3;
-					position2.y += num4;
+					position2.x += shiftX;
+					position2.y += shiftY;
 					this.mObjectPickerPanel.Position = position2;
 					Vector2 cursorPosition = this.mObjectPickerBackButton.WindowToScreen(new Vector2(0f, 0f));
 					cursorPosition.x += this.mObjectPickerBackButton.Area.Width / 2f;
@@ -858,42 +858,42 @@ namespace Sims3.UI.Hud
 			Audio.StartSound("ui_tertiary_button");
 			if (this.mPickingItem != null && this.mPickingItem.mTitleDelegate != null)
 			{
-				string text = this.mObjectPickerText.Caption;
-				string text2 = this.mObjectPickerText.TooltipText;
-				this.mPickingItem.mTitleDelegate(selectedRows, ref text, ref text2);
-				this.mObjectPickerText.Caption = text;
-				this.mObjectPickerText.TooltipText = text2;
+				string title = this.mObjectPickerText.Caption;
+				string tooltip = this.mObjectPickerText.TooltipText;
+				this.mPickingItem.mTitleDelegate(selectedRows, ref title, ref tooltip);
+				this.mObjectPickerText.Caption = title;
+				this.mObjectPickerText.TooltipText = tooltip;
 			}
-			bool flag = selectedRows != null && selectedRows.Count > 0;
+			bool anySelected = selectedRows != null && selectedRows.Count > 0;
 			if (this.mPickingItem.mPickerTestDelegate != null)
 			{
-				List<object> list = new List<object>();
+				List<object> selectedItems = new List<object>();
 				if (selectedRows != null)
 				{
 					using (List<ObjectPicker.RowInfo>.Enumerator enumerator = selectedRows.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
-							ObjectPicker.RowInfo current = enumerator.Current;
-							list.Add(current.Item);
+							ObjectPicker.RowInfo row = enumerator.Current;
+							selectedItems.Add(row.Item);
 						}
 					}
 				}
 				GreyedOutTooltipCallback toolTipCallback = null;
-				if (!this.mPickingItem.mPickerTestDelegate(list, ref toolTipCallback))
+				if (!this.mPickingItem.mPickerTestDelegate(selectedItems, ref toolTipCallback))
 				{
 					this.mPickerButton.Enabled = false;
 					this.mPickerButton.TooltipText = ((toolTipCallback == null) ? null : toolTipCallback());
 				}
 				else
 				{
-					this.mPickerButton.Enabled = flag;
+					this.mPickerButton.Enabled = anySelected;
 					this.mPickerButton.TooltipText = this.mPickerButtonDefaultTooltipText;
 				}
 			}
 			else
 			{
-				this.mPickerButton.Enabled = flag;
+				this.mPickerButton.Enabled = anySelected;
 				this.mPickerButton.TooltipText = this.mPickerButtonDefaultTooltipText;
 			}
 		}
@@ -1000,10 +1000,10 @@ namespace Sims3.UI.Hud
 					bool returnButtonVisible = false;
 					if (--this.mReturnButtonStackPtr >= 0)
 					{
-						MenuItem[] array = this.mReturnButtonStack;
-						int num;
-						this.mReturnButtonStackPtr = (num = this.mReturnButtonStackPtr) - 1;
-						this.SetupReturnButton(array[num], vector);
+						MenuItem[] returnButtonStack = this.mReturnButtonStack;
+						int returnButtonIndex;
+						this.mReturnButtonStackPtr = (returnButtonIndex = this.mReturnButtonStackPtr) - 1;
+						this.SetupReturnButton(returnButtonStack[returnButtonIndex], vector);
 						returnButtonVisible = true;
 					}
 					this.SetupPieMenuButtons(this.mCurrent, vector, returnButtonVisible);
@@ -1044,10 +1044,10 @@ namespace Sims3.UI.Hud
 						{
 							bool returnButtonVisible = this.mItemButtons[12].Visible;
 							MenuItem menu = this.mCurrent;
-							Vector2[] array2 = this.mPositionStack;
-							int num2;
-							this.mPositionStackPtr = (num2 = this.mPositionStackPtr) - 1;
-							this.SetupPieMenuButtons(menu, array2[num2], returnButtonVisible);
+							Vector2[] positionStack = this.mPositionStack;
+							int positionIndex;
+							this.mPositionStackPtr = (positionIndex = this.mPositionStackPtr) - 1;
+							this.SetupPieMenuButtons(menu, positionStack[positionIndex], returnButtonVisible);
 							return;
 						}
 						// A submenu opens at the cursor, with its parent shown as the return
@@ -1107,25 +1107,25 @@ namespace Sims3.UI.Hud
 		/// </summary>
 		private MenuItem ValidateMenuStructure(MenuItem menu)
 		{
-			uint num = (uint)menu.ChildCount;
-			if (num <= 12u)
+			uint childCount = (uint)menu.ChildCount;
+			if (childCount <= 12u)
 			{
 				return menu;
 			}
-			uint num2 = num;
-			int num3 = 1;
+			uint remaining = childCount;
+			int pageCount = 1;
 			// Counts pages of 11 items each. For 25 children the loop runs 25 → 14 → 3, giving 3
 			// pages.
-			while (num2 > 11u)
+			while (remaining > 11u)
 			{
-				num2 -= 11u;
-				num3++;
+				remaining -= 11u;
+				pageCount++;
 			}
-			MenuItem[] array = new MenuItem[num3];
-			array[num3 - 1] = menu;
-			num2 = num;
-			int num4 = 0;
-			for (int i = 0; i < num3; i++)
+			MenuItem[] pages = new MenuItem[pageCount];
+			pages[pageCount - 1] = menu;
+			remaining = childCount;
+			int childIndex = 0;
+			for (int i = 0; i < pageCount; i++)
 			{
 				MenuItem menuItem = new MenuItem();
 				ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
@@ -1135,25 +1135,25 @@ namespace Sims3.UI.Hud
 				menuItem.mName = localizationModel.LocalizeString("Gameplay/Socializing:More", new object[0]);
 				menuItem.mStyle = MenuItem.Style.More;
 				menuItem.mTree = this.mTree;
-				array[i] = menuItem;
-				uint num5 = Math.Min(num2, 11u);
-				for (int j = 0; j < (int)num5; j++)
+				pages[i] = menuItem;
+				uint pageSize = Math.Min(remaining, 11u);
+				for (int j = 0; j < (int)pageSize; j++)
 				{
 					// Children are moved in order across the pages, so the original order is kept
 					// across pages.
-					menuItem.AddChild(menu[num4++]);
+					menuItem.AddChild(menu[childIndex++]);
 				}
-				num2 -= num5;
+				remaining -= pageSize;
 			}
 			// Each page's "More" item is pushed onto that page's children, so it is added after
 			// the real items on that page.
-			for (int k = 1; k < num3; k++)
+			for (int k = 1; k < pageCount; k++)
 			{
-				array[k - 1].PushChild(array[k]);
+				pages[k - 1].PushChild(pages[k]);
 			}
 			// Closes the loop: the "More" item on the last page returns to the first page.
-			array[num3 - 1].PushChild(array[0]);
-			return array[0];
+			pages[pageCount - 1].PushChild(pages[0]);
+			return pages[0];
 		}
 		/// <summary>
 		/// Lays out the children of menu around origin, shifts the whole ring back inside the main
@@ -1162,95 +1162,95 @@ namespace Sims3.UI.Hud
 		/// </summary>
 		private void SetupPieMenuButtons(MenuItem menu, Vector2 origin, bool returnButtonVisible)
 		{
-			int num = (int)(menu.ChildCount);
+			int childCount = (int)(menu.ChildCount);
 			// The return button, slot 12, is left untouched when it should stay visible. Otherwise
 			// all 13 buttons are cleared.
-			int num2 = returnButtonVisible ? 12 : 13;
-			for (int i = 0; i < num2; i++)
+			int buttonsToClear = returnButtonVisible ? 12 : 13;
+			for (int i = 0; i < buttonsToClear; i++)
 			{
 				this.mItemButtons[i].Visible = false;
 				this.mItemButtons[i].Tag = null;
 			}
 			this.mObjectPickerPanel.Visible = false;
 			this.mPieMenuContainer.Visible = true;
-			Vector2[] array = new Vector2[(int)((UIntPtr)num)];
-			this.ComputeRadialLocations(ref array, (uint)num);
-			this.DetermineButtonIndices(ref array, (uint)num);
-			this.mButtonCount = (uint)num;
+			Vector2[] locations = new Vector2[(int)((UIntPtr)childCount)];
+			this.ComputeRadialLocations(ref locations, (uint)childCount);
+			this.DetermineButtonIndices(ref locations, (uint)childCount);
+			this.mButtonCount = (uint)childCount;
 			// Starts as an inverted, empty rectangle, so the first union takes the first button's
 			// rectangle as it is.
 			Rect rect = new Rect(3.40282347E+38f, 3.40282347E+38f, -3.40282347E+38f, -3.40282347E+38f);
-			uint num3 = 0u;
+			uint locationIndex = 0u;
 			// The first child takes location 0. Later children are assigned from the last location
 			// backwards, so the items after the first run the other way round the ring.
-			foreach (MenuItem current in menu)
+			foreach (MenuItem child in menu)
 			{
-				if (num3 == 0u)
+				if (locationIndex == 0u)
 				{
-					Rect other = this.SetupButton(current, this.mButtonIndices[(int)((UIntPtr)num3)], origin, array[(int)((UIntPtr)num3)]);
+					Rect other = this.SetupButton(child, this.mButtonIndices[(int)((UIntPtr)locationIndex)], origin, locations[(int)((UIntPtr)locationIndex)]);
 					rect = Rect.Union(rect, other);
-					num3 = this.mButtonCount - 1u;
+					locationIndex = this.mButtonCount - 1u;
 				}
 				else
 				{
-					Rect other2 = this.SetupButton(current, this.mButtonIndices[(int)((UIntPtr)num3)], origin, array[(int)((UIntPtr)num3)]);
+					Rect other2 = this.SetupButton(child, this.mButtonIndices[(int)((UIntPtr)locationIndex)], origin, locations[(int)((UIntPtr)locationIndex)]);
 					rect = Rect.Union(rect, other2);
-					num3 -= 1u;
+					locationIndex -= 1u;
 				}
 			}
 			// Offsets that move the ring's bounding box back on screen. Only one side per axis is
 			// corrected, so a ring larger than the window stays past its bottom or right edge.
-			float num4 = 0f;
-			float num5 = 0f;
+			float shiftX = 0f;
+			float shiftY = 0f;
 			Rect area = UIManager.GetMainWindow().Area;
 			if (rect.TopLeft.x < area.TopLeft.x)
 			{
-				num4 = area.TopLeft.x - rect.TopLeft.x;
+				shiftX = area.TopLeft.x - rect.TopLeft.x;
 			}
 			else if (rect.BottomRight.x > area.BottomRight.x)
 			{
-				num4 = area.BottomRight.x - rect.BottomRight.x;
+				shiftX = area.BottomRight.x - rect.BottomRight.x;
 			}
 			if (rect.TopLeft.y < area.TopLeft.y)
 			{
-				num5 = area.TopLeft.y - rect.TopLeft.y;
+				shiftY = area.TopLeft.y - rect.TopLeft.y;
 			}
 			else if (rect.BottomRight.y > area.BottomRight.y)
 			{
-				num5 = area.BottomRight.y - rect.BottomRight.y;
+				shiftY = area.BottomRight.y - rect.BottomRight.y;
 			}
 			// The centre is stored after the shift. GetButtonIndex and nested menus measure from
 			// this stored point, not from the requested origin.
-			this.mPositionStack[++this.mPositionStackPtr] = origin + new Vector2(num4, num5);
+			this.mPositionStack[++this.mPositionStackPtr] = origin + new Vector2(shiftX, shiftY);
 			// The hit mask covers the buttons' bounding box padded by the mask's original size
 			// from the layout, so moves slightly outside the buttons still reach OnMouseMove.
 			Rect rect2 = new Rect(rect.TopLeft - this.mPieMenuHitMaskPadding, rect.BottomRight + this.mPieMenuHitMaskPadding);
-			rect2 = Rect.Offset(rect2, num4, num5);
+			rect2 = Rect.Offset(rect2, shiftX, shiftY);
 			this.mPieMenuHitMask.Area = rect2;
-			if (num4 != 0f || num5 != 0f)
+			if (shiftX != 0f || shiftY != 0f)
 			{
-				num3 = 0u;
-				while ((ulong)num3 < (ulong)((long)num))
+				locationIndex = 0u;
+				while ((ulong)locationIndex < (ulong)((long)childCount))
 				{
-					uint num6 = this.mButtonIndices[(int)((UIntPtr)num3)];
-					Rect rect3 = Rect.Offset(this.mItemButtons[(int)((UIntPtr)num6)].Area, num4, num5);
-					this.mItemButtons[(int)((UIntPtr)num6)].Area = rect3;
-					num3 += 1u;
+					uint buttonIndex = this.mButtonIndices[(int)((UIntPtr)locationIndex)];
+					Rect rect3 = Rect.Offset(this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area, shiftX, shiftY);
+					this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area = rect3;
+					locationIndex += 1u;
 				}
-				Rect rect4 = Rect.Offset(this.mItemButtons[12].Area, num4, num5);
+				Rect rect4 = Rect.Offset(this.mItemButtons[12].Area, shiftX, shiftY);
 				this.mItemButtons[12].Area = rect4;
 				// The cursor follows the shifted centre so that the buttons stay in the same
 				// direction from the cursor after a clamp.
 				UIManager.SetCursorPosition(this.mItemButtons[12].Parent.WindowToScreen(this.mPositionStack[this.mPositionStackPtr]));
 			}
-			num3 = 0u;
+			locationIndex = 0u;
 			// Buttons are made visible only after all moves are done, so a button is never shown
 			// at its unclamped position.
-			while ((ulong)num3 < (ulong)((long)num))
+			while ((ulong)locationIndex < (ulong)((long)childCount))
 			{
-				uint num7 = this.mButtonIndices[(int)((UIntPtr)num3)];
-				this.mItemButtons[(int)((UIntPtr)num7)].Visible = true;
-				num3 += 1u;
+				uint buttonIndex = this.mButtonIndices[(int)((UIntPtr)locationIndex)];
+				this.mItemButtons[(int)((UIntPtr)buttonIndex)].Visible = true;
+				locationIndex += 1u;
 			}
 		}
 		private void SetupReturnButton(MenuItem item, Vector2 origin)
@@ -1353,12 +1353,12 @@ namespace Sims3.UI.Hud
 				stdDrawable.HitMask = PieMenu.sPieMenuHitMasks[(int)((UIntPtr)index), 1];
 				if (window != null)
 				{
-					uint num = (index == 0u) ? 12u : 13u;
+					uint splitRow = (index == 0u) ? 12u : 13u;
 					stdDrawable = (window.Drawable as StdDrawable);
-					stdDrawable[DrawableBase.ControlStates.kNormal] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 4];
-					stdDrawable[DrawableBase.ControlStates.kDisabled] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 5];
-					stdDrawable[DrawableBase.ControlStates.kHighlighted] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 6];
-					stdDrawable[DrawableBase.ControlStates.kActive] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num), 7];
+					stdDrawable[DrawableBase.ControlStates.kNormal] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 4];
+					stdDrawable[DrawableBase.ControlStates.kDisabled] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 5];
+					stdDrawable[DrawableBase.ControlStates.kHighlighted] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 6];
+					stdDrawable[DrawableBase.ControlStates.kActive] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 7];
 				}
 				// The ellipsis button is shown only on split items; it is the path into a split
 				// item's children.
@@ -1375,12 +1375,12 @@ namespace Sims3.UI.Hud
 					stdDrawable.HitMask = PieMenu.sPieMenuHitMasks[(int)((UIntPtr)index), 0];
 					if (window != null)
 					{
-						uint num2 = (index == 0u) ? 12u : 13u;
+						uint splitRow = (index == 0u) ? 12u : 13u;
 						stdDrawable = (window.Drawable as StdDrawable);
-						stdDrawable[DrawableBase.ControlStates.kNormal] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num2), 0];
-						stdDrawable[DrawableBase.ControlStates.kDisabled] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num2), 1];
-						stdDrawable[DrawableBase.ControlStates.kHighlighted] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num2), 2];
-						stdDrawable[DrawableBase.ControlStates.kActive] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num2), 3];
+						stdDrawable[DrawableBase.ControlStates.kNormal] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 0];
+						stdDrawable[DrawableBase.ControlStates.kDisabled] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 1];
+						stdDrawable[DrawableBase.ControlStates.kHighlighted] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 2];
+						stdDrawable[DrawableBase.ControlStates.kActive] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 3];
 					}
 					button2.Visible = false;
 				}
@@ -1393,12 +1393,12 @@ namespace Sims3.UI.Hud
 					stdDrawable.HitMask = PieMenu.sPieMenuHitMasks[(int)((UIntPtr)index), 2];
 					if (window != null)
 					{
-						uint num3 = (index == 0u) ? 12u : 13u;
+						uint splitRow = (index == 0u) ? 12u : 13u;
 						stdDrawable = (window.Drawable as StdDrawable);
-						stdDrawable[DrawableBase.ControlStates.kNormal] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num3), 8];
-						stdDrawable[DrawableBase.ControlStates.kDisabled] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num3), 9];
-						stdDrawable[DrawableBase.ControlStates.kHighlighted] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num3), 10];
-						stdDrawable[DrawableBase.ControlStates.kActive] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)num3), 11];
+						stdDrawable[DrawableBase.ControlStates.kNormal] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 8];
+						stdDrawable[DrawableBase.ControlStates.kDisabled] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 9];
+						stdDrawable[DrawableBase.ControlStates.kHighlighted] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 10];
+						stdDrawable[DrawableBase.ControlStates.kActive] = PieMenu.sPieMenuBGImages[(int)((UIntPtr)splitRow), 11];
 					}
 					button2.Visible = false;
 				}
@@ -1416,7 +1416,7 @@ namespace Sims3.UI.Hud
 		{
 			Window window = this.mItemButtons[(int)((UIntPtr)index)];
 			Text text = this.mItemText[(int)((UIntPtr)index)];
-			Window window2 = this.mItemIcons[(int)((UIntPtr)index)];
+			Window icon = this.mItemIcons[(int)((UIntPtr)index)];
 			text.Caption = item.mName;
 			Rect area = text.Area;
 			// The text is sized to its caption only to measure it. Its layout area is then put
@@ -1438,10 +1438,10 @@ namespace Sims3.UI.Hud
 				window.DrawState |= 1u;
 				if (index == 0u || index == 6u)
 				{
-					Window window3 = window.GetChildByID(3u, false) as Window;
-					if (window3 != null)
+					Window splitPiece = window.GetChildByID(3u, false) as Window;
+					if (splitPiece != null)
 					{
-						window3.DrawState |= 1u;
+						splitPiece.DrawState |= 1u;
 					}
 				}
 			}
@@ -1452,22 +1452,22 @@ namespace Sims3.UI.Hud
 				window.DrawState &= 4294967294u;
 				if (index == 0u || index == 6u)
 				{
-					Window window4 = window.GetChildByID(3u, false) as Window;
-					if (window4 != null)
+					Window splitPiece = window.GetChildByID(3u, false) as Window;
+					if (splitPiece != null)
 					{
-						window4.DrawState &= 4294967294u;
+						splitPiece.DrawState &= 4294967294u;
 					}
 				}
 			}
-			float num = this.mButtonWidths[(int)((UIntPtr)index)] + width - this.mTextWidth + 2f;
-			this.SetupIcon(window2, item);
-			if (!window2.Visible)
+			float buttonWidth = this.mButtonWidths[(int)((UIntPtr)index)] + width - this.mTextWidth + 2f;
+			this.SetupIcon(icon, item);
+			if (!icon.Visible)
 			{
-				num -= this.mIconWidth + 4f;
+				buttonWidth -= this.mIconWidth + 4f;
 			}
-			if (num < 55f)
+			if (buttonWidth < 55f)
 			{
-				num = 55f;
+				buttonWidth = 55f;
 			}
 			Vector2 vector = this.mButtonOffsets[(int)((UIntPtr)index)];
 			// Slots 1–5 keep their right edge fixed, so width changes grow leftwards. Slots 7–11
@@ -1476,19 +1476,19 @@ namespace Sims3.UI.Hud
 			{
 				if (index < 6u)
 				{
-					vector.x += (this.mButtonWidths[(int)((UIntPtr)index)] - num);
+					vector.x += (this.mButtonWidths[(int)((UIntPtr)index)] - buttonWidth);
 				}
 			}
 			else
 			{
-				vector.x = -num * 0.5f;
+				vector.x = -buttonWidth * 0.5f;
 			}
 			Vector2 vector2 = origin + offset + vector;
 			// Both corners are rounded to whole pixels so neighbouring buttons do not blur or
 			// overlap by a fraction.
 			vector2.x = (float)Math.Round((double)vector2.x);
 			vector2.y = (float)Math.Round((double)vector2.y);
-			Vector2 bottomRight = new Vector2(vector2.x + num, vector2.y + window.Area.Height);
+			Vector2 bottomRight = new Vector2(vector2.x + buttonWidth, vector2.y + window.Area.Height);
 			bottomRight.x = (float)Math.Round((double)bottomRight.x);
 			bottomRight.y = (float)Math.Round((double)bottomRight.y);
 			Rect rect = new Rect(vector2, bottomRight);
@@ -1513,15 +1513,15 @@ namespace Sims3.UI.Hud
 				return result;
 			}
 			vector -= vector2;
-			float num = -3.40282347E+38f;
-			for (uint num2 = 0u; (ulong)num2 < (ulong)((long)childCount); num2 += 1u)
+			float bestDot = -3.40282347E+38f;
+			for (uint i = 0u; (ulong)i < (ulong)((long)childCount); i += 1u)
 			{
-				int num3 = (int)this.mButtonIndices[(int)((UIntPtr)num2)];
-				float num4 = this.mButtonIdealLocations[num3].x * vector.x + this.mButtonIdealLocations[num3].y * vector.y;
-				if (num4 > num)
+				int buttonIndex = (int)this.mButtonIndices[(int)((UIntPtr)i)];
+				float dot = this.mButtonIdealLocations[buttonIndex].x * vector.x + this.mButtonIdealLocations[buttonIndex].y * vector.y;
+				if (dot > bestDot)
 				{
-					num = num4;
-					result = num3;
+					bestDot = dot;
+					result = buttonIndex;
 				}
 			}
 			return result;
@@ -1535,17 +1535,17 @@ namespace Sims3.UI.Hud
 		private void DetermineButtonIndices(ref Vector2[] locations, uint count)
 		{
 			this.mButtonIndices[0] = 0u;
-			for (uint num = 1u; num < count; num += 1u)
+			for (uint i = 1u; i < count; i += 1u)
 			{
-				float num2 = 3.40282347E+38f;
-				for (uint num3 = 0u; num3 < 12u; num3 += 1u)
+				float bestDistance = 3.40282347E+38f;
+				for (uint slot = 0u; slot < 12u; slot += 1u)
 				{
-					Vector2 vector = locations[(int)((UIntPtr)num)] - this.mButtonIdealLocations[(int)((UIntPtr)num3)];
-					float num4 = vector.LengthSqr();
-					if (num4 < num2)
+					Vector2 vector = locations[(int)((UIntPtr)i)] - this.mButtonIdealLocations[(int)((UIntPtr)slot)];
+					float distance = vector.LengthSqr();
+					if (distance < bestDistance)
 					{
-						num2 = num4;
-						this.mButtonIndices[(int)((UIntPtr)num)] = num3;
+						bestDistance = distance;
+						this.mButtonIndices[(int)((UIntPtr)i)] = slot;
 					}
 				}
 			}
@@ -1557,7 +1557,7 @@ namespace Sims3.UI.Hud
 		/// </summary>
 		private void ComputeRadialLocations(ref Vector2[] locations, uint count)
 		{
-			float num = 80f;
+			float radius = 80f;
 			// When a return button is showing and is wider than 160, the radius grows by half the
 			// extra width so the ring clears it. A 200-wide return button gives a radius of 80 +
 			// 20 = 100.
@@ -1566,26 +1566,26 @@ namespace Sims3.UI.Hud
 				Rect area = this.mItemButtons[12].Area;
 				if (area.Width > 160f)
 				{
-					num += (float)System.Math.Round((double)((this.mItemButtons[12].Area.Width - 160f) / 2f));
+					radius += (float)System.Math.Round((double)((this.mItemButtons[12].Area.Width - 160f) / 2f));
 				}
 			}
-			double num2 = -6.2831853071795862 / count;
+			double angleStep = -6.2831853071795862 / count;
 			// In incremental mode every step is a fixed -π/6 (30°), which is one of the 12 ideal
 			// slots. Items then fill consecutive slots instead of being spread around the full
 			// circle. Hide turns this mode off again.
 			if (PieMenu.sIncrementalButtonIndexing)
 			{
-				num2 = -0.52359877559829882;
+				angleStep = -0.52359877559829882;
 			}
-			double num3 = 4.71238898038469;
+			double angle = 4.71238898038469;
 			for (int i = 0; i < count; i++)
 			{
-				// num3 only decreases from 3π/2, so one wrap by 2π is enough to bring a negative
+				// angle only decreases from 3π/2, so one wrap by 2π is enough to bring a negative
 				// angle into range.
-				this.mAngles[i] = (float)((num3 < 0.0) ? (num3 + 6.2831853071795862) : num3);
-				locations[i].x = (float)System.Math.Cos(num3) * num;
-				locations[i].y = (float)System.Math.Sin(num3) * num;
-				num3 += num2;
+				this.mAngles[i] = (float)((angle < 0.0) ? (angle + 6.2831853071795862) : angle);
+				locations[i].x = (float)System.Math.Cos(angle) * radius;
+				locations[i].y = (float)System.Math.Sin(angle) * radius;
+				angle += angleStep;
 			}
 		}
 		/// <summary>
