@@ -765,11 +765,11 @@ namespace Sims3.UI.Hud
             }
          }
 
-         float num = CameraController.GetZoom();
+         float currentZoom = CameraController.GetZoom();
          float viewZoom = Responder.Instance.CameraModel.GetViewZoom(cameraView);
-         if ((cameraView != CameraView.HouseView) && !MathUtils.IsSimilar(viewZoom, num))
+         if ((cameraView != CameraView.HouseView) && !MathUtils.IsSimilar(viewZoom, currentZoom))
          {
-            if (viewZoom > num)
+            if (viewZoom > currentZoom)
             {
                Audio.StartSound("ui_button_preset_zoom_out");
             }
@@ -803,14 +803,14 @@ namespace Sims3.UI.Hud
                // window, closes it.
                if ((focus != null) && (focus.ID >= mControlIDStart))
                {
-                  uint num = focus.ID - mControlIDStart;
-                  if ((num != 2567u) && (num != 2569u))
+                  uint controlOffset = focus.ID - mControlIDStart;
+                  if ((controlOffset != 2567u) && (controlOffset != 2569u))
                   {
                      // This loop relies on WallModeUp..WallModeDown and the trigger ids each being
                      // contiguous in ControlIDs.
                      for (ControlIDs controlIDs = ControlIDs.WallModeUp; controlIDs <= ControlIDs.WallModeDown; controlIDs++)
                      {
-                        if (num == (uint)controlIDs)
+                        if (controlOffset == (uint)controlIDs)
                         {
                            return;
                         }
@@ -818,7 +818,7 @@ namespace Sims3.UI.Hud
 
                      for (ControlIDs triggerID = ControlIDs.WallsUpTrigger; triggerID <= ControlIDs.WallsDownTrigger; triggerID++)
                      {
-                        if (num == (uint)triggerID)
+                        if (controlOffset == (uint)triggerID)
                         {
                            return;
                         }
@@ -899,31 +899,31 @@ namespace Sims3.UI.Hud
             if (!canEnableBuildBuy)
             {
                IResponder instance = Responder.Instance;
-               bool flag;
+               bool fromGameEntry;
                if (!instance.InBuildMode || !instance.BuildModel.FromGameEntry)
                {
                   if (!instance.InBuyMode || !instance.BuyModel.FromGameEntry)
                   {
                      if (instance.InBlueprintMode)
                      {
-                        flag = instance.BuildModel.FromGameEntry;
+                        fromGameEntry = instance.BuildModel.FromGameEntry;
                      }
                      else
                      {
-                        flag = false;
+                        fromGameEntry = false;
                      }
                   }
                   else
                   {
-                     flag = true;
+                     fromGameEntry = true;
                   }
                }
                else
                {
-                  flag = true;
+                  fromGameEntry = true;
                }
 
-               canEnableBuildBuy = flag;
+               canEnableBuildBuy = fromGameEntry;
             }
 
             // The disable flags are never overridden here. A disabled mode keeps its current
@@ -1045,8 +1045,8 @@ namespace Sims3.UI.Hud
          float zoom = -100f;
          float pitch = -100f;
          float yaw = -100f;
-         // num5 is the snapped step index, and the target equals num5 times the increment.
-         int num5 = 0;
+         // step is the snapped step index, and the target equals step times the increment.
+         int step = 0;
          int sign = 0;
          // The start value is read after motion stops, so the snap is measured from where the held
          // motion left the camera.
@@ -1072,41 +1072,41 @@ namespace Sims3.UI.Hud
                      // Zoom-in snap: integer division truncates to the step at or below the start
                      // value, e.g. start 37 with increment 10 gives 3, so zoom snaps to 30. The
                      // cast to int happens before division, so fractions are dropped first.
-                     num5 = (int)startValue / cameraZoomIncrement;
-                     zoom = num5 * cameraZoomIncrement;
+                     step = (int)startValue / cameraZoomIncrement;
+                     zoom = step * cameraZoomIncrement;
                      break;
                   case 2818u:
                      // Zoom-out snap goes one step further than zoom-in: start 37 with increment
                      // 10 gives 3 + 1 = 4, so zoom snaps to 40. A start already on a step, such as
                      // 30, still moves to 40.
-                     num5 = ((int)startValue / cameraZoomIncrement) + 1;
-                     zoom = num5 * cameraZoomIncrement;
+                     step = ((int)startValue / cameraZoomIncrement) + 1;
+                     zoom = step * cameraZoomIncrement;
                      break;
                   case 2817u:
                      // Yaw start is normalised into [0, 360) by GetStartValue, so the step index
                      // is never negative. With the default increment of 45, a yaw of 100 gives
                      // index 2, which is 90 degrees.
-                     num5 = (int)startValue / cameraYawIncrement;
+                     step = (int)startValue / cameraYawIncrement;
                      // This button rounds down unless horizontal rotation is inverted, in which
                      // case it rounds up, so the snap always follows the direction the camera
                      // actually turned. The clockwise button below does the mirror image.
                      if (CameraController.IsHorizontalRotationInverted())
                      {
-                        num5++;
+                        step++;
                      }
 
                      // The result can reach 360 (index 8 at 45 degrees) because the index is not
                      // wrapped after the increment.
-                     yaw = num5 * cameraYawIncrement;
+                     yaw = step * cameraYawIncrement;
                      break;
                   case 2816u:
-                     num5 = (int)startValue / cameraYawIncrement;
+                     step = (int)startValue / cameraYawIncrement;
                      if (!CameraController.IsHorizontalRotationInverted())
                      {
-                        num5++;
+                        step++;
                      }
 
-                     yaw = num5 * cameraYawIncrement;
+                     yaw = step * cameraYawIncrement;
                      break;
                   case 2821u:
                      // Pitch may be negative, so the magnitude is snapped separately and the sign
@@ -1116,27 +1116,27 @@ namespace Sims3.UI.Hud
                      // Example with increment 10: a start of -23 gives sign -1 and index 2.
                      // Whether the index is bumped to 3 depends on the sign and the inversion
                      // setting, giving -20 or -30.
-                     num5 = System.Math.Abs((int)startValue / cameraPitchIncrement);
+                     step = System.Math.Abs((int)startValue / cameraPitchIncrement);
                      bool isInverted = CameraController.IsVerticalRotationInverted();
                      if ((!isInverted && (sign < 0)) || (isInverted && (sign > 0)))
                      {
-                        num5++;
+                        step++;
                      }
 
                      // A start of exactly 0 gives sign 0, so the pitch target is 0 whatever the
                      // index is.
-                     pitch = sign * num5 * cameraPitchIncrement;
+                     pitch = sign * step * cameraPitchIncrement;
                      break;
                   case 2820u:
                      sign = System.Math.Sign(startValue);
-                     num5 = System.Math.Abs((int)startValue / cameraPitchIncrement);
+                     step = System.Math.Abs((int)startValue / cameraPitchIncrement);
                      bool inverted = CameraController.IsVerticalRotationInverted();
                      if ((!inverted && (sign > 0)) || (inverted && (sign < 0)))
                      {
-                        num5++;
+                        step++;
                      }
 
-                     pitch = sign * num5 * cameraPitchIncrement;
+                     pitch = sign * step * cameraPitchIncrement;
                      break;
                }
             }
@@ -1434,9 +1434,9 @@ namespace Sims3.UI.Hud
             }
          }
 
-         var flag = SocialFeaturesUIManager.IsLoggedIn();
+         var loggedIn = SocialFeaturesUIManager.IsLoggedIn();
          // Login is disabled when the user is already logged in.
-         if ((theItem == Sims3.UI.GameEntry.PuckCommon.OptionsMenuItems.Login) && flag)
+         if ((theItem == Sims3.UI.GameEntry.PuckCommon.OptionsMenuItems.Login) && loggedIn)
          {
             enable = false;
             disabledTooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Global/SocialDisabled:NeedLogin", new object[0]);
@@ -1475,48 +1475,48 @@ namespace Sims3.UI.Hud
       private float GetStartValue(uint id)
       {
          // A value of -100 is returned for ids that are not one of the six camera buttons.
-         float num = -100f;
+         float value = -100f;
          if (id >= mControlIDStart)
          {
-            uint num2 = id - mControlIDStart;
-            switch (num2)
+            uint controlOffset = id - mControlIDStart;
+            switch (controlOffset)
             {
                case 2819u:
-                  num = CameraController.GetZoom();
+                  value = CameraController.GetZoom();
                   break;
                case 2818u:
-                  num = CameraController.GetZoom();
+                  value = CameraController.GetZoom();
                   break;
                case 2817u:
-                  num = CameraController.GetYawDegrees();
+                  value = CameraController.GetYawDegrees();
                   break;
                case 2816u:
-                  num = CameraController.GetYawDegrees();
+                  value = CameraController.GetYawDegrees();
                   break;
                case 2821u:
-                  num = CameraController.GetPitchDegrees();
+                  value = CameraController.GetPitchDegrees();
                   break;
                case 2820u:
-                  num = CameraController.GetPitchDegrees();
+                  value = CameraController.GetPitchDegrees();
                   break;
             }
 
             // Yaw is wrapped into [0, 360) with a single add or subtract. This assumes the raw
             // value lies within one turn of that range, e.g. -30 becomes 330.
-            if ((num2 == 2817u) || (num2 == 2816u))
+            if ((controlOffset == 2817u) || (controlOffset == 2816u))
             {
-               if (num < 0f)
+               if (value < 0f)
                {
-                  num += 360f;
+                  value += 360f;
                }
-               else if (num >= 360f)
+               else if (value >= 360f)
                {
-                  num -= 360f;
+                  value -= 360f;
                }
             }
          }
 
-         return num;
+         return value;
       }
 
       private void ShowWallModeGroup(bool show)
@@ -1532,16 +1532,16 @@ namespace Sims3.UI.Hud
                ChangeWallModeState(mWallMode);
                mWallModeGroup.FocusLost += OnWallModeFocusChange;
                mWallModeGroup.FocusAcquired += OnWallModeFocusChange;
-               Button[] array = mWallModes;
-               foreach (Button button in array)
+               Button[] wallModes = mWallModes;
+               foreach (Button button in wallModes)
                {
                   // The loops assume every element of mWallModes and mWallModeTriggers was found
                   // in Init. A missing child would make these loops throw.
                   button.FocusAcquired += OnWallModeFocusChange;
                }
 
-               Window[] array2 = mWallModeTriggers;
-               foreach (Window window in array2)
+               Window[] wallModeTriggers = mWallModeTriggers;
+               foreach (Window window in wallModeTriggers)
                {
                   window.FocusAcquired += OnWallModeFocusChange;
                }
@@ -1552,16 +1552,16 @@ namespace Sims3.UI.Hud
             {
                mWallModeGroup.FocusLost -= OnWallModeFocusChange;
                mWallModeGroup.FocusAcquired -= OnWallModeFocusChange;
-               Button[] array3 = mWallModes;
-               foreach (Button button2 in array3)
+               Button[] wallModes = mWallModes;
+               foreach (Button button in wallModes)
                {
-                  button2.FocusAcquired -= OnWallModeFocusChange;
+                  button.FocusAcquired -= OnWallModeFocusChange;
                }
 
-               Window[] array4 = mWallModeTriggers;
-               foreach (Window window2 in array4)
+               Window[] wallModeTriggers = mWallModeTriggers;
+               foreach (Window window in wallModeTriggers)
                {
-                  window2.FocusAcquired -= OnWallModeFocusChange;
+                  window.FocusAcquired -= OnWallModeFocusChange;
                }
 
                if (mWallsTrigger != null)
@@ -1603,8 +1603,8 @@ namespace Sims3.UI.Hud
 
       private void ChangeWallModeState(WallMode mode)
       {
-         Window[] array = mWallModeTriggers;
-         foreach (Window window in array)
+         Window[] wallModeTriggers = mWallModeTriggers;
+         foreach (Window window in wallModeTriggers)
          {
             if (window != null)
             {
@@ -1612,8 +1612,8 @@ namespace Sims3.UI.Hud
             }
          }
 
-         Button[] array2 = mWallModes;
-         foreach (Button button in array2)
+         Button[] wallModes = mWallModes;
+         foreach (Button button in wallModes)
          {
             if (button != null)
             {
