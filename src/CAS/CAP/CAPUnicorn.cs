@@ -329,8 +329,8 @@ namespace Sims3.UI.CAS.CAP
         private static void InvalidateHornPresetThumbnails(CASPart part)
         {
             ObjectDesigner.SetCASPart(part.Key);
-            uint num = ObjectDesigner.NumDesignPresets;
-            for (uint i = 0u; i < num; i += 1u)
+            uint presetCount = ObjectDesigner.NumDesignPresets;
+            for (uint i = 0u; i < presetCount; i += 1u)
             {
                 if (ObjectDesigner.IsUserDesignPreset(i))
                 {
@@ -948,10 +948,10 @@ namespace Sims3.UI.CAS.CAP
             KeyValuePair<string, Dictionary<string, Complate>> presetEntryA = new KeyValuePair<string, Dictionary<string, Complate>>();
             // Preset strings that do not parse into a pattern dictionary never match anything,
             // including themselves.
-            object obj = SimBuilder.GetPresetEntryFromPresetString(presetStringA);
-            if (obj is KeyValuePair<string, Dictionary<string, Complate>>)
+            object parsedEntry = SimBuilder.GetPresetEntryFromPresetString(presetStringA);
+            if (parsedEntry is KeyValuePair<string, Dictionary<string, Complate>>)
             {
-                presetEntryA = (KeyValuePair<string, Dictionary<string, Complate>>)obj;
+                presetEntryA = (KeyValuePair<string, Dictionary<string, Complate>>)parsedEntry;
             }
             else
             {
@@ -959,10 +959,10 @@ namespace Sims3.UI.CAS.CAP
             }
             KeyValuePair<string, Dictionary<string, Complate>> presetEntryB = new KeyValuePair<string, Dictionary<string, Complate>>();
 
-            obj = SimBuilder.GetPresetEntryFromPresetString(presetStringB);
-            if (obj is KeyValuePair<string, Dictionary<string, Complate>>)
+            parsedEntry = SimBuilder.GetPresetEntryFromPresetString(presetStringB);
+            if (parsedEntry is KeyValuePair<string, Dictionary<string, Complate>>)
             {
-                presetEntryB = (KeyValuePair<string, Dictionary<string, Complate>>)obj;
+                presetEntryB = (KeyValuePair<string, Dictionary<string, Complate>>)parsedEntry;
             }
             else
             {
