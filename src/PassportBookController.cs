@@ -135,16 +135,16 @@ namespace Sims3.UI
 				try {
 					// These invite-section controls start hidden. UpdateHostInviteSection shows
 					// them again only when there is an invite to show.
-					Window window = mModalDialogWindow.GetChildByID(5u, true) as Window;
-					window.Visible = false;
-					Window window2 = mModalDialogWindow.GetChildByID(2u, true) as Window;
-					window2.Visible = false;
-					Text text = mModalDialogWindow.GetChildByID(3u, true) as Text;
-					text.Visible = false;
-					Text text2 = mModalDialogWindow.GetChildByID(4u, true) as Text;
-					text2.Visible = false;
-					Window window3 = mModalDialogWindow.GetChildByID(219428224u, true) as Window;
-					window3.Visible = false;
+					Window defaultTaskKey = mModalDialogWindow.GetChildByID(5u, true) as Window;
+					defaultTaskKey.Visible = false;
+					Window hostInviteFriend = mModalDialogWindow.GetChildByID(2u, true) as Window;
+					hostInviteFriend.Visible = false;
+					Text txtAdTitle = mModalDialogWindow.GetChildByID(3u, true) as Text;
+					txtAdTitle.Visible = false;
+					Text txtAuthor = mModalDialogWindow.GetChildByID(4u, true) as Text;
+					txtAuthor.Visible = false;
+					Window hostInviteSection = mModalDialogWindow.GetChildByID(219428224u, true) as Window;
+					hostInviteSection.Visible = false;
 					mHomePageWindow = (mModalDialogWindow.GetChildByID (205591824u, true) as Window);
 					mOutboundWindow = (mModalDialogWindow.GetChildByID (205592240u, true) as Window);
 					mInboundWindow = (mModalDialogWindow.GetChildByID (205592256u, true) as Window);
@@ -967,9 +967,9 @@ namespace Sims3.UI
 			if (awaySimsSection != null) {
 				long accountId = Sims3.SimIFace.SocialFeatures.Accounts.GetID ();
 
-				uint num = Sims3.SimIFace.SocialFeatures.Wall.GetNumberOfWallPosts (accountId);
+				uint wallPostCount = Sims3.SimIFace.SocialFeatures.Wall.GetNumberOfWallPosts (accountId);
 				float height = 0;
-				for (uint i = 0u; i < num; i += 1u) {
+				for (uint i = 0u; i < wallPostCount; i += 1u) {
 					long xRoadsId = Sims3.SimIFace.SocialFeatures.Wall.GetWallPostXroadsID (accountId, (long)((ulong)i));
 					CROSSROADSWALLPOSTTYPE wallPostType = (CROSSROADSWALLPOSTTYPE)Sims3.SimIFace.SocialFeatures.Wall.GetWallPostType (accountId, xRoadsId);
 					bool invitation = wallPostType == CROSSROADSWALLPOSTTYPE.PASSPORT_HOST_INVITE ||
