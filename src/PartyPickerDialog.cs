@@ -165,24 +165,24 @@ namespace Sims3.UI
 				cellController.Add(tableThumbAndTextController);
 				tableThumbAndTextController.ImageSize = 40f;
 				ISimDescription simDescription = info.SimDescription as ISimDescription;
-				string text = "";
+				string simName = "";
 				// IsEP11Bot sims are shown by first name only, and everyone else as last, first.
 				if (simDescription.IsEP11Bot)
 				{
-					text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/ObjectPicker:FirstNameOnly", new object[]
+					simName = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/ObjectPicker:FirstNameOnly", new object[]
 					{
 						info.FirstName
 					});
 				}
 				else
 				{
-					text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/ObjectPicker:LastFirstName", new object[]
+					simName = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/ObjectPicker:LastFirstName", new object[]
 					{
 						info.LastName,
 						info.FirstName
 					});
 				}
-				tableThumbAndTextController.Entry = text;
+				tableThumbAndTextController.Entry = simName;
 				tableThumbAndTextController.Thumbnail = this.mInfo.Thumbnail;
 				TableRelationshipController tableRelationshipController = new TableRelationshipController(cellWindows[1], false);
 				cellController.Add(tableRelationshipController);
@@ -226,13 +226,13 @@ namespace Sims3.UI
 				set
 				{
 					this.mIsEnabled = value;
-					foreach (WindowBase current in this.mRow.CellWindows)
+					foreach (WindowBase cellWindow in this.mRow.CellWindows)
 					{
-						current.Enabled = this.mIsEnabled;
+						cellWindow.Enabled = this.mIsEnabled;
 					}
-					foreach (CellController current2 in this.mRow.CellControllers)
+					foreach (CellController cellController in this.mRow.CellControllers)
 					{
-						TableThumbAndTextController tableThumbAndTextController = current2 as TableThumbAndTextController;
+						TableThumbAndTextController tableThumbAndTextController = cellController as TableThumbAndTextController;
 						if (tableThumbAndTextController != null)
 						{
 							tableThumbAndTextController.Enabled = this.mIsEnabled;
@@ -253,20 +253,20 @@ namespace Sims3.UI
 				{
 					if (simDescription != null)
 					{
-						string text = string.Empty;
+						string relationshipText = string.Empty;
 						if (this.mInfo.LtrType == LongTermRelationshipTypes.Stranger)
 						{
-							text = this.mInfo.RelationshipText;
+							relationshipText = this.mInfo.RelationshipText;
 						}
 						else
 						{
-							text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Party:RelationshipWith", new object[]
+							relationshipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Party:RelationshipWith", new object[]
 							{
 								this.mInfo.RelationshipWithFirstName,
 								this.mInfo.RelationshipText
 							});
 						}
-						return new RelationshipTooltip(kLayoutName, this.mInfo.RelationShip, text, simDescription.AgeLocalizedText, simDescription.CelebrityLevel);
+						return new RelationshipTooltip(kLayoutName, this.mInfo.RelationShip, relationshipText, simDescription.AgeLocalizedText, simDescription.CelebrityLevel);
 					}
 					return new RelationshipTooltip(this.mInfo.RelationShip, this.mInfo.RelationshipText);
 				}
@@ -369,114 +369,114 @@ namespace Sims3.UI
 				this.mPartyTypeCombo = (this.mModalDialogWindow.GetChildByID(100601856u, true) as ComboBox);
 				this.mPartyTypeCombo.SelectionChange += new UIEventHandler<UISelectionChangeEventArgs>(this.OnTypeChange);
 				this.mPartyTypeCombo.ValueList.Clear();
-				int num = -1;
+				int firstPartyType = -1;
 				if ((partyTypes & PartyPickerDialog.PartyType.kHouseParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					if (isPartyAtHome)
 					{
 						this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:House", new object[0]), PartyPickerDialog.PartyType.kHouseParty);
 						// num keeps the first type added, so it matches combo entry 0.
-						num = ((num == -1) ? 1 : num);
+						firstPartyType = ((firstPartyType == -1) ? 1 : firstPartyType);
 					}
 					else
 					{
 						this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:Street", new object[0]), PartyPickerDialog.PartyType.kHouseParty);
-						num = ((num == -1) ? 1 : num);
+						firstPartyType = ((firstPartyType == -1) ? 1 : firstPartyType);
 					}
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kWedding) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:Wedding", new object[0]), PartyPickerDialog.PartyType.kWedding);
-					num = ((num == -1) ? 32 : num);
+					firstPartyType = ((firstPartyType == -1) ? 32 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kBirthday) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:Birthday", new object[0]), PartyPickerDialog.PartyType.kBirthday);
-					num = ((num == -1) ? 8 : num);
+					firstPartyType = ((firstPartyType == -1) ? 8 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kFuneral) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:Funeral", new object[0]), PartyPickerDialog.PartyType.kFuneral);
-					num = ((num == -1) ? 64 : num);
+					firstPartyType = ((firstPartyType == -1) ? 64 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kCampaign) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:Campaign", new object[0]), PartyPickerDialog.PartyType.kCampaign);
-					num = ((num == -1) ? 4 : num);
+					firstPartyType = ((firstPartyType == -1) ? 4 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kBachelorParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Bachelor", new object[0]), PartyPickerDialog.PartyType.kBachelorParty);
-					num = ((num == -1) ? 128 : num);
+					firstPartyType = ((firstPartyType == -1) ? 128 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kTeenParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString("Ui/Caption/Party:Teen", new object[0]), PartyPickerDialog.PartyType.kTeenParty);
-					num = ((num == -1) ? 256 : num);
+					firstPartyType = ((firstPartyType == -1) ? 256 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kChildSlumberParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Slumber", new object[0]), PartyPickerDialog.PartyType.kChildSlumberParty);
-					num = ((num == -1) ? 512 : num);
+					firstPartyType = ((firstPartyType == -1) ? 512 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kTeenSlumberParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Slumber", new object[0]), PartyPickerDialog.PartyType.kTeenSlumberParty);
-					num = ((num == -1) ? 1024 : num);
+					firstPartyType = ((firstPartyType == -1) ? 1024 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kPoolParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Pool", new object[0]), PartyPickerDialog.PartyType.kPoolParty);
-					num = ((num == -1) ? 2048 : num);
+					firstPartyType = ((firstPartyType == -1) ? 2048 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kFeastParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Feast", new object[0]), PartyPickerDialog.PartyType.kFeastParty);
-					num = ((num == -1) ? 4096 : num);
+					firstPartyType = ((firstPartyType == -1) ? 4096 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kCostumeParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:CostumeParty", new object[0]), PartyPickerDialog.PartyType.kCostumeParty);
-					num = ((num == -1) ? 8192 : num);
+					firstPartyType = ((firstPartyType == -1) ? 8192 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kGiftGivingParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:GiftGivingParty", new object[0]), PartyPickerDialog.PartyType.kGiftGivingParty);
-					num = ((num == -1) ? 16384 : num);
+					firstPartyType = ((firstPartyType == -1) ? 16384 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kJuiceKeggerParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:JuiceKegger", new object[0]), PartyPickerDialog.PartyType.kJuiceKeggerParty);
-					num = ((num == -1) ? 32768 : num);
+					firstPartyType = ((firstPartyType == -1) ? 32768 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kTailgatingParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Tailgating", new object[0]), PartyPickerDialog.PartyType.kTailgatingParty);
-					num = ((num == -1) ? 65536 : num);
+					firstPartyType = ((firstPartyType == -1) ? 65536 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kBonfire) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:Bonfire", new object[0]), PartyPickerDialog.PartyType.kBonfire);
-					num = ((num == -1) ? 131072 : num);
+					firstPartyType = ((firstPartyType == -1) ? 131072 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kVideoGameLANParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:LANParty", new object[0]), PartyPickerDialog.PartyType.kVideoGameLANParty);
-					num = ((num == -1) ? 262144 : num);
+					firstPartyType = ((firstPartyType == -1) ? 262144 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kMasqueradeBall) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:MasqueradeBall", new object[0]), PartyPickerDialog.PartyType.kMasqueradeBall);
-					num = ((num == -1) ? 524288 : num);
+					firstPartyType = ((firstPartyType == -1) ? 524288 : firstPartyType);
 				}
 				if ((partyTypes & PartyPickerDialog.PartyType.kVictoryParty) != PartyPickerDialog.PartyType.kNone)
 				{
 					this.mPartyTypeCombo.ValueList.Add(localizationModel.LocalizeString(isHostFemale, "Ui/Caption/Party:VictoryParty", new object[0]), PartyPickerDialog.PartyType.kVictoryParty);
-					num = ((num == -1) ? 1048576 : num);
+					firstPartyType = ((firstPartyType == -1) ? 1048576 : firstPartyType);
 				}
-				if (num != -1)
+				if (firstPartyType != -1)
 				{
-					this.mResult.PartyType = (PartyPickerDialog.PartyType)num;
+					this.mResult.PartyType = (PartyPickerDialog.PartyType)firstPartyType;
 				}
 				this.mOkayButton = (this.mModalDialogWindow.GetChildByID(99576785u, true) as Button);
 				this.mOkayButton.Click += new UIEventHandler<UIButtonClickEventArgs>(this.OnOkayButtonClick);
@@ -497,8 +497,8 @@ namespace Sims3.UI
 				this.mTextEdit = (this.mModalDialogWindow.GetChildByID(100604560u, true) as TextEdit);
 				// The default start is two hours from now, truncated to the hour, so 21.7 gives
 				// 23. On a 12-hour clock 0 shows as 12 AM, and 12..23 switch the toggle to PM.
-				int num2 = (int)Responder.Instance.HudModel.CurrentTime;
-				int num3 = (num2 + 2) % 24;
+				int currentHour = (int)Responder.Instance.HudModel.CurrentTime;
+				int startHour = (currentHour + 2) % 24;
 				this.mbIsTwelveHourClock = Responder.Instance.OptionsModel.TwelveHourClock;
 				if (!this.mbIsTwelveHourClock)
 				{
@@ -507,22 +507,22 @@ namespace Sims3.UI
 					this.mStartTimeAm.Visible = false;
 					this.mStartTimePm.Visible = false;
 				}
-				else if (num3 == 0)
+				else if (startHour == 0)
 				{
-					num3 = 12;
+					startHour = 12;
 				}
-				else if (num3 == 12)
+				else if (startHour == 12)
 				{
 					this.mStartTimePm.Selected = true;
 					this.mModeIsAM = false;
 				}
-				else if (13 <= num3 && num3 <= 23)
+				else if (13 <= startHour && startHour <= 23)
 				{
-					num3 -= 12;
+					startHour -= 12;
 					this.mStartTimePm.Selected = true;
 					this.mModeIsAM = false;
 				}
-				this.mTextEdit.Caption = EAText.GetTimeString(num3, -1, -1, false);
+				this.mTextEdit.Caption = EAText.GetTimeString(startHour, -1, -1, false);
 				this.ValidateCaption();
 				this.mTextEdit.TextValidate += new UIEventHandler<UITextValidateEventArgs>(this.TextValidate);
 				this.mTextEdit.TextAccept += new UIEventHandler<UITextEditAcceptEventArgs>(this.OnEntryAccepted);
@@ -569,52 +569,52 @@ namespace Sims3.UI
 		/// </summary>
 		private void RepopulateSourceTable()
 		{
-			int num = -1;
-			int num2 = -1;
-			this.mSourceTable.GetFirstVisibleCell(ref num2, ref num);
+			int firstVisibleRow = -1;
+			int firstVisibleColumn = -1;
+			this.mSourceTable.GetFirstVisibleCell(ref firstVisibleColumn, ref firstVisibleRow);
 			this.mSourceTable.Clear();
-			foreach (PhoneSimPicker.SimPickerInfo current in this.mSims)
+			foreach (PhoneSimPicker.SimPickerInfo simInfo in this.mSims)
 			{
-				ISimDescription simDescription = current.SimDescription as ISimDescription;
-				bool flag = true;
+				ISimDescription simDescription = simInfo.SimDescription as ISimDescription;
+				bool ageAllowed = true;
 				// Age rule per party type; any type not listed admits every age. This switch must
 				// match the one in RepopulateTargetTable, or sims would bounce between the lists.
 				switch (this.Result.mPartyType)
 				{
 				case PartyPickerDialog.PartyType.kChildSlumberParty:
-					flag = simDescription.Child;
+					ageAllowed = simDescription.Child;
 					break;
 				case PartyPickerDialog.PartyType.kTeenSlumberParty:
 				case PartyPickerDialog.PartyType.kTeenParty:
-					flag = simDescription.Teen;
+					ageAllowed = simDescription.Teen;
 					break;
 				case PartyPickerDialog.PartyType.kBachelorParty:
 				case PartyPickerDialog.PartyType.kJuiceKeggerParty:
 				case PartyPickerDialog.PartyType.kTailgatingParty:
 				case PartyPickerDialog.PartyType.kMasqueradeBall:
 				case PartyPickerDialog.PartyType.kVictoryParty:
-					flag = simDescription.YoungAdultOrAbove;
+					ageAllowed = simDescription.YoungAdultOrAbove;
 					break;
 				case PartyPickerDialog.PartyType.kBonfire:
 				case PartyPickerDialog.PartyType.kVideoGameLANParty:
-					flag = simDescription.ChildOrAbove;
+					ageAllowed = simDescription.ChildOrAbove;
 					break;
 				}
 				// A coworker filter shows only coworkers and a friends filter only friends; kAll
 				// shows everyone.
-				if ((this.mFilter != PartyPickerDialog.FilterType.kCoworkers || current.CoWorker) && (this.mFilter != PartyPickerDialog.FilterType.kFriends || current.Friend))
+				if ((this.mFilter != PartyPickerDialog.FilterType.kCoworkers || simInfo.CoWorker) && (this.mFilter != PartyPickerDialog.FilterType.kFriends || simInfo.Friend))
 				{
 					TableRow tableRow = this.mSourceTable.CreateRow();
-					PartyPickerDialog.PartyPickerRowController rowController = new PartyPickerDialog.PartyPickerRowController(tableRow, this.mSourceTable, current);
+					PartyPickerDialog.PartyPickerRowController rowController = new PartyPickerDialog.PartyPickerRowController(tableRow, this.mSourceTable, simInfo);
 					tableRow.RowController = rowController;
-					rowController.Enabled = flag;
+					rowController.Enabled = ageAllowed;
 					this.mSourceTable.AddRow(tableRow);
 				}
 			}
 			this.mSourceTable.ClearSelection();
 			this.mRightArrow.Enabled = false;
 			this.mSourceTable.Flush();
-			this.mSourceTable.ScrollRowToTop(num);
+			this.mSourceTable.ScrollRowToTop(firstVisibleRow);
 		}
 		/// <summary>
 		/// Rebuilds the invitee table for the current party type. Invitees now outside the age
@@ -626,41 +626,41 @@ namespace Sims3.UI
 		{
 			this.mInviteesTable.Clear();
 			this.mNumChildrenInvited = 0;
-			List<PhoneSimPicker.SimPickerInfo> list = new List<PhoneSimPicker.SimPickerInfo>();
-			foreach (PhoneSimPicker.SimPickerInfo current in this.mInvitees)
+			List<PhoneSimPicker.SimPickerInfo> removedInvitees = new List<PhoneSimPicker.SimPickerInfo>();
+			foreach (PhoneSimPicker.SimPickerInfo simInfo in this.mInvitees)
 			{
-				ISimDescription simDescription = current.SimDescription as ISimDescription;
-				bool flag = true;
+				ISimDescription simDescription = simInfo.SimDescription as ISimDescription;
+				bool ageAllowed = true;
 				switch (this.Result.mPartyType)
 				{
 				case PartyPickerDialog.PartyType.kChildSlumberParty:
-					flag = simDescription.Child;
+					ageAllowed = simDescription.Child;
 					break;
 				case PartyPickerDialog.PartyType.kTeenSlumberParty:
 				case PartyPickerDialog.PartyType.kTeenParty:
-					flag = simDescription.Teen;
+					ageAllowed = simDescription.Teen;
 					break;
 				case PartyPickerDialog.PartyType.kBachelorParty:
 				case PartyPickerDialog.PartyType.kJuiceKeggerParty:
 				case PartyPickerDialog.PartyType.kTailgatingParty:
 				case PartyPickerDialog.PartyType.kMasqueradeBall:
 				case PartyPickerDialog.PartyType.kVictoryParty:
-					flag = simDescription.YoungAdultOrAbove;
+					ageAllowed = simDescription.YoungAdultOrAbove;
 					break;
 				case PartyPickerDialog.PartyType.kBonfire:
 				case PartyPickerDialog.PartyType.kVideoGameLANParty:
-					flag = simDescription.ChildOrAbove;
+					ageAllowed = simDescription.ChildOrAbove;
 					break;
 				}
-				if (!flag)
+				if (!ageAllowed)
 				{
-					list.Add(current);
-					this.mSims.Add(current);
+					removedInvitees.Add(simInfo);
+					this.mSims.Add(simInfo);
 				}
 				else
 				{
 					TableRow tableRow = this.mInviteesTable.CreateRow();
-					PartyPickerDialog.PartyPickerRowController rowController = new PartyPickerDialog.PartyPickerRowController(tableRow, this.mInviteesTable, current);
+					PartyPickerDialog.PartyPickerRowController rowController = new PartyPickerDialog.PartyPickerRowController(tableRow, this.mInviteesTable, simInfo);
 					tableRow.RowController = rowController;
 					this.mInviteesTable.AddRow(tableRow);
 					// Counts only sims that stay invited, so a child pushed out by the age rule
@@ -671,9 +671,9 @@ namespace Sims3.UI
 					}
 				}
 			}
-			foreach (PhoneSimPicker.SimPickerInfo current2 in list)
+			foreach (PhoneSimPicker.SimPickerInfo simInfo in removedInvitees)
 			{
-				this.mInvitees.Remove(current2);
+				this.mInvitees.Remove(simInfo);
 			}
 			this.ValidateParty();
 		}
@@ -755,12 +755,12 @@ namespace Sims3.UI
 		/// </summary>
 		private void ValidateCaption()
 		{
-			int num;
-			if (this.mTextEdit.Caption.Length > 0 && int.TryParse(this.mTextEdit.Caption, out num))
+			int hour;
+			if (this.mTextEdit.Caption.Length > 0 && int.TryParse(this.mTextEdit.Caption, out hour))
 			{
-				string timeString = EAText.GetTimeString(num, -1, -1, false);
+				string timeString = EAText.GetTimeString(hour, -1, -1, false);
 				this.mTextEdit.Caption = timeString.Trim();
-				this.Result.Time = this.Convert12HourTo24Hour(num);
+				this.Result.Time = this.Convert12HourTo24Hour(hour);
 				return;
 			}
 			this.Result.Time = -1;
@@ -771,12 +771,12 @@ namespace Sims3.UI
 		/// </summary>
 		private int Convert12HourTo24Hour(int number)
 		{
-			int num = number;
+			int hour = number;
 			if (this.mbIsTwelveHourClock && ((!this.mModeIsAM && number < 12) || (this.mModeIsAM && number == 12)))
 			{
-				num += 12;
+				hour += 12;
 			}
-			return num %= 24;
+			return hour %= 24;
 		}
 		/// <summary>
 		/// Runs on every keystroke. Empty text is accepted while OK is disabled, so the field can
@@ -786,14 +786,14 @@ namespace Sims3.UI
 		/// </summary>
 		private void TextValidate(WindowBase sender, UITextValidateEventArgs eventArgs)
 		{
-			int num = 0;
+			int hour = 0;
 			if (eventArgs.TextChange.Length == 0)
 			{
 				eventArgs.TextValidated = true;
 				this.mOkayButton.Enabled = false;
 				return;
 			}
-			if (!int.TryParse(eventArgs.TextChange, out num))
+			if (!int.TryParse(eventArgs.TextChange, out hour))
 			{
 				eventArgs.TextValidated = false;
 			}
@@ -804,17 +804,17 @@ namespace Sims3.UI
 					this.mPartyListPanel.Visible = true;
 					this.RepopulateSourceTable();
 				}
-				if (num == 0)
+				if (hour == 0)
 				{
 					eventArgs.TextValidated = true;
 					this.mOkayButton.Enabled = false;
 					return;
 				}
-				if (num < this.mMinHour)
+				if (hour < this.mMinHour)
 				{
 					eventArgs.TextValidated = false;
 				}
-				else if (num > this.mMaxHour)
+				else if (hour > this.mMaxHour)
 				{
 					eventArgs.TextValidated = false;
 				}
@@ -835,7 +835,7 @@ namespace Sims3.UI
 					this.mOkayButton.Enabled = false;
 					return;
 				}
-				int time = this.Convert12HourTo24Hour(num);
+				int time = this.Convert12HourTo24Hour(hour);
 				this.UpdateOkButton(time);
 			}
 		}
@@ -867,11 +867,11 @@ namespace Sims3.UI
 		}
 		private void UpdateOkButton(int time)
 		{
-			float num;
-			// flag marks the two slumber types. flag2 adds the teen party, and these types use
+			float hoursOfNotice;
+			// isSlumberParty marks the two slumber types. hasOwnHours adds the teen party, and these types use
 			// their own allowed-hour windows instead of the general blocked window.
-			bool flag = this.Result.mPartyType == PartyPickerDialog.PartyType.kTeenSlumberParty || this.Result.mPartyType == PartyPickerDialog.PartyType.kChildSlumberParty;
-			bool flag2 = flag || this.Result.mPartyType == PartyPickerDialog.PartyType.kTeenParty;
+			bool isSlumberParty = this.Result.mPartyType == PartyPickerDialog.PartyType.kTeenSlumberParty || this.Result.mPartyType == PartyPickerDialog.PartyType.kChildSlumberParty;
+			bool hasOwnHours = isSlumberParty || this.Result.mPartyType == PartyPickerDialog.PartyType.kTeenParty;
 			float currentTime = Responder.Instance.HudModel.CurrentTime;
 			// Hours of notice from now until the chosen hour, wrapping past midnight. At 21.5 with
 			// time 2 this is 24 - (21.5 - 2) = 4.5. At 10.25 with time 14 it is 3.75. When the
@@ -879,11 +879,11 @@ namespace Sims3.UI
 			// below.
 			if (currentTime > (float)time)
 			{
-				num = 24f - (currentTime - (float)time);
+				hoursOfNotice = 24f - (currentTime - (float)time);
 			}
 			else
 			{
-				num = (float)time - currentTime;
+				hoursOfNotice = (float)time - currentTime;
 			}
 			// -1 for either venue hour means the venue has no hours, and this check is skipped. A
 			// start before the open hour gets the plain invalid-time tooltip; any other rejection
@@ -904,7 +904,7 @@ namespace Sims3.UI
 			// Slumber parties must start inside kMax..kMin of the slumber tunables, which is
 			// 18..23 by default. The two tunables are passed to the tooltip in that order as the
 			// allowed window.
-			if (flag)
+			if (isSlumberParty)
 			{
 				if (!this.IsTimeBetweenTimes((float)time, (float)PartyPickerDialog.kMaxTimeForSlumberPartyNotPartyAllowed, (float)PartyPickerDialog.kMinTimeForSlumberPartyNotPartyAllowed))
 				{
@@ -935,16 +935,16 @@ namespace Sims3.UI
 				// The general blocked window runs from kMinTimeNotPartyAllowed to
 				// kMaxTimeNotPartyAllowed and may wrap midnight. With 22 and 8 the second branch
 				// applies: 22..23 reports too late and 0..8 reports invalid time. If the two
-				// tunables are equal, neither branch fires, so no hours are blocked. flag2 is
+				// tunables are equal, neither branch fires, so no hours are blocked. hasOwnHours is
 				// always false here, because slumber and teen parties returned or passed through
 				// the branches above.
-				if (!flag2 && PartyPickerDialog.kMinTimeNotPartyAllowed < PartyPickerDialog.kMaxTimeNotPartyAllowed && (time >= PartyPickerDialog.kMinTimeNotPartyAllowed && time <= PartyPickerDialog.kMaxTimeNotPartyAllowed))
+				if (!hasOwnHours && PartyPickerDialog.kMinTimeNotPartyAllowed < PartyPickerDialog.kMaxTimeNotPartyAllowed && (time >= PartyPickerDialog.kMinTimeNotPartyAllowed && time <= PartyPickerDialog.kMaxTimeNotPartyAllowed))
 				{
 					this.mOkayButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Party:InvalidTime", new object[0]);
 					this.mOkayButton.Enabled = false;
 					return;
 				}
-				if (!flag2 && PartyPickerDialog.kMinTimeNotPartyAllowed > PartyPickerDialog.kMaxTimeNotPartyAllowed && (time >= PartyPickerDialog.kMinTimeNotPartyAllowed || time <= PartyPickerDialog.kMaxTimeNotPartyAllowed))
+				if (!hasOwnHours && PartyPickerDialog.kMinTimeNotPartyAllowed > PartyPickerDialog.kMaxTimeNotPartyAllowed && (time >= PartyPickerDialog.kMinTimeNotPartyAllowed || time <= PartyPickerDialog.kMaxTimeNotPartyAllowed))
 				{
 					if (time <= PartyPickerDialog.kMaxTimeNotPartyAllowed)
 					{
@@ -959,7 +959,7 @@ namespace Sims3.UI
 				}
 			}
 			// At least one game hour of notice is required; see the notice example above.
-			if (num < 1f)
+			if (hoursOfNotice < 1f)
 			{
 				this.mOkayButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Party:NotEnoughNotice", new object[0]);
 				this.mOkayButton.Enabled = false;
@@ -968,7 +968,7 @@ namespace Sims3.UI
 			// Any child at or below child age blocks a start at or after curfew start, or at or
 			// before curfew end. The test uses OR, so it assumes the curfew wraps midnight (start
 			// > end). Slumber parties are exempt from this rule.
-			if (!flag && this.mNumChildrenInvited > 0 && (this.mCurfewStart <= (float)time || (float)time <= this.mCurfewEnd))
+			if (!isSlumberParty && this.mNumChildrenInvited > 0 && (this.mCurfewStart <= (float)time || (float)time <= this.mCurfewEnd))
 			{
 				this.mOkayButton.TooltipText = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Party:PassedCurfew", new object[0]);
 				this.mOkayButton.Enabled = false;
@@ -1059,14 +1059,14 @@ namespace Sims3.UI
 		/// </summary>
 		private void OnGridDoubleClicked(TableContainer sender, TableRow row)
 		{
-			bool flag = false;
+			bool moved = false;
 			if (sender.ID == 99576784u)
 			{
 				PartyPickerDialog.PartyPickerRowController partyPickerRowController = row.RowController as PartyPickerDialog.PartyPickerRowController;
 				PhoneSimPicker.SimPickerInfo info = partyPickerRowController.Info;
 				this.mInvitees.Remove(info);
 				this.mSims.Add(info);
-				flag = true;
+				moved = true;
 			}
 			else if (this.mInviteesTable.NumberRows < this.mMaxGuests)
 			{
@@ -1076,10 +1076,10 @@ namespace Sims3.UI
 					PhoneSimPicker.SimPickerInfo info2 = partyPickerRowController2.Info;
 					this.mSims.Remove(info2);
 					this.mInvitees.Add(info2);
-					flag = true;
+					moved = true;
 				}
 			}
-			if (flag)
+			if (moved)
 			{
 				Audio.StartSound("ui_panel_shift");
 				this.mLeftArrow.Enabled = false;
@@ -1103,9 +1103,9 @@ namespace Sims3.UI
 		private void OnOkayButtonClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
 		{
 			this.mResult.SimList = new List<object>();
-			foreach (PhoneSimPicker.SimPickerInfo current in this.mInvitees)
+			foreach (PhoneSimPicker.SimPickerInfo simInfo in this.mInvitees)
 			{
-				this.mResult.SimList.Add(current.SimDescription);
+				this.mResult.SimList.Add(simInfo.SimDescription);
 			}
 			eventArgs.Handled = true;
 			this.EndDialog(0u);
