@@ -197,16 +197,16 @@ namespace Sims3.UI.CAS
             // filters move into its place.
             if (!GameUtils.IsInstalled(ProductVersion.EP5))
             {
-                Window window = GetChildByID(201898368u, recurse: true) as Window;
-                Window window2 = GetChildByID(201898384u, recurse: true) as Window;
-                window.Position = window2.Position;
-                window2.Visible = false;
+                Window detailFilterWindow = GetChildByID(201898368u, recurse: true) as Window;
+                Window speciesFilterWindow = GetChildByID(201898384u, recurse: true) as Window;
+                detailFilterWindow.Position = speciesFilterWindow.Position;
+                speciesFilterWindow.Visible = false;
             }
             // The first fade effect's duration is saved. Activate can zero it for a fast
             // transition, and OnFadeFinished restores it once the window is shown.
-            foreach (object current in EffectList)
+            foreach (object effect in EffectList)
             {
-                mFadeEffect = current as FadeEffect;
+                mFadeEffect = effect as FadeEffect;
                 if (mFadeEffect != null)
                 {
                     mFadeTime = mFadeEffect.Duration;
@@ -239,23 +239,23 @@ namespace Sims3.UI.CAS
             // These loops rely on the button IDs in each group being consecutive, as listed in
             // ControlIDs. Pet age and dog size buttons lie outside those ranges, so they are wired
             // one by one.
-            for (uint num = 201898464u; num <= 201898468u; num++)
+            for (uint buttonId = 201898464u; buttonId <= 201898468u; buttonId++)
             {
-                button = GetChildByID(num, recurse: true) as Button;
+                button = GetChildByID(buttonId, recurse: true) as Button;
                 button.Click += OnSpeciesSelect;
             }
-            for (uint num2 = 98211858u; num2 <= 98211863u; num2++)
+            for (uint buttonId = 98211858u; buttonId <= 98211863u; buttonId++)
             {
-                button = GetChildByID(num2, recurse: true) as Button;
+                button = GetChildByID(buttonId, recurse: true) as Button;
                 button.Click += OnAgeTabSelect;
             }
             button = GetChildByID(202315936u, recurse: true) as Button;
             button.Click += OnAgeTabSelect;
             button = GetChildByID(202315952u, recurse: true) as Button;
             button.Click += OnAgeTabSelect;
-            for (uint num3 = 98212119u; num3 <= 98212122u; num3++)
+            for (uint buttonId = 98212119u; buttonId <= 98212122u; buttonId++)
             {
-                button = GetChildByID(num3, recurse: true) as Button;
+                button = GetChildByID(buttonId, recurse: true) as Button;
                 button.Click += OnBodyshapeSelect;
             }
             button = GetChildByID(202315712u, recurse: true) as Button;
@@ -689,10 +689,10 @@ namespace Sims3.UI.CAS
                     {
                         // The pair can outlive the grid selection after a filter change, so share
                         // and delete also need a selected cell.
-                        bool flag = mSimGrid.SelectedItem != -1;
+                        bool hasSelection = mSimGrid.SelectedItem != -1;
                         mSaveToBinButton.Enabled = false;
-                        mShareButton.Enabled = flag;
-                        mDeleteButton.Enabled = flag;
+                        mShareButton.Enabled = hasSelection;
+                        mDeleteButton.Enabled = hasSelection;
                         break;
                     }
                 default:
@@ -801,10 +801,10 @@ namespace Sims3.UI.CAS
                 {
                     return;
                 }
-                Window window2 = window.GetChildByID(3u, recurse: true) as Window;
-                if (window2 != null)
+                Window thumbnailWindow = window.GetChildByID(3u, recurse: true) as Window;
+                if (thumbnailWindow != null)
                 {
-                    ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                    ImageDrawable imageDrawable = thumbnailWindow.Drawable as ImageDrawable;
                     if (imageDrawable != null)
                     {
                         SimOutfit simOutfitFromSimDescriptionKey = Responder.Instance.CASModel.GetSimOutfitFromSimDescriptionKey(simDescKey, OutfitCategories.Everyday);
@@ -823,7 +823,7 @@ namespace Sims3.UI.CAS
                             simThumbnailItem.mThumbnail = UIManager.GetThumbnailImage(thumbnailKey);
                         }
                         imageDrawable.Image = simThumbnailItem.mThumbnail;
-                        window2.Invalidate();
+                        thumbnailWindow.Invalidate();
                         // Only cells that got an image are tracked in mItems, and
                         // ClearThumbnailItems disposes exactly these.
                         mItems.Add(simThumbnailItem);
@@ -841,35 +841,35 @@ namespace Sims3.UI.CAS
 
         private string AgeToText(CASAgeGenderFlags age)
         {
-            string text = null;
+            string stringId = null;
             switch (age)
             {
                 case CASAgeGenderFlags.Baby:
-                    text = "UI/Feedback/CAS:Babies";
+                    stringId = "UI/Feedback/CAS:Babies";
                     break;
                 case CASAgeGenderFlags.Toddler:
-                    text = "UI/Feedback/CAS:Toddlers";
+                    stringId = "UI/Feedback/CAS:Toddlers";
                     break;
                 case CASAgeGenderFlags.Child:
-                    text = "UI/Feedback/CAS:Children";
+                    stringId = "UI/Feedback/CAS:Children";
                     break;
                 case CASAgeGenderFlags.Teen:
-                    text = "UI/Feedback/CAS:Teens";
+                    stringId = "UI/Feedback/CAS:Teens";
                     break;
                 case CASAgeGenderFlags.YoungAdult:
-                    text = "UI/Feedback/CAS:YoungAdults";
+                    stringId = "UI/Feedback/CAS:YoungAdults";
                     break;
                 case CASAgeGenderFlags.Adult:
-                    text = "UI/Feedback/CAS:Adults";
+                    stringId = "UI/Feedback/CAS:Adults";
                     break;
                 case CASAgeGenderFlags.Elder:
-                    text = "UI/Feedback/CAS:Elders";
+                    stringId = "UI/Feedback/CAS:Elders";
                     break;
             }
             string result = string.Empty;
-            if (text != null)
+            if (stringId != null)
             {
-                result = Responder.Instance.LocalizationModel.LocalizeString(text, new object[0]);
+                result = Responder.Instance.LocalizationModel.LocalizeString(stringId, new object[0]);
             }
             return result;
         }
@@ -936,8 +936,8 @@ namespace Sims3.UI.CAS
             Simulator.AddObject(new OneShotFunctionTask(() =>
             {
                 ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-                bool flag = TwoButtonDialog.Show(localizationModel.LocalizeString("Ui/Caption/CAS/Global:DeleteSimFromBin", new object[0]), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Delete", new object[0]), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Cancel", new object[0]));
-                if (flag)
+                bool confirmed = TwoButtonDialog.Show(localizationModel.LocalizeString("Ui/Caption/CAS/Global:DeleteSimFromBin", new object[0]), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Delete", new object[0]), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Cancel", new object[0]));
+                if (confirmed)
                 {
                     Responder.Instance.CASModel.DeleteSimFromContent(mCurrSimDescKeyPair.Value.mSimDescKey);
                     // The current pair is cleared before repopulating, so no cell tries to
@@ -975,11 +975,11 @@ namespace Sims3.UI.CAS
             // A null response means the dialog was cancelled. Otherwise the first two entries are
             // passed to ExportSim, and a failed export closes the progress dialog before reporting
             // the error.
-            List<string> list = CASController.ShareDialogResponse("Sim", Responder.Instance.CASModel.Bio);
-            if (list != null)
+            List<string> shareResponse = CASController.ShareDialogResponse("Sim", Responder.Instance.CASModel.Bio);
+            if (shareResponse != null)
             {
                 ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Sharing", new object[0]));
-                if (!Responder.Instance.CASModel.ExportSim(list[0], list[1]))
+                if (!Responder.Instance.CASModel.ExportSim(shareResponse[0], shareResponse[1]))
                 {
                     ProgressDialog.Close();
                     CASController.Singleton.ErrorMsg(CASErrorCode.ExportFailed);
