@@ -247,8 +247,8 @@ namespace Sims3.UI.CAS.CAB
             {
                 while (enumerator.MoveNext())
                 {
-                    object current = enumerator.Current;
-                    mFadeEffect = (current as FadeEffect);
+                    object effect = enumerator.Current;
+                    mFadeEffect = (effect as FadeEffect);
                     if (mFadeEffect != null)
                     {
                         mFadeTime = mFadeEffect.Duration;
@@ -461,10 +461,10 @@ namespace Sims3.UI.CAS.CAB
                     case ResourceKeyContentCategory.CASPart:
                     case ResourceKeyContentCategory.Default:
                         {
-                            bool flag = mSimGrid.SelectedItem != -1;
+                            bool hasSelection = mSimGrid.SelectedItem != -1;
                             mSaveToBinButton.Enabled = false;
-                            mShareButton.Enabled = flag;
-                            mDeleteButton.Enabled = flag;
+                            mShareButton.Enabled = hasSelection;
+                            mDeleteButton.Enabled = hasSelection;
                             return;
                         }
                 }
@@ -598,10 +598,10 @@ namespace Sims3.UI.CAS.CAB
                 {
                     return;
                 }
-                Window window2 = window.GetChildByID(3u, true) as Window;
-                if (window2 != null)
+                Window thumbnailWindow = window.GetChildByID(3u, true) as Window;
+                if (thumbnailWindow != null)
                 {
-                    ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                    ImageDrawable imageDrawable = thumbnailWindow.Drawable as ImageDrawable;
                     if (imageDrawable != null)
                     {
                         SimOutfit simOutfitFromSimDescriptionKey = Responder.Instance.CASModel.GetSimOutfitFromSimDescriptionKey(simDescKey, OutfitCategories.Everyday);
@@ -619,7 +619,7 @@ namespace Sims3.UI.CAS.CAB
                             simThumbnailItem.mThumbnail = UIManager.GetThumbnailImage(key);
                         }
                         imageDrawable.Image = simThumbnailItem.mThumbnail;
-                        window2.Invalidate();
+                        thumbnailWindow.Invalidate();
                         // Tracked only when a thumbnail was made, so every entry in mItems has an
                         // image to dispose.
                         mItems.Add(simThumbnailItem);
@@ -677,8 +677,8 @@ namespace Sims3.UI.CAS.CAB
                 Simulator.AddObject(new OneShotFunctionTask(delegate
                 {
                     ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
-                    bool flag = TwoButtonDialog.Show(localizationModel.LocalizeString("Ui/Caption/CAS/Global:DeleteSimFromBin"), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Delete"), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Cancel"));
-                    if (flag)
+                    bool confirmed = TwoButtonDialog.Show(localizationModel.LocalizeString("Ui/Caption/CAS/Global:DeleteSimFromBin"), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Delete"), localizationModel.LocalizeString("Ui/Tooltip/CAS/Global:Cancel"));
+                    if (confirmed)
                     {
                         Responder.Instance.CASModel.DeleteSimFromContent(mCurrSimDescKeyPair.Value.mSimDescKey);
                         mAllRobots.Remove(mCurrSimDescKeyPair.Value.mSimDescKey);
@@ -716,12 +716,12 @@ namespace Sims3.UI.CAS.CAB
             // The share dialog returns null on cancel. Otherwise entries 0 and 1 are passed to
             // ExportSim. Success relies on OnSimSaved or other code to close the progress dialog;
             // failure closes it here.
-            List<string> list = CASController.ShareDialogResponse("Sim", Responder.Instance.CASModel.Bio);
-            if (list != null)
+            List<string> shareResponse = CASController.ShareDialogResponse("Sim", Responder.Instance.CASModel.Bio);
+            if (shareResponse != null)
             {
                 ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Sharing"));
-                bool flag = Responder.Instance.CASModel.ExportSim(list[0], list[1]);
-                if (!flag)
+                bool exported = Responder.Instance.CASModel.ExportSim(shareResponse[0], shareResponse[1]);
+                if (!exported)
                 {
                     ProgressDialog.Close();
                     CASController.Singleton.ErrorMsg(CASErrorCode.ExportFailed);
