@@ -717,19 +717,19 @@ namespace Sims3.UI.Controller
 
          uint numPresets = CASUtils.PartDataNumPresets(eyePart.Key);
 
-         ArrayList list = new ArrayList();
+         ArrayList presets = new ArrayList();
          for (uint presetIndex = 0; presetIndex < numPresets; presetIndex++)
          {
              CASPartPreset p = new CASPartPreset(eyePart, CASUtils.PartDataGetPresetId(eyePart.Key, presetIndex), CASUtils.PartDataGetPreset(eyePart.Key, presetIndex));
-             list.Add(p);
+             presets.Add(p);
          }
 
          // The presets are reversed so that the last stored preset appears first in the grid.
-         list.Reverse();
+         presets.Reverse();
 
          for (int presetIndex = 0; presetIndex < numPresets; presetIndex++)
          {
-             CASPartPreset p = list[presetIndex] as CASPartPreset;
+             CASPartPreset p = presets[presetIndex] as CASPartPreset;
              // AddPresetGridItem may skip disabled content, so grid positions can fall behind list
              // positions. The index used for SelectedItem is the list index.
              AddPresetGridItem(mEyeColorGrid, layoutKey, p, eyePart, (uint)presetIndex + 1);
@@ -749,7 +749,7 @@ namespace Sims3.UI.Controller
          if (mEyeColorGrid.SelectedItem == -1 && mSetUpCustomEyeColor == false)
          {
              mEyeColorGrid.SelectedItem = 0;
-             mEyePartPreset = list[0] as CASPartPreset;
+             mEyePartPreset = presets[0] as CASPartPreset;
          }
      }
 
