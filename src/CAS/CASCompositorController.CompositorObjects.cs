@@ -121,11 +121,11 @@ namespace Sims3.UI.CAS
 				ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Options:Saving", new object[0]));
 				ObjectDesigner.SetCASPart(mCASPart.Key);
 				string designPreset = Responder.Instance.CASModel.GetDesignPreset(mCASPart);
-				uint num = ObjectDesigner.AddDesignPreset(designPreset);
+				uint presetIndex = ObjectDesigner.AddDesignPreset(designPreset);
 				// mSavedPresetId remembers the new preset's id. Sharing passes this id along with
 				// the preset string.
-				mSavedPresetId = ObjectDesigner.GetDesignPresetIdFromIndex(num);
-				CASClothingCategory.PresetAddedForPart(mCASPart, num);
+				mSavedPresetId = ObjectDesigner.GetDesignPresetIdFromIndex(presetIndex);
+				CASClothingCategory.PresetAddedForPart(mCASPart, presetIndex);
 				Audio.StartSound("ui_style_save");
 				PopulatePresetsGrid();
 				ProgressDialog.Close();
@@ -140,21 +140,21 @@ namespace Sims3.UI.CAS
 				}
 				ObjectDesigner.SetCASPart(mCASPart.Key);
 				string presetStringFromPresetEntry = SimBuilder.GetPresetStringFromPresetEntry(mController.mCurrentPreset);
-				List<string> list = CASController.ShareDialogResponse("Clothing Design");
+				List<string> shareResponse = CASController.ShareDialogResponse("Clothing Design");
 				// When the share dialog is cancelled, the response is null. Otherwise list[0] and
 				// list[1] are passed on as the first and third share arguments.
-				if (list != null)
+				if (shareResponse != null)
 				{
 					ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Sharing", new object[0]));
 					// On success the progress dialog is left open. Only the failure path closes it
 					// here.
-					if (ObjectDesigner.ShareDesignPreset(list[0], presetStringFromPresetEntry, list[1], mSavedPresetId))
+					if (ObjectDesigner.ShareDesignPreset(shareResponse[0], presetStringFromPresetEntry, shareResponse[1], mSavedPresetId))
 					{
 						return;
 					}
 					ProgressDialog.Close();
-					string text = Responder.Instance.LocalizationModel.LocalizeString("UI/Feedback/CAS:ExportFailedMsg", new object[0]);
-					SimpleMessageDialog.Show("", text, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+					string message = Responder.Instance.LocalizationModel.LocalizeString("UI/Feedback/CAS:ExportFailedMsg", new object[0]);
+					SimpleMessageDialog.Show("", message, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
 				}
 			}
 
@@ -240,13 +240,13 @@ namespace Sims3.UI.CAS
 			{
 				if (index >= 0)
 				{
-					List<string> list = mController.mMaterialsRedirector[index];
+					List<string> variableNames = mController.mMaterialsRedirector[index];
 					// The highlight uses the first material variable name, in
 					// kMaterialVariableNames order, that the redirector maps to this material
 					// slot. If no name matches, the highlight is left unchanged.
 					for (int i = 0; i < mController.kMaterialVariableNames.Length; i++)
 					{
-						if (list.Contains(mController.kMaterialVariableNames[i]))
+						if (variableNames.Contains(mController.kMaterialVariableNames[i]))
 						{
 							Responder.Instance.CASModel.HighlightIndex = Responder.Instance.CASModel.GetPickDataFromBodyTypeAndRegion((int)mCASPart.BodyType, i);
 							break;
@@ -266,18 +266,18 @@ namespace Sims3.UI.CAS
 				// is skipped, so no link call is made for it.
 				for (int i = 0; i < 4; i++)
 				{
-					int num = 0;
-					List<string> list = mController.mMaterialsRedirector[i];
+					int linkMask = 0;
+					List<string> variableNames = mController.mMaterialsRedirector[i];
 					for (int j = 0; j < mController.kMaterialVariableNames.Length; j++)
 					{
-						if (list.Contains(mController.kMaterialVariableNames[j]))
+						if (variableNames.Contains(mController.kMaterialVariableNames[j]))
 						{
-							num |= 1 << j;
+							linkMask |= 1 << j;
 						}
 					}
-					if (num != 0)
+					if (linkMask != 0)
 					{
-						Responder.Instance.CASModel.LinkMaterials(mCASPart.BodyType, num);
+						Responder.Instance.CASModel.LinkMaterials(mCASPart.BodyType, linkMask);
 					}
 				}
 			}
@@ -391,7 +391,7 @@ namespace Sims3.UI.CAS
 				ItemGrid presetGrid = mController.mPresetGrid;
 				presetGrid.Clear();
 				presetGrid.SelectedItem = -1;
-				bool flag = false;
+				bool anyMatch = false;
 				ResourceKey uilayout = ResourceKey.CreateUILayoutKey("GenericCasItem", 0u);
 				ObjectDesigner.SetCASPart(mCASPart.Key);
 				// The built-in default preset is loaded from the part's own instance and group
@@ -409,7 +409,7 @@ namespace Sims3.UI.CAS
 					// for it.
 					if (presetStringFromPresetEntry != string.Empty && CASUtils.DesignPresetCompare(presetStringFromPresetEntry, presetStringFromPresetEntry2))
 					{
-						flag = true;
+						anyMatch = true;
 					}
 					ResourceKeyContentCategory customContentType = UIUtils.GetCustomContentType(casPartPreset.mPart.Key, casPartPreset.mPresetId);
 					if (!mController.mPresetFilterButton.Selected || UIUtils.IsCustomFiltered(customContentType))
@@ -417,13 +417,13 @@ namespace Sims3.UI.CAS
 						// A preset id of uint.MaxValue is passed to the thumbnail key as -1.
 						ThumbnailKey key2 = new ThumbnailKey(casPartPreset.mPart.Key, (casPartPreset.mPresetId != uint.MaxValue) ? ((int)casPartPreset.mPresetId) : (-1), (uint)casPartPreset.mPart.BodyType, (uint)casPartPreset.mPart.AgeGenderSpecies, ThumbnailSize.Large);
 						UIImage casThumbnailImage = UIManager.GetCASThumbnailImage(key2);
-						AddPresetsGridItem(presetGrid, uilayout, casPartPreset, casThumbnailImage, customContentType, flag, true);
+						AddPresetsGridItem(presetGrid, uilayout, casPartPreset, casThumbnailImage, customContentType, anyMatch, true);
 					}
 				}
-				uint num = CASUtils.PartDataNumPresets(mCASPart.Key);
-				for (int i = 0; i < (int)num; i++)
+				uint presetCount = CASUtils.PartDataNumPresets(mCASPart.Key);
+				for (int i = 0; i < (int)presetCount; i++)
 				{
-					bool flag2 = false;
+					bool isMatch = false;
 					casPartPreset = new CASPartPreset(mCASPart, CASUtils.PartDataGetPresetId(mCASPart.Key, (uint)i), CASUtils.PartDataGetPreset(mCASPart.Key, (uint)i));
 					if (casPartPreset.Valid)
 					{
@@ -432,10 +432,10 @@ namespace Sims3.UI.CAS
 						if (presetEntryFromPresetString.Value != null && presetEntryFromPresetString.Value.Count > 0)
 						{
 							string presetStringFromPresetEntry3 = SimBuilder.GetPresetStringFromPresetEntry(presetEntryFromPresetString);
-							flag2 = (presetStringFromPresetEntry != string.Empty && CASUtils.DesignPresetCompare(presetStringFromPresetEntry, presetStringFromPresetEntry3));
-							if (flag2)
+							isMatch = (presetStringFromPresetEntry != string.Empty && CASUtils.DesignPresetCompare(presetStringFromPresetEntry, presetStringFromPresetEntry3));
+							if (isMatch)
 							{
-								flag = true;
+								anyMatch = true;
 								// A stored preset that matches the current design becomes the
 								// saved id, so sharing refers to that preset.
 								mSavedPresetId = casPartPreset.mPresetId;
@@ -445,14 +445,14 @@ namespace Sims3.UI.CAS
 							{
 								ThumbnailKey key3 = new ThumbnailKey(casPartPreset.mPart.Key, (casPartPreset.mPresetId != uint.MaxValue) ? ((int)casPartPreset.mPresetId) : (-1), (uint)casPartPreset.mPart.BodyType, (uint)casPartPreset.mPart.AgeGenderSpecies, ThumbnailSize.Large);
 								UIImage casThumbnailImage2 = UIManager.GetCASThumbnailImage(key3);
-								AddPresetsGridItem(presetGrid, uilayout, casPartPreset, casThumbnailImage2, customContentType2, flag2, false);
+								AddPresetsGridItem(presetGrid, uilayout, casPartPreset, casThumbnailImage2, customContentType2, isMatch, false);
 							}
 						}
 					}
 				}
 				// When no listed preset matches the current design, the temporary cell stands in
 				// for it. The buttons are disabled only when nothing ends up selected.
-				if (!flag)
+				if (!anyMatch)
 				{
 					AddTemporaryItem();
 					presetGrid.ShowSelectedItem(true);
@@ -610,10 +610,10 @@ namespace Sims3.UI.CAS
 					{
 						if (variable.Type == Sims3.Metadata.Complate.Variable.Types.Bool)
 						{
-							string text2 = variable.Name.ToLower();
+							string variableName = variable.Name.ToLower();
 							// Only bool variables named "stencil … enabled", compared without
 							// regard to case, are passed on as stencil toggles.
-							if (text2.StartsWith("stencil ") && text2.EndsWith(" enabled"))
+							if (variableName.StartsWith("stencil ") && variableName.EndsWith(" enabled"))
 							{
 								sortedList.Add(variable.Name, bool.Parse(variable.Value));
 							}
@@ -623,11 +623,11 @@ namespace Sims3.UI.CAS
 					Complate.SetupDesignSwap(mDesignModeSwap, sl, presetStringFromPresetEntry, true, sortedList);
 					// Material slots are numbered in the dictionary's enumeration order. The sound
 					// materials are reported by that position.
-					uint num = 0u;
+					uint materialSlot = 0u;
 					foreach (KeyValuePair<string, Complate> keyValuePair in preset.Value)
 					{
-						World.OnObjectSoundMaterialUpdated(mObject, num, keyValuePair.Value.SoundMaterial);
-						num += 1u;
+						World.OnObjectSoundMaterialUpdated(mObject, materialSlot, keyValuePair.Value.SoundMaterial);
+						materialSlot += 1u;
 					}
 					mDesignModeSwap.ApplyToObject();
 					Processing = false;
@@ -688,8 +688,8 @@ namespace Sims3.UI.CAS
 				Audio.StartSound("ui_style_save");
 				if (presetString != string.Empty)
 				{
-					uint num = ObjectDesigner.AddDesignPreset(presetString);
-					uint designPresetIdFromIndex = ObjectDesigner.GetDesignPresetIdFromIndex(num);
+					uint presetIndex = ObjectDesigner.AddDesignPreset(presetString);
+					uint designPresetIdFromIndex = ObjectDesigner.GetDesignPresetIdFromIndex(presetIndex);
 					// Ids of 0 and uint.MaxValue are treated as no preset, so no thumbnail is
 					// invalidated for them.
 					if (designPresetIdFromIndex != uint.MaxValue && designPresetIdFromIndex != 0u)
@@ -718,17 +718,17 @@ namespace Sims3.UI.CAS
 					return;
 				}
 				string presetStringFromPresetEntry = SimBuilder.GetPresetStringFromPresetEntry(mController.mCurrentPreset);
-				List<string> list = CASController.ShareDialogResponse("Clothing Design");
-				if (list != null)
+				List<string> shareResponse = CASController.ShareDialogResponse("Clothing Design");
+				if (shareResponse != null)
 				{
 					ProgressDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/Global:Sharing", new object[0]));
-					if (ObjectDesigner.ShareDesignPreset(list[0], presetStringFromPresetEntry, list[1], mSavedPresetId))
+					if (ObjectDesigner.ShareDesignPreset(shareResponse[0], presetStringFromPresetEntry, shareResponse[1], mSavedPresetId))
 					{
 						return;
 					}
 					ProgressDialog.Close();
-					string text = Responder.Instance.LocalizationModel.LocalizeString("UI/Feedback/CAS:ExportFailedMsg", new object[0]);
-					SimpleMessageDialog.Show("", text, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+					string message = Responder.Instance.LocalizationModel.LocalizeString("UI/Feedback/CAS:ExportFailedMsg", new object[0]);
+					SimpleMessageDialog.Show("", message, ModalDialog.PauseMode.PauseTask, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
 				}
 			}
 
