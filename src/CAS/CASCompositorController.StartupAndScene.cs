@@ -137,9 +137,9 @@ namespace Sims3.UI.CAS
                 mColorsPopupButton[j].DragOver += new UIEventHandler<UIDragEventArgs>(OnColorPopupGridDragOver);
                 mColorsPopupButton[j].DragEnter += new UIEventHandler<UIDragEventArgs>(OnColorPopupGridDragOver);
             }
-            Window window2 = mMaterialsBinWindow.GetChildByID(0x12040, true) as Window;
-            window2.DragOver += new UIEventHandler<UIDragEventArgs>(OnMaterialsColorHoverDragOver);
-            window2.DragEnter += new UIEventHandler<UIDragEventArgs>(OnMaterialsColorHoverDragOver);
+            Window materialsColorHover = mMaterialsBinWindow.GetChildByID(0x12040, true) as Window;
+            materialsColorHover.DragOver += new UIEventHandler<UIDragEventArgs>(OnMaterialsColorHoverDragOver);
+            materialsColorHover.DragEnter += new UIEventHandler<UIDragEventArgs>(OnMaterialsColorHoverDragOver);
             mPresetDragHitButton = GetChildByID(0x13020, true) as Button;
             mPresetDragHitButton.CursorID = 0x05AED101;
             mPresetDragHitButton.MouseDown += new UIEventHandler<UIMouseEventArgs>(OnPresetDragHitMouseDown);
