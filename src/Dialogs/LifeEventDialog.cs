@@ -151,15 +151,15 @@ namespace Sims3.UI.Dialogs
 		protected override void Init()
 		{
 			base.Init();
-			Button val = mModalDialogWindow.GetChildByID(182539904u, true) as Button;
-			if (val != null)
+			Button deleteButton = mModalDialogWindow.GetChildByID(182539904u, true) as Button;
+			if (deleteButton != null)
 			{
-				val.Click += OnClickDeleteButton;
+				deleteButton.Click += OnClickDeleteButton;
 				// A new memory cannot be deleted from this dialog; the button stays wired but is
 				// disabled.
 				if (mIsNewMemory)
 				{
-					val.Enabled = false;
+					deleteButton.Enabled = false;
 				}
 			}
 			mUploadButton = mModalDialogWindow.GetChildByID(182539936u, true) as Button;
@@ -406,7 +406,7 @@ namespace Sims3.UI.Dialogs
 		private void UpdateNameAndDescription()
 		{
 			string caption = TextEditName.Caption;
-			string text = TextEditDescription.Caption;
+			string description = TextEditDescription.Caption;
 			// Only fields that differ from the values loaded at open time are written back, so an
 			// unchanged localized name is not saved as custom text.
 			if (caption != mSavedName)
@@ -416,13 +416,13 @@ namespace Sims3.UI.Dialogs
 			// The placeholder text for a custom memory is swapped for the default shared
 			// description before the comparison, so leaving the placeholder in place still stores
 			// the default description.
-			if (text == Responder.Instance.LocalizationModel.LocalizeString("Gameplay/ActorSystems/LifeEventManager:CustomMemoryDescription", new object[0]))
+			if (description == Responder.Instance.LocalizationModel.LocalizeString("Gameplay/ActorSystems/LifeEventManager:CustomMemoryDescription", new object[0]))
 			{
-				text = Responder.Instance.LocalizationModel.LocalizeString("SocialFeatures:MemoryDefaultDesc", new object[0]);
+				description = Responder.Instance.LocalizationModel.LocalizeString("SocialFeatures:MemoryDefaultDesc", new object[0]);
 			}
-			if (text != mSavedDescription)
+			if (description != mSavedDescription)
 			{
-				mLifeEvent.UpdateDescription(text);
+				mLifeEvent.UpdateDescription(description);
 			}
 		}
 
