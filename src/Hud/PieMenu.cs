@@ -809,34 +809,34 @@ namespace Sims3.UI.Hud
 						}
 					}
 				}
-				Rect area3 = this.mObjectPickerPanel.Area;
-				Rect area4 = UIManager.GetMainWindow().Area;
+				Rect panelArea = this.mObjectPickerPanel.Area;
+				Rect screenArea = UIManager.GetMainWindow().Area;
 				float shiftX = 0f;
 				float shiftY = 0f;
-				if (area3.TopLeft.x < area4.TopLeft.x)
+				if (panelArea.TopLeft.x < screenArea.TopLeft.x)
 				{
-					shiftX = area4.TopLeft.x - area3.TopLeft.x;
+					shiftX = screenArea.TopLeft.x - panelArea.TopLeft.x;
 				}
-				else if (area3.BottomRight.x > area4.BottomRight.x)
+				else if (panelArea.BottomRight.x > screenArea.BottomRight.x)
 				{
-					shiftX = area4.BottomRight.x - area3.BottomRight.x;
+					shiftX = screenArea.BottomRight.x - panelArea.BottomRight.x;
 				}
-				if (area3.TopLeft.y < area4.TopLeft.y)
+				if (panelArea.TopLeft.y < screenArea.TopLeft.y)
 				{
-					shiftY = area4.TopLeft.y - area3.TopLeft.y;
+					shiftY = screenArea.TopLeft.y - panelArea.TopLeft.y;
 				}
-				else if (area3.BottomRight.y > area4.BottomRight.y)
+				else if (panelArea.BottomRight.y > screenArea.BottomRight.y)
 				{
-					shiftY = area4.BottomRight.y - area3.BottomRight.y;
+					shiftY = screenArea.BottomRight.y - panelArea.BottomRight.y;
 				}
 				// After keeping the panel on screen, the cursor moves to the back button so that
 				// it stays next to the panel.
 				if (shiftX != 0f || shiftY != 0f)
 				{
-					Vector2 position2 = this.mObjectPickerPanel.Position;
-					position2.x += shiftX;
-					position2.y += shiftY;
-					this.mObjectPickerPanel.Position = position2;
+					Vector2 panelPosition = this.mObjectPickerPanel.Position;
+					panelPosition.x += shiftX;
+					panelPosition.y += shiftY;
+					this.mObjectPickerPanel.Position = panelPosition;
 					Vector2 cursorPosition = this.mObjectPickerBackButton.WindowToScreen(new Vector2(0f, 0f));
 					cursorPosition.x += this.mObjectPickerBackButton.Area.Width / 2f;
 					cursorPosition.y += this.mObjectPickerBackButton.Area.Height / 2f;
@@ -937,24 +937,24 @@ namespace Sims3.UI.Hud
 			MenuItem menuItem = win.Tag as MenuItem;
 			if (menuItem == null || menuItem.mStyle != MenuItem.Style.Disabled)
 			{
-				WindowBase childByID = win.GetChildByID(2u, false);
-				WindowBase childByID2 = win.GetChildByID(3u, false);
+				WindowBase icon = win.GetChildByID(2u, false);
+				WindowBase splitPiece = win.GetChildByID(3u, false);
 				if (bAcquired)
 				{
 					win.DrawState |= 2u;
-					childByID.DrawState |= 2u;
-					if (childByID2 != null)
+					icon.DrawState |= 2u;
+					if (splitPiece != null)
 					{
-						childByID2.DrawState |= 2u;
+						splitPiece.DrawState |= 2u;
 					}
 				}
 				else
 				{
 					win.DrawState &= 4294967293u;
-					childByID.DrawState &= 4294967293u;
-					if (childByID2 != null)
+					icon.DrawState &= 4294967293u;
+					if (splitPiece != null)
 					{
-						childByID2.DrawState &= 4294967293u;
+						splitPiece.DrawState &= 4294967293u;
 					}
 				}
 				if (PieMenu.MenuItemHighlighted != null)
@@ -1187,14 +1187,14 @@ namespace Sims3.UI.Hud
 			{
 				if (locationIndex == 0u)
 				{
-					Rect other = this.SetupButton(child, this.mButtonIndices[(int)((UIntPtr)locationIndex)], origin, locations[(int)((UIntPtr)locationIndex)]);
-					rect = Rect.Union(rect, other);
+					Rect buttonRect = this.SetupButton(child, this.mButtonIndices[(int)((UIntPtr)locationIndex)], origin, locations[(int)((UIntPtr)locationIndex)]);
+					rect = Rect.Union(rect, buttonRect);
 					locationIndex = this.mButtonCount - 1u;
 				}
 				else
 				{
-					Rect other2 = this.SetupButton(child, this.mButtonIndices[(int)((UIntPtr)locationIndex)], origin, locations[(int)((UIntPtr)locationIndex)]);
-					rect = Rect.Union(rect, other2);
+					Rect buttonRect = this.SetupButton(child, this.mButtonIndices[(int)((UIntPtr)locationIndex)], origin, locations[(int)((UIntPtr)locationIndex)]);
+					rect = Rect.Union(rect, buttonRect);
 					locationIndex -= 1u;
 				}
 			}
@@ -1224,21 +1224,21 @@ namespace Sims3.UI.Hud
 			this.mPositionStack[++this.mPositionStackPtr] = origin + new Vector2(shiftX, shiftY);
 			// The hit mask covers the buttons' bounding box padded by the mask's original size
 			// from the layout, so moves slightly outside the buttons still reach OnMouseMove.
-			Rect rect2 = new Rect(rect.TopLeft - this.mPieMenuHitMaskPadding, rect.BottomRight + this.mPieMenuHitMaskPadding);
-			rect2 = Rect.Offset(rect2, shiftX, shiftY);
-			this.mPieMenuHitMask.Area = rect2;
+			Rect hitMaskArea = new Rect(rect.TopLeft - this.mPieMenuHitMaskPadding, rect.BottomRight + this.mPieMenuHitMaskPadding);
+			hitMaskArea = Rect.Offset(hitMaskArea, shiftX, shiftY);
+			this.mPieMenuHitMask.Area = hitMaskArea;
 			if (shiftX != 0f || shiftY != 0f)
 			{
 				locationIndex = 0u;
 				while ((ulong)locationIndex < (ulong)((long)childCount))
 				{
 					uint buttonIndex = this.mButtonIndices[(int)((UIntPtr)locationIndex)];
-					Rect rect3 = Rect.Offset(this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area, shiftX, shiftY);
-					this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area = rect3;
+					Rect buttonArea = Rect.Offset(this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area, shiftX, shiftY);
+					this.mItemButtons[(int)((UIntPtr)buttonIndex)].Area = buttonArea;
 					locationIndex += 1u;
 				}
-				Rect rect4 = Rect.Offset(this.mItemButtons[12].Area, shiftX, shiftY);
-				this.mItemButtons[12].Area = rect4;
+				Rect returnButtonArea = Rect.Offset(this.mItemButtons[12].Area, shiftX, shiftY);
+				this.mItemButtons[12].Area = returnButtonArea;
 				// The cursor follows the shifted centre so that the buttons stay in the same
 				// direction from the cursor after a clamp.
 				UIManager.SetCursorPosition(this.mItemButtons[12].Parent.WindowToScreen(this.mPositionStack[this.mPositionStackPtr]));
@@ -1483,15 +1483,15 @@ namespace Sims3.UI.Hud
 			{
 				vector.x = -buttonWidth * 0.5f;
 			}
-			Vector2 vector2 = origin + offset + vector;
+			Vector2 topLeft = origin + offset + vector;
 			// Both corners are rounded to whole pixels so neighbouring buttons do not blur or
 			// overlap by a fraction.
-			vector2.x = (float)Math.Round((double)vector2.x);
-			vector2.y = (float)Math.Round((double)vector2.y);
-			Vector2 bottomRight = new Vector2(vector2.x + buttonWidth, vector2.y + window.Area.Height);
+			topLeft.x = (float)Math.Round((double)topLeft.x);
+			topLeft.y = (float)Math.Round((double)topLeft.y);
+			Vector2 bottomRight = new Vector2(topLeft.x + buttonWidth, topLeft.y + window.Area.Height);
 			bottomRight.x = (float)Math.Round((double)bottomRight.x);
 			bottomRight.y = (float)Math.Round((double)bottomRight.y);
-			Rect rect = new Rect(vector2, bottomRight);
+			Rect rect = new Rect(topLeft, bottomRight);
 			this.mItemButtons[(int)((UIntPtr)index)].Area = rect;
 			return rect;
 		}
@@ -1506,13 +1506,13 @@ namespace Sims3.UI.Hud
 			int childCount = this.mCurrent.ChildCount;
 			int result = -1;
 			Vector2 vector = this.mPieMenuHitMask.WindowToScreen(mousePos);
-			Vector2 vector2 = this.mPositionStack[this.mPositionStackPtr];
-			Rect rect = new Rect(vector2.x - 30f, vector2.y - 30f, vector2.x + 30f, vector2.y + 30f);
+			Vector2 ringCentre = this.mPositionStack[this.mPositionStackPtr];
+			Rect rect = new Rect(ringCentre.x - 30f, ringCentre.y - 30f, ringCentre.x + 30f, ringCentre.y + 30f);
 			if (rect.Contains(vector))
 			{
 				return result;
 			}
-			vector -= vector2;
+			vector -= ringCentre;
 			float bestDot = -3.40282347E+38f;
 			for (uint i = 0u; (ulong)i < (ulong)((long)childCount); i += 1u)
 			{
