@@ -750,12 +750,12 @@ namespace Sims3.UI.CAS
 				}
 			}
 
-			float num = (float)visibleButtons.Count;
+			float buttonCount = (float)visibleButtons.Count;
 			float width = 42f;
 			// Centres the buttons around x = 110. For example, 5 buttons: 110 - 5*0.5*42 + 4*0.5*3
 			// = 110 - 105 + 6 = 11. Note that the loop then steps by 39 per button rather than by
 			// width.
-			float leftMostPositionStandard = 110f - num * 0.5f * width - (num - 1f) * 0.5f * -3f;
+			float leftMostPositionStandard = 110f - buttonCount * 0.5f * width - (buttonCount - 1f) * 0.5f * -3f;
 			float absoluteDistanceFromSliderStandard = 39f;
 			float currentX = leftMostPositionStandard;
 			foreach (Button current3 in visibleButtons)
@@ -843,7 +843,7 @@ namespace Sims3.UI.CAS
 				Complate combinedSkinOverlayMultiTintable = presetEntry.Value["CasOverlayMultiTintable"];
 
 				Complate.Variable tintEnabledVar;
-				string[] array;
+				string[] components;
 				Vector3 colorVec;
 
 				foreach (string tintVarngame in kMultiTintableVarnames)
@@ -855,10 +855,10 @@ namespace Sims3.UI.CAS
 						break;
 
 					tintEnabledVar = combinedSkinOverlayMultiTintable.FindVariable(tintVarngame);
-					array = tintEnabledVar.Value.Split(new char[] { ',' });
+					components = tintEnabledVar.Value.Split(new char[] { ',' });
 					// Tint values are stored as comma-separated "r,g,b[,a]" text; only the first
 					// three components are read.
-					colorVec = new Vector3(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
+					colorVec = new Vector3(float.Parse(components[0]), float.Parse(components[1]), float.Parse(components[2]));
 					vecColors.Add(colorVec);
 				}
 
@@ -872,8 +872,8 @@ namespace Sims3.UI.CAS
 					Complate skinOverlayTintable = presetEntry.Value["CasSkinOverlayTintable"];
 
 					Complate.Variable tintColorVar = skinOverlayTintable.FindVariable("Tint Color");
-					string[] array = tintColorVar.Value.Split(new char[] { ',' });
-					Vector3 colorVec = new Vector3(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
+					string[] components = tintColorVar.Value.Split(new char[] { ',' });
+					Vector3 colorVec = new Vector3(float.Parse(components[0]), float.Parse(components[1]), float.Parse(components[2]));
 					return new Vector3[] { colorVec };
 				}
 				else
@@ -1026,8 +1026,8 @@ namespace Sims3.UI.CAS
 				KeyValuePair<string, Dictionary<string, Complate>> presetEntry
 					= CompositorUtil.GetPatternsFromCASPart(part);
 
-				string[] array = new string[] { "CasOverlayMultiTintable", "CasSkinOverlayTintable" };
-				foreach( string name in array )
+				string[] overlayNames = new string[] { "CasOverlayMultiTintable", "CasSkinOverlayTintable" };
+				foreach( string name in overlayNames )
 				{
 					if (presetEntry.Value.ContainsKey(name))
 					{ 
@@ -1058,8 +1058,8 @@ namespace Sims3.UI.CAS
 			{
 				KeyValuePair<string, Dictionary<string, Complate>> presetEntry = CompositorUtil.GetPatternsFromCASPart(part);
 
-				string[] array = new string[] { "CasOverlayMultiTintable", "CasSkinOverlayTintable" };
-				foreach (string name in array)
+				string[] overlayNames = new string[] { "CasOverlayMultiTintable", "CasSkinOverlayTintable" };
+				foreach (string name in overlayNames)
 				{
 					if (presetEntry.Value.ContainsKey(name))
 					{ 
@@ -1510,18 +1510,18 @@ namespace Sims3.UI.CAS
 				return;
 			}
 
-			float num = mStopWatch.GetElapsedTimeFloat();
+			float elapsed = mStopWatch.GetElapsedTimeFloat();
 			mStopWatch.Restart();
-			num = Math.Min(num, 0.2f);
+			elapsed = Math.Min(elapsed, 0.2f);
 
 			if (mCurrentFocusedRow != null)
 			{
-				mCurrentFocusedRow.Update(num);
+				mCurrentFocusedRow.Update(elapsed);
 			}
 
 			if (mTempFocusedRow != null)
 			{
-				mTempFocusedRow.Update(num);
+				mTempFocusedRow.Update(elapsed);
 			}
 		}
 
