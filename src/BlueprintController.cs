@@ -112,12 +112,12 @@ namespace Sims3.UI
 			public BlueprintItemTooltip(string titleText, float price, bool bCanAfford)
 				: base("BuildBuyMoneyTooltip", 1)
 			{
-				Text text = mTooltipWindow.GetChildByID(99484672u, true) as Text;
-				text.Caption = titleText;
-				Text text2 = mTooltipWindow.GetChildByID(117147912u, true) as Text;
-				text2.Visible = true;
-				text2.Caption = EAText.GetMoneyString((long)price);
-				text2.TextColor = new Color((uint)((!bCanAfford) ? (-4259696) : (-16736246)));
+				Text titleLabel = mTooltipWindow.GetChildByID(99484672u, true) as Text;
+				titleLabel.Caption = titleText;
+				Text priceLabel = mTooltipWindow.GetChildByID(117147912u, true) as Text;
+				priceLabel.Visible = true;
+				priceLabel.Caption = EAText.GetMoneyString((long)price);
+				priceLabel.TextColor = new Color((uint)((!bCanAfford) ? (-4259696) : (-16736246)));
 				AutosizeBaseController baseController = mTooltipWindow.GetChildByID(99484679u, true) as AutosizeBaseController;
 				baseController.AutosizeFields();
 			}
@@ -442,8 +442,8 @@ namespace Sims3.UI
 			CameraController.OnCameraControllerSwitchCallback += OnCameraControllerSwitch;
 			World.OnPlaceObjectIntoInventoryCallback += OnPlaceObjectIntoInventory;
 			UIManager.NewContentInstalled += OnNewContentInstalled;
-			bool flag = mBuyModel.IsCommunityLot(mLotId);
-			if (flag)
+			bool isCommunityLot = mBuyModel.IsCommunityLot(mLotId);
+			if (isCommunityLot)
 			{
 				mRoomCategoryFlagsToExclude = 1024u;
 			}
@@ -469,10 +469,10 @@ namespace Sims3.UI
 			mPreviewButton.Click += OnPreviewButtonClick;
 			mPreviewButton.Enabled = UserToolUtils.IsBlueprintOnLot();
 			mPreviewPanel = GetChildByID(95163913u);
-			Button obj = GetChildByID(95163914u) as Button;
-			obj.Click += OnPreviewCancelClick;
-			obj = (GetChildByID(95163915u) as Button);
-			obj.Click += OnPreviewAcceptClick;
+			Button button = GetChildByID(95163914u) as Button;
+			button.Click += OnPreviewCancelClick;
+			button = (GetChildByID(95163915u) as Button);
+			button.Click += OnPreviewAcceptClick;
 			mToolsPuckWin = (GetChildByID(115496792u) as Window);
 			mToolsPuckPreviewBackgroundWin = (GetChildByID(117032969u) as Window);
 			if (mToolsPuckWin != null)
@@ -501,10 +501,10 @@ namespace Sims3.UI
 					mIndoorGridToggleButton.Click += OnIndoorGridToggleClick;
 					mIndoorGridToggleButton.Selected = (mHudModel.FloorGridMode != FloorGridMode.Normal);
 				}
-				obj = (mToolsPuckWin.GetChildByID(117032970u) as Button);
-				if (obj != null)
+				button = (mToolsPuckWin.GetChildByID(117032970u) as Button);
+				if (button != null)
 				{
-					obj.Click += OnBlueprintToggleClick;
+					button.Click += OnBlueprintToggleClick;
 				}
 			}
 			mUndoButton = (GetChildByID(95163661u) as Button);
@@ -585,8 +585,8 @@ namespace Sims3.UI
 			if (mBuyModel.FromGameEntry)
 			{
 				mPuckController.SetReturnButtonTooltip(Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/GameEntry/EditTown:ReturnTo"));
-				Button obj = GetChildByID(2413820420u) as Button;
-				StdDrawable stdDrawable = obj.Drawable as StdDrawable;
+				Button returnButton = GetChildByID(2413820420u) as Button;
+				StdDrawable stdDrawable = returnButton.Drawable as StdDrawable;
 				if (stdDrawable != null)
 				{
 					stdDrawable[DrawableBase.ControlStates.kNormal] = UIManager.LoadUIImage(ResourceKey.CreatePNGKey("puck_modes_mapview_normal_r2"));
@@ -679,24 +679,24 @@ namespace Sims3.UI
 			gridCount = Math.Max(4, gridCount);
 			SceneMgrWindow sceneWindow = UIManager.GetSceneWindow();
 			Vector2 vector = window.WindowToScreen(new Vector2(defaultWidth, 0f));
-			float num = sceneWindow.Area.Width - vector.x;
-			float num2 = exGrid.CellArea.x + (float)exGrid.CellPadding.Width;
-			int num3 = (int)Math.Floor(num / num2);
-			int num4 = (int)((long)gridCount - (long)((ulong)defaultColumns));
-			num3 = Math.Min(num3, num4);
-			float num5 = (float)num3 * num2;
-			float num6 = defaultWidth + num5;
+			float spaceRight = sceneWindow.Area.Width - vector.x;
+			float columnWidth = exGrid.CellArea.x + (float)exGrid.CellPadding.Width;
+			int extraColumns = (int)Math.Floor(spaceRight / columnWidth);
+			int maxExtraColumns = (int)((long)gridCount - (long)((ulong)defaultColumns));
+			extraColumns = Math.Min(extraColumns, maxExtraColumns);
+			float extraWidth = (float)extraColumns * columnWidth;
+			float newWidth = defaultWidth + extraWidth;
 			Rect area = window.Area;
-			bool flag = window.Tag != null && (bool)window.Tag;
-			if (flag)
+			bool needsScrollBar = window.Tag != null && (bool)window.Tag;
+			if (needsScrollBar)
 			{
-				num6 += (float)SCROLL_BAR_WIDTH;
+				newWidth += (float)SCROLL_BAR_WIDTH;
 			}
-			if (forceResize || area.Width <= num6 || (!mCatalogProductFilter.Visible && !mCatalogProductFilter.Filtered))
+			if (forceResize || area.Width <= newWidth || (!mCatalogProductFilter.Visible && !mCatalogProductFilter.Filtered))
 			{
-				area.Width = num6;
+				area.Width = newWidth;
 				window.Area = area;
-				exGrid.VisibleColumns = (uint)((ulong)defaultColumns + (ulong)num3);
+				exGrid.VisibleColumns = (uint)((ulong)defaultColumns + (ulong)extraColumns);
 			}
 		}
 
@@ -906,22 +906,22 @@ namespace Sims3.UI
 
 		private void UpdateMiddlePuckSize(bool bUseProdidedSize, float providedSize)
 		{
-			float num = providedSize;
+			float puckWidth = providedSize;
 			if (!bUseProdidedSize)
 			{
-				float num2 = 0f;
+				float contentRight = 0f;
 				if (mTabContainer.Visible)
 				{
 					Rect area = mTabContainer.Area;
 					float x = area.BottomRight.x;
-					if (x > num2)
+					if (x > contentRight)
 					{
-						num2 = x;
+						contentRight = x;
 					}
 				}
-				num = num2 + PUCK_EXTRA + MIDDLE_PUCK_PADDING;
+				puckWidth = contentRight + PUCK_EXTRA + MIDDLE_PUCK_PADDING;
 			}
-			mMiddlePuckWin.Area = new Rect(mMiddlePuckWin.Area.TopLeft.x, mMiddlePuckWin.Area.TopLeft.y, mMiddlePuckWin.Area.TopLeft.x + num, mMiddlePuckWin.Area.BottomRight.y);
+			mMiddlePuckWin.Area = new Rect(mMiddlePuckWin.Area.TopLeft.x, mMiddlePuckWin.Area.TopLeft.y, mMiddlePuckWin.Area.TopLeft.x + puckWidth, mMiddlePuckWin.Area.BottomRight.y);
 		}
 
 		private void RepopulateCatalogGrid()
@@ -931,8 +931,8 @@ namespace Sims3.UI
 				mNumObjectsInGrid = 0u;
 				mCatalogGrid.Clear();
 				ResourceKey itemKey = ResourceKey.CreateUILayoutKey("BlueprintCatalogItem");
-				uint num = 0u;
-				List<object> objs = UserToolUtils.GetObjectProductListFiltered(BUY_CATEGORY_ALL, BUILD_CATEGORY_BLUEPRINT, BUY_SUBCATEGORY_ALL, BUY_SUBCATEGORY2_ALL, BUY_ROOM_SUBCATEGORY_ALL, 0uL, mCurrRoomFilter, mRoomCategoryFlagsToExclude, num);
+				uint flags = 0u;
+				List<object> objs = UserToolUtils.GetObjectProductListFiltered(BUY_CATEGORY_ALL, BUILD_CATEGORY_BLUEPRINT, BUY_SUBCATEGORY_ALL, BUY_SUBCATEGORY2_ALL, BUY_ROOM_SUBCATEGORY_ALL, 0uL, mCurrRoomFilter, mRoomCategoryFlagsToExclude, flags);
 				if (mCatalogGrid.VisibleColumns == 0)
 				{
 					mCatalogGrid.VisibleColumns = 1u;
@@ -972,17 +972,17 @@ namespace Sims3.UI
 						customContentIcon.ContentType = contentType;
 					}
 					mNumObjectsInGrid++;
-					float num = 54f;
-					windowByExportID.Area = new Rect(windowByExportID.Area.TopLeft.x, windowByExportID.Area.TopLeft.y, windowByExportID.Area.TopLeft.x + num, windowByExportID.Area.BottomRight.y);
-					Text text = windowByExportID.GetChildByID(95163905u) as Text;
-					if (text != null)
+					float itemWidth = 54f;
+					windowByExportID.Area = new Rect(windowByExportID.Area.TopLeft.x, windowByExportID.Area.TopLeft.y, windowByExportID.Area.TopLeft.x + itemWidth, windowByExportID.Area.BottomRight.y);
+					Text label = windowByExportID.GetChildByID(95163905u) as Text;
+					if (label != null)
 					{
-						text.Caption = Responder.Instance.LocalizationModel.FillInTokens(false, buildBuyProduct.CatalogName);
+						label.Caption = Responder.Instance.LocalizationModel.FillInTokens(false, buildBuyProduct.CatalogName);
 					}
-					text = (windowByExportID.GetChildByID(95163906u) as Text);
-					if (text != null)
+					label = (windowByExportID.GetChildByID(95163906u) as Text);
+					if (label != null)
 					{
-						text.Caption = EAText.GetMoneyString((long)buildBuyProduct.Price);
+						label.Caption = EAText.GetMoneyString((long)buildBuyProduct.Price);
 					}
 					Window window = windowByExportID.GetChildByID(95163904u) as Window;
 					if (window != null)
@@ -1026,56 +1026,56 @@ namespace Sims3.UI
 			Rect cellPadding = mCatalogGrid.CellPadding;
 			float x = cellPadding.Width + mCatalogGrid.CellPadding.TopLeft.x * 2f;
 			Rect gridPadding = mCatalogGrid.GridPadding;
-			float num = gridPadding.TopLeft.x + mCatalogGrid.GridPadding.BottomRight.x;
-			float num2 = mCatalogGrid.CellArea.x + x;
-			float num3 = 0f;
+			float gridPaddingWidth = gridPadding.TopLeft.x + mCatalogGrid.GridPadding.BottomRight.x;
+			float columnWidth = mCatalogGrid.CellArea.x + x;
+			float gridLeft = 0f;
 			if (!(mMiddlePuckWin == null) && !(mMiddlePuckWin.Parent == null))
 			{
-				float num4 = mMiddlePuckWin.Position.x + mMiddlePuckWin.Parent.Position.x;
-				float num5 = PUCK_EXTRA;
+				float puckLeft = mMiddlePuckWin.Position.x + mMiddlePuckWin.Parent.Position.x;
+				float puckExtra = PUCK_EXTRA;
 				Rect area = UIManager.GetSceneWindow().Area;
-				float num6 = area.Width - num4;
-				float num7 = num6 - num3 - SCROLL_BAR_WIDTH - num5;
-				uint num8 = (uint)((num7 - num) / num2);
-				if (num8 < 1)
+				float spaceRightOfPuck = area.Width - puckLeft;
+				float availableWidth = spaceRightOfPuck - gridLeft - SCROLL_BAR_WIDTH - puckExtra;
+				uint maxColumns = (uint)((availableWidth - gridPaddingWidth) / columnWidth);
+				if (maxColumns < 1)
 				{
-					num8 = 1u;
+					maxColumns = 1u;
 				}
-				uint num9 = 0u;
-				num9 = (uint)GRID_ROOM_CONCISE_DIMENSIONS.y;
-				if (num9 < 1)
+				uint rowCount = 0u;
+				rowCount = (uint)GRID_ROOM_CONCISE_DIMENSIONS.y;
+				if (rowCount < 1)
 				{
-					num9 = 1u;
+					rowCount = 1u;
 				}
-				uint num10 = (numItems + 1) / 2;
-				uint num11 = num10;
-				if (num10 > num8)
+				uint columnsNeeded = (numItems + 1) / 2;
+				uint visibleColumns = columnsNeeded;
+				if (columnsNeeded > maxColumns)
 				{
-					num11 = (num10 = num8);
+					visibleColumns = (columnsNeeded = maxColumns);
 				}
-				uint num12 = num9;
-				bool flag = num11 == num8;
-				uint num13 = (uint)((float)num11 * num2 + num + (float)(uint)(flag ? SCROLL_BAR_WIDTH : 0));
-				uint num14 = (uint)(num3 + (float)num13 + num5);
+				uint visibleRows = rowCount;
+				bool needsScrollBar = visibleColumns == maxColumns;
+				uint gridWidth = (uint)((float)visibleColumns * columnWidth + gridPaddingWidth + (float)(uint)(needsScrollBar ? SCROLL_BAR_WIDTH : 0));
+				uint puckWidth = (uint)(gridLeft + (float)gridWidth + puckExtra);
 				if (mTabContainer != null)
 				{
-					uint num15 = (uint)(mTabContainer.Area.BottomRight.x + num5);
-					if (num15 > num14)
+					uint tabsWidth = (uint)(mTabContainer.Area.BottomRight.x + puckExtra);
+					if (tabsWidth > puckWidth)
 					{
-						num14 = num15;
+						puckWidth = tabsWidth;
 					}
 				}
-				if (num14 < MIDDLE_PUCK_MIN_SIZE)
+				if (puckWidth < MIDDLE_PUCK_MIN_SIZE)
 				{
-					num14 = MIDDLE_PUCK_MIN_SIZE;
+					puckWidth = MIDDLE_PUCK_MIN_SIZE;
 				}
-				if ((float)num14 > num6)
+				if ((float)puckWidth > spaceRightOfPuck)
 				{
-					num14 = (uint)num6;
+					puckWidth = (uint)spaceRightOfPuck;
 				}
-				mCatalogGrid.VisibleColumns = num11;
-				mCatalogGrid.VisibleRows = num12;
-				UpdateMiddlePuckSize(bUseProdidedSize: true, num14);
+				mCatalogGrid.VisibleColumns = visibleColumns;
+				mCatalogGrid.VisibleRows = visibleRows;
+				UpdateMiddlePuckSize(bUseProdidedSize: true, puckWidth);
 			}
 		}
 
@@ -1090,9 +1090,9 @@ namespace Sims3.UI
 			{
 				return;
 			}
-			bool flag = button.Tag != null && (bool)button.Tag;
-			button.Enabled = flag;
-			if (!flag)
+			bool hasFilteredItems = button.Tag != null && (bool)button.Tag;
+			button.Enabled = hasFilteredItems;
+			if (!hasFilteredItems)
 			{
 				button.Selected = false;
 				mCatalogProductFilter.Visible = false;
@@ -1118,13 +1118,13 @@ namespace Sims3.UI
 					BuildBuyProduct buildBuyProduct = current.mTag as BuildBuyProduct;
 					if (buildBuyProduct != null && current.mWin != null)
 					{
-						bool flag = buildBuyProduct.Price <= funds;
+						bool canAfford = buildBuyProduct.Price <= funds;
 						if ((mRoomCategoryFlagsToExclude & buildBuyProduct.RoomTypeFlags) != 0)
 						{
 							current.mWin.ShadeColor = new Color(4288256409u);
 							current.mWin.Enabled = false;
 						}
-						else if (flag || mbNoCharge)
+						else if (canAfford || mbNoCharge)
 						{
 							current.mWin.ShadeColor = new Color(uint.MaxValue);
 						}
@@ -1239,14 +1239,14 @@ namespace Sims3.UI
 		{
 			ResourceKey key = ResourceKey.CreateUILayoutKey("TabControlInstance");
 			Layout layout = UIManager.LoadLayout(key);
-			TabControl obj = (TabControl)layout.GetWindowByExportID(1u);
-			obj.Tag = room;
-			obj.TooltipText = room.mLocalizedName;
-			mTabContainer.AddTab(obj);
-			obj.SoundGroup = 4u;
+			TabControl tab = (TabControl)layout.GetWindowByExportID(1u);
+			tab.Tag = room;
+			tab.TooltipText = room.mLocalizedName;
+			mTabContainer.AddTab(tab);
+			tab.SoundGroup = 4u;
 			if (room.mImageKey.InstanceId != 0)
 			{
-				obj.Icon = UIManager.LoadUIImage(room.mImageKey);
+				tab.Icon = UIManager.LoadUIImage(room.mImageKey);
 			}
 		}
 
