@@ -974,11 +974,11 @@ namespace Sims3.UI.Controller.SocialFeatures
         /// </summary>
         private string CreateValidStringGUID(string input)
         {
-            string text = input.Substring(2);
-            text = text.Insert(20, "-");
-            text = text.Insert(16, "-");
-            text = text.Insert(12, "-");
-            return text.Insert(8, "-");
+            string guid = input.Substring(2);
+            guid = guid.Insert(20, "-");
+            guid = guid.Insert(16, "-");
+            guid = guid.Insert(12, "-");
+            return guid.Insert(8, "-");
         }
 
         /// <summary>
@@ -1678,7 +1678,7 @@ namespace Sims3.UI.Controller.SocialFeatures
                     {
                         key = "Ui/Tooltip/InGameWall/BadgeWindow:CompletedChallengeSim";
                     }
-                    string text = ChallengesController.LocalizeString(key, new object[]
+                    string completerClause = ChallengesController.LocalizeString(key, new object[]
                     {
                         data.mCompletersName
                     });
@@ -1687,7 +1687,7 @@ namespace Sims3.UI.Controller.SocialFeatures
                         data.mBadgeName,
                         data.mDescription,
                         data.mCompletionDateTime
-                    }) + ' ' + text;
+                    }) + ' ' + completerClause;
                 }
                 return ChallengesController.LocalizeString("Ui/Tooltip/InGameWall/BadgeWindow:CompletedChallenge", new object[]
                 {
@@ -1797,8 +1797,8 @@ namespace Sims3.UI.Controller.SocialFeatures
         /// </summary>
         private void SetupTextLabels()
         {
-            Text text = base.GetChildByID(210177024u, true) as Text;
-            text.Caption = ChallengesController.LocalizeString("Gameplay/Challenges/Categories:" + this.mCurrentCategory.ToString(), new object[0]);
+            Text categoryHeading = base.GetChildByID(210177024u, true) as Text;
+            categoryHeading.Caption = ChallengesController.LocalizeString("Gameplay/Challenges/Categories:" + this.mCurrentCategory.ToString(), new object[0]);
         }
     }
 }
