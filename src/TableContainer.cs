@@ -249,7 +249,7 @@ namespace Sims3.UI
 		/// </summary>
 		public override void Init()
 		{
-			bool flag = true;
+			bool hookTick = true;
 			if (UIManager.IsRunningDesigner)
 			{
 				mVScrollbar.ScrollbarValueChange -= OnScrollbarValueChange;
@@ -261,7 +261,7 @@ namespace Sims3.UI
 				{
 					GridContentTypeDirty = true;
 					GridSizeDirty = true;
-					flag = false;
+					hookTick = false;
 				}
 			}
 			mVScrollbar.ScrollbarValueChange += OnScrollbarValueChange;
@@ -269,7 +269,7 @@ namespace Sims3.UI
 			mGrid.DoubleClick += OnGridDoubleClick;
 			mGrid.MouseUp += OnMouseUp;
 			mGrid.SelectionChanged += OnGridSelectionChange;
-			if (flag)
+			if (hookTick)
 			{
 				if (UIManager.IsRunningDesigner)
 				{
@@ -522,14 +522,14 @@ namespace Sims3.UI
 			mGrid.DefaultRowHeight = (int)RowHeight;
 			// A divider adds one pixel at the left edge and one per column. For example, headers
 			// of 100 and 80 wide give x positions 1 and 102, and a total width of 183.
-			float num = mbAddColumnDivider ? 1 : 0;
-			float num2 = 0f;
+			float totalWidth = mbAddColumnDivider ? 1 : 0;
+			float headerHeight = 0f;
 			mNumCols = 0;
 			ColumnControl columnControl = null;
-			int num3 = 0;
+			int childIndex = 0;
 			while (true)
 			{
-				WindowBase childByIndex = GetChildByIndex((uint)num3);
+				WindowBase childByIndex = GetChildByIndex((uint)childIndex);
 				if (childByIndex == null)
 				{
 					break;
@@ -546,7 +546,7 @@ namespace Sims3.UI
 						mGrid.SetColumnWidth(mNumCols - 1, mLastColumnWidth + mGrid.Gutter.BottomRight.x);
 					}
 					columnControl2.ColumnNumber = mNumCols;
-					columnControl2.Position = new Vector2(num, columnControl2.Area.TopLeft.y);
+					columnControl2.Position = new Vector2(totalWidth, columnControl2.Area.TopLeft.y);
 					if (mbAddColumnDivider)
 					{
 						mLastColumnWidth = columnControl2.Area.Width + 1f;
@@ -555,10 +555,10 @@ namespace Sims3.UI
 					{
 						mLastColumnWidth = columnControl2.Area.Width;
 					}
-					num += mLastColumnWidth;
-					if (columnControl2.Area.Height > num2)
+					totalWidth += mLastColumnWidth;
+					if (columnControl2.Area.Height > headerHeight)
 					{
-						num2 = columnControl2.Area.Height;
+						headerHeight = columnControl2.Area.Height;
 					}
 					// Only the first column also loses the left gutter, because the gutter sits
 					// once at each side of the grid.
@@ -570,16 +570,16 @@ namespace Sims3.UI
 					mGrid.SetColumnWidth(mNumCols++, mLastColumnWidth);
 					columnControl = columnControl2;
 				}
-				num3++;
+				childIndex++;
 			}
 			mGrid.ColumnCount = mNumCols;
 			float rowHeightTotal = GetRowHeightTotal();
 			// The height covers the header band (the tallest header), the visible rows and both
 			// gutters. The grid itself starts below the header band.
-			float num5 = rowHeightTotal + num2 + mGrid.Gutter.TopLeft.y + mGrid.Gutter.BottomRight.y;
-			mGrid.Area = new Rect(0f, num2, num, num5);
+			float gridBottom = rowHeightTotal + headerHeight + mGrid.Gutter.TopLeft.y + mGrid.Gutter.BottomRight.y;
+			mGrid.Area = new Rect(0f, headerHeight, totalWidth, gridBottom);
 			mBackground.Area = mGrid.Area;
-			Area = new Rect(Area.TopLeft.x, Area.TopLeft.y, num + Area.TopLeft.x + mVScrollbar.Area.Width + mScrollBarPad, num5 + Area.TopLeft.y);
+			Area = new Rect(Area.TopLeft.x, Area.TopLeft.y, totalWidth + Area.TopLeft.x + mVScrollbar.Area.Width + mScrollBarPad, gridBottom + Area.TopLeft.y);
 		}
 
 		/// <summary>
@@ -588,20 +588,20 @@ namespace Sims3.UI
 		/// </summary>
 		protected virtual float GetRowHeightTotal()
 		{
-			float num = 0f;
+			float total = 0f;
 			for (int i = 0; i < NumberRows; i++)
 			{
 				mGrid.SetRowHeight(i, (float)RowHeight + mRows[i].RowHeightAdd);
 				if (i < VisibleRows)
 				{
-					num += (float)RowHeight + mRows[i].RowHeightAdd;
+					total += (float)RowHeight + mRows[i].RowHeightAdd;
 				}
 			}
 			if (NumberRows == 0)
 			{
-				num = (float)(RowHeight * VisibleRows);
+				total = (float)(RowHeight * VisibleRows);
 			}
-			return num;
+			return total;
 		}
 
 		protected virtual void RepopulateGrid(uint newNumVisI)
@@ -614,24 +614,24 @@ namespace Sims3.UI
 			UpdateScrollbar();
 			// Stores the pixel height of the visible area before UpdateRowColorsAndHeights can
 			// change RowHeight. It is used to recompute the visible row count when rows grow.
-			uint num = RowHeight * newNumVisI;
-			uint num2 = RowHeight;
+			uint visibleHeight = RowHeight * newNumVisI;
+			uint oldRowHeight = RowHeight;
 			// Cells cannot be placed until there is at least one visible row and one column.
 			if (LegalToPlaceItem())
 			{
 				UpdateRowColorsAndHeights(true);
-				if (mNoAutoSizeGridResize && num2 < RowHeight)
+				if (mNoAutoSizeGridResize && oldRowHeight < RowHeight)
 				{
-					VisibleRows = num / RowHeight;
-					RowHeight = num / VisibleRows;
+					VisibleRows = visibleHeight / RowHeight;
+					RowHeight = visibleHeight / VisibleRows;
 				}
-				int num3 = 0;
-				int num4 = 0;
+				int rowCount = 0;
+				int row = 0;
 				foreach (TableRow current in mRows)
 				{
 					current.UpdateAnyHeightDiff((float)RowHeight);
-					mGrid.SetRowHeight(num4, num3, (float)RowHeight + current.RowHeightAdd);
-					num4++;
+					mGrid.SetRowHeight(row, rowCount, (float)RowHeight + current.RowHeightAdd);
+					row++;
 				}
 			}
 		}
@@ -642,38 +642,38 @@ namespace Sims3.UI
 		/// </summary>
 		protected float UpdateRowColorsAndHeights(bool forceConstantRowHeight)
 		{
-			int num = 0;
-			int num2 = 0;
-			float num3 = 0f;
+			int column = 0;
+			int row = 0;
+			float totalHeight = 0f;
 			foreach (TableRow current in mRows)
 			{
-				num = 0;
+				column = 0;
 				List<WindowBase> cellWindows = current.CellWindows;
 				foreach (WindowBase current2 in cellWindows)
 				{
 					if (current2 != null)
 					{
-						mGrid.SetCellWindow(num, num2, current2);
+						mGrid.SetCellWindow(column, row, current2);
 					}
-					if (num2 % 2 != 0 && mAltColor != 0)
+					if (row % 2 != 0 && mAltColor != 0)
 					{
-						mGrid.SetCellBackgroundColor(num, num2, mAltColor);
+						mGrid.SetCellBackgroundColor(column, row, mAltColor);
 						// When rows cannot be selected, the highlight colour matches the alternate
 						// colour, so hovering shows no change.
 						if (!mbSelectableRows || mNumSelectableRows == 0)
 						{
-							mGrid.SetCellHighlightedColor(num, num2, mAltColor);
-							mGrid.SetCellSelectedColor(num, num2, mGrid.GetSelectedBackgroundColor());
-							mGrid.SetCellDisabledColor(num, num2, mGrid.GetDisabledBackgroundColor());
+							mGrid.SetCellHighlightedColor(column, row, mAltColor);
+							mGrid.SetCellSelectedColor(column, row, mGrid.GetSelectedBackgroundColor());
+							mGrid.SetCellDisabledColor(column, row, mGrid.GetDisabledBackgroundColor());
 						}
 						else
 						{
-							mGrid.SetCellHighlightedColor(num, num2, mGrid.GetHighlightedBackgroundColor());
-							mGrid.SetCellSelectedColor(num, num2, mGrid.GetSelectedBackgroundColor());
-							mGrid.SetCellDisabledColor(num, num2, mGrid.GetDisabledBackgroundColor());
+							mGrid.SetCellHighlightedColor(column, row, mGrid.GetHighlightedBackgroundColor());
+							mGrid.SetCellSelectedColor(column, row, mGrid.GetSelectedBackgroundColor());
+							mGrid.SetCellDisabledColor(column, row, mGrid.GetDisabledBackgroundColor());
 						}
 					}
-					num++;
+					column++;
 				}
 				List<CellController> cellControllers = current.CellControllers;
 				foreach (CellController current3 in cellControllers)
@@ -689,16 +689,16 @@ namespace Sims3.UI
 				}
 				current.FireRowChanged(TableRow.UpdateFlags.kForceUpdate);
 				current.UpdateAnyHeightDiff((float)RowHeight);
-				float num4 = (float)RowHeight + current.RowHeightAdd;
-				num3 += num4;
-				mGrid.SetRowHeight(num2, num, num4);
+				float rowHeight = (float)RowHeight + current.RowHeightAdd;
+				totalHeight += rowHeight;
+				mGrid.SetRowHeight(row, column, rowHeight);
 				if (forceConstantRowHeight)
 				{
 					RowHeight += (uint)current.RowHeightAdd;
 				}
-				num2++;
+				row++;
 			}
-			return num3;
+			return totalHeight;
 		}
 
 		protected int NumberColumns
@@ -717,17 +717,17 @@ namespace Sims3.UI
 		protected virtual void UpdateScrollbar()
 		{
 			int count = mRows.Count;
-			int num = 0;
-			int num2 = 0;
-			mGrid.GetFirstVisibleCell(ref num, ref num2);
-			if (count - num2 < VisibleRows)
+			int firstColumn = 0;
+			int firstRow = 0;
+			mGrid.GetFirstVisibleCell(ref firstColumn, ref firstRow);
+			if (count - firstRow < VisibleRows)
 			{
-				int num3 = (int)VisibleRows - (count - num2);
-				if (num3 > num2)
+				int rowsToScroll = (int)VisibleRows - (count - firstRow);
+				if (rowsToScroll > firstRow)
 				{
-					num3 = num2;
+					rowsToScroll = firstRow;
 				}
-				mGrid.ScrollCells(Grid.Orientation.Vertical, -num3);
+				mGrid.ScrollCells(Grid.Orientation.Vertical, -rowsToScroll);
 			}
 			mVScrollbar.UpperBoundValue = count;
 			mVScrollbar.VisibleRange = (int)VisibleRows;
@@ -805,19 +805,19 @@ namespace Sims3.UI
 		private void OnMouseWheel(WindowBase sender, UIMouseEventArgs eventArgs)
 		{
 			OnMouseWheelExternal(sender, eventArgs);
-			int num = 0;
-			int num2 = 0;
-			mGrid.GetFirstVisibleCell(ref num, ref num2);
+			int firstColumn = 0;
+			int firstRow = 0;
+			mGrid.GetFirstVisibleCell(ref firstColumn, ref firstRow);
 			if (eventArgs.MouseWheelDelta < 0)
 			{
 				if (!mVScrollbar.AtBottom())
 				{
-					mVScrollbar.Value = num2 + 1;
+					mVScrollbar.Value = firstRow + 1;
 				}
 			}
 			else if (!mVScrollbar.AtTop())
 			{
-				mVScrollbar.Value = num2 - 1;
+				mVScrollbar.Value = firstRow - 1;
 			}
 		}
 
@@ -837,20 +837,20 @@ namespace Sims3.UI
 		private void OnMouseWheelInternal(WindowBase sender, UIMouseEventArgs eventArgs)
 		{
 			OnMouseWheelExternal(sender, eventArgs);
-			int num = 0;
-			int num2 = 0;
-			mGrid.GetFirstVisibleCell(ref num, ref num2);
+			int firstColumn = 0;
+			int firstRow = 0;
+			mGrid.GetFirstVisibleCell(ref firstColumn, ref firstRow);
 			if (eventArgs.MouseWheelDelta < 0)
 			{
-				if (num2 < mRows.Count - mVisibleRows)
+				if (firstRow < mRows.Count - mVisibleRows)
 				{
-					mVScrollbar.Value = num2 + 1;
+					mVScrollbar.Value = firstRow + 1;
 					eventArgs.Handled = true;
 				}
 			}
-			else if (num2 > 0)
+			else if (firstRow > 0)
 			{
-				mVScrollbar.Value = num2 - 1;
+				mVScrollbar.Value = firstRow - 1;
 				eventArgs.Handled = true;
 			}
 		}
@@ -952,10 +952,10 @@ namespace Sims3.UI
 			TableRow tableRow = new TableRow();
 			List<WindowBase> cellWindows = tableRow.CellWindows;
 			cellWindows.Clear();
-			int num = 0;
+			int childIndex = 0;
 			while (true)
 			{
-				WindowBase childByIndex = GetChildByIndex((uint)num);
+				WindowBase childByIndex = GetChildByIndex((uint)childIndex);
 				if (childByIndex == null)
 				{
 					break;
@@ -984,7 +984,7 @@ namespace Sims3.UI
 						cellWindows.Add(null);
 					}
 				}
-				num++;
+				childIndex++;
 			}
 			return tableRow;
 		}
@@ -1095,11 +1095,11 @@ namespace Sims3.UI
 			}
 			RepopulateGrid(VisibleRows);
 			FireTableChanged();
-			int num = 0;
-			int num2 = 0;
+			int columnIndex = 0;
+			int childIndex = 0;
 			while (true)
 			{
-				WindowBase childByIndex = GetChildByIndex((uint)num2);
+				WindowBase childByIndex = GetChildByIndex((uint)childIndex);
 				if (childByIndex == null)
 				{
 					break;
@@ -1109,7 +1109,7 @@ namespace Sims3.UI
 				{
 					// The header whose index equals mSortColumn shows the direction arrow. All
 					// other headers are reset.
-					if (num++ == mSortColumn && mbSortable)
+					if (columnIndex++ == mSortColumn && mbSortable)
 					{
 						columnControl.Sort = mForwardSort;
 					}
@@ -1118,7 +1118,7 @@ namespace Sims3.UI
 						columnControl.NoSort();
 					}
 				}
-				num2++;
+				childIndex++;
 			}
 		}
 
@@ -1163,8 +1163,8 @@ namespace Sims3.UI
 		public void ClearColumns()
 		{
 			Clear();
-			uint num = 0u;
-			WindowBase childByIndex = GetChildByIndex(num);
+			uint childIndex = 0u;
+			WindowBase childByIndex = GetChildByIndex(childIndex);
 			// The index is advanced only past non-column children. After RemoveChild, the same
 			// index holds the next child.
 			while (childByIndex != null)
@@ -1175,9 +1175,9 @@ namespace Sims3.UI
 				}
 				else
 				{
-					num += 1u;
+					childIndex += 1u;
 				}
-				childByIndex = GetChildByIndex(num);
+				childByIndex = GetChildByIndex(childIndex);
 			}
 			GridContentTypeDirty = true;
 			GridSizeDirty = true;
@@ -1205,8 +1205,8 @@ namespace Sims3.UI
 			get
 			{
 				int result = 0;
-				int num = 0;
-				if (mGrid.GetSelection(ref num, ref result))
+				int column = 0;
+				if (mGrid.GetSelection(ref column, ref result))
 				{
 					return result;
 				}
@@ -1236,8 +1236,8 @@ namespace Sims3.UI
 		{
 			if (row > 0)
 			{
-				int num = row + (int)VisibleRows - 1;
-				mGrid.MakeCellVisible(0, num);
+				int pageBottomRow = row + (int)VisibleRows - 1;
+				mGrid.MakeCellVisible(0, pageBottomRow);
 				mVScrollbar.Value = row;
 				mVScrollbar.TargetValue = row;
 			}
@@ -1340,15 +1340,15 @@ namespace Sims3.UI
 			// While this is set, AddRow only appends to mRows and skips the costly resize and
 			// sort. That work runs once per batch through AddRowHelper.
 			mPopulating = true;
-			bool flag = false;
+			bool hasMore = false;
 			// The loop runs while the count is still at or above zero, so a batch accepts up to
 			// itemsPerTick + 1 rows. Only rows the callback accepts (returns true for) count
 			// toward the batch.
 			while (itemsPerTick >= 0)
 			{
 				object context = null;
-				flag = mPopulateEnumerator.MoveNext();
-				if (flag)
+				hasMore = mPopulateEnumerator.MoveNext();
+				if (hasMore)
 				{
 					context = mPopulateEnumerator.Current;
 				}
@@ -1372,9 +1372,9 @@ namespace Sims3.UI
 				}
 			}
 			mPopulating = false;
-			// flag is still true only if the batch filled up before the collection ran out. The
+			// hasMore is still true only if the batch filled up before the collection ran out. The
 			// rest is left to the per-frame tick.
-			if (flag)
+			if (hasMore)
 			{
 				AddRowHelper();
 				Tick += OnPopulateTick;
@@ -1410,14 +1410,14 @@ namespace Sims3.UI
 		{
 			if (mPopulateCallback != null)
 			{
-				int num = mPopulateStride;
+				int itemsLeft = mPopulateStride;
 				mPopulating = true;
-				bool flag = false;
-				while (num >= 0)
+				bool hasMore = false;
+				while (itemsLeft >= 0)
 				{
 					object context = null;
-					flag = mPopulateEnumerator.MoveNext();
-					if (flag)
+					hasMore = mPopulateEnumerator.MoveNext();
+					if (hasMore)
 					{
 						context = mPopulateEnumerator.Current;
 					}
@@ -1428,7 +1428,7 @@ namespace Sims3.UI
 					TableRow newRow = CreateRow();
 					if (mPopulateCallback(this, newRow, context))
 					{
-						num--;
+						itemsLeft--;
 					}
 					if (context == null)
 					{
@@ -1436,7 +1436,7 @@ namespace Sims3.UI
 					}
 				}
 				mPopulating = false;
-				if (flag)
+				if (hasMore)
 				{
 					AddRowHelper();
 					// More items may remain, so the tick stays subscribed for the next frame.
@@ -1453,13 +1453,13 @@ namespace Sims3.UI
 		{
 			if (ForceCellTooltips)
 			{
-				int num = 0;
-				int num2 = 0;
+				int column = 0;
+				int row = 0;
 				// Converts the mouse position into grid coordinates for the hit test. The cell
 				// window then receives these shifted coordinates.
 				mousePosition -= Position + mGrid.Position;
-				mGrid.DoCursorHitTest(mousePosition, ref num, ref num2);
-				WindowBase cellWindow = mGrid.GetCellWindow(num, num2);
+				mGrid.DoCursorHitTest(mousePosition, ref column, ref row);
+				WindowBase cellWindow = mGrid.GetCellWindow(column, row);
 				if (cellWindow != null)
 				{
 					return cellWindow.CreateTooltip(mousePosition, mousedOverWindow, ref tooltipPosition);
@@ -1472,11 +1472,11 @@ namespace Sims3.UI
 		{
 			if (ForceCellTooltips)
 			{
-				int num = 0;
-				int num2 = 0;
+				int column = 0;
+				int row = 0;
 				mousePosition -= Position + mGrid.Position;
-				mGrid.DoCursorHitTest(mousePosition, ref num, ref num2);
-				WindowBase cellWindow = mGrid.GetCellWindow(num, num2);
+				mGrid.DoCursorHitTest(mousePosition, ref column, ref row);
+				WindowBase cellWindow = mGrid.GetCellWindow(column, row);
 				if (cellWindow != null)
 				{
 					return cellWindow.ShouldShowTooltip(mousePosition, mousedOverWindow);
