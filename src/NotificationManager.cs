@@ -349,17 +349,17 @@ namespace Sims3.UI
 			{
 				// Each category list is searched; the same notification may sit in more than one
 				// list.
-				List<Notification> list = kvPair.Value;
+				List<Notification> categoryNotifications = kvPair.Value;
 
-				int index = list.IndexOf(notification);
+				int index = categoryNotifications.IndexOf(notification);
 				if (index >= 0)
 				{
-					list.Remove(notification);
+					categoryNotifications.Remove(notification);
 
                     mNewPostNotifications.Remove(notification);
                     
 					// if there are no messages in this category, disable the tab
-					if (list.Count == 0)
+					if (categoryNotifications.Count == 0)
 					{
 						mTabs[kvPair.Key].Enabled = false;
                         mTabs[kvPair.Key].Selected = false;
@@ -375,10 +375,10 @@ namespace Sims3.UI
 						// to 1, where b is shown.
 						if (index <= mCurrentNotification)
 						{
-							if ((index < mCurrentNotification) || ((index == list.Count) && (index == mCurrentNotification)))
+							if ((index < mCurrentNotification) || ((index == categoryNotifications.Count) && (index == mCurrentNotification)))
 							{
 								if (index == mCurrentNotification && mCurrentNotification > 0)
-									list[mCurrentNotification - 1].Show();
+									categoryNotifications[mCurrentNotification - 1].Show();
 
 								mCurrentNotification--;
 							}
@@ -387,7 +387,7 @@ namespace Sims3.UI
 								// Removing the current message from the middle leaves the next one
 								// at the same index, so that one is shown.
 								if (mCurrentNotification >= 0)
-									list[mCurrentNotification].Show();
+									categoryNotifications[mCurrentNotification].Show();
 							}
 						}
 
@@ -524,18 +524,18 @@ namespace Sims3.UI
 			// eliminate all notifications
 			foreach (KeyValuePair<TNSCategory, List<Notification>> kvPair in mNotifications) 
 			{
-				List<Notification> list = kvPair.Value;
+				List<Notification> categoryNotifications = kvPair.Value;
 				// Each notification is disposed as it leaves the list. mCurrentNotification is not
 				// reset here, so it may point past an empty list; the range checks in Show,
 				// StartTimeoutTask and ClearAll cover that case.
-				while (list.Count > 0)
+				while (categoryNotifications.Count > 0)
 				{
-					Notification n = list[0];
-					list.Remove(n);
+					Notification n = categoryNotifications[0];
+					categoryNotifications.Remove(n);
 					n.Dispose();
 				}
 
-				list.Clear();
+				categoryNotifications.Clear();
 			}
         }
 
@@ -556,15 +556,15 @@ namespace Sims3.UI
             SetGlow(mTabGlows[category], false);
 
 			// eliminate all notifications
-			List<Notification> list = mNotifications[category];
-			while (list.Count > 0)
+			List<Notification> categoryNotifications = mNotifications[category];
+			while (categoryNotifications.Count > 0)
 			{
-				Notification n = list[0];
-				list.Remove(n);
+				Notification n = categoryNotifications[0];
+				categoryNotifications.Remove(n);
 				n.Dispose();
 			}
 
-			list.Clear();
+			categoryNotifications.Clear();
 
 			mTabs[category].Enabled = false;
 			mTabs[category].Selected = false;
