@@ -419,13 +419,13 @@ namespace Sims3.UI.GameEntry
         /// </summary>
         private void OnEnterNeighborhoodPloppableClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
         {
-            // flag is true only for the ploppables button itself.
-            bool flag = sender.ID == (uint)ControlIDs.EnterNeighborhoodPloppablesButton;
+            // isPloppablesButton is true only for the ploppables button itself.
+            bool isPloppablesButton = sender.ID == (uint)ControlIDs.EnterNeighborhoodPloppablesButton;
             SceneMgrWindow sceneWindow = UIManager.GetSceneWindow();
             if (sceneWindow != null) {
                 if (mIsInPloppablesMode) {
-                    ExitNeighborhoodPloppablesMode(flag);
-                } else if (flag) {
+                    ExitNeighborhoodPloppablesMode(isPloppablesButton);
+                } else if (isPloppablesButton) {
                     EnterNeighborhoodPloppablesMode();
                 }
             }
@@ -546,13 +546,13 @@ namespace Sims3.UI.GameEntry
                 if (GameUtils.IsOnVacation() && !mModel.IsAnyLotBaseCampEP1()) {
                     ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
                     string title = localizationModel.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
-                    string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:NeedBasecamp", new object[0]);
-                    SimpleMessageDialog.Show(title, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+                    string needBaseCampMessage = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:NeedBasecamp", new object[0]);
+                    SimpleMessageDialog.Show(title, needBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else if (GameUtils.IsFutureWorld() && !mModel.IsAnyLotBaseCampFutureEP11()) {
                     ILocalizationModel localizationModel2 = Responder.Instance.LocalizationModel;
                     string title2 = localizationModel2.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
-                    string text2 = localizationModel2.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
-                    SimpleMessageDialog.Show(title2, text2, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+                    string needFutureBaseCampMessage = localizationModel2.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
+                    SimpleMessageDialog.Show(title2, needFutureBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else {
                     HidePanels();
                     UpdateBackButton(true);
@@ -593,13 +593,13 @@ namespace Sims3.UI.GameEntry
                 if (GameUtils.IsOnVacation() && !mModel.IsAnyLotBaseCampEP1()) {
                     ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
                     string title = localizationModel.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
-                    string text = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:NeedBasecamp", new object[0]);
-                    SimpleMessageDialog.Show(title, text, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+                    string needBaseCampMessage = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:NeedBasecamp", new object[0]);
+                    SimpleMessageDialog.Show(title, needBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else if (GameUtils.IsFutureWorld() && !mModel.IsAnyLotBaseCampFutureEP11()) {
                     ILocalizationModel localizationModel2 = Responder.Instance.LocalizationModel;
                     string title2 = localizationModel2.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
-                    string text2 = localizationModel2.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
-                    SimpleMessageDialog.Show(title2, text2, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+                    string needFutureBaseCampMessage = localizationModel2.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
+                    SimpleMessageDialog.Show(title2, needFutureBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else if (!mModel.IsPlaceLotsWizardFlow || AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/PlaceEPLotsWizard:CancelPrompt", new object[0]))) {
                     HidePanels();
                     UpdateBackButton(true);
@@ -635,19 +635,19 @@ namespace Sims3.UI.GameEntry
                 if (!mModel.IsPlaceLotsWizardFlow) {
                     HidePanels();
                 }
-                // flag is true while the player has not cancelled. With a valid active household,
+                // confirmed is true while the player has not cancelled. With a valid active household,
                 // two confirmations in a row are required, and cancelling either one stops the
                 // change.
-                bool flag = true;
+                bool confirmed = true;
                 if (mModel.ValidActiveHousehold) {
-                    string text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:ChangeActiveHousehold", new object[0]);
-                    if (!AcceptCancelDialog.Show(text)) {
-                        flag = false;
+                    string changeHouseholdPrompt = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:ChangeActiveHousehold", new object[0]);
+                    if (!AcceptCancelDialog.Show(changeHouseholdPrompt)) {
+                        confirmed = false;
                     } else if (!AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown:LoseWPWarning", new object[0]))) {
-                        flag = false;
+                        confirmed = false;
                     }
                 }
-                if (flag && (!mModel.IsPlaceLotsWizardFlow || AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/PlaceEPLotsWizard:CancelPrompt", new object[0])))) {
+                if (confirmed && (!mModel.IsPlaceLotsWizardFlow || AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/PlaceEPLotsWizard:CancelPrompt", new object[0])))) {
                     UpdateBackButton(true);
                     if (!Responder.Instance.OptionsModel.PlayFlow()) {
                         UpdateBackButton(false);
@@ -666,12 +666,12 @@ namespace Sims3.UI.GameEntry
 
         private void OnOptionsClick(WindowBase sender, UIButtonClickEventArgs eventArgs)
         {
-            System.Collections.Generic.List<PuckCommon.OptionsMenuItems> list = new System.Collections.Generic.List<PuckCommon.OptionsMenuItems>();
-            int num;
+            System.Collections.Generic.List<PuckCommon.OptionsMenuItems> menuItems = new System.Collections.Generic.List<PuckCommon.OptionsMenuItems>();
+            int saveIndex;
             if (mModel.FromGameEntry) {
                 // The first entry is the enum's default value. Both branches currently build the
                 // same list.
-                list.AddRange(new PuckCommon.OptionsMenuItems[]{
+                menuItems.AddRange(new PuckCommon.OptionsMenuItems[]{
 					default(PuckCommon.OptionsMenuItems),
 					PuckCommon.OptionsMenuItems.Tutorials,
 					PuckCommon.OptionsMenuItems.Options,
@@ -681,14 +681,14 @@ namespace Sims3.UI.GameEntry
 					PuckCommon.OptionsMenuItems.QuitToLauncher
 				});
             } else if (World.IsEditInGameFromWBMode()) {
-                list.AddRange(new PuckCommon.OptionsMenuItems[]{
+                menuItems.AddRange(new PuckCommon.OptionsMenuItems[]{
 					default(PuckCommon.OptionsMenuItems),
 					PuckCommon.OptionsMenuItems.Options,
 					PuckCommon.OptionsMenuItems.ReturnToLive,
 					PuckCommon.OptionsMenuItems.QuitToWindows
 				});
             } else {
-                list.AddRange(new PuckCommon.OptionsMenuItems[]{
+                menuItems.AddRange(new PuckCommon.OptionsMenuItems[]{
 					default(PuckCommon.OptionsMenuItems),
 					PuckCommon.OptionsMenuItems.Tutorials,
 					PuckCommon.OptionsMenuItems.Options,
@@ -702,12 +702,12 @@ namespace Sims3.UI.GameEntry
             // name. None of the lists above contain SaveGame, so IndexOf gives -1 and nothing is
             // inserted.
             if (!string.IsNullOrEmpty(Responder.Instance.OptionsModel.SaveName)) {
-                num = list.IndexOf(PuckCommon.OptionsMenuItems.SaveGame);
-                if (num >= 0 && num < list.Count) {
-                    list.Insert(num + 1, PuckCommon.OptionsMenuItems.SaveGameAs);
+                saveIndex = menuItems.IndexOf(PuckCommon.OptionsMenuItems.SaveGame);
+                if (saveIndex >= 0 && saveIndex < menuItems.Count) {
+                    menuItems.Insert(saveIndex + 1, PuckCommon.OptionsMenuItems.SaveGameAs);
                 }
             }
-            mPuckCommon.OptionsMenu(sender, list);
+            mPuckCommon.OptionsMenu(sender, menuItems);
         }
 
         private void OnToolChange(EditTownTool.Type type)
