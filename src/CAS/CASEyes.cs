@@ -175,20 +175,20 @@ namespace Sims3.UI.CAS
             ObjectDesigner.SetCASPart(this.mEyeballPart.Key);
             ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("EyeColorPresetGridItem", 0u);
             string designPreset = Responder.Instance.CASModel.GetDesignPreset(this.mEyeballPart);
-            uint num = CASUtils.PartDataNumPresets(this.mEyeballPart.Key);
+            uint presetCount = CASUtils.PartDataNumPresets(this.mEyeballPart.Key);
             ArrayList arrayList = new ArrayList();
-            for (uint num2 = 0u; num2 < num; num2 += 1u)
+            for (uint presetIndex = 0u; presetIndex < presetCount; presetIndex += 1u)
             {
-                CASPartPreset value = new CASPartPreset(this.mEyeballPart, CASUtils.PartDataGetPresetId(this.mEyeballPart.Key, num2), CASUtils.PartDataGetPreset(this.mEyeballPart.Key, num2));
+                CASPartPreset value = new CASPartPreset(this.mEyeballPart, CASUtils.PartDataGetPresetId(this.mEyeballPart.Key, presetIndex), CASUtils.PartDataGetPreset(this.mEyeballPart.Key, presetIndex));
                 arrayList.Add(value);
             }
             // Presets are added in reverse of their part-data order, so the last preset shows
             // first. As an example, with 3 presets part-data index 2 becomes grid cell 0 with idx
             // 1.
             arrayList.Reverse();
-            // The loop runs num times over arrayList, which has exactly num entries. The long
+            // The loop runs presetCount times over arrayList, which has exactly presetCount entries. The long
             // casts only compare the int counter with the uint count.
-            for (int i = 0; (long)i < (long)((ulong)num); i++)
+            for (int i = 0; (long)i < (long)((ulong)presetCount); i++)
             {
                 CASPartPreset cASPartPreset = arrayList[i] as CASPartPreset;
                 this.AddPresetGridItem(this.mColorPresetsGrid, layoutKey, cASPartPreset, this.mEyeballPart, (uint)(i + 1));
@@ -220,10 +220,10 @@ namespace Sims3.UI.CAS
             // scrollbar.
             if (Responder.Instance.CASModel.CASMode == CASMode.Full)
             {
-                bool flag = (long)this.mColorPresetsGrid.Count > (long)((ulong)((long)(this.mColorPresetsGrid.VisibleRows * this.mColorPresetsGrid.VisibleColumns)));
-                CASFacialDetails.gSingleton.SetLongPanelHeight(flag);
+                bool needsScrollbar = (long)this.mColorPresetsGrid.Count > (long)((ulong)((long)(this.mColorPresetsGrid.VisibleRows * this.mColorPresetsGrid.VisibleColumns)));
+                CASFacialDetails.gSingleton.SetLongPanelHeight(needsScrollbar);
                 Rect area = this.mBasicsPanel.Area;
-                area.Height = (flag ? 521f : 500f);
+                area.Height = (needsScrollbar ? 521f : 500f);
                 this.mBasicsPanel.Area = area;
             }
         }
@@ -286,11 +286,11 @@ namespace Sims3.UI.CAS
             // drawn again after presets are added or removed. Built-in presets keep their cached
             // thumbnails.
             uint numDesignPresets = ObjectDesigner.NumDesignPresets;
-            for (uint num = 0u; num < numDesignPresets; num += 1u)
+            for (uint presetIndex = 0u; presetIndex < numDesignPresets; presetIndex += 1u)
             {
-                if (ObjectDesigner.IsUserDesignPreset(num))
+                if (ObjectDesigner.IsUserDesignPreset(presetIndex))
                 {
-                    uint presetId = CASUtils.PartDataGetPresetId(part.Key, num);
+                    uint presetId = CASUtils.PartDataGetPresetId(part.Key, presetIndex);
                     ThumbnailKey key = new ThumbnailKey(part.Key, (int)presetId, (uint)part.BodyType, (uint)part.AgeGenderSpecies, ThumbnailSize.Medium);
                     ThumbnailManager.InvalidateThumbnail(key);
                 }
@@ -481,7 +481,7 @@ namespace Sims3.UI.CAS
         {
             if (this.mEyeballPart.Key != this.mInvalidCASPart.Key)
             {
-                bool flag = false;
+                bool isDuplicate = false;
                 // A colour that already has a selected swatch is treated as a duplicate with no
                 // further check. Otherwise the worn colour is compared with each existing preset's
                 // Pattern A colour.
@@ -492,27 +492,27 @@ namespace Sims3.UI.CAS
                     KeyValuePair<string, Dictionary<string, Complate>> presetEntry = CompositorUtil.GetPresetEntry(designPreset, 0u, false);
                     Complate compositor = presetEntry.Value[this.kMaterialVariableNames[0]];
                     Vector3 patternColor = CompositorUtil.GetPatternColor(compositor, 0);
-                    uint num = CASUtils.PartDataNumPresets(this.mEyeballPart.Key);
-                    for (uint num2 = 0u; num2 < num; num2 += 1u)
+                    uint presetCount = CASUtils.PartDataNumPresets(this.mEyeballPart.Key);
+                    for (uint presetIndex = 0u; presetIndex < presetCount; presetIndex += 1u)
                     {
-                        string preset = CASUtils.PartDataGetPreset(this.mEyeballPart.Key, num2);
+                        string preset = CASUtils.PartDataGetPreset(this.mEyeballPart.Key, presetIndex);
                         presetEntry = CompositorUtil.GetPresetEntry(preset, 0u, false);
                         compositor = presetEntry.Value[this.kMaterialVariableNames[0]];
                         Vector3 patternColor2 = CompositorUtil.GetPatternColor(compositor, 0);
                         if (patternColor.IsSimilarTo(patternColor2))
                         {
-                            flag = true;
+                            isDuplicate = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isDuplicate)
                     {
                         // AddDesignPreset returns 0xFFFFFFFF when it fails. The grid is still
                         // rebuilt either way.
-                        uint num3 = ObjectDesigner.AddDesignPreset(designPreset);
+                        uint addResult = ObjectDesigner.AddDesignPreset(designPreset);
                         this.InvalidatePresetThumbnails(this.mEyeballPart);
                         this.PopulateEyeColorGrid();
-                        if (num3 != 4294967295u)
+                        if (addResult != 4294967295u)
                         {
                             CASController.Singleton.ErrorMsg(CASErrorCode.SaveSuccess);
                         }
@@ -524,9 +524,9 @@ namespace Sims3.UI.CAS
                 }
                 else
                 {
-                    flag = true;
+                    isDuplicate = true;
                 }
-                if (flag)
+                if (isDuplicate)
                 {
                     // The duplicate-warning dialog pauses its task, so it is shown from its own
                     // task and not inside the picker callback.
@@ -546,8 +546,8 @@ namespace Sims3.UI.CAS
             CASSingleColorPickerDialog.OnDialogClosed += new CASSingleColorPickerDialog.DialogClosed(this.OnDialogClosed);
             CASSingleColorPickerDialog.OnColorSaved += new CASSingleColorPickerDialog.ColorSaved(this.OnColorSaved);
             Color eyeColor = this.GetEyeColor();
-            string text = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Physical:EyeColor", new object[0]);
-            CASSingleColorPickerDialog.Show(eyeColor, text, true, "dm_swatch_basics_eyes");
+            string title = Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/CAS/Physical:EyeColor", new object[0]);
+            CASSingleColorPickerDialog.Show(eyeColor, title, true, "dm_swatch_basics_eyes");
             CASSingleColorPickerDialog.OnColorChanged -= new CASSingleColorPickerDialog.ColorChanged(this.OnColorChanged);
             CASSingleColorPickerDialog.OnDialogClosed -= new CASSingleColorPickerDialog.DialogClosed(this.OnDialogClosed);
             CASSingleColorPickerDialog.OnColorSaved -= new CASSingleColorPickerDialog.ColorSaved(this.OnColorSaved);
@@ -574,7 +574,7 @@ namespace Sims3.UI.CAS
             {
                 this.mShutdownCB(state);
             }
-            bool flag = true;
+            bool leavingFacialDetails = true;
             // Moving to another facial-detail state unloads the panel at once with no fade.
             // Leaving facial details altogether fades out first, and OnFadeFinished then unloads
             // the panel.
@@ -587,10 +587,10 @@ namespace Sims3.UI.CAS
                 case CASPhysicalState.Jaw:
                 case CASPhysicalState.Moles:
                 case CASPhysicalState.Makeup:
-                    flag = false;
+                    leavingFacialDetails = false;
                     break;
             }
-            if (this.mFadeEffect == null || !flag || !this.Visible)
+            if (this.mFadeEffect == null || !leavingFacialDetails || !this.Visible)
             {
                 CASEyes.Unload();
             }
