@@ -41,30 +41,30 @@ namespace Sims3.UI.Hud
 			ImageDrawable imageDrawable = (window.Drawable as ImageDrawable);
 			imageDrawable.Image = UIManager.LoadUIImage(mSkill.SkillUIIconKey);
 			window.Invalidate();
-			Text text = TooltipWindow.GetChildByID(2u, false) as Text;
-			text.Caption = entry.Name;
-			text = (TooltipWindow.GetChildByID(5u, false) as Text);
-			text.Caption = entry.Description;
-			text.AutoSize(true);
+			Text label = TooltipWindow.GetChildByID(2u, false) as Text;
+			label.Caption = entry.Name;
+			label = (TooltipWindow.GetChildByID(5u, false) as Text);
+			label.Caption = entry.Description;
+			label.AutoSize(true);
 			// Remember the description height after auto-sizing so the outer window can be grown
 			// by the same amount at the end.
-			float num = text.Area.Height;
-			text = (TooltipWindow.GetChildByID(4u, false) as Text);
+			float extraHeight = label.Area.Height;
+			label = (TooltipWindow.GetChildByID(4u, false) as Text);
 			// At max level the progress bar and level text are hidden and the mastered text takes
 			// their place, so no fill bar is set.
 			if (entry.SkillLevel == entry.MaxSkillLevel)
 			{
 				window = (TooltipWindow.GetChildByID(10u, false) as Window);
 				window.Visible = false;
-				text.Visible = false;
-				text = (TooltipWindow.GetChildByID(9u, false) as Text);
-				text.Visible = true;
+				label.Visible = false;
+				label = (TooltipWindow.GetChildByID(9u, false) as Text);
+				label.Visible = true;
 			}
 			else
 			{
 				FillBarController fillBarController = TooltipWindow.GetChildByID(8u, true) as FillBarController;
 				fillBarController.Initialize(0f, 1f, mSkill.Progress);
-				text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Shopping/Info:CurrentLevel", new object[]
+				label.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Shopping/Info:CurrentLevel", new object[]
 				{
 					entry.SkillLevel
 				});
@@ -74,19 +74,19 @@ namespace Sims3.UI.Hud
 			// the tooltip grows by 70 plus the description height.
 			if (!string.IsNullOrEmpty(entry.HintText))
 			{
-				text = (TooltipWindow.GetChildByID(6u, true) as Text);
-				text.Caption = entry.HintText;
-				text.Visible = true;
-				text.AutoSize(true);
+				label = (TooltipWindow.GetChildByID(6u, true) as Text);
+				label.Caption = entry.HintText;
+				label.Visible = true;
+				label.AutoSize(true);
 				window = (TooltipWindow.GetChildByID(7u, true) as Window);
 				window.Visible = true;
 				Rect area = window.Area;
-				area.Height += text.Area.Height;
+				area.Height += label.Area.Height;
 				window.Area = area;
-				num += window.Area.Height;
+				extraHeight += window.Area.Height;
 			}
 			Rect area2 = mTooltipWindow.Area;
-			area2.Height += num;
+			area2.Height += extraHeight;
 			mTooltipWindow.Area = area2;
 		}
 		/// <summary>
@@ -98,20 +98,20 @@ namespace Sims3.UI.Hud
 			// Reference equality: a fresh entry object for the same skill will not match.
 			if (entry == mSkill)
 			{
-				Text text = TooltipWindow.GetChildByID(4u, false) as Text;
+				Text label = TooltipWindow.GetChildByID(4u, false) as Text;
 				if (entry.SkillLevel == entry.MaxSkillLevel)
 				{
 					Window window = (TooltipWindow.GetChildByID(10u, false) as Window);
 					window.Visible = false;
-					text.Visible = false;
-					text = (TooltipWindow.GetChildByID(9u, false) as Text);
-					text.Visible = true;
+					label.Visible = false;
+					label = (TooltipWindow.GetChildByID(9u, false) as Text);
+					label.Visible = true;
 				}
 				else
 				{
 					FillBarController fillBarController = TooltipWindow.GetChildByID(8u, true) as FillBarController;
 					fillBarController.Value = mSkill.Progress;
-					text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Shopping/Info:CurrentLevel", new object[]
+					label.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Tooltip/Shopping/Info:CurrentLevel", new object[]
 					{
 						entry.SkillLevel
 					});
@@ -204,8 +204,8 @@ namespace Sims3.UI.Hud
 		}
 		internal static void Load()
 		{
-			ResourceKey obj = ResourceKey.CreateUILayoutKey("HUDSkillsPanel", 0u);
-			sLayout = UIManager.LoadLayoutAndAddToWindow(obj, UICategory.NewHUD);
+			ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("HUDSkillsPanel", 0u);
+			sLayout = UIManager.LoadLayoutAndAddToWindow(layoutKey, UICategory.NewHUD);
 		}
 		/// <summary>
 		/// Tears down the row layouts and unhooks model events and the hotkey before the panel
@@ -295,7 +295,7 @@ namespace Sims3.UI.Hud
 			this.mScrollingLayouts.Clear();
 			this.mEntries = this.mHudModel.SkillPanelEntries;
 			// Rows are stacked top to bottom: each row is placed at the bottom of the one before,
-			// and num ends as the total content height.
+			// and contentHeight ends as the total content height.
 			if (this.mEntries.Count != 0)
 			{
 				this.mScrollBorderWin.Visible = true;
@@ -304,7 +304,7 @@ namespace Sims3.UI.Hud
 				this.mNoSkillsText.Visible = false;
 				this.mNoSkillsBabyText.Visible = false;
 				this.mNoSkillPets.Visible = false;
-				float num = 0f;
+				float contentHeight = 0f;
 				using (List<ISkillJournalEntry>.Enumerator enumerator2 = this.mEntries.GetEnumerator())
 				{
 					while (enumerator2.MoveNext())
@@ -317,7 +317,7 @@ namespace Sims3.UI.Hud
 							this.mScrollingLayouts.Add(layout);
 							Window window = layout.GetWindowByExportID(1) as Window;
 							Vector2 size = new Vector2(window.Area.Width, window.Area.Height);
-							Vector2 position = new Vector2(0f, num);
+							Vector2 position = new Vector2(0f, contentHeight);
 							window.Area = new Rect(position, position + size);
 							Window window2 = window.GetChildByID(105545888u, true) as Window;
 							ImageDrawable imageDrawable = (window2.Drawable as ImageDrawable);
@@ -355,21 +355,21 @@ namespace Sims3.UI.Hud
 							// ShouldShowTooltip and CreateTooltip look for.
 							window3.Tag = current2;
 							window3.MouseWheel += new UIEventHandler<UIMouseEventArgs>(OnScrollingWindowMouseWheel);
-							num = window.Area.BottomRight.y;
+							contentHeight = window.Area.BottomRight.y;
 						}
 					}
 				}
 				// The content window is resized to the stacked height and moved back to the top,
 				// and the scroll position is reset.
 				Rect area = this.mScrollingWindow.Area;
-				Vector2 size2 = new Vector2(area.Width, num);
+				Vector2 size2 = new Vector2(area.Width, contentHeight);
 				Vector2 topLeft = this.mScrollingWindow.Area.TopLeft;
 				topLeft.y = 0f;
 				this.mScrollingWindow.Area = new Rect(topLeft, topLeft + size2);
 				Scrollbar verticalScrollBar = this.mScrollWindow.VerticalScrollBar;
 				// One arrow step scrolls one row's average height. With 5 rows and 200 total
 				// height, ArrowDelta is 40. Count is nonzero here, so the division is safe.
-				verticalScrollBar.ArrowDelta = (int)num / this.mEntries.Count;
+				verticalScrollBar.ArrowDelta = (int)contentHeight / this.mEntries.Count;
 				verticalScrollBar.Value = 0;
 				verticalScrollBar.TargetValue = 0;
 				this.mScrollWindow.Update();
@@ -420,17 +420,17 @@ namespace Sims3.UI.Hud
 		{
 			if (this.mScrollWindow.VerticalScrollBar.Visible)
 			{
-				int num = -(eventArgs.MouseWheelDelta / 100);
-				if (num == 0)
+				int notches = -(eventArgs.MouseWheelDelta / 100);
+				if (notches == 0)
 				{
-					num = ((eventArgs.MouseWheelDelta >= 0) ? -1 : 1);
+					notches = ((eventArgs.MouseWheelDelta >= 0) ? -1 : 1);
 				}
-				if ((num < 0 && !this.mScrollWindow.VerticalScrollBar.AtTop()) || (num > 0 && !this.mScrollWindow.VerticalScrollBar.AtBottom()))
+				if ((notches < 0 && !this.mScrollWindow.VerticalScrollBar.AtTop()) || (notches > 0 && !this.mScrollWindow.VerticalScrollBar.AtBottom()))
 				{
-					int num2 = num * this.mScrollWindow.VerticalScrollBar.ArrowDelta;
-					num2 = ((this.mScrollWindow.VerticalScrollBar.Value + num2 < this.mScrollWindow.VerticalScrollBar.MinValue) ? (this.mScrollWindow.VerticalScrollBar.MinValue - this.mScrollWindow.VerticalScrollBar.Value) : num2);
-					num2 = ((this.mScrollWindow.VerticalScrollBar.Value + num2 > this.mScrollWindow.VerticalScrollBar.UpperBoundValue - this.mScrollWindow.VerticalScrollBar.VisibleRange) ? (this.mScrollWindow.VerticalScrollBar.UpperBoundValue - this.mScrollWindow.VerticalScrollBar.VisibleRange - this.mScrollWindow.VerticalScrollBar.Value) : num2);
-					this.mScrollingWindow.Position = new Vector2(this.mScrollingWindow.Position.x, this.mScrollingWindow.Position.y - (float)num2);
+					int scrollDelta = notches * this.mScrollWindow.VerticalScrollBar.ArrowDelta;
+					scrollDelta = ((this.mScrollWindow.VerticalScrollBar.Value + scrollDelta < this.mScrollWindow.VerticalScrollBar.MinValue) ? (this.mScrollWindow.VerticalScrollBar.MinValue - this.mScrollWindow.VerticalScrollBar.Value) : scrollDelta);
+					scrollDelta = ((this.mScrollWindow.VerticalScrollBar.Value + scrollDelta > this.mScrollWindow.VerticalScrollBar.UpperBoundValue - this.mScrollWindow.VerticalScrollBar.VisibleRange) ? (this.mScrollWindow.VerticalScrollBar.UpperBoundValue - this.mScrollWindow.VerticalScrollBar.VisibleRange - this.mScrollWindow.VerticalScrollBar.Value) : scrollDelta);
+					this.mScrollingWindow.Position = new Vector2(this.mScrollingWindow.Position.x, this.mScrollingWindow.Position.y - (float)scrollDelta);
 					this.mScrollWindow.Update();
 				}
 			}
@@ -486,9 +486,9 @@ namespace Sims3.UI.Hud
 			{
 				// Only the top edge moves. It is kept at least 20 above the bottom, and the scroll
 				// window's bottom right is held at the same screen spot.
-				float num = sender.WindowToScreen(eventArgs.MousePosition).y - this.mAnchor;
+				float dragDelta = sender.WindowToScreen(eventArgs.MousePosition).y - this.mAnchor;
 				Vector2 topLeft = this.mInitialRect.TopLeft;
-				topLeft.y += num;
+				topLeft.y += dragDelta;
 				topLeft.y = Math.Min(topLeft.y, base.Area.BottomRight.y - 20f);
 				Vector2 position = this.mScrollWindow.Parent.WindowToScreen(this.mScrollWindow.Area.BottomRight);
 				base.Area = new Rect(topLeft, base.Area.BottomRight);
@@ -534,33 +534,33 @@ namespace Sims3.UI.Hud
 		/// </summary>
 		private void OnSkillChanged()
 		{
-			uint num = (uint)this.mEntries.Count;
+			uint entryCount = (uint)this.mEntries.Count;
 			HudController.FlashInfoState(InfoState.Skills, FlashLevel.Positive);
 			if (!this.Visible)
 			{
 				return;
 			}
 			this.mEntries = this.mHudModel.SkillPanelEntries;
-			if ((long)this.mEntries.Count != (long)((ulong)num))
+			if ((long)this.mEntries.Count != (long)((ulong)entryCount))
 			{
 				this.PopulateSkills();
 				return;
 			}
-			num = (uint)this.mEntries.Count;
-			bool flag = false;
+			entryCount = (uint)this.mEntries.Count;
+			bool orderChanged = false;
 			if (this.mEntries.Count != 0)
 			{
 				foreach (ISkillJournalEntry current in this.mEntries)
 				{
 					// Children are read from the last index downward while entries run forward, so
 					// entry i pairs with child count-1-i.
-					Window window = this.mScrollingWindow.GetChildByIndex(num -= 1u) as Window;
+					Window window = this.mScrollingWindow.GetChildByIndex(entryCount -= 1u) as Window;
 					if (window != null)
 					{
 						Button button = window.GetChildByID(105545897u, true) as Button;
 						if (current.Name != (button.Tag as string))
 						{
-							flag = true;
+							orderChanged = true;
 							break;
 						}
 						BubbleMeter bubbleMeter = window.GetChildByID(105545903u, true) as BubbleMeter;
@@ -572,7 +572,7 @@ namespace Sims3.UI.Hud
 						}
 					}
 				}
-				if (flag)
+				if (orderChanged)
 				{
 					this.PopulateSkills();
 				}
@@ -625,16 +625,16 @@ namespace Sims3.UI.Hud
 		/// </summary>
 		private float ComputeDragValue(WindowBase sender, float x)
 		{
-			float num = x / (float)sender.Area.Width;
-			if (num < 0f)
+			float fraction = x / (float)sender.Area.Width;
+			if (fraction < 0f)
 			{
-				num = 0f;
+				fraction = 0f;
 			}
-			if (num > 1f)
+			if (fraction > 1f)
 			{
-				num = 1f;
+				fraction = 1f;
 			}
-			return num;
+			return fraction;
 		}
 		private void CheatSetSkillProgress(object param)
 		{
