@@ -186,13 +186,13 @@ namespace Sims3.UI
                 Text text = mWindowToChange as Text;
                 if (text != null && text.Visible)
                 {
-                    float num = 0f;
+                    float fixedWidth = 0f;
 
                     if (string.IsNullOrEmpty(text.Caption))
                     {
                         if (KeepDefaultHorizontalDimensions)
                         {
-                            num = mOriginalDimensions.Width;
+                            fixedWidth = mOriginalDimensions.Width;
                         }
                         else
                         {
@@ -225,25 +225,25 @@ namespace Sims3.UI
                                 if (text.Area.Width > MaxWidth)
                                 {
                                     widthDelta = MaxWidth - width;
-                                    num = MaxWidth;
+                                    fixedWidth = MaxWidth;
                                 }
                             }
                         }
                         else
                         {
-                            num = mOriginalDimensions.Width;
-                            if (num < width)
+                            fixedWidth = mOriginalDimensions.Width;
+                            if (fixedWidth < width)
                             {
-                                widthDelta = num - width;
+                                widthDelta = fixedWidth - width;
                             }
                         }
                     }
 
                     // Zero means keep whatever width AutoSize produced.
-                    if (num != 0f)
+                    if (fixedWidth != 0f)
                     {
                         Rect area = text.Area;
-                        area.Width = num;
+                        area.Width = fixedWidth;
                         text.Area = area;
                         newWidth = text.Area.Width;
                     }
@@ -320,9 +320,9 @@ namespace Sims3.UI
                         float height = area.Height;
                         text.AutoSize(true);
 
-                        float num = 0f;
+                        float fixedHeight = 0f;
                         // This uses strict ">" unlike the width's ">=". At exactly the original
-                        // height with keep-default on, num is the original height and the delta
+                        // height with keep-default on, fixedHeight is the original height and the delta
                         // stays 0.
                         if (text.Area.Height > mOriginalDimensions.Height ||
                             !KeepDefaultVeriticalDimensions)
@@ -332,22 +332,22 @@ namespace Sims3.UI
                                 text.Area.Height > MaxHeight)
                             {
                                 heightDelta = MaxHeight - height;
-                                num = MaxHeight;
+                                fixedHeight = MaxHeight;
                             }
                         }
                         else
                         {
-                            num = mOriginalDimensions.Height;
-                            if (num < height)
+                            fixedHeight = mOriginalDimensions.Height;
+                            if (fixedHeight < height)
                             {
-                                heightDelta = num - height;
+                                heightDelta = fixedHeight - height;
                             }
                         }
 
-                        if (num != 0f)
+                        if (fixedHeight != 0f)
                         {
                             Rect area2 = text.Area;
-                            area2.Height = num;
+                            area2.Height = fixedHeight;
                             text.Area = area2;
                         }
                     }
