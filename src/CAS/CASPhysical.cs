@@ -292,17 +292,17 @@ namespace Sims3.UI.CAS
 				CASController.Singleton.mCurrUINode = this;
 				CASController.Singleton.SetFullbodyCam(value: true);
 				CASPhysicalState mLastPhysicalState = sLastPhysicalState;
-				bool flag = false;
+				bool buttonHidden = false;
 				switch (mLastPhysicalState)
 				{
 				case CASPhysicalState.Beard:
-					flag = !mBeardButton.Visible;
+					buttonHidden = !mBeardButton.Visible;
 					break;
 				case CASPhysicalState.BodyHair:
-					flag = !mBodyHairButton.Visible;
+					buttonHidden = !mBodyHairButton.Visible;
 					break;
 				}
-				if (flag)
+				if (buttonHidden)
 				{
 					mLastPhysicalState = CASPhysicalState.Hair;
 				}
