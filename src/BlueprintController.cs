@@ -271,27 +271,27 @@ namespace Sims3.UI
 				{
 					float y = mCatalogGrid.WindowToScreen(new Vector2(0f, 0f)).y;
 					Vector2 topLeft = result.TooltipWindow.Parent.ScreenToWindow(tooltipPosition + TooltipManager.TOOLTIP_OFFSET) - new Vector2(0f, result.TooltipWindow.Area.Height);
-					Vector2 topLeft2 = UIManager.GetUITopWindow().Parent.WindowToScreen(UIManager.GetUITopWindow().Area.TopLeft);
+					Vector2 uiTopLeft = UIManager.GetUITopWindow().Parent.WindowToScreen(UIManager.GetUITopWindow().Area.TopLeft);
 					Vector2 bottomRight = UIManager.GetUITopWindow().Parent.WindowToScreen(UIManager.GetUITopWindow().Area.BottomRight);
 					bottomRight.y = y;
-					Rect a = new Rect(topLeft2, bottomRight);
-					Vector2 topLeft3 = result.TooltipWindow.Parent.WindowToScreen(topLeft);
-					Vector2 bottomRight2 = result.TooltipWindow.Parent.WindowToScreen(topLeft + new Vector2(result.TooltipWindow.Area.Width, result.TooltipWindow.Area.Height));
-					Rect a2 = new Rect(topLeft3, bottomRight2);
-					Vector2 topLeft4 = a2.TopLeft;
-					if (a2.BottomRight.x > a.BottomRight.x)
+					Rect uiTopArea = new Rect(uiTopLeft, bottomRight);
+					Vector2 tooltipTopLeft = result.TooltipWindow.Parent.WindowToScreen(topLeft);
+					Vector2 tooltipBottomRight = result.TooltipWindow.Parent.WindowToScreen(topLeft + new Vector2(result.TooltipWindow.Area.Width, result.TooltipWindow.Area.Height));
+					Rect tooltipArea = new Rect(tooltipTopLeft, tooltipBottomRight);
+					Vector2 newTopLeft = tooltipArea.TopLeft;
+					if (tooltipArea.BottomRight.x > uiTopArea.BottomRight.x)
 					{
-						topLeft4.x = a2.TopLeft.x - (a2.BottomRight.x - a.BottomRight.x);
+						newTopLeft.x = tooltipArea.TopLeft.x - (tooltipArea.BottomRight.x - uiTopArea.BottomRight.x);
 					}
-					if (a2.TopLeft.y < a.TopLeft.y)
+					if (tooltipArea.TopLeft.y < uiTopArea.TopLeft.y)
 					{
-						topLeft4.y = a.TopLeft.y;
+						newTopLeft.y = uiTopArea.TopLeft.y;
 					}
-					if (a2.BottomRight.y > a.BottomRight.y)
+					if (tooltipArea.BottomRight.y > uiTopArea.BottomRight.y)
 					{
-						topLeft4.y = a2.TopLeft.y - (a2.BottomRight.y - a.BottomRight.y);
+						newTopLeft.y = tooltipArea.TopLeft.y - (tooltipArea.BottomRight.y - uiTopArea.BottomRight.y);
 					}
-					tooltipPosition = topLeft4;
+					tooltipPosition = newTopLeft;
 					return result;
 				}
 			}
@@ -678,8 +678,8 @@ namespace Sims3.UI
 		{
 			gridCount = Math.Max(4, gridCount);
 			SceneMgrWindow sceneWindow = UIManager.GetSceneWindow();
-			Vector2 vector = window.WindowToScreen(new Vector2(defaultWidth, 0f));
-			float spaceRight = sceneWindow.Area.Width - vector.x;
+			Vector2 defaultRightOnScreen = window.WindowToScreen(new Vector2(defaultWidth, 0f));
+			float spaceRight = sceneWindow.Area.Width - defaultRightOnScreen.x;
 			float columnWidth = exGrid.CellArea.x + (float)exGrid.CellPadding.Width;
 			int extraColumns = (int)Math.Floor(spaceRight / columnWidth);
 			int maxExtraColumns = (int)((long)gridCount - (long)((ulong)defaultColumns));
