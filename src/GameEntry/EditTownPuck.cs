@@ -298,7 +298,7 @@ namespace Sims3.UI.GameEntry
             EditTownTool.ToolChanged += new EditTownToolChange(OnToolChange);
             VisibilityChange += new UIEventHandler<UIVisibilityChangeEventArgs>(OnVisibilityChange);
             mModel.MapTagsChanged += new EventHandler(OnMapTagsChanged);
-            WindowBase windowBase = GetChildByID((uint)ControlIDs.LocationChooserWindow, true);
+            WindowBase locationChooser = GetChildByID((uint)ControlIDs.LocationChooserWindow, true);
             ItemGrid itemGrid = GetChildByID((uint)ControlIDs.LocationChooserGrid, true) as ItemGrid;
             System.Collections.Generic.List<SimIFace.WorldName> availableLocations = mModel.GetAvailableLocations();
             // Travel tiles are not shown during the place-lots wizard. The current world is never
@@ -312,7 +312,7 @@ namespace Sims3.UI.GameEntry
                         }
                     }
                 }
-                windowBase.Visible = true;
+                locationChooser.Visible = true;
             }
             TriggerDown += new UIEventHandler<UITriggerEventArgs>(OnTriggerDown);
             Visible = true;
@@ -537,10 +537,10 @@ namespace Sims3.UI.GameEntry
 
         private void GotoWorldTask(object inObject)
         {
-            WindowBase windowBase = inObject as WindowBase;
+            WindowBase worldTile = inObject as WindowBase;
             // The travel is ignored while a save is running or once the game has left the
             // game-entry state. That can happen between the click and the moment the task runs.
-            if (Responder.Instance.HudModel != null && Responder.Instance.OptionsModel != null && windowBase != null && !Responder.Instance.OptionsModel.SaveGameInProgress && Responder.Instance.HudModel.IsGameEntryState()) {
+            if (Responder.Instance.HudModel != null && Responder.Instance.OptionsModel != null && worldTile != null && !Responder.Instance.OptionsModel.SaveGameInProgress && Responder.Instance.HudModel.IsGameEntryState()) {
                 // Vacation and future worlds need a base camp lot before leaving. Without one, an
                 // error is shown and nothing changes.
                 if (GameUtils.IsOnVacation() && !mModel.IsAnyLotBaseCampEP1()) {
@@ -549,19 +549,19 @@ namespace Sims3.UI.GameEntry
                     string needBaseCampMessage = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:NeedBasecamp", new object[0]);
                     SimpleMessageDialog.Show(title, needBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else if (GameUtils.IsFutureWorld() && !mModel.IsAnyLotBaseCampFutureEP11()) {
-                    ILocalizationModel localizationModel2 = Responder.Instance.LocalizationModel;
-                    string title2 = localizationModel2.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
-                    string needFutureBaseCampMessage = localizationModel2.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
-                    SimpleMessageDialog.Show(title2, needFutureBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+                    ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
+                    string title = localizationModel.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
+                    string needFutureBaseCampMessage = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
+                    SimpleMessageDialog.Show(title, needFutureBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else {
                     HidePanels();
                     UpdateBackButton(true);
-                    SimIFace.WorldName worldName = (SimIFace.WorldName)windowBase.Tag;
+                    SimIFace.WorldName worldName = (SimIFace.WorldName)worldTile.Tag;
                     // Both prompts must be accepted. The clipboard prompt runs only after the
                     // travel is confirmed, because && short-circuits.
                     if (AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/EditTown/Puck:EditLocationPrompt", new object[]
 					{
-						windowBase.TooltipText
+						worldTile.TooltipText
 					})) && EditTownController.PromptForNonEmptyClipboard()) {
                         mModel.EditOtherWorld(worldName);
                     } else {
@@ -596,10 +596,10 @@ namespace Sims3.UI.GameEntry
                     string needBaseCampMessage = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP01:NeedBasecamp", new object[0]);
                     SimpleMessageDialog.Show(title, needBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else if (GameUtils.IsFutureWorld() && !mModel.IsAnyLotBaseCampFutureEP11()) {
-                    ILocalizationModel localizationModel2 = Responder.Instance.LocalizationModel;
-                    string title2 = localizationModel2.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
-                    string needFutureBaseCampMessage = localizationModel2.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
-                    SimpleMessageDialog.Show(title2, needFutureBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
+                    ILocalizationModel localizationModel = Responder.Instance.LocalizationModel;
+                    string title = localizationModel.LocalizeString("Ui/Caption/Global:Failed", new object[0]);
+                    string needFutureBaseCampMessage = localizationModel.LocalizeString("Ui/Caption/GameEntry/EditTown/EP11:NeedBasecampFuture", new object[0]);
+                    SimpleMessageDialog.Show(title, needFutureBaseCampMessage, ModalDialog.PauseMode.PauseSimulator, new Vector2(-1f, -1f), "ui_error", "ui_hardwindow_close");
                 } else if (!mModel.IsPlaceLotsWizardFlow || AcceptCancelDialog.Show(Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/GameEntry/PlaceEPLotsWizard:CancelPrompt", new object[0]))) {
                     HidePanels();
                     UpdateBackButton(true);
@@ -828,9 +828,9 @@ namespace Sims3.UI.GameEntry
                 grid.AddItem(new ItemGridCellItem(window, null));
                 // The icon and the click handler are attached only when the cell has child 2.
                 // Without it, the tile is added but does nothing.
-                Window window2 = window.GetChildByID(2u, false) as Window;
-                if (window2 != null) {
-                    ImageDrawable imageDrawable = window2.Drawable as ImageDrawable;
+                Window iconWindow = window.GetChildByID(2u, false) as Window;
+                if (iconWindow != null) {
+                    ImageDrawable imageDrawable = iconWindow.Drawable as ImageDrawable;
                     string icon = Responder.Instance.HudModel.LocationIconName(world);
                     if (imageDrawable != null && icon != null) {
                         imageDrawable.Image = UIManager.LoadUIImage(ResourceKey.CreatePNGKey(icon, 0u));

@@ -85,9 +85,9 @@ namespace Sims3.UI.Hud
 				window.Area = area;
 				extraHeight += window.Area.Height;
 			}
-			Rect area2 = mTooltipWindow.Area;
-			area2.Height += extraHeight;
-			mTooltipWindow.Area = area2;
+			Rect tooltipArea = mTooltipWindow.Area;
+			tooltipArea.Height += extraHeight;
+			mTooltipWindow.Area = tooltipArea;
 		}
 		/// <summary>
 		/// Refreshes level and progress only when the given entry is the same reference this
@@ -305,11 +305,11 @@ namespace Sims3.UI.Hud
 				this.mNoSkillsBabyText.Visible = false;
 				this.mNoSkillPets.Visible = false;
 				float contentHeight = 0f;
-				using (List<ISkillJournalEntry>.Enumerator enumerator2 = this.mEntries.GetEnumerator())
+				using (List<ISkillJournalEntry>.Enumerator entryEnumerator = this.mEntries.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (entryEnumerator.MoveNext())
 					{
-						ISkillJournalEntry current2 = enumerator2.Current;
+						ISkillJournalEntry entry = entryEnumerator.Current;
 						ResourceKey layoutKey = ResourceKey.CreateUILayoutKey("HUDSmallSkillEntry", 0u);
 						Layout layout = UIManager.LoadLayoutAndAddToWindow(layoutKey, this.mScrollingWindow);
 						if (layout != null)
@@ -319,26 +319,26 @@ namespace Sims3.UI.Hud
 							Vector2 size = new Vector2(window.Area.Width, window.Area.Height);
 							Vector2 position = new Vector2(0f, contentHeight);
 							window.Area = new Rect(position, position + size);
-							Window window2 = window.GetChildByID(105545888u, true) as Window;
-							ImageDrawable imageDrawable = (window2.Drawable as ImageDrawable);
-							imageDrawable.Image = UIManager.LoadUIImage(current2.IconKey);
-							window2.Invalidate();
+							Window iconWindow = window.GetChildByID(105545888u, true) as Window;
+							ImageDrawable imageDrawable = (iconWindow.Drawable as ImageDrawable);
+							imageDrawable.Image = UIManager.LoadUIImage(entry.IconKey);
+							iconWindow.Invalidate();
 							BubbleMeter bubbleMeter = window.GetChildByID(105545903u, true) as BubbleMeter;
 							// The meter runs from zero to the skill's max level. Career
 							// highlighting is applied only when the current occupation lists this
 							// skill as a performance factor and is not showing retired UI.
-							bubbleMeter.Initialize(0, current2.MaxSkillLevel, current2.SkillLevel);
+							bubbleMeter.Initialize(0, entry.MaxSkillLevel, entry.SkillLevel);
 							IOccupationEntry currentOccupation = this.mHudModel.CurrentOccupation;
 							if (currentOccupation != null && !currentOccupation.ShowRetiredCareerUI)
 							{
 								List<PerfFactor> perfFactors = currentOccupation.PerfFactors;
 								if (perfFactors != null)
 								{
-									foreach (PerfFactor current3 in perfFactors)
+									foreach (PerfFactor perfFactor in perfFactors)
 									{
-										if (current3.SkillGuid == current2.SkillGuid)
+										if (perfFactor.SkillGuid == entry.SkillGuid)
 										{
-											bubbleMeter.SetupCareerHighlighting(current2.SkillLevel, current3.NegPerfLevel, current3.NeutralPerfLevel, current3.PosPerfLevel);
+											bubbleMeter.SetupCareerHighlighting(entry.SkillLevel, perfFactor.NegPerfLevel, perfFactor.NeutralPerfLevel, perfFactor.PosPerfLevel);
 										}
 									}
 								}
@@ -348,13 +348,13 @@ namespace Sims3.UI.Hud
 							// The button tag holds the skill name; OnSkillChanged compares it to
 							// detect a changed row order, and DialogTask opens the journal at that
 							// name.
-							button.Tag = current2.Name;
+							button.Tag = entry.Name;
 							button.MouseWheel += new UIEventHandler<UIMouseEventArgs>(OnScrollingWindowMouseWheel);
-							Window window3 = window.GetChildByID(105545904u, true) as Window;
+							Window tooltipMaskWindow = window.GetChildByID(105545904u, true) as Window;
 							// The tooltip mask window carries the entry itself, which is what
 							// ShouldShowTooltip and CreateTooltip look for.
-							window3.Tag = current2;
-							window3.MouseWheel += new UIEventHandler<UIMouseEventArgs>(OnScrollingWindowMouseWheel);
+							tooltipMaskWindow.Tag = entry;
+							tooltipMaskWindow.MouseWheel += new UIEventHandler<UIMouseEventArgs>(OnScrollingWindowMouseWheel);
 							contentHeight = window.Area.BottomRight.y;
 						}
 					}
@@ -362,10 +362,10 @@ namespace Sims3.UI.Hud
 				// The content window is resized to the stacked height and moved back to the top,
 				// and the scroll position is reset.
 				Rect area = this.mScrollingWindow.Area;
-				Vector2 size2 = new Vector2(area.Width, contentHeight);
+				Vector2 contentSize = new Vector2(area.Width, contentHeight);
 				Vector2 topLeft = this.mScrollingWindow.Area.TopLeft;
 				topLeft.y = 0f;
-				this.mScrollingWindow.Area = new Rect(topLeft, topLeft + size2);
+				this.mScrollingWindow.Area = new Rect(topLeft, topLeft + contentSize);
 				Scrollbar verticalScrollBar = this.mScrollWindow.VerticalScrollBar;
 				// One arrow step scrolls one row's average height. With 5 rows and 200 total
 				// height, ArrowDelta is 40. Count is nonzero here, so the division is safe.
