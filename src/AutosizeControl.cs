@@ -253,28 +253,28 @@ namespace Sims3.UI
                     if (mbAnchorRight &&
                         widthDelta != 0f)
                     {
-                        Rect area2 = text.Area;
-                        area2.TopLeft -= new Vector2(widthDelta, 0f);
-                        area2.Width -= widthDelta;
-                        text.Area = area2;
+                        Rect shiftedArea = text.Area;
+                        shiftedArea.TopLeft -= new Vector2(widthDelta, 0f);
+                        shiftedArea.Width -= widthDelta;
+                        text.Area = shiftedArea;
                     }
                 }
                 else
                 {
                     // Hidden Text and non-Text windows are not resized here. Only their width
                     // change since the baseline is reported.
-                    Rect area3 = mWindowToChange.Area;
+                    Rect currentArea = mWindowToChange.Area;
                     if (mWindowToChange.Visible &&
                         AutosizeHorizontally)
                     {
-                        widthDelta = area3.Width - mOriginalDimensions.Width;
+                        widthDelta = currentArea.Width - mOriginalDimensions.Width;
                         if (MaxWidth != -1f &&
                             widthDelta > MaxWidth)
                         {
                             widthDelta = MaxWidth;
-                            Rect area4 = mWindowToChange.Area;
-                            area4.Width = MaxWidth;
-                            mWindowToChange.Area = area4;
+                            Rect cappedArea = mWindowToChange.Area;
+                            cappedArea.Width = MaxWidth;
+                            mWindowToChange.Area = cappedArea;
                             newWidth = mWindowToChange.Area.Width;
                         }
                     }
@@ -346,9 +346,9 @@ namespace Sims3.UI
 
                         if (fixedHeight != 0f)
                         {
-                            Rect area2 = text.Area;
-                            area2.Height = fixedHeight;
-                            text.Area = area2;
+                            Rect fixedArea = text.Area;
+                            fixedArea.Height = fixedHeight;
+                            text.Area = fixedArea;
                         }
                     }
                 }
@@ -356,18 +356,18 @@ namespace Sims3.UI
                 {
                     // A hidden or non-Text target reports its height change since the baseline and
                     // is resized only when it exceeds MaxHeight.
-                    Rect area3 = mWindowToChange.Area;
+                    Rect currentArea = mWindowToChange.Area;
                     if (mWindowToChange.Visible &&
                         AutosizeVertically)
                     {
-                        heightDelta = area3.Height - mOriginalDimensions.Height;
+                        heightDelta = currentArea.Height - mOriginalDimensions.Height;
                         if (MaxHeight != -1f &&
                             heightDelta > MaxHeight)
                         {
                             heightDelta = MaxHeight;
-                            Rect area4 = mWindowToChange.Area;
-                            area4.Height = MaxHeight;
-                            mWindowToChange.Area = area4;
+                            Rect cappedArea = mWindowToChange.Area;
+                            cappedArea.Height = MaxHeight;
+                            mWindowToChange.Area = cappedArea;
                         }
                     }
                     else if (AutosizeVertically &&
