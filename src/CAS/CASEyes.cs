@@ -190,16 +190,16 @@ namespace Sims3.UI.CAS
             // casts only compare the int counter with the uint count.
             for (int i = 0; (long)i < (long)((ulong)presetCount); i++)
             {
-                CASPartPreset cASPartPreset = arrayList[i] as CASPartPreset;
-                this.AddPresetGridItem(this.mColorPresetsGrid, layoutKey, cASPartPreset, this.mEyeballPart, (uint)(i + 1));
+                CASPartPreset preset = arrayList[i] as CASPartPreset;
+                this.AddPresetGridItem(this.mColorPresetsGrid, layoutKey, preset, this.mEyeballPart, (uint)(i + 1));
                 // The swatch whose preset string equals the worn design preset is selected. Delete
                 // is enabled only when that preset is custom content, meaning its content type is
                 // not Invalid.
-                if (designPreset == cASPartPreset.mPresetString)
+                if (designPreset == preset.mPresetString)
                 {
-                    this.mCurrentColorPreset = cASPartPreset;
+                    this.mCurrentColorPreset = preset;
                     this.mColorPresetsGrid.SelectedItem = i;
-                    if (UIUtils.GetCustomContentType(this.mEyeballPart.Key, cASPartPreset.mPresetId) == ResourceKeyContentCategory.Invalid)
+                    if (UIUtils.GetCustomContentType(this.mEyeballPart.Key, preset.mPresetId) == ResourceKeyContentCategory.Invalid)
                     {
                         this.mTrashButton.Enabled = false;
                     }
@@ -364,11 +364,11 @@ namespace Sims3.UI.CAS
                 sender.SelectedItem = -1;
                 return;
             }
-            CASPartPreset cASPartPreset = itemClicked.mTag as CASPartPreset;
-            this.mCurrentColorPreset = cASPartPreset;
+            CASPartPreset preset = itemClicked.mTag as CASPartPreset;
+            this.mCurrentColorPreset = preset;
             // The clicked swatch's preset string is committed to the eyeball part. Delete is
             // enabled only for custom-content swatches, judged by the cell's icon.
-            Responder.Instance.CASModel.RequestCommitPresetToPart(this.mEyeballPart, cASPartPreset.mPresetString);
+            Responder.Instance.CASModel.RequestCommitPresetToPart(this.mEyeballPart, preset.mPresetString);
             CustomContentIcon customContentIcon = itemClicked.mWin.GetChildByID(35u, true) as CustomContentIcon;
             if (customContentIcon.ContentType == ResourceKeyContentCategory.Invalid)
             {
@@ -491,15 +491,15 @@ namespace Sims3.UI.CAS
                     string designPreset = Responder.Instance.CASModel.GetDesignPreset(this.mEyeballPart);
                     KeyValuePair<string, Dictionary<string, Complate>> presetEntry = CompositorUtil.GetPresetEntry(designPreset, 0u, false);
                     Complate compositor = presetEntry.Value[this.kMaterialVariableNames[0]];
-                    Vector3 patternColor = CompositorUtil.GetPatternColor(compositor, 0);
+                    Vector3 wornColor = CompositorUtil.GetPatternColor(compositor, 0);
                     uint presetCount = CASUtils.PartDataNumPresets(this.mEyeballPart.Key);
                     for (uint presetIndex = 0u; presetIndex < presetCount; presetIndex += 1u)
                     {
                         string preset = CASUtils.PartDataGetPreset(this.mEyeballPart.Key, presetIndex);
                         presetEntry = CompositorUtil.GetPresetEntry(preset, 0u, false);
                         compositor = presetEntry.Value[this.kMaterialVariableNames[0]];
-                        Vector3 patternColor2 = CompositorUtil.GetPatternColor(compositor, 0);
-                        if (patternColor.IsSimilarTo(patternColor2))
+                        Vector3 presetColor = CompositorUtil.GetPatternColor(compositor, 0);
+                        if (wornColor.IsSimilarTo(presetColor))
                         {
                             isDuplicate = true;
                             break;
