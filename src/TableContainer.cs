@@ -475,11 +475,11 @@ namespace Sims3.UI
 				// modifying it would throw. Each controller removes at most one row.
 				foreach (object current in mRowControllersToRemove)
 				{
-					foreach (TableRow current2 in mRows)
+					foreach (TableRow tableRow in mRows)
 					{
-						if (current2.RowController == current)
+						if (tableRow.RowController == current)
 						{
-							mRows.Remove(current2);
+							mRows.Remove(tableRow);
 							break;
 						}
 					}
@@ -649,11 +649,11 @@ namespace Sims3.UI
 			{
 				column = 0;
 				List<WindowBase> cellWindows = current.CellWindows;
-				foreach (WindowBase current2 in cellWindows)
+				foreach (WindowBase cellWindow in cellWindows)
 				{
-					if (current2 != null)
+					if (cellWindow != null)
 					{
-						mGrid.SetCellWindow(column, row, current2);
+						mGrid.SetCellWindow(column, row, cellWindow);
 					}
 					if (row % 2 != 0 && mAltColor != 0)
 					{
@@ -676,15 +676,15 @@ namespace Sims3.UI
 					column++;
 				}
 				List<CellController> cellControllers = current.CellControllers;
-				foreach (CellController current3 in cellControllers)
+				foreach (CellController cellController in cellControllers)
 				{
-					if (current3 != null)
+					if (cellController != null)
 					{
-						current3.InitHandlers();
+						cellController.InitHandlers();
 						// Removing the handler before adding it keeps exactly one handler per
 						// cell, even when this method runs repeatedly on the same rows.
-						current3.InternalMouseWheel -= OnMouseWheelInternal;
-						current3.InternalMouseWheel += OnMouseWheelInternal;
+						cellController.InternalMouseWheel -= OnMouseWheelInternal;
+						cellController.InternalMouseWheel += OnMouseWheelInternal;
 					}
 				}
 				current.FireRowChanged(TableRow.UpdateFlags.kForceUpdate);
