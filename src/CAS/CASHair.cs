@@ -1117,9 +1117,9 @@ namespace Sims3.UI.CAS
 				}
 			}
 
-      foreach (object current2 in this.mPartsList)
+      foreach (object item in this.mPartsList)
       {
-        CASPart part = (CASPart)current2;
+        CASPart part = (CASPart)item;
         bool inWardrobe = model.ActiveWardrobeContains(part);
         uint presetCount = CASUtils.PartDataNumPresets(part.Key);
         ResourceKeyContentCategory customContentType = UIUtils.GetCustomContentType(part.Key);

@@ -758,9 +758,9 @@ namespace Sims3.UI.CAS
 			float leftMostPositionStandard = 110f - buttonCount * 0.5f * width - (buttonCount - 1f) * 0.5f * -3f;
 			float absoluteDistanceFromSliderStandard = 39f;
 			float currentX = leftMostPositionStandard;
-			foreach (Button current3 in visibleButtons)
+			foreach (Button visibleButton in visibleButtons)
 			{
-				current3.Position = new Vector2(currentX, current3.Position.y);
+				visibleButton.Position = new Vector2(currentX, visibleButton.Position.y);
 				currentX += absoluteDistanceFromSliderStandard;
 			}
 		}
@@ -982,8 +982,8 @@ namespace Sims3.UI.CAS
 
 						// Written in the same "r,g,b,1" text form that GetMakeupVectorColors
 						// parses, with alpha fixed at 1.
-						string vector = colorVec.x + "," + colorVec.y + "," + colorVec.z + ",1";
-						tintEnabledVar.Value = vector;
+						string colorText = colorVec.x + "," + colorVec.y + "," + colorVec.z + ",1";
+						tintEnabledVar.Value = colorText;
 
 						++index;
 					}
@@ -997,8 +997,8 @@ namespace Sims3.UI.CAS
 
 					Vector3 colorVec = CompositorUtil.ColorToVector3(colors[0]);
 
-					string vector = colorVec.x + "," + colorVec.y + "," + colorVec.z + ",1";
-					tintColorVar.Value = vector;
+					string colorText = colorVec.x + "," + colorVec.y + "," + colorVec.z + ",1";
+					tintColorVar.Value = colorText;
 					// Both branches call Process after writing, before the commit.
 					skinTorsoTintable.Process();
 				}
