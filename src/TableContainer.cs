@@ -525,7 +525,7 @@ namespace Sims3.UI
 			float totalWidth = mbAddColumnDivider ? 1 : 0;
 			float headerHeight = 0f;
 			mNumCols = 0;
-			ColumnControl columnControl = null;
+			ColumnControl previousColumn = null;
 			int childIndex = 0;
 			while (true)
 			{
@@ -534,31 +534,31 @@ namespace Sims3.UI
 				{
 					break;
 				}
-				ColumnControl columnControl2 = childByIndex as ColumnControl;
-				if (columnControl2 != null)
+				ColumnControl columnControl = childByIndex as ColumnControl;
+				if (columnControl != null)
 				{
 					// Once a later column exists, the previous column gets its trailing gutter
 					// width back. Only the final column keeps its width reduced by the right
 					// gutter.
-					if (columnControl != null)
+					if (previousColumn != null)
 					{
-						columnControl.Center = true;
+						previousColumn.Center = true;
 						mGrid.SetColumnWidth(mNumCols - 1, mLastColumnWidth + mGrid.Gutter.BottomRight.x);
 					}
-					columnControl2.ColumnNumber = mNumCols;
-					columnControl2.Position = new Vector2(totalWidth, columnControl2.Area.TopLeft.y);
+					columnControl.ColumnNumber = mNumCols;
+					columnControl.Position = new Vector2(totalWidth, columnControl.Area.TopLeft.y);
 					if (mbAddColumnDivider)
 					{
-						mLastColumnWidth = columnControl2.Area.Width + 1f;
+						mLastColumnWidth = columnControl.Area.Width + 1f;
 					}
 					else
 					{
-						mLastColumnWidth = columnControl2.Area.Width;
+						mLastColumnWidth = columnControl.Area.Width;
 					}
 					totalWidth += mLastColumnWidth;
-					if (columnControl2.Area.Height > headerHeight)
+					if (columnControl.Area.Height > headerHeight)
 					{
-						headerHeight = columnControl2.Area.Height;
+						headerHeight = columnControl.Area.Height;
 					}
 					// Only the first column also loses the left gutter, because the gutter sits
 					// once at each side of the grid.
@@ -568,7 +568,7 @@ namespace Sims3.UI
 					}
 					mLastColumnWidth -= mGrid.Gutter.BottomRight.x;
 					mGrid.SetColumnWidth(mNumCols++, mLastColumnWidth);
-					columnControl = columnControl2;
+					previousColumn = columnControl;
 				}
 				childIndex++;
 			}
