@@ -626,8 +626,8 @@ namespace Sims3.UI
 			}
 			if (mTriggerHandleBlueprintPreview != uint.MaxValue)
 			{
-				SceneMgrWindow sceneWindow2 = UIManager.GetSceneWindow();
-				if (sceneWindow2 != null)
+				SceneMgrWindow sceneWindow = UIManager.GetSceneWindow();
+				if (sceneWindow != null)
 				{
 					UIManager.GetSceneWindow().RemoveTriggerHook(mTriggerHandleBlueprintPreview);
 					mTriggerHandleBlueprintPreview = uint.MaxValue;
