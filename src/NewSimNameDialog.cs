@@ -48,20 +48,20 @@ namespace Sims3.UI
             {
                 // Child IDs 7, 1 and 6 belong to the title and the first and last name labels in
                 // the layout; each one is set only if it exists and is a Text.
-                Text text = mModalDialogWindow.GetChildByID(7u, true) as Text;
-                if (text != null)
+                Text titleLabel = mModalDialogWindow.GetChildByID(7u, true) as Text;
+                if (titleLabel != null)
                 {
-                    text.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Dialog/NewSimNameDialog:Title", new object[0]);
+                    titleLabel.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Dialog/NewSimNameDialog:Title", new object[0]);
                 }
-                Text text2 = mModalDialogWindow.GetChildByID(1u, true) as Text;
-                if (text2 != null)
+                Text firstNameLabel = mModalDialogWindow.GetChildByID(1u, true) as Text;
+                if (firstNameLabel != null)
                 {
-                    text2.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Dialog/NewSimNameDialog:FirstName", new object[0]);
+                    firstNameLabel.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Dialog/NewSimNameDialog:FirstName", new object[0]);
                 }
-                Text text3 = mModalDialogWindow.GetChildByID(6u, true) as Text;
-                if (text3 != null)
+                Text lastNameLabel = mModalDialogWindow.GetChildByID(6u, true) as Text;
+                if (lastNameLabel != null)
                 {
-                    text3.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Dialog/NewSimNameDialog:LastName", new object[0]);
+                    lastNameLabel.Caption = Responder.Instance.LocalizationModel.LocalizeString("Ui/Dialog/NewSimNameDialog:LastName", new object[0]);
                 }
                 // Convert.ToUInt32 throws OverflowException if the maximum name length is
                 // negative, so the constructor would fail before the dialog is shown.

@@ -58,7 +58,7 @@ namespace Sims3.UI
         public static List<ObjectPicker.TabInfo> MassageData(List<SimPickerInfo> sims, bool bSelectingForeignSims, out List<ObjectPicker.RowInfo> preSelectedRows)
         {
             preSelectedRows = new List<ObjectPicker.RowInfo>();
-            List<ObjectPicker.TabInfo> list2 = new List<ObjectPicker.TabInfo>();
+            List<ObjectPicker.TabInfo> tabs = new List<ObjectPicker.TabInfo>();
 
             ObjectPicker.TabInfo item = new ObjectPicker.TabInfo("shop_all_r2", Responder.Instance.LocalizationModel.LocalizeString("Ui/Caption/ObjectPicker:All", new object[0]), new List<ObjectPicker.RowInfo>());
 
@@ -156,39 +156,39 @@ namespace Sims3.UI
                 }
                 item.RowInfo.Add(rowInfo);
             }
-            list2.Add(item);
+            tabs.Add(item);
 
             if (tabInfo5 != null && tabInfo5.RowInfo.Count > 0)
             {
-                list2.Add(tabInfo5);
+                tabs.Add(tabInfo5);
             }
 
             if (tabInfo6 != null && tabInfo6.RowInfo.Count > 0)
             {
-                list2.Add(tabInfo6);
+                tabs.Add(tabInfo6);
             }
 
             if (simGenericLocation != null && simGenericLocation.RowInfo.Count > 0)
             {
-                list2.Add(simGenericLocation);
+                tabs.Add(simGenericLocation);
             }
 
             if (tabInfo2 != null && tabInfo2.RowInfo.Count > 0)
             {
-                list2.Add(tabInfo2);
+                tabs.Add(tabInfo2);
             }
 
             if (tabInfo3 != null && tabInfo3.RowInfo.Count > 0)
             {
-                list2.Add(tabInfo3);
+                tabs.Add(tabInfo3);
             }
 
             if (tabInfo4 != null && tabInfo4.RowInfo.Count > 0)
             {
-                list2.Add(tabInfo4);
+                tabs.Add(tabInfo4);
             }
 
-            return list2;
+            return tabs;
         }
 
         /// <summary>
@@ -208,17 +208,17 @@ namespace Sims3.UI
             List<ObjectPicker.RowInfo> preSelectedRows;
             List<ObjectPicker.TabInfo> data = MassageData( sims, bSelectingForeignSims, out preSelectedRows );
 
-            List<ObjectPicker.RowInfo> list2 = ObjectPickerDialog.Show(modal, pauseType, title, buttonTrue, buttonFalse, data, list, numSelectableRows, position, true, preSelectedRows);
+            List<ObjectPicker.RowInfo> pickedRows = ObjectPickerDialog.Show(modal, pauseType, title, buttonTrue, buttonFalse, data, list, numSelectableRows, position, true, preSelectedRows);
             // A null dialog result is returned as null rather than an empty list, so callers can
             // tell it apart from an empty selection.
-            if (list2 != null)
+            if (pickedRows != null)
             {
-                List<object> list3 = new List<object>();
-                foreach (ObjectPicker.RowInfo rowInfo in list2)
+                List<object> pickedItems = new List<object>();
+                foreach (ObjectPicker.RowInfo rowInfo in pickedRows)
                 {
-                    list3.Add(rowInfo.Item);
+                    pickedItems.Add(rowInfo.Item);
                 }
-                return list3;
+                return pickedItems;
             }
             return null;
         }
