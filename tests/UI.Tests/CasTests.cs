@@ -258,17 +258,23 @@ namespace Sims3.UI.Tests
 			Assert.Matches("CASFamilyScreen 0x0\\n(.*\\n)*? *Window 0x5DA4904\\n *CAFThumb 0x0\\n *CAFThumb 0x0\\n", screen);
 		}
 
-		// The puck opens the load-sim sheet, which closes back to the summary, and the genetics sheet.
+		// The puck opens the load-sim sheet, which closes back to the summary, and the genetics sheet, which
+		// offers the household's adults as parents, the father and the mother preselected.
 		[Fact]
 		public void PuckOpensLoadSimAndGenetics()
 		{
-			SetHousehold("Ann");
+			SetHousehold("Ann", "Bob");
+			GameStandIn.Set("CASModel.GetSimsInHousehold.1.YoungAdultOrAbove", "true");
+			GameStandIn.Set("CASModel.GetSimsInHousehold.2.YoungAdultOrAbove", "true");
+			GameStandIn.Set("CASModel.GetSimsInHousehold.2.Gender", "Male");
 			EnterCas();
 			string screen = Host.Execute("click 0x05DBA006");
 			Assert.Contains("CASLoadSim 0x0", screen);
 			Assert.Contains("Text 0x5DA9820 \"Ui/Caption/CAS/LoadSim:HeaderSim\"", screen);
 			Assert.DoesNotContain("CASLoadSim 0x0", Host.Execute("click 0x5DA97FF"));
-			Assert.Contains("CASGenetics 0x0", Host.Execute("click 0x05DBA005"));
+			screen = Host.Execute("click 0x05DBA005");
+			Assert.Contains("CASGenetics 0x0", screen);
+			Assert.Matches("Window 0x3100\\n *Button 0x2100 \\[selected\\]\\n(.*\\n)*? *Window 0x3102\\n *Button 0x2200 \\[selected\\]\\n", screen);
 		}
 
 		// Picking a listed sim whose description is not valid loads nothing, and Close still closes the sheet.
