@@ -277,6 +277,24 @@ namespace Sims3.UI.Tests
 			Assert.Matches("Window 0x3100\\n *Button 0x2100 \\[selected\\]\\n(.*\\n)*? *Window 0x3102\\n *Button 0x2200 \\[selected\\]\\n", screen);
 		}
 
+		// A father picked on the genetics sheet is the father of each child made afterwards, of either gender.
+		[Fact]
+		public void GeneticsMakesTheChildOfTheFatherPicked()
+		{
+			SetHousehold("Ann", "Bob", "Cy");
+			for (int i = 1; i <= 3; i++)
+			{
+				GameStandIn.Set("CASModel.GetSimsInHousehold." + i + ".YoungAdultOrAbove", "true");
+				GameStandIn.Set("CASModel.GetSimsInHousehold." + i + ".Gender", i == 1 ? "Female" : "Male");
+			}
+			EnterCas();
+			Host.Execute("click 0x05DBA005");
+			Host.Execute("click 0x2101");
+			Host.Execute("click 0x5DB9703");
+			Host.Execute("click 0x5DB9704");
+			Assert.Contains("CASModel.MakeDescendant(CASModel.GetSimsInHousehold.3, CASModel.GetSimsInHousehold.1, Toddler, Female, 0.5, {}, False, False, False)", Calls());
+		}
+
 		// Picking a listed sim whose description is not valid loads nothing, and Close still closes the sheet.
 		[Fact]
 		public void LoadSimClosesAfterPickingAnInvalidSim()
