@@ -309,15 +309,7 @@ namespace Sims3.UI
 			if (this.mHudModel.CheatsEnabled && this.mbCheatDragging && this.mCheatWindow != null)
 			{
 				float draggedValue = this.ConvertRange(eventArgs.MousePosition.x, 0f, this.mFillBarWindow.Area.Width, this.mMinValue, this.mMaxValue);
-				if (draggedValue < this.mMinValue)
-				{
-					draggedValue = this.mMinValue;
-				}
-				if (draggedValue > this.mMaxValue)
-				{
-					draggedValue = this.mMaxValue;
-				}
-				this.mCurValue = draggedValue;
+				this.mCurValue = MathUtils.Clamp(draggedValue, this.mMinValue, this.mMaxValue);
 				this.RefreshBar();
 			}
 		}
