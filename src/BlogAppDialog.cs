@@ -385,7 +385,7 @@ namespace Sims3.UI
 			// and caption belong to that window.
 			Window photoViewWindow = (true == mBlogPhotos[mCurrentPhotoIndex].IsLandscape) ? mLandscapePhotViewWindow : mPortraitPhotoViewWindow;
 
-			Window prevPhotoButton = photoViewWindow.GetChildByID((uint)ControlIDs.PreviousPhotoButton, true) as Window;
+			Button prevPhotoButton = photoViewWindow.GetChildByID((uint)ControlIDs.PreviousPhotoButton, true) as Button;
 			if(0 == mCurrentPhotoIndex)
 			{
 				prevPhotoButton.Enabled = false;
@@ -395,7 +395,7 @@ namespace Sims3.UI
 				prevPhotoButton.Enabled = true; 
 			}
 		
-			Window nextPhotoButton = photoViewWindow.GetChildByID((uint)ControlIDs.NextPhotoButton, true) as Window;
+			Button nextPhotoButton = photoViewWindow.GetChildByID((uint)ControlIDs.NextPhotoButton, true) as Button;
 			// Next is disabled on the last photo. With one photo both previous and next are
 			// disabled.
 			if(mCurrentPhotoIndex >= (mBlogPhotos.Count-1))

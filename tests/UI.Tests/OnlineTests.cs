@@ -443,6 +443,24 @@ namespace Sims3.UI.Tests
 			Assert.Contains("BlogAppModel.CreateCustomBlogPost(0000000000000006, \"Hello\")", Calls());
 		}
 
+		// Of two photos the view shows the first, previous off; deleting it shows the second, next off too.
+		[Fact]
+		public void BlogPhotoViewShowsTheNextAfterADelete()
+		{
+			Set("BlogAppModel.SimHasABlog", "true", "BlogAppModel.GetRecentPostTitles", "3", "BlogAppModel.GetRecentPostFollowers", "3",
+				"BlogAppModel.GetPhotosForBlog", "2", "BlogAppModel.GetPhotosForBlog.1.Caption", "One", "BlogAppModel.GetPhotosForBlog.2.Caption", "Two");
+			Host.Execute("call Sims3.UI.BlogAppDialog.Show 6");
+			Host.Execute("click 0xE69AB69");
+			string screen = Host.Frames(3);
+			Assert.Contains("TextEdit 0xE9FE190 \"One\"", screen);
+			Assert.Contains("Button 0xE8AB481 [disabled]", screen);
+			Assert.Contains("Button 0xE8AB482\n", screen);
+			screen = Host.Execute("click 0xE9FE180");
+			Assert.Contains("TextEdit 0xE9FE190 \"Two\"", screen);
+			Assert.Contains("Button 0xE8AB482 [disabled]", screen);
+			Assert.Contains("Sims3.UI.BlogAppDialog.Show => done", Host.Execute("click 4"));
+		}
+
 		// Dating: two messages show; accepting the second tells it and stamps it accepted.
 		[Fact]
 		public void DatingMessagesShowAndOneIsAccepted()
