@@ -544,6 +544,26 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// The advanced face and body editor wears a temporary everyday outfit; a species change while it is
+		// open keeps the outfit worn before, which the back button puts on again.
+		[Fact]
+		public void AdvancedPetEditorRestoresTheOutfitAfterASpeciesChange()
+		{
+			GameStandIn.Set("CASModel.Species", "Dog");
+			GameStandIn.Set("CASModel.OutfitCategory", "Naked");
+			GameStandIn.Set("CASModel.OutfitIndex", "2");
+			Host.Execute("state CASFullMode");
+			Host.Execute("click 0x777002");
+			Host.Execute("click 0x40F22210");
+			Assert.Contains("CAPFBDAdvanced 0x0", Host.Execute("click 0x218491F3"));
+			GameStandIn.Set("CASModel.OutfitCategory", "Everyday");
+			GameStandIn.Set("CASModel.OutfitIndex", "0");
+			Host.Execute("raise CASModel.OnSimSpeciesChanged Dog");
+			int start = CallCount();
+			Host.Execute("click 0x05DBA031");
+			Assert.Contains("CASModel.RequestStateOutfit(" + OutfitCategories.Naked + ", 2, null)", CallsSince(start));
+		}
+
 		// A colour picker's swatch from the engine: red, then green, the rest black.
 		private static void SetSwatch()
 		{

@@ -165,11 +165,9 @@ namespace Sims3.UI.CAS.CAP
 			}
 
 			ICASModel model = Responder.Instance.CASModel;
-			mOriginalOutfitCategory = model.OutfitCategory;
-			mOriginalOutfitIndex = model.OutfitIndex;
 
-			// A refresh keeps the original outfit the model currently has, then regenerates the
-			// temporary Everyday outfit.
+			// A refresh keeps the original outfit saved at Init (the model now wears the temporary
+			// one), then regenerates the temporary Everyday outfit.
 			model.RequestClearUndoBlock();
 			model.RequestStateOutfit(OutfitCategories.Everyday, 0, null);
 		}
