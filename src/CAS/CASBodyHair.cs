@@ -377,11 +377,15 @@ namespace Sims3.UI.CAS
                 mCurrentBodyHairPreset = partPreset;
 
                 CASPart activePart = GetWornPart(mActiveBodyHairType);
-                // Nothing is requested when the clicked part is already worn, so clicking the
-                // current item again does not add a duplicate operation to the undo history.
+                // For the worn part only a different preset is committed, so clicking the current
+                // item again does not add a duplicate operation to the undo history.
                 if (partPreset.mPart.Key != activePart.Key)
                 {
                     Responder.Instance.CASModel.RequestAddCASPart(partPreset.mPart, false);
+                }
+                else if (partPreset.mPresetString != Responder.Instance.CASModel.GetDesignPreset(activePart))
+                {
+                    Responder.Instance.CASModel.RequestCommitPresetToPart(partPreset.mPart, partPreset.mPresetString);
                 }
             }
 

@@ -309,11 +309,15 @@ namespace Sims3.UI.CAS
             mCurrentEyebrowPreset = thePreset;
 
             CASPart part = GetWornPart(BodyTypes.Eyebrows);
-            // Adding the part is only requested when a different eyebrow part is picked; picking
-            // another preset of the worn part adds nothing here.
+            // A different eyebrow part is added; for the worn part only a different preset is
+            // committed.
             if (thePreset.mPart.Key != part.Key)
             {
                 Responder.Instance.CASModel.RequestAddCASPart(thePreset.mPart, false);
+            }
+            else if (thePreset.mPresetString != Responder.Instance.CASModel.GetDesignPreset(part))
+            {
+                Responder.Instance.CASModel.RequestCommitPresetToPart(thePreset.mPart, thePreset.mPresetString);
             }
             Audio.StartSound("ui_tertiary_button");
         }

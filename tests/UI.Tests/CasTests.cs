@@ -453,6 +453,30 @@ namespace Sims3.UI.Tests
 			Assert.Contains(editor + " 0x0", Host.Execute("click " + editorButton));
 		}
 
+		// The body hair and eyebrow sheets list each preset of the worn part (body hair after its 'none' item);
+		// the second preset picked is committed to the worn part.
+		[Theory]
+		[InlineData("0x5DB9C0C", "BodyHairUpperChest", 2)]
+		[InlineData("0x5DB9C09", "Eyebrows", 1)]
+		public void HairPartSheetCommitsAnotherPresetOfTheWornPart(string editorButton, string bodyType, int cell)
+		{
+			SetHousehold("Ann");
+			SetParts(bodyType, "Light");
+			GameStandIn.Set("CASModel.Age", "Adult");
+			GameStandIn.Set("CASModel.GetWornParts", "1");
+			GameStandIn.Set("CASModel.GetWornParts.1.Key.InstanceId", "0x31");
+			GameStandIn.Set("CASModel.GetWornParts.1.BodyType", bodyType);
+			GameStandIn.Set("CASModel.GetDesignPreset", "<preset>Light</preset>");
+			GameStandIn.Set("CASUtils.PartDataGetPreset", "2");
+			GameStandIn.Set("CASUtils.PartDataGetPreset.1", "<preset>Light</preset>");
+			GameStandIn.Set("CASUtils.PartDataGetPreset.2", "<preset>Dark</preset>");
+			EnterCas();
+			Host.Execute("click 0x777001");
+			Host.Execute("click " + editorButton);
+			Host.Execute("pick 0x5DBB941 " + cell);
+			Assert.Contains(Calls(), c => c.StartsWith("CASModel.RequestCommitPresetToPart({Key=" + new ResourceKey(0x31, 0, 0)) && c.EndsWith(", \"<preset>Dark</preset>\")"));
+		}
+
 		// The hair sheet's advanced button opens the colour dialog on the hair's four colours; OK closes it.
 		[Fact]
 		public void HairColourDialogOpensOnTheFourColours()
