@@ -77,15 +77,15 @@ namespace Sims3.UI
                     // points at a tab that is hidden.
                     if (mBuildModel.IsResort(sLotId))
                     {
-                        if (mCommunityFilter == BuildBuyProduct.eBuildCategory.RESORT)
-                        {
-                            mCommunityFilter = BuildBuyProduct.eBuildCategory.COMMUNITY;
-                        }
                         mGenericCatalogTabContainer.ShowTabByID(0x3505);
                         mGenericCatalogTabContainer.HideTabByID(0x3501);
                     }
                     else
                     {
+                        if (mCommunityFilter == BuildBuyProduct.eBuildCategory.RESORT)
+                        {
+                            mCommunityFilter = BuildBuyProduct.eBuildCategory.COMMUNITY;
+                        }
                         mGenericCatalogTabContainer.HideTabByID(0x3505);
                         mGenericCatalogTabContainer.ShowTabByID(0x3501);
                     }

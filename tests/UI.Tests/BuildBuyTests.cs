@@ -216,6 +216,27 @@ namespace Sims3.UI.Tests
 			}
 		}
 
+		// On a resort lot the resort tab of the community catalog stays chosen when the catalog is opened again.
+		[Fact]
+		public void ResortTabStaysChosenOnAResortLot()
+		{
+			GameStandIn.Set("BuildModel.IsCommunityLot", "true");
+			GameStandIn.Set("BuildModel.IsResort", "true");
+			EnterBuildMode();
+			try
+			{
+				Host.Execute("click 0x1006");
+				Host.Execute("click 0x3505/0x5C27460");
+				Host.Execute("click 0x1005");
+				Assert.Matches("TabControl 0x3505\\n *Button 0x5C27460 \\[selected\\]", Host.Execute("click 0x1006"));
+				Assert.StartsWith("StoreUI.GetBBFeaturedStoreItems(4294967295, 536870912,", Calls().Last(c => c.StartsWith("StoreUI.GetBBFeaturedStoreItems(")));
+			}
+			finally
+			{
+				Leave("BuildModel.IsCommunityLot", "BuildModel.IsResort");
+			}
+		}
+
 		// The interior designer's window shows the gig's requirements; turning in waits until all are met.
 		[Fact]
 		public void RenovationWindowShowsTheRequirements()
