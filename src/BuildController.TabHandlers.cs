@@ -267,10 +267,6 @@ namespace Sims3.UI
                 case BuildBuyProduct.eBuildCategory.BLD_ARCH: controlId = (uint)ControlID.ConstructionArchesTab; break;
             }
 
-            // if the user switches to the column tab, we need to update the panel to show a column size slider
-            // and adjust all the other items to the proper positions.
-            UpdateConstructionPanelLayout();
-
             if (controlId > 0)
             {
                 TabControl newTab = GetTabByID(mConstructionCatalogTabContainer, controlId);
@@ -295,6 +291,10 @@ namespace Sims3.UI
                     }
                 }
             }
+
+            // if the user switches to the column tab, we need to update the panel to show a column size slider
+            // and adjust all the other items to the proper positions.
+            UpdateConstructionPanelLayout();
         }
 
         void OnGardeningTabSelect(TabControl oldTab, TabControl newTab)
