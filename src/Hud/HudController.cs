@@ -191,9 +191,9 @@ namespace Sims3.UI.Hud
             // visible and a sim is selected, which is why Navigation is shown first.
             SetInfoState(InfoState.None);
 
-            Puck.MapViewMode = true;
+            Puck.MapViewMode = false;
             SceneMgrWindow window = UIManager.GetSceneWindow();
-            window.MapViewModeEnabled = true;
+            window.MapViewModeEnabled = false;
         }
 
         /// <summary>

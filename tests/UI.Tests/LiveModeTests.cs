@@ -169,7 +169,8 @@ namespace Sims3.UI.Tests
 		}
 
 		// A click in the world asks the engine what lies under the cursor and hands the game
-		// that pick; with the pie menu open, the click only closes it.
+		// that pick; with the pie menu open, the click only closes it; after a script leaves map
+		// view for the full HUD, it is handed to the game again.
 		[Fact]
 		public void SceneClickHandsTheGameThePick()
 		{
@@ -186,6 +187,11 @@ namespace Sims3.UI.Tests
 				Assert.Contains("\"Eat\"", Host.Execute("call Sims3.UI.Hud.PieMenu.Show Tree Tree.Position"));
 				Assert.DoesNotContain("\"Eat\"", Host.Execute("mouse 0x34B248B up"));
 				Assert.Equal(clicks, Count("HudModel.ForwardGameplayClickEvent("));
+				Host.Execute("call Sims3.SimIFace.CameraController.EnableMapViewMode");
+				Host.Execute("call Sims3.UI.Hud.HudController.ForceShowFullHud");
+				Host.Execute("mouse 0x34B248B up 100 120");
+				Host.Execute("call Sims3.SimIFace.CameraController.DisableMapViewMode");
+				Assert.Equal(clicks + 1, Count("HudModel.ForwardGameplayClickEvent("));
 			});
 		}
 
