@@ -558,17 +558,13 @@ namespace Sims3.UI.Hud
         }
 
         /// <summary>
-        /// Only closes the panel if it is the one currently shown. The panel's CommandID is assumed
-        /// to equal its InfoState value.
+        /// Only closes the panel if it is the one currently shown.
         /// </summary>
         internal void ClosePanel(Panel panel)
         {
             if (GetCurrentInfoStatePanel() == panel)
             {
-                InfoState state = (InfoState)panel.CommandID;
-                // This is the same state as the current one, so the call does nothing because of
-                // the mInfoState != state check.
-                InternalSetInfoState(state);
+                InternalSetInfoState(InfoState.None);
             }
         }
     }

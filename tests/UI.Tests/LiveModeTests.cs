@@ -264,7 +264,8 @@ namespace Sims3.UI.Tests
 			});
 		}
 		// The Skills tab shows the skills panel with a row for each of two skills; clicking
-		// the second opens the skill journal on it, with a tab for each; OK closes the journal.
+		// the second opens the skill journal on it, with a tab for each; OK closes the journal;
+		// the panel's close button closes the panel.
 		[Fact]
 		public void SkillsTabOpensTheJournalOnTheSkillClicked()
 		{
@@ -281,6 +282,8 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x5EF6BD5 \"Juggling\"", screen);
 				Assert.Equal(2, Regex.Matches(screen, "SkewerTabControl").Count);
 				Assert.DoesNotContain("0x5EF6BD5", Host.Execute("click 99576785"));
+				Assert.DoesNotContain("SkillsPanel", Host.Execute("click 0x1F9FA501"));
+				Assert.Equal(Hud.InfoState.None, Hud.HudController.InfoState);
 			});
 		}
 		// The Opportunities tab shows the sim's two adventure opportunities; a right click on
