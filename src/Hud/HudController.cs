@@ -188,7 +188,7 @@ namespace Sims3.UI.Hud
             SimDisplay.Instance.Visible = true;
             Puck.Instance.Visible = true;
             // Passing None closes any open info panel. It only takes effect while Navigation is
-            // visible and a sim is selected, which is why Navigation is shown first.
+            // visible, which is why Navigation is shown first.
             SetInfoState(InfoState.None);
 
             Puck.MapViewMode = false;
@@ -460,8 +460,9 @@ namespace Sims3.UI.Hud
         #endregion
 
         /// <summary>
-        /// Ignored while Navigation is missing or hidden, or when no sim is selected. Setting the
-        /// state that is already current is a no-op, so there is no telemetry and no event.
+        /// Ignored while Navigation is missing or hidden, or when no sim is selected unless the state
+        /// is None. Setting the state that is already current is a no-op, so there is no telemetry
+        /// and no event.
         /// </summary>
         internal void InternalSetInfoState(InfoState state)
         {
@@ -469,7 +470,7 @@ namespace Sims3.UI.Hud
             {
                 return;
             }
-            if (mHudModel.GetCurrentSimInfo() == null)
+            if ((state != InfoState.None) && (mHudModel.GetCurrentSimInfo() == null))
             {
                 return;
             }

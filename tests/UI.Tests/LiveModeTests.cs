@@ -668,7 +668,8 @@ namespace Sims3.UI.Tests
 				Assert.Matches("Window 0x6FDDE00\\n(.*\\n)*? *Window 0x6FDDF03 \\[filled 75%\\]\\n *Window 0x6FDDE01\\n(.*\\n)*? *Window 0x6FDDF03 \\[filled 25%\\]", screen);
 			});
 		}
-		// The Career tab shows the sim's job and its pay; the school button there shows its school.
+		// The Career tab shows the sim's job and its pay; the school button there shows its school;
+		// a household change that leaves no sim selected closes the panel.
 		[Fact]
 		public void CareerTabShowsTheJobAndTheSchool()
 		{
@@ -682,6 +683,8 @@ namespace Sims3.UI.Tests
 				Assert.Contains("Text 0x6525F03 \"Intern\"", screen);
 				Assert.Contains("Text 0x6525F04 \"Ui/Caption/CareerSelection:Pay (20)\"", screen);
 				Assert.Contains("Text 0x6525F03 \"Pupil\"", Host.Execute("click 0x6525F22"));
+				GameStandIn.Answers.Remove("HudModel.GetCurrentSimInfo.mName");
+				Assert.DoesNotContain("CareerPanel", Host.Execute("raise HudModel.HouseholdChanged"));
 			});
 		}
 		// The Inventory tab shows the sim's two stacks, each with its count.
