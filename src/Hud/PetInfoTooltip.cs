@@ -45,8 +45,8 @@ namespace Sims3.UI.Hud
             : base(kLayoutName, kExportID)
         {
             mHudModel = HudController.Instance.Model;
-            // The window size from the layout is kept so that each resize starts from the base
-            // size and does not add onto an earlier one.
+            // The window width from the layout is kept so that each resize starts from the base
+            // width and does not add onto an earlier one.
             mTooltipBaseBottomRight = mTooltipWindow.Area.BottomRight;
 
             mPetAdoptionType = petAdoptionType;
@@ -201,9 +201,9 @@ namespace Sims3.UI.Hud
         }
 
         /// <summary>
-        /// Grows the grid and the window by the total height of all rows. Example: 4 rows of 30 px
-        /// with 2 px padding above and below give 136 px; with the divider bottom at 90, the window
-        /// height becomes the base height plus 226.
+        /// Grows the grid by the total height of all rows, and ends the window that far and the
+        /// bottom padding below the divider. Example: 4 rows of 30 px with 2 px padding above and
+        /// below give 136 px; with the divider bottom at 90, the window bottom becomes 246.
         /// </summary>
         private void AdjustWindowbyGrid(ItemGrid grid, float totalDelta)
         {
@@ -213,7 +213,7 @@ namespace Sims3.UI.Hud
             Rect rect = grid.Area;
             Vector2 bottomRight = rect.BottomRight;
             grid.Area = new Rect(grid.Area.TopLeft, new Vector2(bottomRight.x, bottomRight.y + totalHeight));
-            mTooltipWindow.Area = new Rect(mTooltipWindow.Area.TopLeft, new Vector2(mTooltipBaseBottomRight.x, mTooltipBaseBottomRight.y + totalHeight + totalDelta));
+            mTooltipWindow.Area = new Rect(mTooltipWindow.Area.TopLeft, new Vector2(mTooltipBaseBottomRight.x, totalDelta + totalHeight + kBottomPadding));
         }
     }
 }

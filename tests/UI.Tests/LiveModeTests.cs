@@ -638,6 +638,26 @@ namespace Sims3.UI.Tests
 			return screen;
 		}
 
+		// Over a pet to adopt, its tooltip lists its two traits under a header, and grows by those
+		// three rows below the divider (at 90, with 20 below the rows).
+		[Fact]
+		public void PetTooltipGrowsByItsTraitRows()
+		{
+			string traits = "HudModel.GetAdoptPetTraits";
+			InLiveMode(new[]
+			{
+				"ClockSpeedModel.CurrentGameSpeed=Normal", "Pets=1", "Pets.1.Key=Cat", "Pets.1=1", "Pets.1.1.FirstName=Kit",
+				traits + "=2", traits + ".1.TraitNameInfo=Lazy", traits + ".2.TraitNameInfo=Friendly"
+			}, screen =>
+			{
+				Host.Execute("call Sims3.UI.Hud.PetAdoptionDialog.Show Pets true");
+				Assert.Contains("\"Friendly\"", Hover("3", "Friendly"));
+				float height = UIManager.GetUITopWindow().GetChildByID(0xBDFC4D0, true).Parent.Area.Height;
+				Assert.Contains("PetAdoptionDialog.Show => null", Host.Execute("click 0xBDB9FA0"));
+				Assert.Equal(170f, height);
+			});
+		}
+
 		// The sim display names the selected sim over its portrait, and its mood over the mood
 		// meter.
 		[Fact]
