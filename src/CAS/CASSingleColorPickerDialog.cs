@@ -60,10 +60,9 @@ namespace Sims3.UI.CAS
                 result = sDialog.Result;
 
                 sDialog.Dispose();
+                // Reset the singleton
+                sDialog = null;
             }
-
-            // Reset the singleton
-            sDialog = null;
 
             return result;
         }
@@ -85,10 +84,9 @@ namespace Sims3.UI.CAS
                 result = sDialog.Result;
 
                 sDialog.Dispose();
+                // Reset the singleton
+                sDialog = null;
             }
-
-            // Reset the singleton
-            sDialog = null;
 
             return result;
         }

@@ -491,6 +491,21 @@ namespace Sims3.UI.Tests
 			Assert.Contains("CASModel.GetHairColor(Hair, 3)", Calls());
 			Assert.DoesNotContain("Ui/Caption/CAS/Hair:HairColor", Host.Execute("click 49"));
 		}
+
+		// A colour picker opens one at a time: a second call while it is up answers false, and the first
+		// still answers its OK.
+		[Theory]
+		[InlineData("CAP.CAPSmallSingleColorPickerDialog", "Col T false swatch")]
+		[InlineData("CASSingleColorPickerDialog", "Col T false swatch")]
+		public void ColourPickerOpensOneAtATime(string dialog, string arguments)
+		{
+			Host.Execute("set Col.ARGB 0xFF102030");
+			Host.Execute("set Cols 4");
+			string call = "call Sims3.UI.CAS." + dialog + ".Show " + arguments;
+			Host.Execute(call);
+			Assert.Contains(".Show => False", Host.Execute(call));
+			Assert.Contains("Sims3.UI.CAS." + dialog + ".Show => True", Host.Execute("click 0x31"));
+		}
 	
 		// The make-up sheet opens on a sim wearing none.
 		[Fact]

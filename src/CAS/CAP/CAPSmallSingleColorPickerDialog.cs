@@ -77,9 +77,8 @@ namespace Sims3.UI.CAS.CAP
                 result = sDialog.Result;
 
                 sDialog.Dispose ();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
@@ -98,9 +97,8 @@ namespace Sims3.UI.CAS.CAP
                 result = sDialog.Result;
 
                 sDialog.Dispose ();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
