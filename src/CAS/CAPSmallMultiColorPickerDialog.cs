@@ -109,9 +109,8 @@ namespace Sims3.UI.CAS
                 sDialog.StartModal();
                 result = sDialog.Result;
                 sDialog.Dispose();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
@@ -127,9 +126,8 @@ namespace Sims3.UI.CAS
                 sDialog.StartModal();
                 result = sDialog.Result;
                 sDialog.Dispose();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
@@ -146,9 +144,8 @@ namespace Sims3.UI.CAS
                 sDialog.StartModal();
                 result = sDialog.Result;
                 sDialog.Dispose();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
@@ -164,9 +161,8 @@ namespace Sims3.UI.CAS
                 sDialog.StartModal();
                 result = sDialog.Result;
                 sDialog.Dispose();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
@@ -182,9 +178,8 @@ namespace Sims3.UI.CAS
                 sDialog.StartModal();
                 result = sDialog.Result;
                 sDialog.Dispose();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }
@@ -201,9 +196,8 @@ namespace Sims3.UI.CAS
                 sDialog.StartModal();
                 result = sDialog.Result;
                 sDialog.Dispose();
+                sDialog = null;
             }
-
-            sDialog = null;
 
             return result;
         }

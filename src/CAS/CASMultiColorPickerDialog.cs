@@ -109,9 +109,9 @@ namespace Sims3.UI.CAS
 				sDialog.StartModal();
 				result = sDialog.Result;
 				sDialog.Dispose();
+				// Cleared once the dialog has closed, so the next call can open a fresh dialog.
+				sDialog = null;
 			}
-			// Cleared in every case so the next call can open a fresh dialog.
-			sDialog = null;
 			return result;
 		}
 
@@ -124,8 +124,8 @@ namespace Sims3.UI.CAS
 				sDialog.StartModal();
 				result = sDialog.Result;
 				sDialog.Dispose();
+				sDialog = null;
 			}
-			sDialog = null;
 			return result;
 		}
 
@@ -138,8 +138,8 @@ namespace Sims3.UI.CAS
 				sDialog.StartModal();
 				result = sDialog.Result;
 				sDialog.Dispose();
+				sDialog = null;
 			}
-			sDialog = null;
 			return result;
 		}
 
@@ -152,8 +152,8 @@ namespace Sims3.UI.CAS
 				sDialog.StartModal();
 				result = sDialog.Result;
 				sDialog.Dispose();
+				sDialog = null;
 			}
-			sDialog = null;
 			return result;
 		}
 
@@ -166,8 +166,8 @@ namespace Sims3.UI.CAS
 				sDialog.StartModal();
 				result = sDialog.Result;
 				sDialog.Dispose();
+				sDialog = null;
 			}
-			sDialog = null;
 			return result;
 		}
 

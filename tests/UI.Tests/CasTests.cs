@@ -497,6 +497,8 @@ namespace Sims3.UI.Tests
 		[Theory]
 		[InlineData("CAP.CAPSmallSingleColorPickerDialog", "Col T false swatch")]
 		[InlineData("CASSingleColorPickerDialog", "Col T false swatch")]
+		[InlineData("CAPSmallMultiColorPickerDialog", "Cols 2 false swatch")]
+		[InlineData("CASMultiColorPickerDialog", "Cols 2 false swatch")]
 		public void ColourPickerOpensOneAtATime(string dialog, string arguments)
 		{
 			Host.Execute("set Col.ARGB 0xFF102030");
