@@ -115,10 +115,10 @@ namespace Sims3.UI.CAS
                 ok = sDialog.Result;
 
                 sDialog.Dispose();
+                // Cleared once the dialog has closed, so the next call can open a fresh dialog.
+                sDialog = null;
             }
 
-            // Cleared on every exit, so the next call can open a fresh dialog.
-            sDialog = null;
             return ok;
         }
 
@@ -133,9 +133,9 @@ namespace Sims3.UI.CAS
                 ok = sDialog.Result;
 
                 sDialog.Dispose();
+                sDialog = null;
             }
 
-            sDialog = null;
             return ok;
         }
 

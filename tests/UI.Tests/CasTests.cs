@@ -499,6 +499,7 @@ namespace Sims3.UI.Tests
 		[InlineData("CASSingleColorPickerDialog", "Col T false swatch")]
 		[InlineData("CAPSmallMultiColorPickerDialog", "Cols 2 false swatch")]
 		[InlineData("CASMultiColorPickerDialog", "Cols 2 false swatch")]
+		[InlineData("CASHairAdvancedDialog", "Hair Cols T")]
 		public void ColourPickerOpensOneAtATime(string dialog, string arguments)
 		{
 			Host.Execute("set Col.ARGB 0xFF102030");
